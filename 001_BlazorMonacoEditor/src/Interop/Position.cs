@@ -1,0 +1,14 @@
+using System.Text.Json.Serialization;
+
+namespace BlazorMonacoEditor.Interop {
+	/// <summary>
+	/// Zero counts as default, so a zero LineNumber or Column is omitted from the JSON.
+	/// </summary>
+	public readonly record struct Position {
+		[JsonPropertyName("lineNumber"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
+		public int LineNumber { get; init; }
+
+		[JsonPropertyName("column"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
+		public int Column { get; init; }
+	}
+}

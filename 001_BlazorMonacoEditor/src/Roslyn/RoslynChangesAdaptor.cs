@@ -1,0 +1,8 @@
+namespace BlazorMonacoEditor.Roslyn;
+
+/// <summary>
+/// Sealed and memberless, so nothing can derive from it.
+/// </summary>
+public sealed class RoslynChangesAdaptor
+{
+}

@@ -1,0 +1,14 @@
+using LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes.ViewModels;
+using LorraLia.Shared.Services.DragDrop;
+using TordaLor.Blazor;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.BehaviorTree.BehaviorTreeEditor
+{
+    /// <summary>
+    /// Settings panel for the root node, bound to the same root as the debugger.
+    /// </summary>
+    public class BehaviorTreeRootNodeSettingsEditor : BlazorReactiveComponent<BehaviorTreeRootNode>
+    {
+    }
+}

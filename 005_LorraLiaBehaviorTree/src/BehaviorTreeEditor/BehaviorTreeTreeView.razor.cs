@@ -1,0 +1,8 @@
+using TordaLor.Blazor;
+
+namespace LorraLia.BehaviorTree.BehaviorTreeEditor
+{
+    public partial class BehaviorTreeTreeView : BlazorReactiveComponent<BehaviorTreeRootNode>
+    {
+    }
+}

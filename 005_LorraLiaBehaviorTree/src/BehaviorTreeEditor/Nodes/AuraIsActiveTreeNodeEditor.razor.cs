@@ -1,0 +1,13 @@
+using LorraLia.BehaviorTree.Nodes.Conditions;
+
+namespace LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
+
+/// <summary>
+/// Editor for a condition node that checks whether linked overlays are active.
+/// </summary>
+public class AuraIsActiveTreeNodeEditor : BlazorReactiveComponent<AuraIsActiveNode>
+{
+    public ICommandWrapper ShowPopupEditor { get; }
+
+    public ICommandWrapper RemoveEvaluator { get; }
+}

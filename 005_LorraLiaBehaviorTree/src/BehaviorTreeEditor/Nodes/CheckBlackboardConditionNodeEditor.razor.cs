@@ -1,0 +1,13 @@
+using DynamicData;
+using LorraLia.BehaviorTree.Nodes.Conditions;
+using LorraLia.Repl;
+
+namespace LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
+
+/// <summary>
+/// Editor for a scripted blackboard condition, showing its compile diagnostics.
+/// </summary>
+public class CheckBlackboardConditionNodeEditor : BlazorReactiveComponent<CheckBlackboardNode>
+{
+    public IObservableList<CompilationDiagnostic> Diagnostics { get; }
+}

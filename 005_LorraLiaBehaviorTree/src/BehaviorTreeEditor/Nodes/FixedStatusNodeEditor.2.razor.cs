@@ -1,0 +1,10 @@
+using LorraLia.BehaviorTree.Nodes.Actions;
+
+namespace LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
+
+/// <summary>
+/// Editor for an action node that always reports one chosen status.
+/// </summary>
+public class FixedStatusNodeEditor : BlazorReactiveComponent<FixedStatusNode>
+{
+}

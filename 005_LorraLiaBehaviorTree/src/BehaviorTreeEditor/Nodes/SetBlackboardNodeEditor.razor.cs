@@ -1,0 +1,16 @@
+using TordaLor.Blazor;
+using TordaLor.Blazor.Services;
+using LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
+using LorraLia.BehaviorTree.Nodes.Actions;
+using LorraLia.Shared.Model;
+using LorraLia.Shared.Services;
+using LorraLia.Shared.Services.Reporting;
+using TordaLor.Scaffolding;
+using ReactiveUI;
+
+namespace LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes
+{
+    public partial class SetBlackboardNodeEditor : BlazorReactiveComponent<SetBlackboardNode>
+    {
+    }
+}

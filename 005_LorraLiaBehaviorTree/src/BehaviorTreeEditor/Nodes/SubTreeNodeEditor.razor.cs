@@ -1,0 +1,11 @@
+using TordaLor.Blazor;
+using LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
+using LorraLia.BehaviorTree.Nodes.ControlFlow;
+
+namespace LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes
+{
+    public partial class SubTreeNodeEditor : BlazorReactiveComponent<SubTreeNode>
+    {
+        
+    }
+}

@@ -1,0 +1,90 @@
+using DynamicData;
+using LorraLia.BehaviorTree.Nodes;
+using LorraLia.BehaviorTree.Nodes.ControlFlow;
+using LorraLia.Shared.Services;
+using LorraLia.Shared.Triggers;
+using TordaLor.Scaffolding;
+using BlazorReteJs.Api;
+using LorraLia.Shared.Model;
+
+namespace LorraLia.BehaviorTree;
+
+/// <summary>
+/// Root of the editor. It holds several trees in BehaviorTrees and the settings for ticking,
+/// pausing, layout and enabling that apply to them.
+/// </summary>
+[AuraEntity(Name = "Behavior Tree Root")]
+public sealed class BehaviorTreeRootNode : NodeBase<BTRootNodeProperties>, IBehaviorTreeRootNode
+{
+    [AuraProperty] 
+    public string MainTreeId { get; set; }
+    
+    [AuraProperty] 
+    public string SelectedTreeId { get; set; }
+    
+    [AuraProperty] 
+    public bool IsLoaded { get; set; }
+    
+    /// <summary>
+    /// The root accepts no inputs, so it can only start a graph. Its single output allows exactly
+    /// one child link.
+    /// </summary>
+    public override int MaxInputs => 0;
+    public override int MaxOutputs => 1;
+    
+    /// <summary>
+    /// The tick period is a RandomTimeSpan, so the interval between ticks may vary.
+    /// </summary>
+    [AuraProperty] 
+    public RandomTimeSpan TickPeriod { get; set; }
+    
+    [AuraProperty]
+    public BTDisplayMode DisplayMode { get; set; }
+    
+    [AuraProperty]
+    public BTKind TreeKind { get; set; }
+    
+    [AuraProperty]
+    public BTExceptionHandlingStrategy ExceptionHandlingStrategy { get; set; }
+    
+    [AuraProperty]
+    public BTExecutionMode ExecutionMode { get; set; }
+    
+    public IComplexAuraTrigger Triggers { get; }
+    
+    public bool ShowBackground { get; set; }
+    
+    public bool AutoArrange { get; set; }
+    
+    public bool ArrangeAnimate { get; set; }
+    
+    public ReteArrangeAlgorithm ArrangeAlgorithm { get; set; }
+    
+    public AnnotatedBoolean EnableTicking { get; set; }
+
+    public ReteArrangeDirection ArrangeDirection { get; set; }
+    
+    public AnnotatedBoolean IsTicking { get; }
+    
+    public AnnotatedBoolean IsActive { get; }
+    
+    public AnnotatedBoolean IsEnablingConditionMet { get; }
+    
+    public bool IsPaused { get; }
+
+    public bool MainTreeHasNodes{ get; }
+
+    public IBehaviorTreeNode MainTree { get; }
+    
+    public IBehaviorTreeNode SelectedTree { get; }
+    
+    /// <summary>
+    /// Trees are keyed by their string id. MainTreeId and SelectedTreeId select entries from this
+    /// cache.
+    /// </summary>
+    public IObservableCache<IBehaviorTreeNode, string> BehaviorTrees { get; }
+    
+    public ISourceList<string> RecentlyOpenedBehaviorTreeIds { get; }
+    public IAuraListStateEvaluator EnablingCondition { get; }
+    public IAuraListStateEvaluator LinkedAuras { get; }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using DynamicData;
+using LorraLia.BehaviorTree.Editor.Rete;
+using LorraLia.Shared.Metadata;
+using LorraLia.Shared.Triggers;
+using Microsoft.AspNetCore.Components;
+using TordaLor.Blazor;
+using TordaLor.Blazor.Services;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.BehaviorTree.Editor;
+
+[BlazorView(IsForManualRegistrationOnly = true)]
+public partial class BTTrigger : BlazorReactiveComponent<IAuraTrigger>
+{
+    [Parameter]
+    public BehaviorTreeRootNode RootNode { get; set; }
+
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+        // StartWithDefault emits once at subscription, so TriggerIsEnabled reflects the current
+        // state before any change event fires; later events re-read ViewModel.TriggerIsEnabled
+        // rather than trusting event args.
+        disposables.Add(
+            Observable.FromEventPattern<EventHandler, EventArgs>(h => ViewModel.TriggerEnabledChanged += h, h => ViewModel.TriggerEnabledChanged -= h)
+                .StartWithDefault()
+                .Select(_ => ViewModel.TriggerIsEnabled)
+                .SubscribeAsync(x => TriggerIsEnabled = x, Log.HandleUiException)
+                .AddTo(Anchors));
+    }
+
+    /// <summary>
+    /// Mirrors the view model's enabled flag; written only by the subscription above.
+    /// </summary>
+    public bool TriggerIsEnabled { get; set; }
+
+    public bool IsRemoving { get; set; }
+}

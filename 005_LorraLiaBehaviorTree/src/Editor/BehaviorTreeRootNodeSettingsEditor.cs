@@ -1,0 +1,14 @@
+using LorraLia.Shared.Services;
+using TordaLor.Blazor;
+using TordaLor.Blazor.Rendering;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.BehaviorTree.Editor;
+
+/// <summary>
+/// Settings panel for a root node.
+/// </summary>
+public class BehaviorTreeRootNodeSettingsEditor : BlazorReactiveComponent<BehaviorTreeRootNode>
+{
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder) { }
+}

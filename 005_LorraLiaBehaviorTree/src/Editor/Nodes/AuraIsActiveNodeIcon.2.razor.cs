@@ -1,0 +1,13 @@
+using LorraLia.BehaviorTree.Nodes.Conditions;
+using LorraLia.Shared.Services;
+using TordaLor.Blazor;
+using TordaLor.Blazor.Services;
+using TordaLor.UI;
+using System.Reactive.Linq;
+
+namespace LorraLia.BehaviorTree.Editor.Nodes;
+
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
+public partial class AuraIsActiveNodeIcon : BlazorReactiveComponent<AuraIsActiveNode>
+{
+}

@@ -1,0 +1,14 @@
+using LorraLia.Shared.Services;
+using TordaLor.Blazor.Extensions;
+using TordaLor.Blazor.Services;
+using TordaLor.Logging;
+
+namespace LorraLia.BehaviorTree.Editor.Nodes;
+
+/// <summary>
+/// Icon view for root nodes, picked by its view key.
+/// </summary>
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
+public class BehaviorTreeRootNodeIcon : TordaLor.Blazor.BlazorReactiveComponent<BehaviorTreeRootNode>
+{
+}

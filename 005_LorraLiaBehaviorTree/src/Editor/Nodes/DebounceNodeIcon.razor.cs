@@ -1,0 +1,12 @@
+using LorraLia.BehaviorTree.Nodes.Decorators;
+using LorraLia.Shared.Services;
+using TordaLor.Blazor;
+using TordaLor.Blazor.Services;
+using System.Reactive.Linq;
+
+namespace LorraLia.BehaviorTree.Editor.Nodes;
+
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
+public partial class DebounceNodeIcon : BlazorReactiveComponent<DebounceNode>
+{
+}

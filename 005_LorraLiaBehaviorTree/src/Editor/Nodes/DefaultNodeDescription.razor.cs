@@ -1,0 +1,9 @@
+using LorraLia.BehaviorTree.Nodes;
+using TordaLor.Blazor;
+using TordaLor.Reactive;
+
+namespace LorraLia.BehaviorTree.Editor.Nodes;
+
+public partial class DefaultNodeDescription : BlazorReactiveComponent<INode>
+{
+}

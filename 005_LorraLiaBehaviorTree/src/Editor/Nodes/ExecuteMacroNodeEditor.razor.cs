@@ -1,0 +1,10 @@
+using System.Reactive.Linq;
+using LorraLia.BehaviorTree.Nodes.Actions;
+using TordaLor.Blazor;
+using TreeNode = AntDesign.TreeNode<LorraLia.BehaviorTree.Nodes.IBTNode>;
+
+namespace LorraLia.BehaviorTree.Editor.Nodes;
+
+public partial class ExecuteMacroNodeEditor : BlazorReactiveComponent<ExecuteMacroNode>
+{
+}

@@ -1,0 +1,11 @@
+using LorraLia.BehaviorTree.Nodes.Decorators;
+using TordaLor.Blazor;
+using TordaLor.Blazor.Controls.Services;
+using TordaLor.Blazor.Services;
+
+namespace LorraLia.BehaviorTree.Editor.Nodes;
+
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
+public partial class InverterNodeIcon : BlazorReactiveComponent<InverterNode>
+{
+}

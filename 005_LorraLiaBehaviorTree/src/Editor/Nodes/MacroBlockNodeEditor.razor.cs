@@ -1,0 +1,8 @@
+using LorraLia.BehaviorTree.Nodes.Macro;
+using TordaLor.Blazor;
+
+namespace LorraLia.BehaviorTree.Editor.Nodes;
+
+public partial class MacroBlockNodeEditor : BlazorReactiveComponent<MacroBlockNode>
+{
+}

@@ -1,0 +1,10 @@
+using LorraLia.BehaviorTree.Nodes.Macro;
+using TordaLor.Blazor;
+using TordaLor.Blazor.Services;
+
+namespace LorraLia.BehaviorTree.Editor.Nodes;
+
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
+public partial class MacroRepeatNodeIcon : BlazorReactiveComponent<MacroRepeatNode>
+{
+}

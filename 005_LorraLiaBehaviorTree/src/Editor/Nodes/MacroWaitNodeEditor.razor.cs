@@ -1,0 +1,9 @@
+using LorraLia.BehaviorTree.Nodes.Macro;
+using TordaLor.Blazor;
+using TordaLor.Reactive;
+
+namespace LorraLia.BehaviorTree.Editor.Nodes;
+
+public partial class MacroWaitNodeEditor : BlazorReactiveComponent<MacroWaitNode>
+{
+}

@@ -1,0 +1,17 @@
+using System.Reactive.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.BehaviorTree.Nodes;
+
+public abstract class ActionNode<T> : NodeBase<T>, IActionNode
+    where T : BTActionNodePropertiesBase, new()
+{
+    protected abstract Task<NodeStatus> TickAction(CancellationToken cancellationToken);
+
+    /// <summary>
+    /// Actions are leaves, so no output connections are allowed.
+    /// </summary>
+    public override int MaxOutputs => 0;
+}

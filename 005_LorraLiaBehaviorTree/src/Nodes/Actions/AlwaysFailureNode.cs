@@ -1,0 +1,15 @@
+using System.Reactive.Linq;
+using LorraLia.Shared.Services;
+using TordaLor;
+using TordaLor.Modularity;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.BehaviorTree.Nodes.Actions;
+
+public sealed class AlwaysFailureNode : ActionNode<AlwaysFailureNodeProperties>
+{
+    /// <summary>
+    /// Saved as AlwaysFailure; this node declares no settings of its own.
+    /// </summary>
+    public override string XmlName => "AlwaysFailure";
+}

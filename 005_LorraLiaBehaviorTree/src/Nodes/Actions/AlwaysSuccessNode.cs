@@ -1,0 +1,14 @@
+using System.Reactive.Linq;
+using TordaLor;
+using TordaLor.Modularity;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.BehaviorTree.Nodes.Actions;
+
+public sealed class AlwaysSuccessNode : ActionNode<AlwaysSuccessNodeProperties>
+{
+    /// <summary>
+    /// Saved as AlwaysSuccess; it declares no configurable properties.
+    /// </summary>
+    public override string XmlName => "AlwaysSuccess";
+}

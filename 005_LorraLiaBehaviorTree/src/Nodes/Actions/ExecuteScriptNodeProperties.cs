@@ -1,0 +1,13 @@
+using LorraLia.Scripting.Projects;
+
+namespace LorraLia.BehaviorTree.Nodes.Actions;
+
+public sealed record ExecuteScriptNodeProperties : ActionNodePropertiesBase
+{
+    /// <summary>
+    /// Starts as an empty instance rather than null.
+    /// </summary>
+    public EyeProjectProperties ProjectProperties { get; set; } = new();
+
+    public override int Version { get; set; }
+}

@@ -1,0 +1,12 @@
+using LorraLia.Shared.Services;
+
+namespace LorraLia.BehaviorTree.Nodes.Actions;
+
+[AuraEntity(Name = "Fixed Status")]
+public sealed class FixedStatusNode : ActionNode<FixedStatusNodeProperties>
+{
+    /// <summary>
+    /// The fixed result for this node; unlike the script settings, it is not marked AuraProperty.
+    /// </summary>
+    public NodeStatus StatusValue { get; set; }
+}

@@ -1,0 +1,11 @@
+namespace LorraLia.BehaviorTree.Nodes;
+
+/// <summary>
+/// Format of a node's text content.
+/// </summary>
+public enum BTTextFormat
+{
+    Html,
+    Markdown,
+    Text
+}

@@ -1,0 +1,22 @@
+using System.Reactive.Linq;
+using LorraLia.BehaviorTree.Metadata;
+using LorraLia.Shared.Metadata;
+using LorraLia.Shared.Model;
+using LorraLia.Shared.Services;
+
+namespace LorraLia.BehaviorTree.Nodes.Conditions;
+
+[AuraEntity(Name = "Is Active")]
+public sealed class CheckIsActiveNode : ConditionNode<CheckIsActiveNodeProperties>
+{
+    /// <summary>
+    /// Nullable, so it can hold no value as well as true or false.
+    /// </summary>
+    public bool? IsActive { get; }
+
+    /// <summary>
+    /// When set, the checked state is negated before it becomes the result.
+    /// </summary>
+    [AuraProperty]
+    public bool IsInverted { get; set; }
+}

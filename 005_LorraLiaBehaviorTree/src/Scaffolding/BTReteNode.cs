@@ -1,0 +1,16 @@
+using BlazorReteJs.Api;
+using BlazorReteJs.Scaffolding;
+using LorraLia.BehaviorTree.Nodes;
+using PropertyBinder;
+
+namespace LorraLia.BehaviorTree.Scaffolding;
+
+public class BTReteNode : ReteNode
+{
+    /// <summary>
+    /// Hides the base Id behind a typed id.
+    /// </summary>
+    public new ReteNodeId Id { get; }
+    
+    public IJsField<BehaviorTreeNodeId?> BehaviorTreeNodeId { get; }
+}

@@ -1,0 +1,20 @@
+using System;
+using Microsoft.AspNetCore.Components;
+using TordaLor.Blazor;
+
+namespace LorraLia.BehaviorTree.TypeEditors;
+
+public partial class GenericTypeEditor : ReactiveComponentBase
+{
+    [Parameter]
+    public object Value { get; set; }
+    
+    /// <summary>
+    /// Type the edited value should have, used to choose a concrete editor.
+    /// </summary>
+    [Parameter]
+    public Type TargetType { get; set; }
+    
+    [Parameter]
+    public EventCallback<double> ValueChanged { get; set; }
+}

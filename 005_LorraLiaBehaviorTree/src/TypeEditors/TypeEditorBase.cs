@@ -1,0 +1,27 @@
+using System;
+using Microsoft.AspNetCore.Components;
+using TordaLor.Blazor;
+
+namespace LorraLia.BehaviorTree.TypeEditors;
+
+/// <summary>
+/// Base for per-type value editors; each declares the one type it edits.
+/// </summary>
+public abstract class TypeEditorBase : ReactiveComponentBase
+{
+    public abstract Type SupportedType { get; }
+    [Parameter]
+    public object Value { get; set; }
+    
+    /// <summary>
+    /// The callback carries a double even though Value is an object, so non-numeric editors cannot
+    /// report edits through it as typed.
+    /// </summary>
+    [Parameter]
+    public EventCallback<double> ValueChanged { get; set; }
+
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+    }
+}

@@ -1,0 +1,79 @@
+using LorraLia.Shared;
+using LorraLia.Shared.Metadata;
+using Newtonsoft.Json;
+using PropertyChanged;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.BehaviorTree.Nodes.Macro;
+
+/// <summary>
+/// Settings for a macro node that ends the run with a chosen status; the editor and tree-view
+/// templates are looked up by these keys.
+/// </summary>
+[AuraPropertyEditor(EditorTemplate = MacroNodeKeys.ReturnEditor, TreeViewDescriptionTemplateKey = MacroNodeKeys.ReturnDescription)]
+public sealed class MacroReturnNodeProperties : BTActionNodePropertiesBase, IEquatable<MacroReturnNodeProperties>
+{
+    /// <summary>
+    /// Defaults to Success, so a newly added return node reports success unless changed.
+    /// </summary>
+    public NodeStatus Status { get; set; } = NodeStatus.Success;
+    
+    /// <summary>
+    /// Not written to JSON, so the value 1 comes from the initializer on every load.
+    /// </summary>
+    [JsonIgnore]
+    public override int Version { get; set; } = 1;
+
+    public override string ToString()
+    {
+        return $"{ObjectFormatter.ToStringFormatted(this)}";
+    }
+
+    public static bool operator !=(MacroReturnNodeProperties? left, MacroReturnNodeProperties? right)
+    {
+        return !Equals(left, right);
+    }
+
+    public static bool operator ==(MacroReturnNodeProperties? left, MacroReturnNodeProperties? right)
+    {
+        return Equals(left, right);
+    }
+
+    public override int GetHashCode()
+    {
+        unchecked
+        {
+            var hashCode = base.GetHashCode();
+            // Mixes the base hash with the status, so nodes differing only in Status usually hash
+            // apart.
+            hashCode = (hashCode * 397) ^ (int)Status;
+            return hashCode;
+        }
+    }
+
+    public override bool Equals(object? obj)
+    {
+        return ReferenceEquals(this, obj) || obj is MacroReturnNodeProperties other && Equals(other);
+    }
+
+    public sealed override bool Equals(BTActionNodePropertiesBase? other)
+    {
+        return Equals(other as MacroReturnNodeProperties);
+    }
+
+    public bool Equals(MacroReturnNodeProperties? other)
+    {
+        // Equals(object) only passes an instance here; a null from the BTActionNodePropertiesBase
+        // overload goes to base.Equals first.
+        return base.Equals(other) && Status == other.Status;
+    }
+
+    [SuppressPropertyChangedWarnings]
+    [CopyConstructor]
+    public override MacroReturnNodeProperties Clone()
+    {
+        // Shallow copy; all fields, including any the base class holds, are shared with the
+        // original.
+        return (MacroReturnNodeProperties)MemberwiseClone();
+    }
+}

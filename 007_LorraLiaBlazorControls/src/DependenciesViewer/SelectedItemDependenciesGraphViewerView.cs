@@ -1,0 +1,13 @@
+using System.Windows;
+using LorraLia.Shared.Dto;
+using LorraLia.Shared.Services.Reporting;
+using TordaLor.Blazor;
+
+namespace LorraLia.Blazor.Controls.DependenciesViewer;
+
+/// <summary>
+/// Shows the dependency graph for the selection held by its data context.
+/// </summary>
+public class SelectedItemDependenciesGraphViewerView : BlazorReactiveComponent<ISelectedItemDependenciesGraphViewer>
+{
+}

@@ -1,0 +1,17 @@
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using AntDesign;
+using TordaLor;
+using TordaLor.Blazor;
+using TordaLor.Blazor.Services;
+using TordaLor.Scaffolding;
+using TordaLor.UI;
+using TordaLor.UI.Evaluators;
+using TordaLor.UI.Hotkeys;
+
+namespace LorraLia.Blazor.Controls;
+
+[BlazorView(DataContextType = typeof(ISwitchableTextEvaluatorViewModel))]
+public partial class SwitchableTextEvaluatorComponent : BlazorReactiveComponent<ISwitchableTextEvaluatorViewModel>
+{
+}

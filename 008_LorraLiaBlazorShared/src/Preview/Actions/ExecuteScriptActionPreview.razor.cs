@@ -1,0 +1,8 @@
+using LorraLia.CsScriptAuras;
+using LorraLia.CsScriptAuras.Actions.ExecuteScript;
+
+namespace LorraLia.Blazor.Shared.Preview.Actions;
+
+public partial class ExecuteScriptActionPreview : AuraPreviewComponent<ExecuteScriptActionProperties>
+{
+}

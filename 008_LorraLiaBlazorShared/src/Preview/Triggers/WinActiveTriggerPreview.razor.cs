@@ -1,0 +1,7 @@
+using LorraLia.DefaultAuras.Triggers.WinActive;
+
+namespace LorraLia.Blazor.Shared.Preview.Triggers;
+
+public partial class WinActiveTriggerPreview : AuraPreviewComponent<WinActiveTriggerProperties>
+{
+}

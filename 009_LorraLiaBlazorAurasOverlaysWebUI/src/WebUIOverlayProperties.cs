@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using LorraLia.Scripting.Projects;
+using LorraLia.Shared;
+using LorraLia.Shared.Modularity;
+using LorraLia.Shared.Overlays;
+using Newtonsoft.Json;
+
+namespace LorraLia.BlazorAuras.Overlays.WebUI
+{
+    public sealed record WebUIOverlayProperties : AuraOverlayPropertiesBase, IHasLinkedAuraIds
+    {
+        public EyeProjectProperties ProjectProperties { get; set; }
+
+        public AuraEvaluatorProperties ScriptReferences { get; set; }
+        
+        /// <summary>
+        /// Not serialized, so these lists are not saved with the settings and must be rebuilt after
+        /// loading.
+        /// </summary>
+        [JsonIgnore]
+        public IReadOnlyList<string> LinkedAuraIds { get; }
+        
+        [JsonIgnore]
+        public IReadOnlyList<string> LinkedFolderIds { get; }
+
+        /// <summary>
+        /// Stored per overlay; the overlay interface exposes it read-only.
+        /// </summary>
+        public bool EnableBrowserHotkeys { get; set; }
+        
+        /// <summary>
+        /// Overridden from the base record so this settings type carries its own schema version.
+        /// </summary>
+        public override int Version { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace LorraLia.CsScriptAuras.Actions.CsharpScript;
+
+public enum CsharpScriptActionState
+{
+    Idle,
+    Running
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Threading;
+using LorraLia.CsScriptAuras.Scripting;
+using LorraLia.Shared;
+using LorraLia.Shared.Modularity;
+using LorraLia.Shared.Services;
+using TordaLor.Scaffolding;
+using ReactiveUI;
+
+namespace LorraLia.CsScriptAuras.Actions.ExecuteScript;
+
+internal sealed class ExecuteScriptAction : AuraActionBase<ExecuteScriptActionProperties>, IUserScript
+{
+    private readonly IScriptSession scriptExecutor;
+    private readonly IAuraListStateEvaluator linkedAuras;
+    private bool showScriptLog;
+    private readonly string actionDescription;
+    private readonly string actionName;
+
+    public IAuraListStateEvaluator LinkedAuras => linkedAuras;
+
+    public bool ShowScriptLog
+    {
+        get => showScriptLog;
+        set => showScriptLog = value;
+    }
+
+    public CompiledScript ScriptExecutor => scriptExecutor.ScriptExecutor;
+    public ScriptState State => scriptExecutor.State;
+    public override string ActionName => actionName;
+    public override string ActionDescription => actionDescription;
+    public string ScriptName => scriptExecutor.ScriptName;
+    public ReadOnlyObservableCollection<IUserScript> ScriptReferences => scriptExecutor.ScriptReferences;
+    
+    public ReadOnlyObservableCollection<string> CompilationLog => scriptExecutor.CompilationLog;
+    
+    [AuraProperty]
+    public string SourceCode
+    {
+        get => scriptExecutor.SourceCode;
+        set => scriptExecutor.SourceCode = value;
+    }
+    
+    public string FullScriptCode => scriptExecutor.FullScriptCode;
+
+    public void ResetScript()
+    {
+        scriptExecutor.WriteDebugLog();
+    }
+
+    /// <summary>
+    /// Runs the compiled script synchronously, blocking until it ends or its own token is
+    /// cancelled.
+    /// </summary>
+    protected override void ExecuteInternal(CancellationToken cancellationToken)
+    {
+        try
+        {
+            var executor = ScriptExecutor;
+            // Refuses to start unless compiled and Idle, which also stops an overlapping run.
+            if (executor == null || scriptExecutor.State != ScriptState.Idle)
+            {
+                throw new ApplicationException("Script is not ready for execution");
+            }
+
+            IScriptExecutor scriptInstance = executor;
+            // Waits on the script instance's token, not the action's token passed in.
+            executor.Execute().Wait(scriptInstance.CancellationToken);
+            
+            if (scriptInstance.CancellationToken.IsCancellationRequested)
+            {
+                Log.Debug("Script execution was cancelled");
+            }
+        }
+        catch (OperationCanceledException)
+        {
+            Log.Debug($"Script forcibly cancelled");
+        }
+        catch (Exception ex)
+        {
+            // Any other failure is wrapped with the original kept as inner exception.
+            throw new ApplicationException($"Execution error: {ex.Message}",ex);
+        }
+    }
+
+    protected override void VisitLoad(ExecuteScriptActionProperties props)
+    {
+        SourceCode = props.SourceCode;
+        ShowScriptLog = props.ShowScriptLog;
+        // A null reference list becomes empty properties, so LinkedAuras never receives null.
+        LinkedAuras.Properties = props.ScriptReferences ?? new AuraEvaluatorProperties();
+    }
+}

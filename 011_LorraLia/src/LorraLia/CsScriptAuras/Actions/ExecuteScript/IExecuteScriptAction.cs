@@ -1,0 +1,18 @@
+using LorraLia.Shared.Actions;
+using LorraLia.Shared.Services;
+using LorraLia.Shared.UserInput;
+using JetBrains.Annotations;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.CsScriptAuras.Actions.ExecuteScript;
+
+/// <summary>
+/// Kept so older saved actions still load.
+/// </summary>
+[Obsolete("Replaced by CsharpScriptAction")]
+public interface IExecuteScriptAction : IAuraAction
+{
+    IAuraListStateEvaluator LinkedAuras { get; }
+
+    string SourceCode { get; set; }
+}

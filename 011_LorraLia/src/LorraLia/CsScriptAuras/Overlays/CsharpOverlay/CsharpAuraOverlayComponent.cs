@@ -1,0 +1,22 @@
+using System.Reactive.Subjects;
+using System.Windows;
+using System.Windows.Interop;
+using JetBrains.Annotations;
+using TordaLor.Blazor.Services;
+using TordaLor.Native;
+using TordaLor.Scaffolding;
+using Unity;
+
+namespace LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
+
+[BlazorView(DataContextType = typeof(CsharpAuraOverlay))]
+public class CsharpAuraOverlayComponent : BlazorReactiveComponent
+{
+    /// <summary>
+    /// Overrides with no added behaviour, so base initialization still runs.
+    /// </summary>
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+    }
+}

@@ -1,0 +1,14 @@
+using LorraLia.Shared.Services;
+using LorraLia.Shared.Services.Reporting;
+using JetBrains.Annotations;
+using TordaLor.Blazor.Services;
+
+namespace LorraLia.CsScriptAuras.Triggers.CsharpScript;
+
+/// <summary>
+/// View for the trigger itself, with no extra members.
+/// </summary>
+[BlazorView(DataContextType = typeof(CsharpScriptTrigger))]
+public class CsharpScriptTriggerComponent : BlazorReactiveComponent
+{
+}

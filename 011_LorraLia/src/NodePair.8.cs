@@ -1,0 +1,9 @@
+/// <summary>
+/// Groups two tree nodes so they can be handled together.
+/// </summary>
+internal sealed class NodePair
+{
+	internal BinaryNode First;
+
+	internal BinaryNode Second;
+}

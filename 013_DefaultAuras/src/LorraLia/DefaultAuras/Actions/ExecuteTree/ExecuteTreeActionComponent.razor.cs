@@ -1,0 +1,16 @@
+using TordaLor.Blazor;
+using TordaLor.Blazor.Services;
+
+namespace LorraLia.DefaultAuras.Actions.ExecuteTree;
+
+/// <summary>
+/// Registered as the view for ExecuteTreeActionViewModel; only base initialization runs here.
+/// </summary>
+[BlazorView(DataContextType = typeof(ExecuteTreeActionViewModel))]
+public class ExecuteTreeActionComponent : BlazorReactiveComponent
+{
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+    }
+}

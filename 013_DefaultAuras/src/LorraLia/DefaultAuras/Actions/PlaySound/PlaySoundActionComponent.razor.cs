@@ -1,0 +1,16 @@
+using TordaLor.Blazor;
+using TordaLor.Blazor.Services;
+
+namespace LorraLia.DefaultAuras.Actions.PlaySound;
+
+/// <summary>
+/// Registered as the view for PlaySoundActionViewModel; only base initialization runs here.
+/// </summary>
+[BlazorView(DataContextType = typeof(PlaySoundActionViewModel))]
+public class PlaySoundActionComponent : BlazorReactiveComponent
+{
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Linq;
+using System.Reactive.Concurrency;
+using System.Threading;
+using LorraLia.Shared;
+using LorraLia.Shared.Modularity;
+using LorraLia.Shared.Scaffolding;
+using LorraLia.Shared.Services;
+using TordaLor.Logging;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.DefaultAuras.Actions.WaitForAura
+{
+    /// <summary>
+    /// Step that blocks the running sequence until every linked aura reaches its expected on/off
+    /// state, or fails once the timeout elapses.
+    /// </summary>
+    internal sealed class WaitForAuraAction : AuraActionBase<WaitForAuraActionProperties>
+    {
+        private static readonly IFluentLog Log = typeof(WaitForAuraAction).PrepareLogger();
+
+        private TimeSpan timeout;
+
+        public WaitForAuraAction(
+            IAuraListStateEvaluator linkedAuras)
+        {
+            LinkedAuras = linkedAuras.WithContext(this).AddTo(Anchors);
+            // Forwards IsActive change notifications from the evaluator, because IsActive is a
+            // computed pass-through with no backing field of its own.
+            this.RaiseWhenSourceValue(x => x.IsActive, linkedAuras, x => x.IsActive).AddTo(Anchors);
+            RaisePropertiesWhen(linkedAuras);
+        }
+
+        public IAuraListStateEvaluator LinkedAuras { get; }
+
+        public bool IsActive => LinkedAuras.IsActive;
+
+        [AuraProperty]
+        public TimeSpan Timeout
+        {
+            get => timeout;
+            set => RaiseAndSetIfChanged(ref timeout, value);
+        }
+
+        public override string ActionName { get; } = "Wait For Aura";
+
+        public override string ActionDescription { get; } =
+            "Holds execution until a set of Auras became ready. Roughly equivalent to Block And Wait + Minimize To Tray + ActivateWindow, but also supports waiting for external Auras";
+
+        protected override void VisitLoad(WaitForAuraActionProperties properties)
+        {
+            LinkedAuras.Properties = properties.EvaluatorProperties;
+            Timeout = properties.Timeout;
+        }
+
+        protected override void VisitSave(WaitForAuraActionProperties properties)
+        {
+            properties.EvaluatorProperties = LinkedAuras.Properties;
+            // Saves the field rather than the property; both hold the same value since the setter
+            // only assigns it.
+            properties.Timeout = timeout;
+        }
+
+        protected override void ExecuteInternal(CancellationToken cancellationToken)
+        {
+            Log.Debug($"[WaitForAura] Holding execution until evaluator becomes ready(or about {timeout.TotalMilliseconds:F0}ms):\n {LinkedAuras.Evaluators.DumpToString()}");
+            // Returns false only when the timeout runs out before the evaluator reports active;
+            // cancellationToken is not passed in, so cancelling does not shorten the wait.
+            if (LinkedAuras.TryWaitForValue(x => x.IsActive, state => state, timeout))
+            {
+                return;
+            }
+
+            // Lists only auras that resolved (non-null) and whose state differs from the expected
+            // one, so an unresolved aura adds no line to the message even if it caused the
+            // timeout.
+            throw new Exception(LinkedAuras.Evaluators
+                .Where(x => x.Aura != null && x.Aura.IsActive != x.ExpectedIsActive)
+                .Select(x => new {TabName = x.Aura.Id, x.Aura.Name, x.Aura.IsActive, x.ExpectedIsActive})
+                .ToArray()
+                .Select(x => $"{x.TabName} {x.Name}: {(x.ExpectedIsActive == true ? "Should be Active" : "Should be Inactive")}, is {(x.IsActive == true ? "Active" : "Inactive")}")
+                .JoinStrings()
+            );
+        }
+
+        public override string ToString()
+        {
+            return $"{base.ToString()}, {LinkedAuras.Evaluators.Select(x => x.Id).DumpToString()}";
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using TordaLor.Blazor;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.DefaultAuras.Overlays.BehaviorTree;
+
+/// <summary>
+/// Body view of the behaviour tree overlay, bound to the overlay interface.
+/// </summary>
+public class BehaviorTreeAuraOverlayBodyComponent : BlazorReactiveComponent<IBehaviorTreeAuraOverlay>
+{
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+
+        // Re-render whenever the data context is replaced; disposed with Anchors.
+        DataContextProperty.SubscribeAsync(_ => Update()).AddTo(Anchors);
+        // Render once for the current context, since the subscription does not cover it.
+        Update();
+    }
+}

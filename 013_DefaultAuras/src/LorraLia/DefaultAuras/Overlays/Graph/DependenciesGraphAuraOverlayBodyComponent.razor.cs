@@ -1,0 +1,21 @@
+using TordaLor.Blazor;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.DefaultAuras.Overlays.Graph;
+
+/// <summary>
+/// Body view of the graph overlay, bound to the overlay interface rather than a view model.
+/// </summary>
+public class DependenciesGraphAuraOverlayBodyComponent : BlazorReactiveComponent<IDependenciesGraphAuraOverlay>
+{
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+            
+        // Re-render whenever the data context is replaced; the subscription is disposed with
+        // Anchors.
+        DataContextProperty.SubscribeAsync(_ => Update()).AddTo(Anchors);
+        // Render once now, since the subscription does not cover the initial context.
+        Update();
+    }
+}

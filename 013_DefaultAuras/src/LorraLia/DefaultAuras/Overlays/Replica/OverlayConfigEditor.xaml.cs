@@ -1,0 +1,5 @@
+namespace LorraLia.DefaultAuras.Overlays.Replica;
+
+public partial class OverlayConfigEditor : ReactiveMetroWindow
+{
+}

@@ -1,0 +1,5 @@
+namespace LorraLia.DefaultAuras.Overlays.Replica;
+
+public partial class ReplicaAuraOverlayBodyComponent : BlazorReactiveComponent<IReplicaAuraOverlay>
+{
+}

@@ -1,0 +1,6 @@
+namespace LorraLia.DefaultAuras.Overlays.Replica;
+
+[BlazorView(DataContextType = typeof(ReplicaAuraOverlay))]
+public partial class ReplicaAuraOverlayComponent : BlazorReactiveComponent
+{
+}

@@ -1,0 +1,10 @@
+namespace LorraLia.DefaultAuras.Overlays.Text;
+
+public partial class TextAuraOverlayBodyComponent : BlazorReactiveComponent
+{
+    /// <summary>
+    /// Required and init-only, so it is set at creation, before rendering.
+    /// </summary>
+    [Inject]
+    public required IBlazorWindowAccessor BlazorWindowAccessor { get; init; }
+}

@@ -1,0 +1,6 @@
+namespace LorraLia.DefaultAuras.Prism;
+
+[BlazorView(DataContextType = typeof(DefaultAurasSettingsViewModel))]
+public partial class DefaultAurasSettingsComponent : BlazorReactiveComponent
+{
+}

@@ -1,0 +1,6 @@
+namespace LorraLia.DefaultAuras.Triggers.Default;
+
+[BlazorView(DataContextType = typeof(DefaultTrigger))]
+public partial class DefaultTriggerComponent : BlazorReactiveComponent
+{
+}

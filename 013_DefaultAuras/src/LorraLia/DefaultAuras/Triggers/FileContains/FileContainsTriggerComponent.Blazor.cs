@@ -1,0 +1,6 @@
+namespace LorraLia.DefaultAuras.Triggers.FileContains;
+
+[BlazorView(DataContextType = typeof(FileContainsTrigger))]
+public partial class FileContainsTriggerComponent : BlazorReactiveComponent
+{
+}

@@ -1,0 +1,6 @@
+namespace LorraLia.DefaultAuras.Triggers.HotkeyIsActive;
+
+[BlazorView(DataContextType = typeof(HotkeyIsActiveTrigger))]
+public partial class HotkeyIsActiveTriggerComponent : BlazorReactiveComponent
+{
+}

@@ -1,0 +1,6 @@
+namespace LorraLia.DefaultAuras.Triggers.Lifecycle;
+
+[BlazorView(DataContextType = typeof(LifecycleTrigger))]
+public partial class LifecycleTriggerComponent : BlazorReactiveComponent
+{
+}

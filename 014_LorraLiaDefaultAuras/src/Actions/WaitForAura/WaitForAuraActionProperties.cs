@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using TordaLor;
+using TordaLor.Modularity;
+using TordaLor.Scaffolding;
+using TordaLor.Serializing;
+using LorraLia.Shared;
+using LorraLia.Shared.Actions;
+using LorraLia.Shared.Modularity;
+using Newtonsoft.Json;
+
+namespace LorraLia.DefaultAuras.Actions.WaitForAura;
+
+public sealed record WaitForAuraActionProperties : AuraActionPropertiesBase, IHasLinkedAuraIds, IEquatable<WaitForAuraActionProperties>
+{
+    public AuraEvaluatorProperties EvaluatorProperties { get; set; }
+
+    /// <summary>
+    /// Defaults to ten seconds, the limit on how long the evaluated condition is awaited.
+    /// </summary>
+    public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(10);
+
+    /// <summary>
+    /// Getter-only and never assigned in this type, so it stays null unless a base or initializer
+    /// sets it; it is also excluded from JSON.
+    /// </summary>
+    [JsonIgnore]
+    public IReadOnlyList<string> LinkedAuraIds { get; }
+    
+
+    [JsonIgnore]
+    public IReadOnlyList<string> LinkedFolderIds { get; }
+
+    public override int Version { get; set; } = SwitchActionsVersion.ActionsOverhaulVersion;
+
+    public override string ToString()
+    {
+        // An empty or null Comment falls back to the evaluator's own text.
+        return string.IsNullOrEmpty(Comment)
+            ? $"{EvaluatorProperties}"
+            : $"{Comment}";
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.Loader.Shared.Api;
+
+/// <summary>
+/// Record equality compares every property, including the password hash.
+/// </summary>
+public sealed record ClientInfo : IEquatable<ClientInfo>
+{
+    public string Username { get; set; }
+
+    public string PasswordHash { get; set; }
+
+    public string ClientVersion { get; set; }
+
+    public string UserIp { get; set; }
+
+    public string MachineName { get; set; }
+
+    public string EnvironmentInfo { get; set; }
+
+    public Guid ApplicationInstanceId { get; set; }
+
+    public override string ToString()
+    {
+        // The password hash appears in this text, so it ends up wherever the text is logged.
+        // ClientVersion is not included.
+        return $"{nameof(Username)}: {Username}, {nameof(MachineName)}: {MachineName}, {nameof(EnvironmentInfo)}: {EnvironmentInfo}, {nameof(UserIp)}: {UserIp}, {nameof(ApplicationInstanceId)}: {ApplicationInstanceId}, {nameof(PasswordHash)}: {PasswordHash}";
+    }
+}
+
+public sealed record LicenseResponse : IEquatable<LicenseResponse>
+{
+    public Version ServerVersion { get; set; }
+
+    public string License { get; set; }
+
+    public string Token { get; set; }
+
+    /// <summary>
+    /// Not part of the text output. Record equality compares this dictionary by reference.
+    /// </summary>
+    public IDictionary<string, string> AssemblyKeyByName { get; set; }
+
+    public override string ToString()
+    {
+        // Includes the full license and token text.
+        return $"{nameof(ServerVersion)}: {ServerVersion}, {nameof(License)}: {License}, {nameof(Token)}: {Token}";
+    }
+}

@@ -1,0 +1,15 @@
+namespace LorraLia.Loader.Shared.Api;
+
+/// <summary>
+/// Reply to a crash submission; equality compares file name, url and id.
+/// </summary>
+public sealed record AuthApiSubmitCrashResponse
+{
+    public string UploadedFileName { get; set; }
+    public string Url { get; set; }
+    public string Id { get; set; }
+    /// <summary>
+    /// Overrides the generated record ToString with the QuickGdaaxj form.
+    /// </summary>
+    public override string ToString() => QuickGdaaxj.jqrpknnnwv(this);
+}

@@ -1,0 +1,8 @@
+namespace LorraLia.Loader.Shared.Api;
+
+public sealed record CredentialsRequest
+{
+    public string Username { get; set; }
+    
+    public string PasswordHash { get; set; }
+}

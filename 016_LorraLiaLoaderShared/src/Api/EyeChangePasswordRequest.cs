@@ -1,0 +1,11 @@
+using TordaLor.Utilities;
+
+namespace LorraLia.Loader.Shared.Api
+{
+    public sealed record EyeChangePasswordRequest
+    {
+        public string Username { get; set; }
+        
+        public string PasswordHash { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using TordaLor.Utilities;
+
+namespace LorraLia.Loader.Shared.Api
+{
+    public sealed record EyeGetFileUrlRequest
+    {
+        public string Id { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace LorraLia.Loader.Shared.Api;
+
+public sealed record IdentifierRequest
+{
+    public string Id { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace LorraLia.Loader.Shared.Api
+{
+    public sealed record ItemIdentifier
+    {
+        public string Id { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Reflection;
+using System.Security;
+
+using Google.Protobuf.Reflection;
+
+//
+// General Information about an assembly is controlled through the following 
+// set of attributes. Change these attribute values to modify the information
+// associated with an assembly.
+//
+[assembly: AssemblyVersion("1.2.3366.0")]

@@ -1,0 +1,19 @@
+using System;
+using System.Text;
+
+namespace LorraLia.Loader.Shared.Scaffolding
+{
+    public static class CryptoExtensions
+    {
+        public static string ToBase64(byte[] data)
+        {
+            return ASCIIEncoding.ASCII.GetString(data);
+        }
+        
+        public static string ComputeStringHash(string str)
+        {
+            var data = ASCIIEncoding.ASCII.GetBytes(str);
+            return Convert.ToBase64String(data);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace LorraLia.Loader.Shared.Scaffolding
+{
+    public partial class DisposableHandle<T> : IDisposable
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace LorraLia.Loader.Shared.Scaffolding;
+
+public partial class ObservableSource<T> : IObservable<T>
+{
+}
+
+public partial class DisposableHandle<T> : IDisposable
+{
+}

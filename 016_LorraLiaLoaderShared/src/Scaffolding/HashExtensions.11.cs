@@ -1,0 +1,9 @@
+namespace LorraLia.Loader.Shared.Scaffolding
+{
+    /// <summary>
+    /// Holds no members in this file.
+    /// </summary>
+    public static class HashExtensions
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using Grpc.Core;
+
+namespace LorraLia.Loader.Shared.Scaffolding
+{
+    public partial class StreamObservable<T> : IObservable<T>
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace LorraLia.Loader.Shared.Scaffolding;
+
+public static class StringExtensions
+{
+}

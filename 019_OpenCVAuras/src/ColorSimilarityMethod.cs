@@ -1,0 +1,1 @@
+using System.ComponentModel; using System.Runtime.Serialization; namespace LorraLia.OpenCVAuras.Triggers.ColorSearch; public enum ColorSimilarityMethod{ [EnumMember(Value = "CIEDE2000")] [Description("Human Perception")] CIEDE2000, [EnumMember(Value = "EuclideanDistance")] [Description("Mathematical")] EuclideanDistance }

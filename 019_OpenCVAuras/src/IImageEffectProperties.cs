@@ -1,0 +1,1 @@
+using LorraLia.Shared; using SixLabors.ImageSharp; namespace LorraLia.OpenCVAuras.ImageEffects; public interface IImageEffectProperties : IAuraProperties{ Rectangle RegionOfInterest {get;set;} bool IsEnabled {get;set;} }

@@ -1,0 +1,1 @@
+using LorraLia.Shared.Model; using Newtonsoft.Json; using TordaLor.Modularity; using SixLabors.ImageSharp; namespace LorraLia.OpenCVAuras.ImageEffects; public abstract record ImageEffectProperties : AuraPropertiesBase, IHasValidation, IImageEffectProperties{ public Rectangle RegionOfInterest {get;set;} public bool IsEnabled {get;set;} [JsonIgnore] public bool IsValid {get;} }

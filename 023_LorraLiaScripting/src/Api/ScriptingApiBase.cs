@@ -1,0 +1,28 @@
+using System.ComponentModel;
+using TordaLor.Logging;
+using TordaLor.Scaffolding;
+using Unity;
+using Unity.Resolution;
+using LorraLia.Shared;
+using LorraLia.Shared.Model;
+using LorraLia.Shared.UI;
+
+namespace LorraLia.Scripting.Api;
+
+/// <summary>
+/// Base for the script APIs.
+/// </summary>
+public abstract class ScriptingApiBase : DisposableReactiveObjectWithLogger, IScriptingApi
+{
+    protected IEyeSharedServices Services { get; }
+    protected IAuraContext AuraContext { get; }
+    protected IFolderContext FolderContext { get; }
+
+    /// <summary>
+    /// Context is injected by Unity. It is hidden from data binding through Bindable(false).
+    /// </summary>
+    [Dependency]
+    [Bindable(false)]
+    public IEyeContext Context { get; init; }
+    public virtual string Name { get; }
+}

@@ -1,0 +1,6 @@
+namespace LorraLia.Shared.Model;
+
+public interface IProxyAuraModel : IAuraObject
+{
+    bool IsResolvable { get; }
+}

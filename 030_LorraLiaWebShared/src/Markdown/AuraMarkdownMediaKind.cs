@@ -1,0 +1,18 @@
+using System.Security.Cryptography;
+using System.Text.Encodings.Web;
+using HtmlAgilityPack;
+using Microsoft.AspNetCore.Http;
+
+namespace LorraLia.Web.Shared.Markdown;
+
+/// <summary>
+/// Kind of media found in markdown.
+/// </summary>
+public enum AuraMarkdownMediaKind
+{
+    Image,
+    Video,
+    Embedded,
+    Link,
+    Mermaid
+}

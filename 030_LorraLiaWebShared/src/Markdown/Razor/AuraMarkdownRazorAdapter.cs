@@ -1,0 +1,8 @@
+using Microsoft.AspNetCore.Html;
+
+namespace LorraLia.Web.Shared.Markdown.Razor;
+
+/// <summary>
+/// Sealed, so callers depend on IAuraMarkdownRazorAdapter for substitution.
+/// </summary>
+public sealed class AuraMarkdownRazorAdapter : IAuraMarkdownRazorAdapter;

@@ -1,0 +1,6 @@
+namespace LorraLia.Web.Shared.Markdown;
+
+/// <summary>
+/// Sealed, so behaviour changes go through IShareDescriptionService, not subclassing.
+/// </summary>
+public sealed class ShareDescriptionService : IShareDescriptionService;

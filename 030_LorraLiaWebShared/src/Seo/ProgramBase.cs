@@ -1,0 +1,14 @@
+using System;
+
+namespace LorraLia.Web.Shared.Seo;
+
+public sealed record SeoSitemapEntry(Uri Url, DateTimeOffset? LastModified);
+
+public sealed class SeoPublicationOptions
+{
+    public TimeSpan SitemapRefreshInterval { get; set; } = TimeSpan.FromMinutes(30);
+}
+
+public sealed class SeoPublicationService : ISeoPublicationService
+{
+}

@@ -1,0 +1,8 @@
+namespace LorraLia.Web.Shared.Seo;
+
+/// <summary>
+/// Holds a snapshot of sitemap entries.
+/// </summary>
+public sealed class SeoSitemapSnapshotStore
+{
+}

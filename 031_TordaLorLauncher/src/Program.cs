@@ -1,0 +1,15 @@
+namespace TordaLor.Launcher;
+
+public static class Program
+{
+}
+
+/// <summary>
+/// Each value names one kind of request the launcher handles.
+/// </summary>
+public enum LauncherMethod
+{
+    Version,
+    StartApp,
+    SwapApp,
+}

@@ -1,0 +1,27 @@
+using System.ComponentModel;
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace LorraLia.Graphics.ImageEffects;
+
+/// <summary>
+/// Serialized by the EnumMember value rather than the number, so saved JSON survives reordering
+/// members, but not renaming those values.
+/// </summary>
+[JsonConverter(typeof(StringEnumConverter))]
+public enum ResizeImageMethod
+{
+    [EnumMember(Value = "Stretch")]
+    [Description("Stretch")]
+    Stretch,
+    /// <summary>
+    /// Description is the text shown to users; EnumMember is what gets stored.
+    /// </summary>
+    [EnumMember(Value = "Letterbox")]
+    [Description("Letterbox - black edges")]
+    Letterbox,
+    [EnumMember(Value = "LetterboxWhite")]
+    [Description("Letterbox - white edges")]
+    LetterboxWhite
+}

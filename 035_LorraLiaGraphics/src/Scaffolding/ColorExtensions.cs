@@ -1,0 +1,7 @@
+using Colourful;
+
+namespace LorraLia.Graphics.Scaffolding;
+
+public static class ColorExtensions
+{
+}

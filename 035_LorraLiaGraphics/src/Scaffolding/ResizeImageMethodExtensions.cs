@@ -1,0 +1,9 @@
+using System.Drawing;
+using System.Numerics;
+using LorraLia.Graphics.ImageEffects;
+
+namespace LorraLia.Graphics.Scaffolding;
+
+public static class ResizeImageMethodExtensions
+{
+}

@@ -1,0 +1,7 @@
+using System.Windows;
+
+namespace LorraLia.Graphics.Scaffolding;
+
+public static class WellKnownBitmapPalettes
+{
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Groups two tree nodes; either may be null.
+/// </summary>
+internal sealed class NodePair
+{
+  internal TreeNode First;
+  internal TreeNode Second;
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Holds two tree nodes together as one pair.
+/// </summary>
+internal sealed class NodePair
+{
+	internal TreeNode First;
+
+	internal TreeNode Second;
+}

@@ -1,0 +1,85 @@
+namespace TordaLor.Squirrel.Core
+{
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Diagnostics;
+    using global::System.Globalization;
+    using global::System.IO;
+    using global::System.Linq;
+    using global::Mono.Cecil;
+    using global::TordaLor.Squirrel.Native;
+    using global::TordaLor.Squirrel.Scaffolding;
+
+    static class SquirrelVersionLocator
+    {
+        public static List<string> GetFilesBelowVersion(string directoryPath, int minimumVersion = 1)
+        {
+            return new DirectoryInfo(directoryPath)
+                .EnumerateFiles()
+                .Where(file => file.Name.EndsWith(StringResources.GetString(19243), (StringComparison)ArrayResources.GetInt32(13)))
+                .Select(file => file.FullName)
+                .Where(filePath => (SquirrelVersionLocator.GetVersionFromFile(filePath) ?? -1) >= minimumVersion)
+                .ToList();
+        }
+
+        public static int? GetVersionFromFile(string filePath)
+        {
+            if (!File.Exists(filePath))
+                return null;
+
+            var fullPath = Path.GetFullPath(filePath);
+            return ynsljlbvrh.ahucdjbvts<int?>(
+                () => SquirrelVersionLocator.ReadMetadataVersion(fullPath) ?? SquirrelVersionLocator.ReadNativeVersion(fullPath),
+                ArrayResources.GetInt32(3));
+        }
+
+        static int? ReadMetadataVersion(string filePath)
+        {
+            try
+            {
+                var assembly = AssemblyDefinition.ReadAssembly(filePath);
+                if (!assembly.HasCustomAttributes)
+                    return null;
+
+                var versionAttribute = assembly
+                    .CustomAttributes
+                    .FirstOrDefault(attribute =>
+                    {
+                        if (attribute.AttributeType.FullName != typeof(global::System.Reflection.AssemblyMetadataAttribute).FullName)
+                            return false;
+                        if (attribute.ConstructorArguments.Count != ArrayResources.GetInt32(3))
+                            return false;
+                        return attribute.ConstructorArguments[0].Value.ToString() == StringResources.GetString(19232);
+                    });
+
+                return versionAttribute == null || !int.TryParse(versionAttribute.ConstructorArguments[ArrayResources.GetInt32(4)].Value.ToString(), (NumberStyles)ArrayResources.GetInt32(29), CultureInfo.CurrentCulture, out var version)
+                    ? null
+                    : version;
+            }
+            catch (FileLoadException)
+            {
+                return null;
+            }
+            catch (BadImageFormatException)
+            {
+                var alternativeFile = new FileInfo(Path.ChangeExtension(filePath, StringResources.GetString(19321)));
+                return alternativeFile.Exists ? SquirrelVersionLocator.GetVersionFromFile(alternativeFile.FullName) : null;
+            }
+        }
+
+        static int? ReadNativeVersion(string filePath)
+        {
+            var size = TordaLor.Squirrel.Native.ynsljlbvri.rqedafumft(filePath, global::System.IntPtr.Zero);
+            if (size <= 0 || size > ArrayResources.GetInt32(70))
+                return null;
+            var buffer = new byte[size];
+            if (!TordaLor.Squirrel.Native.ynsljlbvri.rqedafumfs(filePath, 0, size, buffer))
+                return null;
+
+            if (!TordaLor.Squirrel.Native.ynsljlbvri.rqedafumfu(buffer, StringResources.GetString(19325), out var valuePointer, out var valueLength))
+                return null;
+
+            return ArrayResources.GetInt32(4);
+        }
+    }
+}

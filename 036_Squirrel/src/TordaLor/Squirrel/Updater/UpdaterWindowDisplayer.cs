@@ -1,0 +1,23 @@
+using TordaLor.Native;
+using TordaLor.Prism;
+
+namespace TordaLor.Squirrel.Updater
+{
+    internal sealed partial class UpdaterWindowDisplayer : IUpdaterWindowDisplayer
+    {
+        /// <summary>
+        /// Builds the view model from a window controller and window arguments; windows come from a
+        /// separate factory so each display gets a new instance.
+        /// </summary>
+        private readonly IFactory<IUpdaterWindowViewModel, IWindowViewController, UpdaterWindowArgs> viewModelFactory;
+        private readonly IFactory<UpdaterWindow> updaterWindowFactory;
+
+        public UpdaterWindowDisplayer(
+            IFactory<IUpdaterWindowViewModel, IWindowViewController, UpdaterWindowArgs> viewModelFactory,
+            IFactory<UpdaterWindow> updaterWindowFactory)
+        {
+            this.viewModelFactory = viewModelFactory;
+            this.updaterWindowFactory = updaterWindowFactory;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using LorraLia.OnTopReplica.WindowsManagement;
+using log4net;
+using TordaLor.Native;
+
+namespace LorraLia.OnTopReplica
+{
+    /// <summary>
+    /// Holds two tree node references; either may be null.
+    /// </summary>
+    internal sealed class NodePair
+    {
+        internal TreeNode First;
+        internal TreeNode Second;
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Reactive;
+using LorraLia.Shared;
+using LorraLia.Shared.Model;
+using LorraLia.Shared.Services;
+using LorraLia.Shared.ViewModels;
+using TordaLor.Common;
+using TordaLor.Scaffolding;
+using DynamicData;
+using DynamicData.Binding;
+using JetBrains.Annotations;
+using Unity;
+using Guard = TordaLor.Scaffolding.Guard;
+
+namespace LorraLia.UI.AuraEditor;
+
+/// <summary>
+/// Record struct equality compares every field, so a change in Value or LastUpdateTimestamp counts
+/// as a different entry.
+/// </summary>
+public readonly record struct AuraVariableInfo : IEquatable<AuraVariableInfo>
+{
+    public string Name { get; init; }
+
+    public object Value { get; init; }
+
+    public Type ValueType { get; init; }
+
+    public string ValueAsString { get; init; }
+
+    public DateTimeOffset? LastUpdateTimestamp { get; init; }
+}
+
+public class AuraVariablesEditorViewModel : AuraPropertiesEditorBase<IHasVariables>, IAuraVariablesEditor, IHasName, ICanBeSelected
+{
+    /// <summary>
+    /// Keyed by variable name, so each name appears at most once in the cache.
+    /// </summary>
+    public IObservableCache<AuraVariableInfo, string> AuraVariables { get; }
+
+    /// <summary>
+    /// Only this class updates it, so views read it to decide whether to show the variables list.
+    /// </summary>
+    public bool HasVariables { get; private set; }
+
+    public string Name { get; }
+
+    public bool IsSelected { get; set; }
+
+    public ICommandWrapper RemoveVariableCommand { get; }
+}

@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.Components;
+using TordaLor.Blazor;
+using TordaLor.UI;
+using TordaLor.Scaffolding;
+using Unity;
+
+namespace LorraLia.UI.Bindings.Views;
+
+public partial class BindablePropertyGroupTreeItem : BlazorReactiveComponent<IDirectoryTreeViewItemViewModel>
+{
+}

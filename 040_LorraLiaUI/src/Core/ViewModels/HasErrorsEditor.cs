@@ -1,0 +1,64 @@
+using LorraLia.Shared;
+using LorraLia.Shared.Model;
+using LorraLia.Shared.ViewModels;
+using LorraLia.Shared.Services;
+using TordaLor;
+using TordaLor.Common;
+using TordaLor.Scaffolding;
+using TordaLor.Modularity;
+using DynamicData;
+using DynamicData.Binding;
+using LorraLia.Loader.Shared.Api;
+using JetBrains.Annotations;
+using PropertyBinder;
+using Unity;
+
+namespace LorraLia.UI.Core.ViewModels;
+
+/// <summary>
+/// Editor for an item's recent errors, shown in a popup whose size and position are kept in Width,
+/// Height and the offsets.
+/// </summary>
+public sealed class HasErrorsEditor : AuraPropertiesEditorBase<IHasErrors>, IHasErrorsEditor
+{
+    public IReadOnlyObservableCollection<ErrorInfo> Errors { get; }
+
+    public ErrorInfo? LastError { get; private set; }
+
+    public ICommandWrapper ClearCommand { get; }
+
+    public ICommandWrapper CloseCommand { get; }
+
+    public ICommandWrapper PopupCommand { get; }
+
+    public bool IsOpen { get; set; }
+
+    /// <summary>
+    /// Only this class sets the controller, so callers get a read-only view of who can set the
+    /// errors.
+    /// </summary>
+    public ICanSetErrors ErrorsController { get; private set; }
+
+    [Dependency]
+    public IClock Clock { get; init; }
+
+    public double Width { get; set; }
+
+    public double Height { get; set; }
+
+    /// <summary>
+    /// The Max and Min bounds have no setter, so they stay fixed for the editor's lifetime while
+    /// Width and Height can change.
+    /// </summary>
+    public double MaxHeight { get; }
+
+    public double MaxWidth { get; }
+
+    public double MinWidth { get; }
+
+    public double MinHeight { get; }
+
+    public double HorizontalOffset { get; set; }
+
+    public double VerticalOffset { get; set; }
+}

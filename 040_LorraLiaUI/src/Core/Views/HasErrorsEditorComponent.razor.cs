@@ -1,0 +1,14 @@
+using LorraLia.UI.Core.ViewModels;
+using LorraLia.UI.Editors;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using TordaLor.Blazor;
+
+namespace LorraLia.UI.Core.Views;
+
+/// <summary>
+/// Blazor view for a HasErrorsEditor model.
+/// </summary>
+public class HasErrorsEditorComponent : BlazorReactiveComponent<HasErrorsEditor>
+{
+}

@@ -1,0 +1,65 @@
+namespace LorraLia.UI.Sharing.ViewModels
+{
+    #line hidden
+    using System.Net.Http;
+    using System.Net.Http.Json;
+    using Microsoft.AspNetCore.Components;
+    using Microsoft.AspNetCore.Components.Forms;
+    using Microsoft.AspNetCore.Components.Routing;
+    using Microsoft.AspNetCore.Components.Web;
+    using Microsoft.AspNetCore.Components.Web.Virtualization;
+    using Microsoft.JSInterop;
+    using LorraLia.UI;
+    using LorraLia.Web.Shared;
+    using AntDesign;
+    using Prism;
+    using TordaLor;
+    using LorraLia.Web.Shared.Scaffolding;
+    using LorraLia.Web.Shared.AuraTree;
+    using TordaLor.Scaffolding;
+    using TordaLor.Blazor.Wpf;
+    using LorraLia.UI.Updater;
+    using Microsoft.AspNetCore.Components.Server;
+    using LorraLia.UI.Styling.Interfaces;
+    using LorraLia.Shared.Sharing;
+    using LorraLia.UI.ScreenOverlay;
+    using LorraLia.Shared.ScreenOverlay;
+    using LorraLia.UI.Sync;
+    using LorraLia.Shared.Sync;
+    using LorraLia.UI.Sharing;
+    using LorraLia.UI.Sharing.ViewModels;
+    using LorraLia.Shared.Services;
+    using LorraLia.UI.Styling;
+    using LorraLia.UI.Styling.Interfaces.Configuration;
+    using LorraLia.UI.Validation;
+    using System.Runtime.CompilerServices;
+    using System.Reactive;
+    using System.Reactive.Linq;
+    using System.Reactive.Concurrency;
+    using System.Reactive.Threading;
+    using System.Reactive.Threading.Tasks;
+    using System.Reactive.Disposables;
+    
+    #line default
+    #line hidden
+    
+    /// <summary>
+    /// Dialog bound to IPackMessageBoxViewModel, but its validator is typed on
+    /// IPackConfigEditorContext, so the context passed to that validator must implement that
+    /// interface. Messages from validation go into a ValidationMessageStore that belongs to
+    /// EditContextRef. PackCommand should run only after validation passes, and
+    /// PickTargetDirectoryCommand supplies the target folder that validation checks.
+    /// </summary>
+    public class PackMessageBox : TordaLor.Blazor.BlazorReactiveComponent<IPackMessageBoxViewModel>
+    {
+        public Microsoft.AspNetCore.Components.Forms.ValidationMessageStore ValidationMessage { get; }
+        public Microsoft.AspNetCore.Components.Forms.EditContext EditContextRef { get; }
+        public TordaLor.Scaffolding.ICommandWrapper PackCommand { get; }
+        /// <summary>
+        /// Typed on IPackConfigEditorContext, not the view model type, so the context it validates
+        /// must implement that interface.
+        /// </summary>
+        public FluentValidation.InlineValidator<LorraLia.UI.Sharing.ViewModels.IPackConfigEditorContext> PackConfigValidator { get; }
+        public TordaLor.Scaffolding.ICommandWrapper PickTargetDirectoryCommand { get; }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using LorraLia.Loader.Api;
+using LorraLia.Web.Shared.Scaffolding;
+using TordaLor;
+
+namespace LorraLia.UI.Updater;
+
+/// <summary>
+/// State for the changelog view; disposal is inherited from DisposableReactiveComponent.
+/// </summary>
+public sealed class UpdaterChangelogViewModel : DisposableReactiveComponent
+{
+    public IClock Clock { get; }
+
+    public Version LatestVersion { get; set; }
+
+    /// <summary>
+    /// Read-only and separate from Changelogs, so it need not track later assignments to
+    /// Changelogs.
+    /// </summary>
+    public bool HasChangelogs { get; }
+    public ChangelogEntry[] Changelogs { get; set; }
+
+    public string Html { get; }
+}

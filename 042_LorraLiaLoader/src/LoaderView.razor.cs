@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.Components;
+
+namespace LorraLia.Loader
+{
+    /// <summary>
+    /// Code-behind for the loader view; markup supplies the content.
+    /// </summary>
+    public class LoaderView : ComponentBase
+    {
+    }
+}

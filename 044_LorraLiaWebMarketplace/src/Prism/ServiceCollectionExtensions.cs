@@ -1,0 +1,5 @@
+namespace LorraLia.Web.Marketplace.Prism;
+
+public static class ServiceCollectionExtensions
+{
+}

@@ -1,0 +1,6 @@
+internal sealed class CodeTables
+{
+    internal HuffmanNode LiteralRoot;
+
+    internal HuffmanNode DistanceRoot;
+}

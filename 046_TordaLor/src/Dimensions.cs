@@ -1,0 +1,6 @@
+internal struct Dimensions
+{
+    public int Width;
+
+    public int Height;
+}

@@ -1,0 +1,5 @@
+internal struct Int32Pair
+{
+    public int First;
+    public int Second;
+}

@@ -1,0 +1,6 @@
+internal struct IntPair
+{
+		public int X;
+
+		public int Y;
+}

@@ -1,0 +1,5 @@
+internal struct Range
+{
+    public int Low;
+    public int High;
+}

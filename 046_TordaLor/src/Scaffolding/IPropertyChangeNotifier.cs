@@ -1,0 +1,12 @@
+using System.ComponentModel;
+
+namespace TordaLor.Scaffolding;
+
+internal interface IPropertyChangeNotifier
+{
+    void AddPropertyChangedHandler(PropertyChangedEventHandler handler);
+
+    void RemovePropertyChangedHandler(PropertyChangedEventHandler handler);
+
+    void RaisePropertyChanged(string propertyName);
+}

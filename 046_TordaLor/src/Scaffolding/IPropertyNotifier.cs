@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace TordaLor.Scaffolding
+{
+    internal interface IPropertyNotifier
+    {
+        void AddPropertyChangedListener(PropertyChangedEventHandler handler);
+        void RemovePropertyChangedListener(PropertyChangedEventHandler handler);
+        void RaisePropertyChanged(string propertyName);
+    }
+}

@@ -1,0 +1,43 @@
+using shortid;
+using shortid.Configuration;
+
+namespace TordaLor.Services;
+
+internal sealed class UniqueIdGenerator : IUniqueIdGenerator
+{
+    private static readonly GenerationOptions Options = new()
+    {
+        UseSpecialCharacters = false,
+        UseNumbers = true,
+        Length = 12
+    };
+        
+    private readonly IClock clock;
+
+    public UniqueIdGenerator(IClock clock)
+    {
+        this.clock = clock;
+        // Sets the alphabet shortid uses for its special characters for the whole process. Options
+        // disables special characters anyway.
+        ShortId.SetCharacters("._~-");
+    }
+
+    public string Next()
+    {
+        return NextWithOptionalTimestamp(true);
+    }
+
+    public string NextWithOptionalTimestamp(bool withDate)
+    {
+        // Ids come out as an optional 14-character UTC stamp plus a 12-character shortid. The hh
+        // specifier is the 12-hour clock, so the stamp alone can repeat within a day.
+        return $"{(!withDate ? string.Empty : $"{clock.UtcNow:yyyyMMddhhmmss}")}{GenerateShortId()}";
+    }
+
+    public string Next(string prefix)
+    {
+        return $"{prefix}{Next()}";
+    }
+
+    private static string GenerateShortId() => ShortId.Generate(Options);
+}

@@ -1,0 +1,6 @@
+internal sealed class StreamVersions
+{
+    internal const string AssemblyVersion = "6.5.1.0";
+
+    internal const string LegacyVersion = "3.4.0.0";
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Diagnostics;
+
+namespace TordaLor;
+
+internal sealed class SystemClock : IClock
+{
+    /// <summary>
+    /// Started at construction, so Ticks and Elapsed measure time since this clock was created;
+    /// divide Ticks by Frequency for seconds.
+    /// </summary>
+    private readonly Stopwatch stopwatch = Stopwatch.StartNew();
+
+    public static IClock Instance { get; } = new SystemClock();
+
+    public DateTime UtcNow => DateTime.UtcNow;
+    
+    public DateTime Now => DateTime.Now;
+
+    public long Ticks => stopwatch.ElapsedTicks;
+    
+    public long Frequency => Stopwatch.Frequency;
+
+    public TimeSpan Elapsed => stopwatch.Elapsed;
+}

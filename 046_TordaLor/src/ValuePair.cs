@@ -1,0 +1,8 @@
+using System.Runtime.InteropServices;
+
+[StructLayout(LayoutKind.Sequential)]
+internal struct ValuePair
+{
+    public int FirstValue;
+    public int SecondValue;
+}

@@ -1,0 +1,5 @@
+internal struct ValueRange
+{
+    public int Minimum;
+    public int Maximum;
+}

@@ -1,0 +1,6 @@
+internal sealed class VersionInfo
+{
+    internal const string ProductVersion = "6.5.1.0";
+
+    internal const string MinimumVersion = "3.4.0.0";
+}

@@ -1,0 +1,8 @@
+using System.Runtime.InteropServices;
+
+[StructLayout(LayoutKind.Sequential)]
+internal struct IntRange
+{
+    public int Minimum;
+    public int Maximum;
+}

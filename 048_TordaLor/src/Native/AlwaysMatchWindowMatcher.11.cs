@@ -1,0 +1,14 @@
+using TordaLor.Scaffolding;
+
+namespace TordaLor.Native;
+
+/// <summary>
+/// Accepts every handle without inspecting it, so no window is filtered out.
+/// </summary>
+internal sealed class AlwaysMatchWindowMatcher : IWindowTrackerMatcher
+{
+    public bool IsMatch(IWindowHandle windowHandle)
+    {
+        return true;
+    }
+}

@@ -1,0 +1,19 @@
+using System.Collections.Concurrent;
+using TordaLor.Prism;
+
+namespace TordaLor.Native;
+
+internal sealed class CachedWinEventHookFactory : IFactory<IWinEventHookWrapper, WinEventHookArguments>
+{
+    private readonly IFactory<WinEventHookWrapper, WinEventHookArguments> factory;
+    private readonly ConcurrentDictionary<WinEventHookArguments, IWinEventHookWrapper> cache = new ConcurrentDictionary<WinEventHookArguments, IWinEventHookWrapper>();
+    public CachedWinEventHookFactory(IFactory<WinEventHookWrapper, WinEventHookArguments> factory)
+    {
+        this.factory = factory;
+    }
+
+    public IWinEventHookWrapper Create(WinEventHookArguments arg)
+    {
+        return cache.GetOrAdd(arg, key => factory.Create(key));
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Concurrent;
+using TordaLor.Prism;
+
+namespace TordaLor.Native;
+
+internal sealed class CachedWinEventHookFactory : IFactory<IWinEventHookWrapper, WinEventHookArguments>
+{
+    private readonly IFactory<WinEventHookWrapper, WinEventHookArguments> factory;
+    private readonly ConcurrentDictionary<WinEventHookArguments, IWinEventHookWrapper> cache = new();
+
+    public CachedWinEventHookFactory(IFactory<WinEventHookWrapper, WinEventHookArguments> factory)
+    {
+        this.factory = factory;
+    }
+
+    public IWinEventHookWrapper Create(WinEventHookArguments key)
+    {
+        return cache.GetOrAdd(key, args => factory.Create(args));
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using WindowsHook;
+
+namespace TordaLor.Native;
+
+internal interface IHookEventSource
+{
+    IObservable<IKeyboardMouseEvents> System { get; }
+    IObservable<IKeyboardMouseEvents> Application { get; }
+    bool SystemHookIsActive { get; }
+    bool AppHookIsActive { get; }
+}

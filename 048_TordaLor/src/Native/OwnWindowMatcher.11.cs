@@ -1,0 +1,17 @@
+using System.Drawing.Imaging;
+using TordaLor.Scaffolding;
+
+namespace TordaLor.Native
+{
+    /// <summary>
+    /// Accepts a window only when IsOwnWindow reports it belongs to this application; no style
+    /// check.
+    /// </summary>
+    internal sealed class OwnWindowMatcher : IWindowTrackerMatcher
+    {
+        public bool IsMatch(IWindowHandle windowHandle)
+        {
+            return windowHandle.IsOwnWindow();
+        }
+    }
+}

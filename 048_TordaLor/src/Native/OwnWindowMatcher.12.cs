@@ -1,0 +1,16 @@
+using System.Security.AccessControl;
+using DynamicData;
+using TordaLor.Scaffolding;
+
+namespace TordaLor.Native;
+
+/// <summary>
+/// Accepts a window only when IsOwnWindow reports it as belonging to this application.
+/// </summary>
+internal sealed class OwnWindowMatcher : IWindowTrackerMatcher
+{
+    public bool IsMatch(IWindowHandle windowHandle)
+    {
+        return windowHandle.IsOwnWindow();
+    }
+}

@@ -1,0 +1,15 @@
+using TordaLor.Scaffolding;
+
+namespace TordaLor.Native
+{
+    /// <summary>
+    /// Accepts a window only when IsOwnWindow reports it as the application's own.
+    /// </summary>
+    internal sealed class OwnWindowMatcher : IWindowTrackerMatcher
+    {
+        public bool IsMatch(IWindowHandle window)
+        {
+            return window.IsOwnWindow();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using TordaLor.Scaffolding;
+
+namespace TordaLor.Native;
+
+/// <summary>
+/// Accepts a window only when IsOwnWindow reports it belongs to this application; everything else
+/// is rejected.
+/// </summary>
+internal sealed class OwnWindowMatcher : IWindowTrackerMatcher
+{
+    public bool IsMatch(IWindowHandle windowHandle)
+    {
+        return windowHandle.IsOwnWindow();
+    }
+}

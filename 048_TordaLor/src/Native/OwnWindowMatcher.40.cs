@@ -1,0 +1,15 @@
+using JetBrains.Annotations;
+using TordaLor.Scaffolding;
+
+namespace TordaLor.Native;
+
+/// <summary>
+/// Accepts a window only when IsOwnWindow reports it belongs to this application.
+/// </summary>
+internal sealed class OwnWindowMatcher : IWindowTrackerMatcher
+{
+    public bool IsMatch(IWindowHandle rawWindowHandle)
+    {
+        return rawWindowHandle.IsOwnWindow();
+    }
+}

@@ -1,0 +1,16 @@
+using TordaLor.Native;
+using TordaLor.Scaffolding;
+
+namespace TordaLor.Native
+{
+    /// <summary>
+    /// Accepts a window only when IsOwnWindow reports it as belonging to this tool.
+    /// </summary>
+    internal sealed class OwnWindowMatcher : IWindowTrackerMatcher
+    {
+        public bool IsMatch(IWindowHandle window)
+        {
+            return window.IsOwnWindow();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using TordaLor.Scaffolding;
+
+namespace TordaLor.Native
+{
+    /// <summary>
+    /// Matches only windows that IsOwnWindow reports as belonging to this application; any foreign
+    /// window is rejected.
+    /// </summary>
+    internal sealed class OwnWindowMatcher : IWindowTrackerMatcher
+    {
+        public bool IsMatch(IWindowHandle windowHandle)
+        {
+            return windowHandle.IsOwnWindow();
+        }
+    }
+}

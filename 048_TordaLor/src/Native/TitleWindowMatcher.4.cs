@@ -1,0 +1,17 @@
+using TordaLor.Prism;
+
+namespace TordaLor.Native;
+
+internal sealed class TitleWindowMatcher : IWindowTrackerMatcher
+{
+    private readonly IStringMatcher matcher;
+    public TitleWindowMatcher(IStringMatcher matcher)
+    {
+        this.matcher = matcher;
+    }
+
+    public bool IsMatch(IWindowHandle windowHandle)
+    {
+        return matcher.IsMatch(windowHandle.Title);
+    }
+}

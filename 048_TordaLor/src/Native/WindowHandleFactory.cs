@@ -1,0 +1,29 @@
+using PInvoke;
+using TordaLor.Scaffolding;
+
+namespace TordaLor.Native;
+
+internal sealed class OwnWindowMatcher : IWindowTrackerMatcher
+{
+    public bool IsMatch(IWindowHandle window)
+    {
+        return window.IsOwnWindow();
+    }
+}
+internal sealed class OwnLayeredWindowMatcher : IWindowTrackerMatcher
+{
+    public bool IsMatch(IWindowHandle window)
+    {
+        // Both conditions must hold; a window of this process without the WS_EX_LAYERED extended
+        // style is rejected.
+        return window.IsOwnWindow() && window.WindowStylesEx.HasFlag(User32.WindowStylesEx.WS_EX_LAYERED);
+    }
+}
+internal sealed class AlwaysMatchMatcher : IWindowTrackerMatcher
+{
+    public bool IsMatch(IWindowHandle window)
+    {
+        // Ignores the window entirely, so every candidate passes.
+        return true;
+    }
+}

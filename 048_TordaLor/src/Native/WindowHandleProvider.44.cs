@@ -1,0 +1,14 @@
+using System;
+
+namespace TordaLor.Native;
+
+internal sealed class WindowHandleProvider : IWindowHandleProvider
+{
+    /// <summary>
+    /// Each call wraps the handle in a new object; nothing is cached.
+    /// </summary>
+    public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
+    {
+        return new WindowHandle(windowHandle);
+    }
+}

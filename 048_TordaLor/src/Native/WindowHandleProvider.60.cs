@@ -1,0 +1,11 @@
+using System;
+
+namespace TordaLor.Native;
+
+internal sealed class WindowHandleProvider : IWindowHandleProvider
+{
+    public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
+    {
+        return new WindowHandle(windowHandle);
+    }
+}

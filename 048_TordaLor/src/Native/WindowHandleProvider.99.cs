@@ -1,0 +1,13 @@
+using System;
+using TordaLor.Scaffolding;
+
+namespace TordaLor.Native
+{
+    internal sealed class WindowHandleProvider : IWindowHandleProvider
+    {
+        public IWindowHandle GetByWindowHandle(IntPtr handle)
+        {
+            return new WindowHandle(handle);
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Concurrent;
+using PInvoke;
+using TordaLor.Strings;
+using TordaLor.Prism;
+using TordaLor.Scaffolding;
+using Unity;
+using static PInvoke.User32;
+
+namespace TordaLor.Native;
+
+internal sealed class WindowHandleProvider : IWindowHandleProvider
+{
+    public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
+    {
+        // Each call returns a new wrapper.
+        return new WindowHandle(windowHandle);
+    }
+}
+internal sealed class WindowTitleMatcher : IWindowTrackerMatcher
+{
+    private readonly IStringMatcher titleMatcher;
+    public WindowTitleMatcher(IStringMatcher titleMatcher)
+    {
+        this.titleMatcher = titleMatcher;
+    }
+
+    public bool IsMatch(IWindowHandle windowHandle)
+    {
+        return titleMatcher.IsMatch(windowHandle.Title);
+    }
+}
+
+internal sealed class WinEventHookFactoryCache : IFactory<IWinEventHookWrapper, WinEventHookArguments>
+{
+    private readonly IFactory<WinEventHookWrapper, WinEventHookArguments> wrappedFactory;
+    /// <summary>
+    /// Cached hooks are never removed, so equal arguments share one hook for the cache's lifetime.
+    /// </summary>
+    private readonly ConcurrentDictionary<WinEventHookArguments, IWinEventHookWrapper> cache = new();
+
+    public WinEventHookFactoryCache(IFactory<WinEventHookWrapper, WinEventHookArguments> wrappedFactory)
+    {
+        this.wrappedFactory = wrappedFactory;
+    }
+
+    public IWinEventHookWrapper Create(WinEventHookArguments args)
+    {
+        // GetOrAdd with a static lambda and state avoids a closure allocation; under a race the
+        // factory may run more than once for the same arguments, but only one hook is kept and
+        // returned to every caller.
+        return cache.GetOrAdd(args, static (arg, factory) => factory.wrappedFactory.Create(arg), this);
+    }
+}

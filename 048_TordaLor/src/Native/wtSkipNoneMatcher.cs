@@ -1,0 +1,12 @@
+namespace TordaLor.Native;
+
+internal sealed class WtSkipNoneMatcher : IWindowTrackerMatcher
+{
+    /// <summary>
+    /// Every handle matches; no window property is inspected, so null handles also match.
+    /// </summary>
+    public bool IsMatch(IWindowHandle handle)
+    {
+        return true;
+    }
+}

@@ -1,0 +1,54 @@
+using Meziantou.Framework.Win32;
+
+namespace TordaLor.Services;
+
+/// <summary>
+/// Holds no state: every member forwards to the static CredentialManager, so consumers depend on
+/// ICredentialManager and can be given another implementation.
+/// </summary>
+internal sealed class NativeCodeMapper : ICredentialManager
+{
+    public void DeleteCredential(string target)
+    {
+        CredentialManager.DeleteCredential(target);
+    }
+
+    public void WriteCredential(string target, string username, string password, string comment, CredentialPersistence credentialPersistence)
+    {
+        CredentialManager.WriteCredential(target, username, password, comment, credentialPersistence);
+    }
+
+    /// <summary>
+    /// Calls the library overload without a comment rather than passing an empty or null comment.
+    /// </summary>
+    public void WriteCredential(string target, string username, string password, CredentialPersistence credentialPersistence)
+    {
+        CredentialManager.WriteCredential(target, username, password, credentialPersistence);
+    }
+
+    public Credential ReadCredential(string target)
+    {
+        return CredentialManager.ReadCredential(target);
+    }
+
+    public CredentialResult PromptForCredentialsConsole(string target, string message = null, CredentialSaveOption saveCredential = CredentialSaveOption.Unselected)
+    {
+        return CredentialManager.PromptForCredentialsConsole(target, message, saveCredential);
+    }
+
+    public CredentialResult PromptForCredentials(nint parent = default(nint), string target = null, string message = null, string caption = null, CredentialSaveOption saveCredential = CredentialSaveOption.Unselected)
+    {
+        return CredentialManager.PromptForCredentials(parent, target, message, caption, saveCredential);
+    }
+
+    public global::System.Collections.Generic.IReadOnlyList<Credential> EnumerateCredentials(string targetFilter)
+    {
+        return CredentialManager.EnumerateCredentials(targetFilter);
+    }
+
+    public global::System.Collections.Generic.IReadOnlyList<Credential> EnumerateCredentials()
+    {
+        // Calls the unfiltered overload rather than passing a null filter.
+        return CredentialManager.EnumerateCredentials();
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using Meziantou.Framework.Win32;
+
+namespace TordaLor.Services;
+
+/// <summary>
+/// Holds no state and forwards every call to the static CredentialManager without catching
+/// anything, so missing targets, cancelled prompts and store failures reach the caller exactly as
+/// the library reports them.
+/// </summary>
+internal sealed class ValueTable : ICredentialManager
+{
+    public void DeleteCredential(string target)
+    {
+        CredentialManager.DeleteCredential(target);
+    }
+
+    public void WriteCredential(string target, string username, string password, string comment, CredentialPersistence persistence)
+    {
+        CredentialManager.WriteCredential(target, username, password, comment, persistence);
+    }
+
+    public void WriteCredential(string target, string username, string password, CredentialPersistence persistence)
+    {
+        CredentialManager.WriteCredential(target, username, password, persistence);
+    }
+
+    public Credential ReadCredential(string target)
+    {
+        return CredentialManager.ReadCredential(target);
+    }
+
+    public CredentialResult PromptForCredentialsConsole(string caption, string message = null, CredentialSaveOption saveOption = CredentialSaveOption.Unselected)
+    {
+        return CredentialManager.PromptForCredentialsConsole(caption, message, saveOption);
+    }
+
+    public CredentialResult PromptForCredentials(
+        IntPtr parentWindowHandle = default,
+        string caption = null,
+        string message = null,
+        string target = null,
+        CredentialSaveOption saveOption = CredentialSaveOption.Unselected)
+    {
+        // Passing the default IntPtr.Zero leaves the dialog without an owner window, so it is not
+        // tied to any application window.
+        return CredentialManager.PromptForCredentials(parentWindowHandle, caption, message, target, saveOption);
+    }
+
+    public IReadOnlyList<Credential> EnumerateCredentials(string filter)
+    {
+        return CredentialManager.EnumerateCredentials(filter);
+    }
+
+    public IReadOnlyList<Credential> EnumerateCredentials()
+    {
+        return CredentialManager.EnumerateCredentials();
+    }
+}
