@@ -1,6 +1,6 @@
 namespace TordaLor.Launcher;
 
-public static class Program
+public static partial class Program
 {
 }
 
