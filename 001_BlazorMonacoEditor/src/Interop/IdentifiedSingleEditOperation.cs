@@ -8,6 +8,13 @@ namespace BlazorMonacoEditor.Interop;
 /// </summary>
 public sealed class IdentifiedSingleEditOperation : SingleEditOperation, IEquatable<IdentifiedSingleEditOperation>
 {
+    /// <summary>
+    /// Identifier of the operation, echoed back by the editor.
+    /// </summary>
+    [System.Text.Json.Serialization.JsonPropertyName("identifier")]
+    [System.Text.Json.Serialization.JsonIgnore(Condition = System.Text.Json.Serialization.JsonIgnoreCondition.WhenWritingDefault)]
+    public string Identifier { get; set; }
+
     /// <inheritdoc/>
     public override string ToString()
     {

@@ -6,7 +6,7 @@ namespace BlazorMonacoEditor.Interop {
 	/// Any zero coordinate is dropped when written, so a range starting at column zero serializes
 	/// without startColumn; both start and end are written independently.
 	/// </summary>
-	public readonly record struct Range {
+	public readonly record struct MonacoRange {
 		[JsonPropertyName("startLineNumber"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
 		public int StartLineNumber { get; init; }
 

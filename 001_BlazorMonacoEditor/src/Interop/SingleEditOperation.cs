@@ -6,7 +6,7 @@ namespace BlazorMonacoEditor.Interop
     /// A single edit operation, that acts as a simple replace.
     /// i.e. Replace text at `range` with `text` in model.
     /// </summary>
-    public record SingleEditOperation
+    public class SingleEditOperation : IEquatable<SingleEditOperation>
     {
         /// <summary>
         /// The range to replace. This can be empty to emulate a simple insert.
@@ -29,5 +29,34 @@ namespace BlazorMonacoEditor.Interop
         [JsonPropertyName("forceMoveMarkers")]
         [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
         public bool? ForceMoveMarkers { get; set; }
+
+        /// <inheritdoc/>
+        public override int GetHashCode() => HashCode.Combine(Range, Text, ForceMoveMarkers);
+
+        /// <inheritdoc/>
+        public override bool Equals(object obj) =>
+            obj is SingleEditOperation other && obj.GetType() == GetType() && Equals(other);
+
+        /// <inheritdoc/>
+        public virtual bool Equals(SingleEditOperation other)
+        {
+            if (ReferenceEquals(null, other))
+            {
+                return false;
+            }
+
+            return ReferenceEquals(this, other) ||
+                   Equals(Range, other.Range) && Text == other.Text && ForceMoveMarkers == other.ForceMoveMarkers;
+        }
+
+        public virtual SingleEditOperation Clone()
+        {
+            return new SingleEditOperation
+            {
+                Range = Range,
+                Text = Text,
+                ForceMoveMarkers = ForceMoveMarkers
+            };
+        }
     }
 }
