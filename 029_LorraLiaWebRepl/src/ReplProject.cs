@@ -153,7 +153,7 @@ namespace LorraLia.Web.Repl
             });
             
             Files
-                .Connect(isMatch: null, suppressEmptyChangeSets: true)
+                .Connect(predicate: null, suppressEmptyChangeSets: true)
                 .ForEachChange(change =>
                 {
                     // Read-only files, such as the generated imports file, are left out of the
@@ -227,7 +227,7 @@ namespace LorraLia.Web.Repl
                 .AddTo(Anchors);
 
             References
-                .Connect(isMatch: null, suppressEmptyChangeSets: true)
+                .Connect(predicate: null, suppressEmptyChangeSets: true)
                 .ForEachChange(change =>
                 {
                     switch (change.Reason)
@@ -260,7 +260,7 @@ namespace LorraLia.Web.Repl
                 .AddTo(Anchors);
 
             GlobalUsing
-                .Connect(isMatch: null, suppressEmptyChangeSets: true)
+                .Connect(predicate: null, suppressEmptyChangeSets: true)
                 .ForEachChange(change =>
                 {
                     // Any change rebuilds the whole imports file from all current global usings.
@@ -277,7 +277,7 @@ namespace LorraLia.Web.Repl
                 .AddTo(Anchors);
             
             AssemblyReferences
-                .Connect(isMatch: null, suppressEmptyChangeSets: true)
+                .Connect(predicate: null, suppressEmptyChangeSets: true)
                 .OnItemAdded(assembly =>
                 {
                     // Each added assembly is resolved into metadata references and pushed into

@@ -6,7 +6,7 @@ namespace LorraLia.IPC
     /// Entry point holder; the global using of CommandLine makes the parser attributes visible
     /// project-wide.
     /// </summary>
-    public static class Program
+    public static partial class Program
     {
     }
 }

@@ -71,7 +71,7 @@ internal sealed class AssemblyLocation<TAssembly, TLocation>
         // A null provider formats with the current culture, so the text can differ between
         // machines. The looked-up format must use only placeholders 0 and 1. A higher index throws
         // FormatException.
-        return string.Format((IFormatProvider) null, TextResources.GetText(10209 /*0x27F1*/), (object) this.assemblyValue, (object) this.location);
+        return string.Format((IFormatProvider) null, ResourceStrings.GetString(10209 /*0x27F1*/), (object) this.assemblyValue, (object) this.location);
     }
 }
 
@@ -129,7 +129,7 @@ internal sealed class KeyedItem<TItem, TKey>
     {
         // The format receives the item as placeholder 0 and the key as 1. A format that references
         // a higher index throws.
-        return string.Format((IFormatProvider) null, TextResources.GetText(10180 /*0x27D4*/), (object) this.item, (object) this.key);
+        return string.Format((IFormatProvider) null, ResourceStrings.GetString(10180 /*0x27D4*/), (object) this.item, (object) this.key);
     }
 }
 
@@ -184,7 +184,7 @@ internal sealed class ProcessExit<TExitTime, TExitCode>
     {
         // Formatted with the current culture because no provider is given, so times in the text
         // follow local settings.
-        return string.Format((IFormatProvider) null, TextResources.GetText(9454 /*0x24EE*/), (object) this.exitTime, (object) this.exitCode);
+        return string.Format((IFormatProvider) null, ResourceStrings.GetString(9454 /*0x24EE*/), (object) this.exitTime, (object) this.exitCode);
     }
 }
 
@@ -256,7 +256,7 @@ internal sealed class ProcessRun<TExitCode, TExitTime, TRunTime, TStartTime>
     {
         // The format must reference only placeholders 0 to 3, in the order exit code, exit time,
         // run time, start time.
-        return string.Format((IFormatProvider) null, TextResources.GetText(9120 /*0x23A0*/), (object) this.exitCode, (object) this.exitTime, (object) this.runTime, (object) this.startTime);
+        return string.Format((IFormatProvider) null, ResourceStrings.GetString(9120 /*0x23A0*/), (object) this.exitCode, (object) this.exitTime, (object) this.runTime, (object) this.startTime);
     }
 }
 
@@ -317,7 +317,7 @@ internal sealed class FailureInfo<TReason, TType, TRange>
     public override string ToString()
     {
         // Placeholders 0 to 2 map to reason, type and range in that order.
-        return string.Format((IFormatProvider) null, TextResources.GetText(9191 /*0x23E7*/), (object) this.reason, (object) this.type, (object) this.range);
+        return string.Format((IFormatProvider) null, ResourceStrings.GetString(9191 /*0x23E7*/), (object) this.reason, (object) this.type, (object) this.range);
     }
 }
 
@@ -406,7 +406,7 @@ internal sealed class CacheChangeStats<TTotalChanges, TCount, TReplaced, TAdds, 
     {
         // The format must reference only placeholders 0 to 5, in the order total changes, count,
         // replaced, adds, refreshes, removes.
-        return string.Format((IFormatProvider) null, TextResources.GetText(9171 /*0x23D3*/), (object) this.totalChanges, (object) this.count, (object) this.replaced, (object) this.adds, (object) this.refreshes, (object) this.removes);
+        return string.Format((IFormatProvider) null, ResourceStrings.GetString(9171 /*0x23D3*/), (object) this.totalChanges, (object) this.count, (object) this.replaced, (object) this.adds, (object) this.refreshes, (object) this.removes);
     }
 }
 

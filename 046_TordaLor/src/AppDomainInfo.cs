@@ -61,7 +61,7 @@ internal sealed class AppDomainInfo<TId, TFriendlyName, TBaseDirectory, TDynamic
     {
         // The format resolved from this id must have placeholders 0 to 3 in property order. A
         // placeholder above 3 makes string.Format throw FormatException.
-        string format = ResourceStrings.ResolveString(24695);
+        string format = ResourceStrings.GetString(24695);
         object[] obj = new object[4];
         object[] obj2 = obj;
         int num = 0;

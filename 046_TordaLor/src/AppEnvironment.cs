@@ -244,7 +244,7 @@ internal sealed class AppEnvironment<TAppName, TProfile, TIsAutostart, TAutostar
     [DebuggerHidden]
     public override string ToString()
     {
-        string result = ResourceStringDecoder.GetString(29695);
+        string result = ResourceStrings.GetString(29695);
         // The null check keeps a null field from throwing when ToString is called. string.Format
         // writes a null argument as empty text.
         object[] args = new object[16]

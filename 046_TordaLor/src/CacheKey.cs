@@ -58,7 +58,7 @@ internal sealed class CacheKey<TName, TFile, TThreshold, TLockingModel>
     public override string ToString()
     {
         // Null parts are formatted as empty rather than causing a throw.
-        return string.Format(null, StringResolver.GetString(17964), new object[]
+        return string.Format(null, ResourceStrings.GetString(17964), new object[]
         {
             Name?.ToString(),
             File?.ToString(),

@@ -52,7 +52,7 @@ internal sealed class CallSiteInfo<TEntry, TExecuting, TCalling>
     public override string ToString()
     {
         // The resolved format supplies placeholders 0 to 2 for entry, executing and calling.
-        string format = ResourceStrings.ResolveString(24743);
+        string format = ResourceStrings.GetString(24743);
         object[] obj = new object[3];
         object[] obj2 = obj;
         int num = 0;

@@ -56,7 +56,7 @@ internal sealed class ClockProvider<TUtcNow, TNow, TTimeZoneLocal>
     {
         // The format text is resolved by id at each call, and fills placeholders 0 to 2 in
         // property order.
-        string format = ResourceStrings.ResolveString(25485);
+        string format = ResourceStrings.GetString(25485);
         object[] obj = new object[3];
         object[] obj2 = obj;
         int num = 0;

@@ -39,7 +39,7 @@ internal sealed class EmbeddedStrings
 
         private StringTable()
         {
-            var stream = ResourceStreams.Unwrap(Assembly.GetExecutingAssembly().GetManifestResourceStream(NameDecoder(ResourceNameKey)));
+            var stream = StreamDecryptor.Decrypt(Assembly.GetExecutingAssembly().GetManifestResourceStream(NameDecoder(ResourceNameKey)));
             var length = stream.Length;
             var reader = new BinaryReader(stream);
             strings = new Dictionary<int, string>();

@@ -70,7 +70,7 @@ internal sealed class FileLockPolicy<TName, TFile, TThreshold, TLockingModel>
     {
         // The format text comes from a resource lookup and takes four placeholders filled in the
         // order below; null members become null arguments.
-        var format = StringResolver.GetString(30132);
+        var format = ResourceStrings.GetString(30132);
         var args = new object[]
         {
             name?.ToString(),

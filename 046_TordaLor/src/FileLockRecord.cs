@@ -94,7 +94,7 @@ internal sealed class FileLockRecord<TName, TFile, TThreshold, TLockingModel>
     public override string ToString()
     {
         // Null fields are passed as null and format as empty text rather than throwing.
-        return string.Format(null, EmbeddedStringTable.GetString(27986), new object[]
+        return string.Format(null, ResourceStrings.GetString(27986), new object[]
         {
             (this.name != null) ? this.name.ToString() : null,
             (this.file != null) ? this.file.ToString() : null,

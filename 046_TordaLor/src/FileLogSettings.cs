@@ -95,7 +95,7 @@ internal sealed class FileLogSettings<TName, TFile, TThreshold, TLockingModel> {
     public override string ToString()
     {
 	// Null fields render as empty positions in the formatted text.
-	return string.Format(null, StringTable.Lookup(16064), new object[4]
+	return string.Format(null, ResourceStrings.GetString(16064), new object[4]
 	{
 		(_name != null) ? _name.ToString() : null,
 		(_file != null) ? _file.ToString() : null,

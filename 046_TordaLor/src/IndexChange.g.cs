@@ -78,7 +78,7 @@ internal sealed class IndexChange<TReason, TKey, TCurrentIndex, TPreviousIndex>
     /// </summary>
     /// <returns>A string that represents the current object.</returns>
     public override string ToString()
-        => string.Format((IFormatProvider)null, StringDecoder.GetString(17442), new object[]
+        => string.Format((IFormatProvider)null, ResourceStrings.GetString(17442), new object[]
         {
             this.Reason?.ToString(),
             this.Key?.ToString(),

@@ -81,7 +81,7 @@ internal sealed class LogEntry<TLogLevel, TMessage, TException>
     [DebuggerHidden]
     public override string ToString()
     {
-        string result = ResourceStringDecoder.GetString(28824);
+        string result = ResourceStrings.GetString(28824);
         object[] args = new object[3]
         {
             logLevel != null ? logLevel.ToString() : null,

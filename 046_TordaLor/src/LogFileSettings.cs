@@ -65,6 +65,6 @@ internal sealed class LogFileSettings<TName, TFile, TThreshold, TLockingModel>
     public override string ToString()
     {
         // Null fields are handed to string.Format as null and print empty.
-        return string.Format(null, StringTable.GetString(30832), (name != null) ? name.ToString() : null, (file != null) ? file.ToString() : null, (threshold != null) ? threshold.ToString() : null, (lockingModel != null) ? lockingModel.ToString() : null);
+        return string.Format(null, ResourceStrings.GetString(30832), (name != null) ? name.ToString() : null, (file != null) ? file.ToString() : null, (threshold != null) ? threshold.ToString() : null, (lockingModel != null) ? lockingModel.ToString() : null);
     }
 }

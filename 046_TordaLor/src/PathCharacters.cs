@@ -69,7 +69,7 @@ internal sealed class PathCharacters<TPathSeparator, TDirectorySeparatorChar, TA
     {
         // The resolved format needs four placeholders matching the array order below; fewer
         // placeholders silently drop values, more throw a FormatException.
-        var format = StringResolver.GetString(7602);
+        var format = ResourceStrings.GetString(7602);
         var values = new object[]
         {
             pathSeparator?.ToString(),

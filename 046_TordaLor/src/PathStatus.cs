@@ -68,7 +68,7 @@ internal sealed class PathStatus<TPath, TExists>
     [DebuggerHidden]
     public override string ToString()
     {
-        string result = ResourceStringDecoder.GetString(28907);
+        string result = ResourceStrings.GetString(28907);
         object[] args = new object[2]
         {
             path != null ? path.ToString() : null,

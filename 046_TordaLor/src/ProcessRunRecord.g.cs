@@ -78,7 +78,7 @@ internal sealed class ProcessRunRecord<TExitCode, TExitTime, TRunTime, TStartTim
     /// </summary>
     /// <returns>A string that represents the current object.</returns>
     public override string ToString()
-        => string.Format((IFormatProvider)null, StringDecoder.GetString(17631), new object[]
+        => string.Format((IFormatProvider)null, ResourceStrings.GetString(17631), new object[]
         {
             this.ExitCode?.ToString(),
             this.ExitTime?.ToString(),

@@ -37,7 +37,7 @@ internal sealed class ResourceStrings
 
         private StringTable()
         {
-            Stream stream = ResourceStreamFilter.Filter(Assembly.GetExecutingAssembly().GetManifestResourceStream(decoder(0)));
+            Stream stream = StreamDecryptor.Decrypt(Assembly.GetExecutingAssembly().GetManifestResourceStream(decoder(0)));
             BinaryReader reader = new BinaryReader(stream);
             long length = stream.Length;
 

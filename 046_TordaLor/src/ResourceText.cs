@@ -43,7 +43,7 @@ internal sealed class ResourceText
         private StringCache()
         {
             var resourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(Resolver(0));
-            var fileStream = ResourceStreams.bcffceruhc(resourceStream);
+            var fileStream = StreamDecryptor.Decrypt(resourceStream);
             var num = fileStream.Length;
             entries = new Dictionary<int, string>();
             var binaryReader = new BinaryReader(fileStream);

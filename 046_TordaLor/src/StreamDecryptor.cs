@@ -96,7 +96,7 @@ internal sealed class StreamDecryptor
             case 5:
                 return RC2.Create();
             case 6:
-                return new CustomSymmetricAlgorithm();
+                return new XorCryptoAlgorithm();
             default:
                 throw new NotSupportedException(string.Format("Not supported encryption code {0}", code));
         }

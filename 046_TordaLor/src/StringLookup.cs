@@ -30,7 +30,7 @@ internal sealed class StringLookup
         /// </summary>
         private ResourceTable()
         {
-            var stream = ResourceDecoder.evipeuksxa(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resolver.Invoke(0)));
+            var stream = StreamDecryptor.Decrypt(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resolver.Invoke(0)));
             var streamLength = stream.Length;
             var reader = new System.IO.BinaryReader(stream);
             entries = new();

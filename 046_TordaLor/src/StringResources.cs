@@ -24,7 +24,7 @@ internal sealed class StringResources {
       Instance = new StringTable();
     }
     private StringTable() {
-      Stream stream = alkbiaoovw.cyhwirytml(Assembly.GetExecutingAssembly().GetManifestResourceStream(nameDecoder.Invoke(0)));
+      Stream stream = StreamDecryptor.Decrypt(Assembly.GetExecutingAssembly().GetManifestResourceStream(nameDecoder.Invoke(0)));
       long length = stream.Length;
       BinaryReader reader = new BinaryReader(stream);
       strings = new Dictionary<int, string>();

@@ -84,7 +84,7 @@ internal sealed class TextSearchCriteria<TNeedle, THaystack, TMatchCase>
     [DebuggerHidden]
     public override string ToString()
     {
-        string result = ResourceStringDecoder.GetString(28872);
+        string result = ResourceStrings.GetString(28872);
         object[] args = new object[3] { needleValue != null ? needleValue.ToString() : null, haystackValue != null ? haystackValue.ToString() : null, matchCaseValue != null ? matchCaseValue.ToString() : null };
         return string.Format(null, result, args);
     }

@@ -1,13 +1,11 @@
 using System;
 using DynamicData;
-using Microsoft.Extensions.Hosting;
 using TordaLor.Scaffolding;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using TordaLor.Logging;
 using System.Diagnostics.CodeAnalysis;
-using TordaLor.InteropServices;
 
 namespace TordaLor;
 

@@ -67,13 +67,13 @@ internal sealed class PayloadDecryptor
 			{
 				memoryStream.Position = 0L;
 				var decompressed = new MemoryStream();
-				StreamHelper.Decompress(memoryStream, decompressed);
+				SharedHelpers.Decompress(memoryStream, decompressed);
 				memoryStream = decompressed;
 			}
 		}
 		else if (flags == 1)
 		{
-			StreamHelper.Decompress(binaryReader.BaseStream, memoryStream);
+			SharedHelpers.Decompress(binaryReader.BaseStream, memoryStream);
 		}
 		else
 		{
@@ -101,7 +101,7 @@ internal sealed class PayloadDecryptor
 		case 5:
 			return RC2.Create();
 		case 6:
-			return new CustomSymmetricAlgorithm();
+			return new XorSymmetricAlgorithm();
 		default:
 			throw new NotSupportedException(string.Format("Not supported encryption code {0}", code));
 		}

@@ -24,7 +24,7 @@ internal sealed class ResourceStringTable
 
         private StringCache()
         {
-            Stream stream = orofepxcmm.kmwykfneal(Assembly.GetExecutingAssembly().GetManifestResourceStream(DecodeName(0)));
+            Stream stream = StreamDecryptor.DecryptStream(Assembly.GetExecutingAssembly().GetManifestResourceStream(DecodeName(0)));
             long length = stream.Length;
             BinaryReader binaryReader = new BinaryReader(stream);
             strings = new Dictionary<int, string>();

@@ -39,7 +39,7 @@ internal sealed class ResourceStrings
 
             private StringTable()
             {
-                var stream = ResourceStreamHelper.cdpitqfyul(Assembly.GetExecutingAssembly().GetManifestResourceStream(resolver(0)));
+                var stream = StreamDecryptor.DecryptStream(Assembly.GetExecutingAssembly().GetManifestResourceStream(resolver(0)));
                 var reader = new BinaryReader(stream);
                 strings = new Dictionary<int, string>();
                 var length = stream.Length;

@@ -62,13 +62,13 @@ internal sealed class StreamDecryptor
             {
                 output.Position = 0;
                 MemoryStream decompressed = new MemoryStream();
-                Inflater.Decompress(output, decompressed);
+                SharedHelpers.Decompress(output, decompressed);
                 output = decompressed;
             }
         }
         else if (flags == 1)
         {
-            Inflater.Decompress(reader.BaseStream, output);
+            SharedHelpers.Decompress(reader.BaseStream, output);
         }
         else
         {

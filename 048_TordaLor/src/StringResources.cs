@@ -30,7 +30,7 @@ internal sealed class StringResources
 
         private StringTable()
         {
-            var stream = EmbeddedResourceReader.gyodtpmmef(Assembly.GetExecutingAssembly().GetManifestResourceStream(transform(0)));
+            var stream = StreamDecryptor.DecryptStream(Assembly.GetExecutingAssembly().GetManifestResourceStream(transform(0)));
             var reader = new BinaryReader(stream);
             var length = stream.Length;
             strings = new Dictionary<int, string>();

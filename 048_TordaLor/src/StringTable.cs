@@ -65,7 +65,7 @@ internal sealed class StringTable
         {
             // The stream length is read once, so the resource stream must support Length and
             // Position.
-            var stream = bmokeybmaf.khietgrmxu(Assembly.GetExecutingAssembly().GetManifestResourceStream(ResourceNameDecoder(0)));
+            var stream = StreamDecryptor.DecryptStream(Assembly.GetExecutingAssembly().GetManifestResourceStream(ResourceNameDecoder(0)));
             var length = stream.Length;
             var reader = new BinaryReader(stream);
             stringsByOffset = new Dictionary<int, string>();

@@ -16,7 +16,7 @@ internal sealed class sieptsbexd
         private StringTable()
         {
             var asm = Assembly.GetExecutingAssembly();
-            var stream = sieptsbexl.tflskcidpd(asm.GetManifestResourceStream(decode(0)));
+            var stream = StreamDecryptor.DecryptStream(asm.GetManifestResourceStream(decode(0)));
             var reader = new BinaryReader(stream);
             var streamLen = stream.Length;
             dict = new Dictionary<int, string>();

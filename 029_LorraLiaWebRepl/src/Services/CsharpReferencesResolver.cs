@@ -166,7 +166,7 @@ internal sealed class CsharpReferencesResolver : DisposableReactiveObject, ICsha
         return resultArray;
     }
 
-    [return: NotNull]
+    [return: System.Diagnostics.CodeAnalysis.NotNull]
     private static ISet<string> ResolveNamespaces(Assembly assembly)
     {
         try

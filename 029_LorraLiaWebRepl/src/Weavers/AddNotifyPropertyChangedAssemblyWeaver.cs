@@ -21,7 +21,7 @@ namespace LorraLia.Web.Repl.Weavers;
 internal sealed class AddNotifyPropertyChangedAssemblyWeaver : DisposableReactiveObjectWithLogger, IAddNotifyPropertyChangedAssemblyWeaver, IReplAssemblyWeaver
 {
     private static readonly string RequiredNpcInterfaceName = typeof(INotifyPropertyChanged).FullName!;
-    private static readonly string RaiseNpcMethodName = nameof(ReplCodeExecutionHelper.RaiseAndSetIfChanged);
+    private static readonly string RaiseNpcMethodName = nameof(DisposableReactiveObject.RaiseAndSetIfChanged);
     /// <summary>
     /// Shared by every load in this class, so assemblies resolved once stay cached for later
     /// weaves.

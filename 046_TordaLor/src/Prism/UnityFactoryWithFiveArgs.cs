@@ -12,7 +12,7 @@ internal sealed class UnityFactoryWithFiveArgs<T, TParam1, TParam2, TParam3, TPa
 
     public UnityFactoryWithFiveArgs(IUnityContainer container)
     {
-        Guard.ArgumentNotNull(container, StringDecryptor.GetTableString(17940));
+        Guard.ArgumentNotNull(container, ResourceStrings.GetString(17940));
         this.container = container;
     }
 

@@ -12,7 +12,7 @@ internal sealed class UnityFactoryWithFourArgs<T, TParam1, TParam2, TParam3, TPa
 
     public UnityFactoryWithFourArgs(IUnityContainer container)
     {
-        Guard.ArgumentNotNull(container, StringDecryptor.GetTableString(16938));
+        Guard.ArgumentNotNull(container, ResourceStrings.GetString(16938));
         this.container = container;
     }
 

@@ -9,7 +9,7 @@ internal sealed class UnityFactoryWithOneArg<T, TParam1> : IFactory<T, TParam1>,
 
     public UnityFactoryWithOneArg(IUnityContainer container)
     {
-        Guard.ArgumentNotNull(container, StringDecryptor.GetTableString(17005));
+        Guard.ArgumentNotNull(container, ResourceStrings.GetString(17005));
         this.container = container;
     }
 

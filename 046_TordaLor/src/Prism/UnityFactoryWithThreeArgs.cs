@@ -9,7 +9,7 @@ internal sealed class UnityFactoryWithThreeArgs<T, TParam1, TParam2, TParam3> : 
 
     public UnityFactoryWithThreeArgs(IUnityContainer container)
     {
-        Guard.ArgumentNotNull(container, StringDecryptor.GetTableString(16957));
+        Guard.ArgumentNotNull(container, ResourceStrings.GetString(16957));
         this.container = container;
     }
 

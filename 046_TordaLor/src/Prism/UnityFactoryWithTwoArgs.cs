@@ -9,7 +9,7 @@ internal sealed class UnityFactoryWithTwoArgs<T, TParam1, TParam2> : IFactory<T,
 
     public UnityFactoryWithTwoArgs(IUnityContainer container)
     {
-        Guard.ArgumentNotNull(container, StringDecryptor.GetTableString(16989));
+        Guard.ArgumentNotNull(container, ResourceStrings.GetString(16989));
         this.container = container;
     }
 

@@ -34,7 +34,7 @@ internal sealed class ConcurrentPropertyChangedRelay : IPropertyChangedNotifier
     public bool IsEmpty => entries.Count <= 0;
 
     [DebuggerStepThrough]
-    public void AddHandler(PropertyChangedEventHandler handler)
+    public void AddPropertyChangedHandler(PropertyChangedEventHandler handler)
     {
         HandlerEntry handlerEntry = new HandlerEntry(handler);
         if (!entriesByHandler.TryAdd(handler, handlerEntry))
@@ -53,7 +53,7 @@ internal sealed class ConcurrentPropertyChangedRelay : IPropertyChangedNotifier
     }
 
     [DebuggerStepThrough]
-    public void RemoveHandler(PropertyChangedEventHandler handler)
+    public void RemovePropertyChangedHandler(PropertyChangedEventHandler handler)
     {
         // Removal only flags the entry. The next raise unlinks the node, so a walk in progress
         // never loses its place.

@@ -97,9 +97,9 @@ namespace TordaLor.Scaffolding
         {
             var hasAnyChanges = false;
 
-            // This prefix match selects "Copy new", "Copy updated" and "Copied" but skips "Not
+            // The "Cop" prefix selects "Copy new", "Copy updated" and "Copied" but skips "Not
             // copied", so the action strings and this filter must change together.
-            foreach (var file in filesToCopy.Where(x => x.Action.StartsWith("Copy", StringComparison.OrdinalIgnoreCase)))
+            foreach (var file in filesToCopy.Where(x => x.Action.StartsWith("Cop", StringComparison.OrdinalIgnoreCase)))
             {
                 // Creates nested destination folders, since the relative path may include
                 // subdirectories.

@@ -8,7 +8,7 @@ namespace TordaLor.Scaffolding
     /// Handlers are held as one combined delegate and swapped with compare-and-exchange, so no lock
     /// is taken.
     /// </summary>
-    internal sealed class LockFreePropertyChangedNotifier : IPropertyNotifier
+    internal sealed class LockFreePropertyChangedNotifier : IPropertyChangedNotifier
     {
         public LockFreePropertyChangedNotifier(object owner)
         {

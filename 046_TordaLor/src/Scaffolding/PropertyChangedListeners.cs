@@ -40,7 +40,7 @@ namespace TordaLor.Scaffolding
         public bool IsEmpty => subscriptions.Count <= 0;
 
         [DebuggerStepThrough]
-        public void AddHandler(PropertyChangedEventHandler handler)
+        public void AddPropertyChangedHandler(PropertyChangedEventHandler handler)
         {
             var node = new Subscription(handler);
             // The dictionary decides first, so only the thread that wins the registration appends
@@ -60,7 +60,7 @@ namespace TordaLor.Scaffolding
         }
 
         [DebuggerStepThrough]
-        public void RemoveHandler(PropertyChangedEventHandler handler)
+        public void RemovePropertyChangedHandler(PropertyChangedEventHandler handler)
         {
             // Removal only flags the node, and RaisePropertyChanged unlinks it later. A raise that
             // already copied the action may still call it once.

@@ -17,7 +17,7 @@ namespace TordaLor.Scaffolding
             this.owner = owner;
         }
 
-        public void AddHandler(PropertyChangedEventHandler handler)
+        public void AddPropertyChangedHandler(PropertyChangedEventHandler handler)
         {
             PropertyChangedEventHandler initial;
             PropertyChangedEventHandler current;
@@ -33,7 +33,7 @@ namespace TordaLor.Scaffolding
             } while (initial != current);
         }
 
-        public void RemoveHandler(PropertyChangedEventHandler handler)
+        public void RemovePropertyChangedHandler(PropertyChangedEventHandler handler)
         {
             PropertyChangedEventHandler initial;
             PropertyChangedEventHandler current;

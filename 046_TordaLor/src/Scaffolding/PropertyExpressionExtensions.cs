@@ -13,7 +13,7 @@ internal static class PropertyExpressionExtensions
     {
         if (!(expression.Body is MemberExpression memberExpression))
         {
-            throw new ArgumentException(StringDecryptor.GetTableString(21352));
+            throw new ArgumentException(ResourceStrings.GetString(21352));
         }
         return memberExpression;
     }

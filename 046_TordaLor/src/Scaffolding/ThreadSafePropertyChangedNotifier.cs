@@ -11,7 +11,7 @@ namespace TordaLor.Scaffolding
     /// Handlers live in a linked list guarded by a reader-writer lock. The dictionary maps each
     /// delegate to its entry, so duplicates are rejected and removal needs no list search.
     /// </summary>
-    internal sealed class ThreadSafePropertyChangedNotifier : IPropertyNotifier
+    internal sealed class ThreadSafePropertyChangedNotifier : IPropertyChangedNotifier
     {
         public ThreadSafePropertyChangedNotifier(object owner)
         {

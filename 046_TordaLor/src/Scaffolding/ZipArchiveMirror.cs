@@ -5,7 +5,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using TordaLor.Logging;
-using TordaLor.Native;
 
 namespace TordaLor.Scaffolding;
 

@@ -21,9 +21,9 @@ internal sealed class ClockShortIdGenerator : IUniqueIdGenerator
         ShortId.SetCharacters("0123456789QWERTYUIOPASDFGHJKLZXCVBNM");
     }
 
-    public string Next() => NextWithOptionalTimestamp(true);
+    public string Next() => NextWithTimestamp(true);
 
-    public string NextWithOptionalTimestamp(bool useTime)
+    public string NextWithTimestamp(bool useTime)
     {
         // The sortable "s" format puts the UTC time before the id, so ids with this prefix sort by
         // creation time.

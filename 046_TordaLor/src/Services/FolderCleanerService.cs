@@ -7,7 +7,6 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using DynamicData;
 using DynamicData.Binding;
-using TordaLor.Bindings;
 using TordaLor.Logging;
 using TordaLor.Scaffolding;
 using ReactiveUI;

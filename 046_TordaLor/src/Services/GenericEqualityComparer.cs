@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 using KellermanSoftware.CompareNetObjects;
 using KellermanSoftware.CompareNetObjects.TypeComparers;
-using TordaLor.Common;
 using TordaLor.Scaffolding;
 
 namespace TordaLor.Services;

@@ -14,11 +14,11 @@ namespace TordaLor.Services;
 /// <summary>
 /// Subscription lives until disposal via Anchors, which also unhooks AssemblyLoad.
 /// </summary>
-internal sealed class AssemblyTracker : DisposableReactiveObjectWithLogger, IAssemblyTracker
+internal sealed class PrefixFilteredAssemblyTracker : DisposableReactiveObjectWithLogger, IAssemblyTracker
 {
     private readonly ReactiveList<Assembly> assemblies = new();
         
-    public AssemblyTracker()
+    public PrefixFilteredAssemblyTracker()
     {
         var domain = AppDomain.CurrentDomain;
         Log.Info($"App domain: {(new { domain, domain.Id, domain.BaseDirectory, domain.IsFullyTrusted, domain.MonitoringTotalAllocatedMemorySize, domain.MonitoringTotalProcessorTime })}");
@@ -64,5 +64,12 @@ internal sealed class AssemblyTracker : DisposableReactiveObjectWithLogger, IAss
 
 public interface IAssemblyTracker
 {
+    private static readonly Lazy<IAssemblyTracker> InstanceSupplier = new(() => new AssemblyTracker());
+
+    /// <summary>
+    /// Process-wide tracker, created on first use.
+    /// </summary>
+    static IAssemblyTracker Instance => InstanceSupplier.Value;
+
     IReadOnlyReactiveList<Assembly> Assemblies { get; }
 }

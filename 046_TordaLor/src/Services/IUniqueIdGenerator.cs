@@ -9,7 +9,7 @@ public interface IUniqueIdGenerator
 {
     string Next();
 
-    string NextTimestamped(bool includeTimestamp);
+    string NextWithTimestamp(bool includeTimestamp);
 
     string Next(string prefix);
 }

@@ -32,14 +32,14 @@ internal sealed class NetObjectComparer : IComparisonService
         DecimalPrecision = 0.01m,
         CustomComparers = new List<BaseTypeComparer>
         {
-            new NumericStructComparer<Vector2>(RootComparerFactory.GetRootComparer()),
-            new NumericStructComparer<Vector3>(RootComparerFactory.GetRootComparer()),
-            new NumericStructComparer<Matrix3x2>(RootComparerFactory.GetRootComparer()),
-            new NumericStructComparer<Matrix4x4>(RootComparerFactory.GetRootComparer()),
-            new NumericStructComparer<Vector4>(RootComparerFactory.GetRootComparer()),
-            new NumericStructComparer<BigInteger>(RootComparerFactory.GetRootComparer()),
-            new NumericStructComparer<Quaternion>(RootComparerFactory.GetRootComparer()),
-            new NumericStructComparer<Plane>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Vector2>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Vector3>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Matrix3x2>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Matrix4x4>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Vector4>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<BigInteger>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Quaternion>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Plane>(RootComparerFactory.GetRootComparer()),
         }
     };
 

@@ -35,14 +35,14 @@ internal sealed class NetObjectComparisonService : IComparisonService
         DecimalPrecision = 0.01m,
         CustomComparers = new List<BaseTypeComparer>()
         {
-            new NumericsTypeComparer<Vector2>(RootComparerFactory.GetRootComparer()),
-            new NumericsTypeComparer<Vector3>(RootComparerFactory.GetRootComparer()),
-            new NumericsTypeComparer<Matrix3x2>(RootComparerFactory.GetRootComparer()),
-            new NumericsTypeComparer<Matrix4x4>(RootComparerFactory.GetRootComparer()),
-            new NumericsTypeComparer<Vector4>(RootComparerFactory.GetRootComparer()),
-            new NumericsTypeComparer<BigInteger>(RootComparerFactory.GetRootComparer()),
-            new NumericsTypeComparer<Quaternion>(RootComparerFactory.GetRootComparer()),
-            new NumericsTypeComparer<Plane>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Vector2>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Vector3>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Matrix3x2>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Matrix4x4>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Vector4>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<BigInteger>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Quaternion>(RootComparerFactory.GetRootComparer()),
+            new NumericTypeComparer<Plane>(RootComparerFactory.GetRootComparer()),
         },
     };
 

@@ -29,16 +29,16 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
         timerName = name;
         description = new Lazy<string>(() =>
         {
-            var displayName = string.IsNullOrEmpty(name) ? name : string.Concat(StringLookup.GetText(30081), name);
+            var displayName = string.IsNullOrEmpty(name) ? name : string.Concat(StringLookup.Lookup(30081), name);
             if (dueTime == TimeSpan.Zero)
             {
-                return $"{StringLookup.GetText(30521)}{displayName}{StringLookup.GetText(29902)}{period.TotalMilliseconds.ToString(StringLookup.GetText(18771))}{StringLookup.GetText(30161)}";
+                return $"{StringLookup.Lookup(30521)}{displayName}{StringLookup.Lookup(29902)}{period.TotalMilliseconds.ToString(StringLookup.Lookup(18771))}{StringLookup.Lookup(30161)}";
             }
-            return $"{StringLookup.GetText(30521)}{displayName}{StringLookup.GetText(29902)}{dueTime.TotalMilliseconds.ToString(StringLookup.GetText(18771))}{StringLookup.GetText(18768)}{period.TotalMilliseconds.ToString(StringLookup.GetText(18771))}{StringLookup.GetText(30161)}";
+            return $"{StringLookup.Lookup(30521)}{displayName}{StringLookup.Lookup(29902)}{dueTime.TotalMilliseconds.ToString(StringLookup.Lookup(18771))}{StringLookup.Lookup(18768)}{period.TotalMilliseconds.ToString(StringLookup.Lookup(18771))}{StringLookup.Lookup(30161)}";
         });
         if (Log.IsDebugEnabled)
         {
-            Log.Debug($"{StringLookup.GetText(32320)}{this}{StringLookup.GetText(32421)}");
+            Log.Debug($"{StringLookup.Lookup(32320)}{this}{StringLookup.Lookup(32421)}");
         }
         tickPeriod = period;
         compensateElapsed = adjustForElapsed;
@@ -51,13 +51,13 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
         {
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringLookup.GetText(18516)}{this}{StringLookup.GetText(18669)}");
+                Log.Debug($"{StringLookup.Lookup(18516)}{this}{StringLookup.Lookup(18669)}");
             }
             lock (gate)
             {
                 if (Log.IsDebugEnabled)
                 {
-                    Log.Debug($"{StringLookup.GetText(18516)}{this}{StringLookup.GetText(19884)}{timer}");
+                    Log.Debug($"{StringLookup.Lookup(18516)}{this}{StringLookup.Lookup(19884)}{timer}");
                 }
                 timer?.Dispose();
                 timer = null;
@@ -74,7 +74,7 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
         {
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringLookup.GetText(29062)}{this}{StringLookup.GetText(29064)}");
+                Log.Debug($"{StringLookup.Lookup(29062)}{this}{StringLookup.Lookup(29064)}");
             }
             lock (gate)
             {
@@ -83,13 +83,13 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
                 {
                     if (Log.IsDebugEnabled)
                     {
-                        Log.Debug($"{StringLookup.GetText(29062)}{this}{StringLookup.GetText(29149)}");
+                        Log.Debug($"{StringLookup.Lookup(29062)}{this}{StringLookup.Lookup(29149)}");
                     }
                     return;
                 }
                 if (Log.IsDebugEnabled)
                 {
-                    Log.Debug($"{StringLookup.GetText(29062)}{this}{StringLookup.GetText(28696)}");
+                    Log.Debug($"{StringLookup.Lookup(29062)}{this}{StringLookup.Lookup(28696)}");
                 }
                 // Stops the timer while subscribers run so a slow handler cannot cause a second
                 // callback.
@@ -98,13 +98,13 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
             var startTimestamp = Stopwatch.GetTimestamp();
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringLookup.GetText(29062)}{this}{StringLookup.GetText(28798)}");
+                Log.Debug($"{StringLookup.Lookup(29062)}{this}{StringLookup.Lookup(28798)}");
             }
             // The index increases by one per emitted tick and is touched only from this callback.
             ticks.OnNext(tickIndex++);
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringLookup.GetText(29062)}{this}{StringLookup.GetText(28755)}");
+                Log.Debug($"{StringLookup.Lookup(29062)}{this}{StringLookup.Lookup(28755)}");
             }
             // Handler run time in seconds from stopwatch ticks; computed in float, so precision is
             // limited.
@@ -117,7 +117,7 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
                 {
                     if (Log.IsDebugEnabled)
                     {
-                        Log.Debug($"{StringLookup.GetText(29062)}{this}{StringLookup.GetText(28924)}");
+                        Log.Debug($"{StringLookup.Lookup(29062)}{this}{StringLookup.Lookup(28924)}");
                     }
                     return;
                 }
@@ -126,7 +126,7 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
                 var dueTime = TimeSpan.FromMilliseconds(compensateElapsed ? Math.Max(0.0, tickPeriod.TotalMilliseconds - elapsed.TotalMilliseconds) : tickPeriod.TotalMilliseconds);
                 if (Log.IsDebugEnabled)
                 {
-                    Log.Debug($"{StringLookup.GetText(29062)}{this}{StringLookup.GetText(29499)}{dueTime}");
+                    Log.Debug($"{StringLookup.Lookup(29062)}{this}{StringLookup.Lookup(29499)}{dueTime}");
                 }
                 timer.Change(dueTime, TimeSpan.Zero);
             }
@@ -135,7 +135,7 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
         {
             if (Log.IsWarnEnabled)
             {
-                Log.Warn($"{StringLookup.GetText(29062)}{this}{StringLookup.GetText(29470)}", ex);
+                Log.Warn($"{StringLookup.Lookup(29062)}{this}{StringLookup.Lookup(29470)}", ex);
             }
             // Any failure, including one thrown by a subscriber, ends the stream with OnError and
             // the timer is not rearmed.
@@ -145,7 +145,7 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
         {
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringLookup.GetText(29062)}{this}{StringLookup.GetText(29527)}{elapsed.TotalMilliseconds.ToString(StringLookup.GetText(29590))}{StringLookup.GetText(29685)}");
+                Log.Debug($"{StringLookup.Lookup(29062)}{this}{StringLookup.Lookup(29527)}{elapsed.TotalMilliseconds.ToString(StringLookup.Lookup(29590))}{StringLookup.Lookup(29685)}");
             }
         }
     }

@@ -5,7 +5,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading;
 using TordaLor.Logging;
-using TordaLor.Native;
 using TordaLor.Scaffolding;
 
 namespace TordaLor.Services;

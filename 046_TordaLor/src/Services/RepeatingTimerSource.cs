@@ -1,5 +1,4 @@
 using TordaLor.Logging;
-using TordaLor.Native;
 using TordaLor.Scaffolding;
 using System;
 using System.Diagnostics;

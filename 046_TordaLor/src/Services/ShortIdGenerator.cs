@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using TordaLor.Scaffolding;
 using shortid;
 using shortid.Configuration;

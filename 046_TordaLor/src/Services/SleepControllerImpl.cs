@@ -17,7 +17,7 @@ internal sealed class SleepControllerImpl : ISleepController
 
     private SleepControllerImpl()
     {
-        Provider = new SleepProviderWrapper();
+        Provider = new SleepProvider();
     }
 
     public static SleepControllerImpl Instance => InstanceValue.Value;

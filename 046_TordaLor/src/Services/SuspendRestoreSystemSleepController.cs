@@ -19,7 +19,7 @@ internal sealed class SuspendRestoreSystemSleepController : ISleepController
     private SuspendRestoreSystemSleepController()
     {
         // The native provider is the default until SetProvider replaces it.
-        Provider = new NativeSleepProvider();
+        Provider = new SleepProvider();
     }
 
     public static SuspendRestoreSystemSleepController Instance => InstanceValue.Value;

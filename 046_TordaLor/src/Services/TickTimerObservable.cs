@@ -41,19 +41,19 @@ internal sealed class TickTimerObservable : DisposableReactiveObject, IObservabl
         // text.
         description = new Lazy<string>(() =>
         {
-            var name = string.IsNullOrEmpty(timerName) ? timerName : StringResolver.GetString(29045) + timerName;
-            var periodText = period.TotalMilliseconds.ToString(StringResolver.GetString(29051));
+            var name = string.IsNullOrEmpty(timerName) ? timerName : ResourceStrings.GetString(29045) + timerName;
+            var periodText = period.TotalMilliseconds.ToString(ResourceStrings.GetString(29051));
             if (dueTime == TimeSpan.Zero)
             {
-                return $"{StringResolver.GetString(28992)}{name}{StringResolver.GetString(29053)}{periodText}{StringResolver.GetString(29054)}";
+                return $"{ResourceStrings.GetString(28992)}{name}{ResourceStrings.GetString(29053)}{periodText}{ResourceStrings.GetString(29054)}";
             }
-            var dueTimeText = dueTime.TotalMilliseconds.ToString(StringResolver.GetString(29051));
-            return $"{StringResolver.GetString(28992)}{name}{StringResolver.GetString(29053)}{dueTimeText}{StringResolver.GetString(28996)}{periodText}{StringResolver.GetString(29054)}";
+            var dueTimeText = dueTime.TotalMilliseconds.ToString(ResourceStrings.GetString(29051));
+            return $"{ResourceStrings.GetString(28992)}{name}{ResourceStrings.GetString(29053)}{dueTimeText}{ResourceStrings.GetString(28996)}{periodText}{ResourceStrings.GetString(29054)}";
         });
         this.timerName = timerName;
         if (Log.IsDebugEnabled)
         {
-            Log.Debug($"{StringResolver.GetString(31693)}{this}{StringResolver.GetString(31630)}");
+            Log.Debug($"{ResourceStrings.GetString(31693)}{this}{ResourceStrings.GetString(31630)}");
         }
         this.period = period;
         this.compensateExecutionTime = compensateExecutionTime;
@@ -65,13 +65,13 @@ internal sealed class TickTimerObservable : DisposableReactiveObject, IObservabl
         {
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringResolver.GetString(28941)}{this}{StringResolver.GetString(28954)}");
+                Log.Debug($"{ResourceStrings.GetString(28941)}{this}{ResourceStrings.GetString(28954)}");
             }
             lock (gate)
             {
                 if (Log.IsDebugEnabled)
                 {
-                    Log.Debug($"{StringResolver.GetString(28941)}{this}{StringResolver.GetString(28851)}{timer}");
+                    Log.Debug($"{ResourceStrings.GetString(28941)}{this}{ResourceStrings.GetString(28851)}{timer}");
                 }
                 timer?.Dispose();
                 timer = null;
@@ -88,7 +88,7 @@ internal sealed class TickTimerObservable : DisposableReactiveObject, IObservabl
         {
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringResolver.GetString(31447)}{this}{StringResolver.GetString(31384)}");
+                Log.Debug($"{ResourceStrings.GetString(31447)}{this}{ResourceStrings.GetString(31384)}");
             }
 
             // A tick already queued when disposal ran sees a null timer and returns without
@@ -99,14 +99,14 @@ internal sealed class TickTimerObservable : DisposableReactiveObject, IObservabl
                 {
                     if (Log.IsDebugEnabled)
                     {
-                        Log.Debug($"{StringResolver.GetString(31447)}{this}{StringResolver.GetString(30738)}");
+                        Log.Debug($"{ResourceStrings.GetString(31447)}{this}{ResourceStrings.GetString(30738)}");
                     }
                     return;
                 }
 
                 if (Log.IsDebugEnabled)
                 {
-                    Log.Debug($"{StringResolver.GetString(31447)}{this}{StringResolver.GetString(18370)}");
+                    Log.Debug($"{ResourceStrings.GetString(31447)}{this}{ResourceStrings.GetString(18370)}");
                 }
                 // Stops the timer while subscribers run, so a slow handler can't cause a second
                 // tick to start.
@@ -116,14 +116,14 @@ internal sealed class TickTimerObservable : DisposableReactiveObject, IObservabl
             var startTimestamp = Stopwatch.GetTimestamp();
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringResolver.GetString(31447)}{this}{StringResolver.GetString(18342)}");
+                Log.Debug($"{ResourceStrings.GetString(31447)}{this}{ResourceStrings.GetString(18342)}");
             }
             // The counter starts at 0 and goes up by one per tick; it is only touched by the
             // single running tick.
             subject.OnNext(tickCounter++);
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringResolver.GetString(31447)}{this}{StringResolver.GetString(16474)}");
+                Log.Debug($"{ResourceStrings.GetString(31447)}{this}{ResourceStrings.GetString(16474)}");
             }
             // Handler time, measured with Stopwatch ticks and turned into seconds.
             elapsed = TimeSpan.FromSeconds((float) (Stopwatch.GetTimestamp() - startTimestamp) / (float) Stopwatch.Frequency);
@@ -135,7 +135,7 @@ internal sealed class TickTimerObservable : DisposableReactiveObject, IObservabl
                 {
                     if (Log.IsDebugEnabled)
                     {
-                        Log.Debug($"{StringResolver.GetString(31447)}{this}{StringResolver.GetString(16425)}");
+                        Log.Debug($"{ResourceStrings.GetString(31447)}{this}{ResourceStrings.GetString(16425)}");
                     }
                     return;
                 }
@@ -147,7 +147,7 @@ internal sealed class TickTimerObservable : DisposableReactiveObject, IObservabl
                     : period.TotalMilliseconds);
                 if (Log.IsDebugEnabled)
                 {
-                    Log.Debug($"{StringResolver.GetString(31447)}{this}{StringResolver.GetString(19970)}{nextDueTime}");
+                    Log.Debug($"{ResourceStrings.GetString(31447)}{this}{ResourceStrings.GetString(19970)}{nextDueTime}");
                 }
                 // Zero period keeps it one-shot; the next tick re-arms again.
                 timer.Change(nextDueTime, TimeSpan.Zero);
@@ -157,7 +157,7 @@ internal sealed class TickTimerObservable : DisposableReactiveObject, IObservabl
         {
             if (Log.IsWarnEnabled)
             {
-                Log.Warn($"{StringResolver.GetString(31447)}{this}{StringResolver.GetString(19875)}", e);
+                Log.Warn($"{ResourceStrings.GetString(31447)}{this}{ResourceStrings.GetString(19875)}", e);
             }
             // Any failure, including one thrown by a subscriber, ends the stream with OnError and
             // the timer is not re-armed.
@@ -167,8 +167,8 @@ internal sealed class TickTimerObservable : DisposableReactiveObject, IObservabl
         {
             if (Log.IsDebugEnabled)
             {
-                var elapsedText = elapsed.TotalMilliseconds.ToString(StringResolver.GetString(19801));
-                Log.Debug($"{StringResolver.GetString(31447)}{this}{StringResolver.GetString(19817)}{elapsedText}{StringResolver.GetString(19736)}");
+                var elapsedText = elapsed.TotalMilliseconds.ToString(ResourceStrings.GetString(19801));
+                Log.Debug($"{ResourceStrings.GetString(31447)}{this}{ResourceStrings.GetString(19817)}{elapsedText}{ResourceStrings.GetString(19736)}");
             }
         }
     }

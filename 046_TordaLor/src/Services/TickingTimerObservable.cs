@@ -31,14 +31,14 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
         timerName = name;
         description = new Lazy<string>(() =>
         {
-            var prefixedName = string.IsNullOrEmpty(name) ? name : StringLookup.GetString(34862) + name;
+            var prefixedName = string.IsNullOrEmpty(name) ? name : StringLookup.Lookup(34862) + name;
             return dueTime == TimeSpan.Zero
-                ? $"{StringLookup.GetString(34878)}{prefixedName}{StringLookup.GetString(35301)}{timerPeriod.TotalMilliseconds.ToString(StringLookup.GetString(35291))}{StringLookup.GetString(34860)}"
-                : $"{StringLookup.GetString(34878)}{prefixedName}{StringLookup.GetString(35301)}{dueTime.TotalMilliseconds.ToString(StringLookup.GetString(35291))}{StringLookup.GetString(36806)}{timerPeriod.TotalMilliseconds.ToString(StringLookup.GetString(35291))}{StringLookup.GetString(34860)}";
+                ? $"{StringLookup.Lookup(34878)}{prefixedName}{StringLookup.Lookup(35301)}{timerPeriod.TotalMilliseconds.ToString(StringLookup.Lookup(35291))}{StringLookup.Lookup(34860)}"
+                : $"{StringLookup.Lookup(34878)}{prefixedName}{StringLookup.Lookup(35301)}{dueTime.TotalMilliseconds.ToString(StringLookup.Lookup(35291))}{StringLookup.Lookup(36806)}{timerPeriod.TotalMilliseconds.ToString(StringLookup.Lookup(35291))}{StringLookup.Lookup(34860)}";
         });
         if (Log.IsDebugEnabled)
         {
-            Log.Debug($"{StringLookup.GetString(34606)}{this}{StringLookup.GetString(46813)}");
+            Log.Debug($"{StringLookup.Lookup(34606)}{this}{StringLookup.Lookup(46813)}");
         }
 
         Disposable.Create(DisposeTimer).AddTo(Anchors);
@@ -67,7 +67,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
         {
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringLookup.GetString(47333)}{this}{StringLookup.GetString(47339)}");
+                Log.Debug($"{StringLookup.Lookup(47333)}{this}{StringLookup.Lookup(47339)}");
             }
 
             // The timer is stopped under the lock before publishing; a null timer means
@@ -78,7 +78,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
                 {
                     if (Log.IsDebugEnabled)
                     {
-                        Log.Debug($"{StringLookup.GetString(47333)}{this}{StringLookup.GetString(47233)}");
+                        Log.Debug($"{StringLookup.Lookup(47333)}{this}{StringLookup.Lookup(47233)}");
                     }
 
                     return;
@@ -86,7 +86,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
 
                 if (Log.IsDebugEnabled)
                 {
-                    Log.Debug($"{StringLookup.GetString(47333)}{this}{StringLookup.GetString(47281)}");
+                    Log.Debug($"{StringLookup.Lookup(47333)}{this}{StringLookup.Lookup(47281)}");
                 }
 
                 timer.Change(-1, -1);
@@ -95,7 +95,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
             long timestamp = Stopwatch.GetTimestamp();
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringLookup.GetString(47333)}{this}{StringLookup.GetString(47195)}");
+                Log.Debug($"{StringLookup.Lookup(47333)}{this}{StringLookup.Lookup(47195)}");
             }
 
             // The counter is read and incremented outside the lock; the one-shot rescheduling
@@ -103,7 +103,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
             ticks.OnNext(tickIndex++);
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringLookup.GetString(47333)}{this}{StringLookup.GetString(47111)}");
+                Log.Debug($"{StringLookup.Lookup(47333)}{this}{StringLookup.Lookup(47111)}");
             }
 
             // Elapsed time of the OnNext call, including all subscriber work, in seconds from
@@ -117,7 +117,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
                 {
                     if (Log.IsDebugEnabled)
                     {
-                        Log.Debug($"{StringLookup.GetString(47333)}{this}{StringLookup.GetString(47124)}");
+                        Log.Debug($"{StringLookup.Lookup(47333)}{this}{StringLookup.Lookup(47124)}");
                     }
 
                     return;
@@ -128,7 +128,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
                 TimeSpan timeSpan2 = TimeSpan.FromMilliseconds((!adjustForExecutionTime) ? period.TotalMilliseconds : Math.Max(0.0, period.TotalMilliseconds - timeSpan.TotalMilliseconds));
                 if (Log.IsDebugEnabled)
                 {
-                    Log.Debug($"{StringLookup.GetString(47333)}{this}{StringLookup.GetString(47557)}{timeSpan2}");
+                    Log.Debug($"{StringLookup.Lookup(47333)}{this}{StringLookup.Lookup(47557)}{timeSpan2}");
                 }
 
                 // A zero period keeps the timer one-shot, so the next tick again arms it after it
@@ -140,7 +140,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
         {
             if (Log.IsWarnEnabled)
             {
-                Log.Warn($"{StringLookup.GetString(47333)}{this}{StringLookup.GetString(47597)}", ex);
+                Log.Warn($"{StringLookup.Lookup(47333)}{this}{StringLookup.Lookup(47597)}", ex);
             }
 
             // Any failure, including from a subscriber, ends the sequence with an error and the
@@ -151,7 +151,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
         {
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringLookup.GetString(47333)}{this}{StringLookup.GetString(47471)}{timeSpan.TotalMilliseconds.ToString(StringLookup.GetString(48074))}{StringLookup.GetString(48079)}");
+                Log.Debug($"{StringLookup.Lookup(47333)}{this}{StringLookup.Lookup(47471)}{timeSpan.TotalMilliseconds.ToString(StringLookup.Lookup(48074))}{StringLookup.Lookup(48079)}");
             }
         }
     }
@@ -160,7 +160,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
     {
         if (Log.IsDebugEnabled)
         {
-            Log.Debug($"{StringLookup.GetString(36660)}{this}{StringLookup.GetString(45253)}");
+            Log.Debug($"{StringLookup.Lookup(36660)}{this}{StringLookup.Lookup(45253)}");
         }
 
         // Taken under the gate so it cannot interleave with a tick's stop or reschedule; nulling
@@ -169,7 +169,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
         {
             if (Log.IsDebugEnabled)
             {
-                Log.Debug($"{StringLookup.GetString(36660)}{this}{StringLookup.GetString(45280)}{timer}");
+                Log.Debug($"{StringLookup.Lookup(36660)}{this}{StringLookup.Lookup(45280)}{timer}");
             }
 
             timer?.Dispose();

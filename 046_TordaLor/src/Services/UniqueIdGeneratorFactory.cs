@@ -23,10 +23,10 @@ internal sealed class UniqueIdGeneratorFactory : IUniqueIdGenerator
 
     public string Next()
     {
-        return Next(true);
+        return NextWithTimestamp(true);
     }
 
-    public string Next(bool addDate)
+    public string NextWithTimestamp(bool addDate)
     {
         // The timestamp prefix is 14 characters (yyMMddHHmmssff), so ids with a date are 26
         // characters long and sort by creation time down to hundredths of a second.

@@ -52,13 +52,13 @@ public string Next()
 
 {
 
-return NextId(true);
+return NextWithTimestamp(true);
 
 }
 
 
 
-public string NextId(bool includeTimestamp)
+public string NextWithTimestamp(bool includeTimestamp)
 
 {
 

@@ -63,7 +63,7 @@ internal sealed class ConfigurableHttpClient : IHttpClient
 
     public IObservable<string> Post(string uri, NameValueCollection payload)
     {
-        Guard.ArgumentNotNullOrEmpty(() => uri);
+        Guard.ArgumentNotNullOrEmpty(uri, nameof(uri));
         Guard.ArgumentNotNull(payload, nameof(payload));
 
         // Observable.Start runs the blocking request on a scheduler thread, so nothing is sent
@@ -73,7 +73,7 @@ internal sealed class ConfigurableHttpClient : IHttpClient
 
     public IObservable<string> Get(string uri)
     {
-        Guard.ArgumentNotNullOrEmpty(() => uri);
+        Guard.ArgumentNotNullOrEmpty(uri, nameof(uri));
 
         return Observable.Start(() => GetPageImpl(uri));
     }

@@ -100,7 +100,7 @@ internal sealed class DefaultHttpClient : IHttpClient
     /// </summary>
     public IObservable<string> Post(string uri, NameValueCollection data)
     {
-        Guard.ArgumentNotNullOrEmpty(() => uri);
+        Guard.ArgumentNotNullOrEmpty(uri, nameof(uri));
         Guard.ArgumentNotNull(data, nameof(data));
 
         return Observable.Start(() => PostInternal(uri, data));
@@ -108,7 +108,7 @@ internal sealed class DefaultHttpClient : IHttpClient
 
     public IObservable<string> Get(string uri)
     {
-        Guard.ArgumentNotNullOrEmpty(() => uri);
+        Guard.ArgumentNotNullOrEmpty(uri, nameof(uri));
 
         return Observable.Start(() => GetInternal(uri));
     }

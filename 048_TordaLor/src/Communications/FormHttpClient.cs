@@ -91,7 +91,7 @@ internal sealed class FormHttpClient : IHttpClient
 
     public IObservable<string> Post(string url, NameValueCollection parameters)
     {
-        Guard.ArgumentNotNullOrEmpty(() => url);
+        Guard.ArgumentNotNullOrEmpty(url, nameof(url));
         Guard.ArgumentNotNull(parameters, nameof(parameters));
 
         // Observable.Start begins the work at once on the thread pool, not on subscription;
@@ -101,7 +101,7 @@ internal sealed class FormHttpClient : IHttpClient
 
     public IObservable<string> Get(string url)
     {
-        Guard.ArgumentNotNullOrEmpty(() => url);
+        Guard.ArgumentNotNullOrEmpty(url, nameof(url));
 
         return Observable.Start(() => DoGet(url), Scheduler.Default);
     }

@@ -72,7 +72,7 @@ internal sealed class HttpClientAdapter : IHttpClient
 
     public IObservable<string> Post(string address, NameValueCollection data)
     {
-        Guard.ArgumentNotNullOrEmpty(() => address);
+        Guard.ArgumentNotNullOrEmpty(address, nameof(address));
         Guard.ArgumentNotNull(data, nameof(data));
 
         // The request is synchronous, so it runs on the default scheduler. The observable yields
@@ -82,7 +82,7 @@ internal sealed class HttpClientAdapter : IHttpClient
 
     public IObservable<string> Get(string address)
     {
-        Guard.ArgumentNotNullOrEmpty(() => address);
+        Guard.ArgumentNotNullOrEmpty(address, nameof(address));
 
         return Observable.Start(() => RunGet(address), Scheduler.Default);
     }

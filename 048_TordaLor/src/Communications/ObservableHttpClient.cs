@@ -10,7 +10,7 @@ using TordaLor.Logging;
 using TordaLor.Prism;
 using TordaLor.Scaffolding;
 
-using Guard = TordaLor.Scaffolding.Guard;
+using Guard = TordaLor.Guard;
 
 namespace TordaLor.Communications;
 
@@ -88,7 +88,7 @@ internal sealed class ObservableHttpClient : IHttpClient
 
     public IObservable<string> Post(string url, NameValueCollection data)
     {
-        Guard.ArgumentNotNullOrEmpty(() => url);
+        Guard.ArgumentNotNullOrEmpty(url, nameof(url));
         Guard.ArgumentNotNull(data, nameof(data));
 
         // Observable.Start begins the work at once on the default scheduler rather than on
@@ -99,7 +99,7 @@ internal sealed class ObservableHttpClient : IHttpClient
 
     public IObservable<string> Get(string url)
     {
-        Guard.ArgumentNotNullOrEmpty(() => url);
+        Guard.ArgumentNotNullOrEmpty(url, nameof(url));
 
         return Observable.Start(() => ProcessGet(url), Scheduler.Default);
     }

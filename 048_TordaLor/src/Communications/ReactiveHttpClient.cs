@@ -90,7 +90,7 @@ internal sealed class ReactiveHttpClient : IHttpClient
 
     public IObservable<string> Post(string uri, NameValueCollection parameters)
     {
-        Guard.ArgumentNotNullOrEmpty(() => uri);
+        Guard.ArgumentNotNullOrEmpty(uri, nameof(uri));
         Guard.ArgumentNotNull(parameters, nameof(parameters));
 
         // Observable.Start runs the blocking request on the default scheduler. Its result or
@@ -100,7 +100,7 @@ internal sealed class ReactiveHttpClient : IHttpClient
 
     public IObservable<string> Get(string uri)
     {
-        Guard.ArgumentNotNullOrEmpty(() => uri);
+        Guard.ArgumentNotNullOrEmpty(uri, nameof(uri));
         return Observable.Start(() => GetInternal(uri), Scheduler.Default);
     }
 

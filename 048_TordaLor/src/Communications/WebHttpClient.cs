@@ -86,7 +86,7 @@ internal sealed class WebHttpClient : IHttpClient
 
     public IObservable<string> Post(string url, NameValueCollection data)
     {
-        Guard.ArgumentNotNullOrEmpty(() => url);
+        Guard.ArgumentNotNullOrEmpty(url, nameof(url));
         Guard.ArgumentNotNull(data, nameof(data));
         
         // The request runs on the thread pool when subscribed. Properties are read at that point,
@@ -96,7 +96,7 @@ internal sealed class WebHttpClient : IHttpClient
 
     public IObservable<string> Get(string url)
     {
-        Guard.ArgumentNotNullOrEmpty(() => url);
+        Guard.ArgumentNotNullOrEmpty(url, nameof(url));
         
         // Cold like Post: nothing is sent until subscription, and the blocking web call runs off
         // the caller's thread.

@@ -63,7 +63,7 @@ internal sealed class ActiveWindowValues<TIsActive, TMatchingWindowHandle, TActi
         // values use their own ToString.
         return string.Format(
             null,
-            mprouypmcf.lpbbiryfje(16449),
+            ResourceStrings.GetString(16449),
             (IsActive is null) ? null : IsActive.ToString(),
             (MatchingWindowHandle is null) ? null : MatchingWindowHandle.ToString(),
             (ActiveWindowTitle is null) ? null : ActiveWindowTitle.ToString(),

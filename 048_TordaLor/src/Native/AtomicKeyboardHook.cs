@@ -15,7 +15,7 @@ namespace TordaLor.Native;
 /// Exposes shared system-wide and in-application hook streams; each underlying hook exists only
 /// while it has at least one subscriber.
 /// </summary>
-internal sealed class AtomicKeyboardHook : DisposableReactiveObject, IAtomicKeyboardHook
+internal sealed class AtomicKeyboardHook : DisposableReactiveObject, IHookEventSource
 {
     private static readonly Binder<AtomicKeyboardHook> Binder = new();
     private static readonly IFluentLog Log = typeof(AtomicKeyboardHook).PrepareLogger();

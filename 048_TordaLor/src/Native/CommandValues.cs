@@ -43,7 +43,7 @@ internal sealed class CommandValues<TCmd, TArguments>(TCmd cmd, TArguments argum
     {
         return string.Format(
             null,
-            mprouypmcf.lpbbiryfje(17156),
+            ResourceStrings.GetString(17156),
             (cmd is null) ? null : cmd.ToString(),
             (arguments is null) ? null : arguments.ToString()
         );

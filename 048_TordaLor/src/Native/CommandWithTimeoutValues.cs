@@ -49,7 +49,7 @@ internal sealed class CommandWithTimeoutValues<TCmd, TArguments, TTimeout>(TCmd 
         // own ToString.
         return string.Format(
             null,
-            mprouypmcf.lpbbiryfje(17125),
+            ResourceStrings.GetString(17125),
             (cmd is null) ? null : cmd.ToString(),
             (arguments is null) ? null : arguments.ToString(),
             (timeout is null) ? null : timeout.ToString()

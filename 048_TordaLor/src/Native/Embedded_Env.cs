@@ -43,7 +43,7 @@ internal static class Embedded_Env
         {
             dictionary = new Dictionary<int, string>();
             // ReSharper disable once AssignNullToNotNullAttribute
-            using Stream memoryStream = ResourceStreamDecoder.Decode(Assembly.GetExecutingAssembly().GetManifestResourceStream(GetClassificationByObfuscatedId(0)));
+            using Stream memoryStream = StreamDecryptor.DecryptStream(Assembly.GetExecutingAssembly().GetManifestResourceStream(GetClassificationByObfuscatedId(0)));
             using var reader = new BinaryReader(memoryStream);
             var length = memoryStream.Length;
             while (memoryStream.Position < length)

@@ -47,9 +47,9 @@ internal sealed class ForegroundWindowTracker : DisposableReactiveObjectWithLogg
         // DistinctUntilChanged on the raw handle skips the provider lookup while focus stays on
         // the same window.
         changes
-            .Select(x => new WindowFocusReason<string, IntPtr>(x.Reason, UnsafeNative.GetForegroundWindow()))
+            .Select(x => new ReasonWithForegroundWindow<string, IntPtr>(x.Reason, UnsafeNative.GetForegroundWindow()))
             .DistinctUntilChanged(x => x.ForegroundWindow)
-            .Select(x => new WindowHandleReason<IWindowHandle, string>(windowHandleProvider.GetByWindowHandle(x.ForegroundWindow), x.Reason))
+            .Select(x => new WindowHandleWithReason<IWindowHandle, string>(windowHandleProvider.GetByWindowHandle(x.ForegroundWindow), x.Reason))
             .Subscribe(x => ForegroundWindow = x.WindowHandle)
             .AddTo(Anchors);
     }

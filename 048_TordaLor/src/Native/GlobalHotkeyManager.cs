@@ -16,7 +16,7 @@ using KeyEventHandler = System.Windows.Input.KeyEventHandler;
 
 namespace TordaLor.Native
 {
-    internal sealed class GlobalHotkeyManager : DisposableReactiveObject, IGlobalHotkeyManager
+    internal sealed class GlobalHotkeyManager : DisposableReactiveObject, IHookEventSource
     {
         private static readonly Binder<GlobalHotkeyManager> Binder = new();
 

@@ -21,7 +21,7 @@ namespace TordaLor.Native;
 /// and released after the last, with their activity mirrored as SystemHookIsActive and
 /// AppHookIsActive.
 /// </summary>
-internal sealed class HookEventSources : DisposableReactiveObject, IKeyboardMouseHookSource
+internal sealed class HookEventSources : DisposableReactiveObject, IHookEventSource
 {
     private static readonly IFluentLog Log = typeof(HookEventSources).PrepareLogger();
     private static readonly Binder<HookEventSources> Binder = new();
@@ -47,7 +47,7 @@ internal sealed class HookEventSources : DisposableReactiveObject, IKeyboardMous
         applicationHook = TordaLor.Scaffolding.ObjectExtensions.AddTo<HookEventSources.SharedHookSource, IDisposable>(new HookEventSources.SharedHookSource(() => new HookEventSources.HookEventsInstance(nameof (applicationHook), applicationHookFactory)), this.Anchors);
         // Attaching after both fields are assigned keeps the bindings from seeing a null source;
         // disposing Anchors detaches them.
-        this.Anchors.Add((IDisposable)HookEventSources.Binder.Attach((object)this));
+        this.Anchors.Add((IDisposable)HookEventSources.Binder.Attach(this));
         // SubscribeOn runs both subscription and its disposal on the scheduler, so hook creation
         // and release happen on the scheduler's thread; Release throws unless both land on the
         // same thread.

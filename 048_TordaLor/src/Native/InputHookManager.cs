@@ -12,7 +12,7 @@ using WindowsHook;
 
 namespace TordaLor.Native
 {
-    internal sealed class InputHookManager : DisposableReactiveObject, IInputHookManager
+    internal sealed class InputHookManager : DisposableReactiveObject, IHookEventSource
     {
         private static readonly IFluentLog Log = typeof(InputHookManager).PrepareLogger();
         private static readonly Binder<InputHookManager> Binder = new();

@@ -24,7 +24,7 @@ namespace TordaLor.Native;
 /// Exposes two reference-counted input hooks, system-wide and application-only, each created on
 /// first subscription and destroyed after the last one ends.
 /// </summary>
-internal sealed class KeyboardEventsSource : DisposableReactiveObject, IKeyboardEventsSource
+internal sealed partial class KeyboardEventsSource : DisposableReactiveObject, IKeyboardEventsSource
 {
     private static readonly Binder<KeyboardEventsSource> Binder = new();
     private static readonly IFluentLog Log = typeof(KeyboardEventsSource).PrepareLogger();

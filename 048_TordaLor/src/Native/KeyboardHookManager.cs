@@ -12,7 +12,7 @@ using WindowsHook;
 
 namespace TordaLor.Native;
 
-internal sealed class KeyboardHookManager : DisposableReactiveObject, IKeyboardHookManager
+internal sealed class KeyboardHookManager : DisposableReactiveObject, IHookEventSource
 {
     private static readonly Binder<KeyboardHookManager> Binder = new();
     private static readonly IFluentLog Log = typeof(KeyboardHookManager).PrepareLogger();
@@ -73,9 +73,8 @@ internal sealed class KeyboardHookManager : DisposableReactiveObject, IKeyboardH
     {
         // Mirrors each source's IsActive onto the manager's properties, so observers of the
         // manager see when a hook exists.
-        Binder
-            .Bind(x => x.systemSource.IsActive).To(x => x.SystemHookIsActive)
-            .Bind(x => x.appSource.IsActive).To(x => x.AppHookIsActive);
+        Binder.Bind(x => x.systemSource.IsActive).To(x => x.SystemHookIsActive);
+        Binder.Bind(x => x.appSource.IsActive).To(x => x.AppHookIsActive);
     }
 
     /// <summary>

@@ -22,7 +22,7 @@ namespace TordaLor.Native;
 /// Shares one system-wide and one in-app keyboard/mouse hook among all subscribers, and reports
 /// whether each hook is currently installed.
 /// </summary>
-internal sealed class KeyboardHookMonitor : DisposableReactiveObject, IKeyboardHookMonitor
+internal sealed class KeyboardHookMonitor : DisposableReactiveObject, IHookEventSource
 {
     private static readonly Binder<KeyboardHookMonitor> Binder = new Binder<KeyboardHookMonitor>();
     private static readonly IFluentLog Log = typeof(KeyboardHookMonitor).PrepareLogger();

@@ -18,7 +18,7 @@ using Unit = System.Reactive.Unit;
 
 namespace TordaLor.Native;
 
-internal sealed class KeyboardHookService : DisposableReactiveObject, IHookService
+internal sealed class KeyboardHookService : DisposableReactiveObject, IHookEventSource
 {
     private static readonly Binder<KeyboardHookService> Binder;
     private static readonly IFluentLog Log = typeof(KeyboardHookService).PrepareLogger();

@@ -23,7 +23,7 @@ namespace TordaLor.Native
     /// Shares one system-wide hook and one application-only hook among all subscribers, and reports
     /// whether each is active.
     /// </summary>
-    internal sealed class KeyboardMouseEvents : DisposableReactiveObject, IKeyboardMouseHook
+    internal sealed class KeyboardMouseEvents : DisposableReactiveObject, IHookEventSource
     {
         private static readonly Binder<KeyboardMouseEvents> Binder = new Binder<KeyboardMouseEvents>();
         private static readonly IFluentLog Log = typeof(KeyboardMouseEvents).PrepareLogger();

@@ -13,7 +13,7 @@ using WindowsHook;
 namespace TordaLor.Native;
 
 internal sealed class KeyboardMouseHookService : DisposableReactiveObject,
-    IKeyboardMouseHookService
+    IHookEventSource
 {
     private static readonly PropertyBinder.Binder<KeyboardMouseHookService> Binder;
     private static readonly TordaLor.Logging.IFluentLog Log;

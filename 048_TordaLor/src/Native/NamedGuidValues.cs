@@ -41,7 +41,7 @@ internal sealed class NamedGuidValues<TName, TGuid>(TName Name, TGuid Guid)
     {
         return string.Format(
             null,
-            mprouypmcf.lpbbiryfje(17253),
+            ResourceStrings.GetString(17253),
             (Name is null) ? null : Name.ToString(),
             (Guid is null) ? null : Guid.ToString()
         );

@@ -43,7 +43,7 @@ internal sealed class ResourceIconValues<TInternalResourceName, TSourceName>(TIn
     {
         return string.Format(
             null,
-            mprouypmcf.lpbbiryfje(16406),
+            ResourceStrings.GetString(16406),
             (InternalResourceName is null) ? null : InternalResourceName.ToString(),
             (SourceName is null) ? null : SourceName.ToString()
         );

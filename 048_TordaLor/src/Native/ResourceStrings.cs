@@ -27,7 +27,7 @@ internal sealed class ResourceStrings
 
         private StringTable()
         {
-            Stream stream = pliegnbdwq.hwqpgepmio(Assembly.GetExecutingAssembly().GetManifestResourceStream(Decoder(0)));
+            Stream stream = StreamDecryptor.DecryptStream(Assembly.GetExecutingAssembly().GetManifestResourceStream(Decoder(0)));
             long length = stream.Length;
             BinaryReader reader = new BinaryReader(stream);
             strings = new Dictionary<int, string>();

@@ -12,4 +12,14 @@ internal sealed class WindowHandleFactory : IWindowHandleProvider
     {
         return new WindowHandle(windowHandle);
     }
+
+    public IMonitorHandle GetByMonitorHandle(IntPtr monitorHandle)
+    {
+        return new MonitorHandle(monitorHandle);
+    }
+
+    public IMonitorHandle GetMonitorByWindowHandle(IntPtr windowHandle)
+    {
+        return GetByMonitorHandle(PInvoke.User32.MonitorFromWindow(windowHandle, PInvoke.User32.MonitorOptions.MONITOR_DEFAULTTONEAREST));
+    }
 }

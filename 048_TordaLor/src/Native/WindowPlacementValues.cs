@@ -57,7 +57,7 @@ internal sealed class WindowPlacementValues<TFlags, TShowCmd, TPtMaxPosition, TP
         // throwing.
         return string.Format(
             null,
-            mprouypmcf.lpbbiryfje(16811),
+            ResourceStrings.GetString(16811),
             (flags is null) ? null : flags.ToString(),
             (showCmd is null) ? null : showCmd.ToString(),
             (ptMaxPosition is null) ? null : ptMaxPosition.ToString(),

@@ -10,12 +10,12 @@ internal sealed class NativeCodeMapper : ICredentialManager
 {
     public void DeleteCredential(string target)
     {
-        CredentialManager.DeleteCredential(target);
+        Meziantou.Framework.Win32.CredentialManager.DeleteCredential(target);
     }
 
     public void WriteCredential(string target, string username, string password, string comment, CredentialPersistence credentialPersistence)
     {
-        CredentialManager.WriteCredential(target, username, password, comment, credentialPersistence);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, username, password, comment, credentialPersistence);
     }
 
     /// <summary>
@@ -23,32 +23,32 @@ internal sealed class NativeCodeMapper : ICredentialManager
     /// </summary>
     public void WriteCredential(string target, string username, string password, CredentialPersistence credentialPersistence)
     {
-        CredentialManager.WriteCredential(target, username, password, credentialPersistence);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, username, password, credentialPersistence);
     }
 
     public Credential ReadCredential(string target)
     {
-        return CredentialManager.ReadCredential(target);
+        return Meziantou.Framework.Win32.CredentialManager.ReadCredential(target);
     }
 
     public CredentialResult PromptForCredentialsConsole(string target, string message = null, CredentialSaveOption saveCredential = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentialsConsole(target, message, saveCredential);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentialsConsole(target, message, saveCredential);
     }
 
     public CredentialResult PromptForCredentials(nint parent = default(nint), string target = null, string message = null, string caption = null, CredentialSaveOption saveCredential = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentials(parent, target, message, caption, saveCredential);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(parent, target, message, caption, saveCredential);
     }
 
     public global::System.Collections.Generic.IReadOnlyList<Credential> EnumerateCredentials(string targetFilter)
     {
-        return CredentialManager.EnumerateCredentials(targetFilter);
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials(targetFilter);
     }
 
     public global::System.Collections.Generic.IReadOnlyList<Credential> EnumerateCredentials()
     {
         // Calls the unfiltered overload rather than passing a null filter.
-        return CredentialManager.EnumerateCredentials();
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials();
     }
 }

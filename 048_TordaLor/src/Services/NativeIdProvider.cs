@@ -13,17 +13,17 @@ internal sealed class NativeIdProvider : ICredentialManager
 {
     public void DeleteCredential(string target)
     {
-        CredentialManager.DeleteCredential(target);
+        Meziantou.Framework.Win32.CredentialManager.DeleteCredential(target);
     }
 
     public void WriteCredential(string target, string username, string password, string comment, CredentialPersistence credentialPersistence)
     {
-        CredentialManager.WriteCredential(target, username, password, comment, credentialPersistence);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, username, password, comment, credentialPersistence);
     }
 
     public void WriteCredential(string target, string username, string password, CredentialPersistence credentialPersistence)
     {
-        CredentialManager.WriteCredential(target, username, password, credentialPersistence);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, username, password, credentialPersistence);
     }
 
     /// <summary>
@@ -31,12 +31,12 @@ internal sealed class NativeIdProvider : ICredentialManager
     /// </summary>
     public Credential? ReadCredential(string target)
     {
-        return CredentialManager.ReadCredential(target);
+        return Meziantou.Framework.Win32.CredentialManager.ReadCredential(target);
     }
 
     public CredentialResult? PromptForCredentialsConsole(string caption, string? message = null, CredentialSaveOption saveOption = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentialsConsole(caption, message, saveOption);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentialsConsole(caption, message, saveOption);
     }
 
     /// <summary>
@@ -44,16 +44,16 @@ internal sealed class NativeIdProvider : ICredentialManager
     /// </summary>
     public CredentialResult? PromptForCredentials(nint hwndParent = 0, string? captionText = null, string? messageText = null, string? target = null, CredentialSaveOption saveCredential = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentials(hwndParent, captionText, messageText, target, saveCredential);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(hwndParent, captionText, messageText, target, saveCredential);
     }
 
     public IReadOnlyList<Credential> EnumerateCredentials(string target)
     {
-        return CredentialManager.EnumerateCredentials(target);
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials(target);
     }
 
     public IReadOnlyList<Credential> EnumerateCredentials()
     {
-        return CredentialManager.EnumerateCredentials();
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials();
     }
 }

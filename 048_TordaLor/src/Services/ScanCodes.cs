@@ -13,27 +13,27 @@ internal sealed class ScanCodes : ICredentialManager
     public void DeleteCredential(string target)
     {
         // The @ prefix only marks a verbatim identifier; @target is the same parameter as target.
-        CredentialManager.DeleteCredential(@target);
+        Meziantou.Framework.Win32.CredentialManager.DeleteCredential(@target);
     }
 
     public void WriteCredential(string target, string username, string password, string comment, CredentialPersistence persistence)
     {
-        CredentialManager.WriteCredential(@target, username, password, comment, persistence);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(@target, username, password, comment, persistence);
     }
         
     public void WriteCredential(string target, string username, string password, CredentialPersistence persistence)
     {
-        CredentialManager.WriteCredential(@target, username, password, persistence);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(@target, username, password, persistence);
     }
         
     public Credential ReadCredential(string target)
     {
-        return CredentialManager.ReadCredential(@target);
+        return Meziantou.Framework.Win32.CredentialManager.ReadCredential(@target);
     }
         
     public CredentialResult PromptForCredentialsConsole(string caption, string message = null, CredentialSaveOption saveOption = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentialsConsole(caption, message, saveOption);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentialsConsole(caption, message, saveOption);
     }
         
     /// <summary>
@@ -41,17 +41,17 @@ internal sealed class ScanCodes : ICredentialManager
     /// </summary>
     public CredentialResult PromptForCredentials(nint windowHandle = default, string caption = null, string message = null, string target = null, CredentialSaveOption saveOption = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentials(windowHandle, caption, message, target, saveOption);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(windowHandle, caption, message, target, saveOption);
 
     }
         
     public IReadOnlyList<Credential> EnumerateCredentials(string filter)
     {
-        return CredentialManager.EnumerateCredentials(filter);
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials(filter);
     }
         
     public IReadOnlyList<Credential> EnumerateCredentials()
     {
-        return CredentialManager.EnumerateCredentials();
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials();
     }
 }

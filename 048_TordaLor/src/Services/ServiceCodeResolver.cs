@@ -10,20 +10,20 @@ namespace TordaLor.Services;
 /// </summary>
 internal sealed class ServiceCodeResolver : ICredentialManager
 {
-    public void DeleteCredential(string applicationName) => CredentialManager.DeleteCredential(applicationName);
-    public void WriteCredential(string applicationName, string userName, string secret, string comment, CredentialPersistence persistence) => CredentialManager.WriteCredential(applicationName, userName, secret, comment, persistence);
-    public void WriteCredential(string applicationName, string userName, string secret, CredentialPersistence persistence) => CredentialManager.WriteCredential(applicationName, userName, secret, persistence);
-    public Credential ReadCredential(string applicationName) => CredentialManager.ReadCredential(applicationName);
-    public CredentialResult PromptForCredentialsConsole(string target, string userName = null, CredentialSaveOption saveCredential = default) => CredentialManager.PromptForCredentialsConsole(target, userName, saveCredential);
+    public void DeleteCredential(string applicationName) => Meziantou.Framework.Win32.CredentialManager.DeleteCredential(applicationName);
+    public void WriteCredential(string applicationName, string userName, string secret, string comment, CredentialPersistence persistence) => Meziantou.Framework.Win32.CredentialManager.WriteCredential(applicationName, userName, secret, comment, persistence);
+    public void WriteCredential(string applicationName, string userName, string secret, CredentialPersistence persistence) => Meziantou.Framework.Win32.CredentialManager.WriteCredential(applicationName, userName, secret, persistence);
+    public Credential ReadCredential(string applicationName) => Meziantou.Framework.Win32.CredentialManager.ReadCredential(applicationName);
+    public CredentialResult PromptForCredentialsConsole(string target, string userName = null, CredentialSaveOption saveCredential = default) => Meziantou.Framework.Win32.CredentialManager.PromptForCredentialsConsole(target, userName, saveCredential);
     /// <summary>
     /// The owner handle defaults to zero, so the dialog opens without a parent window unless the
     /// caller passes one.
     /// </summary>
-    public CredentialResult PromptForCredentials(nint owner = default, string messageText = null, string captionText = null, string userName = null, CredentialSaveOption saveCredential = default) => CredentialManager.PromptForCredentials(owner, messageText, captionText, userName, saveCredential);
-    public IReadOnlyList<Credential> EnumerateCredentials(string filter) => CredentialManager.EnumerateCredentials(filter);
+    public CredentialResult PromptForCredentials(nint owner = default, string messageText = null, string captionText = null, string userName = null, CredentialSaveOption saveCredential = default) => Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(owner, messageText, captionText, userName, saveCredential);
+    public IReadOnlyList<Credential> EnumerateCredentials(string filter) => Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials(filter);
     /// <summary>
     /// Lists saved logins without applying any filter.
     /// </summary>
-    public IReadOnlyList<Credential> EnumerateCredentials() => CredentialManager.EnumerateCredentials();
+    public IReadOnlyList<Credential> EnumerateCredentials() => Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials();
     
 };

@@ -21,14 +21,14 @@ namespace TordaLor.Services
         /// directory, so the tool is found wherever the process is started from.
         /// </summary>
         private static readonly string SevenZipExePath =
-            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ResourceStringLookup.LookupString(12730));
+            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ResourceStrings.GetString(12730));
 
         public void AddToArchive(FileInfo outputArchive, IReadOnlyList<FileInfo> files)
         {
             Log.Info(
-                ResourceStringLookup.LookupString(10248) + outputArchive + ResourceStringLookup.LookupString(15859) +
-                files.Select(file => $"{file.Name}{ResourceStringLookup.LookupString(10277)}{file.Length}{ResourceStringLookup.LookupString(9169)}")
-                    .JoinStrings(ResourceStringLookup.LookupString(13747)));
+                ResourceStrings.GetString(10248) + outputArchive + ResourceStrings.GetString(15859) +
+                files.Select(file => $"{file.Name}{ResourceStrings.GetString(10277)}{file.Length}{ResourceStrings.GetString(9169)}")
+                    .JoinStrings(ResourceStrings.GetString(13747)));
 
             // The default string comparer is ordinal and case-sensitive, so paths differing only
             // in case count as different files.
@@ -36,24 +36,24 @@ namespace TordaLor.Services
             // Duplicates only cause a warning; each path is still passed once.
             if (uniqueFileNames.Count != files.Count)
             {
-                Log.Warn(ResourceStringLookup.LookupString(13744) +
+                Log.Warn(ResourceStrings.GetString(13744) +
                          files.Select(file => file.FullName));
             }
 
             var startInfo = PrepareStartInfo();
             var arguments = new List<string>
             {
-                ResourceStringLookup.LookupString(13776),
-                ResourceStringLookup.LookupString(13790),
-                ResourceStringLookup.LookupString(13784) + outputArchive.FullName + ResourceStringLookup.LookupString(13784)
+                ResourceStrings.GetString(13776),
+                ResourceStrings.GetString(13790),
+                ResourceStrings.GetString(13784) + outputArchive.FullName + ResourceStrings.GetString(13784)
             };
 
             // HashSet order is unspecified, so files may reach the tool in a different order than
             // given.
-            uniqueFileNames.Select(fileName => ResourceStringLookup.LookupString(8725) + fileName + ResourceStringLookup.LookupString(8725))
+            uniqueFileNames.Select(fileName => ResourceStrings.GetString(8725) + fileName + ResourceStrings.GetString(8725))
                 .ForEach(arguments.Add);
 
-            startInfo.Arguments = arguments.JoinStrings(ResourceStringLookup.LookupString(13766));
+            startInfo.Arguments = arguments.JoinStrings(ResourceStrings.GetString(13766));
             ProcessHelper.RunCmd(startInfo);
 
             // FileInfo caches its state; without Refresh, Exists and Length would reflect the
@@ -61,11 +61,11 @@ namespace TordaLor.Services
             outputArchive.Refresh();
             if (!outputArchive.Exists)
             {
-                throw new FileNotFoundException(ResourceStringLookup.LookupString(13796) + outputArchive + ResourceStringLookup.LookupString(13373));
+                throw new FileNotFoundException(ResourceStrings.GetString(13796) + outputArchive + ResourceStrings.GetString(13373));
             }
 
-            Log.Info(ResourceStringLookup.LookupString(13403) + outputArchive + ResourceStringLookup.LookupString(13411) +
-                     outputArchive.Length + ResourceStringLookup.LookupString(13418));
+            Log.Info(ResourceStrings.GetString(13403) + outputArchive + ResourceStrings.GetString(13411) +
+                     outputArchive.Length + ResourceStrings.GetString(13418));
         }
 
         public void ExtractArchive(FileInfo inputArchive, DirectoryInfo outputDirectory)
@@ -75,31 +75,31 @@ namespace TordaLor.Services
 
         public void ExtractArchive(SevenZipExtractArguments args)
         {
-            Log.Info(ResourceStringLookup.LookupString(13107) + args);
+            Log.Info(ResourceStrings.GetString(13107) + args);
             if (!args.OutputDirectory.Exists)
             {
-                Log.Info(ResourceStringLookup.LookupString(13173) + args.OutputDirectory);
+                Log.Info(ResourceStrings.GetString(13173) + args.OutputDirectory);
                 args.OutputDirectory.Create();
             }
 
             var startInfo = PrepareStartInfo();
             var arguments = new List<string>
             {
-                ResourceStringLookup.LookupString(13205),
-                ResourceStringLookup.LookupString(13268) + args.Archive.FullName + ResourceStringLookup.LookupString(13268),
-                ResourceStringLookup.LookupString(13291) + args.OutputDirectory.FullName + ResourceStringLookup.LookupString(13268),
-                args.OverwriteAll ? ResourceStringLookup.LookupString(13004) : string.Empty
+                ResourceStrings.GetString(13205),
+                ResourceStrings.GetString(13268) + args.Archive.FullName + ResourceStrings.GetString(13268),
+                ResourceStrings.GetString(13291) + args.OutputDirectory.FullName + ResourceStrings.GetString(13268),
+                args.OverwriteAll ? ResourceStrings.GetString(13004) : string.Empty
             };
 
-            startInfo.Arguments = arguments.JoinStrings(ResourceStringLookup.LookupString(13047));
+            startInfo.Arguments = arguments.JoinStrings(ResourceStrings.GetString(13047));
             ProcessHelper.RunCmd(startInfo);
 
             // Lists only the top level of the output folder, including files that were there
             // before extraction.
-            Log.Info(ResourceStringLookup.LookupString(13045) +
+            Log.Info(ResourceStrings.GetString(13045) +
                      args.OutputDirectory.EnumerateFiles()
-                         .Select(file => $"{file.Name}{ResourceStringLookup.LookupString(15715)}{file.Length}{ResourceStringLookup.LookupString(8766)}")
-                         .JoinStrings(ResourceStringLookup.LookupString(12569)));
+                         .Select(file => $"{file.Name}{ResourceStrings.GetString(15715)}{file.Length}{ResourceStrings.GetString(8766)}")
+                         .JoinStrings(ResourceStrings.GetString(12569)));
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ internal sealed class SevenZipArchiver2 : ISevenZipWrapper
 
     private static readonly string SevenZipExecutablePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
 
-    public void CreateArchive(FileInfo outputArchive, IReadOnlyList<FileInfo> inputFiles)
+    public void AddToArchive(FileInfo outputArchive, IReadOnlyList<FileInfo> inputFiles)
     {
         Log.Info($"Creating 7z archive {outputArchive} from {inputFiles.Select(x => x.FullName).JoinStrings("; ")}");
 

@@ -24,7 +24,7 @@ internal sealed class SevenZipProcessWrapper : ISevenZipWrapper
     /// </summary>
     private static readonly string SevenZaLocation = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\7za.exe");
 
-    public void CreateArchive(FileInfo archiveFileInfo, IReadOnlyList<FileInfo> sourceFiles)
+    public void AddToArchive(FileInfo archiveFileInfo, IReadOnlyList<FileInfo> sourceFiles)
     {
             Log.Info($"Creating new 7z({archiveFileInfo}) with files: {sourceFiles.Select(x => $"{x.Name} ({x.Length}b)").JoinStrings(", ")}");
 

@@ -22,7 +22,7 @@ namespace TordaLor.Services
         /// </summary>
         private static readonly string SevenZipExecutablePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
 
-        public void CreateArchive(FileInfo outputFileName, IReadOnlyList<FileInfo> filesToAdd)
+        public void AddToArchive(FileInfo outputFileName, IReadOnlyList<FileInfo> filesToAdd)
         {
             Log.Info($"Compressing {outputFileName} from {filesToAdd.Select(BuildFileSummary).JoinStrings("\n\t")}");
             var uniqueFiles = new HashSet<string>(filesToAdd.Select(x => x.FullName));

@@ -13,27 +13,27 @@ internal sealed class ValueTable : ICredentialManager
 {
     public void DeleteCredential(string target)
     {
-        CredentialManager.DeleteCredential(target);
+        Meziantou.Framework.Win32.CredentialManager.DeleteCredential(target);
     }
 
     public void WriteCredential(string target, string username, string password, string comment, CredentialPersistence persistence)
     {
-        CredentialManager.WriteCredential(target, username, password, comment, persistence);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, username, password, comment, persistence);
     }
 
     public void WriteCredential(string target, string username, string password, CredentialPersistence persistence)
     {
-        CredentialManager.WriteCredential(target, username, password, persistence);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, username, password, persistence);
     }
 
     public Credential ReadCredential(string target)
     {
-        return CredentialManager.ReadCredential(target);
+        return Meziantou.Framework.Win32.CredentialManager.ReadCredential(target);
     }
 
     public CredentialResult PromptForCredentialsConsole(string caption, string message = null, CredentialSaveOption saveOption = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentialsConsole(caption, message, saveOption);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentialsConsole(caption, message, saveOption);
     }
 
     public CredentialResult PromptForCredentials(
@@ -45,16 +45,16 @@ internal sealed class ValueTable : ICredentialManager
     {
         // Passing the default IntPtr.Zero leaves the dialog without an owner window, so it is not
         // tied to any application window.
-        return CredentialManager.PromptForCredentials(parentWindowHandle, caption, message, target, saveOption);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(parentWindowHandle, caption, message, target, saveOption);
     }
 
     public IReadOnlyList<Credential> EnumerateCredentials(string filter)
     {
-        return CredentialManager.EnumerateCredentials(filter);
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials(filter);
     }
 
     public IReadOnlyList<Credential> EnumerateCredentials()
     {
-        return CredentialManager.EnumerateCredentials();
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials();
     }
 }

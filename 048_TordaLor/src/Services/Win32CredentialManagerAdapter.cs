@@ -12,12 +12,12 @@ internal sealed class Win32CredentialManagerAdapter : ICredentialManager
 {
     public void DeleteCredential(string target)
     {
-        CredentialManager.DeleteCredential(target);
+        Meziantou.Framework.Win32.CredentialManager.DeleteCredential(target);
     }
 
     public void WriteCredential(string target, string user, string password, string comment, CredentialPersistence persistence)
     {
-        CredentialManager.WriteCredential(target, user, password, comment, persistence);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, user, password, comment, persistence);
     }
 
     /// <summary>
@@ -26,27 +26,27 @@ internal sealed class Win32CredentialManagerAdapter : ICredentialManager
     /// </summary>
     public void WriteCredential(string target, string user, string password, CredentialPersistence persistence)
     {
-        CredentialManager.WriteCredential(target, user, password, persistence);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, user, password, persistence);
     }
 
     public Credential ReadCredential(string target)
     {
-        return CredentialManager.ReadCredential(target);
+        return Meziantou.Framework.Win32.CredentialManager.ReadCredential(target);
     }
 
     public CredentialResult PromptForCredentialsConsole(string target, string caption = null, CredentialSaveOption saveOption = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentialsConsole(target, caption, saveOption);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentialsConsole(target, caption, saveOption);
     }
 
     public CredentialResult PromptForCredentials(nint parent = 0, string target = null, string message = null, string caption = null, CredentialSaveOption saveOption = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentials(parent, target, message, caption, saveOption);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(parent, target, message, caption, saveOption);
     }
 
     public IReadOnlyList<Credential> EnumerateCredentials(string filter)
     {
-        return CredentialManager.EnumerateCredentials(filter);
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials(filter);
     }
 
     /// <summary>
@@ -54,6 +54,6 @@ internal sealed class Win32CredentialManagerAdapter : ICredentialManager
     /// </summary>
     public IReadOnlyList<Credential> EnumerateCredentials()
     {
-        return CredentialManager.EnumerateCredentials();
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials();
     }
 }

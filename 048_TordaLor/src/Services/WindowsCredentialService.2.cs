@@ -20,12 +20,12 @@ internal sealed class WindowsCredentialService : ICredentialManager
 
     public void DeleteCredential(string target)
     {
-        CredentialManager.DeleteCredential(target);
+        Meziantou.Framework.Win32.CredentialManager.DeleteCredential(target);
     }
 
     public void WriteCredential(string target, string username, string password, string comment, CredentialPersistence persist)
     {
-        CredentialManager.WriteCredential(target, username, password, comment, persist);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, username, password, comment, persist);
     }
 
     /// <summary>
@@ -33,31 +33,31 @@ internal sealed class WindowsCredentialService : ICredentialManager
     /// </summary>
     public void WriteCredential(string target, string username, string password, CredentialPersistence persist)
     {
-        CredentialManager.WriteCredential(target, username, password, persist);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, username, password, persist);
     }
 
     public Credential ReadCredential(string target)
     {
-        return CredentialManager.ReadCredential(target);
+        return Meziantou.Framework.Win32.CredentialManager.ReadCredential(target);
     }
 
     public CredentialResult PromptForCredentialsConsole(string caption, string message = null, CredentialSaveOption option = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentialsConsole(caption, message, option);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentialsConsole(caption, message, option);
     }
 
     public CredentialResult PromptForCredentials(IntPtr owner = default, string caption = null, string message = null, string target = null, CredentialSaveOption option = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentials(owner, caption, message, target, option);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(owner, caption, message, target, option);
     }
 
     public IReadOnlyList<Credential> EnumerateCredentials(string filter)
     {
-        return CredentialManager.EnumerateCredentials(filter);
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials(filter);
     }
 
     public IReadOnlyList<Credential> EnumerateCredentials()
     {
-        return CredentialManager.EnumerateCredentials();
+        return Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials();
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using LorraLia.OnTopReplica.WindowsManagement;
 using log4net;
 using TordaLor.Native;
 using Size = System.Drawing.Size;

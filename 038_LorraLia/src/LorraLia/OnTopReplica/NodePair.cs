@@ -1,4 +1,3 @@
-using LorraLia.OnTopReplica.WindowsManagement;
 using log4net;
 using TordaLor.Native;
 

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using LorraLia.OnTopReplica.WindowsManagement;
 using log4net;
 using TordaLor.Native;
 

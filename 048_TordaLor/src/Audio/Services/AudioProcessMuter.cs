@@ -51,7 +51,7 @@ internal sealed class AudioProcessMuter : global::TordaLor.Scaffolding.Disposabl
 	{
 		ForEachProcessSession(delegate(AudioSessionControl session, SimpleAudioVolume volume)
 		{
-			Log.Info(global::ResourceStrings.whexncvimy(23200) + session.GetProcessID + global::ResourceStrings.whexncvimy(23235) + global::ResourceStrings.whexncvimy(23059) + global::ResourceStrings.whexncvimy(23068) + isMuted + global::ResourceStrings.whexncvimy(23065) + volume);
+			Log.Info(global::ResourceStrings.GetString(23200) + session.GetProcessID + global::ResourceStrings.GetString(23235) + global::ResourceStrings.GetString(23059) + global::ResourceStrings.GetString(23068) + isMuted + global::ResourceStrings.GetString(23065) + volume);
 			volume.Mute = isMuted;
 		}, processId);
 	}

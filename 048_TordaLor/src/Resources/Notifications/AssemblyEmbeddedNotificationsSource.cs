@@ -11,7 +11,7 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Resources.Notifications {
 
-internal sealed class AssemblyEmbeddedNotificationsSource : AbstractEmbeddedSoundLibrarySource, IEmbeddedSoundLibrarySource {
+internal sealed class AssemblyEmbeddedNotificationsSource : SoundLibrarySourceBase, IEmbeddedSoundLibrarySource {
     private static readonly IFluentLog Log = typeof(AssemblyEmbeddedNotificationsSource).PrepareLogger();
 
     /// <summary>
@@ -79,7 +79,7 @@ internal sealed class AssemblyEmbeddedNotificationsSource : AbstractEmbeddedSoun
     private bool TryToLoadSource(string soundName, out byte[] wavSoundFile) {
         var asm = GetType().Assembly;
         var @namespace = typeof(AssemblyEmbeddedNotificationsSource).Namespace;
-        var candidates = GetSoundFileNames(soundName).Select(x => $"{@namespace}.{x}").ToArray();
+        var candidates = GetFileNamesWithExtensions(soundName).Select(x => $"{@namespace}.{x}").ToArray();
 
         Log.Debug(() => $"Searching for any of:\n\t[{candidates.DumpToString()}]");
         string resourceName = null;

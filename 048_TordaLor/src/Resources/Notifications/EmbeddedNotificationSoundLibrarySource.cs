@@ -88,7 +88,7 @@ internal sealed class EmbeddedNotificationSoundLibrarySource : SoundLibrarySourc
         var notificationsNamespace = GetType().Namespace;
         // Candidate names are prefixed with this type's namespace so they compare directly with
         // manifest resource names.
-        var candidateResourceNames = GetSoundFileNames(soundName).Select(x => $"{notificationsNamespace}.{x}").ToArray();
+        var candidateResourceNames = GetFileNamesWithExtensions(soundName).Select(x => $"{notificationsNamespace}.{x}").ToArray();
         if (Log.IsDebugEnabled) Log.Debug($"[{nameof(EmbeddedNotificationSoundLibrarySource)}] Try to load stream of resource {candidateResourceNames.DumpToString()} ...");
 
         string embeddedResourceName = null;

@@ -14,7 +14,7 @@ namespace TordaLor.Resources.Notifications
     /// Loads notification sounds embedded in this assembly under this class's namespace, and caches
     /// each loaded clip by name, ignoring case.
     /// </summary>
-    internal sealed class EmbeddedNotificationSounds : isqtqnbhvp, IEmbeddedSoundLibrarySource
+    internal sealed class EmbeddedNotificationSounds : SoundLibrarySourceBase, IEmbeddedSoundLibrarySource
     {
         private static readonly IFluentLog Log = typeof(EmbeddedNotificationSounds).PrepareLogger();
             
@@ -37,7 +37,7 @@ namespace TordaLor.Resources.Notifications
                 Log.Debug($"Full resource names list:{ResourceNames.DumpToString()}");
             }
             var namespaceName = GetType().Namespace;
-            var extensionsToInclude = drbfqgtmvb();
+            var extensionsToInclude = GetSupportedExtensions();
             // Example: "TordaLor.Resources.Notifications.Ping.wav" gives the key "Ping", and it
             // is kept only if ".wav" is in extensionsToInclude. Path.GetExtension returns the
             // extension with its dot, so the listed extensions must include the dot.
@@ -118,7 +118,7 @@ namespace TordaLor.Resources.Notifications
 
             namespaceName = typeof(EmbeddedNotificationSounds).Namespace;
             assembly = Assembly.GetExecutingAssembly();
-            candidateNames = drbfqgtmvc(name).Select(x => $"{namespaceName}.{x}").ToArray();
+            candidateNames = GetFileNamesWithExtensions(name).Select(x => $"{namespaceName}.{x}").ToArray();
             if (Log.IsDebugEnabled)
             {
                 Log.Debug($"Looking for resource in the list of known embedded resources:{candidateNames.DumpToString()} in executing assembly");

@@ -34,7 +34,7 @@ namespace TordaLor.Resources.Notifications
             var assemblyNamespacePath = GetType().Namespace;
             var classExtensions = GetSupportedExtensions();
             var allExportedSounds = ManifestResourceNames
-                .Select(x => new ResourceNameMap<string, string>(
+                .Select(x => new ResourceNameMapping<string, string>(
                     x, Path.GetFileNameWithoutExtension(x.Replace(assemblyNamespacePath + ".Sounds.", string.Empty))))
                 .Where(x => classExtensions.Any(ext => string.Equals(ext, Path.GetExtension(x.InternalResourceName), StringComparison.OrdinalIgnoreCase)))
                 .Select(x => x.SourceName)

@@ -111,7 +111,7 @@ internal sealed class EmbeddedResourceSoundLibrarySource : SoundLibrarySourceBas
         var resourceNamespace = typeof(EmbeddedResourceSoundLibrarySource).Namespace;
         // Candidates get the namespace prefix so they can be compared with full manifest resource
         // names.
-        var candidates = GetCandidateNames(name).Select(x => $"{resourceNamespace}.{x}").ToArray();
+        var candidates = GetFileNamesWithExtensions(name).Select(x => $"{resourceNamespace}.{x}").ToArray();
         if (Log.IsDebugEnabled)
         {
             Log.Debug($"Searching resource using patterns: {candidates.DumpToString()}]");

@@ -15,7 +15,7 @@ namespace TordaLor.Resources.Notifications;
 /// Lists this namespace's embedded sounds by short name and loads their bytes on demand, caching
 /// each successful load.
 /// </summary>
-internal sealed class NotificationSoundsSource : AbstractSoundLibrarySource, IEmbeddedSoundLibrarySource
+internal sealed class NotificationSoundsSource : SoundLibrarySourceBase, IEmbeddedSoundLibrarySource
 {
     /// <summary>
     /// Keys ignore case, so "Ping" and "ping" share one cached entry.
@@ -97,7 +97,7 @@ internal sealed class NotificationSoundsSource : AbstractSoundLibrarySource, IEm
     private bool GetResource(string name, out byte[] bytes)
     {
         // Holds full resource names with the namespace prefix, not extensions.
-        var resourceExtensions = GetPossibleResourceNames(name).Select(x => typeof(NotificationSoundsSource).Namespace + "." + x).ToArray();
+        var resourceExtensions = GetFileNamesWithExtensions(name).Select(x => typeof(NotificationSoundsSource).Namespace + "." + x).ToArray();
         var executingAssembly = Assembly.GetExecutingAssembly();
 
         if (Log.IsDebugEnabled)

@@ -32,19 +32,19 @@ internal sealed class SoundLibrarySource : SoundLibrarySourceBase, IEmbeddedSoun
 
     public SoundLibrarySource()
     {
-        if (Log.IsDebugEnabled) Log.Debug(Messages.GetString(22613) + ResourceNames.DumpToString());
+        if (Log.IsDebugEnabled) Log.Debug(ResourceStrings.GetString(22613) + ResourceNames.DumpToString());
         var namespacePrefix = typeof(SoundLibrarySource).Namespace;
-        var extensions = DefaultSourceNames();
+        var extensions = GetSupportedExtensions();
         // A source name is the resource name without the namespace prefix and without its
         // extension. Path.GetExtension includes the leading dot, so the listed extensions must
         // include it too.
         var sourceNames = ResourceNames.Select(resourceName => new
         {
             InternalResourceName = resourceName,
-            SourceName = Path.GetFileNameWithoutExtension(resourceName.Replace(namespacePrefix + Messages.GetString(22577), string.Empty))
+            SourceName = Path.GetFileNameWithoutExtension(resourceName.Replace(namespacePrefix + ResourceStrings.GetString(22577), string.Empty))
         }).Where(entry => extensions.Any(extension => string.Equals(extension, Path.GetExtension(entry.InternalResourceName), StringComparison.OrdinalIgnoreCase))).Select(entry => entry.SourceName).ToArray();
         knownSourceNames = new ReadOnlyObservableCollection<string>(new ObservableCollection<string>(sourceNames));
-        if (Log.IsDebugEnabled) Log.Debug(Messages.GetString(22548) + namespacePrefix + Messages.GetString(22726) + sourceNames.DumpToString());
+        if (Log.IsDebugEnabled) Log.Debug(ResourceStrings.GetString(22548) + namespacePrefix + ResourceStrings.GetString(22726) + sourceNames.DumpToString());
     }
 
     public override ReadOnlyObservableCollection<string> SourceName => knownSourceNames;
@@ -57,18 +57,18 @@ internal sealed class SoundLibrarySource : SoundLibrarySourceBase, IEmbeddedSoun
     {
         bool result = default;
         if (Log.IsDebugEnabled)
-            Log.Debug(Messages.GetString(22896) + name + Messages.GetString(22879) +
-                      cache.Count + Messages.GetString(22823));
+            Log.Debug(ResourceStrings.GetString(22896) + name + ResourceStrings.GetString(22879) +
+                      cache.Count + ResourceStrings.GetString(22823));
         // This lookup runs outside the lock; the lock covers loading and storing.
         if (cache.TryGetValue(name, out resourceData))
         {
             if (Log.IsDebugEnabled)
-                Log.Debug(Messages.GetString(22925) + name);
+                Log.Debug(ResourceStrings.GetString(22925) + name);
             return true;
         }
 
         if (Log.IsDebugEnabled)
-            Log.Debug(Messages.GetString(16593) + name + Messages.GetString(20129));
+            Log.Debug(ResourceStrings.GetString(16593) + name + ResourceStrings.GetString(20129));
 
         lock (cache)
         {
@@ -76,12 +76,12 @@ internal sealed class SoundLibrarySource : SoundLibrarySourceBase, IEmbeddedSoun
             // resources again.
             if (!TryToLoadFromResources(name, out var loadedData) || loadedData == null)
             {
-                Log.Warn(Messages.GetString(20256) + name);
+                Log.Warn(ResourceStrings.GetString(20256) + name);
                 resourceData = null;
                 return result;
             }
 
-            if (Log.IsDebugEnabled) Log.Debug(Messages.GetString(20459) + name);
+            if (Log.IsDebugEnabled) Log.Debug(ResourceStrings.GetString(20459) + name);
             cache[name] = loadedData;
             resourceData = loadedData;
             result = true;
@@ -96,10 +96,10 @@ internal sealed class SoundLibrarySource : SoundLibrarySourceBase, IEmbeddedSoun
         var rootNamespace = typeof(SoundLibrarySource).Namespace;
         // Each alternate-extension variant of the name is qualified with the namespace so it can
         // be compared with full resource names.
-        var candidateNames = GetNamesWithAlternateExtensions(name)
-            .Select(candidate => rootNamespace + Messages.GetString(22771) + candidate).ToArray();
+        var candidateNames = GetFileNamesWithExtensions(name)
+            .Select(candidate => rootNamespace + ResourceStrings.GetString(22771) + candidate).ToArray();
         if (Log.IsDebugEnabled)
-            Log.Debug(Messages.GetString(18837) + candidateNames.DumpToString() + Messages.GetString(18962));
+            Log.Debug(ResourceStrings.GetString(18837) + candidateNames.DumpToString() + ResourceStrings.GetString(18962));
         string? matchedResourceName = null;
         foreach (var resourceName in ResourceNames)
         {
@@ -108,8 +108,8 @@ internal sealed class SoundLibrarySource : SoundLibrarySourceBase, IEmbeddedSoun
                 if (!string.Equals(candidateName, resourceName, StringComparison.OrdinalIgnoreCase)) continue;
                 if (resourceName != candidateName)
                     if (Log.IsDebugEnabled)
-                        Log.Debug(Messages.GetString(19164) + resourceName + Messages.GetString(19077) +
-                                  candidateName + Messages.GetString(19242));
+                        Log.Debug(ResourceStrings.GetString(19164) + resourceName + ResourceStrings.GetString(19077) +
+                                  candidateName + ResourceStrings.GetString(19242));
                 // Keeps the resource's own casing, since that exact string is passed to
                 // GetManifestResourceStream.
                 matchedResourceName = resourceName;
@@ -120,20 +120,20 @@ internal sealed class SoundLibrarySource : SoundLibrarySourceBase, IEmbeddedSoun
         if (string.IsNullOrEmpty(matchedResourceName))
         {
             if (Log.IsDebugEnabled)
-                Log.Debug(Messages.GetString(29403) + name + Messages.GetString(30878));
+                Log.Debug(ResourceStrings.GetString(29403) + name + ResourceStrings.GetString(30878));
             resourceData = null;
             return false;
         }
 
         if (Log.IsDebugEnabled)
-            Log.Debug(Messages.GetString(31082) + matchedResourceName + Messages.GetString(18962));
+            Log.Debug(ResourceStrings.GetString(31082) + matchedResourceName + ResourceStrings.GetString(18962));
         var resourceStream = assembly.GetManifestResourceStream(matchedResourceName);
         if (resourceStream == null)
         {
             // Lists the assembly's names again, rather than the snapshot, for the log.
             var allResourceNames = assembly.GetManifestResourceNames();
             if (Log.IsDebugEnabled)
-                Log.Debug(Messages.GetString(31258) + matchedResourceName + Messages.GetString(31461) +
+                Log.Debug(ResourceStrings.GetString(31258) + matchedResourceName + ResourceStrings.GetString(31461) +
                           allResourceNames.DumpToString());
             resourceData = null;
             return false;
@@ -144,8 +144,8 @@ internal sealed class SoundLibrarySource : SoundLibrarySourceBase, IEmbeddedSoun
             var buffer = new byte[stream.Length];
             stream.Read(buffer, 0, buffer.Length);
             if (Log.IsDebugEnabled)
-                Log.Debug(Messages.GetString(31434) + matchedResourceName + Messages.GetString(31405) +
-                          buffer.Length + Messages.GetString(31603));
+                Log.Debug(ResourceStrings.GetString(31434) + matchedResourceName + ResourceStrings.GetString(31405) +
+                          buffer.Length + ResourceStrings.GetString(31603));
             resourceData = buffer;
             return true;
         }

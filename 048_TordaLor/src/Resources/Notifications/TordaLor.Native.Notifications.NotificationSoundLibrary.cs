@@ -41,7 +41,7 @@ internal sealed class NotificationSoundLibrary : SoundLibrarySourceBase, IEmbedd
         // example, "TordaLor.Resources.Notifications.alert.wav" becomes "alert". Only resources
         // with a supported extension, compared ignoring case, are listed.
         var availableSoundNames = from name in AllResourceNames
-            select new ResourceMapping<string, string>(name, Path.GetFileNameWithoutExtension(name.Replace(scope + ".", string.Empty))) into x
+            select new ResourceNameMapping<string, string>(name, Path.GetFileNameWithoutExtension(name.Replace(scope + ".", string.Empty))) into x
             where extensions.Any(y => string.Equals(y, Path.GetExtension(x.InternalResourceName), StringComparison.OrdinalIgnoreCase))
             select x.SourceName;
 
@@ -111,7 +111,7 @@ internal sealed class NotificationSoundLibrary : SoundLibrarySourceBase, IEmbedd
 
         // Each candidate is qualified with this namespace so it can be compared with full manifest
         // names.
-        var candidateNames = GetResourceNameCandidates(sourceName)
+        var candidateNames = GetFileNamesWithExtensions(sourceName)
             .Select(x => scope + "." + x)
             .ToArray();
 

@@ -1,3 +1,4 @@
+using System.Reactive.Linq;
 using System.Reactive.Disposables;
 using DynamicData;
 using TordaLor.Scaffolding;

@@ -25,7 +25,7 @@ internal sealed class NestedCacheFlattener
         {
             // Each subscription gets its own lock, so parent and child streams of one subscription
             // never write to the cache at the same time.
-            var cacheLock = new NamedLock($"{ResourceStrings.fsihomivst(10304)}{Interlocked.Increment(ref lockIdCounter)}");
+            var cacheLock = new NamedLock($"{ResourceStrings.GetString(10304)}{Interlocked.Increment(ref lockIdCounter)}");
             var anchors = new CompositeDisposable();
             var cache = new SourceCache<TObject, TKey>(keySelector).AddTo(anchors);
 

@@ -1,3 +1,4 @@
+using System.Reactive.Linq;
 using System;
 using System.Reactive.Disposables;
 using System.Threading;
@@ -92,7 +93,7 @@ namespace TordaLor.DynamicData.Operators.Internal
                 state.ParentClosure = this;
                 // The counter gives each subscription its own lock name; the lock is never shared
                 // between subscriptions.
-                state.ItemLock = new NamedLock($"{TextResources.GetText(26252)}{Interlocked.Increment(ref lockCounter)}");
+                state.ItemLock = new NamedLock($"{ResourceStrings.GetString(26252)}{Interlocked.Increment(ref lockCounter)}");
 
                 var anchors = new CompositeDisposable();
                 // One cache holds parents and children under the same key selector, so a child

@@ -22,7 +22,7 @@ internal sealed class ParentChildFlattener
             // Each subscription gets its own gate, numbered by an atomic counter so lock names
             // stay distinct across concurrent subscribers; parents and every child stream
             // synchronize on it.
-            var gate = new NamedLock($"{bfoshccovl.omrymuovvq(14514)}{Interlocked.Increment(ref lockCounter)}");
+            var gate = new NamedLock($"{ResourceStrings.GetString(14514)}{Interlocked.Increment(ref lockCounter)}");
             var anchors = new CompositeDisposable();
             var cache = new SourceCache<T, TKey>(keySelector).AddTo(anchors);
 

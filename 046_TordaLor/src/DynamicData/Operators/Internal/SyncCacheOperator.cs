@@ -22,7 +22,7 @@ internal sealed class SyncCacheOperator
             // One lock per subscription, shared by the source and every child stream, so all
             // writes to lastEntries happen one at a time. The counter keeps each lock name
             // distinct.
-            var lockSelector = new NamedLock($"{StringLookup.GetString(54147)}{Interlocked.Increment(ref sequence)}");
+            var lockSelector = new NamedLock($"{StringLookup.Lookup(54147)}{Interlocked.Increment(ref sequence)}");
             var anchors = new CompositeDisposable();
             var lastEntries = new SourceCache<TObject, TKey>(keySelector).AddTo(anchors);
 

@@ -1,0 +1,9 @@
+namespace TordaLor.Evaluators;
+
+/// <summary>
+/// How a text condition is matched.
+/// </summary>
+public enum TextEvaluatorType
+{
+    WildcardExtended,
+}
