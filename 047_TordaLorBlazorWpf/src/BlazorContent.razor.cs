@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using TordaLor.Bindings;
 using PropertyBinder = TordaLor.UI.PropertyBinder;
 
 namespace TordaLor.Blazor.Wpf;

@@ -13,6 +13,7 @@ using log4net;
 using TordaLor.Native;
 using TordaLor.Scaffolding;
 using Unity;
+using DependencyAttribute = Unity.DependencyAttribute;
 
 namespace TordaLor.Modularity
 {

@@ -15,7 +15,7 @@ using Unit = System.Reactive.Unit;
 
 namespace TordaLor.Native
 {
-    internal sealed class OverlayWindowController : DisposableReactiveObject, IOverlayWindowController
+    internal sealed partial class OverlayWindowController : DisposableReactiveObject, IOverlayWindowController
     {
         /// <summary>
         /// Shared by every controller instance, since it is static.
@@ -94,7 +94,7 @@ namespace TordaLor.Native
             {
                 return;
             }
-            UnsafeNative.SetForegroundWindow(lastActiveWindow);
+            UnsafeNative.SetForegroundWindow(lastActiveWindow.Handle);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace TordaLor.Native;
 /// Tracks the overlay windows it owns, their shared wireframe, visibility and enabled flags, and
 /// the last active outside window.
 /// </summary>
-internal sealed class OverlayWindowManager : DisposableReactiveObject, IOverlayWindowController
+internal sealed partial class OverlayWindowManager : DisposableReactiveObject, IOverlayWindowController
 {
     private static long IdInc = 0;
     
@@ -102,7 +102,7 @@ internal sealed class OverlayWindowManager : DisposableReactiveObject, IOverlayW
             return;
         }
 
-        UnsafeNative.SetForegroundWindow(lastActiveWindow);
+        UnsafeNative.SetForegroundWindow(lastActiveWindow.Handle);
     }
 
     /// <summary>

@@ -43,6 +43,7 @@ internal sealed partial class ApplicationLifetime : DisposableReactiveObject, IA
             
         Log.Info("Application is reported as loaded");
         isLoaded = true;
+        monitorLock.Dispose();
     }
         
     public IObservable<int> WhenExit { get; }

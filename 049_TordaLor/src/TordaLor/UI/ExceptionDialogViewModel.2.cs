@@ -44,7 +44,11 @@ internal sealed partial class ExceptionDialogViewModel : DisposableReactiveObjec
     private string status;
     private bool isBusy;
 
-    public ExceptionDialogConfig Config => config;
+    public ExceptionDialogConfig Config
+    {
+        get => config;
+        set => this.RaiseAndSetIfChanged(ref config, value);
+    }
 
     public ReadOnlyObservableCollection<ExceptionDialogSelectableItem> Attachments => attachments;
 
@@ -52,7 +56,11 @@ internal sealed partial class ExceptionDialogViewModel : DisposableReactiveObjec
 
     public string AppName => appName;
 
-    public string Comment => comment;
+    public string Comment
+    {
+        get => comment;
+        set => this.RaiseAndSetIfChanged(ref comment, value);
+    }
 
     public ExceptionDialogSelectableItem SelectedItem => selectedItem;
 

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
-using Prism.Events;
 using DynamicData;
 using DynamicData.Binding;
 using JetBrains.Annotations;

@@ -42,7 +42,7 @@ namespace TordaLor.RegionSelector.Services
         /// Minimizes the main window while the user selects a region on the overlay; minSelection
         /// is passed through unchanged to the view model.
         /// </summary>
-        public async System.Threading.Tasks.Task<RegionSelectorResult> StartSelection(System.Drawing.Size minSelection)
+        public async System.Threading.Tasks.Task<RegionSelectorResult> SelectRegion(System.Drawing.Size minSelection)
         {
             // VirtualScreen spans all monitors, so the overlay covers every screen, including
             // monitors at negative coordinates.

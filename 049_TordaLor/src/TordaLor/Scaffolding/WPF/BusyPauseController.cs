@@ -2,6 +2,7 @@ using System;
 using System.Reactive.Linq;
 using DynamicData;
 using DynamicData.Binding;
+using TordaLor.Common;
 using TordaLor.Logging;
 using TordaLor.Scaffolding;
 using TordaLor.Services;

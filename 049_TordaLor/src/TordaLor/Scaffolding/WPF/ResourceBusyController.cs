@@ -4,6 +4,7 @@ using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Windows.Threading;
 using PropertyBinder;
+using TordaLor.Common;
 using TordaLor.Logging;
 using TordaLor.Scaffolding.WPF;
 using TordaLor.Services;

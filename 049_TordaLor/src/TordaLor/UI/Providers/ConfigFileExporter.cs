@@ -12,7 +12,7 @@ namespace TordaLor.UI.Providers;
 /// Adds settings to the report only when the provider is file based; any other provider adds
 /// nothing, and failures are logged and skipped.
 /// </summary>
-internal sealed class ConfigFileExporter : IExceptionReportItemProvider
+internal sealed partial class ConfigFileExporter : IExceptionReportItemProvider
 {
     private static readonly IFluentLog Logger = typeof(ConfigFileExporter).PrepareLogger();
     private readonly IFactory<IConfigProvider> configProviderFactory;

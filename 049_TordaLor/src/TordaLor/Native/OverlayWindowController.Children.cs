@@ -1,0 +1,44 @@
+using System;
+using System.Reactive.Concurrency;
+using System.Reactive.Disposables;
+using System.Threading;
+using System.Windows.Interop;
+using DynamicData;
+using TordaLor.Logging;
+using TordaLor.Scaffolding;
+using Unity;
+
+namespace TordaLor.Native
+{
+    internal sealed partial class OverlayWindowController
+    {
+        public OverlayWindowController(IWindowTracker windowTracker, [Dependency("UiScheduler")] IScheduler scheduler)
+        {
+            this.windowTracker = windowTracker;
+            this.scheduler = scheduler;
+            windowName = $"Overlay#{Interlocked.Increment(ref overlayIndex)}";
+            log = typeof(OverlayWindowController).PrepareLogger();
+            isEnabled = true;
+            overlayWindowsSource = new SourceList<OverlayWindowView>().AddTo(Anchors);
+            overlayWindowsSource
+                .Connect()
+                .Transform(x => new WindowInteropHelper(x).EnsureHandle())
+                .Bind(out windowHandles)
+                .Subscribe()
+                .AddTo(Anchors);
+        }
+
+        public IDisposable RegisterChild(IOverlayViewModel viewModel)
+        {
+            Log.Debug(() => $"[{windowName}] Showing overlay {viewModel}");
+            var window = new OverlayWindowView { DataContext = new OverlayContentControl(viewModel), Title = windowName };
+            overlayWindowsSource.Add(window);
+            window.Show();
+            return Disposable.Create(() => scheduler.Schedule(() =>
+            {
+                overlayWindowsSource.Remove(window);
+                window.Close();
+            }));
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System.Reactive.Concurrency;
+using System.Windows.Threading;
+using TordaLor.Dialogs.Services;
+using TordaLor.Modularity;
+using TordaLor.Wpf.Services;
+using Unity;
+using Unity.Extension;
+using Unity.Lifetime;
+
+namespace TordaLor.UI;
+
+/// <summary>
+/// Registers the WPF side of the core: the named schedulers (UI, UI when idle, background), the
+/// scheduler provider, crash reporting, message boxes and the hotkey services. Added on the UI
+/// thread, whose dispatcher the UI schedulers run on.
+/// </summary>
+public sealed class WpfCommonRegistrations : UnityContainerExtension
+{
+    protected override void Initialize()
+    {
+        var dispatcher = Dispatcher.CurrentDispatcher;
+        Container
+            .RegisterInstance<IScheduler>(WellKnownSchedulers.UI, new SynchronizationContextScheduler(new DispatcherSynchronizationContext(dispatcher)))
+            .RegisterInstance<IScheduler>(WellKnownSchedulers.UIIdle, new SynchronizationContextScheduler(new DispatcherSynchronizationContext(dispatcher, DispatcherPriority.ApplicationIdle)))
+            .RegisterInstance<IScheduler>(WellKnownSchedulers.Background, TaskPoolScheduler.Default);
+
+        Container
+            .RegisterType<ISchedulerProvider, SchedulerProvider>(new ContainerControlledLifetimeManager())
+            .RegisterType<IExceptionReportingService, ExceptionReporter>(new ContainerControlledLifetimeManager())
+            .RegisterType<IExceptionDialogViewModel, ExceptionDialogViewModel2>()
+            .RegisterType<IExceptionDialogDisplayer, ExceptionDialogPresenter>()
+            .RegisterType<IErrorMonitorViewModel, ErrorMonitorViewModel>(new ContainerControlledLifetimeManager())
+            .RegisterType<IMessageBoxService, MessageBoxService>(new ContainerControlledLifetimeManager())
+            .RegisterType<IUserInputFilterConfigurator, HotkeyWhitelist>(new ContainerControlledLifetimeManager())
+            .RegisterType<IRandomPeriodSelector, RandomPeriodSelector>()
+            .RegisterInstance<IHotkeyConverter>(HotkeyGestureConverter.Instance);
+    }
+}
