@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using LorraLia.Memory.Windows;
 using TordaLor;
-using TordaLor.Exceptions;
 using TordaLor.Logging;
 using TordaLor.Native;
 using TordaLor.Scaffolding;

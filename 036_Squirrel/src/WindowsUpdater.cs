@@ -11,8 +11,6 @@ using System.Runtime.Versioning;
 using System.Security.Cryptography;
 using System.Windows.Media.Animation;
 using Squirrel;
-using Squirrel.NuGet;
-using Squirrel.Sources;
 using Microsoft.Win32;
 
 #pragma warning disable CA2007

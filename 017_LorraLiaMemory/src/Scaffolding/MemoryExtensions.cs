@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using JetBrains.Annotations;
 using TordaLor;
-using TordaLor.Extensions;
 
 namespace LorraLia.Memory.Scaffolding;
 
@@ -24,7 +23,7 @@ public static class MemoryExtensions
         // but gets its own process backend over the module range.
         if (memory is IMemoryAccessor memoryAccessor)
         {
-            return MemoryAccessor.FromProcessMemory(memoryAccessor.Context, pmi.BaseAddress, pmi.ModuleMemorySize);
+            return MemoryAccessor.FromProcessMemory(memoryAccessor.Context, pmi.BaseAddress, pmi.Size);
         }
         throw new ArgumentOutOfRangeException($"Not supported: {memory}");
     }

@@ -13,7 +13,7 @@ using TordaLor.Scaffolding;
 
 namespace LorraLia.Memory.Scaffolding;
 
-public static class MemoryUtils
+public static partial class MemoryUtils
 {
     /// <summary>
     /// Disposing the result frees the native block, after which ptr must not be used.
@@ -207,7 +207,7 @@ public static class MemoryUtils
     private static IReadOnlyDictionary<IBytePattern, int> FindOffsets(ReadOnlySpan<byte> data, IFluentLog log, params IBytePattern[] patterns)
     {
         var result = new Dictionary<IBytePattern, int>();
-        log.Trace(() => $"Offset search through data block, size={data.Length}");
+        log.Trace($"Offset search through data block, size={data.Length}");
         foreach (var bytePattern in patterns)
         {
             var value = FindOffset(data, log, bytePattern);

@@ -65,12 +65,10 @@ public static class ProcessExtensions
     /// </summary>
     public static bool TryFindProcessModule(this IProcess process, string moduleName, out IReadOnlyList<ProcessModuleInformation> modules, out ProcessModuleInformation pmi)
     {
-        ProcessModuleInformation first = null;
         modules = process.Modules.ToArray();
-        var result = modules.Where(x => string.Equals(moduleName, x.FileName, StringComparison.OrdinalIgnoreCase)).ToArray();
-        first = result.FirstOrDefault();
-        pmi = first;
-        return first != null;
+        var result = modules.Where(x => string.Equals(moduleName, x.ModuleName, StringComparison.OrdinalIgnoreCase)).ToArray();
+        pmi = result.FirstOrDefault();
+        return result.Length > 0;
     }
 
     public static bool TryFindProcessModule(this IProcess process, string moduleName, out ProcessModuleInformation pmi)
@@ -93,7 +91,7 @@ public static class ProcessExtensions
     /// </summary>
     public static IMemory MemoryOfModule(this IProcess process, ProcessModuleInformation pmi)
     {
-        return MemoryAccessor.FromProcessMemory(process.Context, pmi.BaseAddress, pmi.ModuleMemorySize);
+        return MemoryAccessor.FromProcessMemory(process.Context, pmi.BaseAddress, pmi.Size);
     }
     
     public static IMemory MemoryOfModule(this IProcess process, string moduleName)
@@ -107,7 +105,7 @@ public static class ProcessExtensions
         var result = new List<ModuleExportEntry>();
 
         nint exportSectionStart = 0;
-        var ntHeader32 = memory.Read<Win32.ImageNtHeaders32>(0);
+        var ntHeader32 = memory.Read<Win32.ImageNtHeaders32>(memory.Read<int>(Win32.NtHeadersOffsetField));
 
         // In the PE format, entry 0 of the data directory is the export table.
         var entryExport = ntHeader32.OptionalHeader.DataDirectory[0];
@@ -146,8 +144,8 @@ public static class ProcessExtensions
 
             var funcAddressPtr = addressRvas[ordinalRva];
 
-            // Address holds the function's RVA taken from the table.
-            result.Add(new ModuleExportEntry {Name = funcName, Address = funcAddressPtr});
+            // RVA holds the function's RVA taken from the table.
+            result.Add(new ModuleExportEntry {ExportName = funcName, RVA = funcAddressPtr});
         }
         
         return result;

@@ -10,7 +10,7 @@ namespace LorraLia.Memory.Scaffolding;
 /// Pattern that has no template and whose offsets are fixed at 0, so it varies only by Name, Bytes
 /// and Mask.
 /// </summary>
-public sealed class StringPattern : IBytePattern, IEquatable<StringPattern>
+public sealed partial class StringPattern : IBytePattern, IEquatable<StringPattern>
 {
     public string Name { get; }
     public byte[] Bytes { get; }

@@ -23,5 +23,14 @@ public enum ResizeImageMethod
     Letterbox,
     [EnumMember(Value = "LetterboxWhite")]
     [Description("Letterbox - white edges")]
-    LetterboxWhite
+    LetterboxWhite,
+    [EnumMember(Value = "Original")]
+    [Description("Original size, centered")]
+    Original,
+    [EnumMember(Value = "Fit")]
+    [Description("Fit")]
+    Fit,
+    [EnumMember(Value = "Fill")]
+    [Description("Fill")]
+    Fill
 }

@@ -1,7 +1,6 @@
 using Emgu.CV;
 using System.Runtime.CompilerServices;
 using Emgu.CV.Features2D;
-using Emgu.CV.Flann;
 using Emgu.CV.Structure;
 using Emgu.CV.Util;
 

@@ -1,5 +1,3 @@
-using Colourful;
-
 namespace LorraLia.Graphics.Scaffolding;
 
 public static class ColorExtensions

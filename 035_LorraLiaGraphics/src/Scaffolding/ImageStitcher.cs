@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using Emgu.CV;
 using Emgu.CV.Features2D;
-using Emgu.CV.Flann;
-using Emgu.CV.Stitching;
 using Emgu.CV.Structure;
 using Emgu.CV.Util;
 

@@ -10,7 +10,7 @@ namespace LorraLia.Graphics.Scaffolding;
 /// Owns Image, KeyPoints and Descriptors; Dispose releases all three, so instances sharing them
 /// must not both be disposed.
 /// </summary>
-public sealed class ImageWithKeyPoints : IDisposable, IEquatable<ImageWithKeyPoints>
+public sealed partial class ImageWithKeyPoints : IDisposable, IEquatable<ImageWithKeyPoints>
 {
     public Image<Bgr, byte> Image { get; init; }
     

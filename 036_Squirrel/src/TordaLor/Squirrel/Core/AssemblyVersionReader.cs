@@ -39,7 +39,7 @@ namespace TordaLor.Squirrel.Core
             // path.
             filePath = Path.GetFullPath(filePath);
             // The version resource is read only when the assembly attribute gives no value.
-            return ScaffoldingInvoker.Retry(() => GetVersionFromAttribute(filePath) ?? GetVersionFromVersionInfo(filePath), 2);
+            return Utility.Retry(() => GetVersionFromAttribute(filePath) ?? GetVersionFromVersionInfo(filePath), 2);
         }
         
         private static int? GetVersionFromAttribute([NotNull] string filePath)
@@ -87,21 +87,21 @@ namespace TordaLor.Squirrel.Core
             }
         }
         
-        private static int? GetVersionFromVersionInfo(string filePath)
+        internal static int? GetVersionFromVersionInfo(string filePath)
         {
-            var versionDataLength = NativeVersionApi.GetFileVersionInfoSize(filePath, IntPtr.Zero);
+            var versionDataLength = NativeMethods.GetFileVersionInfoSize(filePath, IntPtr.Zero);
             if (versionDataLength <= 0 || versionDataLength > 70)
             {
                 return default;
             }
             var versionData = new byte[versionDataLength];
-            if (!NativeVersionApi.GetFileVersionInfo(filePath, 0, versionDataLength, versionData))
+            if (!NativeMethods.GetFileVersionInfo(filePath, 0, versionDataLength, versionData))
             {
                 return default;
             }
             // Only the key's presence in the US English, Unicode string table is checked, and
             // presence alone yields version 1.
-            if (!NativeVersionApi.VerQueryValue(versionData, "\\StringFileInfo\\040904b0\\SquirrelAwareVersion", out var versionStringPointer, out _))
+            if (!NativeMethods.VerQueryValue(versionData, "\\StringFileInfo\\040904b0\\SquirrelAwareVersion", out var versionStringPointer, out _))
             {
                 return default;
             }

@@ -49,7 +49,7 @@ namespace TordaLor.Squirrel.Core
             var arg = Path.GetFullPath(path);
             // Metadata is tried first; the native version resource is only consulted when metadata
             // yields null.
-            return ScaffoldingHelpers.dxdjkvbjpq(() => ReadFromMetadata(arg) ?? ReadFromVersionResource(arg), ResourceTables.GetInt32(3));
+            return Utility.Retry(() => ReadFromMetadata(arg) ?? ReadFromVersionResource(arg), ResourceTables.GetInt32(3));
         }
 
         private static int? ReadFromMetadata(string path)
@@ -107,7 +107,7 @@ namespace TordaLor.Squirrel.Core
 
         private static int? ReadFromVersionResource(string path)
         {
-            var size = NativeMethods.wavucstlbz(path, IntPtr.Zero);
+            var size = NativeMethods.GetFileVersionInfoSize(path, IntPtr.Zero);
             // A size of zero or less means the file has no version resource; the upper bound keeps
             // an oversized value from allocating a huge buffer.
             if (size <= ResourceTables.GetInt32(0) || size > ResourceTables.GetInt32(70))
@@ -116,14 +116,14 @@ namespace TordaLor.Squirrel.Core
             }
 
             var buffer = new byte[size];
-            if (!NativeMethods.wavucstlby(path, ResourceTables.GetInt32(0), size, buffer))
+            if (!NativeMethods.GetFileVersionInfo(path, ResourceTables.GetInt32(0), size, buffer))
             {
                 return null;
             }
 
             // A successful query only confirms the entry exists; its output is discarded and a
             // fixed table value is returned.
-            if (!NativeMethods.wavucstlca(buffer, StringTable.GetString(830), out _, out _))
+            if (!NativeMethods.VerQueryValue(buffer, StringTable.GetString(830), out _, out _))
             {
                 return null;
             }

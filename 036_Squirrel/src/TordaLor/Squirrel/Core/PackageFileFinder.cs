@@ -38,7 +38,7 @@ namespace TordaLor.Squirrel.Core
 
         private static bool MatchesPackageName(FileInfo file)
         {
-            return file.Name.EndsWith(StringLookup.GetString(2740), StringComparison.OrdinalIgnoreCase);
+            return file.Name.EndsWith(StringTable.GetString(2740), StringComparison.OrdinalIgnoreCase);
         }
 
         private static bool IsVersionAttribute(CustomAttribute attribute)
@@ -55,7 +55,7 @@ namespace TordaLor.Squirrel.Core
             }
 
             var key = attribute.ConstructorArguments[0];
-            return key.Value.ToString() == StringLookup.GetString(2751);
+            return key.Value.ToString() == StringTable.GetString(2751);
         }
     }
 }

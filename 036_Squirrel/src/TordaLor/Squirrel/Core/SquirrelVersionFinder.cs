@@ -26,7 +26,7 @@ namespace TordaLor.Squirrel.Core
                 return null;
             }
             var fullPath = Path.GetFullPath(filePath);
-            return SafeInvoker.Retry<int?>(() => GetSquirrelRuntimeVersionManaged(fullPath) ?? GetSquirrelRuntimeVersionNative(fullPath), 3);
+            return Utility.Retry<int?>(() => GetSquirrelRuntimeVersionManaged(fullPath) ?? GetSquirrelRuntimeVersionNative(fullPath), 3);
         }
 
         private static int? GetSquirrelRuntimeVersionManaged(string filePath)
@@ -38,7 +38,7 @@ namespace TordaLor.Squirrel.Core
                 {
                     return null;
                 }
-                var attribute = assembly.CustomAttributes.FirstOrDefault(x => x.AttributeType.FullName == typeof(System.Reflection.AssemblyMetadataAttribute).FullName && x.ConstructorArguments.Count == 3 && x.ConstructorArguments[0].Value.ToString() == "SquirrelAwareVersion");
+                var attribute = assembly.CustomAttributes.FirstOrDefault(x => x.AttributeType.FullName == typeof(System.Reflection.AssemblyMetadataAttribute).FullName && x.ConstructorArguments.Count == 2 && x.ConstructorArguments[0].Value.ToString() == "SquirrelAwareVersion");
                 if (attribute == null)
                 {
                     return null;
@@ -61,17 +61,17 @@ namespace TordaLor.Squirrel.Core
 
         private static int? GetSquirrelRuntimeVersionNative(string filePath)
         {
-            var size = NativeFileInterop.GetFileVersionInfoSize(filePath, IntPtr.Zero);
+            var size = NativeMethods.GetFileVersionInfoSize(filePath, IntPtr.Zero);
             if (size <= 0 || size > 2048)
             {
                 return null;
             }
             var buffer = new byte[size];
-            if (!NativeFileInterop.GetFileVersionInfo(filePath, 0, size, buffer))
+            if (!NativeMethods.GetFileVersionInfo(filePath, 0, size, buffer))
             {
                 return null;
             }
-            if (!NativeFileInterop.VerQueryValue(buffer, "\\StringFileInfo\\040904B0\\SquirrelAwareVersion", out var valuePointer, out var valueLength))
+            if (!NativeMethods.VerQueryValue(buffer, "\\StringFileInfo\\040904B0\\SquirrelAwareVersion", out var valuePointer, out var valueLength))
             {
                 return null;
             }

@@ -16,7 +16,7 @@ namespace TordaLor.Squirrel.Core
         {
             return new DirectoryInfo(directoryPath)
                 .EnumerateFiles()
-                .Where(file => file.Name.EndsWith(StringResources.GetString(19243), (StringComparison)ArrayResources.GetInt32(13)))
+                .Where(file => file.Name.EndsWith(StringTable.GetString(19243), (StringComparison)ResourceTables.GetInt32(13)))
                 .Select(file => file.FullName)
                 .Where(filePath => (SquirrelVersionLocator.GetVersionFromFile(filePath) ?? -1) >= minimumVersion)
                 .ToList();
@@ -28,9 +28,9 @@ namespace TordaLor.Squirrel.Core
                 return null;
 
             var fullPath = Path.GetFullPath(filePath);
-            return ynsljlbvrh.ahucdjbvts<int?>(
+            return Utility.Retry<int?>(
                 () => SquirrelVersionLocator.ReadMetadataVersion(fullPath) ?? SquirrelVersionLocator.ReadNativeVersion(fullPath),
-                ArrayResources.GetInt32(3));
+                ResourceTables.GetInt32(3));
         }
 
         static int? ReadMetadataVersion(string filePath)
@@ -47,12 +47,12 @@ namespace TordaLor.Squirrel.Core
                     {
                         if (attribute.AttributeType.FullName != typeof(global::System.Reflection.AssemblyMetadataAttribute).FullName)
                             return false;
-                        if (attribute.ConstructorArguments.Count != ArrayResources.GetInt32(3))
+                        if (attribute.ConstructorArguments.Count != ResourceTables.GetInt32(3))
                             return false;
-                        return attribute.ConstructorArguments[0].Value.ToString() == StringResources.GetString(19232);
+                        return attribute.ConstructorArguments[0].Value.ToString() == StringTable.GetString(19232);
                     });
 
-                return versionAttribute == null || !int.TryParse(versionAttribute.ConstructorArguments[ArrayResources.GetInt32(4)].Value.ToString(), (NumberStyles)ArrayResources.GetInt32(29), CultureInfo.CurrentCulture, out var version)
+                return versionAttribute == null || !int.TryParse(versionAttribute.ConstructorArguments[ResourceTables.GetInt32(4)].Value.ToString(), (NumberStyles)ResourceTables.GetInt32(29), CultureInfo.CurrentCulture, out var version)
                     ? null
                     : version;
             }
@@ -62,24 +62,24 @@ namespace TordaLor.Squirrel.Core
             }
             catch (BadImageFormatException)
             {
-                var alternativeFile = new FileInfo(Path.ChangeExtension(filePath, StringResources.GetString(19321)));
+                var alternativeFile = new FileInfo(Path.ChangeExtension(filePath, StringTable.GetString(19321)));
                 return alternativeFile.Exists ? SquirrelVersionLocator.GetVersionFromFile(alternativeFile.FullName) : null;
             }
         }
 
         static int? ReadNativeVersion(string filePath)
         {
-            var size = TordaLor.Squirrel.Native.ynsljlbvri.rqedafumft(filePath, global::System.IntPtr.Zero);
-            if (size <= 0 || size > ArrayResources.GetInt32(70))
+            var size = TordaLor.Squirrel.Native.NativeMethods.GetFileVersionInfoSize(filePath, global::System.IntPtr.Zero);
+            if (size <= 0 || size > ResourceTables.GetInt32(70))
                 return null;
             var buffer = new byte[size];
-            if (!TordaLor.Squirrel.Native.ynsljlbvri.rqedafumfs(filePath, 0, size, buffer))
+            if (!TordaLor.Squirrel.Native.NativeMethods.GetFileVersionInfo(filePath, 0, size, buffer))
                 return null;
 
-            if (!TordaLor.Squirrel.Native.ynsljlbvri.rqedafumfu(buffer, StringResources.GetString(19325), out var valuePointer, out var valueLength))
+            if (!TordaLor.Squirrel.Native.NativeMethods.VerQueryValue(buffer, StringTable.GetString(19325), out var valuePointer, out var valueLength))
                 return null;
 
-            return ArrayResources.GetInt32(4);
+            return ResourceTables.GetInt32(4);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace TordaLor.Squirrel.Core
 
             var fullName = Path.GetFullPath(pathToPe);
             // The resource marker is checked only when the metadata check yields null.
-            return Utility.WrapAsyncCall(() => CheckSquirrelAwareAssembly(fullName) ?? CheckForUpdateUsAlt(fullName), 2);
+            return Utility.Retry(() => CheckSquirrelAwareAssembly(fullName) ?? CheckForUpdateUsAlt(fullName), 2);
         }
 
         static int? CheckSquirrelAwareAssembly(string exe)
@@ -93,7 +93,7 @@ namespace TordaLor.Squirrel.Core
 
         static int? CheckForUpdateUsAlt(string exe)
         {
-            var binaryVersion = NativeMethods.GetBinaryType(exe, IntPtr.Zero);
+            var binaryVersion = NativeMethods.GetFileVersionInfoSize(exe, IntPtr.Zero);
             // Only values from 1 to 70 become the buffer length.
             if (binaryVersion <= 0 || binaryVersion > 70)
             {
@@ -101,7 +101,7 @@ namespace TordaLor.Squirrel.Core
             }
 
             var buf = new byte[binaryVersion];
-            var actual = NativeMethods.ReadFrom(exe, 0, binaryVersion, buf);
+            var actual = NativeMethods.GetFileVersionInfo(exe, 0, binaryVersion, buf);
             if (!actual)
             {
                 return null;
@@ -109,7 +109,7 @@ namespace TordaLor.Squirrel.Core
 
             var ptr = default(IntPtr);
             var len = default(int);
-            if (!NativeMethods.FindResourceSectionFromImage(buf, "SQRLDAT1", out ptr, out len))
+            if (!NativeMethods.VerQueryValue(buf, "SQRLDAT1", out ptr, out len))
             {
                 return null;
             }
