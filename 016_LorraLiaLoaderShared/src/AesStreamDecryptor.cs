@@ -47,7 +47,7 @@ internal sealed class AesStreamDecryptor
             using var cryptoStream = new CryptoStream(input, aes.CreateDecryptor(), CryptoStreamMode.Read);
             if (isCompressed)
             {
-                StatusCodes.CopyDecompressed(cryptoStream, output);
+                CopyStream(cryptoStream, output);
             }
             else
             {
@@ -58,7 +58,7 @@ internal sealed class AesStreamDecryptor
         {
             if (isCompressed)
             {
-                StatusCodes.CopyDecompressed(input, output);
+                CopyStream(input, output);
             }
             else
             {

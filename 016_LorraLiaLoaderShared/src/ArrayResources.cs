@@ -33,7 +33,7 @@ internal sealed class ArrayResources
 
 		private ArrayTable()
 		{
-			MemoryStream input = cwofvmnpoy.urxlcbhwxy(typeof(ArrayTable).GetTypeInfo().Assembly.GetManifestResourceStream(nameDecoder()));
+			MemoryStream input = AesStreamDecryptor.DecryptStream(typeof(ArrayTable).GetTypeInfo().Assembly.GetManifestResourceStream(nameDecoder()));
 			LoadValues(input);
 		}
 
@@ -193,7 +193,7 @@ internal sealed class ArrayResources
 	/// </summary>
 	public static Array DeserializeArray(byte[] data)
 	{
-		MemoryStream memoryStream = cwofvmnpoy.urxlcbhwxy(new MemoryStream(data));
+		MemoryStream memoryStream = AesStreamDecryptor.DecryptStream(new MemoryStream(data));
 		try
 		{
 			return ArrayTable.ReadArray(memoryStream);

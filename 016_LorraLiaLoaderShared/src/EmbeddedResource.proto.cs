@@ -18,7 +18,7 @@ internal sealed class LocalizedStrings
         {
             // The resource name comes from keyResolver, so the static constructor must assign
             // keyResolver before it creates Instance.
-            System.IO.MemoryStream networkStream = StreamUtil.yeywkgpojc(System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(StringTable)).Assembly.GetManifestResourceStream(keyResolver(0)));
+            System.IO.MemoryStream networkStream = AesStreamDecryptor.DecryptStream(System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(StringTable)).Assembly.GetManifestResourceStream(keyResolver(0)));
             long length = networkStream.Length;
             System.IO.BinaryReader binaryReader = new System.IO.BinaryReader(networkStream);
             strings = new System.Collections.Generic.Dictionary<int, string>();

@@ -26,7 +26,7 @@ internal sealed class ResourceArrays
 
         private PrimitiveArrayStore()
         {
-            System.IO.MemoryStream networkStream = StreamUtil.yeywkgpojc(System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(PrimitiveArrayStore)).Assembly.GetManifestResourceStream(resourceNameProvider()));
+            System.IO.MemoryStream networkStream = AesStreamDecryptor.DecryptStream(System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(PrimitiveArrayStore)).Assembly.GetManifestResourceStream(resourceNameProvider()));
             ReadArrays(networkStream);
         }
 
@@ -189,7 +189,7 @@ internal sealed class ResourceArrays
     public static Array Deserialize(byte[] data)
     {
         // The stream from yeywkgpojc is owned here and disposed once the array has been read.
-        System.IO.MemoryStream networkStream = StreamUtil.yeywkgpojc(new System.IO.MemoryStream(data));
+        System.IO.MemoryStream networkStream = AesStreamDecryptor.DecryptStream(new System.IO.MemoryStream(data));
         try
         {
             return PrimitiveArrayStore.ReadArray(networkStream);

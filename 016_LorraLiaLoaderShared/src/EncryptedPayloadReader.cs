@@ -46,7 +46,7 @@ internal sealed class EncryptedPayloadReader
 			{
 				if (isPacked)
 				{
-					StepCodes.Unpack(cryptoStream, output);
+					CopyStream(cryptoStream, output);
 				}
 				else
 				{
@@ -56,7 +56,7 @@ internal sealed class EncryptedPayloadReader
 		}
 		else if (isPacked)
 		{
-			StepCodes.Unpack(source, output);
+			CopyStream(source, output);
 		}
 		else
 		{

@@ -27,7 +27,7 @@ internal sealed class StringResources
 
 		private StringTable()
 		{
-			MemoryStream resourceStream = cwofvmnpoy.urxlcbhwxy(typeof(StringTable).GetTypeInfo().Assembly.GetManifestResourceStream(decoder(0)));
+			MemoryStream resourceStream = AesStreamDecryptor.DecryptStream(typeof(StringTable).GetTypeInfo().Assembly.GetManifestResourceStream(decoder(0)));
 			BinaryReader binaryReader = new BinaryReader(resourceStream);
 			strings = new Dictionary<int, string>();
 			long length = resourceStream.Length;

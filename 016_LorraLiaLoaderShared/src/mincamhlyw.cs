@@ -24,7 +24,7 @@ internal sealed class mincamhlyw
         private StringTable()
         {
             MemoryStream memoryStream =
-                mincamhlze.hdmnknygyl(typeof(StringTable).GetTypeInfo().Assembly.GetManifestResourceStream(resourceNameDecoder(
+                AesStreamDecryptor.DecryptStream(typeof(StringTable).GetTypeInfo().Assembly.GetManifestResourceStream(resourceNameDecoder(
                     0)));
             BinaryReader reader = new BinaryReader(memoryStream);
             strings = new Dictionary<int, string>();

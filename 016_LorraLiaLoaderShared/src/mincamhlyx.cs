@@ -30,7 +30,7 @@ internal sealed class mincamhlyx
         private ConstantTable()
         {
             MemoryStream memoryStream =
-                mincamhlze.hdmnknygyl(typeof(ConstantTable).GetTypeInfo().Assembly.GetManifestResourceStream(resourceNameDecoder()));
+                AesStreamDecryptor.DecryptStream(typeof(ConstantTable).GetTypeInfo().Assembly.GetManifestResourceStream(resourceNameDecoder()));
             Load(memoryStream);
         }
 
@@ -177,7 +177,7 @@ internal sealed class mincamhlyx
 
     public static Array hdmnknygws(byte[] data)
     {
-        MemoryStream memoryStream = mincamhlze.hdmnknygyl(new MemoryStream(data));
+        MemoryStream memoryStream = AesStreamDecryptor.DecryptStream(new MemoryStream(data));
         try
         {
             return ConstantTable.ReadArray(memoryStream);

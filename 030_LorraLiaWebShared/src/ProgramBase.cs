@@ -1,6 +1,7 @@
 using System.Reactive.Disposables;
 using System.Threading.Tasks;
 using TordaLor.Logging;
+using TordaLor.Scaffolding;
 using Unity;
 
 namespace LorraLia.Web.Shared;

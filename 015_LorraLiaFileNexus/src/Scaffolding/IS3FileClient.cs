@@ -9,11 +9,8 @@ using Amazon.S3.Transfer;
 using DynamicData;
 using DynamicData.Binding;
 using JetBrains.Annotations;
-using TordaLor.Bindings;
 using TordaLor.Logging;
 using TordaLor.Scaffolding;
-using TordaLor.Squirrel.Services;
-using ValueOf;
 
 namespace LorraLia.FileNexus.Scaffolding;
 

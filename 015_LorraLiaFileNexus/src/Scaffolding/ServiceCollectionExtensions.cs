@@ -3,10 +3,10 @@ using System.IO;
 using System.Reactive.Disposables;
 using Amazon.S3;
 using Microsoft.Extensions.DependencyInjection;
+using LorraLia.FileNexus.Services;
 using LorraLia.Web.Modularity;
 using TordaLor.Modularity;
 using TordaLor.Prism;
-using TordaLor.Squirrel.Services;
 using Unity;
 
 namespace LorraLia.FileNexus.Scaffolding;

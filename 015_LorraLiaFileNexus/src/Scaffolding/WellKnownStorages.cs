@@ -5,7 +5,6 @@ using Microsoft.Extensions.DependencyInjection;
 using LorraLia.Web.Modularity;
 using TordaLor.Logging;
 using TordaLor.Prism;
-using TordaLor.Squirrel.Services;
 using Unity;
 
 namespace LorraLia.FileNexus.Scaffolding;

@@ -58,7 +58,7 @@ public sealed partial class LocalFileStorage : ILocalResourceRefStorage
     private string ResolveStoragePath(Uri resourceUri)
     {
         var baseDirectory = Path.GetFullPath(StorageDirectory.FullName);
-        var filePath = Path.GetFullPath(Path.Combine(baseDirectory, resourceUri.AbsolutePath));
+        var filePath = Path.GetFullPath(Path.Combine(baseDirectory, resourceUri.AbsolutePath.TrimStart('/')));
         var basePrefix = Path.EndsInDirectorySeparator(baseDirectory) ? baseDirectory : baseDirectory + Path.DirectorySeparatorChar;
         if (!filePath.StartsWith(basePrefix, StringComparison.Ordinal))
         {
@@ -104,7 +104,7 @@ public sealed partial class LocalFileStorage : ILocalResourceRefStorage
     public async Task<Uri> Save(BinaryResourceRef resourceRef)
     {
         var expHash = await CalculateHash(resourceRef.Value);
-        var currentHash = resourceRef.Id.AbsolutePath;
+        var currentHash = resourceRef.Id.AbsolutePath.TrimStart('/');
         if (!string.Equals(expHash, currentHash, StringComparison.OrdinalIgnoreCase))
         {
             throw new ApplicationException($"Hash mismatch for the resource {resourceRef}: expected `{expHash}`, actual `{currentHash}`");
@@ -138,7 +138,7 @@ public sealed partial class LocalFileStorage : ILocalResourceRefStorage
     public async Task<Uri> OpenWrite(Stream content, BinaryResourceRef metadata, CancellationToken ct = default)
     {
         var hash = await CalculateHash(content);
-        var currentHash = metadata.Id.AbsolutePath;
+        var currentHash = metadata.Id.AbsolutePath.TrimStart('/');
         if (!string.Equals(hash, currentHash, StringComparison.OrdinalIgnoreCase))
         {
             throw new ApplicationException($"Hash mismatch for the resource {metadata}: expected `{hash}`, actual `{currentHash}`");

@@ -11,6 +11,12 @@ namespace LorraLia.FileNexus.Services;
 /// </summary>
 public sealed class ResourceStreamHandle : IAsyncDisposable, IDisposable
 {
+    public ResourceStreamHandle(Stream content, BinaryResourceRef resource)
+    {
+        Content = content;
+        Resource = resource;
+    }
+
     public Stream Content { get; }
     
     public BinaryResourceRef Resource { get; }

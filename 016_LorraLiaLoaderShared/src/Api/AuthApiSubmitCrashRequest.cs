@@ -1,3 +1,5 @@
+using TordaLor.Scaffolding;
+
 namespace LorraLia.Loader.Shared.Api;
 
 /// <summary>
@@ -10,5 +12,5 @@ public sealed record AuthApiSubmitCrashRequest
     /// <summary>
     /// Replaces the record's generated member listing with QuickGdaaxj's string form.
     /// </summary>
-    public override string ToString() => QuickGdaaxj.jqrpknnnwv(this);
+    public override string ToString() => this.DumpToTextRaw();
 }

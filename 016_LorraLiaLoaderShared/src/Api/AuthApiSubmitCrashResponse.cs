@@ -1,3 +1,5 @@
+using TordaLor.Scaffolding;
+
 namespace LorraLia.Loader.Shared.Api;
 
 /// <summary>
@@ -11,5 +13,5 @@ public sealed record AuthApiSubmitCrashResponse
     /// <summary>
     /// Overrides the generated record ToString with the QuickGdaaxj form.
     /// </summary>
-    public override string ToString() => QuickGdaaxj.jqrpknnnwv(this);
+    public override string ToString() => this.DumpToTextRaw();
 }

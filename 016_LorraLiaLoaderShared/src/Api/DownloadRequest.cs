@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.Loader.Shared.Api
 {

@@ -1,4 +1,3 @@
-using TordaLor.Utilities;
 
 namespace LorraLia.Loader.Shared.Api
 {

@@ -1,4 +1,4 @@
-using LorraLia.Loader.Security;
+using Standard.Licensing;
 
 namespace LorraLia.Loader.Shared.Api;
 

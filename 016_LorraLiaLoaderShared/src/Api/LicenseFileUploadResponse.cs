@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using TordaLor.Native;
 
 namespace LorraLia.Loader.Shared.Api
 {

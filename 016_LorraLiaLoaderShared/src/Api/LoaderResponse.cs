@@ -76,18 +76,18 @@ namespace LorraLia.Loader.Shared.Api
 
         public static bool operator !=(LoaderResponse r1, LoaderResponse r2)
         {
-            return (r1 == r2 ? 1 : 0) == ArrayData.GetInt(1);
+            return (r1 == r2 ? 1 : 0) == ResourceArrays.GetInt(1);
         }
 
         public static bool operator ==(LoaderResponse r1, LoaderResponse r2)
         {
             if (ReferenceEquals(r1, r2))
             {
-                return ArrayData.GetInt(0) != 0;
+                return ResourceArrays.GetInt(0) != 0;
             }
             if (ReferenceEquals(r1, null))
             {
-                return ArrayData.GetInt(1) != 0;
+                return ResourceArrays.GetInt(1) != 0;
             }
             return r1.Equals(r2);
         }
@@ -98,7 +98,7 @@ namespace LorraLia.Loader.Shared.Api
         /// </summary>
         public override int GetHashCode()
         {
-            return (((EqualityComparer<Type>.Default.GetHashCode(EqualityContract) * ArrayData.GetInt(42) + EqualityComparer<Version>.Default.GetHashCode(serverVersion)) * ArrayData.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(license)) * ArrayData.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(token)) * ArrayData.GetInt(42) + EqualityComparer<IDictionary<string, string>>.Default.GetHashCode(assemblyKeyByName);
+            return (((EqualityComparer<Type>.Default.GetHashCode(EqualityContract) * ResourceArrays.GetInt(42) + EqualityComparer<Version>.Default.GetHashCode(serverVersion)) * ResourceArrays.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(license)) * ResourceArrays.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(token)) * ResourceArrays.GetInt(42) + EqualityComparer<IDictionary<string, string>>.Default.GetHashCode(assemblyKeyByName);
         }
 
         public override bool Equals(object? other)
@@ -118,7 +118,7 @@ namespace LorraLia.Loader.Shared.Api
                 || !EqualityComparer<string>.Default.Equals(license, other.license)
                 || !EqualityComparer<string>.Default.Equals(token, other.token))
             {
-                return ArrayData.GetInt(1) != 0;
+                return ResourceArrays.GetInt(1) != 0;
             }
             return EqualityComparer<IDictionary<string, string>>.Default.Equals(assemblyKeyByName, other.assemblyKeyByName);
         }

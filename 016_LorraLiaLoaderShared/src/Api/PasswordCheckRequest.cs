@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.Loader.Shared.Api
 {

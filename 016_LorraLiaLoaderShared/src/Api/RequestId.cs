@@ -1,4 +1,5 @@
 using System;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.Loader.Shared.Api
 {

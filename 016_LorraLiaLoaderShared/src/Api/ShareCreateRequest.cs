@@ -65,7 +65,7 @@ namespace LorraLia.Loader.Shared.Api
         /// </summary>
         public static bool operator !=(ShareCreateRequest r1, ShareCreateRequest r2)
         {
-            return (r1 == r2 ? 1 : 0) == ArrayData.GetInt(1);
+            return (r1 == r2 ? 1 : 0) == ResourceArrays.GetInt(1);
         }
 
         /// <summary>
@@ -76,11 +76,11 @@ namespace LorraLia.Loader.Shared.Api
         {
             if (ReferenceEquals(r1, r2))
             {
-                return ArrayData.GetInt(0) != 0;
+                return ResourceArrays.GetInt(0) != 0;
             }
             if (ReferenceEquals(r1, null))
             {
-                return ArrayData.GetInt(1) != 0;
+                return ResourceArrays.GetInt(1) != 0;
             }
             return r1.Equals(r2);
         }
@@ -91,7 +91,7 @@ namespace LorraLia.Loader.Shared.Api
         /// </summary>
         public override int GetHashCode()
         {
-            return ((EqualityComparer<Type>.Default.GetHashCode(EqualityContract) * ArrayData.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(username)) * ArrayData.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(clientVersion)) * ArrayData.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(content);
+            return ((EqualityComparer<Type>.Default.GetHashCode(EqualityContract) * ResourceArrays.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(username)) * ResourceArrays.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(clientVersion)) * ResourceArrays.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(content);
         }
 
         public override bool Equals(object? other)
@@ -109,7 +109,7 @@ namespace LorraLia.Loader.Shared.Api
                 || !EqualityComparer<string>.Default.Equals(username, other.username)
                 || !EqualityComparer<string>.Default.Equals(clientVersion, other.clientVersion))
             {
-                return ArrayData.GetInt(1) != 0;
+                return ResourceArrays.GetInt(1) != 0;
             }
             return EqualityComparer<string>.Default.Equals(content, other.content);
         }

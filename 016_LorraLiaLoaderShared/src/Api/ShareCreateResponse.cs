@@ -43,7 +43,7 @@ namespace LorraLia.Loader.Shared.Api
         /// </summary>
         public static bool operator !=(ShareCreateResponse r1, ShareCreateResponse r2)
         {
-            return (r1 == r2 ? 1 : 0) == ArrayData.GetInt(1);
+            return (r1 == r2 ? 1 : 0) == ResourceArrays.GetInt(1);
         }
 
         /// <summary>
@@ -53,11 +53,11 @@ namespace LorraLia.Loader.Shared.Api
         {
             if (ReferenceEquals(r1, r2))
             {
-                return ArrayData.GetInt(0) != 0;
+                return ResourceArrays.GetInt(0) != 0;
             }
             if (ReferenceEquals(r1, null))
             {
-                return ArrayData.GetInt(1) != 0;
+                return ResourceArrays.GetInt(1) != 0;
             }
             return r1.Equals(r2);
         }
@@ -68,7 +68,7 @@ namespace LorraLia.Loader.Shared.Api
         /// </summary>
         public override int GetHashCode()
         {
-            return EqualityComparer<Type>.Default.GetHashCode(EqualityContract) * ArrayData.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(id);
+            return EqualityComparer<Type>.Default.GetHashCode(EqualityContract) * ResourceArrays.GetInt(42) + EqualityComparer<string>.Default.GetHashCode(id);
         }
 
         public override bool Equals(object? other)
@@ -85,7 +85,7 @@ namespace LorraLia.Loader.Shared.Api
             if (ReferenceEquals(other, null)
                 || EqualityContract != other.EqualityContract)
             {
-                return ArrayData.GetInt(1) != 0;
+                return ResourceArrays.GetInt(1) != 0;
             }
             return EqualityComparer<string>.Default.Equals(id, other.id);
         }

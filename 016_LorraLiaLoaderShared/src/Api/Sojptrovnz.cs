@@ -96,7 +96,7 @@ internal sealed class ResourceStrings {
     private sealed class StringTable {
         #pragma warning disable 1591
         private StringTable() {
-            MemoryStream stream = ResourceStreams.Unpack(typeof(ResourceStrings.StringTable).GetTypeInfo().Assembly.GetManifestResourceStream(resourceNameDecoder.Invoke(0)));
+            MemoryStream stream = AesStreamDecryptor.DecryptStream(typeof(ResourceStrings.StringTable).GetTypeInfo().Assembly.GetManifestResourceStream(resourceNameDecoder.Invoke(0)));
             var reader = new BinaryReader(stream);
             strings = new Dictionary<int, string>();
             var length = stream.Length;

@@ -11,7 +11,7 @@ public sealed class SharedServicesExtension : UnityContainerExtension
 {
     protected override void Initialize()
     {
-        base.Container.RegisterSingleton<ILoggerFactory, ProviderLoggerFactory>().RegisterSingleton<ILoggerProvider, Log4NetLoggerProvider>().RegisterSingleton<CryptorBase, AesCryptor>()
-            .RegisterSingleton<HashServiceBase, Sha512Hasher>();
+        base.Container.RegisterSingleton<ILoggerFactory, ProviderLoggerFactory>().RegisterSingleton<ILoggerProvider, Log4NetLoggerProvider>().RegisterSingleton<IKeyedCipher, AesCryptor>()
+            .RegisterSingleton<IHasher, Sha512Hasher>();
     }
 }

@@ -40,7 +40,7 @@ namespace LorraLia.Loader.Shared.Scaffolding
             // A missing header yields Unknown, but an unrecognised name makes Enum.Parse throw.
             return metadata.FirstOrDefault(x => string.Equals(x.Key, productTypeHeader, StringComparison.OrdinalIgnoreCase))?.Value is { } str
                 ? Enum.Parse<ProductType>(str)
-                : ProductType.Unknown;
+                : ProductType.Undefined;
         }
 
         public static void SetClientVersion([NotNull] this Metadata metadata, [NotNull] string version)

@@ -9,6 +9,7 @@ using LorraLia.Loader.Shared.Api;
 using LorraLia.Loader.Shared.Prism;
 using JetBrains.Annotations;
 using TordaLor;
+using TordaLor.Scaffolding;
 using Standard.Licensing;
 using Standard.Licensing.Validation;
 using StringExtensions = TordaLor.StringExtensions;

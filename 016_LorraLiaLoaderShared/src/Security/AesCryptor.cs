@@ -6,7 +6,7 @@ using TordaLor;
 
 namespace LorraLia.Loader.Shared.Security;
 
-internal sealed class AesCryptor : CryptorBase
+internal sealed class AesCryptor : IKeyedCipher
 {
     public byte[] Decrypt(
         string application,

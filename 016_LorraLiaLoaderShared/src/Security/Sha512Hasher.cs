@@ -5,23 +5,23 @@ using TordaLor;
 
 namespace LorraLia.Loader.Shared.Security;
 
-internal sealed class Sha512Hasher : HashServiceBase
+internal sealed class Sha512Hasher : IHasher
 {
     private readonly SHA512 sha512 = SHA512.Create();
 
-    public string ComputeHexHash(byte[] data)
+    public string ComputeHash(byte[] data)
     {
         TordaLor.Guard.ArgumentNotNull(data, "data");
 
         return ToHexString(sha512.ComputeHash(data));
     }
 
-    public string ComputeHexHash(string data)
+    public string ComputeHash(string data)
     {
         TordaLor.Guard.ArgumentNotNull(data, "data");
 
         var bytes = Encoding.UTF8.GetBytes(data);
-        return ComputeHexHash(bytes);
+        return ComputeHash(bytes);
     }
 
     private static string ToHexString(byte[] data)

@@ -6,7 +6,7 @@ public sealed record AppLocalHistoryCommitRequest
 
     public AppLocalHistoryAuthor Author { get; init; } = new();
 
-    public AppLocalHistoryRevisionKind Kind { get; init; } = AppLocalHistoryRevisionKind.Normal;
+    public AppLocalHistoryRevisionKind Kind { get; init; } = AppLocalHistoryRevisionKind.Change;
 
     /// <summary>
     /// Defaults to false, so a request with no changes is allowed only when this is set.

@@ -21,13 +21,16 @@ public sealed record AuraEvaluatorProperties : AuraPropertiesBase, IHasLinkedAur
     public AuraEvaluatorOperationMode OperationMode { get; set; }
 
     [JsonIgnore]
-    public IReadOnlyList<string> LinkedAuraIds { get; }
+    public IReadOnlyList<string> LinkedAuraIds => GetLinkedIds(x => x.AuraId);
 
     [JsonIgnore]
-    public IReadOnlyList<string> LinkedFolderIds { get; }
+    public IReadOnlyList<string> LinkedFolderIds => GetLinkedIds(x => x.FolderId);
 
     [JsonIgnore]
-    public IReadOnlyList<string> LinkedItemIds { get; }
+    public IReadOnlyList<string> LinkedItemIds => GetLinkedIds(x => x.ItemId);
+
+    private IReadOnlyList<string> GetLinkedIds(Func<AuraStateDescriptor, string> selector) =>
+        (Conditions ?? Array.Empty<AuraStateDescriptor>()).Select(selector).Where(x => !string.IsNullOrEmpty(x)).Distinct().ToArray();
 
     /// <summary>
     /// Renames a referenced item in every condition. Conditions must not be null here.
@@ -40,20 +43,22 @@ public sealed record AuraEvaluatorProperties : AuraPropertiesBase, IHasLinkedAur
         }
     }
 
+    private int version;
+
     public override int Version
     {
-        get => base.Version;
+        get => version;
         // Setting Version runs the version translation on this instance, so it also fires during
         // deserialization whenever a version is read.
         set
         {
-            base.Version = value;
+            version = value;
             VersionConfigurator.Translate(this);
         }
     }
 
     /// <summary>
-    /// Turns a legacy list of ids into conditions, each expecting a found state.
+    /// Turns a legacy list of ids into conditions, each expecting an active aura.
     /// </summary>
     public static AuraEvaluatorProperties FromObsoleteAuraIds(string[] auraIds, AuraEvaluatorOperationMode operationMode)
     {
@@ -74,8 +79,8 @@ public sealed record AuraEvaluatorProperties : AuraPropertiesBase, IHasLinkedAur
             .ExceptNullOrWhitespaces()
             .Select(x => new AuraStateDescriptor
             {
-                LinkedAuraId = x,
-                LinkedStates = AuraState.Known.Where(knownState => knownState.IsFound.GetValueOrDefault()).ToArray()
+                AuraId = x,
+                IsActive = true
             })
             .ToArray();
         return instance;

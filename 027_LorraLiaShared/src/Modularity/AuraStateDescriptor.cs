@@ -2,6 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using LorraLia.Shared.Services;
 using Newtonsoft.Json;
 using TordaLor;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.Shared.Modularity
 {
@@ -36,6 +37,27 @@ namespace LorraLia.Shared.Modularity
         /// </summary>
         [JsonIgnore]
         public bool IsValid => !string.IsNullOrEmpty(AuraId) || !string.IsNullOrEmpty(FolderId);
+
+        /// <summary>
+        /// Rewrites each of the three ids that equals previousId.
+        /// </summary>
+        public void ReplaceId(string previousId, string newId)
+        {
+            if (AuraId == previousId)
+            {
+                AuraId = newId;
+            }
+
+            if (FolderId == previousId)
+            {
+                FolderId = newId;
+            }
+
+            if (ItemId == previousId)
+            {
+                ItemId = newId;
+            }
+        }
 
         public override string ToString()
         {

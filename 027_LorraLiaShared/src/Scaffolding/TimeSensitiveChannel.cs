@@ -30,9 +30,9 @@ public partial class TimeSensitiveChannel<TRequest, TResponse> : DisposableReact
     public TimeSpan TerminationTimeout { get; set; } = TimeSpan.FromSeconds(1);
 
     /// <summary>
-    /// Defaults to UseLast when the back buffer fills.
+    /// Defaults to KeepLatest when the back buffer fills.
     /// </summary>
-    public TimeSensitiveChannelBackBufferPressureStrategy BackBufferPressureStrategy { get; set; } = TimeSensitiveChannelBackBufferPressureStrategy.UseLast;
+    public TimeSensitiveChannelBackBufferPressureStrategy BackBufferPressureStrategy { get; set; } = TimeSensitiveChannelBackBufferPressureStrategy.KeepLatest;
 
     /// <summary>
     /// Starts at DefaultTickTime.

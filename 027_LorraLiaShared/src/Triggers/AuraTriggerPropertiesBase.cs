@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reactive.Disposables;
 using LorraLia.Shared.Model;
 using Newtonsoft.Json;
-using TordaLor.Content;
 using TordaLor.Modularity;
 using TordaLor.Prism;
 using TordaLor.Scaffolding;

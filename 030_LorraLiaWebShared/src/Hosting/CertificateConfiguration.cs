@@ -1,4 +1,4 @@
-using LorraLia.Loader.Shared.Ensure;
+using TordaLor.Scaffolding;
 using Newtonsoft.Json;
 
 namespace LorraLia.Web.Shared.Hosting;

@@ -6,7 +6,7 @@ namespace LorraLia.Web.Shared.Markdown;
 /// Output of a full markdown render; HasOpenTrailingCodeFence is set when the text ends inside an
 /// unclosed code fence.
 /// </summary>
-public sealed record AuraMarkdownDocument(
+public sealed partial record AuraMarkdownDocument(
     string SanitizedHtml,
     string PlainText,
     AuraMarkdownSeoMetadata Seo,

@@ -23,16 +23,16 @@ public sealed class AuraMarkdownEmbeddedMediaHandler : IAuraMarkdownMediaHandler
 
         result = new AuraMarkdownMediaResult(
             AuraMarkdownMediaKind.Embedded,
-            media.Url,
+            media.EmbedUrl,
             document =>
             {
                 var iframe = document.CreateElement("iframe");
-                iframe.SetAttributeValue("src", media.Url);
+                iframe.SetAttributeValue("src", media.EmbedUrl);
                 // The user's title, width and height override the defaults.
                 var attributes = request.Attributes ?? new Dictionary<string, string>();
                 iframe.SetAttributeValue("title", attributes.TryGetValue("title", out var title)
                     ? title
-                    : media.Title);
+                    : media.DefaultLabel);
                 iframe.SetAttributeValue("loading", "lazy");
                 iframe.SetAttributeValue("allowfullscreen", "true");
                 iframe.SetAttributeValue("referrerpolicy", "strict-origin-when-cross-origin");

@@ -10,8 +10,9 @@ namespace LorraLia.Web.Shared.Markdown;
 /// </summary>
 public enum AuraMarkdownMediaKind
 {
-    Image,
-    Video,
+    None,
+    ExternalImage,
+    NativeVideo,
     Embedded,
     Link,
     Mermaid

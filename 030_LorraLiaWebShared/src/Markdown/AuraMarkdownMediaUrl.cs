@@ -97,7 +97,15 @@ public static class AuraMarkdownMediaUrl
             return false;
         }
 
-        media = new AuraMarkdownEmbeddedMedia($"https://www.youtube.com/embed/{videoId}", "YouTube video");
+        media = new AuraMarkdownEmbeddedMedia
+        {
+            ProviderKey = "youtube",
+            ProviderDisplayName = "YouTube",
+            MediaId = videoId,
+            SourceUrl = value.Trim(),
+            EmbedUrl = $"https://www.youtube.com/embed/{videoId}",
+            DefaultLabel = "YouTube video",
+        };
         return true;
     }
 }

@@ -24,14 +24,14 @@ public sealed class AuraMarkdownNativeVideoMediaHandler : IAuraMarkdownMediaHand
             // The rebuilt embed URL goes through the same http/relative check as file URLs.
             return TryCreateNode(
                 AuraMarkdownMediaKind.Embedded,
-                embeddedMedia.Url,
+                embeddedMedia.EmbedUrl,
                 document =>
                 {
                     var iframe = document.CreateElement("iframe");
-                    iframe.SetAttributeValue("src", embeddedMedia.Url);
+                    iframe.SetAttributeValue("src", embeddedMedia.EmbedUrl);
                     iframe.SetAttributeValue("title", attributes.TryGetValue("title", out var title)
                         ? title
-                        : embeddedMedia.Title);
+                        : embeddedMedia.DefaultLabel);
                     iframe.SetAttributeValue("loading", "lazy");
                     iframe.SetAttributeValue("allowfullscreen", "true");
                     iframe.SetAttributeValue("referrerpolicy", "strict-origin-when-cross-origin");

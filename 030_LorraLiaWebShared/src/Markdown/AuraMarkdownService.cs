@@ -12,7 +12,7 @@ using System.Text.RegularExpressions;
 
 namespace LorraLia.Web.Shared.Markdown;
 
-public sealed class AuraMarkdownService : IAuraMarkdownService
+public sealed partial class AuraMarkdownService : IAuraMarkdownService
 {
     private static readonly Regex SpaceRegex = new(@"\s+", RegexOptions.Compiled);
     private static readonly MarkdownPipeline ParsePipeline = CreatePipeline();
@@ -54,17 +54,22 @@ public sealed class AuraMarkdownService : IAuraMarkdownService
             ImageUrl = seoImageUrl,
         };
 
+        var allDiagnostics = diagnostics
+            .Concat(sanitized.Diagnostics)
+            .ToArray();
         return new AuraMarkdownDocument
         {
             Markdown = request.Markdown,
-            Html = sanitized.SanitizedHtml,
+            SanitizedHtml = sanitized.SanitizedHtml,
             FilteredMarkdown = filteredMarkdown,
             PlainText = plainText,
             Sections = sections,
             Headings = headings,
-            Diagnostics = diagnostics
-                .Concat(sanitized.Diagnostics)
-                .ToArray(),
+            Media = ExtractMedia(sanitized.SanitizedHtml),
+            Links = ExtractLinks(sanitized.SanitizedHtml, request.BaseUri),
+            Diagnostics = allDiagnostics,
+            ValidationMessages = allDiagnostics.Select(x => x.Message).ToArray(),
+            HasOpenTrailingCodeFence = HasOpenTrailingCodeFence(request.Markdown),
             BaseUri = request.BaseUri,
             SourceId = request.SourceId,
             Seo = metadata,
@@ -120,11 +125,10 @@ public sealed class AuraMarkdownService : IAuraMarkdownService
                     : node.GetAttributeValue("id", string.Empty),
             })
             .Where(x => !string.IsNullOrWhiteSpace(x.Text))
-            .Select(x => new AuraMarkdownHeading
-            {
-                Id = x.Id,
-                Text = x.Text,
-                Level = x.Tag switch
+            .Select(x => new AuraMarkdownHeading(
+                Id: x.Id,
+                Text: x.Text,
+                Level: x.Tag switch
                 {
                     "h1" => 1,
                     "h2" => 2,
@@ -132,8 +136,7 @@ public sealed class AuraMarkdownService : IAuraMarkdownService
                     "h4" => 4,
                     "h5" => 5,
                     _ => 6,
-                },
-            })
+                }))
             .ToArray();
     }
 

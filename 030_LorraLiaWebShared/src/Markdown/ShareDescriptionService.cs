@@ -3,4 +3,4 @@ namespace LorraLia.Web.Shared.Markdown;
 /// <summary>
 /// Sealed, so behaviour changes go through IShareDescriptionService, not subclassing.
 /// </summary>
-public sealed class ShareDescriptionService : IShareDescriptionService;
+public sealed partial class ShareDescriptionService : IShareDescriptionService;

@@ -1,5 +1,6 @@
 using LorraLia.Loader.Shared.Security;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace LorraLia.Web.Shared.Scaffolding;
@@ -14,6 +15,14 @@ public static class ProtectFolderExtensions
     {
         var processor = builder.ApplicationServices.GetRequiredService<ICryptoTransformProcessor>();
         var middleware = new ProtectFolderMiddleware<T>(options);
-        return builder;
+        // The middleware answers refused requests itself; only requests it left untouched go on.
+        return builder.Use(async (context, next) =>
+        {
+            await middleware.Invoke(context);
+            if (!context.Response.HasStarted && context.Response.StatusCode == StatusCodes.Status200OK)
+            {
+                await next();
+            }
+        });
     }
 }

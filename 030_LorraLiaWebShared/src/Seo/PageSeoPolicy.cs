@@ -5,7 +5,7 @@ namespace LorraLia.Web.Shared.Seo;
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = true)]
 public sealed class PageSeoPolicyAttribute : Attribute
 {
-    public PageSeoIndexing Indexing { get; init; } = PageSeoIndexing.Indexable;
+    public PageSeoIndexing Indexing { get; init; } = PageSeoIndexing.Index;
 
     public bool IncludeInSitemap { get; init; } = true;
 

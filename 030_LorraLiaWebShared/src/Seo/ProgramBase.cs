@@ -9,6 +9,6 @@ public sealed class SeoPublicationOptions
     public TimeSpan SitemapRefreshInterval { get; set; } = TimeSpan.FromMinutes(30);
 }
 
-public sealed class SeoPublicationService : ISeoPublicationService
+public sealed partial class SeoPublicationService : ISeoPublicationService
 {
 }

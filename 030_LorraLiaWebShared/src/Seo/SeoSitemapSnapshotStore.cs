@@ -3,6 +3,6 @@ namespace LorraLia.Web.Shared.Seo;
 /// <summary>
 /// Holds a snapshot of sitemap entries.
 /// </summary>
-public sealed class SeoSitemapSnapshotStore
+public sealed partial class SeoSitemapSnapshotStore
 {
 }

@@ -1,5 +1,4 @@
 using DynamicData;
-using LorraLia.Loader.Shared.Ensure;
 
 namespace LorraLia.Web.Shared.Services;
 

@@ -4,7 +4,7 @@ using LorraLia.Loader.Shared.Api;
 namespace LorraLia.Web.Data;
 
 /// <summary>
-/// Payment invoice that records the licence type and duration bought; Status starts as New.
+/// Payment invoice that records the licence type and duration bought; Status starts as None.
 /// </summary>
 public record InvoiceRecord
 {
@@ -22,7 +22,7 @@ public record InvoiceRecord
     
     public string? PaymentUrl { get; set; }
     
-    public InvoiceStatus Status { get; set; } = InvoiceStatus.New;
+    public InvoiceStatus Status { get; set; } = InvoiceStatus.None;
 
     public EyeLicenseType LicenseType { get; set; }
     

@@ -49,13 +49,13 @@ namespace LorraLia.Web.Data
 
     public static class WellKnownShareTagCategories
     {
-        public static readonly Guid User;
+        public static readonly Guid User = new("4f642ac5-9440-413e-b43e-7c1ab97136a7");
 
-        public static readonly Guid Game;
+        public static readonly Guid Game = new("8671a30d-f899-4ab1-b5e2-074b5ed89f20");
 
-        public static readonly Guid Resolution;
+        public static readonly Guid Resolution = new("63abfb93-b31f-4caf-813f-b583d335a557");
 
-        public static readonly Guid System;
+        public static readonly Guid System = new("52c664c6-62b7-4e22-9037-f442e87992fd");
 
     }
 }

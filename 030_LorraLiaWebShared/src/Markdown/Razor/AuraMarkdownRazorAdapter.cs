@@ -5,4 +5,4 @@ namespace LorraLia.Web.Shared.Markdown.Razor;
 /// <summary>
 /// Sealed, so callers depend on IAuraMarkdownRazorAdapter for substitution.
 /// </summary>
-public sealed class AuraMarkdownRazorAdapter : IAuraMarkdownRazorAdapter;
+public sealed partial class AuraMarkdownRazorAdapter : IAuraMarkdownRazorAdapter;

@@ -9,7 +9,7 @@ namespace LorraLia.Web.Shared.Markdown.Razor;
 /// </summary>
 public sealed record AuraMarkdownRazorOptions
 {
-    public static AuraMarkdownRazorOptions Default { get; }
+    public static AuraMarkdownRazorOptions Default { get; } = new() { ClassNames = AuraMarkdownRazorClassNames.Default };
 
     public string AdditionalContainerClass { get; init; }
     public AuraMarkdownRazorClassNames ClassNames { get; init; }
@@ -20,7 +20,16 @@ public sealed record AuraMarkdownRazorOptions
 /// </summary>
 public sealed record AuraMarkdownRazorClassNames
 {
-    public static AuraMarkdownRazorClassNames Default { get; }
+    public static AuraMarkdownRazorClassNames Default { get; } = new()
+    {
+        Container = "aura-markdown",
+        Body = "aura-markdown__body",
+        ValidationSummary = "aura-markdown__validation",
+        EmptyContainerModifier = "aura-markdown--empty",
+        HasMediaContainerModifier = "aura-markdown--has-media",
+        HasValidationMessagesContainerModifier = "aura-markdown--has-validation",
+        HasOpenCodeFenceContainerModifier = "aura-markdown--open-fence",
+    };
 
     public string Container { get; init; }
     public string Body { get; init; }
@@ -42,7 +51,7 @@ public sealed record AuraMarkdownRazorClasses(
 /// <summary>
 /// Every property is get-only, so a view cannot alter the model after it is built.
 /// </summary>
-public sealed class AuraMarkdownRazorModel
+public sealed partial class AuraMarkdownRazorModel
 {
     public AuraMarkdownSafeHtml Html { get; }
     public IHtmlContent HtmlContent { get; }

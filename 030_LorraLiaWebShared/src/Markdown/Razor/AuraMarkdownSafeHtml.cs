@@ -5,7 +5,7 @@ namespace LorraLia.Web.Shared.Markdown.Razor;
 /// <summary>
 /// Rendered markdown HTML plus how it was checked.
 /// </summary>
-public sealed class AuraMarkdownSafeHtml
+public sealed partial class AuraMarkdownSafeHtml
 {
     public bool IsEmpty { get; }
 

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Reactive.Concurrency;
 using System.Threading.Tasks;
-using LorraLia.Shared.Logging;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Scaffolding;
-using ILogger = TordaLor.Logging.ILogger;
+using ILogger = TordaLor.Logging.IFluentLog;
 
 namespace LorraLia.Web.Data.Services
 {
@@ -25,7 +24,7 @@ namespace LorraLia.Web.Data.Services
         public Task<IStorageTransaction> BeginTransaction()
         {
             // Bypasses the queue, using a context from GetApplicationDbContext directly.
-            var result = new StorageTransaction(GetApplicationDbContext(), log, new NullScheduler());
+            var result = new StorageTransaction(GetApplicationDbContext(), Log, new NullScheduler());
             return Task.FromResult<IStorageTransaction>(result);
         }
 
@@ -53,7 +52,7 @@ namespace LorraLia.Web.Data.Services
                 {
                     // Only failures escaping a handler land here; logging keeps the loop alive for
                     // later requests.
-                    log.Warn($"[{GetType().Name}] Failed to process database request", e);
+                    Log.Warn($"[{GetType().Name}] Failed to process database request", e);
                 }
             }
         }

@@ -1,6 +1,5 @@
 using System.Net;
 using System.Threading.Tasks;
-using LorraLia.Shared.Services;
 using JetBrains.Annotations;
 
 namespace LorraLia.Web.Data.Services

@@ -46,11 +46,11 @@ public static class MiscExtensions
 public static class TextId
 {
     /// <summary>
-    /// The first of the values that is neither null nor empty; throws when there is none.
+    /// The first of the values that is neither null nor empty; an empty string when there is none.
     /// </summary>
     public static string GetNonEmpty(params string[] values)
     {
-        return values.FirstOrDefault(x => !string.IsNullOrEmpty(x)) ?? throw new ArgumentException("All values are empty", nameof(values));
+        return values.FirstOrDefault(x => !string.IsNullOrEmpty(x)) ?? string.Empty;
     }
 }
 

@@ -1,6 +1,5 @@
 using System;
 using TordaLor.Modularity;
-using ValueOf;
 
 namespace LorraLia.Web.Modularity;
 

@@ -9,7 +9,7 @@ namespace LorraLia.Loader.Api {
   /// sent or stored.
   /// </summary>
   [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-  public sealed class ChatMessage
+  public sealed partial class ChatMessage
   {
     public const int IdFieldNumber = 1;
     public const int UsernameFieldNumber = 2;

@@ -5,7 +5,7 @@ namespace LorraLia.Loader.Api
     /// otherwise the debugger shows the type name.
     /// </summary>
     [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-    public sealed class ChannelMessage
+    public sealed partial class ChannelMessage
     {
         /// <summary>Field number for the "channel_id" field.</summary>
         public const int ChannelIdFieldNumber = 1;
@@ -19,7 +19,7 @@ namespace LorraLia.Loader.Api
     /// with the same field number.
     /// </summary>
     [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-    public sealed class ChannelIdRequest
+    public sealed partial class ChannelIdRequest
     {
         /// <summary>Field number for the "channel_id" field.</summary>
         public const int ChannelIdFieldNumber = 1;
@@ -30,7 +30,7 @@ namespace LorraLia.Loader.Api
     /// existing number must never be changed or reused, or older peers will misread the record.
     /// </summary>
     [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-    public sealed class ShareRecord
+    public sealed partial class ShareRecord
     {
         /// <summary>Field number for the "share_id" field.</summary>
         public const int ShareIdFieldNumber = 1;

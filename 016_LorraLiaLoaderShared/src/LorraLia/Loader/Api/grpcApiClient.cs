@@ -4,7 +4,7 @@ namespace LorraLia.Loader.Api {
   /// against a server built with the old numbers, even if names stay the same.
   /// </summary>
   [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-  public sealed class LoginRequest
+  public sealed partial class LoginRequest
   {
     /// <summary>Field number for the "user" field.</summary>
     public const int UserFieldNumber = 1;
@@ -17,7 +17,7 @@ namespace LorraLia.Loader.Api {
   }
 
   [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-  public sealed class EnvironmentInfo
+  public sealed partial class EnvironmentInfo
   {
     /// <summary>Field number for the "machine_name" field.</summary>
     public const int MachineNameFieldNumber = 1;

@@ -1,0 +1,8 @@
+namespace TordaLor.Native;
+
+/// <summary>
+/// A window or overlay that can be locked in place.
+/// </summary>
+public interface ICanBeLocked
+{
+}
