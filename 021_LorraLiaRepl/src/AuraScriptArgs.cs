@@ -14,6 +14,11 @@ public readonly record struct AuraScriptArgs
     {
     }
 
+    /// <summary>
+    /// Arguments with nothing set: a workspace of its own, no host object, the default project name.
+    /// </summary>
+    public static AuraScriptArgs Empty { get; } = new();
+
     public ReactiveWorkspace Workspace { get; init; } = null!;
     public Type HostObjectType { get; init; } = null!;
     public string ProjectName { get; init; } = "";

@@ -10,7 +10,7 @@ namespace LorraLia.Repl;
 /// </summary>
 public sealed record CodeFile : IHasPath, IHasName
 {
-    private static readonly LazerStringPool<CodeFileType> FileTypePool = new();
+    private static readonly LazerStringPool<CodeFileType> FileTypePool = new(CodeFileTypeExtensions.GetFileType);
 
     [JsonIgnore]
     public required string FullPath { get; set; }

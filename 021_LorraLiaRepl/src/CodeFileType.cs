@@ -15,5 +15,10 @@ public enum CodeFileType
     JavaScript,
     Markdown,
     Config,
-    Text
+    Text,
+    VisualBasic,
+    Json,
+    Ini,
+    Yaml,
+    BlazorComponent
 }

@@ -26,10 +26,10 @@ public sealed record CompilationDiagnostic
             Severity = diagnostic.Severity,
             Description = diagnostic.GetMessage(),
             File = diagnostic.Location.SourceTree?.FilePath,
-            Line = TordaLor.CodeDescriptionExtension.GetBodyStartLine(diagnostic, 1),
+            Line = diagnostic.Location.IsInSource ? diagnostic.Location.GetLineSpan().StartLinePosition.Line + 1 : null,
             FileLinePositionSpan = diagnostic.Location.GetLineSpan(),
             SourceSpan = diagnostic.Location.SourceSpan,
-            Kind = CompilationDiagnosticKind.Compilation
+            Kind = CompilationDiagnosticKind.CSharp
         };
     }
     
@@ -48,7 +48,7 @@ public sealed record CompilationDiagnostic
             Line = null,
             FileLinePositionSpan = default,
             SourceSpan = default,
-            Kind = CompilationDiagnosticKind.Rendering
+            Kind = CompilationDiagnosticKind.Razor
         };
     }
 }

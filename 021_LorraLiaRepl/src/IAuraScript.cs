@@ -12,6 +12,7 @@ using Microsoft.CodeAnalysis.Text;
 using TordaLor.Logging;
 using TordaLor.Scaffolding;
 using Unity;
+using Diagnostic = Microsoft.CodeAnalysis.Diagnostic;
 
 namespace LorraLia.Repl;
 
@@ -40,6 +41,16 @@ public interface IAuraScript : IDisposableReactiveObject
     /// Type of the object handed to RunAsync as hostObject.
     /// </summary>
     Type HostObjectType { get; }
+
+    /// <summary>
+    /// Host instance of the script, made on first use; replacing it drops the compiled state.
+    /// </summary>
+    Lazy<object> Host { get; set; }
+
+    /// <summary>
+    /// Name of the script for logs and the user.
+    /// </summary>
+    string Title { get; }
 
     // --- PROPERTIES ---
 

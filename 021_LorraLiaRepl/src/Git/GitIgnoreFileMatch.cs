@@ -9,7 +9,7 @@ namespace LorraLia.Repl.Git;
 /// Pairs one parsed ignore pattern with the path it was tested against, relative to the base
 /// directory.
 /// </summary>
-public sealed record GitIgnoreFileMatch
+public sealed partial record GitIgnoreFileMatch
 {
     public FileInfo IgnoreFile { get; init; }
 

@@ -1,3 +1,4 @@
+using Microsoft.Extensions.FileSystemGlobbing;
 using TordaLor.Logging;
 using TordaLor.Scaffolding;
 

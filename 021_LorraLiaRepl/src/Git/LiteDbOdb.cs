@@ -9,6 +9,11 @@ namespace LorraLia.Repl.Git;
 /// </summary>
 public sealed class LiteDbOdb : OdbBackend
 {
+    /// <summary>
+    /// libgit2's generic error code.
+    /// </summary>
+    private const int GitError = -1;
+
     protected override OdbBackendOperations SupportedOperations =>
         OdbBackendOperations.Read |
         OdbBackendOperations.ReadPrefix |
@@ -51,7 +56,7 @@ public sealed class LiteDbOdb : OdbBackend
     /// Writes always fail, so any commit that goes through this backend fails.
     /// </summary>
     public override int Write(ObjectId id, Stream dataStream, long length, ObjectType objectType) =>
-        (int)ReturnCode.GIT_ERROR;
+        GitError;
 
     public override int ReadStream(ObjectId id, out OdbBackendStream stream)
     {
@@ -62,7 +67,7 @@ public sealed class LiteDbOdb : OdbBackend
     public override int WriteStream(long length, ObjectType objectType, out OdbBackendStream stream)
     {
         stream = null;
-        return (int)ReturnCode.GIT_ERROR;
+        return GitError;
     }
 
     public override bool Exists(ObjectId id) => false;

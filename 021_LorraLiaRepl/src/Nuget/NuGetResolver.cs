@@ -24,7 +24,7 @@ using TordaLor.Scaffolding;
 
 namespace LorraLia.Repl.Nuget;
 
-internal sealed class NuGetResolver : DisposableReactiveObjectWithLogger, ICustomNuGetResolver, INuGetResolver
+internal sealed partial class NuGetResolver : DisposableReactiveObjectWithLogger, ICustomNuGetResolver, INuGetResolver
 {
     /// <summary>
     /// This is taken from this assembly's TargetFrameworkAttribute and used only for logging.
@@ -107,20 +107,20 @@ internal sealed class NuGetResolver : DisposableReactiveObjectWithLogger, ICusto
     public NuGetResolver(NuGetResolverArgs args)
     {
         Log.Info($"Nuget target framework: {TargetFramework}");
-        // Only PackagesDirectory is validated, and it must be non-empty.
+        // Only NugetCache (the packages directory) is validated, and it must be non-empty.
         new InlineValidator<NuGetResolverArgs>
             {
-                v => v.RuleFor(x => x.PackagesDirectory).NotEmpty()
+                v => v.RuleFor(x => x.NugetCache).NotEmpty()
             }
             .ValidateAndThrow(args);
 
-        packagesDirectory = new DirectoryInfo(args.PackagesDirectory);
+        packagesDirectory = new DirectoryInfo(args.NugetCache);
         Log.Info($"Nuget cache will be @ {packagesDirectory} (exists: {Directory.Exists(packagesDirectory.FullName)})");
         var fluentLogger = new FluentToNuGetLogger(Log);
         settings = Settings.LoadDefaultSettings(packagesDirectory.FullName);
         // The V3 layout with lower-cased ids puts each package under <id>/<version>/.
         // GetPackageDirectory relies on this to detect a package that is already extracted.
-        packagePathResolver = new PackagePathResolverV3(packagesDirectory.FullName, isLowercasedPackageIdUsed: true);
+        packagePathResolver = new PackagePathResolverV3(packagesDirectory.FullName, useSideBySidePaths: true);
         nugetCache = new SourceCacheContext
         {
             GeneratedTempFolder = Path.Combine(packagesDirectory.FullName, "..", ".cache"),
@@ -360,7 +360,7 @@ internal sealed class NuGetResolver : DisposableReactiveObjectWithLogger, ICusto
         return ToDirectoryInfo(packageReference);
     }
     
-    internal async Task<IReadOnlyList<IPackageSearchMetadata>> FindPackagesAsync(
+    public async Task<IReadOnlyList<IPackageSearchMetadata>> FindPackagesAsync(
         string searchTerm, 
         CancellationToken cancellationToken = default)
     {

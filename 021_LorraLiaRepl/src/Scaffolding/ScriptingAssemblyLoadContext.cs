@@ -5,7 +5,6 @@ using System.Reactive.Disposables;
 using System.Reactive.Subjects;
 using System.Reflection;
 using System.Runtime.Loader;
-using LorraLia.Repl.UI;
 using TordaLor.IO;
 using TordaLor.Logging;
 using TordaLor.Scaffolding;
@@ -17,7 +16,7 @@ namespace LorraLia.Repl.Scaffolding;
 /// Load context for script assemblies. Each extra component path adds a resolver hook that lives
 /// until Dispose, and Dispose unloads the context only when it is collectible.
 /// </summary>
-public class ScriptingAssemblyLoadContext : AssemblyLoadContext, IScriptingAssemblyLoadContext, IDisposable
+public partial class ScriptingAssemblyLoadContext : AssemblyLoadContext, IScriptingAssemblyLoadContext, IDisposable
 {
     private readonly ISubject<Assembly> whenResolvedAssembly = new Subject<Assembly>();
 

@@ -1,20 +1,38 @@
+using System.IO;
+using LorraLia.Repl.Git;
+using LorraLia.Repl.Internal;
 using LorraLia.Repl.Nuget;
 using LorraLia.Repl.Scaffolding;
-using LorraLia.Repl.UI;
-using LorraLia.Repl.Workspace.Legacy;
-using LorraLia.Repl.Workspace.NuGet;
+using LorraLia.Repl.Services;
 using Microsoft.CodeAnalysis;
 using Microsoft.Extensions.DependencyInjection;
 using Unity;
+using Unity.Lifetime;
 
 namespace LorraLia.Repl.Scaffolding;
 
 public static class ServiceCollectionExtensions
 {
     /// <summary>
-    /// Registers nothing at present. Callers can call it safely and it has no effect.
+    /// Registers the script engine in the container: scripts (IAuraScript, made through IFactory with AuraScriptArgs),
+    /// the NuGet resolvers (the shared one keeps its packages under the user's application data), the references
+    /// resolver and the script repository.
     /// </summary>
     public static void AddRepl(this IServiceCollection services, IUnityContainer container)
     {
+        container
+            .RegisterInstance<IMetadataReferencesCache>(MetadataReferencesCache.Instance)
+            .RegisterFactory<ICsharpReferencesResolver>(_ => CsharpReferencesResolver.Instance, new ContainerControlledLifetimeManager())
+            .RegisterType<IAuraScriptWorkspaceStateSerializer, AuraScriptWorkspaceStateSerializer>(new ContainerControlledLifetimeManager())
+            .RegisterType<ICustomNuGetResolver, NuGetResolver>()
+            .RegisterFactory<INuGetResolver>(_ => new NuGetResolver(new NuGetResolverArgs
+            {
+                NugetDataDirectory = ICustomNuGetResolver.GetNugetDirectory(AppDataDirectory),
+                NugetCache = ICustomNuGetResolver.GetNugetCacheDirectory(AppDataDirectory),
+            }), new ContainerControlledLifetimeManager())
+            .RegisterType<IGitRepository, VirtualGitRepository>()
+            .RegisterType<IAuraScript, AuraScript>();
     }
+
+    private static string AppDataDirectory => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "LorraLia");
 }

@@ -6,13 +6,13 @@ namespace LorraLia.Repl.Scaffolding;
 public static class VersionStampExtensions
 {
     public static DateTime GetLastModified(this VersionStamp versionStamp) =>
-        DateTime.FromBinary(versionStamp.UtcTime.ToBinary());
+        DateTime.FromBinary(VersionStampReader.Instance.GetUtcLastModified(versionStamp).ToBinary());
 
     /// <summary>
     /// Reads only the first 4 bytes of the global version id as an int. It throws if that id has
     /// fewer than 4 bytes.
     /// </summary>
-    public static int GetGlobalVersion(this VersionStamp versionStamp) => BitConverter.ToInt32(versionStamp.GetGlobalVersionID().AsSpan());
+    public static int GetGlobalVersion(this VersionStamp versionStamp) => VersionStampReader.Instance.GetGlobalVersion(versionStamp);
 
     /// <summary>
     /// Strictly greater, so equal stamps are not newer.

@@ -9,7 +9,6 @@ using LorraLia.Loader.Shared;
 using LorraLia.Loader.Shared.Api;
 using LorraLia.Repl.MSBuild;
 using LorraLia.Repl.Scaffolding;
-using LorraLia.Shared.Metadata;
 using JetBrains.Annotations;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
@@ -27,7 +26,7 @@ using TordaLor.Scaffolding;
 
 namespace LorraLia.Repl.Visitors;
 
-internal sealed class AuraScriptSerializerVisitor : AuraScriptVisitorBase
+internal sealed partial class AuraScriptSerializerVisitor : AuraScriptVisitorBase
 {
     public static readonly string ReadMeFileName = "README.md";
 

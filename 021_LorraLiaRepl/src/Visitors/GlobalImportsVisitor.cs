@@ -1,4 +1,14 @@
 #nullable enable
+using System.Collections.Immutable;
+using System.IO;
+using System.Text;
+using LorraLia.Repl.Scaffolding;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+using Microsoft.CodeAnalysis.Text;
+using TordaLor.Logging;
+using TordaLor.Scaffolding;
+
 namespace LorraLia.Repl.Visitors;
 
 internal sealed class GlobalImportsVisitor : AuraScriptVisitorBase

@@ -14,7 +14,6 @@ using LorraLia.Repl.MSBuild;
 using LorraLia.Repl.Nuget;
 using LorraLia.Repl.Scaffolding;
 using LorraLia.Repl.Services;
-using LorraLia.Struct;
 using TordaLor.Logging;
 using TordaLor.Scaffolding;
 

@@ -5,7 +5,6 @@ using System.Text;
 using LorraLia.Repl.Internal;
 using LorraLia.Repl.Scaffolding;
 using LorraLia.Repl.Services;
-using LorraLia.Repl.Validation;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Razor.Language;

@@ -2,7 +2,7 @@ using System.Collections.Concurrent;
 
 namespace TordaLor.Scaffolding;
 
-public static class SequenceExtensions
+public static class CoreSequenceExtensions
 {
     public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> items) where T : class
     {
