@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 namespace LorraLia.BehaviorTree.Nodes;
 
-public interface INode : IBehaviorTreeSerializable, LorraLia.Shared.ICanSetName, LorraLia.Shared.IHasName, LorraLia.Shared.IHasId, LorraLia.Shared.IHasTypedId<string>, IHasErrors, TordaLor.Scaffolding.IDisposableReactiveObject, IDisposable, System.ComponentModel.INotifyPropertyChanged, IHasError, IHasErrorProvider
+public interface INode : IBTNode, IBehaviorTreeSerializable, LorraLia.Shared.ICanSetName, LorraLia.Shared.IHasName, LorraLia.Shared.IHasId, LorraLia.Shared.IHasTypedId<string>, IHasErrors, TordaLor.Scaffolding.IDisposableReactiveObject, IDisposable, System.ComponentModel.INotifyPropertyChanged, IHasError, IHasErrorProvider
 {
     System.Numerics.Vector2 Position { get; set; }
     /// <summary>
@@ -43,4 +43,11 @@ public interface INode : IBehaviorTreeSerializable, LorraLia.Shared.ICanSetName,
     Task<NodeStatus> Tick(CancellationToken cancellationToken);
 
     void Reset();
+
+    TNode AddChild<TNode>(IBTNodeProperties nodeProperties) where TNode : INode;
+
+    /// <summary>
+    /// With includeChildren false only this node's properties are copied.
+    /// </summary>
+    IBTNodeProperties CloneProperties(bool includeChildren = false);
 }

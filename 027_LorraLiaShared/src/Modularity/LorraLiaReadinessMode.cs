@@ -11,4 +11,5 @@ public enum LorraLiaReadinessMode
 {
     App = 0,
     Script = 1,
+    ApplicationAndScript = 2,
 }

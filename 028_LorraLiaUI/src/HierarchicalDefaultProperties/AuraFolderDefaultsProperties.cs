@@ -10,6 +10,10 @@ namespace LorraLia.UI.HierarchicalDefaultProperties;
 /// </summary>
 public sealed record AuraFolderDefaultsProperties : AuraPropertiesBase, IEquatable<AuraFolderDefaultsProperties>
 {
+    public bool Enabled { get; set; }
+
+    public bool LoadOnStartup { get; set; }
+
     public AuraVariable[] Variables { get; set; } = new AuraVariable[0];
 
     public override int Version { get; set; }

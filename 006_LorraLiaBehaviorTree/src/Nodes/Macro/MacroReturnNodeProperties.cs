@@ -1,7 +1,6 @@
 using LorraLia.Shared;
 using LorraLia.Shared.Metadata;
 using Newtonsoft.Json;
-using PropertyChanged;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Nodes.Macro;
@@ -11,7 +10,7 @@ namespace LorraLia.BehaviorTree.Nodes.Macro;
 /// templates are looked up by these keys.
 /// </summary>
 [AuraPropertyEditor(EditorTemplate = MacroNodeKeys.ReturnEditor, TreeViewDescriptionTemplateKey = MacroNodeKeys.ReturnDescription)]
-public sealed class MacroReturnNodeProperties : BTActionNodePropertiesBase, IEquatable<MacroReturnNodeProperties>
+public sealed record MacroReturnNodeProperties : BTActionNodePropertiesBase, IEquatable<MacroReturnNodeProperties>
 {
     /// <summary>
     /// Defaults to Success, so a newly added return node reports success unless changed.
@@ -29,16 +28,6 @@ public sealed class MacroReturnNodeProperties : BTActionNodePropertiesBase, IEqu
         return $"{ObjectFormatter.ToStringFormatted(this)}";
     }
 
-    public static bool operator !=(MacroReturnNodeProperties? left, MacroReturnNodeProperties? right)
-    {
-        return !Equals(left, right);
-    }
-
-    public static bool operator ==(MacroReturnNodeProperties? left, MacroReturnNodeProperties? right)
-    {
-        return Equals(left, right);
-    }
-
     public override int GetHashCode()
     {
         unchecked
@@ -51,29 +40,10 @@ public sealed class MacroReturnNodeProperties : BTActionNodePropertiesBase, IEqu
         }
     }
 
-    public override bool Equals(object? obj)
-    {
-        return ReferenceEquals(this, obj) || obj is MacroReturnNodeProperties other && Equals(other);
-    }
-
-    public sealed override bool Equals(BTActionNodePropertiesBase? other)
-    {
-        return Equals(other as MacroReturnNodeProperties);
-    }
-
     public bool Equals(MacroReturnNodeProperties? other)
     {
         // Equals(object) only passes an instance here; a null from the BTActionNodePropertiesBase
         // overload goes to base.Equals first.
         return base.Equals(other) && Status == other.Status;
-    }
-
-    [SuppressPropertyChangedWarnings]
-    [CopyConstructor]
-    public override MacroReturnNodeProperties Clone()
-    {
-        // Shallow copy; all fields, including any the base class holds, are shared with the
-        // original.
-        return (MacroReturnNodeProperties)MemberwiseClone();
     }
 }

@@ -9,5 +9,13 @@ public enum AuraItemPermissions
     Configurable,
     ReadOnly,
     Private,
-    LocalOnly
+    LocalOnly,
+    /// <summary>
+    /// Permission sets of folders, combined with bitwise OR: None lets others read only, All gives
+    /// every permission.
+    /// </summary>
+    None = Default,
+    Owner_FullAccess = 1 << 3,
+    Everyone_ViewOnly = 1 << 4,
+    All = Owner_FullAccess | Everyone_ViewOnly
 }
