@@ -2,6 +2,7 @@ using System;
 using LorraLia.Loader.Api;
 using LorraLia.Web.Shared.Scaffolding;
 using TordaLor;
+using Version = System.Version;
 
 namespace LorraLia.UI.Updater;
 

@@ -1,5 +1,5 @@
 using TordaLor.Scaffolding;
-using Api = LorraLia.Loader.Api;
+using LorraLia.Loader.Shared.Api;
 
 namespace LorraLia.Loader.Remote
 {
@@ -8,6 +8,6 @@ namespace LorraLia.Loader.Remote
     /// </summary>
     public abstract class RemoteScriptActionBase : DisposableReactiveObject, IRemoteScriptAction
     {
-        public Api.LoaderResponse LatestResponse { get; set; }
+        public LoaderResponse LatestResponse { get; set; }
     }
 }

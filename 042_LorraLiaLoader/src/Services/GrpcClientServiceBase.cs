@@ -72,7 +72,7 @@ namespace LorraLia.Loader.Services
                 switch (rex.StatusCode)
                 {
                     case StatusCode.Unauthenticated:
-                        log.Error($"Access denied (wrong credentials?): {rex.Status.Detail} {rex.TextDump()}");
+                        log.Error($"Access denied (wrong credentials?): {rex.Status.Detail} {rex.DumpToTextRaw()}");
                         throw new Exceptions.AccessDeniedException("Access denied", rex);
                     default:
                         log.Error($"Unexpected grpc exception {rex}", rex);
@@ -120,7 +120,7 @@ namespace LorraLia.Loader.Services
                                     continue;
                                 }
 
-                                log.Info(() => $"Received {methodName} response: {response.TextDump()}");
+                                log.Info(() => $"Received {methodName} response: {response.DumpToTextRaw()}");
                                 observer.OnNext(response);
                             }
 

@@ -1,5 +1,5 @@
 using System;
-using LorraLia.Loader.Api;
+using LorraLia.Loader.Shared.Api;
 using System.IdentityModel.Tokens.Jwt;
 using TordaLor.Scaffolding;
 using Standard.Licensing;
