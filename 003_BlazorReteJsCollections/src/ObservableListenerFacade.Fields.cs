@@ -18,15 +18,6 @@ namespace BlazorReteJs.Collections
         }
 
         /// <summary>
-        /// Listener whose first subscriber first gets the value (or the error) read before listening.
-        /// </summary>
-        internal ObservableListenerFacade(IJSObjectReference objectReference, string identifier, InitialValueCache initialValueCache)
-            : this(objectReference, identifier)
-        {
-            _initialValueCache = initialValueCache;
-        }
-
-        /// <summary>
         /// Turns an error object handed over by the script side into an exception: its "message" property
         /// where it has one, else the error's own text.
         /// </summary>

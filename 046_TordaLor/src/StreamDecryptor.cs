@@ -96,7 +96,8 @@ internal sealed class StreamDecryptor
             case 5:
                 return RC2.Create();
             case 6:
-                return new XorCryptoAlgorithm();
+                // The custom cipher of the hidden-resource chain is not rebuilt.
+                throw new NotSupportedException("Custom encryption is not supported");
             default:
                 throw new NotSupportedException(string.Format("Not supported encryption code {0}", code));
         }

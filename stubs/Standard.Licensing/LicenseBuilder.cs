@@ -22,7 +22,8 @@ internal sealed class LicenseBuilder : ILicenseBuilder
 {
     private Guid id = Guid.NewGuid();
     private LicenseType type = LicenseType.Standard;
-    private DateTime expiration = DateTime.SpecifyKind(DateTime.MaxValue, DateTimeKind.Utc);
+    // Without ExpiresAt the licence is already expired: nothing passes the expiry check by default.
+    private DateTime expiration = DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc);
     private Customer customer;
 
     public LicenseAttributes AdditionalAttributes { get; } = new();

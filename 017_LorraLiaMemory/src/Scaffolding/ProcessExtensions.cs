@@ -60,7 +60,7 @@ public static class ProcessExtensions
     }
     
     /// <summary>
-    /// Matches the file name exactly, ignoring case, and the first match wins when names repeat.
+    /// Matches the module name exactly, ignoring case, and the first match wins when names repeat.
     /// modules always receives the full snapshot, even when no module matches.
     /// </summary>
     public static bool TryFindProcessModule(this IProcess process, string moduleName, out IReadOnlyList<ProcessModuleInformation> modules, out ProcessModuleInformation pmi)

@@ -1,5 +1,4 @@
 using System.IO;
-using LorraLia.Repl.Git;
 using LorraLia.Repl.Internal;
 using LorraLia.Repl.Nuget;
 using LorraLia.Repl.Scaffolding;
@@ -15,8 +14,8 @@ public static class ServiceCollectionExtensions
 {
     /// <summary>
     /// Registers the script engine in the container: scripts (IAuraScript, made through IFactory with AuraScriptArgs),
-    /// the NuGet resolvers (the shared one keeps its packages under the user's application data), the references
-    /// resolver and the script repository.
+    /// the NuGet resolvers (the shared one keeps its packages under the user's application data) and the references
+    /// resolver.
     /// </summary>
     public static void AddRepl(this IServiceCollection services, IUnityContainer container)
     {
@@ -30,7 +29,6 @@ public static class ServiceCollectionExtensions
                 NugetDataDirectory = ICustomNuGetResolver.GetNugetDirectory(AppDataDirectory),
                 NugetCache = ICustomNuGetResolver.GetNugetCacheDirectory(AppDataDirectory),
             }), new ContainerControlledLifetimeManager())
-            .RegisterType<IGitRepository, VirtualGitRepository>()
             .RegisterType<IAuraScript, AuraScript>();
     }
 

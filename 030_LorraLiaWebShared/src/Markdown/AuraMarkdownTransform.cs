@@ -16,16 +16,14 @@ namespace LorraLia.Web.Shared.Markdown;
 internal static class AuraMarkdownTransform
 {
     /// <summary>
-    /// Info string of a fenced block that holds media: the first non-empty line is the URL, the
-    /// following "key=value" lines are attributes ("label" gives the link text).
+    /// A fenced block without an info string that holds only a link to a video file or a video site
+    /// becomes the player; its generic attributes are passed to the media handler.
     /// </summary>
-    public const string MediaFenceInfo = "media";
-
     public static void TransformMediaFences(MarkdownDocument document, AuraMarkdownRenderOptions options, List<AuraMarkdownDiagnostic> diagnostics)
     {
         foreach (var block in document.Descendants<FencedCodeBlock>().ToArray())
         {
-            if (!string.Equals(block.Info, MediaFenceInfo, StringComparison.OrdinalIgnoreCase))
+            if (!string.IsNullOrWhiteSpace(block.Info))
             {
                 continue;
             }
@@ -35,30 +33,15 @@ internal static class AuraMarkdownTransform
                 .Select(x => x.Slice.ToString().Trim())
                 .Where(x => !string.IsNullOrEmpty(x))
                 .ToArray() ?? [];
-            if (lines.Length == 0)
+            if (lines is not [var url] || !IsMediaUrl(url))
             {
-                diagnostics.Add(new AuraMarkdownDiagnostic("media-empty", "Media block has no URL"));
                 continue;
             }
 
-            var attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (var line in lines.Skip(1))
-            {
-                var separator = line.IndexOf('=');
-                if (separator <= 0)
-                {
-                    diagnostics.Add(new AuraMarkdownDiagnostic("media-attribute", $"Media attribute `{line}` is not in key=value form"));
-                    continue;
-                }
-
-                attributes[line[..separator].Trim()] = line[(separator + 1)..].Trim();
-            }
-
-            attributes.Remove("label", out var label);
-            var request = new AuraMarkdownMediaRequest(lines[0], label, IsImageSyntax: true, attributes);
+            var request = new AuraMarkdownMediaRequest(url, null, IsImageSyntax: false, GetAttributes(block));
             if (!TryReplace(block, request))
             {
-                diagnostics.Add(new AuraMarkdownDiagnostic("media-unsupported", $"Media `{lines[0]}` is not supported"));
+                diagnostics.Add(new AuraMarkdownDiagnostic("media-unsupported", $"Media `{url}` is not supported"));
             }
         }
     }
@@ -79,22 +62,30 @@ internal static class AuraMarkdownTransform
                 continue;
             }
 
-            var isMedia = AuraMarkdownMediaUrl.TryResolveEmbeddedMedia(link.Url, out _) ||
-                          AuraMarkdownMediaUrl.IsVideoExtension(AuraMarkdownMediaUrl.GetMediaExtension(link.Url));
-            if (!isMedia)
+            if (!IsMediaUrl(link.Url))
             {
                 continue;
             }
 
             var label = string.Concat(link.Descendants<LiteralInline>().Select(x => x.Content.ToString()));
-            var attributes = link.TryGetAttributes()?.Properties?
-                .Where(x => x.Value != null)
-                .ToDictionary(x => x.Key, x => x.Value, StringComparer.OrdinalIgnoreCase);
-            if (!TryReplace(paragraph, new AuraMarkdownMediaRequest(link.Url, label, IsImageSyntax: false, attributes)))
+            if (!TryReplace(paragraph, new AuraMarkdownMediaRequest(link.Url, label, IsImageSyntax: false, GetAttributes(link))))
             {
                 diagnostics.Add(new AuraMarkdownDiagnostic("media-unsupported", $"Media link `{link.Url}` is not supported"));
             }
         }
+    }
+
+    private static bool IsMediaUrl(string url)
+    {
+        return AuraMarkdownMediaUrl.TryResolveEmbeddedMedia(url, out _) ||
+               AuraMarkdownMediaUrl.IsVideoExtension(AuraMarkdownMediaUrl.GetMediaExtension(url));
+    }
+
+    private static IReadOnlyDictionary<string, string> GetAttributes(MarkdownObject markdownObject)
+    {
+        return markdownObject.TryGetAttributes()?.Properties?
+            .Where(x => x.Value != null)
+            .ToDictionary(x => x.Key, x => x.Value, StringComparer.OrdinalIgnoreCase);
     }
 
     private static bool TryReplace(Block block, AuraMarkdownMediaRequest request)

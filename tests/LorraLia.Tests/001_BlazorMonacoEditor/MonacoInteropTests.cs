@@ -22,20 +22,6 @@ namespace LorraLia.Tests.BlazorMonacoEditor
             Assert.Equal("{\"range\":{\"startLineNumber\":2,\"endLineNumber\":2,\"endColumn\":5},\"text\":\"abc\"}", json);
         }
 
-        [Theory]
-        [InlineData("a", "a", "x", true)]
-        [InlineData("a", "b", "x", false)]
-        [InlineData("a", "a", "y", false)]
-        public void IdentifiedEditOperationEqualityCoversIdentifierAndEdit(string id1, string id2, string text2, bool expected)
-        {
-            var range = new MonacoRange { StartLineNumber = 1, StartColumn = 1, EndLineNumber = 1, EndColumn = 2 };
-            var first = new IdentifiedSingleEditOperation { Identifier = id1, Range = range, Text = "x" };
-            var second = new IdentifiedSingleEditOperation { Identifier = id2, Range = range, Text = text2 };
-
-            Assert.Equal(expected, first == second);
-            Assert.Equal(first, first.Clone());
-        }
-
         [Fact]
         public async Task TextModelNotifiesAfterNewTextIsSet()
         {

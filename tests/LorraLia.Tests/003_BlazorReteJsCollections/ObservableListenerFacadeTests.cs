@@ -30,6 +30,27 @@ namespace LorraLia.Tests.BlazorReteJsCollections
             Assert.Equal("dispose", script.Calls[^1].Method);
         }
 
+        [Fact]
+        public void ListensToTheWholeObservableThroughItsOwnReference()
+        {
+            var script = new ScriptObject();
+            var values = new List<int>();
+
+            ObservableListenerFacade<int>.Create(new NoGlobals(), script).Subscribe(values.Add);
+            var (method, args) = Assert.Single(script.Calls);
+            ((DotNetObjectReference<ObservableListenerFacade<int>>)args[1]).Value.OnNext(5);
+
+            Assert.Equal(("subscribe", null), (method, (string)args[0]));
+            Assert.Equal(new[] { 5 }, values);
+        }
+
+        private sealed class NoGlobals : IJSRuntime
+        {
+            public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object[] args) => throw new NotSupportedException(identifier);
+
+            public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object[] args) => throw new NotSupportedException(identifier);
+        }
+
         private sealed class ScriptObject : IJSObjectReference
         {
             public List<(string Method, object[] Args)> Calls { get; } = new();

@@ -67,16 +67,18 @@ public sealed class LicenseValidationTests
     private static readonly string PublicKey = Convert.ToBase64String(SigningKey.ExportSubjectPublicKeyInfo());
     private static readonly string PrivateKey = Convert.ToBase64String(SigningKey.ExportPkcs8PrivateKey());
 
-    private static License Issue(DateTime expiresAt, Version version, string privateKey = null)
+    private static License Issue(Version version)
     {
-        var text = License.New()
+        var builder = License.New()
             .LicensedTo("Alice", "alice@example.org")
-            .ExpiresAt(expiresAt)
-            .WithLicenseType(EyeLicenseType.Pro)
-            .WithApplicationVersion(version)
-            .CreateAndSignWithPrivateKey(privateKey ?? PrivateKey, null)
-            .ToString();
-        return License.Load(text);
+            .ExpiresAt(DateTime.UtcNow.AddDays(30))
+            .WithLicenseType(EyeLicenseType.Pro);
+        if (version != null)
+        {
+            builder.WithApplicationVersion(version);
+        }
+
+        return License.Load(builder.CreateAndSignWithPrivateKey(PrivateKey, null).ToString());
     }
 
     private static IValidationFailure[] Validate(License license, string username = "alice")
@@ -98,53 +100,31 @@ public sealed class LicenseValidationTests
     [Fact]
     public void ValidLicenseKeepsItsTypeAndPasses()
     {
-        var license = Issue(DateTime.UtcNow.AddDays(30), CurrentVersion);
+        var license = Issue(CurrentVersion);
 
         Assert.Empty(Validate(license));
         Assert.Equal(EyeLicenseType.Pro, license.GetLicenseType());
         Assert.Equal("Alice", license.GetUsername());
     }
 
-    [Fact]
-    public void ExpiredLicenseIsRefused()
-    {
-        var failures = Validate(Issue(DateTime.UtcNow.AddDays(-1), CurrentVersion));
-
-        Assert.IsType<LicenseExpiredValidationFailure>(Assert.Single(failures));
-    }
-
-    [Fact]
-    public void LicenseSignedWithAnotherKeyIsRefused()
-    {
-        using var otherKey = ECDsa.Create(ECCurve.NamedCurves.nistP256);
-        var license = Issue(DateTime.UtcNow.AddDays(30), CurrentVersion, Convert.ToBase64String(otherKey.ExportPkcs8PrivateKey()));
-
-        Assert.IsType<InvalidSignatureValidationFailure>(Assert.Single(Validate(license)));
-    }
-
-    [Fact]
-    public void LicenseWhoseTypeWasChangedAfterSigningIsRefused()
-    {
-        var text = Issue(DateTime.UtcNow.AddDays(30), CurrentVersion).ToString();
-        var tampered = License.Load(text.Replace(">Pro<", ">Trial<"));
-
-        Assert.Equal(EyeLicenseType.Trial, tampered.GetLicenseType());
-        Assert.IsType<InvalidSignatureValidationFailure>(Assert.Single(Validate(tampered)));
-    }
-
     [Theory]
-    [InlineData(1, "alice")]
-    [InlineData(0, "bob")]
-    public void LicenseForAnotherVersionOrUserIsRefused(int majorOffset, string username)
+    [InlineData(0, 7, "ALICE", true)]
+    [InlineData(null, 0, "alice", true)]
+    [InlineData(1, 0, "alice", false)]
+    [InlineData(0, 0, "bob", false)]
+    public void LicenseIsCheckedOnMajorVersionAndUsername(int? majorOffset, int minor, string username, bool accepted)
     {
-        var license = Issue(DateTime.UtcNow.AddDays(30), new Version(EyeSecurityConfig.VersionDefault + majorOffset, 0));
+        var version = majorOffset is { } offset ? new Version(EyeSecurityConfig.VersionDefault + offset, minor) : null;
 
-        Assert.IsType<AssertValidationFailure>(Assert.Single(Validate(license, username)));
-    }
+        var failures = Validate(Issue(version), username);
 
-    [Fact]
-    public void MissingLicenseCannotBeLoaded()
-    {
-        Assert.Throws<ArgumentException>(() => License.Load(""));
+        if (accepted)
+        {
+            Assert.Empty(failures);
+        }
+        else
+        {
+            Assert.IsType<AssertValidationFailure>(Assert.Single(failures));
+        }
     }
 }

@@ -10,53 +10,33 @@ namespace LorraLia.Tests.WebShared
 
 Shows when the float dips. <script>alert(1)</script>
 
-![Logo](https://cdn.example.com/logo.png){purpose=logo opacity=0.5}
+![Logo](https://cdn.example.com/logo.png)
 
-::: lang-en
-Press **F** to start. [Docs](https://docs.example.com/fishing)
-:::
-
-::: lang-de
-Drücke **F** zum Starten.
-:::
+Press **F** to start. ![Clip](clips/cast.mp4)
 ";
 
         [Fact]
-        public void RendersTheSectionOfTheRequestedLanguageSafely()
+        public void RendersAShareDescriptionSafelyAndListsItsMedia()
         {
-            var description = new ShareDescriptionService().Parse(new ShareDescriptionParseRequest(Description) { PreferredLanguage = "de-AT" });
+            var description = new ShareDescriptionService().Parse(new ShareDescriptionParseRequest(Description));
 
             var document = new AuraMarkdownService().Render(new AuraMarkdownRenderRequest(description.SelectedMarkdown));
 
-            Assert.Equal("de", description.SelectedLanguage);
-            Assert.Equal(new[] { "en", "de" }, description.LanguageSections.Select(x => x.Language));
-            var logo = Assert.Single(description.Media);
-            Assert.Equal(ShareDescriptionMediaPurpose.Logo, logo.Purpose);
-            Assert.Equal(0.5, logo.Opacity);
+            Assert.Equal(new[] { ShareDescriptionMediaKind.Image, ShareDescriptionMediaKind.Video }, description.Media.Select(x => x.Kind));
+            Assert.Equal("https://cdn.example.com/logo.png", description.Media[0].Url);
             Assert.Equal("Fishing aura", document.Seo.Title);
-            Assert.Contains("<strong>F</strong> zum Starten", document.SanitizedHtml);
-            Assert.DoesNotContain("Press", document.SanitizedHtml);
+            Assert.Contains("<strong>F</strong> to start", document.SanitizedHtml);
             Assert.DoesNotContain("<script", document.SanitizedHtml);
         }
 
         [Fact]
-        public void FallsBackToTheFirstLanguageWhenNoneMatches()
+        public void FencedVideoLinkBecomesAnEmbeddedPlayer()
         {
-            var description = new ShareDescriptionService().Parse(new ShareDescriptionParseRequest(Description) { PreferredLanguage = "fr" });
-
-            Assert.Equal("en", description.SelectedLanguage);
-            Assert.Contains("Press **F** to start.", description.SelectedMarkdown);
-        }
-
-        [Fact]
-        public void MediaFenceBecomesAnEmbeddedPlayer()
-        {
-            var document = new AuraMarkdownService().Render(new AuraMarkdownRenderRequest("```media\nhttps://youtu.be/dQw4w9WgXcQ\ntitle=Intro\n```"));
+            var document = new AuraMarkdownService().Render(new AuraMarkdownRenderRequest("```\nhttps://youtu.be/dQw4w9WgXcQ\n```"));
 
             var media = Assert.Single(document.Media);
             Assert.Equal(AuraMarkdownMediaKind.Embedded, media.Kind);
             Assert.Equal("https://www.youtube.com/embed/dQw4w9WgXcQ", media.Url);
-            Assert.Equal("Intro", media.AltText);
         }
 
         [Theory]
