@@ -301,6 +301,11 @@ internal static class MemberChains
 
     public static object GetValue(object owner, MemberInfo member)
     {
+        if (owner == null || member.DeclaringType?.IsInstanceOfType(owner) == false)
+        {
+            return null;
+        }
+
         return member switch
         {
             PropertyInfo property => property.GetValue(owner),

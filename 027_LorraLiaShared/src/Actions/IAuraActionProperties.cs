@@ -11,4 +11,8 @@ public interface IAuraActionProperties : IAuraProperties
     public bool IsIgnored { get; set; }
 
     bool IsMinimized { get; set; }
+
+    string Name { get; set; }
+
+    string Description { get; set; }
 }

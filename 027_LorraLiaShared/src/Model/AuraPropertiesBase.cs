@@ -2,6 +2,7 @@ using System;
 using Newtonsoft.Json;
 using TordaLor;
 using TordaLor.Modularity;
+using TordaLor.Scaffolding;
 using LorraLia.Shared.Bindings;
 
 namespace LorraLia.Shared.Model
@@ -16,5 +17,10 @@ namespace LorraLia.Shared.Model
         /// Abstract so that each derived record decides how its version is stored.
         /// </summary>
         public abstract int Version { get; set; }
+
+        protected virtual void FormatToString(ToStringBuilder builder)
+        {
+            builder.TryAdd(nameof(Id), Id);
+        }
     }
 }

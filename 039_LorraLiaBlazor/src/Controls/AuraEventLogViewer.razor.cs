@@ -53,7 +53,7 @@ namespace LorraLia.Blazor.Controls
             // The log is copied into a list on every render, so Virtualize sees a snapshot and
             // later additions appear only after the next render.
             __Blazor.LorraLia.Blazor.Controls.AuraEventLogViewer.TypeInference.CreateVirtualize_0(__builder, 25, 26, "table class=\"table table-sm table-striped table-dark\" style=\"table-layout:fixed;\"", 27, 
-            Data.EventLog.ToList()
+            DataContext.EventLog.ToList()
             , 28, (__builder2) => {
                 // Header widths total 55% plus 50px under a fixed table layout, so the message
                 // column takes the rest and long text cannot widen the table.
@@ -89,7 +89,7 @@ namespace LorraLia.Blazor.Controls
                 __builder2.OpenElement(42, "td");
                 __builder2.AddAttribute(43, "class", "text-truncate");
                 __builder2.AddContent(44, 
-                           log.Event.EventDate
+                           log.Event.Timestamp
                 );
                 __builder2.CloseElement();
                 __builder2.AddMarkupContent(45, "\n                        ");
@@ -99,11 +99,11 @@ namespace LorraLia.Blazor.Controls
                 // segment.
                 __builder2.OpenElement(48, "a");
                 __builder2.AddAttribute(49, "href", 
-                                             log.Event.SenderAuraPath.PathString
+                                             log.Event.Context?.FullPath
                 );
                 __builder2.AddAttribute(50, "class", "link-info");
                 __builder2.AddContent(51, 
-                                                                                  log.Event.SenderAuraPath.Leaf
+                                                                                  log.Event.Context?.Name
                 );
                 __builder2.CloseElement();
                 __builder2.CloseElement();
@@ -130,11 +130,11 @@ namespace LorraLia.Blazor.Controls
                 // The severity class is chosen per row, so the colour follows the level of each
                 // event.
                 __builder2.AddAttribute(65, "class", 
-                           ToBootstrapClass(log.Event.EventLevel)
+                           ToBootstrapClass(log.Event.Loglevel)
                 );
                 __builder2.AddContent(66, "\n                                ");
                 __builder2.AddContent(67, 
-                                 log.Event.EventLevel.ToString()
+                                 log.Event.Loglevel.ToString()
                 );
                 __builder2.AddMarkupContent(68, "\n                            ");
                 __builder2.CloseElement();
@@ -143,7 +143,7 @@ namespace LorraLia.Blazor.Controls
                 __builder2.OpenElement(70, "td");
                 __builder2.AddAttribute(71, "style", "word-break: break-all;");
                 __builder2.AddContent(72, 
-                                log.Event.EventMessage
+                                log.Event.Text
                 );
                 __builder2.CloseElement();
                 __builder2.AddMarkupContent(73, "\n                        ");

@@ -1,6 +1,7 @@
 using System;
 using System.Reactive.Disposables;
 using DynamicData;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using TordaLor;
 using TordaLor.Blazor;
@@ -69,10 +70,9 @@ namespace LorraLia.Blazor.Controls
             {
                 Id = ++GlobalIdx;
                 Event = source;
-                IsActive = Event.SenderAura?.IsActive;
-                // Uses the icon when present, otherwise the title; both are null if there is no
-                // sender aura.
-                SenderInfo = Event.SenderAura?.Icon ?? Event.SenderAura?.Title;
+                IsActive = (Event.Context as IAuraContext)?.IsActive;
+                // The sender as described by the event itself.
+                SenderInfo = Event.SenderInfo;
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using LorraLia.Shared.Model;
 using TordaLor;
 using Newtonsoft.Json;
 

@@ -14,6 +14,7 @@ using App.Metrics.Timer;
 using DynamicData;
 using DynamicData.Binding;
 using LorraLia.Shared.Bindings;
+using LorraLia.Shared.Model;
 using TordaLor.Bindings;
 using TordaLor.Logging;
 using TordaLor.Native;
@@ -22,7 +23,7 @@ using TordaLor.Services;
 
 namespace LorraLia.Shared
 {
-    public abstract class AuraModelBase : BindableReactiveObject, IAuraModel
+    public abstract partial class AuraObjectBase : BindableReactiveObject, IAuraObject
     {
         private static readonly TimeSpan AutosavePeriod = TimeSpan.FromMilliseconds(1000);
 
@@ -44,13 +45,13 @@ namespace LorraLia.Shared
         
         private bool isLoadingProperties;
         private bool isSavingProperties;
-        private IAuraContext context;
+        private IEyeContext context;
         private readonly IFluentLog log;
         private string id;
         private int propertiesLoadCounter = 0;
         private int propertiesSaveCounter = 0;
         
-        protected AuraModelBase()
+        protected AuraObjectBase()
         {
             loadingLock = new NamedLock("Aura Model Loading Lock " + ObjectId);
             // The suffixes are lambdas, so the Id appears in log lines as soon as the first load
@@ -95,6 +96,7 @@ namespace LorraLia.Shared
                             log.Debug(() => $"Propety Changed {x.PropertyName} [{x.Id}]");
                         return;
                     }
+                    propertiesChanges.OnNext(x.PropertyName);
                 })
                 .AddTo(Anchors);
             Disposable.Create(
@@ -220,7 +222,7 @@ namespace LorraLia.Shared
 
         public bool IsSavingProperties => isSavingProperties;
 
-        public IAuraContext Context
+        public IEyeContext Context
         {
             get => context;
             set
@@ -278,7 +280,7 @@ namespace LorraLia.Shared
         /// Nested models report a change whenever their own Properties value changes, so edits
         /// inside a child reach the parent's autosave.
         /// </summary>
-        protected void RaisePropertiesWhen<T>(params IAuraModel<T>[] sources) where T: class, IAuraProperties
+        protected void RaisePropertiesWhen<T>(params IAuraObject<T>[] sources) where T: class, IAuraProperties
         
         {
             var propertyChangedObservables = sources
@@ -333,7 +335,7 @@ namespace LorraLia.Shared
         /// </summary>
         public IReactiveBinding AddBinding(AuraBindingProperties bindingProperties)
         {
-            var watcher = new AuraModelPropertyWatcher(this, bindingProperties);
+            var watcher = new AuraModelPropertyWatcher(bindingProperties, this);
             return AddOrUpdateBinding(watcher, bindingProperties.TargetPropertyPath);
         }
 

@@ -2,13 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Reactive.Disposables;
 using DynamicData;
+using LorraLia.Shared.Model;
 using TordaLor;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.Shared
 {
-    public abstract class ComplexAura<TModel, TProperties> : AuraModelBase<TProperties>, ISourceList<TModel>
-        where TModel : IAuraModel
+    public abstract class ComplexAura<TModel, TProperties> : AuraObjectBase<TProperties>, ISourceList<TModel>
+        where TModel : IAuraObject
         where TProperties : class, IAuraProperties, new()
     {
         private readonly ISourceList<TModel> auras = new SourceListEx<TModel>();
@@ -47,7 +48,7 @@ namespace LorraLia.Shared
 
         public IObservable<int> CountChanged => auras.CountChanged;
 
-        public IEnumerable<TModel> Items => auras.Items;
+        public IReadOnlyList<TModel> Items => auras.Items;
 
         public int Count => auras.Count;
 

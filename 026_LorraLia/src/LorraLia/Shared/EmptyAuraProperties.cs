@@ -1,3 +1,5 @@
+using LorraLia.Shared.Model;
+
 namespace LorraLia.Shared;
 
 /// <summary>

@@ -1,3 +1,5 @@
+using LorraLia.Shared.Triggers;
+
 namespace LorraLia.Shared;
 
 public sealed record EmptyAuraTriggerProperties : AuraTriggerPropertiesBase

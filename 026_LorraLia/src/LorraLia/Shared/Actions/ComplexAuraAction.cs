@@ -58,7 +58,7 @@ public abstract class ComplexAuraAction<TAuraProperties> : AuraActionBase<TAuraP
     }
 
     public IObservable<int> CountChanged => actions.CountChanged;
-    public IEnumerable<IAuraAction> Items => actions.Items;
+    public IReadOnlyList<IAuraAction> Items => actions.Items;
     public int Count => actions.Count;
 
     public void Add(IAuraAction item)

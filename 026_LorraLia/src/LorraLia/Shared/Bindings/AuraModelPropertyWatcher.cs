@@ -3,7 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
+using LorraLia.Shared.Actions;
 using LorraLia.Shared.Model;
+using LorraLia.Shared.Overlays;
+using LorraLia.Shared.Triggers;
 using TordaLor.Bindings;
 using TordaLor.Logging;
 using TordaLor.Native;
@@ -14,7 +17,7 @@ using ReactiveUI;
 
 namespace LorraLia.Shared.Bindings;
 
-public sealed class AuraModelPropertyWatcher : DisposableReactiveObject, IValueProvider
+public sealed class AuraModelPropertyWatcher : DisposableReactiveObject, IAuraModelValueProvider
 {
     private static readonly Binder<AuraModelPropertyWatcher> Binder = new Binder<AuraModelPropertyWatcher>();
     
@@ -28,10 +31,10 @@ public sealed class AuraModelPropertyWatcher : DisposableReactiveObject, IValueP
 
         // Branch order matters: the first matching interface wins, so a source implementing
         // several of these is named by the earliest one listed.
-        Binder.BindIf(x => x.ResolvedSource is IAuraTrigger, x => ((IAuraTrigger) x.ResolvedSource).TriggerName)
-            .ElseIf(x => x.ResolvedSource is IAuraAction, x => ((IAuraAction) x.ResolvedSource).ActionName)
-            .ElseIf(x => x.ResolvedSource is IAuraCore, x => ((IAuraCore) x.ResolvedSource).Name)
-            .ElseIf(x => x.ResolvedSource is IAuraViewModel, x => ((IAuraViewModel) x.ResolvedSource).Name)
+        Binder.BindIf(x => x.ResolvedSource is IAuraTrigger, x => ((IAuraTrigger) x.ResolvedSource).Name)
+            .ElseIf(x => x.ResolvedSource is IAuraAction, x => ((IAuraAction) x.ResolvedSource).Name)
+            .ElseIf(x => x.ResolvedSource is IAuraOverlay, x => ((IAuraOverlay) x.ResolvedSource).Name)
+            .ElseIf(x => x.ResolvedSource is IAura, x => ((IAura) x.ResolvedSource).Name)
             .Else(x => x.ResolvedSource == null ? string.Format("Unresolved: {0}", x.Properties.SourceId) : x.ResolvedSource.ToString())
             .To(x => x.ResolvedSourceName);
         
@@ -48,17 +51,17 @@ public sealed class AuraModelPropertyWatcher : DisposableReactiveObject, IValueP
     private string resolvedSourceContextPath;
     private string resolvedSourcePath;
     private string resolvedSourceName;
-    private IAuraModel resolvedSource;
+    private IAuraObject resolvedSource;
     private bool hasValue;
     private object value;
     private Exception error;
     private Exception resolutionError;
 
-    public AuraModelPropertyWatcher(AuraBindingProperties properties, IAuraModel owner)
+    public AuraModelPropertyWatcher(AuraBindingProperties properties, IAuraObject owner)
     {
         Owner = owner;
         Properties = properties;
-        Log = ((IAuraModel) owner).Log.WithContext(string.Format("AVP {0}", properties.SourceId));
+        Log = typeof(AuraModelPropertyWatcher).PrepareLogger().WithSuffix(string.Format("AVP {0}", properties.SourceId));
         PropertyWatcher = new PropertyPathWatcher { PropertyPath = properties.SourcePropertyPath };
         
         // The watcher is created here and owned by this instance, so it is disposed together with
@@ -70,7 +73,7 @@ public sealed class AuraModelPropertyWatcher : DisposableReactiveObject, IValueP
         // previous context so a stale model from an old context can never overwrite the current
         // source. With no context the source becomes null, which also sets a resolution error.
         owner.WhenAnyValue(x => x.Context)
-            .Select(context => context != null ? context.SharedContext.ModelsById.WatchCurrentValue(properties.SourceId) : Observable.Return<IAuraModel>(null))
+            .Select(context => context != null ? context.EyeSharedServices.ModelsById.WatchCurrentValue(properties.SourceId) : Observable.Return<IAuraObject>(null))
             .Switch()
             .Subscribe(source =>
             {
@@ -93,7 +96,7 @@ public sealed class AuraModelPropertyWatcher : DisposableReactiveObject, IValueP
     }
 
     private IFluentLog Log { get; }
-    private IAuraModel Owner { get; }
+    private IAuraObject Owner { get; }
 
     public AuraBindingProperties Properties { get; }
 
@@ -141,7 +144,7 @@ public sealed class AuraModelPropertyWatcher : DisposableReactiveObject, IValueP
         }
     }
 
-    public IAuraModel ResolvedSource
+    public IAuraObject ResolvedSource
     {
         get => resolvedSource;
         private set

@@ -12,7 +12,7 @@ namespace LorraLia.Shared.Overlays;
 /// Overlay made of child overlays; every list member forwards to the inner source list, so events
 /// and change sets come from it.
 /// </summary>
-public sealed class ComplexAuraOverlay : AuraObjectBase<EmptyAuraProperties>, IComplexAuraOverlay
+public sealed partial class ComplexAuraOverlay : AuraObjectBase<EmptyAuraProperties>, IComplexAuraOverlay
 {
     private readonly ISourceListEx<IAuraOverlay> overlays = new SourceListEx<IAuraOverlay>();
 
@@ -28,7 +28,7 @@ public sealed class ComplexAuraOverlay : AuraObjectBase<EmptyAuraProperties>, IC
 
     public IObservable<int> CountChanged => overlays.CountChanged;
 
-    public IEnumerable<IAuraOverlay> Items => overlays.Items;
+    public IReadOnlyList<IAuraOverlay> Items => overlays.Items;
 
     public int Count => overlays.Count;
 

@@ -1,4 +1,5 @@
 using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
 
 namespace LorraLia.Shared.Scaffolding;
 
@@ -18,7 +19,7 @@ public static class SharpColorExtensions
     /// </summary>
     public static System.Windows.Media.Color ToWpfColor(this Color color)
     {
-        var rgba = color.ToRgba32();
+        var rgba = color.ToPixel<Rgba32>();
         return System.Windows.Media.Color.FromArgb(rgba.A, rgba.R, rgba.G, rgba.B);
     }
     
@@ -29,7 +30,7 @@ public static class SharpColorExtensions
     
     public static System.Drawing.Color ToWinColor(this Color color)
     {
-        var rgba = color.ToRgba32();
+        var rgba = color.ToPixel<Rgba32>();
         return System.Drawing.Color.FromArgb(rgba.A, rgba.R, rgba.G, rgba.B);
     }
 }

@@ -22,7 +22,7 @@ public readonly struct AuraEvent(string initialText = null) : IEquatable<AuraEve
     private readonly DateTimeOffset timestamp = DateTimeOffset.Now;
     private readonly FluentLogLevel loglevel = FluentLogLevel.Info;
     
-    private readonly AuraEventCategory category = AuraEventCategory.Default;
+    private readonly AuraEventCategory category = AuraEventCategory.None;
     /// <summary>
     /// Held weakly so a logged event never keeps its context alive; once that context is collected,
     /// Context reads as null.
@@ -84,6 +84,11 @@ public readonly struct AuraEvent(string initialText = null) : IEquatable<AuraEve
         get => contextRef != null && contextRef.TryGetTarget(out var context) ? context : default;
         init => contextRef = new WeakReference<IEyeContext>(value);
     }
+
+    /// <summary>
+    /// How long the reported activity took, when the sender measures it.
+    /// </summary>
+    public TimeSpan Duration { get; init; }
 
     public WeakReference<IEyeContext> ContextRef
     {

@@ -6,14 +6,10 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using DynamicData;
 using DynamicData.Binding;
-using LorraLia.OnTopReplica;
-using LorraLia.Shared.State;
 using log4net;
-using TordaLor.Audio;
 using TordaLor.Native;
 using TordaLor.Scaffolding;
 using ReactiveUI;
-using WindowState = TordaLor.Native.WindowState;
 
 namespace LorraLia.Shared.Services
 {
@@ -23,7 +19,7 @@ namespace LorraLia.Shared.Services
         /// Read-only view, so callers observe the loaded auras but cannot add or remove them
         /// through this contract.
         /// </summary>
-        ReadOnlyObservableCollection<IAuraViewModel> Auras { get; }
+        ReadOnlyObservableCollection<IAura> Auras { get; }
         /// <summary>
         /// Writable collection, unlike Auras; callers can change it directly.
         /// </summary>

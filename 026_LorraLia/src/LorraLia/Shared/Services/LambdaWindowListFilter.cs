@@ -10,7 +10,6 @@ using TordaLor.Logging;
 using TordaLor.Scaffolding;
 using LorraLia.Shared.Services;
 using TordaLor.Native;
-using TordaLor.Schedulers;
 using Point = System.Windows.Point;
 
 namespace LorraLia.Shared.Services;

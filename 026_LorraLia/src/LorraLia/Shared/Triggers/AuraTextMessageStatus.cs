@@ -10,6 +10,7 @@ namespace LorraLia.Shared.Triggers
         Sent,
         Received,
         Processing,
-        Processed
+        Processed,
+        Active
     }
 }

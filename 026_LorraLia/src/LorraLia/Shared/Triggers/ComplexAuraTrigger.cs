@@ -2,6 +2,7 @@ using System.Collections;
 using System.Reactive;
 using System.Reactive.Linq;
 using DynamicData;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using TordaLor.Scaffolding;
 using JetBrains.Annotations;
@@ -81,7 +82,7 @@ public abstract class ComplexAuraTrigger<T> : LegacyAuraTriggerBase<T>, IComplex
 
     public IObservable<int> CountChanged => inputTriggers.CountChanged;
 
-    public IEnumerable<IAuraTrigger> Items => inputTriggers.Items;
+    public IReadOnlyList<IAuraTrigger> Items => inputTriggers.Items;
 
     public int Count => inputTriggers.Count;
 
@@ -128,8 +129,9 @@ public abstract class ComplexAuraTrigger<T> : LegacyAuraTriggerBase<T>, IComplex
         var values = inputTriggers.Items.Select(x => x.IsActive == true).ToArray();
         return ConditionType switch
         {
-            AuraEvaluatorConditionType.WhenAll => values.Length > 0 && values.All(x => x),
-            AuraEvaluatorConditionType.WhenAny => values.Any(x => x),
+            AuraEvaluatorConditionType.AllActive => values.Length > 0 && values.All(x => x),
+            AuraEvaluatorConditionType.AnyActive => values.Any(x => x),
+            AuraEvaluatorConditionType.AllInactive => values.Length > 0 && values.All(x => !x),
             _ => throw new ArgumentOutOfRangeException(nameof(ConditionType), ConditionType, "Unsupported condition type")
         };
     }

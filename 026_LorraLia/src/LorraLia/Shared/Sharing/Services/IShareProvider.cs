@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using LorraLia.Loader.Api;
+using LorraLia.Shared.Sharing;
 
 namespace LorraLia.Shared.Sharing.Services;
 
