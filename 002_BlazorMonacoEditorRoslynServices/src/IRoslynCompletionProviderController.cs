@@ -1,4 +1,6 @@
 using System.Threading.Tasks;
+using LorraLia.Scripting.Roslyn;
+using Microsoft.CodeAnalysis;
 
 namespace BlazorMonacoEditor.Roslyn.Services
 {
@@ -9,5 +11,11 @@ namespace BlazorMonacoEditor.Roslyn.Services
     {
         IRoslynCompletionProvider CompletionProvider { get; }
         Task Register();
+
+        /// <summary>
+        /// The workspace, and the document of the editor model with the given id, that completions are made for.
+        /// </summary>
+        void SetWorkspace(Workspace workspace);
+        void SetDocumentId(string modelId, DocumentId documentId);
     }
 }

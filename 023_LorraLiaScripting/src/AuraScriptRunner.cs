@@ -1,6 +1,7 @@
 using System;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Threading.Tasks;
 using LorraLia.Repl;
@@ -8,14 +9,12 @@ using LorraLia.Repl.Nuget;
 using LorraLia.Repl.Visitors;
 using LorraLia.Scripting.Api;
 using LorraLia.Scripting.DependencyInjection;
-using LorraLia.Scripting.Localization;
 using LorraLia.Scripting.Rewriters;
 using LorraLia.Shared;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
-using TordaLor.Localization;
 using TordaLor.Scaffolding;
 using Unity;
 using Unity.Injection;
@@ -62,9 +61,9 @@ namespace LorraLia.Scripting
             var taskCompletionSource = new TaskCompletionSource<IScriptingApiContext>();
             _ContextCss.OnNext(taskCompletionSource);
             using var linkedCancellation = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
-            // The cache is keyed by aura id, so repeated calls for the same aura reuse the first
+            // The cache is keyed by the context, so repeated calls for the same aura reuse the first
             // context task, including one that failed or was cancelled.
-            _ContextCache.GetOrAdd(Context.Aura.Id, aid => InvokeCreateScriptingContext(Context, linkedCancellation.Token))
+            _ContextCache.GetOrAdd(Context, aid => InvokeCreateScriptingContext(Context, linkedCancellation.Token))
                .ToObservable()
                .PipeToTaskCompletionSource(taskCompletionSource);
 
@@ -84,9 +83,10 @@ namespace LorraLia.Scripting
         /// <summary>
         /// Overridable hook that hands the resolved sandbox to the compiled script as its globals.
         /// </summary>
-        protected virtual Task<TResult> Run<TResult>(TSandbox globals, CancellationToken cancellationToken = default)
+        protected virtual async Task<TResult> Run<TResult>(TSandbox globals, CancellationToken cancellationToken = default)
         {
-            return Script.RunAsync(globals, cancellationToken);
+            var state = await Script.RunAsync(globals, cancellationToken).ConfigureAwait(false);
+            return (TResult) state.ReturnValue;
         }
     }
 }

@@ -5,7 +5,6 @@ using Unity;
 using Unity.Resolution;
 using LorraLia.Shared;
 using LorraLia.Shared.Model;
-using LorraLia.Shared.UI;
 
 namespace LorraLia.Scripting.Api;
 

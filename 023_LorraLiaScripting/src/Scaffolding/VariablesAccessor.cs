@@ -34,7 +34,11 @@ public class VariablesAccessor : IVariablesAccessor
         return default;
     }
 
-    public object this[string variableName] { get; set; }
+    public object this[string variableName]
+    {
+        get => null;
+        set { }
+    }
 
     public IEnumerator<AuraVariable> GetEnumerator()
     {

@@ -5,7 +5,6 @@ using LorraLia.Repl;
 using LorraLia.Repl.Visitors;
 using LorraLia.Scripting.Api;
 using LorraLia.Scripting.DependencyInjection;
-using LorraLia.Scripting.Repl;
 using LorraLia.Scripting.Rewriters;
 using TordaLor.Scaffolding;
 using Unity;
@@ -32,8 +31,8 @@ namespace LorraLia.Scripting.Services
             return Create<TSandbox>(AuraScriptArgs.Empty);
         }
         
-        public ImmutableArray<IAuraScriptVisitor> Visitors { get; }
-        public ImmutableArray<IAuraScriptRuntimeVisitor> RuntimeVisitors { get; }
+        public ImmutableArray<IAuraScriptVisitor> Visitors { get; private set; }
+        public ImmutableArray<IAuraScriptRuntimeVisitor> RuntimeVisitors { get; private set; }
 
         public IDisposable AddVisitor<T>() where T : IAuraScriptVisitor
         {

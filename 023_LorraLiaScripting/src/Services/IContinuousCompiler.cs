@@ -20,6 +20,11 @@ public interface IContinuousCompiler : IPauseController, INotifyPropertyChanged
     ScriptState State { get; }
     
     CompileToAssemblyResult CompilationResult { get; }
+
+    /// <summary>
+    /// Each compilation result, with the assembly loaded from it.
+    /// </summary>
+    IObservable<(CompileToAssemblyResult scriptResult, System.Reflection.Assembly assembly)> Compile { get; }
     
     IObservableList<CompilationDiagnostic> Diagnostics { get; }
 

@@ -2,22 +2,18 @@ using System.Reactive.Disposables;
 using System.Windows.Input;
 using DynamicData;
 using DynamicData.Binding;
-using LorraLia.Scripting.Avalon;
 using LorraLia.Scripting.Editor.Plugins;
-using LorraLia.Scripting.Enums;
 using LorraLia.Shared.Services;
 using LorraLia.Web.Repl;
 using LorraLia.Web.Repl.Shared;
 using Microsoft.CodeAnalysis;
 using TordaLor;
-using TordaLor.Extensions;
 using TordaLor.Native;
 using TordaLor.Prism;
 using TordaLor.Scaffolding;
 using TordaLor.Scaffolding.WPF;
 using TordaLor.Services;
 using TordaLor.Squirrel;
-using TordaLor.Wpf.Commands;
 
 namespace LorraLia.Scripting.Projects;
 

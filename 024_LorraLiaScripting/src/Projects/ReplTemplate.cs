@@ -7,7 +7,6 @@ using LorraLia.Web.Repl.Shared;
 using JetBrains.Annotations;
 using TordaLor;
 using TordaLor.Scaffolding;
-using TordaLor.Wpf.Commands;
 
 namespace LorraLia.Scripting.Projects;
 
@@ -32,7 +31,7 @@ public abstract record ReplTemplate
         for (var i = 1; i < 5; i++)
         {
             // Comparison ignores case, so script.cs counts as taken when Script.cs exists.
-            if (!project.Files.Keys.Any(x => string.Equals(x, filePath, StringComparison.InvariantCultureIgnoreCase)))
+            if (!project.Files.Items.Any(x => string.Equals(x.FullPath, filePath, StringComparison.InvariantCultureIgnoreCase)))
             {
                 return filePath;
             }

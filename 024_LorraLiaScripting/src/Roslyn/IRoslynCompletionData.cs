@@ -12,7 +12,6 @@ using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.Text;
 using TordaLor;
 using TordaLor.Scaffolding;
-using TordaLor.Wpf.WindowEx;
 using RoslynPad.Editor;
 
 namespace LorraLia.Scripting.Roslyn;

@@ -6,7 +6,7 @@ namespace TordaLor.Modularity;
 /// Reference to a binary resource (image, model, ...) by its Uri; Value holds the content once it
 /// is loaded and is null for a reference that is not materialized.
 /// </summary>
-public sealed record BinaryResourceRef
+public sealed partial record BinaryResourceRef
 {
     public BinaryResourceRef()
     {

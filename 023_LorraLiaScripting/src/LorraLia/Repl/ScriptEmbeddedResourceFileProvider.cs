@@ -6,6 +6,7 @@ using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Primitives;
 using TordaLor;
 using TordaLor.Logging;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.Repl;
 
@@ -64,6 +65,6 @@ public sealed class ScriptEmbeddedResourceFileProvider : IScriptFileProvider
     public IChangeToken Watch(string filter)
     {
         // Embedded resources are fixed at build time, so no change is ever signalled.
-        return NullChangeToken.Instance;
+        return NullChangeToken.Singleton;
     }
 }
