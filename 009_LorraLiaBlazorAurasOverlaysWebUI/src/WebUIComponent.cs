@@ -43,5 +43,10 @@ namespace LorraLia.BlazorAuras.Overlays.WebUI
         IJSRuntime IWebUIComponent.JsRuntime => JsRuntime;
 
         IWebUIAuraOverlay IWebUIComponent.DataContext { get; set; }
+
+        public void Dispose()
+        {
+            Anchors.Dispose();
+        }
     }
 }

@@ -23,6 +23,11 @@ namespace LorraLia.BlazorAuras.Overlays.WebUI
         [JsonIgnore]
         public IReadOnlyList<string> LinkedFolderIds { get; }
 
+        public void ReplaceId(string previousId, string newId)
+        {
+            ScriptReferences?.ReplaceId(previousId, newId);
+        }
+
         /// <summary>
         /// Stored per overlay; the overlay interface exposes it read-only.
         /// </summary>

@@ -9,5 +9,9 @@ public enum NodeStatus
 
     Failure,
 
-    Running
+    Running,
+
+    Idle,
+
+    Error
 }

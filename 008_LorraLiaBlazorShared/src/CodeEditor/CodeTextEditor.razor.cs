@@ -6,8 +6,6 @@ using BlazorMonacoEditor.Scaffolding;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using TordaLor.Blazor;
-using TordaLor.Serialization;
-using TordaLor.Services.MouseKeyboard;
 using OneOf.Types;
 
 namespace LorraLia.Blazor.Shared.CodeEditor;

@@ -82,10 +82,10 @@ namespace LorraLia.Blazor.Shared.CodeEditor
         public ICommandWrapper ShowScriptPropertiesCommand { get; }
         public MonacoEditorId EditorId { get; }
 
-        public bool IsLoading { get; }
-        public AnnotatedBoolean IsLoadingState { get; }
-        public bool IsBusy { get; }
-        public AnnotatedBoolean IsBusyState { get; }
+        public bool IsLoading { get; private set; }
+        public AnnotatedBoolean IsLoadingState { get; private set; }
+        public bool IsBusy { get; private set; }
+        public AnnotatedBoolean IsBusyState { get; private set; }
         
         [Inject]
         public IScriptCompletionProvider RoslynCompletionProvider { get; init; }

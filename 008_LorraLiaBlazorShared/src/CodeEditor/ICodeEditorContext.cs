@@ -1,5 +1,6 @@
 using AntDesign;
 using DynamicData;
+using LorraLia.Blazor.Shared.CodeEditor.Tabs;
 using LorraLia.Blazor.Shared.CodeEditor.Templates;
 using LorraLia.Repl;
 using TordaLor.Scaffolding;
@@ -21,9 +22,9 @@ public interface ICodeEditorContext
     /// <summary>
     /// Settable so the tree can change which file the editor shows.
     /// </summary>
-    CodeEditorItem SelectedItem { get; set; }
+    CEItemBase SelectedItem { get; set; }
 
-    IObservableList<CodeEditorItem> Items { get; }
+    IObservableList<CEItemBase> Items { get; }
 
     /// <summary>
     /// Observable so the diagnostics view can update after each compile.

@@ -36,8 +36,8 @@ public partial class BlazorCodeEditor : BlazorReactiveComponent
             // Handlers are attached only on the first render, because the editor reference is
             // bound by the markup and is not set until after that render; later renders must not
             // subscribe again.
-            editor.OnDidChangeModel += OnDidChangeModel;
-            editor.OnDidChangeModelContent += OnDidChangeModelContent;
+            editor.OnDidChangeModel = EventCallback.Factory.Create<ModelChangedEvent>(this, OnDidChangeModel);
+            editor.OnDidChangeModelContent = EventCallback.Factory.Create<ModelContentChangedEvent>(this, OnDidChangeModelContent);
             // The returned task is not awaited, so the first render is not blocked while the
             // editor loads the text.
             SetValue(editor, Text).AddTo(Anchors);

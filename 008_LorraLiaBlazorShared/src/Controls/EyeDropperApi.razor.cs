@@ -11,7 +11,7 @@ public partial class EyeDropperApi : TordaLor.Blazor.BlazorReactiveComponent
     public Task<string> PickColor()
     {
         return eyeDropperModule!.InvokeAsync<string>(
-            "SelectColor");
+            "SelectColor").AsTask();
     }
 
 

@@ -10,6 +10,7 @@ using AngleSharp.Dom;
 using AngleSharp.Html.Parser;
 using Microsoft.JSInterop;
 using TordaLor.Blazor;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.Blazor.Shared.Controls;
 
@@ -219,7 +220,7 @@ public partial class ShareDescriptionViewer : BlazorReactiveComponent
                 var formattedDivContents = item.GetElementsByTagName("div")
                                                .SelectMany(selfContents => selfContents.ChildNodes.Take(1))
                                                .Select(FormatDomElement)
-                                               .NotNull()
+                                               .WhereNotNull()
                                                .Where(y => !string.IsNullOrEmpty(y));
 
                 foreach (var formattedDivContent in formattedDivContents)

@@ -1,9 +1,7 @@
 using System.Reactive.Disposables;
 using System.Security.Cryptography;
-using LorraLia.Blazor.Shared.Components.Controls;
 using LorraLia.Blazor.Shared.Services;
 using TordaLor.Blazor;
-using TordaLor.Blazor.Extensions;
 using TordaLor.Scaffolding;
 using AntDesign;
 using BlazorMonacoEditor;

@@ -3,6 +3,7 @@ using BlazorMonacoEditor.Scaffolding;
 using Microsoft.CodeAnalysis;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
+using LorraLia.Repl;
 
 namespace LorraLia.Blazor.Shared.ScriptPropertyEditor;
 
@@ -76,4 +77,9 @@ public interface IScriptPropertyEditorEmbeddedResourcesTabViewModel : IHasErrorP
     void ToggleResourceSelection(ScriptPropertyEditorEmbeddedResourceViewItem resource);
 
     void SelectAllEmbeddedResources();
+
+    /// <summary>
+    /// Loads the embedded resources of the given script; called each time the tab is selected.
+    /// </summary>
+    void Initialize(IAuraScript script);
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
+using LorraLia.Repl;
 
 namespace LorraLia.Blazor.Shared.ScriptPropertyEditor;
 
@@ -57,4 +58,9 @@ public interface IScriptPropertyEditorNugetTabViewModel : IHasErrorProvider
     ICommandWrapper AddPackageCommand { get; }
 
     ICommandWrapper RemovePackageCommand { get; }
+
+    /// <summary>
+    /// Loads the package lists of the given script; called each time the tab is selected.
+    /// </summary>
+    void Initialize(IAuraScript script);
 }

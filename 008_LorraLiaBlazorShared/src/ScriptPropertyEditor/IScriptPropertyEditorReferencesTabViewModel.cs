@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
+using System.IO;
+using LorraLia.Repl;
 
 namespace LorraLia.Blazor.Shared.ScriptPropertyEditor;
 
@@ -52,4 +54,10 @@ public interface IScriptPropertyEditorReferencesTabViewModel : IHasErrorProvider
     ICommandWrapper AddCustomAssemblyCommand { get; }
 
     ICommandWrapper RemoveSelectedReferenceCommand { get; }
+
+    /// <summary>
+    /// Loads the references of the given script and the assemblies found in the application folder with the
+    /// probing options; called each time the tab is selected.
+    /// </summary>
+    void Initialize(IAuraScript script, EnumerationOptions probingOptions, string applicationPath);
 }

@@ -4,6 +4,7 @@ using System.Reactive.Linq;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.Blazor.Shared.ScriptPropertyEditor
 {

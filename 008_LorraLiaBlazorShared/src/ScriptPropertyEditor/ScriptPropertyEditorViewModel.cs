@@ -11,7 +11,6 @@ using LorraLia.Repl;
 using TordaLor;
 using TordaLor.Scaffolding;
 using Microsoft.Extensions.DependencyInjection;
-using LorraLia.Blazor.Shared.Services.Hosting;
 
 namespace LorraLia.Blazor.Shared.ScriptPropertyEditor;
 
@@ -84,9 +83,9 @@ public sealed partial class ScriptPropertyEditorViewModel : DisposableReactiveOb
 
     public ICommandWrapper CancelOperationCommand { get; }
 
-    public bool IsOperationRunning { get; }
+    public bool IsOperationRunning { get; private set; }
 
-    public string OperationStatusText { get; }
+    public string OperationStatusText { get; private set; }
 
     public IScriptPropertyEditorOverviewTabViewModel OverviewTab { get; }
 

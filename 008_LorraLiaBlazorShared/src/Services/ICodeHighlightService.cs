@@ -9,6 +9,11 @@ namespace LorraLia.Blazor.Shared.Services;
 /// </summary>
 public interface ICodeHighlightService : IAsyncDisposable
 {
+    /// <summary>
+    /// Loads the highlighter on first use; later calls return at once.
+    /// </summary>
+    Task InitializeOnDemandAsync();
+
     Task EnhanceAsync(ElementReference element, CodeHighlightOptions options = null);
 
     /// <summary>

@@ -16,7 +16,7 @@ public sealed record SublicenseTimelineLaneSource
     /// </summary>
     public string ActionKey { get; init; } = null!;
     public Guid? LicenseId { get; init; }
-    public LorraLia.Shared.Sharing.AuraShareId ShareId { get; init; } = null!;
+    public LorraLia.Shared.Sharing.AuraShareId ShareId { get; init; }
     public string BaseDisplayName { get; init; } = null!;
     public SublicenseTimelineLaneState State { get; init; }
     /// <summary>

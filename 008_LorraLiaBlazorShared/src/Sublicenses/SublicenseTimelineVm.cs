@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LorraLia.Blazor.Shared.Net;
 using LorraLia.Loader.Api;
-using LorraLia.Shared.Hardware;
 using LorraLia.Shared.Sharing;
 
 namespace LorraLia.Blazor.Shared.Sublicenses

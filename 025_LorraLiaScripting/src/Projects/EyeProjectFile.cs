@@ -10,7 +10,7 @@ namespace LorraLia.Scripting.Projects
     /// <summary>
     /// One source file of a script project as saved in the project properties.
     /// </summary>
-    public sealed record EyeProjectFile : ICanSetPath, IEquatable<EyeProjectFile>
+    public sealed partial record EyeProjectFile : ICanSetPath, IEquatable<EyeProjectFile>
     {
         /// <summary>
         /// Set at runtime and never saved, yet it still takes part in Equals.

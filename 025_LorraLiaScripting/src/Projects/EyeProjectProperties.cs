@@ -13,7 +13,7 @@ namespace LorraLia.Scripting.Projects
     /// Saved description of a script project: its files, package references, resources and compile
     /// settings.
     /// </summary>
-    public sealed record EyeProjectProperties : IPoeEyeConfigVersioned, IEquatable<EyeProjectProperties>
+    public sealed partial record EyeProjectProperties : IPoeEyeConfigVersioned, IEquatable<EyeProjectProperties>
     {
         public string ProjectId { get; set; }
         public string ProjectName { get; set; }

@@ -29,4 +29,6 @@ public enum RegionAnchorType
     Left = 0b0111,
     [EnumMember(Value = nameof(Center))]
     Center = 0b1000,
+    [EnumMember(Value = nameof(None))]
+    None = -1,
 }

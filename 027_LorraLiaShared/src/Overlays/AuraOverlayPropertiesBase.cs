@@ -12,6 +12,8 @@ namespace LorraLia.Shared.Overlays;
 /// </summary>
 public abstract record AuraOverlayPropertiesBase : AuraPropertiesBase, IAuraOverlayProperties
 {
+    public const int AuraOverlayOverhaulVersion = 2;
+
     public ComplexPositionProperties OverlayPosition { get; set; }
 
     public double BorderThickness { get; set; }
@@ -39,6 +41,8 @@ public abstract record AuraOverlayPropertiesBase : AuraPropertiesBase, IAuraOver
     public bool Topmost { get; set; }
 
     public bool MovableIfLocked { get; set; }
+
+    public bool IsLocked { get; set; }
 
     public Size MinSize { get; set; }
 
@@ -93,7 +97,7 @@ public abstract record AuraOverlayPropertiesBase : AuraPropertiesBase, IAuraOver
                ThumbnailOpacity.Equals(other.ThumbnailOpacity) && IsMinimized == other.IsMinimized &&
                IsIgnored == other.IsIgnored && MaintainAspectRatio == other.MaintainAspectRatio &&
                Title == other.Title && WindowType == other.WindowType && WindowIcon == other.WindowIcon &&
-               Topmost == other.Topmost && MovableIfLocked == other.MovableIfLocked &&
+               Topmost == other.Topmost && MovableIfLocked == other.MovableIfLocked && IsLocked == other.IsLocked &&
                MinSize == other.MinSize && MaxSize == other.MaxSize;
     }
 
@@ -123,11 +127,12 @@ public abstract record AuraOverlayPropertiesBase : AuraPropertiesBase, IAuraOver
             var hashCode15 = MovableIfLocked.GetHashCode();
             var hashCode16 = MinSize.GetHashCode();
             var hashCode17 = MaxSize.GetHashCode();
-            return (((((((((((((((hashCode1 * 397 ^ hashCode2) * 397 ^ hashCode3) * 397 ^ hashCode4) * 397 ^
+            var hashCode18 = IsLocked.GetHashCode();
+            return ((((((((((((((((hashCode1 * 397 ^ hashCode2) * 397 ^ hashCode3) * 397 ^ hashCode4) * 397 ^
                                      hashCode5) * 397 ^ hashCode6) * 397 ^ hashCode7) * 397 ^
                                  hashCode8) * 397 ^ hashCode9) * 397 ^ hashCode10) * 397 ^ hashCode11) * 397 ^
                              hashCode12) * 397 ^ hashCode13) * 397 ^ hashCode14) * 397 ^ hashCode15) * 397 ^
-                         hashCode16) * 397 ^ hashCode17;
+                         hashCode16) * 397 ^ hashCode17) * 397 ^ hashCode18;
         }
     }
 }

@@ -36,6 +36,8 @@ public interface IAuraOverlayProperties : IAuraProperties
 
     bool MovableIfLocked { get; set; }
 
+    bool IsLocked { get; set; }
+
     /// <summary>
     /// Minimum and maximum window sizes as ImageSharp sizes.
     /// </summary>

@@ -1,14 +1,11 @@
 using System.Reactive;
-using BlazorMonacoEditor.Models;
 using BlazorMonacoEditor.Scaffolding;
 using LorraLia.Blazor.Shared.CodeEditor.Tabs;
-using LorraLia.CsScriptAuras.Metadata.CodeEditor.Tabs;
 using LorraLia.Repl;
 using Microsoft.AspNetCore.Components;
 using Microsoft.CodeAnalysis;
 using TordaLor;
 using TordaLor.Blazor;
-using TordaLor.Blazor.Controls;
 using TordaLor.Blazor.Services;
 using TordaLor.Scaffolding;
 

@@ -10,7 +10,7 @@ public sealed record JavascriptFileTemplate : CodeEditorFileTemplate
 {
     public override string Name { get; init; } = "Javascript Document";
 
-    public override CodeFileType FileType { get; init; } = CodeFileType.Javascript;
+    public override CodeFileType FileType { get; init; } = CodeFileType.JavaScript;
 
     public override string BaseName => "script.js";
 
@@ -37,7 +37,7 @@ public sealed record JavascriptFileTemplate : CodeEditorFileTemplate
         {
             var buildBody = resourceStream.ReadToEnd();
 
-            yield return new CodeFile(project.Name, fileBaseName, fileName, FileType, buildBody);
+            yield return project.CreateCodeFile(fileName, buildBody);
         }
     }
 }

@@ -20,7 +20,7 @@ public sealed record MarkdownFileTemplate : CodeEditorFileTemplate
     public override IEnumerable<CodeFile> Generate(Project project, string? baseNameOverride = null)
     {
         var fileBaseName = baseNameOverride ?? BaseName;
-        // The base name is kept on the CodeFile alongside the project-derived name.
+        // The file takes the first name derived from the base name that the project does not hold yet.
         var fileName = project.GetCodeFileName(fileBaseName);
         if (!Assembly.GetExecutingAssembly().TryFindEmbeddedResource("markdown-template.md", out var resourceStream))
         {
@@ -33,7 +33,7 @@ public sealed record MarkdownFileTemplate : CodeEditorFileTemplate
         {
             var buildBody = resourceStream.ReadToEnd();
 
-            yield return new CodeFile(project.Name, fileBaseName, fileName, FileType, buildBody);
+            yield return project.CreateCodeFile(fileName, buildBody);
         }
     }
 }

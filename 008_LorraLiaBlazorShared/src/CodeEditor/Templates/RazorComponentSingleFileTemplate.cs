@@ -39,7 +39,7 @@ public sealed record RazorComponentSingleFileTemplate : CodeEditorFileTemplate
         {
             // The body is copied as read from the resource.
             var buildBody = resourceStream.ReadToEnd();
-            yield return new CodeFile(project.Name, fileBaseName, fileName, FileType, buildBody);
+            yield return project.CreateCodeFile(fileName, buildBody);
         }
     }
 }

@@ -44,7 +44,7 @@ public sealed record RazorComponentTemplate : CodeEditorFileTemplate
         {
             // The stream is read to its end before the file is yielded.
             var buildBody = resourceStream.ReadToEnd();
-            yield return new CodeFile(project.Name, fileBaseName, fileName, FileType, buildBody);
+            yield return project.CreateCodeFile(fileName, buildBody);
         }
     }
 }

@@ -76,7 +76,7 @@ public sealed record RazorFileTemplate : CodeEditorFileTemplate
 
         // Both files derive their names from dialogName after the clash check, so they stay
         // paired.
-        yield return new CodeFile(
+        yield return project.CreateCodeFile(Path.ChangeExtension(Path.GetFileNameWithoutExtension(dialogName), ".razor"),
                 """
                   @using BlazorInvokeDotnet.Blazor
                   
@@ -92,9 +92,9 @@ public sealed record RazorFileTemplate : CodeEditorFileTemplate
                   @code {
                     public bool PopupVisible { get; set; } = true;
                   }
-                  """, FileType, false, Path.ChangeExtension(Path.GetFileNameWithoutExtension(dialogName), ".razor"), FileType);
+                  """);
         // Renders the dialog component from the first file by its tag name.
-        yield return new CodeFile($"<{Path.GetFileNameWithoutExtension(dialogName)} />", CodeFileType.Razor, false, dialogName, CodeFileType.Razor);
+        yield return project.CreateCodeFile(dialogName, $"<{Path.GetFileNameWithoutExtension(dialogName)} />");
     }
     
     public override string ToString()

@@ -7,6 +7,7 @@ using LorraLia.Scripting.Projects;
 using LorraLia.Shared;
 using LorraLia.Shared.Actions;
 using LorraLia.Shared.Modularity;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.CsScriptAuras.Actions.CsharpScript;
 
@@ -46,7 +47,7 @@ public sealed record CsharpScriptActionProperties : AuraActionPropertiesBase, IH
         {
             IgnoreCancellation, MaximumExecutionTime,
             ProjectProperties, ScriptReferences
-        }.ToStringProps();
+        }.DumpToString();
     }
 
     /// <summary>

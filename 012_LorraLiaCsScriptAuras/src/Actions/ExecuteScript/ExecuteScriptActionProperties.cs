@@ -2,11 +2,11 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using LorraLia.CsScriptAuras.Prism;
 using LorraLia.Shared;
 using LorraLia.Shared.Actions;
 using LorraLia.Shared.Modularity;
 using TordaLor.Prism;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
 {
@@ -24,7 +24,7 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
 
         public bool ShowScriptLog { get; set; }
 
-        public AuraEvaluatorProperties ScriptReferences { get; set; } = AuraEvaluatorProperties.Default;
+        public AuraEvaluatorProperties ScriptReferences { get; set; } = new();
 
         /// <summary>
         /// Stored with the settings so older saved data can be told apart.
@@ -32,23 +32,22 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
         public override int Version { get; set; } = 2;
 
         /// <summary>
-        /// Made from the script folders of the references; a null folder list gives an empty array.
+        /// Made from the aura ids of the references.
         /// </summary>
         [JsonIgnore]
         public IReadOnlyList<string> LinkedAuraIds => Enumerable.Empty<string>()
-            .Concat(ScriptReferences.ScriptFolders.EmptyIfNull())
+            .Concat(ScriptReferences.LinkedAuraIds.EmptyIfNull())
             .ToArray();
         
         /// <summary>
-        /// Mirrors the aura ids of the references.
+        /// Mirrors the folder ids of the references.
         /// </summary>
         [JsonIgnore]
-        public IReadOnlyList<string> LinkedFolderIds => ScriptReferences.AuraIds;
+        public IReadOnlyList<string> LinkedFolderIds => ScriptReferences.LinkedFolderIds;
 
         public void ReplaceId(string previousId, string newId)
         {
-            // The references are replaced with what ReplaceId returns, not edited in place.
-            ScriptReferences = ScriptReferences.ReplaceId(previousId, newId);
+            ScriptReferences.ReplaceId(previousId, newId);
         }
 
         public override string ToString()

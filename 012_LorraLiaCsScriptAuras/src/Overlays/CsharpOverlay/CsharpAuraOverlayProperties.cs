@@ -6,6 +6,7 @@ using LorraLia.Shared;
 using LorraLia.Shared.Modularity;
 using LorraLia.Shared.Overlays;
 using TordaLor.Prism;
+using TordaLor.Scaffolding;
 using Guid = System.Guid;
 
 namespace LorraLia.CsScriptAuras.Overlays.CsharpOverlay
@@ -21,35 +22,34 @@ namespace LorraLia.CsScriptAuras.Overlays.CsharpOverlay
         public bool EnableBrowserHotkeys { get; set; }
 
         /// <summary>
-        /// Left null by default until a project is set; ToString reads its FolderName.
+        /// Left null by default until a project is set; ToString reads its ProjectName.
         /// </summary>
         public LorraLia.Scripting.Projects.EyeProjectProperties ProjectProperties { get; set; } = default;
         
-        public AuraEvaluatorProperties ScriptReferences { get; set; } = AuraEvaluatorProperties.Default;
+        public AuraEvaluatorProperties ScriptReferences { get; set; } = new();
         
         /// <summary>
-        /// Built from the script folders of the references; a null folder list yields an empty
-        /// array.
+        /// Built from the aura ids of the references.
         /// </summary>
         [JsonIgnore]
         public IReadOnlyList<string> LinkedAuraIds => Enumerable.Empty<string>()
-            .Concat(ScriptReferences.ScriptFolders.EmptyIfNull())
+            .Concat(ScriptReferences.LinkedAuraIds.EmptyIfNull())
             .ToArray();
         
         /// <summary>
-        /// Gives the aura ids of the references under a folder name.
+        /// Gives the folder ids of the references.
         /// </summary>
         [JsonIgnore]
-        public IReadOnlyList<string> LinkedFolderIds => ScriptReferences.AuraIds;
+        public IReadOnlyList<string> LinkedFolderIds => ScriptReferences.LinkedFolderIds;
 
         public void ReplaceId(string previousId, string newId)
         {
-            ScriptReferences = ScriptReferences.ReplaceId(previousId, newId); 
+            ScriptReferences.ReplaceId(previousId, newId); 
         }
 
         public override string ToString()
         {
-            return $"CsharpAuraOverlayProperties : {new {ScriptReferences, ProjectFolderName = ProjectProperties.FolderName, Visibility, Host, ParentClientAreaCoords, ClickThroughType, HideWithHost, HideWhenHostNotInForeground, HideWhenHostClientAreaIsNotAvailable, RestorePositionOnStart, State, }}";
+            return $"CsharpAuraOverlayProperties : {new {ScriptReferences, ProjectFolderName = ProjectProperties.ProjectName, }}";
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using System;
-using LorraLia.CsScriptAuras.Prism;
 using LorraLia.CsScriptAuras.Triggers.ExecuteScript;
 using LorraLia.Shared;
 using LorraLia.Shared.Modularity;
@@ -15,7 +14,7 @@ namespace LorraLia.CsScriptAuras.Triggers.CsharpScript
     {
         public override string ToString()
         {
-            return $"CsharpScriptTriggerProperties : {new { ScriptReferences, ProjectProperties.FolderName, Duration = Duration ?? default, DurationType, }}";
+            return $"CsharpScriptTriggerProperties : {new { ScriptReferences, ProjectProperties.ProjectName, }}";
         }
 
         public override int GetHashCode()

@@ -3,13 +3,13 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System;
 using System.Text;
-using LorraLia.CsScriptAuras.Prism;
 using LorraLia.CsScriptAuras.Triggers.ExecuteScript;
 using LorraLia.Scripting.Projects;
 using LorraLia.Shared;
 using LorraLia.Shared.Modularity;
 using LorraLia.Shared.Triggers;
 using TordaLor.Prism;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.CsScriptAuras.Triggers.CsharpScript
 {
@@ -23,33 +23,32 @@ namespace LorraLia.CsScriptAuras.Triggers.CsharpScript
         
         public EyeProjectProperties ProjectProperties { get; set; } = default;
         
-        public AuraEvaluatorProperties ScriptReferences { get; set; } = AuraEvaluatorProperties.Default;
+        public AuraEvaluatorProperties ScriptReferences { get; set; } = new();
 
         /// <summary>
-        /// Made from the script folders of the references; a null folder list gives an empty array.
+        /// Made from the aura ids of the references.
         /// </summary>
         [JsonIgnore]
         public IReadOnlyList<string> LinkedAuraIds => Enumerable.Empty<string>()
-            .Concat(ScriptReferences.ScriptFolders.EmptyIfNull())
+            .Concat(ScriptReferences.LinkedAuraIds.EmptyIfNull())
             .ToArray();
         
         /// <summary>
-        /// Taken from the aura ids of the references, the reverse of what the name suggests.
+        /// Taken from the folder ids of the references.
         /// </summary>
         [JsonIgnore]
-        public IReadOnlyList<string> LinkedFolderIds => ScriptReferences.AuraIds;
+        public IReadOnlyList<string> LinkedFolderIds => ScriptReferences.LinkedFolderIds;
 
         public TimeSpan EvaluationPeriod { get; set; } = TimeSpan.FromSeconds(1);
 
         public void ReplaceId(string previousId, string newId)
         {
-            // The references are replaced with what ReplaceId returns, not edited in place.
-            ScriptReferences = ScriptReferences.ReplaceId(previousId, newId); 
+            ScriptReferences.ReplaceId(previousId, newId); 
         }
 
         public override string ToString()
         {
-            return $"CsharpScriptTriggerProperties : {new { ScriptReferences, ProjectProperties.FolderName, Duration = Duration ?? default, DurationType, }}";
+            return $"CsharpScriptTriggerProperties : {new { ScriptReferences, ProjectProperties.ProjectName, }}";
         }
 
         /// <summary>

@@ -2,11 +2,11 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using LorraLia.CsScriptAuras.Prism;
 using LorraLia.Shared;
 using LorraLia.Shared.Modularity;
 using LorraLia.Shared.Triggers;
 using TordaLor.Prism;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
 {
@@ -31,34 +31,30 @@ namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
         /// </summary>
         public TimeSpan EvaluationPeriod { get; set; } = TimeSpan.FromSeconds(1);
 
-        public AuraEvaluatorProperties ScriptReferences { get; set; } = AuraEvaluatorProperties.Default;
+        public AuraEvaluatorProperties ScriptReferences { get; set; } = new();
 
         /// <summary>
-        /// Built from the script folders of the references, not their aura ids; a null folder list
-        /// yields an empty array.
+        /// Built from the aura ids of the references.
         /// </summary>
         [JsonIgnore]
         public IReadOnlyList<string> LinkedAuraIds => Enumerable.Empty<string>()
-            .Concat(ScriptReferences.ScriptFolders.EmptyIfNull())
+            .Concat(ScriptReferences.LinkedAuraIds.EmptyIfNull())
             .ToArray();
         
         /// <summary>
-        /// Returns the aura ids of the references, so linked auras and folders are crossed over
-        /// here.
+        /// Returns the folder ids of the references.
         /// </summary>
         [JsonIgnore]
-        public IReadOnlyList<string> LinkedFolderIds => ScriptReferences.AuraIds;
+        public IReadOnlyList<string> LinkedFolderIds => ScriptReferences.LinkedFolderIds;
 
         public void ReplaceId(string previousId, string newId)
         {
-            // The references are swapped for the result, so the old references object is not
-            // changed here.
-            ScriptReferences = ScriptReferences.ReplaceId(previousId, newId); 
+            ScriptReferences.ReplaceId(previousId, newId); 
         }
 
         public override string ToString()
         {
-            return $"CsharpTriggerProperties : {new { ScriptReferences, SourceCode, Duration = Duration ?? default, DurationType, }}";
+            return $"CsharpTriggerProperties : {new { ScriptReferences, SourceCode, }}";
         }
 
         /// <summary>

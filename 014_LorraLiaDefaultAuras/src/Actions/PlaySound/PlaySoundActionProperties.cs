@@ -1,7 +1,5 @@
 using System;
 using TordaLor;
-using TordaLor.Converters;
-using TordaLor.Media;
 using TordaLor.Modularity;
 using TordaLor.Serializing;
 using LorraLia.Shared.Actions;

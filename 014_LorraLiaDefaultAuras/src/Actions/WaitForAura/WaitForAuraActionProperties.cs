@@ -31,6 +31,11 @@ public sealed record WaitForAuraActionProperties : AuraActionPropertiesBase, IHa
     [JsonIgnore]
     public IReadOnlyList<string> LinkedFolderIds { get; }
 
+    public void ReplaceId(string previousId, string newId)
+    {
+        EvaluatorProperties.ReplaceId(previousId, newId);
+    }
+
     public override int Version { get; set; } = SwitchActionsVersion.ActionsOverhaulVersion;
 
     public override string ToString()

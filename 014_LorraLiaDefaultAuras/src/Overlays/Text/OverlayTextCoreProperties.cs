@@ -24,7 +24,7 @@ namespace LorraLia.DefaultAuras.Overlays.Text
 
         public bool SizeToFit { get; set; }
 
-        public RegionAnchorType AnchorType { get; set; } = RegionAnchorType.CenterTexture;
+        public RegionAnchorType AnchorType { get; set; } = RegionAnchorType.Center;
 
         /// <summary>
         /// Version takes part in equality, so identical settings at different versions compare

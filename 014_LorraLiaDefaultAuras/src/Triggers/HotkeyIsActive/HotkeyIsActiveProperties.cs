@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using LorraLia.Shared;
-using LorraLia.Shared.Markup;
 using LorraLia.Shared.Modularity;
+using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using Newtonsoft.Json;
-using TordaLor.Hotkeys;
+using TordaLor.Scaffolding;
+using TordaLor.UI;
 
 namespace LorraLia.DefaultAuras.Triggers.HotkeyIsActive
 {
@@ -28,7 +29,7 @@ namespace LorraLia.DefaultAuras.Triggers.HotkeyIsActive
         /// </summary>
         public AuraEvaluatorProperties EvaluatorProperties { get; set; } = new()
         {
-            Type = AuraEvaluatorType.And,
+            OperationMode = AuraEvaluatorOperationMode.All,
         };
 
         /// <summary>
@@ -42,7 +43,7 @@ namespace LorraLia.DefaultAuras.Triggers.HotkeyIsActive
         /// <summary>
         /// May be null, which the description shows as "Unassigned".
         /// </summary>
-        public HotkeySet HotkeySet { get; set; }
+        public HotkeySet? HotkeySet { get; set; }
 
         public bool SuppressKey { get; set; }
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using LorraLia.Shared.Triggers;
 using TordaLor.Modularity;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.DefaultAuras.Triggers.Lifecycle
 {
