@@ -1,20 +1,15 @@
 using System.Collections.Immutable;
 using System.Linq.Expressions;
 using AntDesign;
-using LorraLia.Blazor.Components.Metatypes;
 using LorraLia.Shared;
 using LorraLia.Shared.Bindings;
 using LorraLia.Shared.HierarchicalDefaultProperties;
-using LorraLia.Shared.Localization;
 using LorraLia.Shared.Services;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
 using TordaLor.Scaffolding;
-using TordaLor.Blazor.Controls.Primitives;
-using TordaLor.Localization;
 using TordaLor.Native;
-using TordaLor.Scaffolding.WPF.Fields;
 
 namespace LorraLia.Blazor.Controls;
 

@@ -1,4 +1,3 @@
-using LorraLia.Blazor.Services;
 using LorraLia.Shared.Services;
 using JetBrains.Annotations;
 using Microsoft.AspNetCore.Components;

@@ -1,15 +1,9 @@
 using System.Linq.Expressions;
-using LorraLia.Blazor.Components.Metatypes;
 using LorraLia.Shared.Bindings;
-using LorraLia.Shared.MetaTypes;
 using LorraLia.Shared.Model;
-using Gu.Localization;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
-using TordaLor.Blazor.Extensions;
-using TordaLor.Blazor.Controls.Primitives;
 using TordaLor.Scaffolding;
-using TordaLor.StateMachines;
 
 namespace LorraLia.Blazor.Controls;
 

@@ -7,7 +7,6 @@ using TordaLor.Blazor.Services;
 using TordaLor.Scaffolding;
 using TordaLor.UI;
 using TordaLor.UI.Evaluators;
-using TordaLor.UI.Hotkeys;
 
 namespace LorraLia.Blazor.Controls;
 

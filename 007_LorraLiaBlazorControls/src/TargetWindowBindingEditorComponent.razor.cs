@@ -1,13 +1,8 @@
 using System.Linq.Expressions;
-using LorraLia.Blazor.Components.Metatypes;
 using LorraLia.Shared.Bindings;
-using LorraLia.Shared.MetaTypes;
-using LorraLia.Shared.Presets;
-using LorraLia.Shared.ProcessManagement;
 using LorraLia.Shared.Services;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
-using TordaLor.Blazor.Controls.Primitives;
 using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Modularity;
 

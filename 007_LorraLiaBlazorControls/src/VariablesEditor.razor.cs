@@ -5,7 +5,6 @@ using AntDesign;
 using DynamicData;
 using DynamicData.Binding;
 using LorraLia.Shared;
-using LorraLia.Shared.Controls;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Variables;
 using Microsoft.AspNetCore.Components;

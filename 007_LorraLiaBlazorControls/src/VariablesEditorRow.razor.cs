@@ -4,13 +4,11 @@ using System.Windows;
 using AntDesign;
 using DynamicData.Binding;
 using LorraLia.Shared;
-using LorraLia.Shared.Controls;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Variables;
 using Microsoft.AspNetCore.Components;
 using TordaLor;
 using TordaLor.Blazor;
-using TordaLor.Language.Proxy;
 using TordaLor.Native;
 using TordaLor.Scaffolding;
 

@@ -1,4 +1,3 @@
-using LorraLia.Blazor.Shared.Metatypes.Services;
 using LorraLia.Shared;
 using LorraLia.Shared.Metadata;
 using LorraLia.Shared.Osd;
@@ -8,7 +7,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web.Virtualization;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
-using TordaLor.Blazor.Wpf.Models;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.Blazor.Controls;

@@ -1,6 +1,4 @@
 using System.Windows;
-using LorraLia.Shared.Dto;
-using LorraLia.Shared.Services.Reporting;
 using TordaLor.Blazor;
 
 namespace LorraLia.Blazor.Controls.DependenciesViewer;

@@ -1,3 +1,4 @@
+using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using DynamicData;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -29,9 +30,9 @@ namespace LorraLia.Blazor.Controls.EventViewer
             // Rows are a fixed 24px for scroll virtualisation, so row content must not wrap to
             // extra lines.
             __builder.AddComponentParameter(5, "RowHeight", 24f);
-            // Updates are observed on the green-threads scheduler, so list changes are delivered
-            // there, not on the producer's thread.
-            __builder.AddComponentParameter(6, nameof(SelectableComponentContainer<EventLogRecord, AuraEventRowContent>.ItemsSourceBinding), Model.EventLog.Connect().ObserveOn(SchedulerProvider.Greenthreads));
+            // Updates are observed on the task pool, so list changes are delivered there, not on the
+            // producer's thread.
+            __builder.AddComponentParameter(6, nameof(SelectableComponentContainer<EventLogRecord, AuraEventRowContent>.ItemsSourceBinding), Model.EventLog.Connect().ObserveOn(TaskPoolScheduler.Default));
             __builder.AddComponentParameter(7, nameof(SelectableComponentContainer<EventLogRecord, AuraEventRowContent>.ItemsSourceFilter), Model.StaticFilter);
             __builder.AddComponentParameter(8, nameof(SelectableComponentContainer<EventLogRecord, AuraEventRowContent>.ItemsSourceFilter2), Model.DynamicFilter);
             __builder.CloseComponent();

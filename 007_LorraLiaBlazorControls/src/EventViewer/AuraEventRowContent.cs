@@ -23,15 +23,15 @@ namespace LorraLia.Blazor.Controls.EventViewer
             __builder.OpenElement(4, "span");
             // Info maps to "text-primary" and every other level to "text-" plus its enum name. For
             // example, Warning gives "text-Warning". The same rule repeats for each cell below.
-            __builder.AddAttribute(5, "class", "log-cell log-date text-"+(Item.Event.Level == FluentLogLevel.Info ? "primary" : Item.Event.Level.ToString()));
+            __builder.AddAttribute(5, "class", "log-cell log-date text-"+(Item.Event.Loglevel == FluentLogLevel.Info ? "primary" : Item.Event.Loglevel.ToString()));
             // Formatted as 24-hour time with milliseconds, for example 14:03:07.125.
             __builder.AddContent(9, Item.Event.Timestamp.ToString("HH:mm:ss.fff"));
             __builder.CloseElement();
             __builder.OpenElement(10, "span");
-            __builder.AddAttribute(11, "class", "log-cell text-"+(Item.Event.Level == FluentLogLevel.Info ? "primary" : Item.Event.Level.ToString()));
+            __builder.AddAttribute(11, "class", "log-cell text-"+(Item.Event.Loglevel == FluentLogLevel.Info ? "primary" : Item.Event.Loglevel.ToString()));
             __builder.OpenElement(12, "button");
             __builder.AddAttribute(13, "type", "button");
-            __builder.AddAttribute(14, "class", "log-level-indicator text-"+(Item.Event.Level == FluentLogLevel.Info ? "primary" : Item.Event.Level.ToString()));
+            __builder.AddAttribute(14, "class", "log-level-indicator text-"+(Item.Event.Loglevel == FluentLogLevel.Info ? "primary" : Item.Event.Loglevel.ToString()));
             __builder.OpenElement(15, "i");
             __builder.AddAttribute(16, "class", "far fa-10x fa-eye");
             __builder.AddAttribute(17, "style", "vertical-align: middle;");
@@ -39,10 +39,10 @@ namespace LorraLia.Blazor.Controls.EventViewer
             __builder.CloseElement();
             __builder.CloseElement();
             __builder.OpenElement(18, "span");
-            __builder.AddAttribute(19, "class", "log-cell log-content text-"+(Item.Event.Level == FluentLogLevel.Info ? "primary" : Item.Event.Level.ToString()));
+            __builder.AddAttribute(19, "class", "log-cell log-content text-"+(Item.Event.Loglevel == FluentLogLevel.Info ? "primary" : Item.Event.Loglevel.ToString()));
             __builder.OpenElement(20, "span");
             __builder.AddAttribute(21, "class", "log-content-value");
-            __builder.AddContent(22, $"{Item.SenderInfo} | {Item.Event.Message}");
+            __builder.AddContent(22, $"{Item.SenderInfo} | {Item.Event.Text}");
             __builder.CloseElement();
             __builder.CloseElement();
             __builder.CloseElement();

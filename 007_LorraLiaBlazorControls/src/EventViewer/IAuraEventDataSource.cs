@@ -40,6 +40,13 @@ namespace LorraLia.Blazor.Controls.EventViewer
         bool ShowFilter { get; set; }
         
         string FilterText { get; set; }
+
+        /// <summary>
+        /// Filters of the list view: one for the settings that rarely change, one for the rest.
+        /// </summary>
+        Func<EventLogRecord, AnnotatedBoolean> StaticFilter { get; }
+
+        Func<EventLogRecord, AnnotatedBoolean> DynamicFilter { get; }
         
         /// <summary>
         /// Empties the log; filter settings are kept.

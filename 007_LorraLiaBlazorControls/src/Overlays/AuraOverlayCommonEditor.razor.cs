@@ -1,19 +1,14 @@
 using System.Linq.Expressions;
-using LorraLia.Blazor.Components.Metatypes;
 using LorraLia.Blazor.Controls;
-using LorraLia.Blazor.Shared.Metatypes.Services;
 using LorraLia.Controls.Overlay.ViewModels;
 using LorraLia.Shared;
 using LorraLia.Shared.Bindings;
-using LorraLia.Shared.MetaTypes;
 using LorraLia.Shared.Overlays;
-using LorraLia.Shared.ProcessManagement;
 using LorraLia.Shared.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Blazor;
-using TordaLor.Blazor.Controls.Primitives;
 using TordaLor.Scaffolding;
 using SixLabors.ImageSharp;
 

@@ -1,4 +1,5 @@
 using SixLabors.ImageSharp;
+using Color = SixLabors.ImageSharp.Color;
 
 namespace LorraLia.Blazor.Controls.Overlays;
 

@@ -6,6 +6,7 @@ using TordaLor.UI;
 using Key = System.Windows.Input.Key;
 using ModifierKeys = System.Windows.Input.ModifierKeys;
 using MouseButton = System.Windows.Input.MouseButton;
+using MouseEventArgs = Microsoft.AspNetCore.Components.Web.MouseEventArgs;
 
 namespace LorraLia.Blazor.Controls.Scaffolding;
 

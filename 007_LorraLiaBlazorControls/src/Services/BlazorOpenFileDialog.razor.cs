@@ -10,12 +10,12 @@ namespace LorraLia.Blazor.Controls.Services;
 /// <summary>
 /// Open dialog with the same settings shape as the save dialog.
 /// </summary>
-public sealed class BlazorOpenFileDialog : DisposableReactiveObject, IBlazorOpenFileDialog
+public sealed partial class BlazorOpenFileDialog : DisposableReactiveObject, IBlazorOpenFileDialog
 {
     public string Title { get; set; }
     public string InitialDirectory { get; set; }
     public string InitialFileName { get; set; }
     public string Filter { get; set; }
 
-    public FileInfo LastFile { get; }
+    public FileInfo LastFile { get; private set; }
 }

@@ -3,14 +3,8 @@ using LorraLia.Blazor.Shared.Services;
 using LorraLia.Shared.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
-using TordaLor.Blazor.Logging;
 using System.IO;
-using ILog = TordaLor.Logging.ILog;
-using MessageBoxResult = TordaLor.Blazor.Wpf.Models.MessageBoxResult;
 using TordaLor;
-using TordaLor.Blazor.Modals;
-using TordaLor.Blazor.Modals.Models;
-using TordaLor.Milestones;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.Blazor.Controls.Services;
@@ -18,7 +12,7 @@ namespace LorraLia.Blazor.Controls.Services;
 /// <summary>
 /// Save dialog settings; LastFile is get-only so it stays null unless set internally.
 /// </summary>
-public sealed class BlazorSaveFileDialog : DisposableReactiveObject, IBlazorSaveFileDialog
+public sealed partial class BlazorSaveFileDialog : DisposableReactiveObject, IBlazorSaveFileDialog
 {
     public string Title { get; set; }
         
@@ -31,5 +25,5 @@ public sealed class BlazorSaveFileDialog : DisposableReactiveObject, IBlazorSave
     /// </summary>
     public string Filter { get; set; }
 
-    public FileInfo LastFile { get; }
+    public FileInfo LastFile { get; private set; }
 }

@@ -20,6 +20,6 @@ public static class WindowCaptureTriggerExtensions
     {
         // DistinctUntilChanged skips repeated equal results; cancelling the token cancels the
         // returned task.
-        return trigger.DistinctUntilChanged().FirstAsync().ToTask(cancellationToken);
+        return trigger.ResultStream.DistinctUntilChanged().FirstAsync().ToTask(cancellationToken);
     }
 }

@@ -3,6 +3,7 @@ using System.Drawing;
 using Emgu.CV;
 using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
+using LorraLia.Graphics.Scaffolding;
 using LorraLia.OpenCVAuras.ML.Yolo;
 
 namespace LorraLia.OpenCVAuras.Scaffolding;

@@ -26,7 +26,7 @@ namespace LorraLia.Zenvato.Controls
         /// <summary>
         /// False when no hotkey is assigned, so an empty step never counts as a mouse press.
         /// </summary>
-        public bool IsMouse => Hotkey?.VirtualKeyCode.IsMouse ?? false;
+        public bool IsMouse => Hotkey?.IsMouse ?? false;
 
         /// <summary>
         /// Nullable, so null is a third state distinct from down and up.

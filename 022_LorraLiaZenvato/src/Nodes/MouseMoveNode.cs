@@ -4,24 +4,14 @@ using System.Reactive;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using LorraLia.Zenvato.Controls;
-using LorraLia.Zenvato.Shared;
-using LorraLia.Zenvato.Shared.Extensions;
-using LorraLia.Zenvato.Shared.Kernel32Api;
-using LorraLia.Zenvato.Shared.Services;
-using LorraLia.Zenvato.Shared.User32Api;
 using LorraLia.Shared.Metadata;
-using LorraLia.Shared.Metadata.Services;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
-using LorraLia.Shared.Services.Reporting;
 using TordaLor;
 using TordaLor.Native;
 using TordaLor.Prism;
 using TordaLor.Scaffolding;
-using TordaLor.Scaffolding.Blazor.Services;
 using TordaLor.Services;
-using TordaLor.StateMachine.Models;
-using TordaLor.Wpf.Scaling;
 using ValueType = System.ValueType;
 
 namespace LorraLia.Zenvato.Nodes;
@@ -49,4 +39,6 @@ public sealed record MouseMoveNodeProperties : SendInputNodeProperties
     /// The default version is taken from the built-in versioning service's mouse move constant.
     /// </summary>
     public override int Version { get; set; } = BuiltInNodeVersioningService.MOUSE_MOVE_NODE_VERSION;
+
+    public string InputSmootherId { get; set; }
 }

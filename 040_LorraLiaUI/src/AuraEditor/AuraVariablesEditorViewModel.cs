@@ -10,7 +10,7 @@ using DynamicData;
 using DynamicData.Binding;
 using JetBrains.Annotations;
 using Unity;
-using Guard = TordaLor.Scaffolding.Guard;
+using Guard = TordaLor.Guard;
 
 namespace LorraLia.UI.AuraEditor;
 

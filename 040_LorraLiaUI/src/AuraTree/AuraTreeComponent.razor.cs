@@ -1,6 +1,5 @@
 using LorraLia.Loader.Hub;
 using LorraLia.Loader.Shared.Api;
-using LorraLia.Loader.Shared.Dto.User;
 using LorraLia.UI.AuraTree.ViewModels;
 using JetBrains.Annotations;
 using Microsoft.AspNetCore.Components;
@@ -10,7 +9,7 @@ using TordaLor.Blazor.Controls;
 using TordaLor.Blazor.Wpf;
 using TordaLor.Scaffolding;
 using TordaLor.Services;
-using Guard = TordaLor.Scaffolding.Guard;
+using Guard = TordaLor.Guard;
 
 namespace LorraLia.UI.AuraTree;
 

@@ -1,6 +1,4 @@
 using LorraLia.Shared.Services;
-using LorraLia.UI.EventViewer.OverlaySerialization;
-using LorraLia.UI.Prism.Regions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using TordaLor.Blazor;

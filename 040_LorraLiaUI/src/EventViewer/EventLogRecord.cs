@@ -1,6 +1,4 @@
 using System.Reactive.Linq;
-using TordaLor.Composition;
-using DynamicData.Annotations;
 using LorraLia.Shared;
 using LorraLia.Shared.Services;
 using LorraLia.UI.Core;

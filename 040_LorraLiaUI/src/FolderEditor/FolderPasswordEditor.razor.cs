@@ -1,9 +1,7 @@
 using LorraLia.Shared.Metadata;
 using LorraLia.UI.AuraTree.ViewModels;
 using LorraLia.UI.Core.Views;
-using LorraLia.UI.Editors;
 using LorraLia.UI.FolderEditor;
-using LorraLia.Web.Shared.Services.Storage;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

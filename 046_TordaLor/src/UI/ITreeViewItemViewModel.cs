@@ -5,4 +5,8 @@ namespace TordaLor.UI;
 /// </summary>
 public interface ITreeViewItemViewModel
 {
+    /// <summary>
+    /// What the node shows (an aura, a folder, a bindable property); its title is read from it.
+    /// </summary>
+    object Content { get; }
 }

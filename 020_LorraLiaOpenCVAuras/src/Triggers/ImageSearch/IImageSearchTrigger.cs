@@ -4,7 +4,6 @@ using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using System;
 using System.Collections.Immutable;
 using System.ComponentModel;
-using LorraLia.OpenCVAuras.Events;
 
 namespace LorraLia.OpenCVAuras.Triggers.ImageSearch;
 

@@ -3,16 +3,14 @@ using System.Runtime.CompilerServices;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Statistics;
 using Emgu.CV.Structure;
-using LorraLia.OpenCVAuras.ImageSearch;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
-using SixLabors.ImageSharp.Drawing;
 using SharpDX;
 using AnchorType = LorraLia.Shared.Model.RegionAnchorType;
 using PointF = System.Drawing.PointF;
 
 namespace LorraLia.OpenCVAuras.Triggers.ImageSearch;
 
-public sealed record ImageSearchTriggerResult : ICaptureTriggerDetectionResult
+public sealed partial record ImageSearchTriggerResult : ICaptureTriggerDetectionResult
 {
     public required ViewportTransformationMatrices ViewportTransforms { get; init; }
     

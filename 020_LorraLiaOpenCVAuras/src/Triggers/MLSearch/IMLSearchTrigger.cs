@@ -1,7 +1,6 @@
 using System.Collections.Immutable;
 using LorraLia.OpenCVAuras.Triggers.MLSearch;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
-using LorraLia.OpenCVAuras.Events;
 using LorraLia.OpenCVAuras.ML;
 using LorraLia.OpenCVAuras.ML.Yolo;
 using LorraLia.Shared;

@@ -2,19 +2,18 @@ using System.Drawing;
 using System.Numerics;
 using System.Runtime.CompilerServices;
 using LorraLia.Shared.Model;
+using LorraLia.Shared.Scaffolding;
 using Emgu.CV.Structure;
-using LorraLia.OpenCVAuras.ImageSearch;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using LorraLia.Shared.Statistics;
 using TordaLor.Native;
-using SixLabors.ImageSharp.Drawing;
 using SharpDX;
 using AnchorType = LorraLia.Shared.Model.RegionAnchorType;
 using PointF = System.Drawing.PointF;
 
 namespace LorraLia.OpenCVAuras.Triggers.MLSearch;
 
-public sealed record MLSearchTriggerResult : ICaptureTriggerDetectionResult
+public sealed partial record MLSearchTriggerResult : ICaptureTriggerDetectionResult
 {
     public required ViewportTransformationMatrices ViewportTransforms { get; init; }
     /// <summary>

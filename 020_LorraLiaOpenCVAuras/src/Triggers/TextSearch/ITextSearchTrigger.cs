@@ -1,8 +1,6 @@
-using Emgu.CV.OCR;
 using LorraLia.OpenCVAuras.Triggers.TextSearch;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using System.Collections.Immutable;
-using LorraLia.OpenCVAuras.Events;
 using LorraLia.OpenCVAuras.Services;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;

@@ -2,15 +2,15 @@ using System.Drawing;
 using System.Numerics;
 using System.Runtime.CompilerServices;
 using LorraLia.Shared.Model;
+using LorraLia.Shared.Scaffolding;
 using Emgu.CV.Structure;
-using SixLabors.ImageSharp.Drawing;
 using SharpDX;
 using AnchorType = LorraLia.Shared.Model.RegionAnchorType;
 using PointF = System.Drawing.PointF;
 
 namespace LorraLia.OpenCVAuras.Triggers.WindowCapture;
 
-public sealed record WindowCaptureTriggerResult : ICaptureTriggerDetectionResult
+public sealed partial record WindowCaptureTriggerResult : ICaptureTriggerDetectionResult
 {
     public required ViewportTransformationMatrices ViewportTransforms { get; init; }
 }
@@ -33,7 +33,7 @@ public sealed class WindowImageProcessedEventArgs<TDetectionResult>(ViewportTran
     /// </summary>
     public Rectangle ToScreen(SixLabors.ImageSharp.Rectangle local)
     {
-        return ToScreen(local.ToDrawingRectangle());
+        return ToScreen(local.ToWinRectangle());
     }
     
     /// <summary>
@@ -56,7 +56,7 @@ public sealed class WindowImageProcessedEventArgs<TDetectionResult>(ViewportTran
     /// </summary>
     public Point ToScreenPoint(SixLabors.ImageSharp.Rectangle local, AnchorType anchorType = AnchorType.Center)
     {
-        return ToScreenPoint(local.ToDrawingRectangle(), anchorType);
+        return ToScreenPoint(local.ToWinRectangle(), anchorType);
     }
     
     /// <summary>
@@ -83,7 +83,7 @@ public sealed class WindowImageProcessedEventArgs<TDetectionResult>(ViewportTran
     
     public Rectangle ToWindow(SixLabors.ImageSharp.Rectangle local)
     {
-        return ToWindow(local.ToDrawingRectangle());
+        return ToWindow(local.ToWinRectangle());
     }
     
     public Rectangle ToWindow(Rectangle local)
@@ -93,7 +93,7 @@ public sealed class WindowImageProcessedEventArgs<TDetectionResult>(ViewportTran
 
     public Point ToWindowPoint(SixLabors.ImageSharp.Rectangle local, AnchorType anchorType = AnchorType.Center)
     {
-        return ToWindowPoint(local.ToDrawingRectangle(), anchorType);
+        return ToWindowPoint(local.ToWinRectangle(), anchorType);
     }
     
     public Point ToWindowPoint(Rectangle local, AnchorType anchorType = AnchorType.Center)

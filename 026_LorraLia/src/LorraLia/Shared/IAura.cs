@@ -13,5 +13,6 @@ public interface IAura : IEyeItem,
     /// Nullable, so callers must handle null as well as true and false.
     /// </summary>
     bool? IsActive { get; }
+    bool IsLoaded { get; set; }
     IEyeAuraModel Model { get; }
 }

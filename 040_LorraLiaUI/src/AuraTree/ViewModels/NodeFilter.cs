@@ -1,5 +1,4 @@
 using System;
-using LorraLia.UI.Core.Utils;
 using JetBrains.Annotations;
 using PropertyBinder;
 using TordaLor.Scaffolding;

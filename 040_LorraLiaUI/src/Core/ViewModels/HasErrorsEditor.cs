@@ -21,7 +21,7 @@ namespace LorraLia.UI.Core.ViewModels;
 /// </summary>
 public sealed class HasErrorsEditor : AuraPropertiesEditorBase<IHasErrors>, IHasErrorsEditor
 {
-    public IReadOnlyObservableCollection<ErrorInfo> Errors { get; }
+    public IObservableList<ErrorInfo> Errors { get; }
 
     public ErrorInfo? LastError { get; private set; }
 

@@ -1,6 +1,5 @@
 using AntDesign;
 using LorraLia.UI.Core.ViewModels;
-using LorraLia.UI.Editors;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

@@ -1,5 +1,4 @@
 using LorraLia.UI.Core.ViewModels;
-using LorraLia.UI.Editors;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using TordaLor.Blazor;

@@ -1,6 +1,4 @@
 using AntDesign;
-using LorraLia.UI.Core.Utils;
-using LorraLia.UI.Editors;
 using LorraLia.UI.MainWindow.ViewModels;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -8,7 +6,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
-using TordaLor.Modularity.Newtonsoft;
 using System.Reactive.Linq;
 using System.Windows;
 

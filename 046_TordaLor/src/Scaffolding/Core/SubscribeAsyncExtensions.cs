@@ -41,3 +41,14 @@ public static class SubscribeAsyncExtensions
             onError);
     }
 }
+
+public static class StartWithDefaultExtensions
+{
+    /// <summary>
+    /// Emits default(T) first, so subscribers get a value before the source produces one.
+    /// </summary>
+    public static IObservable<T> StartWithDefault<T>(this IObservable<T> source)
+    {
+        return source.StartWith(default(T));
+    }
+}

@@ -4,13 +4,13 @@ using System.Windows.Threading;
 
 namespace TordaLor.Modularity
 {
-    internal sealed partial class SchedulerProvider
+    public sealed partial class SchedulerProvider
     {
         /// <summary>
         /// Runs on the new thread: gives the source a scheduler over this thread's dispatcher, then
         /// runs the dispatcher loop until it is shut down.
         /// </summary>
-        private void InitializeScheduler(TaskCompletionSource<IScheduler> source)
+        private static void InitializeScheduler(TaskCompletionSource<IScheduler> source)
         {
             var dispatcher = Dispatcher.CurrentDispatcher;
             dispatcher.Hooks.OperationPosted += (_, args) => LogHookEvent(nameof(DispatcherHooks.OperationPosted), args);

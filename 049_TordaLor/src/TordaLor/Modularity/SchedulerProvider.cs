@@ -17,7 +17,7 @@ using DependencyAttribute = Unity.DependencyAttribute;
 
 namespace TordaLor.Modularity
 {
-    internal sealed partial class SchedulerProvider : DisposableReactiveObject, ISchedulerProvider
+    public sealed partial class SchedulerProvider : DisposableReactiveObject, ISchedulerProvider
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(SchedulerProvider));
 
@@ -43,7 +43,7 @@ namespace TordaLor.Modularity
             return schedulers.GetOrAdd(name, CreateScheduler);
         }
 
-        private IScheduler CreateScheduler(string name)
+        private static IScheduler CreateScheduler(string name)
         {
             name.ArgumentNotNull(nameof(name));
             Log.Debug($"[{name}] Creating new scheduler using WPF Dispatcher");
@@ -61,7 +61,7 @@ namespace TordaLor.Modularity
             return result.Task.Result;
         }
 
-        private void CreateSchedulerInternal(object taskCompletionSource)
+        private static void CreateSchedulerInternal(object taskCompletionSource)
         {
             if (taskCompletionSource is TaskCompletionSource<IScheduler> source)
             {
@@ -73,7 +73,7 @@ namespace TordaLor.Modularity
             }
         }
 
-        private void LogHookEvent(string eventName, DispatcherHookEventArgs args)
+        private static void LogHookEvent(string eventName, DispatcherHookEventArgs args)
         {
             if (Log.IsDebugEnabled)
             {

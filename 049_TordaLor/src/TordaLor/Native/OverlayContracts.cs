@@ -8,7 +8,7 @@ namespace TordaLor.Native;
 /// <summary>
 /// The view model shown in an overlay window.
 /// </summary>
-public interface IOverlayViewModel : INotifyPropertyChanged
+public partial interface IOverlayViewModel : INotifyPropertyChanged
 {
 }
 

@@ -7,7 +7,7 @@ namespace TordaLor.Scaffolding;
 /// <summary>
 /// A fixed-capacity buffer: once full, pushing at the back drops the item at the front.
 /// </summary>
-public sealed class CircularBuffer<T> : IEnumerable<T>
+public sealed partial class CircularBuffer<T> : IEnumerable<T>
 {
     private readonly T[] items;
     private int start;

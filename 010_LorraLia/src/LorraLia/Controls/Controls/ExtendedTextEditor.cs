@@ -6,13 +6,10 @@ using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
-using AutoComplete;
 using DynamicData;
 using DynamicData.Binding;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.CodeCompletion;
-using ICSharpCode.AvalonEdit.Rendering;
-using ICSharpCode.AvalonEdit.Utils;
 using LogManager = log4net.LogManager;
 using TordaLor.Wpf.Scaffolding;
 

@@ -7,7 +7,7 @@ namespace LorraLia.Controls.Converters;
 /// <summary>
 /// Maps ImageSharp colours to WPF colours for bindings.
 /// </summary>
-public sealed class ImageSharpToWpfColorConverter : LambdaConverterBase<ImageSharp.Color, SData.Color>
+public sealed partial class ImageSharpToWpfColorConverter : LambdaConverterBase<ImageSharp.Color, SData.Color>
 {
     /// <summary>
     /// Shared instance for XAML use; the converter holds no per-use state.

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using DynamicData;
 using DynamicData.Binding;
 using LorraLia.Shared.Model;
-using LorraLia.Shared.Update;
 using LorraLia.Shared.ViewModels;
 using JetBrains.Annotations;
 using TordaLor.Native;

@@ -76,7 +76,7 @@ public static class TextEditorExtensions
                                     // the text.
                                     textDocument.Insert(
                                         lineNumber >= textDocument.Lines.Count ? textDocument.TextLength : textDocument.Lines[lineNumber].Offset,
-                                        lineNumber < change.Range.Count - 1 ? $"{change.Range[lineNumber - change.Range.Index]}{Environment.NewLine}" : change.Range[lineNumber - change.Range.Index]
+                                        lineNumber < change.Range.Count - 1 ? $"{change.Range.ElementAt(lineNumber - change.Range.Index)}{Environment.NewLine}" : change.Range.ElementAt(lineNumber - change.Range.Index)
                                     );// ensure action is atomic -> isUpdating flag
                                 }
                                 break;
@@ -87,6 +87,7 @@ public static class TextEditorExtensions
                         }
                     }
                 }
-            });
+            })
+            .Select(x => x.ChangeSet);
     }
 }

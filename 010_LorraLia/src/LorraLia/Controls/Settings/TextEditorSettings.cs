@@ -5,7 +5,7 @@ namespace LorraLia.Controls.Settings;
 /// <summary>
 /// Registered with one instance per container, so everything that resolves it shares one FontSize.
 /// </summary>
-public class TextEditorSettings : LazyReactiveObject<TextEditorSettings>
+public partial class TextEditorSettings : LazyReactiveObject<TextEditorSettings>
 {
     public int FontSize
     {

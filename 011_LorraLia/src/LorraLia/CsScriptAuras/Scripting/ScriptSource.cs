@@ -10,28 +10,28 @@ namespace LorraLia.CsScriptAuras.Scripting;
 /// <summary>
 /// Compiles the joined sources into an assembly, then builds a script executor from that assembly.
 /// </summary>
-internal sealed class IScriptSession : ScriptViewModel<CompiledScript>
+internal sealed class IScriptSession : ScriptViewModel<ScriptRunner>
 {
     private readonly ScriptSourceProviderBase compilationService;
-    private readonly ScriptCompilerService scriptStateProvider;
+    private readonly IScriptCompiler scriptStateProvider;
 
-    public IScriptSession(ScriptSourceProviderBase compilationService, ScriptCompilerService scriptStateProvider)
+    public IScriptSession(ScriptSourceProviderBase compilationService, IScriptCompiler scriptStateProvider)
     {
         this.compilationService = compilationService;
         this.scriptStateProvider = scriptStateProvider;
     }
 
-    protected override System.Threading.Tasks.Task<CompiledAssembly> CompileAsync(IFluentLog log)
+    protected override System.Threading.Tasks.Task<ScriptCompilationResult> CompileAsync(IFluentLog log)
     {
         // The session itself is the root script, so its code and every script it references are
         // compiled together.
         var code = compilationService.BuildSources(this);
-        return scriptStateProvider.PrepareExecutor(code, Context, log);
+        return scriptStateProvider.PrepareScript(code, Context, log);
     }
 
-    protected override System.Threading.Tasks.Task<CompiledScript> CreateExecutorAsync(CompiledAssembly source, IFluentLog log)
+    protected override System.Threading.Tasks.Task<ScriptRunner> CreateExecutorAsync(ScriptCompilationResult source, IFluentLog log)
     {
-        return scriptStateProvider.CompileExecutor(source, log);
+        return scriptStateProvider.CompileScript(source, log);
     }
 }
 
@@ -41,15 +41,15 @@ internal sealed class IScriptSession : ScriptViewModel<CompiledScript>
 internal sealed class ConstantProvider : ScriptViewModel<IScriptFunction<bool>>
 {
     private readonly ScriptSourceProviderBase compilationService;
-    private readonly ScriptCompilerService scriptStateProvider;
+    private readonly IScriptCompiler scriptStateProvider;
 
-    public ConstantProvider(ScriptSourceProviderBase compilationService, ScriptCompilerService scriptStateProvider)
+    public ConstantProvider(ScriptSourceProviderBase compilationService, IScriptCompiler scriptStateProvider)
     {
         this.compilationService = compilationService;
         this.scriptStateProvider = scriptStateProvider;
     }
 
-    protected override System.Threading.Tasks.Task<CompiledAssembly> CompileAsync(IFluentLog log)
+    protected override System.Threading.Tasks.Task<ScriptCompilationResult> CompileAsync(IFluentLog log)
     {
         var code = compilationService.BuildSources(this);
         // The bool type argument matches CompileFunction<bool> in the second step, which turns
@@ -57,7 +57,7 @@ internal sealed class ConstantProvider : ScriptViewModel<IScriptFunction<bool>>
         return scriptStateProvider.PrepareFunction<bool>(code, Context, log);
     }
 
-    protected override System.Threading.Tasks.Task<IScriptFunction<bool>> CreateExecutorAsync(CompiledAssembly source, IFluentLog log)
+    protected override System.Threading.Tasks.Task<IScriptFunction<bool>> CreateExecutorAsync(ScriptCompilationResult source, IFluentLog log)
     {
         return scriptStateProvider.CompileFunction<bool>(source, log);
     }

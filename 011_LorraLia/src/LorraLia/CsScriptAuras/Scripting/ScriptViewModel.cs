@@ -11,7 +11,7 @@ using PropertyBinder;
 
 namespace LorraLia.CsScriptAuras.Scripting
 {
-    internal abstract class ScriptViewModel<TScriptExecutor> : DisposableReactiveObject, IUserScript, ICanSetContext
+    internal abstract partial class ScriptViewModel<TScriptExecutor> : DisposableReactiveObject, IUserScript, ICanSetContext
         where TScriptExecutor : IScriptExecutor
     {
         private static readonly Binder<ScriptViewModel<TScriptExecutor>> Binder = new();
@@ -23,9 +23,9 @@ namespace LorraLia.CsScriptAuras.Scripting
         private TScriptExecutor scriptExecutor;
         private ScriptState state;
         private ScriptState compilationState;
-        private ReadOnlyObservableCollection<IAuraViewModel> linkedAuras;
+        private ReadOnlyObservableCollection<IAura> linkedAuras;
 
-        private IAuraContext context;
+        private IEyeContext context;
 
         public TScriptExecutor ScriptExecutor
         {
@@ -65,7 +65,7 @@ namespace LorraLia.CsScriptAuras.Scripting
             }
         }
 
-        public ReadOnlyObservableCollection<IAuraViewModel> LinkedAuras
+        public ReadOnlyObservableCollection<IAura> LinkedAuras
         {
             get => linkedAuras;
             set
@@ -80,7 +80,7 @@ namespace LorraLia.CsScriptAuras.Scripting
             }
         }
 
-        public IAuraContext Context
+        public IEyeContext Context
         {
             get => context;
             set
@@ -99,7 +99,7 @@ namespace LorraLia.CsScriptAuras.Scripting
 
         public ReadOnlyObservableCollection<string> CompilationLog { get; }
 
-        [AuraProperty] public string SourceCode { get; }
+        [AuraProperty] public string SourceCode { get; set; }
 
         public string FullScriptCode { get; private set; }
 
@@ -115,9 +115,9 @@ namespace LorraLia.CsScriptAuras.Scripting
         public ReadOnlyObservableCollection<IUserScript> ScriptReferences { get; }
 
 
-        protected abstract Task<CompiledAssembly> CompileAsync(IFluentLog log);
+        protected abstract Task<ScriptCompilationResult> CompileAsync(IFluentLog log);
 
-        protected abstract Task<TScriptExecutor> CreateExecutorAsync(CompiledAssembly compiledAssembly, IFluentLog log);
+        protected abstract Task<TScriptExecutor> CreateExecutorAsync(ScriptCompilationResult compiledAssembly, IFluentLog log);
 
 
         /// <summary>

@@ -38,7 +38,7 @@ internal sealed partial class ScriptSourceBuilder : ScriptSourceProviderBase
     /// Joins the script and the scripts it references into one source text. Each is wrapped by
     /// PrepareCode, and parts are separated by blank lines.
     /// </summary>
-    public string BuildSources(IUserScript script)
+    public override string BuildSources(IUserScript script)
     {
         return GetAllReferencedScripts(script).Select(PrepareCode).JoinStrings(Environment.NewLine + Environment.NewLine);
     }
@@ -74,8 +74,8 @@ public static class ScriptNamespacesHelper
         Namespaces = new HashSet<string>
         {
             typeof(IScriptExecutor).Namespace,
-            typeof(LorraLia.Shared.ISharedContext).Namespace,
-            typeof(LorraLia.Shared.IAuraContext).Namespace,
+            typeof(LorraLia.Shared.IEyeSharedServices).Namespace,
+            typeof(LorraLia.Shared.Model.IAuraContext).Namespace,
             typeof(DynamicData.IObservableCache<,>).Namespace,
             typeof(Unity.IUnityContainer).Namespace,
             typeof(LorraLia.CsScriptAuras.Scripting.UserSpace.ScriptExecutorBase).Namespace,
@@ -87,17 +87,17 @@ public static class ScriptNamespacesHelper
             typeof(System.Collections.ArrayList).Namespace,
             typeof(List<>).Namespace,
             typeof(System.Reflection.BindingFlags).Namespace,
-            typeof(LorraLia.OnTopReplica.ReactiveRectangle).Namespace,
+            typeof(TordaLor.Scaffolding.ReactiveRectangle).Namespace,
             typeof(System.Threading.Tasks.Task).Namespace,
             typeof(System.Threading.Thread).Namespace,
             typeof(System.Reactive.Linq.Observable).Namespace,
-            typeof(LorraLia.Shared.Scaffolding.AuraModelExtensions).Namespace,
-            typeof(LorraLia.Shared.Model.IAuraCore).Namespace,
-            typeof(LorraLia.Shared.IAuraTrigger).Namespace,
-            typeof(LorraLia.Shared.IAuraAction).Namespace,
-            typeof(LorraLia.Shared.IComplexAuraAction).Namespace,
-            typeof(LorraLia.Shared.IComplexAuraTrigger).Namespace,
-            typeof(LorraLia.Shared.IComplexAuraCore).Namespace,
+            typeof(LorraLia.Shared.Scaffolding.CanSetContextExtensions).Namespace,
+            typeof(LorraLia.Shared.Overlays.IAuraOverlay).Namespace,
+            typeof(LorraLia.Shared.Triggers.IAuraTrigger).Namespace,
+            typeof(LorraLia.Shared.Actions.IAuraAction).Namespace,
+            typeof(LorraLia.Shared.Actions.IComplexAuraAction).Namespace,
+            typeof(LorraLia.Shared.Triggers.IComplexAuraTrigger).Namespace,
+            typeof(LorraLia.Shared.Overlays.IComplexAuraOverlay).Namespace,
             typeof(TordaLor.Native.IOverlayViewModel).Namespace,
             typeof(JetBrains.Annotations.UsedImplicitlyAttribute).Namespace,
             typeof(PropertyBinder.Binder<>).Namespace,

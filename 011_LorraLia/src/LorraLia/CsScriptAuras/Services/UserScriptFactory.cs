@@ -24,7 +24,7 @@ internal sealed partial class ScriptCompiler : IScriptCompiler
     /// </summary>
     private static readonly Regex MatchNamespacesRegex = new(@"using\s(?<namespaceName>.*?)\s*;", RegexOptions.Compiled | RegexOptions.IgnoreCase);
     private readonly IUnityContainer container;
-    private readonly ISharedContext sharedContext;
+    private readonly IEyeSharedServices sharedContext;
 
     /// <summary>
     /// Both caches are static and never cleared, so a namespace resolved once keeps the assembly
@@ -34,7 +34,7 @@ internal sealed partial class ScriptCompiler : IScriptCompiler
     private static readonly ConcurrentDictionary<string, IReadOnlyList<Assembly>> UsingNamespacesCache = new();
     private static readonly ConcurrentDictionary<Assembly, ISet<string>> AssemblyNamespaceCache = new();
 
-    public ScriptCompiler(ISharedContext sharedContext, IUnityContainer container)
+    public ScriptCompiler(IEyeSharedServices sharedContext, IUnityContainer container)
     {
         this.sharedContext = sharedContext;
         this.container = container;
@@ -55,7 +55,7 @@ internal sealed partial class ScriptCompiler : IScriptCompiler
         return BuildScriptAsync<IScriptFunction<T1, TResult>>(scriptCode, log);
     }
 
-    public async Task<ScriptCompilationResult> PrepareScript(string userCode, IAuraContext auraContext, IFluentLog log)
+    public async Task<ScriptCompilationResult> PrepareScript(string userCode, IEyeContext auraContext, IFluentLog log)
     {
         var compiledScript = await BuildCode(userCode, MaxUserCodeLength, GenerateScriptActionCode, log);
         // The compiled result is copied with the runtime context attached. BuildScriptAsync later
@@ -63,13 +63,13 @@ internal sealed partial class ScriptCompiler : IScriptCompiler
         return compiledScript with { Container = container, AuraContext = auraContext, SharedContext = sharedContext };
     }
 
-    public async Task<ScriptCompilationResult> PrepareFunction<TResult>(string userCode, IAuraContext auraContext, IFluentLog log)
+    public async Task<ScriptCompilationResult> PrepareFunction<TResult>(string userCode, IEyeContext auraContext, IFluentLog log)
     {
         var compiledScript = await BuildCode(userCode, MaxUserCodeLength, GenerateScriptTypedActionCode<TResult>, log);
         return compiledScript with { Container = container, AuraContext = auraContext, SharedContext = sharedContext };
     }
 
-    public async Task<ScriptCompilationResult> PrepareFunction<T, TResult>(string userCode, IAuraContext auraContext, IFluentLog log)
+    public async Task<ScriptCompilationResult> PrepareFunction<T, TResult>(string userCode, IEyeContext auraContext, IFluentLog log)
     {
         var compiledScript = await BuildCode(userCode, MaxUserCodeLength, GenerateScriptTypedFuncCode<T, TResult>, log);
         return compiledScript with { Container = container, AuraContext = auraContext, SharedContext = sharedContext };
@@ -284,8 +284,8 @@ internal sealed partial class ScriptCompiler : IScriptCompiler
 
         public IUnityContainer Container { get; init; }
 
-        public IAuraContext AuraContext { get; init; }
+        public IEyeContext AuraContext { get; init; }
 
-        public ISharedContext SharedContext { get; init; }
+        public IEyeSharedServices SharedContext { get; init; }
     }
 }

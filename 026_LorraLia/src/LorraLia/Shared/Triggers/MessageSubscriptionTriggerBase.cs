@@ -12,7 +12,7 @@ namespace LorraLia.Shared.Triggers
     /// Switches TriggerValue from incoming text messages; an activation match takes precedence over
     /// a deactivation match.
     /// </summary>
-    public abstract class MessageSubscriptionTriggerBase<TProperties> : AuraTriggerBase<TProperties>
+    public abstract partial class MessageSubscriptionTriggerBase<TProperties> : LegacyAuraTriggerBase<TProperties>
         where TProperties : MessageSubscriptionTriggerPropertiesBase, IAuraTriggerProperties, new()
     {
         private static readonly Binder<MessageSubscriptionTriggerBase<TProperties>> Binder;
@@ -23,7 +23,11 @@ namespace LorraLia.Shared.Triggers
         private string lastMessageText;
         private AuraTextMessage lastMessage;
         
-        public bool DeactivateAutomatically => deactivateAutomatically;
+        public bool DeactivateAutomatically
+        {
+            get => deactivateAutomatically;
+            set => deactivateAutomatically = value;
+        }
 
         public ISwitchableTextEvaluatorViewModel ActivationTextEvaluator { get; }
 
@@ -68,12 +72,12 @@ namespace LorraLia.Shared.Triggers
         }
 
         /// <summary>
-        /// True only while the trigger is active and automatic deactivation is off; the tuple
+        /// True only while the trigger is active and automatic deactivation is on; the tuple
         /// argument is not read.
         /// </summary>
         private bool OnDeactivateAutomaticallyChanged(ValueTuple<bool, bool> t)
         {
-            return DeactivateAutomatically == false && IsActive;
+            return DeactivateAutomatically && IsActive == true;
         }
         
         private void OnDeactivateAutomaticallyOrActiveChanged()

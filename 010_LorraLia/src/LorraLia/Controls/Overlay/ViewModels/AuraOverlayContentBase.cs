@@ -18,22 +18,19 @@ using Microsoft.Win32;
 using TordaLor.Bindings;
 using TordaLor.Logging;
 using TordaLor.Modularity;
-using TordaLor.Native.Mouse;
-using TordaLor.UI.CommonDialogs;
-using TordaLor.UI.Keyboard;
 using Color = System.Windows.Media.Color;
 using KeyEventArgs = System.Windows.Forms.KeyEventArgs;
 
 namespace LorraLia.Controls.Overlay.ViewModels;
 
 /// <inheritdoc cref="IAuraOverlayContent" />
-public abstract class AuraOverlayContentBase : DisposableReactiveObjectWithLogger,
+public abstract partial class AuraOverlayContentBase : DisposableReactiveObjectWithLogger,
     IAuraOverlayContent,
     ICanBeLocked,
     ICanBeActive,
     ICanBeVisible
 {
-    public IScheduler Scheduler { get; } = SchedulerProvider.GetOrCreateSchedulerUnsafe<AuraOverlayWindowViewModel>();
+    public IScheduler Scheduler { get; } = SchedulerProvider.GetOrCreateSchedulerUnsafe<IAuraOverlayWindowViewModel>();
 
     public bool IsLocked
     {
@@ -224,18 +221,18 @@ public abstract class AuraOverlayContentBase : DisposableReactiveObjectWithLogge
         var overlay = Overlay;
         if (overlay == null)
         {
-            Log.Debug($"[{nameof(AuraOverlayWindowViewModel)}] Cannot fit overlay, no Overlay");
+            Log.Debug($"[{nameof(IAuraOverlayWindowViewModel)}] Cannot fit overlay, no Overlay");
             return;
         }
 
         var sourceWindowSize = SourceWindowSize;
         if (sourceWindowSize.IsEmpty)
         {
-            Log.Debug($"[{nameof(AuraOverlayWindowViewModel)}] Cannot fit overlay - no source window provided");
+            Log.Debug($"[{nameof(IAuraOverlayWindowViewModel)}] Cannot fit overlay - no source window provided");
             return;
         }
 
-        Log.Debug($"[{nameof(AuraOverlayWindowViewModel)}] Fitting overlay on source window, size: {sourceWindowSize}");
+        Log.Debug($"[{nameof(IAuraOverlayWindowViewModel)}] Fitting overlay on source window, size: {sourceWindowSize}");
         ScaleOverlay(OverlayExtensions.GetScaleRatioToFit(sourceWindowSize, ThumbnailSize, true));
     });
 
@@ -275,12 +272,12 @@ public abstract class AuraOverlayContentBase : DisposableReactiveObjectWithLogge
         var overlay = Overlay;
         if (overlay == null)
         {
-            Log.Debug($"[{nameof(AuraOverlayWindowViewModel)}] Cannot set overlay size - no overlay");
+            Log.Debug($"[{nameof(IAuraOverlayWindowViewModel)}] Cannot set overlay size - no overlay");
             return;
         }
 
         var absoluteRatio = Math.Abs(scaleRatio);
-        Log.Debug($"[{nameof(AuraOverlayWindowViewModel)}] Scaling overlay, target ratio: {scaleRatio}" +
+        Log.Debug($"[{nameof(IAuraOverlayWindowViewModel)}] Scaling overlay, target ratio: {scaleRatio}" +
                            $"{Environment.NewLine}Overlay Bounds: {overlay.Bounds}" +
                            $"{Environment.NewLine}Overlay Thumbnail: {overlay.ThumbnailSize}" +
                            $"{Environment.NewLine}Source Size: {overlay.SourceWindowSize}");
@@ -310,7 +307,7 @@ public abstract class AuraOverlayContentBase : DisposableReactiveObjectWithLogge
             var fitAnswer = Extensions.FitAspectRatioIntoSize(aspectRatio, new Size(newWidth, newHeigth), true);
             width = fitAnswer.Width;
             height = fitAnswer.Height;
-            Log.Debug($"[{nameof(AuraOverlayWindowViewModel)}] Maintaining aspect ratio, Target AR: {aspectRatio}, Source size: {newWidth}x{newHeigth}, New size: {width}x{height}");
+            Log.Debug($"[{nameof(IAuraOverlayWindowViewModel)}] Maintaining aspect ratio, Target AR: {aspectRatio}, Source size: {newWidth}x{newHeigth}, New size: {width}x{height}");
             newWidth = (int)width;
             newHeigth = (int)height;
         }
@@ -323,7 +320,7 @@ public abstract class AuraOverlayContentBase : DisposableReactiveObjectWithLogge
 
         overlay.Width = newWidth;
         overlay.Height = newHeigth;
-        Log.Debug($"[{nameof(AuraOverlayWindowViewModel)}] Overlay resized, result bounds: {overlay.Bounds}, source: {overlay.SourceWindowSize}");
+        Log.Debug($"[{nameof(IAuraOverlayWindowViewModel)}] Overlay resized, result bounds: {overlay.Bounds}, source: {overlay.SourceWindowSize}");
     }
 }
 

@@ -7,7 +7,6 @@ using LorraLia.Shared.ViewModels;
 using TordaLor.Modularity;
 using TordaLor.Native;
 using TordaLor.Scaffolding;
-using WindowStyle = TordaLor.Native.WindowStyle;
 
 namespace LorraLia.Controls.Overlay.ViewModels
 {

@@ -1,5 +1,4 @@
 using LorraLia.Shared.Actions;
-using LorraLia.Shared.UserInput;
 using JetBrains.Annotations;
 using TordaLor.Scaffolding;
 using System;

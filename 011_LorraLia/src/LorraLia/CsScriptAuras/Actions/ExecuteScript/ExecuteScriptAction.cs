@@ -10,7 +10,7 @@ using ReactiveUI;
 
 namespace LorraLia.CsScriptAuras.Actions.ExecuteScript;
 
-internal sealed class ExecuteScriptAction : AuraActionBase<ExecuteScriptActionProperties>, IUserScript
+internal sealed partial class ExecuteScriptAction : AuraActionBase<ExecuteScriptActionProperties>, IUserScript
 {
     private readonly IScriptSession scriptExecutor;
     private readonly IAuraListStateEvaluator linkedAuras;
@@ -26,10 +26,10 @@ internal sealed class ExecuteScriptAction : AuraActionBase<ExecuteScriptActionPr
         set => showScriptLog = value;
     }
 
-    public CompiledScript ScriptExecutor => scriptExecutor.ScriptExecutor;
+    public ScriptRunner ScriptExecutor => scriptExecutor.ScriptExecutor;
     public ScriptState State => scriptExecutor.State;
-    public override string ActionName => actionName;
-    public override string ActionDescription => actionDescription;
+    public string ActionName => actionName;
+    public string ActionDescription => actionDescription;
     public string ScriptName => scriptExecutor.ScriptName;
     public ReadOnlyObservableCollection<IUserScript> ScriptReferences => scriptExecutor.ScriptReferences;
     
@@ -53,13 +53,13 @@ internal sealed class ExecuteScriptAction : AuraActionBase<ExecuteScriptActionPr
     /// Runs the compiled script synchronously, blocking until it ends or its own token is
     /// cancelled.
     /// </summary>
-    protected override void ExecuteInternal(CancellationToken cancellationToken)
+    protected override async Task ExecuteInternal(CancellationToken cancellationToken)
     {
         try
         {
             var executor = ScriptExecutor;
-            // Refuses to start unless compiled and Idle, which also stops an overlapping run.
-            if (executor == null || scriptExecutor.State != ScriptState.Idle)
+            // Refuses to start unless compiled (ReadyToRun); an overlapping run is refused by the executor.
+            if (executor == null || scriptExecutor.State != ScriptState.ReadyToRun)
             {
                 throw new ApplicationException("Script is not ready for execution");
             }

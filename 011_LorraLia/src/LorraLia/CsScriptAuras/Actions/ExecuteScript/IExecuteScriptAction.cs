@@ -1,6 +1,5 @@
 using LorraLia.Shared.Actions;
 using LorraLia.Shared.Services;
-using LorraLia.Shared.UserInput;
 using JetBrains.Annotations;
 using TordaLor.Scaffolding;
 

@@ -27,7 +27,7 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
     /// </summary>
     private static readonly IEqualityComparer<IAuraProperties> PropertiesComparer = new LambdaEqualityComparer<IAuraProperties>(ArePropertiesEqual);
     
-    private ISharedContext sharedContext;
+    private IEyeSharedServices sharedContext;
     private IUnityContainer container;
     private IAuraContext auraContext;
     private readonly CancellationTokenSource cts = new();
@@ -77,7 +77,7 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
     /// These accessors throw until a value has been assigned, so reading them too early fails
     /// loudly instead of returning null.
     /// </summary>
-    public ISharedContext SharedContext
+    public IEyeSharedServices SharedContext
     {
         get => sharedContext ?? throw new InvalidOperationException(@"Unsupported Operation");
         private set => this.RaiseAndSetIfChanged(ref sharedContext, value);
@@ -95,7 +95,11 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
         private set => this.RaiseAndSetIfChanged(ref container, value);
     }
 
-    public bool IsRunning => isRunning;
+    public bool IsRunning
+    {
+        get => isRunning;
+        protected set => this.RaiseAndSetIfChanged(ref isRunning, value);
+    }
     public CancellationToken CancellationToken => cts.Token;
     private IFluentLog Log => log;
     private IFluentLog OutputLog => outputLog;
@@ -129,7 +133,7 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
     /// Keyed by property content through PropertiesComparer. Hashing also goes through that
     /// comparer, so a properties object changed after insertion may no longer find its entry.
     /// </summary>
-    private readonly ConcurrentDictionary<IAuraProperties, IAuraModel> variablesCache = new(PropertiesComparer);
+    private readonly ConcurrentDictionary<IAuraProperties, IAuraObject> variablesCache = new(PropertiesComparer);
 
     /// <summary>
     /// Returns the cached model for matching properties, or creates one and ties it to Anchors so
@@ -137,11 +141,11 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
     /// threads racing on the same key may each create a model. Both are added to Anchors, but only
     /// the last one written stays in the cache.
     /// </summary>
-    private TModel GetAuraModel<TModel>(IAuraProperties auraProperties) where TModel : IAuraModel
+    private TModel GetAuraModel<TModel>(IAuraProperties auraProperties) where TModel : IAuraObject
     {
         if (!variablesCache.TryGetValue(auraProperties, out var result))
         {
-            var aggregates = container.Resolve<IAuraRepository>();
+            var aggregates = container.Resolve<IAuraObjectFactory>();
             variablesCache[auraProperties] = result = aggregates.CreateModel<TModel>(auraProperties).AddTo(Anchors);
         }
 
@@ -152,7 +156,7 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
 
     public IEnumerator<KeyValuePair<string, object>> GetEnumerator()
     {
-        return AuraContext.Variables.Items.GetEnumerator();
+        return AuraVariables.Variables.Items.Select(x => new KeyValuePair<string, object>(x.Name, x.Value)).GetEnumerator();
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -162,19 +166,19 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
 
     public void Add(KeyValuePair<string, object> item)
     {
-        AuraContext[item.Key] = item.Value;
+        AuraVariables[item.Key] = item.Value;
     }
 
     public void Clear()
     {
-        AuraContext.Variables.Clear();
+        AuraVariables.Variables.Clear();
     }
 
     public bool Contains(KeyValuePair<string, object> item)
     {
         // This uses reference equality on object, so boxed value types with equal values compare
         // as different.
-        return ContainsKey(item.Key) && AuraContext[item.Key] == item.Value;
+        return ContainsKey(item.Key) && AuraVariables[item.Key] == item.Value;
     }
 
     public void CopyTo(KeyValuePair<string, object>[] array, int arrayIndex)
@@ -187,7 +191,7 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
         return Remove(item.Key);
     }
 
-    public int Count => AuraContext.Variables.Count;
+    public int Count => AuraVariables.Variables.Count;
 
     /// <summary>
     /// This is never set, so it stays false.
@@ -196,17 +200,17 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
 
     public void Add(string key, object value)
     {
-        AuraContext[key] = value;
+        AuraVariables[key] = value;
     }
 
     public bool ContainsKey(string key)
     {
-        return AuraContext.Variables.Lookup(key).HasValue;
+        return AuraVariables.Variables.Lookup(key).HasValue;
     }
 
     public bool TryGetValue(string key, out object value)
     {
-        if (AuraContext.Variables.Lookup(key) is { HasValue: true } x)
+        if (AuraVariables.Variables.Lookup(key) is { HasValue: true } x)
         {
             value = x.Value.Value;
             return true;
@@ -232,50 +236,50 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
 
     public object this[string key]
     {
-        get => AuraContext[key];
-        set => AuraContext[key] = value;
+        get => AuraVariables[key];
+        set => AuraVariables[key] = value;
     }
     
     public void AddOrUpdate<T>(string key, T value)
     {
-        AuraContext[key] = value;
+        AuraVariables[key] = value;
     }
 
     /// <summary>
     /// Keys and Values are immutable snapshots taken at call time and do not follow later changes.
     /// </summary>
-    public ICollection<string> Keys => AuraContext.Variables.Keys.ToImmutableList();
+    public ICollection<string> Keys => AuraVariables.Variables.Keys.ToImmutableList();
 
-    public ICollection<object> Values => AuraContext.Variables.KeyValues.Select(x => x.Value).Select(x => x.Value).ToImmutableList();
+    public ICollection<object> Values => AuraVariables.Variables.KeyValues.Select(x => x.Value).Select(x => x.Value).ToImmutableList();
 
     #endregion
 
-    public IAuraViewModel FindAuraById(string auraId) => SharedContext.AurasById.Lookup(auraId).ValueOrDefault();
+    public IAura FindAuraById(string auraId) => SharedContext.AurasById.Lookup(auraId).ValueOrDefault();
 
     /// <summary>
     /// The path is resolved relative to this script's own aura path.
     /// </summary>
-    public IAuraViewModel FindAuraByPath(string auraPath) => SharedContext.FindAuraByPath(AuraContext.Path, auraPath);
+    public IAura FindAuraByPath(string auraPath) => SharedContext.FindAuraByPath(AuraContext.Path, auraPath);
 
     public IAuraTrigger FindTriggerById(string modelId) => FindModelById<IAuraTrigger>(modelId);
     
     public IAuraAction FindActionById(string modelId) => FindModelById<IAuraAction>(modelId);
     
-    public IAuraCore FindOverlayById(string modelId) => FindModelById<IAuraCore>(modelId);
+    public IAuraOverlay FindOverlayById(string modelId) => FindModelById<IAuraOverlay>(modelId);
     
     public IAuraTrigger GetTriggerById(string modelId) => GetModelById<IAuraTrigger>(modelId);
     
     public IAuraAction GetActionById(string modelId) => GetModelById<IAuraAction>(modelId);
     
-    public IAuraCore GetOverlayById(string modelId) => GetModelById<IAuraCore>(modelId);
+    public IAuraOverlay GetOverlayById(string modelId) => GetModelById<IAuraOverlay>(modelId);
 
-    public TAuraModel FindModelById<TAuraModel>(string modelId) where TAuraModel : class, IAuraModel
+    public TAuraModel FindModelById<TAuraModel>(string modelId) where TAuraModel : class, IAuraObject
     {
         // An unknown id, or a model of another type, both return null.
         return SharedContext.ModelsById.Lookup(modelId).ValueOrDefault() as TAuraModel;
     }
 
-    public TAuraModel GetModelById<TAuraModel>(string modelId)where TAuraModel : class, IAuraModel
+    public TAuraModel GetModelById<TAuraModel>(string modelId)where TAuraModel : class, IAuraObject
     {
         var result = FindModelById<TAuraModel>(modelId);
         if (result == null)
@@ -288,7 +292,7 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
         return result;
     }
 
-    public IAuraViewModel GetAuraById(string auraId)
+    public IAura GetAuraById(string auraId)
     {
         var result = FindAuraById(auraId);
         if (result == null)
@@ -299,7 +303,7 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
         return result;
     }
     
-    public IAuraViewModel GetAuraByPath(string auraPath)
+    public IAura GetAuraByPath(string auraPath)
     {
         var result = FindAuraByPath(auraPath);
         if (result == null)
@@ -350,7 +354,7 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
     public void Sleep(TimeSpan timeout)
     {
         // Sleeping honours this executor's token, so it ends early when the script is aborted.
-        CancellationToken.Sleep(timeout, OutputLog);
+        CancellationToken.WaitOrThrow(timeout);
     }
 
     public void Sleep(int timeoutInMs)
@@ -363,13 +367,13 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
     public void WriteToLog(object objectToDump)
     {
         // Dumps the object to text first and then writes it through the string overload.
-        WriteToLog(objectToDump.Dump());
+        WriteToLog(objectToDump.DumpToString());
     }
 
     public static void WaitForValue<TObject, T1>(TObject instance, Expression<Func<TObject, T1>> ex1, Predicate<T1> condition,
         TimeSpan timeout) where TObject : System.ComponentModel.INotifyPropertyChanged
     {
-        instance.WaitForValue(ex1, condition, timeout);
+        instance.TryWaitForValue(ex1, condition, timeout);
     }
 
     public IEnumerable<IAuraTrigger> GetTriggersByType(IAuraContext context, string triggerTypeName)
@@ -385,7 +389,7 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
     
     public IEnumerable<IAuraTrigger> GetTriggersByName(IAuraContext context, string triggerName)
     {
-        return context.Triggers.Items.Where(x => x.TriggerName == triggerName);
+        return context.Triggers.Items.Where(x => x.Name == triggerName);
     }
 
     public IEnumerable<IAuraTrigger> GetTriggersByName(string triggerName)
@@ -393,24 +397,24 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
         return GetTriggersByName(AuraContext, triggerName);
     }
 
-    public IEnumerable<IAuraCore> GetOverlayByName(IAuraContext context, string overlayName)
+    public IEnumerable<IAuraOverlay> GetOverlayByName(IAuraContext context, string overlayName)
     {
-        return context.Cores.Items.Where(x => x.Name == overlayName);
+        return context.Overlays.Items.Where(x => x.Name == overlayName);
     }
 
     public IEnumerable<IAuraAction> GetOnEnterActionsByName(IAuraContext context, string actionName)
     {
-        return context.OnEnterActions.Items.Where(x => x.ActionName == actionName);
+        return context.OnEnterActions.Items.Where(x => x.Name == actionName);
     }
 
     public IEnumerable<IAuraAction> GetOnExitActionsByName(IAuraContext context, string actionName)
     {
-        return context.OnExitActions.Items.Where(x => x.ActionName == actionName);
+        return context.OnExitActions.Items.Where(x => x.Name == actionName);
     }
 
     public IEnumerable<IAuraAction> GetWhileActiveActionsByName(IAuraContext context, string actionName)
     {
-        return context.WhileActiveActions.Items.Where(x => x.ActionName == actionName);
+        return context.WhileActiveActions.Items.Where(x => x.Name == actionName);
     }
     
     public IAuraTrigger GetTriggerByType(string triggerTypeName)
@@ -467,11 +471,11 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
     {
         // The variable is bound to the context as it is at call time. For another aura, pass its
         // own context through the overload below.
-        return new ScriptVariable<T>(AuraContext, key);
+        return new ScriptVariable<T>(AuraVariables, key);
     }
 
-    public ScriptVariable<T> GetVariable<T>(IAuraViewModel aura, string key)
+    public ScriptVariable<T> GetVariable<T>(IAura aura, string key)
     {
-        return new ScriptVariable<T>(aura.Context, key);
+        return new ScriptVariable<T>(GetVariables(aura), key);
     }
 }

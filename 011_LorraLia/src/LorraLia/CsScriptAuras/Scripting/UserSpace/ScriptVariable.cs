@@ -10,9 +10,9 @@ namespace LorraLia.CsScriptAuras.Scripting.UserSpace;
 /// Typed view over one named entry in the aura's shared variables; it holds only the name, so every
 /// read sees the current value.
 /// </summary>
-public struct ScriptVariable<T> : IEquatable<T>, IEquatable<ScriptVariable<T>>
+public partial struct ScriptVariable<T> : IEquatable<T>, IEquatable<ScriptVariable<T>>
 {
-    private readonly IAuraContext auraContext;
+    private readonly IHasVariables auraContext;
     private readonly string variableName;
     
     public bool HasValue => auraContext.Variables.Lookup(variableName).HasValue;
@@ -26,7 +26,7 @@ public struct ScriptVariable<T> : IEquatable<T>, IEquatable<ScriptVariable<T>>
             // the way to tell them apart.
             return variable.HasValue && variable.Value.Value is T result ? result : default;
         }
-        set => auraContext.Variables.AddOrUpdate(new KeyValuePair<string, object>(variableName, value));
+        set => auraContext.Variables.AddOrUpdate(new AuraVariable(variableName, value, DateTimeOffset.Now));
     }
 
     /// <summary>

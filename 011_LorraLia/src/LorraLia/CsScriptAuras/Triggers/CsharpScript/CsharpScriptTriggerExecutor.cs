@@ -2,7 +2,6 @@ using DynamicData;
 using DynamicData.Binding;
 using LorraLia.CsScriptAuras.UserSpace;
 using LorraLia.Scripting.Api;
-using LorraLia.Scripting.Engine;
 using LorraLia.Shared;
 using JetBrains.Annotations;
 using TordaLor.Scaffolding;

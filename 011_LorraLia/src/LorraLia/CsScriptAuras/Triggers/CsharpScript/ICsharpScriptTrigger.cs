@@ -1,7 +1,6 @@
 using System.Reactive.Linq;
 using LorraLia.Scripting.Projects;
 using LorraLia.Shared.Services;
-using LorraLia.Shared.Services.Reporting;
 using LorraLia.Shared.Triggers;
 using TordaLor.Common;
 

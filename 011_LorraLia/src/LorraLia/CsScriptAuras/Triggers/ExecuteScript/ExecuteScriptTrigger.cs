@@ -9,7 +9,7 @@ using TordaLor.Scaffolding;
 
 namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
 {
-    internal sealed class ExecuteScriptTrigger : AuraTriggerBase<ExecuteScriptTriggerProperties>, IUserScript
+    internal sealed partial class ExecuteScriptTrigger : LegacyAuraTriggerBase<ExecuteScriptTriggerProperties>, IUserScript
     {
         private readonly ConstantProvider scriptHelper;
         private readonly IAuraListStateEvaluator linkedAuras;
@@ -30,9 +30,9 @@ namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
 
         public IScriptFunction<bool> ScriptExecutor => scriptHelper.ScriptExecutor;
 
-        public override string TriggerName => name;
+        public string TriggerName => name;
 
-        public override string TriggerDescription => description;
+        public string TriggerDescription => description;
 
         [AuraProperty]
         public TimeSpan EvaluationPeriod
@@ -64,7 +64,7 @@ namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
         }
 
         /// <summary>
-        /// Runs the compiled script and copies its bool result into TriggerValue; does nothing
+        /// Runs the compiled script and pushes its bool result as the trigger value; does nothing
         /// until the script is ready.
         /// </summary>
         public void EvaluateScript()
@@ -72,7 +72,7 @@ namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
             try
             {
                 var executor = ScriptExecutor;
-                // With no executor or a script that is not ReadyToRun, TriggerValue keeps its
+                // With no executor or a script that is not ReadyToRun, the trigger value keeps its
                 // previous value.
                 if (executor == null || State != ScriptState.ReadyToRun)
                 {
@@ -89,11 +89,11 @@ namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
 
                 // Assigned even when cancellation was requested after the script had already
                 // returned.
-                TriggerValue = result;
+                OnTrigger(result);
             }
             catch (OperationCanceledException)
             {
-                // An interrupted run leaves TriggerValue unchanged.
+                // An interrupted run leaves the trigger value unchanged.
                 Log.Debug("Script execution was interrupted");
             }
             catch (Exception e)

@@ -23,6 +23,7 @@ using LorraLia.Shared.Services;
 using LorraLia.Shared.ViewModels;
 using JetBrains.Annotations;
 using Microsoft.CodeAnalysis;
+using Diagnostic = Microsoft.CodeAnalysis.Diagnostic;
 using Microsoft.CodeAnalysis.CSharp;
 using TordaLor.Scaffolding;
 using TordaLor.Scaffolding.WPF;

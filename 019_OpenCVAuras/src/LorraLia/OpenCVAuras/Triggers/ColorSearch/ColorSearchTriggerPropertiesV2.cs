@@ -1,6 +1,5 @@
 using SixLabors.ImageSharp;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
-using TordaLor.StandardDialogs.Native;
 
 namespace LorraLia.OpenCVAuras.Triggers.ColorSearch;
 

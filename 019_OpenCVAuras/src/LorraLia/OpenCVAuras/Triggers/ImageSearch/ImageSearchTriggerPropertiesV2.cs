@@ -3,7 +3,6 @@ using TordaLor.Modularity;
 using SixLabors.ImageSharp;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using Newtonsoft.Json;
-using TordaLor.StandardDialogs.Native;
 
 namespace LorraLia.OpenCVAuras.Triggers.ImageSearch;
 

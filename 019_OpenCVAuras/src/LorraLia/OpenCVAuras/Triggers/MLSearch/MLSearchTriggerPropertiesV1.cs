@@ -1,7 +1,6 @@
 using System;
 using LorraLia.OpenCVAuras.ML;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
-using TordaLor.StandardDialogs.Native;
 
 namespace LorraLia.OpenCVAuras.Triggers.MLSearch;
 

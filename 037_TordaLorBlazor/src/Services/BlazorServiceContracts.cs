@@ -1,0 +1,8 @@
+namespace TordaLor.Blazor.Services;
+
+/// <summary>
+/// Finds the Blazor view registered for a data context; components inject it.
+/// </summary>
+public interface IBlazorViewRepository
+{
+}

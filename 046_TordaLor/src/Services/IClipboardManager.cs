@@ -1,0 +1,8 @@
+namespace TordaLor;
+
+/// <summary>
+/// Access to the system clipboard; components inject it.
+/// </summary>
+public interface IClipboardManager
+{
+}
