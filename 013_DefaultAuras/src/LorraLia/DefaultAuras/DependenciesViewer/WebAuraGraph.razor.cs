@@ -3,7 +3,6 @@ using BlazorReteJs;
 using BlazorReteJs.Api;
 using DynamicData;
 using LorraLia.Shared;
-using LorraLia.Shared.Threading;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
 using TordaLor.Converters;

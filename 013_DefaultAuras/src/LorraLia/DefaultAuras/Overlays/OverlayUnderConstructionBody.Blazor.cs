@@ -6,7 +6,7 @@ public partial class OverlayUnderConstructionBody : ComponentBase
     /// Required and init-only, so it is set at creation, before rendering.
     /// </summary>
     [Inject]
-    public required IBlazorWindowAccessor BlazorWindowAccessor { get; init; }
+    public required IBlazorWindowController BlazorWindowAccessor { get; init; }
 
     /// <summary>
     /// Parameters come from the parent component and stay null when not passed.

@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using SixLabors.ImageSharp;
+using Color = SixLabors.ImageSharp.Color;
 
 namespace LorraLia.DefaultAuras.Overlays
 {

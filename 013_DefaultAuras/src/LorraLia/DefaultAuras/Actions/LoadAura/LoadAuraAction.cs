@@ -3,6 +3,8 @@ using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Threading;
 using LorraLia.Shared;
+using LorraLia.Shared.Actions;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Modularity;
 using LorraLia.Shared.Scaffolding;
 using LorraLia.Shared.Services;
@@ -13,22 +15,22 @@ using Unity;
 
 namespace LorraLia.DefaultAuras.Actions.LoadAura
 {
-    internal sealed class LoadAuraAction : AuraActionBase<LoadAuraActionProperties>
+    internal sealed class LoadAuraAction : AuraActionBase<LoadAuraActionProperties>, ILoadAuraAction
     {
         private static readonly IFluentLog Log = typeof(LoadAuraAction).PrepareLogger();
 
-        private readonly ISharedContext sharedContext;
+        private readonly IEyeSharedServices sharedContext;
         private readonly IScheduler uiScheduler;
         private LoadAuraActionType actionType;
 
         public LoadAuraAction(
-            ISharedContext sharedContext,
+            IEyeSharedServices sharedContext,
             IAuraListStateEvaluator linkedAuras,
             [Dependency("UiIdleScheduler")] IScheduler uiScheduler)
         {
             this.sharedContext = sharedContext;
             this.uiScheduler = uiScheduler;
-            LinkedAuras = linkedAuras.WithContext(this).AddTo(Anchors);
+            LinkedAuras = linkedAuras.InheritContext(this).AddTo(Anchors);
             RaisePropertiesWhen(linkedAuras);
         }
 
@@ -41,9 +43,9 @@ namespace LorraLia.DefaultAuras.Actions.LoadAura
             set => RaiseAndSetIfChanged(ref actionType, value);
         }
 
-        public override string ActionName { get; } = "Load Aura";
+        public string ActionName { get; } = "Load Aura";
 
-        public override string ActionDescription { get; } =
+        public string ActionDescription { get; } =
             "Loads specified Auras. To access external Auras, use EvaluatorProperties";
 
         protected override void VisitLoad(LoadAuraActionProperties properties)
@@ -62,10 +64,10 @@ namespace LorraLia.DefaultAuras.Actions.LoadAura
         /// Snapshots the aura list first so that loading or unloading inside the loop cannot change
         /// the sequence being enumerated.
         /// </summary>
-        protected override void ExecuteInternal(CancellationToken cancellationToken)
+        protected override Task ExecuteInternal(CancellationToken cancellationToken)
         {
-            var auras = LinkedAuras.Auras.ToArray();
-            Log.Debug($"[LoadAura] Executing '{actionType}' action on Auras(Count = {auras.Length}):\n {auras.Select(x => x.ToString()).ToStringTable()}");
+            var auras = LinkedAuras.AurasById.Items.ToArray();
+            Log.Debug($"[LoadAura] Executing '{actionType}' action on Auras(Count = {auras.Length}):\n {auras.Select(x => x.ToString()).JoinStrings("\n")}");
             // Evaluation stays paused until the using block ends, so state changes triggered by
             // one aura are not evaluated before the whole batch has been switched.
             using (sharedContext.Pause())
@@ -104,11 +106,13 @@ namespace LorraLia.DefaultAuras.Actions.LoadAura
                     }
                 }
             }
+
+            return Task.CompletedTask;
         }
 
         public override string ToString()
         {
-            return $"{base.ToString()}, {LinkedAuras.Evaluators.Select(x => x.Id).DumpToString()}";
+            return $"{base.ToString()}, {LinkedAuras.Evaluators.Items.Select(x => x.ItemId).DumpToString()}";
         }
     }
 }

@@ -12,5 +12,5 @@ public partial class ImageAuraOverlayBodyComponent : BlazorReactiveComponent
     public required IImageBinaryResourceResolver BinaryResourceResolver { get; init; }
 
     [Inject]
-    public required IBlazorWindowAccessor BlazorWindowAccessor { get; init; }
+    public required IBlazorWindowController BlazorWindowAccessor { get; init; }
 }

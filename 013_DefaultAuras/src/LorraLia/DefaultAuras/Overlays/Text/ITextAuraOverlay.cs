@@ -3,6 +3,7 @@ using LorraLia.Shared.Model;
 using LorraLia.Shared.Overlays;
 using TordaLor.Native;
 using SixLabors.ImageSharp;
+using Color = SixLabors.ImageSharp.Color;
 
 namespace LorraLia.DefaultAuras.Overlays.Text;
 

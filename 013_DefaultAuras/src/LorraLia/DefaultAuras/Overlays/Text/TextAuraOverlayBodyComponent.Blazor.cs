@@ -6,5 +6,5 @@ public partial class TextAuraOverlayBodyComponent : BlazorReactiveComponent
     /// Required and init-only, so it is set at creation, before rendering.
     /// </summary>
     [Inject]
-    public required IBlazorWindowAccessor BlazorWindowAccessor { get; init; }
+    public required IBlazorWindowController BlazorWindowAccessor { get; init; }
 }

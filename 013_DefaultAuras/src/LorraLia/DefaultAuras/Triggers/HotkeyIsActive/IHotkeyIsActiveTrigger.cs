@@ -1,6 +1,5 @@
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
-using TordaLor.Hotkeys;
 using TordaLor.UI;
 
 namespace LorraLia.DefaultAuras.Triggers.HotkeyIsActive;

@@ -1,30 +1,29 @@
 using LorraLia.Shared;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
+using LorraLia.Shared.Triggers;
 using TordaLor;
 using TordaLor.Logging;
 using TordaLor.Native;
 using TordaLor.Prism;
 using TordaLor.Scaffolding;
-using Prism;
-using Prism.Events;
-using Prism.Ioc;
 
 namespace LorraLia.DefaultAuras.Triggers.WinExists
 {
     /// <summary>
     /// Trigger state follows whether a window matching TargetWindow currently exists.
     /// </summary>
-    internal sealed class WinExistsTrigger : AuraTriggerBase<WinExistsTriggerProperties>
+    internal sealed partial class WinExistsTrigger : LegacyAuraTriggerBase<WinExistsTriggerProperties>, IWinExistsTrigger
     {
         private static readonly IFluentLog Log = typeof(WinExistsTrigger).PrepareLogger();
-        private readonly IWindowSelectorService windowSelectorService;
+        private readonly IWindowSelector windowSelectorService;
         private readonly string triggerName;
         private readonly string triggerDescription;
 
         public IWindowHandle ActiveWindow => windowSelectorService.ActiveWindow;
 
         [AuraProperty]
-        public WindowMatchParams TargetWindow
+        public WindowMatchExpression TargetWindow
         {
             // The match settings live in the window selector service, so this property only
             // forwards to it and stores nothing itself.
@@ -32,15 +31,15 @@ namespace LorraLia.DefaultAuras.Triggers.WinExists
             set => windowSelectorService.TargetWindow = value;
         }
 
-        public override string TriggerName => triggerName;
+        public string TriggerName => triggerName;
 
-        public override string TriggerDescription => triggerDescription;
+        public string TriggerDescription => triggerDescription;
 
         private void WindowChanged(IWindowHandle window)
         {
             // A null window means nothing matches, which turns the trigger off; any non-null
             // handle turns it on.
-            TriggerValue = window != null;
+            OnTrigger(window != null);
         }
 
         protected override void VisitLoad(WinExistsTriggerProperties properties)
