@@ -1,4 +1,5 @@
 using DynamicData;
+using DynamicData.Kernel;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using LorraLia.Shared.Services;
@@ -14,7 +15,7 @@ namespace LorraLia.BehaviorTree;
 /// pausing, layout and enabling that apply to them.
 /// </summary>
 [AuraEntity(Name = "Behavior Tree Root")]
-public sealed class BehaviorTreeRootNode : NodeBase<BTRootNodeProperties>, IBehaviorTreeRootNode
+public sealed partial class BehaviorTreeRootNode : NodeBase<BTRootNodeProperties>, IBehaviorTreeRootNode
 {
     [AuraProperty] 
     public string MainTreeId { get; set; }
@@ -72,11 +73,11 @@ public sealed class BehaviorTreeRootNode : NodeBase<BTRootNodeProperties>, IBeha
     
     public bool IsPaused { get; }
 
-    public bool MainTreeHasNodes{ get; }
+    public bool MainTreeHasNodes => MainTree?.Children.Count > 0;
 
-    public IBehaviorTreeNode MainTree { get; }
+    public IBehaviorTreeNode MainTree => MainTreeId == null ? null : BehaviorTrees.Lookup(MainTreeId).ValueOrDefault();
     
-    public IBehaviorTreeNode SelectedTree { get; }
+    public IBehaviorTreeNode SelectedTree => SelectedTreeId == null ? null : BehaviorTrees.Lookup(SelectedTreeId).ValueOrDefault();
     
     /// <summary>
     /// Trees are keyed by their string id. MainTreeId and SelectedTreeId select entries from this

@@ -13,18 +13,14 @@ using DynamicData.Binding;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using LorraLia.BehaviorTree.Nodes.Decorators;
-using LorraLia.BehaviorTree.Nodes.Tasks;
 using LorraLia.BehaviorTree.Services;
-using LorraLia.BehaviorTree.Utils;
 using LorraLia.Shared.Services;
 using TordaLor;
 using TordaLor.Blazor.Controls;
-using TordaLor.Blazor.Rules;
 using TordaLor.Modularity;
 using TordaLor.Native;
 using TordaLor.Prism;
 using TordaLor.Scaffolding;
-using IViewLocator = TordaLor.Blazor.Services.IViewLocator;
 
 namespace LorraLia.BehaviorTree;
 

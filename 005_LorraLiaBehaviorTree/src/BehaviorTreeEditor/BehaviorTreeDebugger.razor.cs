@@ -31,9 +31,7 @@ namespace LorraLia.BehaviorTree.BehaviorTreeEditor
                 return;
             }
             
-            // Removal errors are passed to NotifyExceptions instead of being thrown from the UI
-            // handler.
-            NotifyExceptions(SelectedItem.RemoveFromParent());
+            SelectedItem.Remove();
         }
     }
 }

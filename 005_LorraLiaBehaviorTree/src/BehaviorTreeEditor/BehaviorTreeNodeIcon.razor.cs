@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using TordaLor.Blazor;
 using TordaLor.Scaffolding;
+using TordaLor.Strings;
 
 namespace LorraLia.BehaviorTree.BehaviorTreeEditor;
 
@@ -21,7 +22,7 @@ public class BehaviorTreeNodeIcon : BlazorReactiveComponent<INodeBase>
         builder.OpenComponent<Icon>(0);
 
         // Uses the OpenAI icon whenever the resolved id is empty.
-        builder.AddAttribute(1, "Type", SvgIconId.WithDefaultWhenEmpty("OpenAI"));
+        builder.AddAttribute(1, "Type", SvgIconId.IfNullOrEmpty("OpenAI"));
         builder.AddAttribute(2, "Theme", IconThemeType.Outline);
         builder.AddAttribute(3, "Size", "small");
 

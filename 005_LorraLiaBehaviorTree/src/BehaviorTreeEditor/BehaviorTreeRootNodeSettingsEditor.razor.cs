@@ -1,5 +1,3 @@
-using LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes.ViewModels;
-using LorraLia.Shared.Services.DragDrop;
 using TordaLor.Blazor;
 using TordaLor.Scaffolding;
 

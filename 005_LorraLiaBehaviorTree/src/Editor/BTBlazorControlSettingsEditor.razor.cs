@@ -2,7 +2,6 @@ using BlazorReteJs;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls;
 using TordaLor.Modularity;
-using TordaLor.StateMachines.Blazor;
 
 namespace LorraLia.BehaviorTree.Editor;
 

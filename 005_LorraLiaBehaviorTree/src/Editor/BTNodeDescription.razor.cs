@@ -1,16 +1,12 @@
 using System;
 using System.Reactive;
 using BlazorReteJs;
-using LorraLia.BehaviorTree.Editor.Icons;
 using LorraLia.BehaviorTree.Editor.Rete;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
-using LorraLia.BehaviorTree.Nodes.Filtered;
-using LorraLia.BehaviorTree.Nodes.InputControl;
-using LorraLia.BehaviorTree.Nodes.Unique;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
-using TordaLor.Blazor.Controls.Icons;
+using ReactiveUI;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Editor;
@@ -23,7 +19,7 @@ public partial class BTNodeDescription : BlazorReactiveComponent
     /// <summary>
     /// Null when no ReteNode is bound; NodeType then throws, so callers must check ReteNode first.
     /// </summary>
-    public INode Node => ReteNode?.Content!.Node;
+    public INode Node => ReteNode?.Content.NodeId is { } nodeId && NodeStorage.TryGet(nodeId, out var node) ? node : null;
 
     public Type NodeType => Node!.GetType();
 
@@ -42,12 +38,11 @@ public partial class BTNodeDescription : BlazorReactiveComponent
 
         // Selection of the graph node drives IsActive, and becoming selected scrolls the
         // description into view.
-        disposables.Add(DeclarativeProperty.FromObservable<bool>(ReteNode.WhenAnyValue(x => x.Selected))
-            .SubscribeToProperty(
-                this,
-                x => x.IsActive,
+        disposables.Add(ReteNode.WhenAnyValue(x => x.Selected)
+            .Subscribe(
                 x =>
                 {
+                    IsActive = x;
                     // Deselection only updates IsActive; scrolling happens just on a true value.
                     if (!x)
                     {

@@ -1,5 +1,4 @@
 using AntDesign;
-using LorraLia.BehaviorTree.Editor.Utils;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.Shared;
 using LorraLia.Shared.Services;

@@ -1,11 +1,8 @@
 using BlazorReteJs;
 using LorraLia.BehaviorTree.Nodes;
-using LorraLia.BehaviorTree.Scripting;
-using LorraLia.Scripting.Metadata;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls;
-using TordaLor.Blazor.Rendering.Reflection;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Editor;

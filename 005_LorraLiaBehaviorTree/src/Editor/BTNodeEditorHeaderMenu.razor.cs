@@ -1,8 +1,6 @@
 using AntDesign;
 using DynamicData.Binding;
-using LorraLia.BehaviorTree.Editor.Utils;
 using LorraLia.BehaviorTree.Nodes;
-using LorraLia.BehaviorTree.Serialization;
 using LorraLia.BehaviorTree.Services;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;

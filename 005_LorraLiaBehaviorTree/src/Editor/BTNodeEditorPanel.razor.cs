@@ -1,15 +1,9 @@
 using BlazorReteJs;
-using LorraLia.BehaviorTree.Editor.Utils;
-using LorraLia.BehaviorTree.Editor.Utils.Model;
 using LorraLia.BehaviorTree.Nodes;
-using LorraLia.BehaviorTree.Scripting;
-using LorraLia.BehaviorTree.Utils;
 using LorraLia.Repl;
-using LorraLia.Scripting.Metadata;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls;
-using TordaLor.Blazor.Rendering.Reflection;
 using TordaLor.Blazor.Services;
 using TordaLor.Scaffolding;
 using AntDesign;

@@ -1,9 +1,6 @@
 using BlazorReteJs;
 using LorraLia.BehaviorTree.Nodes;
-using LorraLia.BehaviorTree.Scripting;
-using LorraLia.Scripting.Metadata;
 using TordaLor.Blazor;
-using TordaLor.Blazor.Rendering.Reflection;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Editor;

@@ -10,15 +10,17 @@ using LorraLia.BehaviorTree.Editor.Rete;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using LorraLia.Shared.Metadata;
 using Microsoft.AspNetCore.Components;
+using TordaLor;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls;
 using TordaLor.Blazor.Services;
+using TordaLor.Blazor.Wpf;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Editor;
 
 [BlazorView(IsForManualRegistrationOnly = true)]
-public partial class BTTreeView : BlazorReactiveComponent
+public partial class BTTreeView : BlazorReactiveComponent<IBlazorWindow>
 {
     /// <summary>
     /// Every static Color property on System.Drawing.Color, gathered once by reflection as the

@@ -2,15 +2,12 @@ using BlazorReteJs;
 using DynamicData;
 using DynamicData.Binding;
 using LorraLia.Blazor.Shared;
-using LorraLia.BehaviorTree.Editor.Utils.Model;
 using LorraLia.BehaviorTree.Nodes;
-using LorraLia.BehaviorTree.Utils;
 using LorraLia.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls;
-using TordaLor.Blazor.Extensions;
 using TordaLor.Blazor.Services;
 using TordaLor.Logging;
 using TordaLor.Scaffolding;
@@ -28,5 +25,5 @@ public partial class BTTreeViewNode : BlazorReactiveComponent<IBTNode>
     /// <summary>
     /// Private setter: only this component assigns the tree view node wrapper.
     /// </summary>
-    protected TreeViewNode<IBTNode> Node { get; private set; }
+    protected AntDesign.TreeNode<IBTNode> Node { get; private set; }
 }

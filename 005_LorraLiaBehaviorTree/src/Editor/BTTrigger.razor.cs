@@ -9,6 +9,7 @@ using LorraLia.Shared.Triggers;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
+using ReactiveUI;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Editor;
@@ -22,13 +23,11 @@ public partial class BTTrigger : BlazorReactiveComponent<IAuraTrigger>
     protected override void OnInitialized()
     {
         base.OnInitialized();
-        // StartWithDefault emits once at subscription, so TriggerIsEnabled reflects the current
-        // state before any change event fires; later events re-read ViewModel.TriggerIsEnabled
-        // rather than trusting event args.
+        // WhenAnyValue emits once at subscription, so TriggerIsEnabled reflects the current state
+        // before any change; a trigger is enabled while it is not ignored.
         disposables.Add(
-            Observable.FromEventPattern<EventHandler, EventArgs>(h => ViewModel.TriggerEnabledChanged += h, h => ViewModel.TriggerEnabledChanged -= h)
-                .StartWithDefault()
-                .Select(_ => ViewModel.TriggerIsEnabled)
+            ViewModel.WhenAnyValue(x => x.IsIgnored)
+                .Select(x => !x)
                 .SubscribeAsync(x => TriggerIsEnabled = x, Log.HandleUiException)
                 .AddTo(Anchors));
     }

@@ -2,9 +2,6 @@ using System.Reactive.Linq;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using LorraLia.BehaviorTree.Scaffolding;
-using LorraLia.Shared.Helpers;
-using LorraLia.Shared.Helpers.OptimizedViewModel;
-using LorraLia.Shared.Services.Overlay;
 using TordaLor.Native;
 using TordaLor.Scaffolding;
 

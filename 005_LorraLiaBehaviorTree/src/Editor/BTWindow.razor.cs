@@ -8,16 +8,16 @@ using LorraLia.Shared.Metadata;
 using LorraLia.Shared.ViewModels;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
+using ReactiveUI;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls;
-using TordaLor.Blazor.Controls.Icons;
 using TordaLor.Blazor.Services;
 using TordaLor.Blazor.Wpf;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Editor;
 
-public partial class BTWindow : BlazorReactiveComponent
+public partial class BTWindow : BlazorReactiveComponent<IBlazorWindow>
 {
     [Inject]
     public IBlazorWindowController WindowController { get; init; }
@@ -41,7 +41,7 @@ public partial class BTWindow : BlazorReactiveComponent
         disposables.Add(
             ViewModel.WhenAnyValue(x => x.Title)
                 .DistinctUntilChanged()
-                .WhenNull(() => "Aura Editor")
+                .Select(x => x ?? "Aura Editor")
                 .Subscribe(x => this.InvokeAsyncSafe(() => InvokeOnUiAsync(() => this.WindowController.Title = x), Log.HandleUiException), Log.HandleException)
                 .AddTo(Anchors));
     }

@@ -1,7 +1,6 @@
 using DynamicData;
 using DynamicData.Binding;
 using LorraLia.BehaviorTree.Nodes;
-using LorraLia.BehaviorTree.Utils;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
 using TordaLor.Scaffolding;

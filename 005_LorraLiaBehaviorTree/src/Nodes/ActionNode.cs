@@ -10,6 +10,8 @@ public abstract class ActionNode<T> : NodeBase<T>, IActionNode
 {
     protected abstract Task<NodeStatus> TickAction(CancellationToken cancellationToken);
 
+    protected sealed override Task<NodeStatus> TickInternal(CancellationToken cancellationToken) => TickAction(cancellationToken);
+
     /// <summary>
     /// Actions are leaves, so no output connections are allowed.
     /// </summary>

@@ -3,7 +3,7 @@ using LorraLia.Shared.Services;
 namespace LorraLia.BehaviorTree.Nodes;
 
 [AuraEntity(Name = "Comment")]
-public class CommentNode : NodeBase<CommentNodeProperties>
+public partial class CommentNode : NodeBase<CommentNodeProperties>
 {
     public string Text
     {

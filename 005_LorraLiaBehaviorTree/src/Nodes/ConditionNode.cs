@@ -12,4 +12,6 @@ public abstract class ConditionNode<T> : NodeBase<T>, IConditionNode
         where T : BTConditionNodePropertiesBase, new()
 {
     protected abstract Task<NodeStatus> TickCondition(CancellationToken cancellationToken);
+
+    protected sealed override Task<NodeStatus> TickInternal(CancellationToken cancellationToken) => TickCondition(cancellationToken);
 }

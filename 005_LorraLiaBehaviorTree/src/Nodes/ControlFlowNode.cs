@@ -7,7 +7,7 @@ namespace LorraLia.BehaviorTree.Nodes;
 
 /// <summary>
 /// Ticks its children in turn, then steps down into the children of the node the tick reports back,
-/// until a child stays Active or Idle or nothing is left to step into.
+/// until a child stays Running or Idle or nothing is left to step into.
 /// </summary>
 public abstract class ControlFlowNode<T> : NodeBase<T>, IControlFlowNode where T : BTControlFlowNodePropertiesBase, new()
 {
@@ -20,9 +20,9 @@ public abstract class ControlFlowNode<T> : NodeBase<T>, IControlFlowNode where T
 
         while (children.Length > 0)
         {
-            // Stops as soon as the root leaves Active, passing the root's status up, or Idle if it
+            // Stops as soon as the root leaves Running, passing the root's status up, or Idle if it
             // has none.
-            if (Root.Status != NodeStatus.Active)
+            if (Root.Status != NodeStatus.Running)
             {
                 return Root.Status ?? NodeStatus.Idle;
             }
@@ -32,8 +32,8 @@ public abstract class ControlFlowNode<T> : NodeBase<T>, IControlFlowNode where T
             using var _ = Freeze("Ticking children");
             (node, var status) = await TickChildrenInternal(children, cancellationToken);
 
-            // Active or Idle ends the tick here; any other status moves the walk one level down.
-            if (status is NodeStatus.Active or NodeStatus.Idle)
+            // Running or Idle ends the tick here; any other status moves the walk one level down.
+            if (status is NodeStatus.Running or NodeStatus.Idle)
             {
                 return status;
             }

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace LorraLia.BehaviorTree.Nodes;
 
@@ -24,5 +26,13 @@ public abstract class DecoratorNode<T> : NodeBase<T>, IDecoratorNode where T : B
     protected IBTNode GetChildOrDefault()
     {
         return Children.Items.FirstOrDefault();
+    }
+
+    /// <summary>
+    /// Ticks the decorated child; throws when there is none.
+    /// </summary>
+    protected Task<NodeStatus> TickChild(CancellationToken cancellationToken)
+    {
+        return GetChildOrThrow().Tick(cancellationToken);
     }
 }

@@ -52,7 +52,7 @@ public abstract partial class NodeBase<T> : AuraObjectBase<T>, INode<T> where T 
     [AuraProperty]
     public string Name { get; set; }
 
-    public int Depth { get; }
+    public int Depth => Parent == null ? 0 : Parent.Depth + 1;
 
     [AuraProperty]
     public bool IsEnabled { get; set; }
@@ -67,7 +67,7 @@ public abstract partial class NodeBase<T> : AuraObjectBase<T>, INode<T> where T 
     /// </summary>
     public bool IsFrozen => IsFrozenState.IsEnabled;
 
-    public AnnotatedBoolean IsFrozenState { get; }
+    public AnnotatedBoolean IsFrozenState { get; private set; } = new(false);
 
     public IObservableCache<IBTNode, BTNodeId> Children { get; }
 
@@ -83,13 +83,13 @@ public abstract partial class NodeBase<T> : AuraObjectBase<T>, INode<T> where T 
 
     public ISourceCache<INode, string> ChildrenSource { get; }
 
-    public NodeStatus? Status { get; }
+    public NodeStatus? Status { get; private set; }
 
-    public DateTime? LastTickTimestamp { get; }
+    public DateTime? LastTickTimestamp { get; private set; }
 
-    public TimeSpan? LastTickDuration { get; }
+    public TimeSpan? LastTickDuration { get; private set; }
 
-    public bool IsBusy { get; }
+    public bool IsBusy { get; private set; }
 
     public bool IsReady { get; }
 
@@ -111,13 +111,13 @@ public abstract partial class NodeBase<T> : AuraObjectBase<T>, INode<T> where T 
     /// </summary>
     public virtual int MaxOutputs => 0;
 
-    public virtual BTAutoSizeMode AutoSize => BTAutoSizeMode.Auto;
+    public virtual BTAutoSizeMode AutoSize => BTAutoSizeMode.WidthAndHeight;
 
     public BTNodeId NodeId { get; }
 
     public IBTNode Parent { get; set; }
 
-    public IBTNode Root { get; }
+    public IBTNode Root => Parent == null ? this : Parent.Root;
     
     public IBehaviorTreeBlackboard Blackboard { get; set; }
     

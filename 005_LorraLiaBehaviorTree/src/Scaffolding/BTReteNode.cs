@@ -1,5 +1,4 @@
 using BlazorReteJs.Api;
-using BlazorReteJs.Scaffolding;
 using LorraLia.BehaviorTree.Nodes;
 using PropertyBinder;
 

@@ -9,7 +9,7 @@ namespace LorraLia.BehaviorTree.Scaffolding;
 /// <summary>
 /// Runs expression scripts in the tree sandbox and exposes the auras they link to.
 /// </summary>
-public sealed class BTScriptRunner : AuraScriptRunner<BTExpressionSandbox>, IHasLinkedAuras
+public sealed partial class BTScriptRunner : AuraScriptRunner<BTExpressionSandbox>, IHasLinkedAuras
 {
     public IAuraListStateEvaluator LinkedAuras { get; }
 }

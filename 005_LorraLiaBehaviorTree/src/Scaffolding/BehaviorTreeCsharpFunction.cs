@@ -44,7 +44,7 @@ public sealed class BehaviorTreeCsharpFunction<T> : DisposableReactiveObject, IC
             throw new ArgumentNullException(nameof(variables));
         }
         ScriptGlobals.Blackboard = variables;
-        return Script.Execute();
+        return Script.Execute(ScriptGlobals);
     }
 
     public void LoadProperties(EyeProjectProperties projectProperties)

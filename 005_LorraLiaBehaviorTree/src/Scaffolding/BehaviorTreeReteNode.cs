@@ -1,5 +1,4 @@
 using BlazorReteJs.Api;
-using BlazorReteJs.Scaffolding;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.Actions;
 using LorraLia.BehaviorTree.Nodes.Conditions;

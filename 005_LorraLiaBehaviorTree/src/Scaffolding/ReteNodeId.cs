@@ -5,7 +5,7 @@ using TordaLor.Blazor.Services;
 
 namespace LorraLia.BehaviorTree.Scaffolding;
 
-public readonly struct ReteNodeId: IComparable<ReteNodeId>, IEquatable<ReteNodeId>
+public readonly partial struct ReteNodeId: IComparable<ReteNodeId>, IEquatable<ReteNodeId>
 {
     private readonly string value;
     /// <summary>

@@ -4,7 +4,7 @@ using TordaLor.Blazor;
 
 namespace LorraLia.BehaviorTree.TypeEditors;
 
-public partial class GenericTypeEditor : ReactiveComponentBase
+public partial class GenericTypeEditor : BlazorReactiveComponent
 {
     [Parameter]
     public object Value { get; set; }

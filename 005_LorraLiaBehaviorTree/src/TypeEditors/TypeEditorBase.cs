@@ -7,7 +7,7 @@ namespace LorraLia.BehaviorTree.TypeEditors;
 /// <summary>
 /// Base for per-type value editors; each declares the one type it edits.
 /// </summary>
-public abstract class TypeEditorBase : ReactiveComponentBase
+public abstract class TypeEditorBase : BlazorReactiveComponent
 {
     public abstract Type SupportedType { get; }
     [Parameter]

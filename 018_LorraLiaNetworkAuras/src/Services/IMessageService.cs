@@ -11,10 +11,8 @@ using LorraLia.Loader.Shared.Api;
 using LorraLia.Shared.Services;
 using TordaLor.Logging;
 using TordaLor.Scaffolding;
-using IHasUrl = LorraLia.Loader.Shared.Api.IHasUrl;
 using LorraLia.Loader.Api;
 using TordaLor.Common;
-using TordaLor.Configuration;
 using TordaLor.Native;
 
 namespace LorraLia.NetworkAuras.Services;

@@ -23,7 +23,7 @@ public sealed record TelegramSubscriptionTriggerProperties : MessageSubscription
     public override string ToString()
     {
         return 
-            $"Filter: {Filter}, Token: {Token}, ChatId: {ChatId}, " +
+            $"Filter: {ActivationText}, Token: {Token}, ChatId: {ChatId}, " +
             $"Proxy: {Proxy}, this: {GetType()}, version: {Version}";
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
-using LorraLia.Shared.UI.Triggers.VolumeLevel;
 using TordaLor.Audio.Models;
 using TordaLor.Native;
 using TordaLor.Scaffolding;

@@ -1,9 +1,7 @@
 using LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
-using LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes.ViewModels;
 using LorraLia.BehaviorTree.Nodes.Conditions;
 using LorraLia.Shared;
 using LorraLia.Shared.Services;
-using LorraLia.Shared.Services.DragDrop;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls;
 using TordaLor.Blazor.Services;

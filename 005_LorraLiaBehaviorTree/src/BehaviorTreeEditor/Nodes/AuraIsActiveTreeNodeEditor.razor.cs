@@ -1,4 +1,6 @@
 using LorraLia.BehaviorTree.Nodes.Conditions;
+using TordaLor.Blazor;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
 

@@ -1,6 +1,8 @@
 using DynamicData;
 using LorraLia.BehaviorTree.Nodes.Conditions;
 using LorraLia.Repl;
+using TordaLor.Blazor;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
 

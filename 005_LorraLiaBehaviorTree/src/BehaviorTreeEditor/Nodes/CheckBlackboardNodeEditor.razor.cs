@@ -1,7 +1,6 @@
 using AntDesign;
 using LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
 using TordaLor.Blazor;
-using LorraLia.BehaviorTree.Nodes.Composites;
 using LorraLia.BehaviorTree.Nodes.Conditions;
 using TordaLor.Scaffolding;
 

@@ -4,7 +4,6 @@ using LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
 using LorraLia.BehaviorTree.Nodes.Actions;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
-using LorraLia.Shared.Services.DragDrop;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls;
 using TordaLor.Blazor.Wpf;

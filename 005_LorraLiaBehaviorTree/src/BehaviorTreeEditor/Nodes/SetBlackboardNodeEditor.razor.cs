@@ -4,7 +4,6 @@ using LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
 using LorraLia.BehaviorTree.Nodes.Actions;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
-using LorraLia.Shared.Services.Reporting;
 using TordaLor.Scaffolding;
 using ReactiveUI;
 

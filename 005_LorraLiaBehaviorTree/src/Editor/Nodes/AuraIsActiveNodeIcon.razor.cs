@@ -1,6 +1,5 @@
 using System.Reactive.Linq;
 using LorraLia.BehaviorTree.Nodes.Conditions;
-using TordaLor.Blazor.Extensions;
 using TordaLor.Blazor.Services;
 using TordaLor.Logging;
 

@@ -1,6 +1,5 @@
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using LorraLia.Shared.Services;
-using TordaLor.Blazor.Extensions;
 using TordaLor.Blazor.Services;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;

@@ -1,7 +1,6 @@
 using System.Reactive.Linq;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using LorraLia.Shared.Services;
-using TordaLor.Blazor.Extensions;
 using TordaLor.Blazor.Services;
 using TordaLor.Logging;
 

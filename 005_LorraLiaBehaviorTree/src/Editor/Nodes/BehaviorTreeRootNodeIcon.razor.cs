@@ -1,5 +1,4 @@
 using LorraLia.Shared.Services;
-using TordaLor.Blazor.Extensions;
 using TordaLor.Blazor.Services;
 using TordaLor.Logging;
 

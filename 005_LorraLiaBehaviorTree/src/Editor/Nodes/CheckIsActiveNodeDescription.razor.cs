@@ -1,7 +1,6 @@
 using System.Reactive.Linq;
 using LorraLia.BehaviorTree.Nodes.Conditions;
 using LorraLia.Shared.Modularity;
-using TordaLor.Blazor.Extensions;
 using TordaLor.Blazor.Services;
 using TordaLor.Blazor.Wpf;
 using TordaLor.Scaffolding;

@@ -1,6 +1,5 @@
 using LorraLia.BehaviorTree.Nodes;
 using TordaLor.Blazor;
-using TordaLor.Reactive;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 

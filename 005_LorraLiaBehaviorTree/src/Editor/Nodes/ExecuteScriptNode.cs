@@ -1,15 +1,12 @@
 using System.Text.Json;
 using DynamicData;
-using LorraLia.BehaviorTree.Editor.Shared;
 using LorraLia.BehaviorTree.Nodes.Conditions;
-using LorraLia.Scripting.Interface;
 using JetBrains.Annotations;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using TordaLor;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls;
-using TordaLor.Blazor.Controls.CodeEditor;
 using TordaLor.Blazor.Services;
 using TordaLor.Modularity;
 

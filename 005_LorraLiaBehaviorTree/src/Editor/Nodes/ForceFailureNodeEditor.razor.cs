@@ -2,7 +2,6 @@ using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.Decorators;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
-using TordaLor.Reactive;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 

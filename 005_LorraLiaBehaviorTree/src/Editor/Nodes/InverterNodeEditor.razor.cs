@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls.Services;
-using TordaLor.Reactive;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using LorraLia.BehaviorTree.Nodes.Macro;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
-using TordaLor.Reactive;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 
@@ -15,7 +14,7 @@ public partial class MacroWaitNodeDescription : BlazorReactiveComponent<MacroWai
     /// </summary>
     public double TimeLeftPercentage =>
         IsMounted
-            ? (double)(TimeLeft / Model.WaitTime.StaticValue) * 100
+            ? TimeLeft / Model.CurrentWaitDuration * 100
             : 0;
 
     /// <summary>
@@ -23,8 +22,8 @@ public partial class MacroWaitNodeDescription : BlazorReactiveComponent<MacroWai
     /// </summary>
     public TimeSpan TimeLeft =>
         IsMounted
-            ? Model.TimeLeft
-            : Model.WaitTime.StaticValue;
+            ? Model.GetWaitTimeLeft()
+            : Model.CurrentWaitDuration;
 
     protected override Task OnAfterFirstRenderAsync()
     {

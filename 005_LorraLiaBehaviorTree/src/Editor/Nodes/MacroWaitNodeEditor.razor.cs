@@ -1,6 +1,5 @@
 using LorraLia.BehaviorTree.Nodes.Macro;
 using TordaLor.Blazor;
-using TordaLor.Reactive;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 

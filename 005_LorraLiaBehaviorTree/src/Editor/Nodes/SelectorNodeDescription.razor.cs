@@ -1,7 +1,6 @@
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
-using TordaLor.Reactive;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 

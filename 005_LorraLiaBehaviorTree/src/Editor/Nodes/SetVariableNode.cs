@@ -1,4 +1,3 @@
-using LorraLia.BehaviorTree.Editor.Shared;
 using LorraLia.BehaviorTree.Nodes.Actions;
 using JetBrains.Annotations;
 using Microsoft.AspNetCore.Components;
@@ -6,7 +5,6 @@ using Microsoft.Extensions.DependencyInjection;
 using TordaLor;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls;
-using TordaLor.Blazor.Controls.CodeEditor;
 using TordaLor.Blazor.Services;
 using TordaLor.Modularity;
 

@@ -19,9 +19,9 @@ namespace LorraLia.BehaviorTree.Editor.Nodes
                 var timeLeft = TimeLeft;
                 // A zero time left or a zero duration yields 100, which also avoids dividing by a
                 // zero duration.
-                return timeLeft.TotalMilliseconds == 0 || DataContext.TimeoutDuration == 0
+                return timeLeft.TotalMilliseconds == 0 || DataContext.CurrentTimeoutDuration == TimeSpan.Zero
                     ? 100 
-                    : timeLeft.TotalMilliseconds / DataContext.TimeoutDuration;
+                    : timeLeft.TotalMilliseconds / DataContext.CurrentTimeoutDuration.TotalMilliseconds * 100;
             }
         }
         
@@ -39,16 +39,14 @@ namespace LorraLia.BehaviorTree.Editor.Nodes
 
             // A 30 ms tick gives about 33 refreshes a second while the view is alive.
             var interval = Observable.Interval(TimeSpan.FromMilliseconds(30))
-                .ObserveOn(Scheduler)
                 .ToUnit();
 
             // CombineLatest emits only once both sources have a value, so StartWith lets the first
             // redraw happen without waiting for a tick. The subscription is tied to Anchors.
             DataContext.WhenAnyProperty(x => x.TimeoutDuration, x => x.IsActive)
-                .AsUnit()
+                .ToUnit()
                 .CombineLatest(interval.StartWith(Unit.Default), (_, _) => Unit.Default)
-                .ObserveOnUi()
-                .Subscribe(() => StateHasChanged())
+                .SubscribeAsync(_ => InvokeAsync(StateHasChanged))
                 .AddTo(Anchors);
         }
     }

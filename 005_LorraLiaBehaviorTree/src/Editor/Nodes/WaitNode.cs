@@ -37,11 +37,11 @@ public class WaitNodeDescription : BlazorReactiveComponent<WaitNode>
 
         // Polls every 150 ms, starting at once, because the remaining wait time changes without
         // any property notification; InvokeAsync marshals the re-render onto the renderer's
-        // dispatcher. The subscription joins Disposables so polling stops when the component is
+        // dispatcher. The subscription joins Anchors so polling stops when the component is
         // disposed.
         Observable.Timer(TimeSpan.Zero, TimeSpan.FromMilliseconds(150))
             .SubscribeAsync(async () => await InvokeAsync(StateHasChanged))
-            .AddForDisposeTo(Disposables);
+            .AddTo(Anchors);
     }
 }
 

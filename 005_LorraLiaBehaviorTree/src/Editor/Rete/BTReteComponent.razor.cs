@@ -8,14 +8,16 @@ using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
+using TordaLor;
 using TordaLor.Blazor;
 using TordaLor.Blazor.Controls;
 using TordaLor.Blazor.Services;
+using TordaLor.Blazor.Wpf;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Editor.Rete;
 
-public partial class BTReteComponent : BlazorReactiveComponent
+public partial class BTReteComponent : BlazorReactiveComponent<IBlazorWindow>
 {
     [Parameter]
     public EventCallback<MouseEventArgs> OnContextMenu { get; set; }

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using TordaLor.Blazor.Controls.Services;
-using TordaLor.Reactive;
 
 namespace LorraLia.BehaviorTree.Editor.Rete
 {

@@ -4,6 +4,8 @@ using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
+using System.Collections.Generic;
+using BlazorReteJs;
 using BlazorReteJs.Api;
 using DynamicData;
 using DynamicData.Binding;
@@ -11,7 +13,6 @@ using DynamicData.Kernel;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using LorraLia.BehaviorTree.Services;
-using LorraLia.BehaviorTree.Utils;
 using LorraLia.Shared.Services;
 using TordaLor;
 using TordaLor.Logging;
@@ -46,4 +47,8 @@ public interface IBTReteComponentViewModel: IDisposableReactiveObject
     Task<ReteRectangle> GetViewportBounds();
     Task<ReteRectangle> GetClientBounds();
     Task<RetePoint> GetMousePositionInViewport();
+    /// <summary>
+    /// The graph nodes of the tree, in the order they are shown.
+    /// </summary>
+    IReadOnlyList<BlazorReteNode<BTReteNodeParams>> Nodes { get; }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Reactive.Disposables;
 using System.Reactive.Threading.Tasks;
-using BlazorReteJs.Models;
 using DynamicData;
 using LorraLia.Shared;
 using LorraLia.Shared.Metadata;

@@ -1,3 +1,5 @@
+using System.Threading;
+using System.Threading.Tasks;
 using System.Reactive.Linq;
 using LorraLia.Shared.Services;
 using TordaLor;
@@ -12,4 +14,6 @@ public sealed class AlwaysFailureNode : ActionNode<AlwaysFailureNodeProperties>
     /// Saved as AlwaysFailure; this node declares no settings of its own.
     /// </summary>
     public override string XmlName => "AlwaysFailure";
+
+    protected override Task<NodeStatus> TickAction(CancellationToken cancellationToken) => Task.FromResult(NodeStatus.Failure);
 }

@@ -1,3 +1,5 @@
+using System.Threading;
+using System.Threading.Tasks;
 using System.Reactive.Linq;
 using TordaLor;
 using TordaLor.Modularity;
@@ -11,4 +13,6 @@ public sealed class AlwaysSuccessNode : ActionNode<AlwaysSuccessNodeProperties>
     /// Saved as AlwaysSuccess; it declares no configurable properties.
     /// </summary>
     public override string XmlName => "AlwaysSuccess";
+
+    protected override Task<NodeStatus> TickAction(CancellationToken cancellationToken) => Task.FromResult(NodeStatus.Success);
 }

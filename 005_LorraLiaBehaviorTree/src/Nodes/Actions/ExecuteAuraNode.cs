@@ -1,4 +1,3 @@
-using LorraLia.BehaviorTree.Metadata;
 using LorraLia.DefaultAuras.Actions.ExecuteAura;
 using LorraLia.Shared;
 using LorraLia.Shared.Metadata;
@@ -11,7 +10,7 @@ namespace LorraLia.BehaviorTree.Nodes.Actions;
 /// Action node that runs the linked auras, with Times and Strategy controlling how.
 /// </summary>
 [AuraEntity(Name = "Run Aura")]
-public sealed class ExecuteAuraNode : ActionNode<ExecuteAuraNodeProperties>, IHasLinkedAuras
+public sealed partial class ExecuteAuraNode : ActionNode<ExecuteAuraNodeProperties>, IHasLinkedAuras
 {
     /// <summary>
     /// Number of runs; it is not stored as an aura property, unlike Strategy.
@@ -21,5 +20,6 @@ public sealed class ExecuteAuraNode : ActionNode<ExecuteAuraNodeProperties>, IHa
     [AuraProperty]
     public ExecuteAuraStrategy Strategy { get; set; }
 
-    public IAuraListStateEvaluator LinkedAuras { get; }
+    [Unity.Dependency]
+    public IAuraListStateEvaluator LinkedAuras { get; init; }
 }

@@ -9,14 +9,14 @@ using TordaLor.Scaffolding;
 namespace LorraLia.BehaviorTree.Nodes.Actions;
 
 /// <summary>
-/// Settings for running an aura. The defaults give a fresh evaluator and the Reload strategy, so a
+/// Settings for running an aura. The defaults give a fresh evaluator and the Ordered strategy, so a
 /// new record never holds null here.
 /// </summary>
 public sealed record ExecuteAuraNodeProperties : BTActionNodePropertiesBase, IEquatable<ExecuteAuraNodeProperties>
 {
     public AuraEvaluatorProperties EvaluatorProperties { get; set; } = new();
     
-    public ExecuteAuraStrategy Strategy { get; set; } = ExecuteAuraStrategy.Reload;
+    public ExecuteAuraStrategy Strategy { get; set; } = ExecuteAuraStrategy.Ordered;
 
     public override int Version
     {

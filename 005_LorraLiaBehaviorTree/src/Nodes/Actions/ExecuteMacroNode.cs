@@ -1,10 +1,8 @@
 using System.Reactive.Linq;
-using LorraLia.BehaviorTree.Metadata;
 using LorraLia.Shared;
 using LorraLia.Shared.Metadata;
 using LorraLia.Shared.Services;
 using JetBrains.Annotations;
-using TordaLor.Blazor.Helpers;
 
 namespace LorraLia.BehaviorTree.Nodes.Actions;
 
@@ -12,13 +10,14 @@ namespace LorraLia.BehaviorTree.Nodes.Actions;
 /// Action node that runs a macro; LinkedBehaviorTree may be null when none is resolved.
 /// </summary>
 [AuraEntity(Name = "Run Macro")]
-public sealed class ExecuteMacroNode : ActionNode<ExecuteMacroNodeProperties>, IHasLinkedAuras
+public sealed partial class ExecuteMacroNode : ActionNode<ExecuteMacroNodeProperties>, IHasLinkedAuras
 {
-    public IAuraListStateEvaluator LinkedAuras { get; }
+    [Unity.Dependency]
+    public IAuraListStateEvaluator LinkedAuras { get; init; }
 
     /// <summary>
     /// Null when no tree is linked, so callers must check before use.
     /// </summary>
     [CanBeNull]
-    public IBehaviorTree LinkedBehaviorTree { get; }
+    public IBehaviorTree LinkedBehaviorTree => LinkedAuras?.BehaviorTreesById.Items.FirstOrDefault();
 }

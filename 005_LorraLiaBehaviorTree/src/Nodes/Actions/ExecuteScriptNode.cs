@@ -5,7 +5,7 @@ using LorraLia.Shared.Services;
 namespace LorraLia.BehaviorTree.Nodes.Actions;
 
 [AuraEntity(Name = "Execute Script")]
-public sealed class ExecuteScriptNode : ActionNode<ExecuteScriptNodeProperties>
+public sealed partial class ExecuteScriptNode : ActionNode<ExecuteScriptNodeProperties>
 {
     /// <summary>
     /// Get-only: the script object cannot be reassigned through this property.

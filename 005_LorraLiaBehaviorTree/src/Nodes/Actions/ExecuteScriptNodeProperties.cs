@@ -2,7 +2,7 @@ using LorraLia.Scripting.Projects;
 
 namespace LorraLia.BehaviorTree.Nodes.Actions;
 
-public sealed record ExecuteScriptNodeProperties : ActionNodePropertiesBase
+public sealed record ExecuteScriptNodeProperties : BTActionNodePropertiesBase
 {
     /// <summary>
     /// Starts as an empty instance rather than null.

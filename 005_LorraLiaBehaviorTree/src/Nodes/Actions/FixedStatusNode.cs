@@ -1,3 +1,5 @@
+using System.Threading;
+using System.Threading.Tasks;
 using LorraLia.Shared.Services;
 
 namespace LorraLia.BehaviorTree.Nodes.Actions;
@@ -9,4 +11,6 @@ public sealed class FixedStatusNode : ActionNode<FixedStatusNodeProperties>
     /// The fixed result for this node; unlike the script settings, it is not marked AuraProperty.
     /// </summary>
     public NodeStatus StatusValue { get; set; }
+
+    protected override Task<NodeStatus> TickAction(CancellationToken cancellationToken) => Task.FromResult(StatusValue);
 }

@@ -1,4 +1,3 @@
-using LorraLia.BehaviorTree.Nodes.Composites;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using LorraLia.Shared;
 using LorraLia.Shared.Model;
@@ -11,7 +10,7 @@ namespace LorraLia.BehaviorTree.Nodes.Actions;
 /// Properties for a node that reports the same configured status every time it runs, without doing
 /// any work.
 /// </summary>
-public sealed record FixedStatusNodeProperties : ActionNodePropertiesBase
+public sealed record FixedStatusNodeProperties : BTActionNodePropertiesBase
 {
     public NodeStatus Status { get; set; }
 

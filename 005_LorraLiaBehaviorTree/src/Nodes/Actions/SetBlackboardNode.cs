@@ -11,7 +11,7 @@ namespace LorraLia.BehaviorTree.Nodes.Actions;
 /// VariableName.
 /// </summary>
 [AuraEntity(Name = "Set Blackboard")]
-public sealed class SetBlackboardNode : ActionNode<SetBlackboardNodeProperties>
+public sealed partial class SetBlackboardNode : ActionNode<SetBlackboardNodeProperties>
 {
     [AuraProperty]
     public string VariableName { get; set; }

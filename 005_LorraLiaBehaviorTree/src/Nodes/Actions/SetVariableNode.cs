@@ -1,9 +1,5 @@
-using LorraLia.BehaviorTree.Metadata;
-using LorraLia.DefaultAuras.ScriptLibrary;
 using LorraLia.Repl;
 using LorraLia.Scripting;
-using LorraLia.Scripting.Factories;
-using LorraLia.Scripting.Languages.CSharp;
 using LorraLia.Shared.Metadata;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
@@ -17,7 +13,7 @@ namespace LorraLia.BehaviorTree.Nodes.Actions;
 /// Action node that writes a value into a variable in a chosen scope.
 /// </summary>
 [AuraEntity(Name = "Set Variable")]
-public sealed class SetVariableNode : ActionNode<SetVariableNodeProperties>
+public sealed partial class SetVariableNode : ActionNode<SetVariableNodeProperties>
 {
     [AuraProperty]
     public string VariableName { get; set; }

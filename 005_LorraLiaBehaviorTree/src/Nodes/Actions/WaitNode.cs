@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
+using LorraLia.Shared.Scaffolding;
 using LorraLia.Shared.Services;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
@@ -15,7 +16,7 @@ namespace LorraLia.BehaviorTree.Nodes.Actions
     /// Succeeded once and resets.
     /// </summary>
     [AuraEntity(Name = "Wait", Category = "Behavior Tree")]
-    public class WaitNode : ActionNode<WaitNodeProperties>
+    public partial class WaitNode : ActionNode<WaitNodeProperties>
     {
         [AuraProperty]
         public RandomTimeSpan WaitDuration { get; set; } = 
@@ -31,7 +32,7 @@ namespace LorraLia.BehaviorTree.Nodes.Actions
         /// </summary>
         public TimeSpan GetWaitTimeLeft()
         {
-            return !StartTimestamp.HasValue ? TimeSpan.Zero : TimeSpan.FromTicks(DateTimeOffsetNative.UtcNow.Ticks) - StartTimestamp.Value;
+            return !StartTimestamp.HasValue ? TimeSpan.Zero : TimeSpan.FromTicks(DateTimeOffset.UtcNow.Ticks) - StartTimestamp.Value;
         }
         
         protected override void VisitLoad(WaitNodeProperties source)
@@ -56,7 +57,7 @@ namespace LorraLia.BehaviorTree.Nodes.Actions
             if (!StartTimestamp.HasValue)
             {
                 CurrentWaitDuration = WaitDuration.GenerateRandomValue();
-                StartTimestamp = TimeSpan.FromTicks(DateTimeOffsetNative.UtcNow.Ticks);
+                StartTimestamp = TimeSpan.FromTicks(DateTimeOffset.UtcNow.Ticks);
                 Log.Debug($"Start waiting {CurrentWaitDuration.TotalMilliseconds:F0}ms");
             }
             
@@ -70,7 +71,7 @@ namespace LorraLia.BehaviorTree.Nodes.Actions
                 StartTimestamp = null;
                 CurrentWaitDuration = TimeSpan.Zero;
                 Log.Debug("Wait completed");
-                return Task.FromResult(NodeStatus.Succeeded);
+                return Task.FromResult(NodeStatus.Success);
             }
 
             return Task.FromResult(NodeStatus.Running);

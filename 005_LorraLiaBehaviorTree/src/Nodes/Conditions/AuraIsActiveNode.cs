@@ -1,6 +1,4 @@
-using LorraLia.BehaviorTree.Metadata;
 using LorraLia.Shared;
-using LorraLia.Shared.Helpers;
 using LorraLia.Shared.Metadata;
 using LorraLia.Shared.Services;
 
@@ -10,7 +8,8 @@ namespace LorraLia.BehaviorTree.Nodes.Conditions;
 /// Condition node whose result comes from the linked auras it evaluates.
 /// </summary>
 [AuraEntity(Name = "Aura Is Active")]
-public sealed class AuraIsActiveNode : ConditionNode<AuraIsActiveNodeProperties>, IHasLinkedAuras
+public sealed partial class AuraIsActiveNode : ConditionNode<AuraIsActiveNodeProperties>, IHasLinkedAuras
 {
-    public IAuraListStateEvaluator LinkedAuras { get; }
+    [Unity.Dependency]
+    public IAuraListStateEvaluator LinkedAuras { get; init; }
 }

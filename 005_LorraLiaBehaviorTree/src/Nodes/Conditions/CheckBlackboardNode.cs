@@ -12,7 +12,7 @@ namespace LorraLia.BehaviorTree.Nodes.Conditions;
 /// Condition node whose result comes from evaluating Script, which is marked as an aura property.
 /// </summary>
 [AuraEntity(Name = "Check Blackboard")]
-public sealed  class CheckBlackboardNode : ConditionNode<CheckBlackboardNodeProperties>
+public sealed partial class CheckBlackboardNode : ConditionNode<CheckBlackboardNodeProperties>
 {
     [AuraProperty]
     public IAuraScript Script { get; }

@@ -1,5 +1,4 @@
 using System.Reactive.Linq;
-using LorraLia.BehaviorTree.Metadata;
 using LorraLia.Shared.Metadata;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
@@ -7,12 +6,12 @@ using LorraLia.Shared.Services;
 namespace LorraLia.BehaviorTree.Nodes.Conditions;
 
 [AuraEntity(Name = "Is Active")]
-public sealed class CheckIsActiveNode : ConditionNode<CheckIsActiveNodeProperties>
+public sealed partial class CheckIsActiveNode : ConditionNode<CheckIsActiveNodeProperties>
 {
     /// <summary>
     /// Nullable, so it can hold no value as well as true or false.
     /// </summary>
-    public bool? IsActive { get; }
+    public bool? IsActive => (Context as IAuraContext)?.IsActive;
 
     /// <summary>
     /// When set, the checked state is negated before it becomes the result.

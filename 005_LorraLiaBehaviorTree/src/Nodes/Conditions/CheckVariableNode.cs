@@ -1,4 +1,3 @@
-using LorraLia.BehaviorTree.Metadata;
 using LorraLia.Repl;
 using LorraLia.Shared.Metadata;
 using LorraLia.Shared.Model;
@@ -10,7 +9,7 @@ namespace LorraLia.BehaviorTree.Nodes.Conditions;
 /// Condition node that tests a variable through its script.
 /// </summary>
 [AuraEntity(Name = "Check Variable")]
-public sealed class CheckVariableNode : ConditionNode<CheckVariableNodeProperties>
+public sealed partial class CheckVariableNode : ConditionNode<CheckVariableNodeProperties>
 {
     /// <summary>
     /// Stored with the node, yet get-only, so the script instance is replaced only from inside the

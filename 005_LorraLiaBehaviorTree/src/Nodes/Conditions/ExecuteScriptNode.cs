@@ -4,20 +4,13 @@ using System.Reactive;
 using System.Reactive.Linq;
 using DynamicData;
 using LorraLia.Blazor.Shared.CodeEditor.Templates;
-using LorraLia.BehaviorTree.Metadata;
-using LorraLia.DefaultAuras.ScriptLibrary;
 using LorraLia.Repl;
 using LorraLia.Scripting;
-using LorraLia.Scripting.Factories;
-using LorraLia.Scripting.Languages.CSharp;
 using LorraLia.Scripting.Projects;
 using LorraLia.Shared;
 using LorraLia.Shared.Metadata;
 using LorraLia.Shared.Model;
-using LorraLia.Shared.ScriptLibrary.Input;
 using LorraLia.Shared.Services;
-using LorraLia.Shared.Templates;
-using TordaLor.Blazor.Helpers;
 using TordaLor.Logging;
 using TordaLor.Modularity;
 using TordaLor.Native;
@@ -30,7 +23,7 @@ namespace LorraLia.BehaviorTree.Nodes.Conditions;
 /// Condition node that runs a C# script project; it also carries linked auras and a context.
 /// </summary>
 [AuraEntity(Name = "Execute Script")]
-public sealed class ExecuteScriptNode : ConditionNode<ExecuteScriptNodeProperties>,
+public sealed partial class ExecuteScriptNode : ConditionNode<ExecuteScriptNodeProperties>,
                                         IHasAuraScriptProject,
                                         IHasLinkedAuras,
                                         IHasContext
@@ -50,7 +43,7 @@ public sealed class ExecuteScriptNode : ConditionNode<ExecuteScriptNodePropertie
     /// <summary>
     /// Builds a new one-element array from the C# template on each read.
     /// </summary>
-    public IReadOnlyList<CodeEditorFileTemplate> FileTemplates => CSharpFileTemplateHelper.CSharpCodeTemplate.AsArray();
+    public IReadOnlyList<CodeEditorFileTemplate> FileTemplates => new[] { CSharpFileTemplateHelper.CSharpCodeTemplate };
 
     /// <summary>
     /// When true, the editor must not change the script.

@@ -1,3 +1,5 @@
+using System.Threading;
+using System.Threading.Tasks;
 using LorraLia.Shared.Services;
 using TordaLor.Scaffolding;
 
@@ -10,4 +12,6 @@ namespace LorraLia.BehaviorTree.Nodes.Conditions;
 public sealed class FixedStatusNode : ConditionNode<FixedStatusNodeProperties>
 {
     public NodeStatus StatusValue { get; set; }
+
+    protected override Task<NodeStatus> TickCondition(CancellationToken cancellationToken) => Task.FromResult(StatusValue);
 }

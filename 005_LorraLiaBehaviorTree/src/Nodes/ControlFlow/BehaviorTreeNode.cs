@@ -7,7 +7,7 @@ namespace LorraLia.BehaviorTree.Nodes.ControlFlow;
 /// A standalone tree entry. IsShared marks a tree that may be used outside its own graph.
 /// </summary>
 [AuraEntity(Name = "Behavior Tree", Category = "Behavior Tree")] 
-public sealed class BehaviorTreeNode : NodeBase<BehaviorTreeNodeProperties>, IBehaviorTreeNode
+public sealed partial class BehaviorTreeNode : NodeBase<BehaviorTreeNodeProperties>, IBehaviorTreeNode
 {
     [AuraProperty] 
     public bool IsShared { get; set; }

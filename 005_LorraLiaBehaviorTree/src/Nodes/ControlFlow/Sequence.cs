@@ -27,7 +27,7 @@ namespace LorraLia.BehaviorTree.Nodes.ControlFlow
                 var status = await child.Tick(cancellationToken);
                 // Cancellation is checked after each tick, so the child that just ran is returned
                 // with its own status, even when that status is not Failed.
-                if (status == NodeStatus.Failed || cancellationToken.IsCancellationRequested)
+                if (status == NodeStatus.Failure || cancellationToken.IsCancellationRequested)
                 {
                     return (child, status);
                 }

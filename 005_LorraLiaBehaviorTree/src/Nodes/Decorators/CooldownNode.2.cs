@@ -6,7 +6,7 @@ using TordaLor.Scaffolding;
 namespace LorraLia.BehaviorTree.Nodes.Decorators
 {
     [AuraEntity(Name = "Cooldown", Category = "Behavior Tree")]
-    public sealed class CooldownNode : DecoratorNode<CooldownNodeProperties>
+    public sealed partial class CooldownNode : DecoratorNode<CooldownNodeProperties>
     {
         [AuraProperty]
         public RandomTimeSpan CooldownDuration { get; set; } = RandomTimeSpan.Constant(TimeSpan.FromSeconds(60));

@@ -11,7 +11,7 @@ namespace LorraLia.BehaviorTree.Nodes.Decorators;
 /// child is blocked while a delay is pending.
 /// </summary>
 [AuraEntity(Name = "Debounce", Category = "Behavior Tree")] 
-public sealed class DebounceNode : DecoratorNode<DebounceNodeProperties>
+public sealed partial class DebounceNode : DecoratorNode<DebounceNodeProperties>
 {
     [AuraProperty] 
     public bool DoNotBlock { get; set; }
@@ -19,36 +19,34 @@ public sealed class DebounceNode : DecoratorNode<DebounceNodeProperties>
     [AuraProperty] 
     public RandomTimeSpan ActivationTimeoutDuration { get; set; }
     
-    public TimeSpan? ActivationStartTimestamp { get; }
+    public TimeSpan? ActivationStartTimestamp { get; private set; }
 
     /// <summary>
     /// The value drawn from ActivationTimeoutDuration for the current run.
     /// </summary>
-    public TimeSpan ActivationCurrentTimeoutDuration { get; }
+    public TimeSpan ActivationCurrentTimeoutDuration { get; private set; }
     
     public TimeSpan GetActivationTimeoutTimeLeft()
     {
-        var currentTicks = Stopwatch.GetTimestamp();
         // Gives TimeSpan.Zero when no activation timer is running, because a null timestamp makes
         // the whole difference null.
-        return TimeSpan.FromTicks(currentTicks) - ActivationStartTimestamp ?? TimeSpan.Zero;
+        return Now() - ActivationStartTimestamp ?? TimeSpan.Zero;
     }
     
     [AuraProperty] 
     public RandomTimeSpan DeactivationTimeoutDuration { get; set; }
     
-    public TimeSpan? DeactivationStartTimestamp { get; }
+    public TimeSpan? DeactivationStartTimestamp { get; private set; }
 
     /// <summary>
     /// The value drawn from DeactivationTimeoutDuration for the current run.
     /// </summary>
-    public TimeSpan DeactivationCurrentTimeoutDuration { get; }
+    public TimeSpan DeactivationCurrentTimeoutDuration { get; private set; }
     
     public TimeSpan GetDeactivationTimeoutTimeLeft()
     {
-        var currentTicks = Stopwatch.GetTimestamp();
         // Same null rule as activation: no deactivation start timestamp means the result is
         // TimeSpan.Zero.
-        return TimeSpan.FromTicks(currentTicks) - DeactivationStartTimestamp ?? TimeSpan.Zero;
+        return Now() - DeactivationStartTimestamp ?? TimeSpan.Zero;
     }
 }

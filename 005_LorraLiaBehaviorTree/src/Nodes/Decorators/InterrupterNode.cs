@@ -3,13 +3,13 @@ using LorraLia.Shared.Services;
 namespace LorraLia.BehaviorTree.Nodes.Decorators;
 
 [AuraEntity(Name = "Interrupter", Category = "Behavior Tree")] 
-public sealed class InterrupterNode : DecoratorNode<InterrupterNodeProperties>
+public sealed partial class InterrupterNode : DecoratorNode<InterrupterNodeProperties>
 {
     /// <summary>
     /// Two outputs: the condition child and the Then child.
     /// </summary>
     public override int MaxOutputs => 2;
-    public IBTNode ConditionNode { get; }
+    public IBTNode ConditionNode => ChildrenAsList.Items.ElementAtOrDefault(0);
     
-    public IBTNode ThenNode { get; }
+    public IBTNode ThenNode => ChildrenAsList.Items.ElementAtOrDefault(1);
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using LorraLia.Shared;
 using TordaLor.Scaffolding;
@@ -18,9 +20,30 @@ public class RetryUntilSuccessfulNode : DecoratorNode<RetryUntilSuccessfulNodePr
     /// saved.
     /// </summary>
     public override string XmlName => nameof(RetryUntilSuccessfulNode);
+
+    /// <summary>
+    /// Ticks the child again after each failure, up to MaxAttempts ticks in all; any other result
+    /// ends the tick with that result. When every attempt fails the result is Failure.
+    /// </summary>
+    protected override async Task<NodeStatus> TickInternal(CancellationToken cancellationToken)
+    {
+        var child = GetChildOrThrow();
+        for (var attempt = 0; attempt < MaxAttempts; attempt++)
+        {
+            var status = await child.Tick(cancellationToken);
+            if (status != NodeStatus.Failure)
+            {
+                return status;
+            }
+
+            child.Reset();
+        }
+
+        return NodeStatus.Failure;
+    }
 }
 
-public sealed record RetryUntilSuccessfulNodeProperties : DecoratorNodePropertiesBase
+public sealed record RetryUntilSuccessfulNodeProperties : BTDecoratorNodePropertiesBase
 {
     /// <summary>
     /// Version is stored with the properties so saved data can be told apart by format.

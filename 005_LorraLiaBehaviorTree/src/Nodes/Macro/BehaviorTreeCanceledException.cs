@@ -1,4 +1,3 @@
-using LorraLia.BehaviorTree.Scripting;
 using JetBrains.Annotations;
 using TordaLor.Logging;
 

@@ -3,7 +3,7 @@ using LorraLia.Shared.Services;
 namespace LorraLia.BehaviorTree.Nodes.Macro;
 
 [AuraEntity(Name = "Block", Category = "Macro")]
-public class MacroBlockNode : MacroNode<MacroBlockNodeProperties>
+public partial class MacroBlockNode : MacroNode<MacroBlockNodeProperties>
 {
     /// <summary>
     /// A plain label; it is not an aura property here, so this member alone does not mark it for

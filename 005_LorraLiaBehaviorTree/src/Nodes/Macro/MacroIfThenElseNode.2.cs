@@ -7,7 +7,7 @@ using LorraLia.Shared.Services;
 namespace LorraLia.BehaviorTree.Nodes.Macro
 {
     [AuraEntity(Name = "IfThenElse", Category = "Macro")]
-    public sealed class MacroIfThenElseNode : ActionNode<MacroIfThenElseNodeProperties>, IControlFlowNode
+    public sealed partial class MacroIfThenElseNode : ActionNode<MacroIfThenElseNodeProperties>, IControlFlowNode
     {
         public override int MaxOutputs => 1;
 

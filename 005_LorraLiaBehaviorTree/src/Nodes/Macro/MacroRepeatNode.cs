@@ -7,7 +7,7 @@ using TordaLor.Scaffolding;
 namespace LorraLia.BehaviorTree.Nodes.Macro;
 
 [AuraEntity(Name = "Repeat", Category = "Macro")]
-public sealed class MacroRepeatNode : MacroNode<MacroRepeatNodeProperties>, IControlFlowNode
+public sealed partial class MacroRepeatNode : MacroNode<MacroRepeatNodeProperties>, IControlFlowNode
 {
     /// <summary>
     /// Two outputs, matching the ConditionNode and BodyNode blocks.

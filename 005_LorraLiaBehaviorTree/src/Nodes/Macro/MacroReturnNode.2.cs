@@ -7,7 +7,7 @@ using TordaLor.Scaffolding;
 namespace LorraLia.BehaviorTree.Nodes.Macro
 {
     [AuraEntity(Name = "Return", Category = "Macro")]
-    public sealed class MacroReturnNode : ActionNode<MacroReturnNodeProperties>, IControlFlowNode
+    public sealed partial class MacroReturnNode : ActionNode<MacroReturnNodeProperties>, IControlFlowNode
     {
         /// <summary>
         /// A cancelled return reports Failure unless this is set otherwise.

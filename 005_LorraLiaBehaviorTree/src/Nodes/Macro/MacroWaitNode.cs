@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using LorraLia.Shared.Model;
+using LorraLia.Shared.Scaffolding;
 using LorraLia.Shared.Services;
 using TordaLor.Logging;
 using TordaLor.Scaffolding;
@@ -35,24 +36,29 @@ public partial class MacroWaitNode : ActionNode<MacroWaitNodeProperties>
 
         // Uptime is the same clock StartTimestamp was taken from, so the difference is time
         // elapsed since the tick began.
-        var now = CoreExt.EnvironmentService.Uptime;
+        var now = TimeSpan.FromMilliseconds(Environment.TickCount64);
         return CurrentWaitDuration - (now - startTimestamp.Value);
     }
 
     protected override void VisitLoad(MacroWaitNodeProperties source)
     {
         base.VisitLoad(source);
+        if (source.Timeout != null)
+        {
+            WaitDuration = source.Timeout.ToRandomTimeSpan();
+        }
     }
 
     protected override void VisitSave(MacroWaitNodeProperties target)
     {
         base.VisitSave(target);
+        target.Timeout = WaitDuration.ToProperties();
     }
 
     protected override Task<NodeStatus> TickAction(CancellationToken cancellationToken)
     {
         // Set before the wait starts so GetWaitTimeLeft counts from this tick.
-        StartTimestamp = CoreExt.EnvironmentService.Uptime;
+        StartTimestamp = TimeSpan.FromMilliseconds(Environment.TickCount64);
 
         // The token only stops a wait task that has not yet started; after that, DoWait must
         // observe cancellation on its own.

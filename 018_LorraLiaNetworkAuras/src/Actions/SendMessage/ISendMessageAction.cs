@@ -2,10 +2,8 @@ using DynamicData;
 using LorraLia.NetworkAuras.Services;
 using LorraLia.Shared.Actions;
 using TordaLor.Bindings;
-using TordaLor.Exceptions;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
-using TordaLor.UI.Evaluators;
 
 namespace LorraLia.NetworkAuras.Actions.SendMessage;
 /// <summary>

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using LorraLia.Shared.Services;
 
 namespace LorraLia.UI.Prism.Modularity;
 
 /// <summary>
 /// Modules left out while loading: the comma-separated names given with --moduleBlacklist (e.g.
 /// "OpenCvAurasModule"), matched, ignoring case, against a module's name, its assembly name or its file name.
-/// It is the program's IModuleBlacklistManager (LorraLia.Shared.Services) once 026 is referenced.
 /// </summary>
-public sealed class ModuleBlacklistManager
+public sealed class ModuleBlacklistManager : IModuleBlacklistManager
 {
     private readonly HashSet<string> blacklist;
 

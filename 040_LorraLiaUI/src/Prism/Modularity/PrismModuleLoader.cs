@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using LorraLia.Shared.Services;
 using TordaLor.Logging;
 using TordaLor.Scaffolding;
 using Unity;
@@ -19,9 +20,9 @@ public sealed class PrismModuleLoader
 {
     private static readonly IFluentLog Log = typeof(PrismModuleLoader).PrepareLogger();
 
-    private readonly ModuleBlacklistManager blacklistManager;
+    private readonly IModuleBlacklistManager blacklistManager;
 
-    public PrismModuleLoader(ModuleBlacklistManager blacklistManager)
+    public PrismModuleLoader(IModuleBlacklistManager blacklistManager)
     {
         this.blacklistManager = blacklistManager;
     }

@@ -1,0 +1,106 @@
+using System.Threading;
+using System.Threading.Tasks;
+using LorraLia.BehaviorTree.Scaffolding;
+using LorraLia.Repl;
+
+namespace LorraLia.BehaviorTree.Nodes.Conditions;
+
+internal static class ConditionResults
+{
+    /// <summary>
+    /// A condition holds when its check gives true.
+    /// </summary>
+    public static NodeStatus ToStatus(object result) => result is true ? NodeStatus.Success : NodeStatus.Failure;
+
+    /// <summary>
+    /// Runs the script with the tree's blackboard; no script means the condition does not hold.
+    /// </summary>
+    public static async Task<NodeStatus> Check(IAuraScript script, IBehaviorTreeBlackboard blackboard, CancellationToken cancellationToken)
+    {
+        return script == null ? NodeStatus.Failure : ToStatus(await script.RunWithBlackboard(blackboard, cancellationToken));
+    }
+}
+
+public sealed partial class AuraIsActiveNode
+{
+    protected override void VisitLoad(AuraIsActiveNodeProperties source)
+    {
+        base.VisitLoad(source);
+        if (LinkedAuras != null && source.EvaluatorProperties != null)
+        {
+            LinkedAuras.Properties = source.EvaluatorProperties;
+        }
+    }
+
+    protected override void VisitSave(AuraIsActiveNodeProperties target)
+    {
+        base.VisitSave(target);
+        target.EvaluatorProperties = LinkedAuras?.Properties ?? target.EvaluatorProperties;
+    }
+
+    /// <summary>
+    /// Holds while the linked auras are active (as their evaluator combines them).
+    /// </summary>
+    protected override Task<NodeStatus> TickCondition(CancellationToken cancellationToken)
+    {
+        return Task.FromResult(ConditionResults.ToStatus(LinkedAuras?.IsActive));
+    }
+}
+
+public sealed partial class CheckIsActiveNode
+{
+    protected override void VisitLoad(CheckIsActiveNodeProperties source)
+    {
+        base.VisitLoad(source);
+        IsInverted = source.IsInverted;
+    }
+
+    protected override void VisitSave(CheckIsActiveNodeProperties target)
+    {
+        base.VisitSave(target);
+        target.IsInverted = IsInverted;
+    }
+
+    /// <summary>
+    /// Holds while the aura the tree runs in is active, or, inverted, while it is not; an unknown
+    /// state never holds.
+    /// </summary>
+    protected override Task<NodeStatus> TickCondition(CancellationToken cancellationToken)
+    {
+        var isActive = IsActive;
+        return Task.FromResult(isActive == null ? NodeStatus.Failure : ConditionResults.ToStatus(isActive.Value != IsInverted));
+    }
+}
+
+public sealed partial class CheckBlackboardNode
+{
+    /// <summary>
+    /// Holds when the script, run against the blackboard, returns true.
+    /// </summary>
+    protected override Task<NodeStatus> TickCondition(CancellationToken cancellationToken)
+    {
+        return ConditionResults.Check(Script, Blackboard, cancellationToken);
+    }
+}
+
+public sealed partial class CheckVariableNode
+{
+    /// <summary>
+    /// Holds when the script testing the variable returns true.
+    /// </summary>
+    protected override Task<NodeStatus> TickCondition(CancellationToken cancellationToken)
+    {
+        return ConditionResults.Check(Script, Blackboard, cancellationToken);
+    }
+}
+
+public sealed partial class ExecuteScriptNode
+{
+    /// <summary>
+    /// Holds when the script project returns true; fails when no runner is set up.
+    /// </summary>
+    protected override async Task<NodeStatus> TickCondition(CancellationToken cancellationToken)
+    {
+        return ScriptRunner == null ? NodeStatus.Failure : ConditionResults.ToStatus(await ScriptRunner.Run<object>(cancellationToken));
+    }
+}
