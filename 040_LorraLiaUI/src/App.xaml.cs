@@ -1,8 +1,15 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using CommandLine;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Shared.Prism;
+using LorraLia.Repl.Scaffolding;
+using LorraLia.Shared.Services;
+using LorraLia.UI.Core;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.Web.Repl.Prism;
+using TordaLor.Blazor.Prism;
 using Unity;
 
 namespace LorraLia.UI;
@@ -11,10 +18,14 @@ public partial class App
 {
     /// <summary>
     /// The parts' own registrations, listed as the module configuration and loaded through it after the core
-    /// ones (046 CommonRegistrations, 049 WpfCommonRegistrations).
+    /// ones (046 CommonRegistrations, 049 WpfCommonRegistrations); modules named by --moduleBlacklist stay out.
     /// </summary>
     protected override void RegisterParts(IUnityContainer container)
     {
+        var options = ParseOptions(TordaLor.Modularity.AppArguments.Instance.Arguments);
+        var blacklistManager = new ModuleBlacklistManager(options.ModuleBlacklist);
+        container.RegisterInstance<IModuleBlacklistManager>(blacklistManager);
+
         var modules = new PrismModulesConfig
         {
             Modules = new List<DiscoveredPrismModuleInfo>
@@ -24,6 +35,29 @@ public partial class App
                 PrismModuleLoader.Describe<ReplExtensions>(),
             }
         };
-        new PrismModuleLoader(new ModuleBlacklistManager(null)).LoadModules(container, modules);
+        new PrismModuleLoader(blacklistManager).LoadModules(container, modules);
+
+        BlazorServiceCollection.Instance.AddRepl(container);
+    }
+
+    /// <summary>
+    /// The program's own options (LorraLiaAppOptions) from the same command line; the core options were read by
+    /// ApplicationBase, other arguments are left alone.
+    /// </summary>
+    private static LorraLiaAppOptions ParseOptions(string[] args)
+    {
+        using var parser = new Parser(settings =>
+        {
+            settings.IgnoreUnknownArguments = true;
+            settings.CaseSensitive = false;
+            settings.AutoHelp = false;
+            settings.AutoVersion = false;
+        });
+        return parser.ParseArguments<LorraLiaAppOptions>(args) switch
+        {
+            Parsed<LorraLiaAppOptions> parsed => parsed.Value,
+            NotParsed<LorraLiaAppOptions> notParsed => throw new ArgumentException($"Invalid command line: {string.Join(" ", args)}, errors: {string.Join(", ", notParsed.Errors.Select(x => x.Tag))}"),
+            _ => new LorraLiaAppOptions()
+        };
     }
 }
