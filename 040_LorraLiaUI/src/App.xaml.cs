@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommandLine;
+using LorraLia.Blazor.Controls.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Shared.Prism;
 using LorraLia.Repl.Scaffolding;
@@ -33,6 +34,7 @@ public partial class App
                 PrismModuleLoader.Describe<LoaderSharedModule>(),
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
                 PrismModuleLoader.Describe<ReplExtensions>(),
+                PrismModuleLoader.Describe<BlazorControlsModule>(),
             }
         };
         new PrismModuleLoader(blacklistManager).LoadModules(container, modules);

@@ -6,6 +6,7 @@ using System.Reactive.Linq;
 using AntDesign;
 using DynamicData;
 using DynamicData.Kernel;
+using LorraLia.Blazor.Controls.EventViewer;
 using LorraLia.Shared;
 using LorraLia.Shared.Metadata;
 using LorraLia.Shared.Services;

@@ -44,11 +44,11 @@ namespace LorraLia.UI.Sharing
     /// otherwise messages are recorded but never shown. IsReadOnly is the only value a parent may
     /// set.
     /// </summary>
-    public class PackConfigEditor : TordaLor.Blazor.BlazorReactiveComponent<LorraLia.UI.Sharing.ViewModels.IPackConfigEditorContext>
+    public class PackConfigEditor : TordaLor.Blazor.BlazorReactiveComponent<LorraLia.Shared.Sharing.IPackConfigEditorContext>
     {
         public Microsoft.AspNetCore.Components.Forms.ValidationMessageStore ValidationMessage { get; }
         public Microsoft.AspNetCore.Components.Forms.EditContext EditContextRef { get; }
-        public FluentValidation.InlineValidator<LorraLia.UI.Sharing.ViewModels.IPackConfigEditorContext> PackConfigValidator { get; }
+        public FluentValidation.InlineValidator<LorraLia.Shared.Sharing.IPackConfigEditorContext> PackConfigValidator { get; }
         /// <summary>
         /// Parameter set by the parent, so a value assigned inside the component is overwritten on
         /// the next parent render.

@@ -45,7 +45,7 @@ namespace LorraLia.UI.Sharing
     /// ImportPresetCommand act on that storage, and outcomes are reported through the injected
     /// NotificationService.
     /// </summary>
-    public class PackTemplatesEditor : TordaLor.Blazor.BlazorReactiveComponent<LorraLia.UI.Sharing.ViewModels.IPackConfigEditorContext>
+    public class PackTemplatesEditor : TordaLor.Blazor.BlazorReactiveComponent<LorraLia.Shared.Sharing.IPackConfigEditorContext>
     {
         /// <summary>
         /// Parameter set by the parent, so a local assignment is replaced on the next parent

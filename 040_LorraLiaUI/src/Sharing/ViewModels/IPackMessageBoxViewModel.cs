@@ -49,7 +49,7 @@ public interface IPackMessageBoxViewModel : IWindowViewModel, IDisposableReactiv
     
     int CurrentPage { get; set; }
 
-    IPackConfigEditorContext EditorContext { get; }
+    LorraLia.Shared.Sharing.IPackConfigEditorContext EditorContext { get; }
 
     ICommandWrapper CloseCommand { get; }
 

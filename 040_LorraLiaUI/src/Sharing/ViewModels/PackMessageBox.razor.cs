@@ -53,7 +53,7 @@ namespace LorraLia.UI.Sharing.ViewModels
         /// Typed on IPackConfigEditorContext, not the view model type, so the context it validates
         /// must implement that interface.
         /// </summary>
-        public FluentValidation.InlineValidator<LorraLia.UI.Sharing.ViewModels.IPackConfigEditorContext> PackConfigValidator { get; }
+        public FluentValidation.InlineValidator<LorraLia.Shared.Sharing.IPackConfigEditorContext> PackConfigValidator { get; }
         public TordaLor.Scaffolding.ICommandWrapper PickTargetDirectoryCommand { get; }
     }
 }
