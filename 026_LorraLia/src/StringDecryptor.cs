@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// The string table that MessageSubscriptionTriggerBase reads (log texts by number) is not in this part:
-/// every lookup throws.
+/// The string table that MessageSubscriptionTriggerBase (log texts) and WindowMatchParams (match patterns) read by
+/// number is not in this part: every lookup throws.
 /// </summary>
 internal static class StringDecryptor
 {

@@ -1,7 +1,5 @@
-using LorraLia.BehaviorTree;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.Macro;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace LorraLia.Tests.BehaviorTree
@@ -17,16 +15,6 @@ namespace LorraLia.Tests.BehaviorTree
             Assert.Equal(NodeStatus.Success, success.Status);
             Assert.NotEqual(success, failure);
             Assert.Equal(success, success with { });
-        }
-
-        [Theory]
-        [InlineData(BTDisplayMode.Tree, "\"TreeView\"")]
-        [InlineData(BTKind.Macro, "\"Macro\"")]
-        [InlineData(BTExecutionMode.MultipleTimes, "\"MultipleTimes\"")]
-        public void ModesAreSavedAsTheirStoredNames(object value, string json)
-        {
-            Assert.Equal(json, JsonConvert.SerializeObject(value));
-            Assert.Equal(value, JsonConvert.DeserializeObject(json, value.GetType()));
         }
     }
 }

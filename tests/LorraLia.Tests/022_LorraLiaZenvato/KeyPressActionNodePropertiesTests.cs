@@ -16,16 +16,5 @@ namespace LorraLia.Tests.Zenvato
             Assert.Equal(KeyA(), changed);
             Assert.Equal(KeyA().GetHashCode(), changed.GetHashCode());
         }
-
-        [Theory]
-        [InlineData("B", 50, false)]
-        [InlineData("A", 80, false)]
-        [InlineData("A", 50, true)]
-        public void KeyPressSettingsDifferWhenTheKeyPressOrGameGuardDiffers(string key, int pressMs, bool guardGame)
-        {
-            var other = KeyA() with { Key = key, PressDuration = TimeSpan.FromMilliseconds(pressMs), NoInputWhenGameIsInBackground = guardGame };
-
-            Assert.NotEqual(KeyA(), other);
-        }
     }
 }

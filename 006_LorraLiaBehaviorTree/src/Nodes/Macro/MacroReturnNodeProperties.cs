@@ -42,8 +42,8 @@ public sealed record MacroReturnNodeProperties : BTActionNodePropertiesBase, IEq
 
     public bool Equals(MacroReturnNodeProperties? other)
     {
-        // Equals(object) only passes an instance here; a null from the BTActionNodePropertiesBase
-        // overload goes to base.Equals first.
+        // A null other (also from the record's Equals(object) for another type) fails base.Equals
+        // first, so Status is only read on an instance.
         return base.Equals(other) && Status == other.Status;
     }
 }

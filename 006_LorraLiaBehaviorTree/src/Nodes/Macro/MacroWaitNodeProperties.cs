@@ -38,8 +38,8 @@ public sealed record MacroWaitNodeProperties : BTActionNodePropertiesBase, IEqua
 
     public bool Equals(MacroWaitNodeProperties? other)
     {
-        // Static Equals treats two null timeouts as equal and compares non-null ones by their own
-        // Equals.
+        // A null other fails base.Equals first; object.Equals(a, b) then treats two null timeouts as
+        // equal and compares non-null ones by their own Equals.
         return base.Equals(other) && Equals(Timeout, other.Timeout);
     }
 }

@@ -50,8 +50,8 @@ internal sealed partial class ExecuteScriptAction : AuraActionBase<ExecuteScript
     }
 
     /// <summary>
-    /// Runs the compiled script synchronously, blocking until it ends or its own token is
-    /// cancelled.
+    /// Runs the compiled script; the returned task completes once the script ends or its own
+    /// token is cancelled.
     /// </summary>
     protected override async Task ExecuteInternal(CancellationToken cancellationToken)
     {

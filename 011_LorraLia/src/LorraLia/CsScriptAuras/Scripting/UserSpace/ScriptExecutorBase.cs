@@ -373,7 +373,10 @@ public abstract partial class ScriptExecutorBase : DisposableReactiveObject, ISc
     public static void WaitForValue<TObject, T1>(TObject instance, Expression<Func<TObject, T1>> ex1, Predicate<T1> condition,
         TimeSpan timeout) where TObject : System.ComponentModel.INotifyPropertyChanged
     {
-        instance.TryWaitForValue(ex1, condition, timeout);
+        if (!instance.TryWaitForValue(ex1, condition, timeout))
+        {
+            throw new TimeoutException($"Failed to wait for condition for script {instance.GetType()} during timeout {timeout}");
+        }
     }
 
     public IEnumerable<IAuraTrigger> GetTriggersByType(IAuraContext context, string triggerTypeName)
