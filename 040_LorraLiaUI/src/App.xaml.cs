@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommandLine;
+using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Shared.Prism;
@@ -26,6 +27,9 @@ public partial class App
         var options = ParseOptions(TordaLor.Modularity.AppArguments.Instance.Arguments);
         var blacklistManager = new ModuleBlacklistManager(options.ModuleBlacklist);
         container.RegisterInstance<IModuleBlacklistManager>(blacklistManager);
+        container.RegisterSingleton<AuraRegistrator>()
+            .RegisterFactory<IAuraRegistrator>(x => x.Resolve<AuraRegistrator>())
+            .RegisterFactory<IAuraObjectFactory>(x => x.Resolve<AuraRegistrator>());
 
         var modules = new PrismModulesConfig
         {
@@ -35,6 +39,7 @@ public partial class App
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),
+                PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
             }
         };
         new PrismModuleLoader(blacklistManager).LoadModules(container, modules);
