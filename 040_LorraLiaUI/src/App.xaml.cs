@@ -29,7 +29,9 @@ public partial class App
         container.RegisterInstance<IModuleBlacklistManager>(blacklistManager);
         container.RegisterSingleton<AuraRegistrator>()
             .RegisterFactory<IAuraRegistrator>(x => x.Resolve<AuraRegistrator>())
-            .RegisterFactory<IAuraObjectFactory>(x => x.Resolve<AuraRegistrator>());
+            .RegisterFactory<IAuraObjectFactory>(x => x.Resolve<AuraRegistrator>())
+            .RegisterSingleton<IEyeEntityFactory, EyeEntityFactory>()
+            .RegisterSingleton<IAuraEventLoggingService, AuraEventLoggingService>();
 
         var modules = new PrismModulesConfig
         {

@@ -16,11 +16,12 @@ namespace LorraLia.BehaviorTree.Prism;
 public class BehaviorTreeRegistrations : UnityContainerExtension
 {
     /// <summary>
-    /// Registers every node class of this assembly that is marked with [AuraEntity], so nodes can
-    /// be created from their stored properties.
+    /// Registers the node storage and every node class of this assembly that is marked with [AuraEntity], so
+    /// nodes can be created from their stored properties.
     /// </summary>
     protected override void Initialize()
     {
+        Container.RegisterSingleton<IBTNodeStorage, BTNodeStorage>();
         var registrator = Container.Resolve<IAuraRegistrator>();
         var register = typeof(IAuraRegistrator).GetMethods()
             .Single(x => x.Name == nameof(IAuraRegistrator.Register) && x.GetGenericArguments().Length == 1);

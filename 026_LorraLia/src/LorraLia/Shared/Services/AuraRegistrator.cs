@@ -94,6 +94,11 @@ public sealed class AuraRegistrator : IAuraRegistrator, IAuraObjectFactory
         return model;
     }
 
+    public bool CanCreateModel(IAuraProperties properties)
+    {
+        return properties != null && modelTypeByPropertiesType.ContainsKey(properties.GetType());
+    }
+
     public IAuraPropertiesEditor CreateEditor(IAuraObject model)
     {
         var editor = CreateEditor(model.GetType());
