@@ -1,5 +1,6 @@
 using LorraLia.CsScriptAuras.Actions.CsharpScript;
 using JetBrains.Annotations;
+using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
 
 namespace LorraLia.CsScriptAuras.Triggers.CsharpScript;

@@ -1,6 +1,6 @@
 using LorraLia.Shared.Services;
-using LorraLia.Shared.Services.Reporting;
 using JetBrains.Annotations;
+using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
 
 namespace LorraLia.CsScriptAuras.Triggers.CsharpScript;
