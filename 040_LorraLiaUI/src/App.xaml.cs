@@ -31,7 +31,10 @@ public partial class App
             .RegisterFactory<IAuraRegistrator>(x => x.Resolve<AuraRegistrator>())
             .RegisterFactory<IAuraObjectFactory>(x => x.Resolve<AuraRegistrator>())
             .RegisterSingleton<IEyeEntityFactory, EyeEntityFactory>()
-            .RegisterSingleton<IAuraEventLoggingService, AuraEventLoggingService>();
+            .RegisterSingleton<IAuraEventLoggingService, AuraEventLoggingService>()
+            .RegisterType<IWindowSelector, WindowSelector>()
+            .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
+            .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>();
 
         var modules = new PrismModulesConfig
         {
