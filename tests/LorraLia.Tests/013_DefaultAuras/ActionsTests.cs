@@ -15,7 +15,7 @@ namespace LorraLia.Tests.DefaultAuras
         {
             var random = new SharedRandomGenerator();
             using var action = new DelayActionViewModel(new RandomPeriodSelector(random), random);
-            action.Properties = new DelayActionProperties { Delay = TimeSpan.FromMilliseconds(300) };
+            action.Properties = new DelayActionProperties { Delay = TimeSpan.FromSeconds(2) };
 
             var stopwatch = Stopwatch.StartNew();
             var execution = action.ExecuteAsync(default);
@@ -24,7 +24,7 @@ namespace LorraLia.Tests.DefaultAuras
             Assert.True(action.IsBusy);
 
             await execution;
-            Assert.True(stopwatch.Elapsed >= TimeSpan.FromMilliseconds(290), $"returned after {stopwatch.ElapsedMilliseconds}ms");
+            Assert.True(stopwatch.Elapsed >= TimeSpan.FromMilliseconds(1990), $"returned after {stopwatch.ElapsedMilliseconds}ms");
             Assert.False(action.IsBusy);
         }
     }
