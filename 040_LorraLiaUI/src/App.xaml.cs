@@ -12,6 +12,7 @@ using LorraLia.UI.Core;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.Web.Repl.Prism;
 using TordaLor.Blazor.Prism;
+using TordaLor.Native;
 using Unity;
 
 namespace LorraLia.UI;
@@ -32,6 +33,8 @@ public partial class App
             .RegisterFactory<IAuraObjectFactory>(x => x.Resolve<AuraRegistrator>())
             .RegisterSingleton<IEyeEntityFactory, EyeEntityFactory>()
             .RegisterSingleton<IAuraEventLoggingService, AuraEventLoggingService>()
+            .RegisterSingleton<IWindowHandleProvider, WindowHandleProvider>()
+            .RegisterSingleton<IWindowListProvider, WindowListProvider>()
             .RegisterType<IWindowSelector, WindowSelector>()
             .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
             .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>();

@@ -8,6 +8,8 @@ namespace PInvoke;
 
 public static partial class User32
 {
+    public delegate bool WNDENUMPROC(IntPtr hwnd, IntPtr lParam);
+
     public delegate void WinEventProc(IntPtr hWinEventHook, WindowsEventHookType @event, IntPtr hwnd, int idObject, int idChild, int dwEventThread, uint dwmsEventTime);
 
     public enum WindowsEventHookType : uint
@@ -57,6 +59,13 @@ public static partial class User32
     [DllImport("user32.dll")]
     [return: MarshalAs(UnmanagedType.Bool)]
     public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr GetDesktopWindow();
+
+    [DllImport("user32.dll", SetLastError = true)]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    public static extern bool EnumWindows(WNDENUMPROC lpEnumFunc, IntPtr lParam);
 
     [DllImport("user32.dll")]
     public static extern IntPtr MonitorFromWindow(IntPtr hwnd, MonitorOptions dwFlags);

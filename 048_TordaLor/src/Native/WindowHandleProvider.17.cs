@@ -14,7 +14,7 @@ namespace TordaLor.Native;
 /// <summary>
 /// Each call wraps the handle in a new object; nothing is cached or validated here.
 /// </summary>
-internal sealed class WindowHandleProvider : IWindowHandleProvider
+public sealed class WindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(IntPtr handle)
     {

@@ -79,6 +79,34 @@ namespace LorraLia.Tests.Shared
             Assert.Null(selector.ActiveWindow);
         }
 
+        private sealed class TestWindowHandleProvider : IWindowHandleProvider
+        {
+            public IWindowHandle GetByWindowHandle(IntPtr hwnd) => new TestWindowHandle { Handle = hwnd };
+
+            public IMonitorHandle GetByMonitorHandle(IntPtr hMonitor) => throw new NotSupportedException();
+
+            public IMonitorHandle GetMonitorByWindowHandle(IntPtr hwnd) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void TheWindowListFollowsTheRefreshedHandlesWithoutTheIgnoredWindows()
+        {
+            using var provider = new WindowListProvider(new TestWindowHandleProvider());
+            provider.RefreshWindowList(new IntPtr[] { 1, 2, 3 });
+            var first = provider.AllWindowList.Items.First();
+            var second = provider.AllWindowList.Items.Single(x => x.Handle == 2);
+
+            provider.AddToUserBlacklist(second);
+            provider.RefreshWindowList(new IntPtr[] { 1, 2 });
+
+            Assert.Equal(new nint[] { 1 }, provider.WindowList.Items.Select(x => x.Handle));
+            Assert.Same(first, provider.WindowList.Items.Single());
+            Assert.True(provider.IgnoredWindows.Lookup(2).HasValue);
+
+            provider.RemoveFromUserBlacklist(second);
+            Assert.Equal(new nint[] { 1, 2 }, provider.WindowList.Items.Select(x => x.Handle).OrderBy(x => x));
+        }
+
         [Theory]
         [InlineData(AuraEvaluatorOperationMode.All, false)]
         [InlineData(AuraEvaluatorOperationMode.Any, true)]
