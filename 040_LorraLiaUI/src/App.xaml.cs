@@ -1,18 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using CommandLine;
-using LorraLia.BehaviorTree.Prism;
-using LorraLia.Blazor.Controls.Prism;
-using LorraLia.FileNexus.Scaffolding;
-using LorraLia.Loader.Shared.Prism;
-using LorraLia.Repl.Scaffolding;
-using LorraLia.Shared.Services;
-using LorraLia.UI.Core;
-using LorraLia.UI.Prism.Modularity;
-using LorraLia.Web.Repl.Prism;
-using TordaLor.Blazor.Prism;
-using TordaLor.Native;
+using LorraLia.UI.Prism;
 using Unity;
 
 namespace LorraLia.UI;
@@ -20,59 +6,10 @@ namespace LorraLia.UI;
 public partial class App
 {
     /// <summary>
-    /// The parts' own registrations, listed as the module configuration and loaded through it after the core
-    /// ones (046 CommonRegistrations, 049 WpfCommonRegistrations); modules named by --moduleBlacklist stay out.
+    /// The parts' own registrations (LorraLiaStartRegistrations), after the core ones.
     /// </summary>
     protected override void RegisterParts(IUnityContainer container)
     {
-        var options = ParseOptions(TordaLor.Modularity.AppArguments.Instance.Arguments);
-        var blacklistManager = new ModuleBlacklistManager(options.ModuleBlacklist);
-        container.RegisterInstance<IModuleBlacklistManager>(blacklistManager);
-        container.RegisterSingleton<AuraRegistrator>()
-            .RegisterFactory<IAuraRegistrator>(x => x.Resolve<AuraRegistrator>())
-            .RegisterFactory<IAuraObjectFactory>(x => x.Resolve<AuraRegistrator>())
-            .RegisterSingleton<IEyeEntityFactory, EyeEntityFactory>()
-            .RegisterSingleton<IAuraEventLoggingService, AuraEventLoggingService>()
-            .RegisterSingleton<IWindowHandleProvider, WindowHandleProvider>()
-            .RegisterSingleton<IWindowListProvider, WindowListProvider>()
-            .RegisterType<IWindowSelector, WindowSelector>()
-            .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
-            .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>();
-
-        var modules = new PrismModulesConfig
-        {
-            Modules = new List<DiscoveredPrismModuleInfo>
-            {
-                PrismModuleLoader.Describe<LoaderSharedModule>(),
-                PrismModuleLoader.Describe<RegistratorsExtension>(),
-                PrismModuleLoader.Describe<ReplExtensions>(),
-                PrismModuleLoader.Describe<BlazorControlsModule>(),
-                PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
-            }
-        };
-        new PrismModuleLoader(blacklistManager).LoadModules(container, modules);
-
-        BlazorServiceCollection.Instance.AddRepl(container);
-    }
-
-    /// <summary>
-    /// The program's own options (LorraLiaAppOptions) from the same command line; the core options were read by
-    /// ApplicationBase, other arguments are left alone.
-    /// </summary>
-    private static LorraLiaAppOptions ParseOptions(string[] args)
-    {
-        using var parser = new Parser(settings =>
-        {
-            settings.IgnoreUnknownArguments = true;
-            settings.CaseSensitive = false;
-            settings.AutoHelp = false;
-            settings.AutoVersion = false;
-        });
-        return parser.ParseArguments<LorraLiaAppOptions>(args) switch
-        {
-            Parsed<LorraLiaAppOptions> parsed => parsed.Value,
-            NotParsed<LorraLiaAppOptions> notParsed => throw new ArgumentException($"Invalid command line: {string.Join(" ", args)}, errors: {string.Join(", ", notParsed.Errors.Select(x => x.Tag))}"),
-            _ => new LorraLiaAppOptions()
-        };
+        container.AddExtension(new LorraLiaStartRegistrations(TordaLor.Modularity.AppArguments.Instance.Arguments));
     }
 }

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CommandLine;
+using LorraLia.BehaviorTree.Prism;
+using LorraLia.Blazor.Controls.Prism;
+using LorraLia.FileNexus.Scaffolding;
+using LorraLia.Loader.Shared.Prism;
+using LorraLia.Repl.Scaffolding;
+using LorraLia.Shared.Services;
+using LorraLia.UI.Core;
+using LorraLia.UI.Prism.Modularity;
+using LorraLia.Web.Repl.Prism;
+using TordaLor.Blazor.Prism;
+using TordaLor.Native;
+using Unity;
+using Unity.Extension;
+
+namespace LorraLia.UI.Prism;
+
+/// <summary>
+/// The program's own registrations, added by App after the core ones (046 CommonRegistrations, 049
+/// WpfCommonRegistrations): the shared aura services, then the parts listed as the module configuration and loaded
+/// through it; modules named by --moduleBlacklist stay out. Tests build their container through this class.
+/// </summary>
+public sealed class LorraLiaStartRegistrations : UnityContainerExtension
+{
+    private readonly string[] arguments;
+
+    public LorraLiaStartRegistrations(string[] arguments)
+    {
+        this.arguments = arguments ?? Array.Empty<string>();
+    }
+
+    protected override void Initialize()
+    {
+        var options = ParseOptions(arguments);
+        var blacklistManager = new ModuleBlacklistManager(options.ModuleBlacklist);
+        Container.RegisterInstance<IModuleBlacklistManager>(blacklistManager);
+        Container.RegisterSingleton<AuraRegistrator>()
+            .RegisterFactory<IAuraRegistrator>(x => x.Resolve<AuraRegistrator>())
+            .RegisterFactory<IAuraObjectFactory>(x => x.Resolve<AuraRegistrator>())
+            .RegisterSingleton<IEyeEntityFactory, EyeEntityFactory>()
+            .RegisterSingleton<IAuraEventLoggingService, AuraEventLoggingService>()
+            .RegisterSingleton<IWindowHandleProvider, WindowHandleProvider>()
+            .RegisterSingleton<IWindowListProvider, WindowListProvider>()
+            .RegisterType<IWindowSelector, WindowSelector>()
+            .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
+            .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>();
+
+        var modules = new PrismModulesConfig
+        {
+            Modules = new List<DiscoveredPrismModuleInfo>
+            {
+                PrismModuleLoader.Describe<LoaderSharedModule>(),
+                PrismModuleLoader.Describe<RegistratorsExtension>(),
+                PrismModuleLoader.Describe<ReplExtensions>(),
+                PrismModuleLoader.Describe<BlazorControlsModule>(),
+                PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
+            }
+        };
+        new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
+
+        BlazorServiceCollection.Instance.AddRepl(Container);
+    }
+
+    /// <summary>
+    /// The program's own options (LorraLiaAppOptions) from the same command line; the core options were read by
+    /// ApplicationBase, other arguments are left alone.
+    /// </summary>
+    private static LorraLiaAppOptions ParseOptions(string[] args)
+    {
+        using var parser = new Parser(settings =>
+        {
+            settings.IgnoreUnknownArguments = true;
+            settings.CaseSensitive = false;
+            settings.AutoHelp = false;
+            settings.AutoVersion = false;
+        });
+        return parser.ParseArguments<LorraLiaAppOptions>(args) switch
+        {
+            Parsed<LorraLiaAppOptions> parsed => parsed.Value,
+            NotParsed<LorraLiaAppOptions> notParsed => throw new ArgumentException($"Invalid command line: {string.Join(" ", args)}, errors: {string.Join(", ", notParsed.Errors.Select(x => x.Tag))}"),
+            _ => new LorraLiaAppOptions()
+        };
+    }
+}
