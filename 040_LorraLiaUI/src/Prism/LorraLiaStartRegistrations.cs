@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using CommandLine;
 using LorraLia.BehaviorTree.Prism;
@@ -7,11 +8,16 @@ using LorraLia.Blazor.Controls.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Shared.Prism;
 using LorraLia.Repl.Scaffolding;
+using LorraLia.Shared;
+using LorraLia.Shared.Items;
 using LorraLia.Shared.Services;
+using LorraLia.UI.AuraTree.Services;
+using LorraLia.UI.Core.Models;
 using LorraLia.UI.Core;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.Web.Repl.Prism;
 using TordaLor.Blazor.Prism;
+using TordaLor.Modularity;
 using TordaLor.Native;
 using Unity;
 using Unity.Extension;
@@ -20,11 +26,17 @@ namespace LorraLia.UI.Prism;
 
 /// <summary>
 /// The program's own registrations, added by App after the core ones (046 CommonRegistrations, 049
-/// WpfCommonRegistrations): the shared aura services, then the parts listed as the module configuration and loaded
-/// through it; modules named by --moduleBlacklist stay out. Tests build their container through this class.
+/// WpfCommonRegistrations): the shared aura services and the settings file, then the parts listed as the module
+/// configuration and loaded through it; modules named by --moduleBlacklist stay out. At the end the aura tree is
+/// loaded from the data folder and its auras run. Tests build their container through this class.
 /// </summary>
 public sealed class LorraLiaStartRegistrations : UnityContainerExtension
 {
+    /// <summary>
+    /// The program's settings file (ConfigProviderFromFile) in the data folder.
+    /// </summary>
+    public const string ConfigFileName = "config.json";
+
     private readonly string[] arguments;
 
     public LorraLiaStartRegistrations(string[] arguments)
@@ -46,7 +58,20 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterSingleton<IWindowListProvider, WindowListProvider>()
             .RegisterType<IWindowSelector, WindowSelector>()
             .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
-            .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>();
+            .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>()
+            .RegisterFactory<ConfigProviderFromFile>(
+                x => new ConfigProviderFromFile(Path.Combine(x.Resolve<IAppArguments>().AppDataDirectory, ConfigFileName), x.Resolve<IConfigSerializer>()),
+                FactoryLifetime.Singleton)
+            .RegisterFactory<IConfigProvider>(x => x.Resolve<ConfigProviderFromFile>())
+            .RegisterType(typeof(IConfigProvider<>), typeof(ConfigProviderFromFile<>))
+            .RegisterSingleton<IAuraTreeFileReaderWriterV1, AuraTreeFileReaderWriterV1>()
+            .RegisterSingleton<IEyePropertiesFileAccessorV1<EyeItemProperties>, EyePropertiesFileAccessorV1>()
+            .RegisterSingleton<EyeSharedServices>()
+            .RegisterFactory<IEyeSharedServices>(x => x.Resolve<EyeSharedServices>());
+        var registrator = Container.Resolve<IAuraRegistrator>();
+        registrator.Register<EyeAura>();
+        registrator.Register<EyeFolder>();
+        registrator.Register<EyeBehaviorTree>();
 
         var modules = new PrismModulesConfig
         {
@@ -62,6 +87,10 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
 
         BlazorServiceCollection.Instance.AddRepl(Container);
+
+        // The start is over: AppStarted is raised, then the aura tree is read from the data folder and its auras run.
+        Container.Resolve<ILifecycleEventsProvider>();
+        Container.Resolve<EyeSharedServices>().Load();
     }
 
     /// <summary>

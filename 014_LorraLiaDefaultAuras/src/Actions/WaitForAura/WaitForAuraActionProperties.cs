@@ -13,7 +13,7 @@ namespace LorraLia.DefaultAuras.Actions.WaitForAura;
 
 public sealed record WaitForAuraActionProperties : AuraActionPropertiesBase, IHasLinkedAuraIds, IEquatable<WaitForAuraActionProperties>
 {
-    public AuraEvaluatorProperties EvaluatorProperties { get; set; }
+    public AuraEvaluatorProperties EvaluatorProperties { get; set; } = new();
 
     /// <summary>
     /// Defaults to ten seconds, the limit on how long the evaluated condition is awaited.

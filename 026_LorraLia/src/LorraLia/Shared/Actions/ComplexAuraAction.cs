@@ -97,3 +97,10 @@ public abstract class ComplexAuraAction<TAuraProperties> : AuraActionBase<TAuraP
 
     public IReadOnlyObservableCollection<IAuraAction> Collection => actions.Collection;
 }
+
+/// <summary>
+/// Action group whose own settings type is empty, e.g. the on-enter, while-active and on-exit actions of an aura.
+/// </summary>
+public sealed class ComplexAuraAction : ComplexAuraAction<EmptyAuraActionProperties>
+{
+}

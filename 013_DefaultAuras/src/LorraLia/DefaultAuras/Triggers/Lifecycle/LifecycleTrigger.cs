@@ -18,7 +18,11 @@ internal sealed class LifecycleTrigger : LegacyAuraTriggerBase<LifecycleTriggerP
         subscriptions.AddTo(Anchors);
         Subscriptions = subscriptions.AsObservableList().AddTo(Anchors);
 
-        lifecycleEventsProvider.Events
+        // The provider replays what has happened, so each change of the subscriptions (e.g. the ones loaded
+        // from the saved properties after construction) sees the events that arrived before it.
+        subscriptions.Connect()
+            .Select(_ => lifecycleEventsProvider.Events)
+            .Switch()
             .SubscribeSafe(HandleEvent, Log.HandleUiException)
             .AddTo(Anchors);
 
