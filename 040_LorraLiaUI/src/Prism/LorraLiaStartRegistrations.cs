@@ -2,15 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommandLine;
+using LorraLia.AdvancedAuras.Prism;
 using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
+using LorraLia.DefaultAuras.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Shared.Prism;
+using LorraLia.NetworkAuras.Prism;
 using LorraLia.Repl.Scaffolding;
+using LorraLia.Shared.Prism;
 using LorraLia.Shared.Services;
 using LorraLia.UI.Core;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.Web.Repl.Prism;
+using LorraLia.Zenvato.Prism;
 using TordaLor.Blazor.Prism;
 using TordaLor.Native;
 using Unity;
@@ -57,6 +62,11 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),
                 PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
+                PrismModuleLoader.Describe<ComplexAurasRegistrations>(),
+                PrismModuleLoader.Describe<DefaultAurasRegistrations>(),
+                PrismModuleLoader.Describe<AdvancedAurasRegistrations>(),
+                PrismModuleLoader.Describe<NetworkAurasRegistrations>(),
+                PrismModuleLoader.Describe<ZenvatoRegistrations>(),
             }
         };
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
