@@ -5,4 +5,5 @@ namespace TordaLor.Native;
 /// </summary>
 public interface ICanBeLocked
 {
+    bool IsLocked { get; set; }
 }

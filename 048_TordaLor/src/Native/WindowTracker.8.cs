@@ -1,6 +1,10 @@
 namespace TordaLor.Native;
 
-internal sealed class WindowTracker : IWindowTrackerMatcher
+/// <summary>
+/// The windows whose title matches, e.g. the program's main window or its overlay windows (the named trackers
+/// "Main" and "OverlayWindow" of 010's EyeControlsRegistrations).
+/// </summary>
+public sealed class WindowTracker : IWindowTrackerMatcher, IWindowTracker
 {
     private readonly IStringMatcher titleMatcher;
 

@@ -10,8 +10,10 @@ using Unity;
 
 namespace TordaLor.Native
 {
-    internal sealed partial class OverlayWindowController
+    public sealed partial class OverlayWindowController
     {
+        private string titlePrefix;
+
         public OverlayWindowController(IWindowTracker windowTracker, [Dependency("UiScheduler")] IScheduler scheduler)
         {
             this.windowTracker = windowTracker;
@@ -28,10 +30,19 @@ namespace TordaLor.Native
                 .AddTo(Anchors);
         }
 
+        /// <summary>
+        /// Overlay windows shown from now on carry the prefix in their title, which the "OverlayWindow" window
+        /// tracker matches them by.
+        /// </summary>
+        public void FilterTitlePrefix(string titlePrefix)
+        {
+            this.titlePrefix = titlePrefix;
+        }
+
         public IDisposable RegisterChild(IOverlayViewModel viewModel)
         {
             Log.Debug(() => $"[{windowName}] Showing overlay {viewModel}");
-            var window = new OverlayWindowView { DataContext = new OverlayContentControl(viewModel), Title = windowName };
+            var window = new OverlayWindowView { DataContext = new OverlayContentControl(viewModel), Title = $"{titlePrefix}{windowName}" };
             overlayWindowsSource.Add(window);
             window.Show();
             return Disposable.Create(() => scheduler.Schedule(() =>

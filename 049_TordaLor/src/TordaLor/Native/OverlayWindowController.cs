@@ -15,7 +15,7 @@ using Unit = System.Reactive.Unit;
 
 namespace TordaLor.Native
 {
-    internal sealed partial class OverlayWindowController : DisposableReactiveObject, IOverlayWindowController
+    public sealed partial class OverlayWindowController : DisposableReactiveObject, IOverlayWindowController
     {
         /// <summary>
         /// Shared by every controller instance, since it is static.

@@ -194,7 +194,7 @@ public abstract class AuraOverlayBase<TProperties> : AuraObjectBase<TProperties>
     }
 
     /// <summary>
-    /// Only these eleven values are persisted; size limits, icon, ignore state, title and
+    /// Only these eleven values and the position are persisted; size limits, icon, ignore state, title and
     /// visibility are not written here.
     /// </summary>
     protected override void VisitSave(TProperties target)
@@ -212,6 +212,7 @@ public abstract class AuraOverlayBase<TProperties> : AuraObjectBase<TProperties>
         target.IsLocked = IsLocked;
         target.MaintainAspectRatio = MaintainAspectRatio;
         target.IsMinimized = IsMinimized;
+        target.OverlayPosition = OverlayPosition?.Properties;
     }
 
     /// <summary>
@@ -231,6 +232,10 @@ public abstract class AuraOverlayBase<TProperties> : AuraObjectBase<TProperties>
         IsLocked = source.IsLocked;
         MaintainAspectRatio = source.MaintainAspectRatio;
         IsMinimized = source.IsMinimized;
+        if (source.OverlayPosition != null)
+        {
+            OverlayPosition.Properties = source.OverlayPosition;
+        }
     }
 
     /// <summary>
