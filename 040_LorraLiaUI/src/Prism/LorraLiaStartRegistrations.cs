@@ -6,6 +6,7 @@ using LorraLia.AdvancedAuras.Prism;
 using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
 using LorraLia.DefaultAuras.Prism;
+using LorraLia.Controls.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Shared.Prism;
 using LorraLia.NetworkAuras.Prism;
@@ -67,6 +68,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<AdvancedAurasRegistrations>(),
                 PrismModuleLoader.Describe<NetworkAurasRegistrations>(),
                 PrismModuleLoader.Describe<ZenvatoRegistrations>(),
+                PrismModuleLoader.Describe<EyeControlsRegistrations>(),
             }
         };
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
