@@ -13,9 +13,9 @@ namespace LorraLia.Scripting.Api;
 /// </summary>
 public abstract class ScriptingApiBase : DisposableReactiveObjectWithLogger, IScriptingApi
 {
-    protected IEyeSharedServices Services { get; }
-    protected IAuraContext AuraContext { get; }
-    protected IFolderContext FolderContext { get; }
+    protected IEyeSharedServices Services => Context?.EyeSharedServices;
+    protected IAuraContext AuraContext => Context as IAuraContext ?? (Context as IAura)?.Model;
+    protected IFolderContext FolderContext => Context as IFolderContext;
 
     /// <summary>
     /// Context is injected by Unity. It is hidden from data binding through Bindable(false).

@@ -4,6 +4,7 @@ using System.Linq;
 using CommandLine;
 using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
+using LorraLia.CsScriptAuras.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Shared.Prism;
 using LorraLia.Repl.Scaffolding;
@@ -57,6 +58,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),
                 PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
+                PrismModuleLoader.Describe<CsScriptAurasRegistrations>(),
             }
         };
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);

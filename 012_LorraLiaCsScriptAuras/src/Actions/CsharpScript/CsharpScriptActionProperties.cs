@@ -56,7 +56,7 @@ public sealed record CsharpScriptActionProperties : AuraActionPropertiesBase, IH
     /// </summary>
     public override int GetHashCode()
     {
-        return ProjectProperties.GetHashCode();
+        return ProjectProperties?.GetHashCode() ?? 0;
     }
 
     /// <summary>
@@ -77,7 +77,7 @@ public sealed record CsharpScriptActionProperties : AuraActionPropertiesBase, IH
 
         return IgnoreCancellation == other.IgnoreCancellation && 
                MaximumExecutionTime.Equals(other.MaximumExecutionTime) && 
-               ProjectProperties.Equals(other.ProjectProperties) && 
-               ScriptReferences.Equals(other.ScriptReferences);
+               Equals(ProjectProperties, other.ProjectProperties) && 
+               Equals(ScriptReferences, other.ScriptReferences);
     }
 }

@@ -24,7 +24,7 @@ internal sealed partial class ScriptSourceBuilder : ScriptSourceProviderBase
         var result = new StringBuilder();
 
         result.AppendLine("//////////////////////////////////");
-        result.AppendLine($" Script: {script.ScriptName}");
+        result.AppendLine($"// Script: {script.ScriptName}");
         result.AppendLine("//////////////////////////////////");
 
         result.AppendLine(script.SourceCode);

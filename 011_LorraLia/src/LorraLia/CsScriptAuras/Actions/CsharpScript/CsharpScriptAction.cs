@@ -18,15 +18,17 @@ using Unity;
 namespace LorraLia.CsScriptAuras.Actions.CsharpScript;
 
 /// <summary>
-/// Project-based script action: each execution runs its script once through the aura script runner.
+/// Project-based script action: each execution runs its script once through the aura script runner. The saved
+/// project holds the script's source.
 /// </summary>
 internal sealed class CsharpScriptAction : AuraActionBase<CsharpScriptActionProperties>, ICsharpScriptAction
 {
     private readonly AuraScriptRunner<AuraScriptSandbox> scriptRunner;
-    private EyeProjectProperties projectProperties;
+    private readonly IEyeProjectSerializer projectSerializer;
 
-    public CsharpScriptAction(IAuraScriptFactory scriptFactory, IUnityContainer container, IAuraListStateEvaluator linkedAuras)
+    public CsharpScriptAction(IAuraScriptFactory scriptFactory, IEyeProjectSerializer projectSerializer, IUnityContainer container, IAuraListStateEvaluator linkedAuras)
     {
+        this.projectSerializer = projectSerializer;
         Script = scriptFactory.Create<AuraScriptSandbox>().AddTo(Anchors);
         scriptRunner = new AuraScriptRunner<AuraScriptSandbox>(Script, container).AddTo(Anchors);
         LinkedAuras = linkedAuras.AddTo(Anchors);
@@ -79,7 +81,7 @@ internal sealed class CsharpScriptAction : AuraActionBase<CsharpScriptActionProp
     protected override void VisitLoad(CsharpScriptActionProperties properties)
     {
         base.VisitLoad(properties);
-        projectProperties = properties.ProjectProperties;
+        projectSerializer.LoadProperties(Script, properties.ProjectProperties).Wait();
         LinkedAuras.Properties = properties.ScriptReferences ?? new AuraEvaluatorProperties();
         IgnoreCancellation = properties.IgnoreCancellation;
         MaximumExecutionTime = properties.MaximumExecutionTime;
@@ -88,7 +90,7 @@ internal sealed class CsharpScriptAction : AuraActionBase<CsharpScriptActionProp
     protected override void VisitSave(CsharpScriptActionProperties target)
     {
         base.VisitSave(target);
-        target.ProjectProperties = projectProperties;
+        target.ProjectProperties = projectSerializer.SaveProperties(Script);
         target.ScriptReferences = LinkedAuras.Properties;
         target.IgnoreCancellation = IgnoreCancellation;
         target.MaximumExecutionTime = MaximumExecutionTime;

@@ -91,4 +91,11 @@ internal sealed partial class ExecuteScriptAction : AuraActionBase<ExecuteScript
         // A null reference list becomes empty properties, so LinkedAuras never receives null.
         LinkedAuras.Properties = props.ScriptReferences ?? new AuraEvaluatorProperties();
     }
+
+    protected override void VisitSave(ExecuteScriptActionProperties properties)
+    {
+        properties.SourceCode = SourceCode;
+        properties.ShowScriptLog = ShowScriptLog;
+        properties.ScriptReferences = LinkedAuras.Properties;
+    }
 }

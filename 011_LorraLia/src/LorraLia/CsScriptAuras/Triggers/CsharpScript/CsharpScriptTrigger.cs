@@ -20,16 +20,41 @@ using Unity;
 namespace LorraLia.CsScriptAuras.Triggers.CsharpScript;
 
 /// <summary>
+/// Project-based script trigger (saved as CsharpScriptTriggerProperties).
+/// </summary>
+internal sealed class CsharpScriptTrigger : CsharpScriptTriggerBase<CsharpScriptTriggerProperties>
+{
+    public CsharpScriptTrigger(IAuraScriptFactory scriptFactory, IEyeProjectSerializer projectSerializer, IUnityContainer container, IAuraListStateEvaluator linkedAuras)
+        : base(scriptFactory, projectSerializer, container, linkedAuras)
+    {
+    }
+}
+
+/// <summary>
+/// The same trigger loaded from properties saved in the earlier form (CsharpScriptTriggerPropertiesV2).
+/// </summary>
+internal sealed class CsharpScriptTriggerV2 : CsharpScriptTriggerBase<CsharpScriptTriggerPropertiesV2>
+{
+    public CsharpScriptTriggerV2(IAuraScriptFactory scriptFactory, IEyeProjectSerializer projectSerializer, IUnityContainer container, IAuraListStateEvaluator linkedAuras)
+        : base(scriptFactory, projectSerializer, container, linkedAuras)
+    {
+    }
+}
+
+/// <summary>
 /// Project-based script trigger: every EvaluationPeriod its script runs through the aura script runner and the
 /// returned true/false/null becomes the trigger value. A failed or interrupted run leaves the value as it was.
+/// The saved project holds the script's source.
 /// </summary>
-internal sealed class CsharpScriptTrigger : LegacyAuraTriggerBase<CsharpScriptTriggerProperties>, ICsharpScriptTrigger
+internal abstract class CsharpScriptTriggerBase<TProperties> : LegacyAuraTriggerBase<TProperties>, ICsharpScriptTrigger
+    where TProperties : CsharpScriptTriggerPropertiesV2, new()
 {
     private readonly AuraScriptRunner<AuraScriptSandbox> scriptRunner;
-    private EyeProjectProperties projectProperties;
+    private readonly IEyeProjectSerializer projectSerializer;
 
-    public CsharpScriptTrigger(IAuraScriptFactory scriptFactory, IUnityContainer container, IAuraListStateEvaluator linkedAuras)
+    protected CsharpScriptTriggerBase(IAuraScriptFactory scriptFactory, IEyeProjectSerializer projectSerializer, IUnityContainer container, IAuraListStateEvaluator linkedAuras)
     {
+        this.projectSerializer = projectSerializer;
         Script = scriptFactory.Create<AuraScriptSandbox>().AddTo(Anchors);
         scriptRunner = new AuraScriptRunner<AuraScriptSandbox>(Script, container).AddTo(Anchors);
         LinkedAuras = linkedAuras.AddTo(Anchors);
@@ -77,18 +102,18 @@ internal sealed class CsharpScriptTrigger : LegacyAuraTriggerBase<CsharpScriptTr
         return await scriptRunner.Run<bool?>(cancellation.Token).ConfigureAwait(false);
     }
 
-    protected override void VisitLoad(CsharpScriptTriggerProperties properties)
+    protected override void VisitLoad(TProperties properties)
     {
         base.VisitLoad(properties);
-        projectProperties = properties.ProjectProperties;
+        projectSerializer.LoadProperties(Script, properties.ProjectProperties).Wait();
         LinkedAuras.Properties = properties.ScriptReferences ?? new AuraEvaluatorProperties();
         EvaluationPeriod = properties.EvaluationPeriod;
     }
 
-    protected override void VisitSave(CsharpScriptTriggerProperties target)
+    protected override void VisitSave(TProperties target)
     {
         base.VisitSave(target);
-        target.ProjectProperties = projectProperties;
+        target.ProjectProperties = projectSerializer.SaveProperties(Script);
         target.ScriptReferences = LinkedAuras.Properties;
         target.EvaluationPeriod = EvaluationPeriod.Min;
     }

@@ -114,6 +114,14 @@ namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
             EvaluationPeriod = properties.EvaluationPeriod;
         }
 
+        protected override void VisitSave(ExecuteScriptTriggerProperties properties)
+        {
+            properties.SourceCode = SourceCode;
+            properties.ShowScriptLog = ShowScriptLog;
+            properties.ScriptReferences = LinkedAuras.Properties;
+            properties.EvaluationPeriod = EvaluationPeriod;
+        }
+
         /// <summary>
         /// The tick argument is ignored; each call simply runs one evaluation.
         /// </summary>
