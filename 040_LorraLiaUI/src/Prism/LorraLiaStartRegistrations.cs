@@ -7,6 +7,7 @@ using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
 using LorraLia.DefaultAuras.Prism;
 using LorraLia.Controls.Prism;
+using LorraLia.CsScriptAuras.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Shared.Prism;
 using LorraLia.NetworkAuras.Prism;
@@ -69,6 +70,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<NetworkAurasRegistrations>(),
                 PrismModuleLoader.Describe<ZenvatoRegistrations>(),
                 PrismModuleLoader.Describe<EyeControlsRegistrations>(),
+                PrismModuleLoader.Describe<CsScriptAurasRegistrations>(),
             }
         };
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
