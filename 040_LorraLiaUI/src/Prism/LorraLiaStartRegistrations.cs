@@ -6,6 +6,7 @@ using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Shared.Prism;
+using LorraLia.OpenCVAuras.Prism;
 using LorraLia.Repl.Scaffolding;
 using LorraLia.Shared.Services;
 using LorraLia.UI.Core;
@@ -57,6 +58,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),
                 PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
+                PrismModuleLoader.Describe<OpenCvAurasRegistrations>(),
             }
         };
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);

@@ -26,6 +26,7 @@ public enum ChainApproxMethod
 public enum Inter
 {
     Linear = 1,
+    Area = 3,
 }
 
 public enum Warp
@@ -52,6 +53,19 @@ public enum DistanceType
 public enum ThresholdType
 {
     Binary = 0,
+    Otsu = 8,
+}
+
+public enum ImreadModes
+{
+    Grayscale = 0,
+    Color = 1,
+}
+
+public enum TemplateMatchingType
+{
+    Sqdiff = 0,
+    CcoeffNormed = 5,
 }
 
 public enum LineType

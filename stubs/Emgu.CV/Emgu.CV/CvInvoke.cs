@@ -145,4 +145,40 @@ public static class CvInvoke
     {
         Cv2.Rectangle(img.GetInputOutputArray(), new OpenCvSharp.Rect(rect.X, rect.Y, rect.Width, rect.Height), color.ToScalar(), thickness, (OpenCvSharp.LineTypes)lineType, shift);
     }
+
+    /// <summary>
+    /// Decodes an encoded image (PNG, JPEG, BMP, ...) from buf into dst; dst stays empty when buf holds no
+    /// image that OpenCV reads.
+    /// </summary>
+    public static void Imdecode(byte[] buf, ImreadModes loadType, Mat dst)
+    {
+        using var decoded = Cv2.ImDecode(buf, (OpenCvSharp.ImreadModes)loadType);
+        decoded.CopyTo(dst.CvMat);
+    }
+
+    /// <summary>
+    /// Slides templ over image; result holds the score of each position, (W - w + 1) x (H - h + 1).
+    /// </summary>
+    public static void MatchTemplate(IInputArray image, IInputArray templ, IOutputArray result, TemplateMatchingType method, IInputArray mask = null)
+    {
+        Cv2.MatchTemplate(image.GetInputArray(), templ.GetInputArray(), result.GetOutputArray(), (OpenCvSharp.TemplateMatchModes)method, mask?.GetInputArray());
+    }
+
+    /// <summary>
+    /// The smallest and largest values of a single-channel array and their locations.
+    /// </summary>
+    public static void MinMaxLoc(IInputArray arr, ref double minVal, ref double maxVal, ref Point minLoc, ref Point maxLoc, IInputArray mask = null)
+    {
+        Cv2.MinMaxLoc(arr.GetInputArray(), out minVal, out maxVal, out var min, out var max, mask?.GetInputArray());
+        minLoc = new Point(min.X, min.Y);
+        maxLoc = new Point(max.X, max.Y);
+    }
+
+    /// <summary>
+    /// dst = ~src, each bit inverted.
+    /// </summary>
+    public static void BitwiseNot(IInputArray src, IOutputArray dst, IInputArray mask = null)
+    {
+        Cv2.BitwiseNot(src.GetInputArray(), dst.GetOutputArray(), mask?.GetInputArray());
+    }
 }

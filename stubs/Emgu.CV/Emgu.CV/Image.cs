@@ -112,6 +112,39 @@ public class Image<TColor, TDepth> : IInputOutputArray, IDisposable
         }
     }
 
+    /// <summary>
+    /// The mean colour of the pixels (in the ROI when set).
+    /// </summary>
+    public TColor GetAverage()
+    {
+        var mean = OpenCvSharp.Cv2.Mean(CvView);
+        return new TColor { MCvScalar = new MCvScalar(mean.Val0, mean.Val1, mean.Val2, mean.Val3) };
+    }
+
+    /// <summary>
+    /// A copy scaled by the factor in both directions.
+    /// </summary>
+    public Image<TColor, TDepth> Resize(double scale, CvEnum.Inter interpolationType)
+    {
+        var result = new Image<TColor, TDepth>(Math.Max(1, (int)(Width * scale)), Math.Max(1, (int)(Height * scale)));
+        OpenCvSharp.Cv2.Resize(CvView, result.CvView, new OpenCvSharp.Size(result.Width, result.Height), 0, 0, (OpenCvSharp.InterpolationFlags)interpolationType);
+        return result;
+    }
+
+    /// <summary>
+    /// The pixel bytes (of the ROI when set), row after row without padding, channels interleaved.
+    /// </summary>
+    public byte[] Bytes
+    {
+        get
+        {
+            using var continuous = CvView.Clone();
+            var bytes = new byte[continuous.Total() * continuous.ElemSize()];
+            System.Runtime.InteropServices.Marshal.Copy(continuous.Data, bytes, 0, bytes.Length);
+            return bytes;
+        }
+    }
+
     public void SetValue(TColor color)
     {
         CvView.SetTo(color.MCvScalar.ToScalar());

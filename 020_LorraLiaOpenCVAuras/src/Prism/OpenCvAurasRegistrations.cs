@@ -1,0 +1,31 @@
+using LorraLia.OpenCVAuras.Services;
+using LorraLia.OpenCVAuras.Triggers.ColorSearch;
+using LorraLia.OpenCVAuras.Triggers.ImageSearch;
+using LorraLia.OpenCVAuras.Triggers.WindowCapture;
+using LorraLia.Shared.Services;
+using Unity;
+using Unity.Extension;
+
+namespace LorraLia.OpenCVAuras.Prism;
+
+/// <summary>
+/// Registers the window capture, the text recognition engines and the computer-vision triggers and nodes, so they
+/// are created from their stored properties.
+/// </summary>
+public class OpenCvAurasRegistrations : UnityContainerExtension
+{
+    protected override void Initialize()
+    {
+        Container.RegisterSingleton<IWindowImageCapture, DesktopDuplicationWindowCapture>();
+        // Built by factories: the triggers' WPF-typed members (colours, images) stay unread until a caller uses them.
+        Container
+            .RegisterFactory<WindowCaptureTrigger>(x => new WindowCaptureTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
+            .RegisterFactory<ColorSearchTrigger>(x => new ColorSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
+            .RegisterFactory<ImageSearchTrigger>(x => new ImageSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()));
+
+        var registrator = Container.Resolve<IAuraRegistrator>();
+        registrator.Register<WindowCaptureTrigger>();
+        registrator.Register<ColorSearchTrigger>();
+        registrator.Register<ImageSearchTrigger>();
+    }
+}

@@ -1,0 +1,142 @@
+using System.Drawing;
+using System.Threading;
+using Emgu.CV;
+using Emgu.CV.CvEnum;
+using Emgu.CV.Structure;
+using LorraLia.OpenCVAuras.Scaffolding;
+using LorraLia.OpenCVAuras.Services;
+using LorraLia.OpenCVAuras.Triggers.WindowCapture;
+using LorraLia.Shared.Services;
+using TordaLor.Scaffolding;
+
+namespace LorraLia.OpenCVAuras.Triggers.ColorSearch;
+
+/// <summary>
+/// Compares the colours of the target region with TargetColor at the chosen granularity (the average of the whole
+/// area, each pixel, or the averages of pixel blocks); the most similar sample is the result, found while its
+/// similarity (0-100) lies between the minimum and maximum thresholds.
+/// </summary>
+[AuraEntity(Name = "Color Search", Category = "Computer Vision")]
+internal sealed class ColorSearchTrigger : WindowCaptureTriggerBase<ColorSearchTriggerProperties, IColorSearchDetectionResult>, IColorSearchTrigger
+{
+    private Bgr targetColor;
+    private Bgr? sourceColor;
+
+    public ColorSearchTrigger(IWindowSelector windowSelector, IWindowImageCapture imageCapture) : base(windowSelector, imageCapture)
+    {
+    }
+
+    System.Windows.Media.Color? IColorSearchTrigger.SourceColor => sourceColor?.ToWpfColor();
+
+    System.Windows.Media.Color IColorSearchTrigger.TargetColor
+    {
+        get => targetColor.ToWpfColor();
+        set => targetColor = value.ToColor<Bgr>();
+    }
+
+    public double ColorSimilarity { get; private set; }
+
+    public double ColorSimilarityThreshold { get; set; } = 90;
+
+    public double MaxColorSimilarityThreshold { get; set; } = 100;
+
+    public ColorSimilarityMethod SimilarityMethod { get; set; }
+
+    public ColorComparisonGranularity ColorComparisonGranularity { get; set; }
+
+    protected override IColorSearchDetectionResult Detect(Image<Bgr, byte> image, Image<Bgr, byte> output, CancellationToken cancellationToken)
+    {
+        var blockSize = ColorComparisonGranularity switch
+        {
+            ColorComparisonGranularity.EntireArea => image.Size,
+            ColorComparisonGranularity.IndividualPixel => new Size(1, 1),
+            ColorComparisonGranularity.AverageBlock2By2 => new Size(2, 2),
+            ColorComparisonGranularity.AverageBlock4By4 => new Size(4, 4),
+            ColorComparisonGranularity.AverageBlock4By8 => new Size(4, 8),
+            ColorComparisonGranularity.AverageBlock8By4 => new Size(8, 4),
+            ColorComparisonGranularity.AverageBlock8By8 => new Size(8, 8),
+            ColorComparisonGranularity.AverageBlock16By16 => new Size(16, 16),
+            ColorComparisonGranularity.AverageBlock32By32 => new Size(32, 32),
+            _ => throw new ArgumentOutOfRangeException(nameof(ColorComparisonGranularity), ColorComparisonGranularity, "Unknown granularity")
+        };
+
+        // Each pixel of the sampled image is the average colour of one block of the region.
+        var blocks = new Size((image.Width + blockSize.Width - 1) / blockSize.Width, (image.Height + blockSize.Height - 1) / blockSize.Height);
+        using var sampled = new Image<Bgr, byte>(blocks);
+        CvInvoke.Resize(image, sampled, blocks, interpolation: Inter.Area);
+        var pixels = sampled.Bytes;
+
+        var bestSimilarity = double.MinValue;
+        var bestIndex = 0;
+        for (var index = 0; index < blocks.Width * blocks.Height; index++)
+        {
+            var color = new Bgr(pixels[index * 3], pixels[index * 3 + 1], pixels[index * 3 + 2]);
+            var similarity = ColorSimilarityCalculator.CalculateSimilarityPercent(SimilarityMethod, color, targetColor);
+            if (similarity > bestSimilarity)
+            {
+                bestSimilarity = similarity;
+                bestIndex = index;
+            }
+        }
+
+        var found = new Bgr(pixels[bestIndex * 3], pixels[bestIndex * 3 + 1], pixels[bestIndex * 3 + 2]);
+        var bounds = Rectangle.Intersect(
+            new Rectangle(bestIndex % blocks.Width * blockSize.Width, bestIndex / blocks.Width * blockSize.Height, blockSize.Width, blockSize.Height),
+            new Rectangle(Point.Empty, image.Size));
+        var isMatch = bestSimilarity >= ColorSimilarityThreshold && bestSimilarity <= MaxColorSimilarityThreshold;
+        sourceColor = found;
+        ColorSimilarity = bestSimilarity;
+        if (isMatch)
+        {
+            DrawBounds(output, bounds);
+        }
+
+        return new ColorSearchDetectionResult
+        {
+            Similarity = bestSimilarity,
+            SourceColor = found.ToWinColor(),
+            TargetColor = targetColor.ToWinColor(),
+            Bounds = isMatch ? bounds : null,
+            SuccessState = new Annotated<bool?>(isMatch, $"Similarity {bestSimilarity:F1}% of {found} to {targetColor}"),
+        };
+    }
+
+    protected override void VisitLoad(ColorSearchTriggerProperties source)
+    {
+        base.VisitLoad(source);
+        var pixel = source.TargetColor.ToPixel<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+        targetColor = new Bgr(pixel.B, pixel.G, pixel.R);
+        ColorSimilarityThreshold = source.MinSimilarityThreshold;
+        MaxColorSimilarityThreshold = source.MaxSimilarityThreshold;
+        SimilarityMethod = source.SimilarityMethod;
+        ColorComparisonGranularity = source.ColorComparisonGranularity;
+    }
+
+    protected override void VisitSave(ColorSearchTriggerProperties target)
+    {
+        base.VisitSave(target);
+        target.TargetColor = SixLabors.ImageSharp.Color.FromRgb((byte)targetColor.Red, (byte)targetColor.Green, (byte)targetColor.Blue);
+        target.MinSimilarityThreshold = ColorSimilarityThreshold;
+        target.MaxSimilarityThreshold = MaxColorSimilarityThreshold;
+        target.SimilarityMethod = SimilarityMethod;
+        target.ColorComparisonGranularity = ColorComparisonGranularity;
+    }
+}
+
+/// <summary>
+/// The most similar colour sample of a colour search.
+/// </summary>
+internal sealed record ColorSearchDetectionResult : IColorSearchDetectionResult
+{
+    public double Similarity { get; init; }
+
+    public Color TargetColor { get; init; }
+
+    public Color SourceColor { get; init; }
+
+    public Rectangle? Bounds { get; init; }
+
+    public bool? Success => SuccessState?.Value;
+
+    public Annotated<bool?> SuccessState { get; init; }
+}

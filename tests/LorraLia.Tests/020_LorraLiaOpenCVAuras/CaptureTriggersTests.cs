@@ -1,0 +1,108 @@
+using Emgu.CV;
+using Emgu.CV.Structure;
+using LorraLia.OpenCVAuras.Services;
+using LorraLia.OpenCVAuras.Triggers.ColorSearch;
+using LorraLia.OpenCVAuras.Triggers.ImageSearch;
+using LorraLia.OpenCVAuras.Triggers.WindowCapture;
+using LorraLia.Shared.Services;
+using LorraLia.Shared.Triggers;
+using LorraLia.Tests.Shared;
+using LorraLia.Tests.UI;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
+using TordaLor.Modularity;
+using TordaLor.Native;
+using Unity;
+using Xunit;
+
+namespace LorraLia.Tests.OpenCVAuras
+{
+    /// <summary>
+    /// Each capture trigger is made at the start from its saved properties and searches a frame the test hands in
+    /// through the capture service (the real one captures the screen on Windows).
+    /// </summary>
+    public class CaptureTriggersTests
+    {
+        private const int PatternSize = 12;
+
+        private sealed class HandedInCapture(Image<Bgr, byte> frame) : IWindowImageCapture
+        {
+            public WindowImageCapturedEventArgs Capture(IWindowHandle window) => new() { InputImage = frame.Clone() };
+        }
+
+        [Theory]
+        [InlineData("ColorEuclidean", true)]
+        [InlineData("ColorEuclidean", false)]
+        [InlineData("ColorCiede2000", true)]
+        [InlineData("ColorCiede2000", false)]
+        [InlineData("Image", true)]
+        [InlineData("Image", false)]
+        public void TriggerFindsTargetInFrameAndTurnsActiveNative(string kind, bool withTarget)
+        {
+            using var frame = MakeFrame(kind, withTarget);
+            using var container = StartContainer.Create();
+            container.RegisterInstance<IWindowImageCapture>(new HandedInCapture(frame));
+            var properties = MakeProperties(kind);
+            using var trigger = (IDisposable)container.Resolve<IAuraObjectFactory>().CreateModel<IAuraTrigger>(properties);
+
+            var detected = ((dynamic)trigger).Refresh(default(CancellationToken)).Detected as ICaptureTriggerDetectionResult;
+
+            Assert.Equal(withTarget, detected.Success);
+            if (withTarget)
+            {
+                Assert.True(detected.Bounds.Value.IntersectsWith(new System.Drawing.Rectangle(30, 20, PatternSize, PatternSize)), $"{detected.Bounds} at the target");
+            }
+
+            Wait.Until(() => ((IAuraTrigger)trigger).IsActive == withTarget, $"trigger active = {withTarget}");
+        }
+
+        private static WindowCaptureTriggerProperties MakeProperties(string kind) => kind switch
+        {
+            "ColorEuclidean" or "ColorCiede2000" => new ColorSearchTriggerProperties
+            {
+                TargetColor = Color.FromRgb(200, 30, 30),
+                SimilarityMethod = kind == "ColorEuclidean" ? ColorSimilarityMethod.EuclideanDistance : ColorSimilarityMethod.CIEDE2000,
+                ColorComparisonGranularity = ColorComparisonGranularity.AverageBlock4By4,
+            },
+            "Image" => new ImageSearchTriggerProperties { ImageData = new BinaryResourceRef { Value = EncodePattern() } },
+            _ => throw new ArgumentOutOfRangeException(nameof(kind))
+        };
+
+        /// <summary>
+        /// Noise, with the target at (30, 20) when asked for: a red square for the colour search, the pattern for
+        /// the image search.
+        /// </summary>
+        private static Image<Bgr, byte> MakeFrame(string kind, bool withTarget)
+        {
+            var frame = new Image<Bgr, byte>(80, 60);
+            CvInvoke.Randn(frame, new MCvScalar(60, 90, 60), new MCvScalar(20, 20, 20));
+            if (withTarget)
+            {
+                for (var y = 0; y < PatternSize; y++)
+                for (var x = 0; x < PatternSize; x++)
+                {
+                    frame[20 + y, 30 + x] = kind == "Image" ? PatternAt(x, y) : new Bgr(30, 30, 200);
+                }
+            }
+
+            return frame;
+        }
+
+        private static Bgr PatternAt(int x, int y) => (x / 3 + y / 4) % 2 == 0 ? new Bgr(250, 250, 250) : new Bgr(0, 0, 0);
+
+        private static byte[] EncodePattern()
+        {
+            using var pattern = new SixLabors.ImageSharp.Image<Rgb24>(PatternSize, PatternSize);
+            for (var y = 0; y < PatternSize; y++)
+            for (var x = 0; x < PatternSize; x++)
+            {
+                var value = (byte)PatternAt(x, y).Red;
+                pattern[x, y] = new Rgb24(value, value, value);
+            }
+
+            using var stream = new MemoryStream();
+            pattern.SaveAsPng(stream);
+            return stream.ToArray();
+        }
+    }
+}
