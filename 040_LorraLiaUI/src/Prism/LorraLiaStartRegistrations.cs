@@ -11,6 +11,7 @@ using LorraLia.CsScriptAuras.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Shared.Prism;
 using LorraLia.NetworkAuras.Prism;
+using LorraLia.OpenCVAuras.Prism;
 using LorraLia.Repl.Scaffolding;
 using LorraLia.Shared.Prism;
 using LorraLia.Shared.Services;
@@ -71,6 +72,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<ZenvatoRegistrations>(),
                 PrismModuleLoader.Describe<EyeControlsRegistrations>(),
                 PrismModuleLoader.Describe<CsScriptAurasRegistrations>(),
+                PrismModuleLoader.Describe<OpenCvAurasRegistrations>(),
             }
         };
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
