@@ -1,9 +1,51 @@
-// Stand-in for the WPF control that shows Blazor content in a web view (the WPF web view host is not served here):
-// a plain ContentControl, so the parts that hold one (the on-screen overlay content) build and run without a browser.
+using System;
+using System.Collections.Generic;
 using System.Windows.Controls;
+using Microsoft.AspNetCore.Components.WebView.Wpf;
+using TordaLor.Blazor.Prism;
+using TordaLor.Blazor.Services;
+using Unity;
 
 namespace TordaLor.Blazor.Wpf;
 
-public class BlazorContentControl : ContentControl
+/// <summary>
+/// Hosts a Blazor root component in WPF through the Blazor web view: ViewType with the control's DataContext as its
+/// DataContext, or, without a ViewType, the view the view repository holds for the DataContext. The components get
+/// BlazorServiceCollection.Instance's services, then the container's.
+/// </summary>
+public class BlazorContentControl : ContentControl, IBlazorContentControl
 {
+    public BlazorContentControl()
+    {
+        Loaded += (_, _) => Show();
+    }
+
+    public IUnityContainer Container { get; set; }
+
+    public Type ViewType { get; set; }
+
+    private void Show()
+    {
+        if (Content != null || Container == null)
+        {
+            return;
+        }
+
+        BlazorUtilities.Host = this;
+        var webView = new BlazorWebView
+        {
+            HostPage = "index.html",
+            Services = new BlazorServiceProvider(BlazorServiceCollection.Instance, Container)
+        };
+        webView.RootComponents.Add(new RootComponent
+        {
+            Selector = "#app",
+            ComponentType = ViewType ?? typeof(BlazorContentPresenter),
+            Parameters = new Dictionary<string, object>
+            {
+                { ViewType == null ? nameof(BlazorContentPresenter.Content) : nameof(BlazorReactiveComponent.DataContext), DataContext }
+            }
+        });
+        Content = webView;
+    }
 }

@@ -13,6 +13,6 @@ namespace LorraLia.UI.EventViewer;
 /// Registered as the tab title view of the secondary panel.
 /// </summary>
 [BlazorView(ViewTypeKey = "SecondaryPanelTabTitle")]
-public class AuraEventLogViewerTitle : BlazorReactiveComponent<AuraEventLogViewerViewModel>
+public partial class AuraEventLogViewerTitle : BlazorReactiveComponent<AuraEventLogViewerViewModel>
 {
 }

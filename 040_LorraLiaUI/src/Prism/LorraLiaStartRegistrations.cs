@@ -11,7 +11,10 @@ using LorraLia.Shared.Services;
 using LorraLia.UI.Core;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.Web.Repl.Prism;
+using AntDesign;
+using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Blazor.Prism;
+using TordaLor.Blazor.Services;
 using TordaLor.Native;
 using Unity;
 using Unity.Extension;
@@ -62,6 +65,9 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
 
         BlazorServiceCollection.Instance.AddRepl(Container);
+        BlazorServiceCollection.Instance.AddWpfBlazorWebView();
+        BlazorServiceCollection.Instance.AddAntDesign();
+        Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
     }
 
     /// <summary>

@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using LorraLia.UI.EventViewer;
+using TordaLor.Blazor.Services;
+using Unity;
+using Xunit;
+
+namespace LorraLia.Tests.UI;
+
+public class BlazorHostingTests
+{
+    [Fact]
+    public async Task PresenterRendersTheViewRegisteredForTheModelAndKey()
+    {
+        var container = StartContainer.Create();
+        using var model = new AuraEventLogViewerViewModel();
+
+        var html = await BlazorScreen.RenderAsync<BlazorContentPresenter>(container, new Dictionary<string, object>
+        {
+            { nameof(BlazorContentPresenter.Content), model },
+            { nameof(BlazorContentPresenter.ViewTypeKey), "SecondaryPanelTabTitle" },
+        });
+
+        Assert.Equal("<span>Events</span>", html.Trim());
+        Assert.Null(container.Resolve<IBlazorViewRepository>().FindViewType(typeof(AuraEventLogViewerViewModel), "NoSuchKey"));
+    }
+}
