@@ -6,7 +6,7 @@ using Unity.Extension;
 namespace LorraLia.Blazor.Controls.Prism;
 
 /// <summary>
-/// Registers the services this part implements: the file and folder dialogs shown in Blazor.
+/// Registers the services this part implements: the file and folder dialogs shown in Blazor, the login widget's popup displayer.
 /// </summary>
 public sealed class BlazorControlsModule : UnityContainerExtension
 {
@@ -15,6 +15,7 @@ public sealed class BlazorControlsModule : UnityContainerExtension
         Container
             .RegisterType<IBlazorOpenFileDialog, BlazorOpenFileDialog>()
             .RegisterType<IBlazorSaveFileDialog, BlazorSaveFileDialog>()
-            .RegisterType<IBlazorFolderBrowserDialog, BlazorFolderBrowserDialog>();
+            .RegisterType<IBlazorFolderBrowserDialog, BlazorFolderBrowserDialog>()
+            .RegisterSingleton<ILoginPopupDisplayer, DefaultLoginPopupDisplayer>();
     }
 }

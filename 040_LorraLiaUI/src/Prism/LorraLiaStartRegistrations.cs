@@ -5,6 +5,9 @@ using CommandLine;
 using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
 using LorraLia.FileNexus.Scaffolding;
+using LorraLia.Loader.Hub;
+using LorraLia.Loader.Services;
+using LorraLia.Loader.Shared.Api;
 using LorraLia.Loader.Shared.Prism;
 using LorraLia.Repl.Scaffolding;
 using LorraLia.Shared.Services;
@@ -47,6 +50,11 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterType<IWindowSelector, WindowSelector>()
             .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
             .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>();
+
+        // The licence state and the hub login popup stay here, outside the modules --moduleBlacklist can drop.
+        Container.RegisterSingleton<ISecurityTokenProvider, SecurityTokenProvider>()
+            .RegisterSingleton<ILicenseAccessor, LicenseAccessor>()
+            .RegisterSingleton<IEyeHubConnectionPopup, EyeHubConnectionPopup>();
 
         var modules = new PrismModulesConfig
         {
