@@ -1,0 +1,17 @@
+using TordaLor.Services;
+using Unity;
+using Unity.Extension;
+
+namespace TordaLor.Native;
+
+/// <summary>
+/// Registers the services of this part that the program's jobs call: the 7-zip archiver that the crash
+/// report dialog packs its report with.
+/// </summary>
+public sealed class NativeRegistrations : UnityContainerExtension
+{
+    protected override void Initialize()
+    {
+        Container.RegisterSingleton<ISevenZipWrapper, SevenZipWrapper>();
+    }
+}
