@@ -9,6 +9,9 @@ using LorraLia.DefaultAuras.Prism;
 using LorraLia.Controls.Prism;
 using LorraLia.CsScriptAuras.Prism;
 using LorraLia.FileNexus.Scaffolding;
+using LorraLia.Loader.Hub;
+using LorraLia.Loader.Services;
+using LorraLia.Loader.Shared.Api;
 using LorraLia.Loader.Shared.Prism;
 using LorraLia.NetworkAuras.Prism;
 using LorraLia.OpenCVAuras.Prism;
@@ -59,10 +62,16 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
             .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>();
 
+        // The licence state and the hub login popup stay here, outside the modules --moduleBlacklist can drop.
+        Container.RegisterSingleton<ISecurityTokenProvider, SecurityTokenProvider>()
+            .RegisterSingleton<ILicenseAccessor, LicenseAccessor>()
+            .RegisterSingleton<IEyeHubConnectionPopup, EyeHubConnectionPopup>();
+
         var modules = new PrismModulesConfig
         {
             Modules = new List<DiscoveredPrismModuleInfo>
             {
+                PrismModuleLoader.Describe<NativeRegistrations>(),
                 PrismModuleLoader.Describe<LoaderSharedModule>(),
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
                 PrismModuleLoader.Describe<ReplExtensions>(),
