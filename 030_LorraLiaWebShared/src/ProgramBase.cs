@@ -10,7 +10,7 @@ public abstract class ProgramBase
 {
     protected static readonly IFluentLog Log = typeof(ProgramBase).PrepareLogger();
 
-    protected Unity.IUnityContainer Container { get; }
+    protected Unity.IUnityContainer Container { get; } = new UnityContainer();
 
     protected CompositeDisposable Anchors { get; } = new();
 

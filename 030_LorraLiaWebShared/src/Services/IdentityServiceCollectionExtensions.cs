@@ -35,21 +35,35 @@ public static class IdentityServiceCollectionExtensions
     {
         var userType = builder.UserType;
         var roleType = builder.RoleType;
-        // Closes UserStore over user, role and context types; the role type must therefore be
-        // non-null on the builder.
+        var keyType = FindKeyType(userType);
+        // Closes UserStore over user, role, context and the user's key type (string unless the user
+        // derives from IdentityUser<TKey>); the role type must therefore be non-null on the builder.
         builder.Services.Add(ServiceDescriptor.Describe(
             typeof(IUserStore<>).MakeGenericType(userType),
-            typeof(UserStore<,,>).MakeGenericType(userType, roleType, typeof(TContext)),
+            typeof(UserStore<,,,>).MakeGenericType(userType, roleType, typeof(TContext), keyType),
             lifetime));
         builder.Services.AddScoped(typeof(UserManager<>).MakeGenericType(userType));
         builder.Services.AddScoped(typeof(SignInManager<>).MakeGenericType(userType));
         builder.Services.Add(ServiceDescriptor.Describe(
             typeof(IRoleStore<>).MakeGenericType(roleType),
-            typeof(RoleStore<,>).MakeGenericType(roleType, typeof(TContext)),
+            typeof(RoleStore<,,>).MakeGenericType(roleType, typeof(TContext), keyType),
             lifetime));
         // RoleManager is transient, so each resolution gets a new instance, unlike the scoped
         // UserManager and SignInManager.
         builder.Services.AddTransient(typeof(RoleManager<>).MakeGenericType(roleType));
         return builder;
+    }
+
+    private static Type FindKeyType(Type userType)
+    {
+        for (var type = userType; type != null; type = type.BaseType)
+        {
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IdentityUser<>))
+            {
+                return type.GetGenericArguments()[0];
+            }
+        }
+
+        return typeof(string);
     }
 }

@@ -1,7 +1,10 @@
+using LorraLia.Shared.Sharing;
 using LorraLia.Web.Data.Services;
+using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Identity.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace LorraLia.Web.Data;
 
@@ -11,6 +14,10 @@ namespace LorraLia.Web.Data;
 /// </summary>
 public sealed class ApplicationDbContext : IdentityDbContext<ApplicationUser, ApplicationRole, Guid>
 {
+    public ApplicationDbContext(DbContextOptions<ApplicationDbContext> options) : base(options)
+    {
+    }
+
     public DbSet<UserLicenseRecord> UserLicenses { get; set; }
 
     public DbSet<UsageRecord> Usages { get; set; }
@@ -32,6 +39,42 @@ public sealed class ApplicationDbContext : IdentityDbContext<ApplicationUser, Ap
     public DbSet<BroadcastMessageReceiptRecord> BroadcastMessageReceipts { get; set; }
     
     public DbSet<SharePackConfigRecord> SharePackConfigs { get; set; }
+
+    /// <summary>
+    /// The tables of Data/Schema.sql: the usage table in the snake_case columns and the share usage table in
+    /// the unquoted (lower-case) names that the two SQL methods below write; share ids stored as their text.
+    /// </summary>
+    protected override void OnModelCreating(ModelBuilder builder)
+    {
+        base.OnModelCreating(builder);
+        var shareIdConverter = new ValueConverter<AuraShareId, string>(x => x.Value, x => new AuraShareId(x));
+        builder.Entity<ShareRecord>().Property(x => x.Id).HasConversion(shareIdConverter);
+        builder.Entity<UserLicenseRecord>().Property(x => x.ShareId).HasConversion(shareIdConverter);
+        builder.Entity<ApplicationUser>().HasMany(x => x.Roles).WithMany(x => x.Users).UsingEntity<IdentityUserRole<Guid>>(
+            x => x.HasOne<ApplicationRole>().WithMany().HasForeignKey(r => r.RoleId),
+            x => x.HasOne<ApplicationUser>().WithMany().HasForeignKey(r => r.UserId));
+        builder.Entity<BroadcastMessageReceiptRecord>().HasKey(x => new { x.MessageId, x.RecipientId });
+
+        var usage = builder.Entity<UsageRecord>();
+        usage.Property<string>("DeviceId").HasColumnName("device_id").HasMaxLength(100);
+        usage.HasKey(nameof(UsageRecord.UserId), "DeviceId");
+        usage.Property(x => x.UserId).HasColumnName("user_id");
+        usage.Property(x => x.UserIp).HasColumnName("ip_address");
+        usage.Property(x => x.LastUpdateTimestamp).HasColumnName("last_update_timestamp").HasColumnType("timestamp with time zone");
+        usage.Property(x => x.StartTimestamp).HasColumnName("start_timestamp").HasColumnType("timestamp with time zone");
+        usage.Property(x => x.EnvironmentInfo).HasColumnName("environment_info");
+        usage.Property(x => x.ClientVersion).HasColumnName("client_version");
+        usage.Property(x => x.ClientInstanceId).HasColumnName("client_instance_id");
+        usage.Property(x => x.MachineName).HasColumnName("machine_name");
+        usage.Property(x => x.SessionDuration).HasColumnName("session_duration");
+        usage.Property(x => x.License).HasColumnName("license");
+
+        var shareUsage = builder.Entity<ShareUsageRecord>().ToTable(nameof(ShareUsageRecord).ToLowerInvariant());
+        foreach (var property in shareUsage.Metadata.GetProperties())
+        {
+            property.SetColumnName(property.Name.ToLowerInvariant());
+        }
+    }
 
     public override void Dispose()
     {
