@@ -115,13 +115,13 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
 
         BlazorServiceCollection.Instance.AddRepl(Container);
+        BlazorServiceCollection.Instance.AddWpfBlazorWebView();
+        BlazorServiceCollection.Instance.AddAntDesign();
+        Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
 
         // The start is over: AppStarted is raised, then the aura tree is read from the data folder and its auras run.
         Container.Resolve<ILifecycleEventsProvider>();
         Container.Resolve<EyeSharedServices>().Load();
-        BlazorServiceCollection.Instance.AddWpfBlazorWebView();
-        BlazorServiceCollection.Instance.AddAntDesign();
-        Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
     }
 
     /// <summary>

@@ -71,6 +71,6 @@ public class AuraTreeStartTests : IDisposable
 
         using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
 
-        Assert.Equal(0, container.Resolve<IEyeSharedServices>().ItemsById.Count);
+        Assert.Empty(container.Resolve<IEyeSharedServices>().ItemsById.Items);
     }
 }

@@ -26,8 +26,12 @@ public class EyeControlsRegistrations : UnityContainerExtension
     protected override void Initialize()
     {
         // Factories without a FactoryLifetime run on every resolve, but returning a static
-        // Instance still yields the same object each time.
-        Container.RegisterFactory<IAppArguments>(factory => AppArguments.Instance);
+        // Instance still yields the same object each time. The start (ApplicationBase) registers the arguments it
+        // parsed; they are not replaced.
+        if (!Container.IsRegistered<IAppArguments>())
+        {
+            Container.RegisterFactory<IAppArguments>(factory => AppArguments.Instance);
+        }
         // The title prefix filter is applied once, when the singleton is created, so later changes
         // to the app arguments do not reach it.
         Container.RegisterFactory<IOverlayWindowController>(factory =>
