@@ -1,7 +1,14 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using System.Diagnostics;
+using LorraLia.CsScriptAuras.Actions.CsharpScript;
+using LorraLia.DefaultAuras.Triggers.Default;
+using LorraLia.Scripting.Projects;
 using LorraLia.Shared;
+using LorraLia.Shared.Items;
+using AuraFolderProperties = LorraLia.UI.AuraTree.ViewModels.AuraFolderProperties;
+using LorraLia.UI.Core.Models;
 using LorraLia.UI.Prism.Modularity;
 using TordaLor.Modularity;
 using Unity;
@@ -22,6 +29,38 @@ public class AuraTreeStartTests : IDisposable
         {
             Directory.Delete(dataDirectory, true);
         }
+    }
+
+    [Fact]
+    public async Task AnAuraSavedInAFolderIsLoadedAtTheStartAndRunsItsActions()
+    {
+        var enterFile = Path.Combine(dataDirectory, "entered.txt");
+        var exitFile = Path.Combine(dataDirectory, "exited.txt");
+        var serializer = new JsonConfigSerializer(null);
+        var folder = Path.Combine(dataDirectory, EyeSharedServices.AurasFolderName, "Folder");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, ".folder.json"), serializer.Serialize(new AuraFolderProperties { Id = "F1", Name = "Folder" }));
+        File.WriteAllText(Path.Combine(folder, "A1.json"), serializer.Serialize(new OverlayAuraProperties
+        {
+            Id = "A1",
+            Name = "Aura",
+            IsLoaded = true,
+            TriggerProperties = new[] { Metadata(new DefaultTriggerProperties { Id = "T1", TriggerValue = true }) },
+            OnEnterActionProperties = new[] { Metadata(WriteFile(enterFile)) },
+            OnExitActionProperties = new[] { Metadata(WriteFile(exitFile)) },
+        }));
+
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+
+        var services = container.Resolve<IEyeSharedServices>();
+        var aura = services.FindAuraByPath(string.Empty, "Folder/Aura");
+        Assert.Equal("F1", aura.ParentFolder.Id);
+        Assert.Same(aura.ParentFolder, services.FindFolderByPath(aura.Path, "../Folder"));
+        await WaitFor(() => aura.IsActive == true && File.Exists(enterFile));
+        Assert.False(File.Exists(exitFile));
+
+        ((IDefaultTrigger) services.ModelsById.Lookup("T1").Value).TriggerValue = false;
+        await WaitFor(() => aura.IsActive == false && File.Exists(exitFile));
     }
 
     [Fact]
@@ -56,6 +95,26 @@ public class AuraTreeStartTests : IDisposable
         using (var container = StartContainer.Create("--appDataDirectory", dataDirectory))
         {
             Assert.Equal(123, container.Resolve<IConfigProvider<LorraLiaMainWindowConfig>>().ActualConfig.ListWidth);
+        }
+    }
+
+    private static PoeConfigMetadata<IAuraProperties> Metadata(IAuraProperties properties) => new(properties);
+
+    private static CsharpScriptActionProperties WriteFile(string file) => new()
+    {
+        ProjectProperties = new EyeProjectProperties
+        {
+            Files = new[] { new EyeProjectFile { Name = "Script.csx", Path = "Script.csx", Content = $"System.IO.File.WriteAllText(@\"{file}\", \"ran\");" } }
+        }
+    };
+
+    private static async Task WaitFor(Func<bool> condition)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "timed out");
+            await Task.Delay(50);
         }
     }
 

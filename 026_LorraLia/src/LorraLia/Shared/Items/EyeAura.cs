@@ -82,7 +82,7 @@ public sealed class EyeAura : EyeItemBase<OverlayAuraProperties>, IAura, IEyeAur
             .Where(x => !x.paused)
             .Select(x => x.isActive)
             .DistinctUntilChanged()
-            .Subscribe(HandleIsActive)
+            .SubscribeSafe(HandleIsActive, Log.HandleUiException)
             .AddTo(Anchors);
     }
 
@@ -135,6 +135,8 @@ public sealed class EyeAura : EyeItemBase<OverlayAuraProperties>, IAura, IEyeAur
 
     protected override void VisitLoad(OverlayAuraProperties source)
     {
+        // The state is held until every trigger, action and overlay is in place.
+        using var pause = Pause();
         base.VisitLoad(source);
         IsLoaded = source.IsLoaded;
         IsArchived = source.IsArchived;

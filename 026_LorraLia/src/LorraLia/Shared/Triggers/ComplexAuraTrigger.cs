@@ -35,10 +35,11 @@ public abstract class ComplexAuraTrigger<T> : LegacyAuraTriggerBase<T>, IComplex
             }, Log.HandleUiException)
             .AddTo(Anchors);
 
-        // Re-evaluates on list changes, any child's IsActive change, or a new condition type.
+        // Re-evaluates on list changes, any child's IsActive change, or a new condition type. A new child's
+        // changes are watched before the list change is evaluated, so a change in between is not missed.
         Observable.Merge(
-                inputTriggers.Connect().Select(_ => Unit.Default),
                 inputTriggers.Connect().MergeMany(x => x.WhenAnyProperty(y => y.IsActive)).Select(_ => Unit.Default),
+                inputTriggers.Connect().Select(_ => Unit.Default),
                 this.WhenAnyProperty(x => x.ConditionType).Select(_ => Unit.Default))
             .Select(_ => EvaluateCondition())
             .DistinctUntilChanged()
