@@ -3,7 +3,9 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Diagnostics;
 using LorraLia.CsScriptAuras.Actions.CsharpScript;
+using LorraLia.DefaultAuras.Actions.WaitForAura;
 using LorraLia.DefaultAuras.Triggers.Default;
+using LorraLia.DefaultAuras.Triggers.Lifecycle;
 using LorraLia.Scripting.Projects;
 using LorraLia.Shared;
 using LorraLia.Shared.Items;
@@ -36,11 +38,8 @@ public class AuraTreeStartTests : IDisposable
     {
         var enterFile = Path.Combine(dataDirectory, "entered.txt");
         var exitFile = Path.Combine(dataDirectory, "exited.txt");
-        var serializer = new JsonConfigSerializer(null);
-        var folder = Path.Combine(dataDirectory, EyeSharedServices.AurasFolderName, "Folder");
-        Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, ".folder.json"), serializer.Serialize(new AuraFolderProperties { Id = "F1", Name = "Folder" }));
-        File.WriteAllText(Path.Combine(folder, "A1.json"), serializer.Serialize(new OverlayAuraProperties
+        Save(Path.Combine("Folder", ".folder.json"), new AuraFolderProperties { Id = "F1", Name = "Folder" });
+        Save(Path.Combine("Folder", "A1.json"), new OverlayAuraProperties
         {
             Id = "A1",
             Name = "Aura",
@@ -48,7 +47,7 @@ public class AuraTreeStartTests : IDisposable
             TriggerProperties = new[] { Metadata(new DefaultTriggerProperties { Id = "T1", TriggerValue = true }) },
             OnEnterActionProperties = new[] { Metadata(WriteFile(enterFile)) },
             OnExitActionProperties = new[] { Metadata(WriteFile(exitFile)) },
-        }));
+        });
 
         using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
 
@@ -61,6 +60,24 @@ public class AuraTreeStartTests : IDisposable
 
         ((IDefaultTrigger) services.ModelsById.Lookup("T1").Value).TriggerValue = false;
         await WaitFor(() => aura.IsActive == false && File.Exists(exitFile));
+    }
+
+    [Fact]
+    public async Task AnAuraWaitingForAppStartedIsActiveAfterTheStart()
+    {
+        Save("A1.json", new OverlayAuraProperties
+        {
+            Id = "A1",
+            Name = "Aura",
+            IsLoaded = true,
+            TriggerProperties = new[] { Metadata(new LifecycleTriggerProperties { EventNames = new[] { "AppStarted" } }) },
+            OnEnterActionProperties = new[] { Metadata(new WaitForAuraActionProperties()) },
+        });
+
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+
+        var aura = Assert.Single(container.Resolve<IEyeSharedServices>().Auras.Items);
+        await WaitFor(() => aura.IsActive == true);
     }
 
     [Fact]
@@ -96,6 +113,13 @@ public class AuraTreeStartTests : IDisposable
         {
             Assert.Equal(123, container.Resolve<IConfigProvider<LorraLiaMainWindowConfig>>().ActualConfig.ListWidth);
         }
+    }
+
+    private void Save(string file, object properties)
+    {
+        var path = Path.Combine(dataDirectory, EyeSharedServices.AurasFolderName, file);
+        Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+        File.WriteAllText(path, new JsonConfigSerializer(null).Serialize(properties));
     }
 
     private static PoeConfigMetadata<IAuraProperties> Metadata(IAuraProperties properties) => new(properties);
