@@ -9,7 +9,6 @@ using LorraLia.Shared.Overlays;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using LorraLia.UI.Core.Models;
-using ReactiveUI;
 using TordaLor.Modularity;
 using TordaLor.Native;
 using TordaLor.Scaffolding;
@@ -74,10 +73,11 @@ public sealed class EyeAura : EyeItemBase<OverlayAuraProperties>, IAura, IEyeAur
             .AsObservableCache()
             .AddTo(Anchors);
 
-        var isPaused = this.WhenAnyValue(x => x.IsPaused)
-            .CombineLatest(sharedServices.WhenAnyValue(x => x.IsPaused), (auraIsPaused, servicesArePaused) => auraIsPaused || servicesArePaused);
-        this.WhenAnyValue(x => x.IsLoaded, x => x.IsEnabled, (isLoaded, isEnabled) => isLoaded && isEnabled)
-            .CombineLatest(triggers.WhenAnyValue(x => x.IsActive), (canBeActive, triggersAreActive) => canBeActive ? triggersAreActive : false)
+        var isPaused = this.Observe(x => x.IsPaused)
+            .CombineLatest(sharedServices.Observe(x => x.IsPaused), (auraIsPaused, servicesArePaused) => auraIsPaused || servicesArePaused);
+        this.Observe(x => x.IsLoaded)
+            .CombineLatest(this.Observe(x => x.IsEnabled), triggers.Observe(x => x.IsActive),
+                (isLoaded, isEnabled, triggersAreActive) => isLoaded && isEnabled ? triggersAreActive : false)
             .CombineLatest(isPaused, (isActive, paused) => new { isActive, paused })
             .Where(x => !x.paused)
             .Select(x => x.isActive)

@@ -4,7 +4,6 @@ using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using LorraLia.UI.Core.Models;
 using LorraLia.UI.Prism.Modularity;
-using ReactiveUI;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
 
@@ -29,16 +28,17 @@ public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IE
         EnablingConditions = enablingConditions;
         RaisePropertiesWhen(EnablingConditions.PropertiesChanges);
 
-        this.WhenAnyValue(x => x.ParentFolder)
-            .Select(x => x == null ? Observable.Return(true) : x.WhenAnyValue(y => y.IsEnabled))
+        this.Observe(x => x.ParentFolder)
+            .Select(x => x == null ? Observable.Return(true) : x.Observe(y => y.IsEnabled))
             .Switch()
             .CombineLatest(
-                enablingConditions.WhenAnyValue(x => x.IsActive, x => x.IsReady, (isActive, isReady) => !isReady || isActive == true),
-                (parentIsEnabled, conditionsAreMet) => parentIsEnabled && conditionsAreMet)
+                enablingConditions.Observe(x => x.IsActive),
+                enablingConditions.Observe(x => x.IsReady),
+                (parentIsEnabled, isActive, isReady) => parentIsEnabled && (!isReady || isActive == true))
             .Subscribe(x => IsEnabled = x)
             .AddTo(Anchors);
-        this.WhenAnyValue(x => x.ParentFolder)
-            .Select(x => x == null ? Observable.Return(-1) : x.WhenAnyValue(y => y.Depth))
+        this.Observe(x => x.ParentFolder)
+            .Select(x => x == null ? Observable.Return(-1) : x.Observe(y => y.Depth))
             .Switch()
             .Subscribe(x => Depth = x + 1)
             .AddTo(Anchors);
