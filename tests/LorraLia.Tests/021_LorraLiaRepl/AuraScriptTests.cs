@@ -4,7 +4,7 @@ using LorraLia.Repl.Scaffolding;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.Scripting;
 using Microsoft.CodeAnalysis.Text;
-using Microsoft.Extensions.DependencyInjection;
+using LorraLia.Tests.UI;
 using TordaLor.Prism;
 using Unity;
 using Xunit;
@@ -15,9 +15,7 @@ namespace LorraLia.Tests.Repl
     {
         private static IAuraScript CreateScript(string sourceCode)
         {
-            var container = new UnityContainer().AddExtension(new CommonRegistrations());
-            new ServiceCollection().AddRepl(container);
-            var script = container.Resolve<IFactory<IAuraScript, AuraScriptArgs>>().Create(new AuraScriptArgs { ProjectName = "Test" });
+            var script = StartContainer.Create().Resolve<IFactory<IAuraScript, AuraScriptArgs>>().Create(new AuraScriptArgs { ProjectName = "Test" });
             script.SourceCode = SourceText.From(sourceCode);
             return script;
         }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using LorraLia.Repl;
-using LorraLia.Repl.Scaffolding;
 using LorraLia.Scripting;
 using LorraLia.Scripting.Api;
 using LorraLia.Scripting.Services;
@@ -12,8 +11,7 @@ using LorraLia.Shared;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using Microsoft.CodeAnalysis.Text;
-using Microsoft.Extensions.DependencyInjection;
-using TordaLor.Prism;
+using LorraLia.Tests.UI;
 using Unity;
 using Xunit;
 
@@ -23,13 +21,10 @@ namespace LorraLia.Tests.Scripting.Services
     {
         private static (AuraScriptRunner<AuraScriptSandbox> Runner, VariablesStore Variables) CreateRunner(string sourceCode)
         {
-            var container = new UnityContainer().AddExtension(new CommonRegistrations());
-            new ServiceCollection().AddRepl(container);
+            var container = StartContainer.Create();
             var variables = new VariablesStore();
             container.RegisterInstance<IVariablesScriptingApi>(variables);
-            container.RegisterInstance<IAuraTreeScriptingApi>(null);
-            var script = new ScriptFactory(container, container.Resolve<IFactory<IAuraScript, AuraScriptArgs>>())
-                .Create<AuraScriptSandbox>(new AuraScriptArgs { ProjectName = "Test" });
+            var script = container.Resolve<IAuraScriptFactory>().Create<AuraScriptSandbox>();
             script.SourceCode = SourceText.From(sourceCode);
             var runner = new AuraScriptRunner<AuraScriptSandbox>(script, container) { Context = new EyeContext() };
             return (runner, variables);
@@ -73,13 +68,6 @@ namespace LorraLia.Tests.Scripting.Services
 
             Assert.Equal("broken", error.Message);
             Assert.Same(error, Assert.Single(events).Error);
-        }
-
-        private sealed class ScriptFactory : AuraScriptFactoryBase
-        {
-            public ScriptFactory(IUnityContainer container, IFactory<IAuraScript, AuraScriptArgs> scriptFactory) : base(container, scriptFactory)
-            {
-            }
         }
 
         private sealed class EyeContext : IEyeContext
