@@ -1,5 +1,6 @@
 using LorraLia.CsScriptAuras.Actions.CsharpScript;
 using LorraLia.CsScriptAuras.Actions.ExecuteScript;
+using LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
 using LorraLia.CsScriptAuras.Scripting;
 using LorraLia.CsScriptAuras.Services;
 using LorraLia.CsScriptAuras.Triggers.CsharpScript;
@@ -15,7 +16,7 @@ namespace LorraLia.CsScriptAuras.Prism;
 /// <summary>
 /// The C# script auras: the script factory, project serializer and scripting APIs the project-based scripts run
 /// with (the APIs are made per script run, over its context), the legacy script compiler and source builder,
-/// and the script triggers and actions, registered with the aura registrator so saved auras create them.
+/// and the script triggers, actions and overlay, registered with the aura registrator so saved auras create them.
 /// </summary>
 public sealed class CsScriptAurasRegistrations : UnityContainerExtension
 {
@@ -35,5 +36,6 @@ public sealed class CsScriptAurasRegistrations : UnityContainerExtension
         registrator.Register<CsharpScriptAction>();
         registrator.Register<ExecuteScriptTrigger>();
         registrator.Register<ExecuteScriptAction>();
+        registrator.Register<CsharpAuraOverlay>();
     }
 }

@@ -1,6 +1,7 @@
 using System.Reactive.Disposables;
 using System.Windows;
 using JetBrains.Annotations;
+using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
 using Unity;
 using Unity.Lifetime;

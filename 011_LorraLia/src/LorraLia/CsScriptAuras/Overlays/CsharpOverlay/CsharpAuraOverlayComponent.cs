@@ -2,6 +2,7 @@ using System.Reactive.Subjects;
 using System.Windows;
 using System.Windows.Interop;
 using JetBrains.Annotations;
+using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
 using TordaLor.Native;
 using TordaLor.Scaffolding;

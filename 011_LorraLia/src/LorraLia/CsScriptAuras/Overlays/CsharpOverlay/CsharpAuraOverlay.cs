@@ -1,0 +1,88 @@
+using System;
+using System.Reactive.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using LorraLia.Controls.Overlay.Models;
+using LorraLia.Repl;
+using LorraLia.Scripting;
+using LorraLia.Scripting.Api;
+using LorraLia.Scripting.Services;
+using LorraLia.Shared;
+using LorraLia.Shared.Modularity;
+using LorraLia.Shared.Services;
+using ReactiveUI;
+using TordaLor.Scaffolding;
+using Unity;
+
+namespace LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
+
+/// <summary>
+/// Script overlay: the saved project holds its script, which runs through the aura script runner each time the
+/// overlay gets the context of its aura; a failed run is published to LoggingEvents.
+/// </summary>
+internal sealed class CsharpAuraOverlay : AuraOverlayBase<CsharpAuraOverlayProperties>, ICsharpAuraOverlay
+{
+    private readonly AuraScriptRunner<AuraScriptSandbox> scriptRunner;
+    private readonly IEyeProjectSerializer projectSerializer;
+    private bool enableBrowserHotkeys;
+
+    public CsharpAuraOverlay(IAuraScriptFactory scriptFactory, IEyeProjectSerializer projectSerializer, IUnityContainer container, IAuraListStateEvaluator linkedAuras)
+    {
+        this.projectSerializer = projectSerializer;
+        Script = scriptFactory.Create<AuraScriptSandbox>().AddTo(Anchors);
+        scriptRunner = new AuraScriptRunner<AuraScriptSandbox>(Script, container).AddTo(Anchors);
+        LinkedAuras = linkedAuras.AddTo(Anchors);
+
+        this.WhenAnyValue(x => x.Context)
+            .Do(x => scriptRunner.Context = x)
+            .Where(x => x != null)
+            .Select(_ => Observable.FromAsync(RunScript))
+            .Switch()
+            .SubscribeSafe(_ => { }, Log.HandleException)
+            .AddTo(Anchors);
+    }
+
+    public IAuraScript Script { get; }
+
+    public IAuraScriptRunner ScriptRunner => scriptRunner;
+
+    public IObservable<AuraEvent> LoggingEvents => scriptRunner.LoggingEvents;
+
+    public IAuraListStateEvaluator LinkedAuras { get; }
+
+    [AuraProperty]
+    public bool EnableBrowserHotkeys
+    {
+        get => enableBrowserHotkeys;
+        set => RaiseAndSetIfChanged(ref enableBrowserHotkeys, value);
+    }
+
+    protected override void VisitLoad(CsharpAuraOverlayProperties source)
+    {
+        base.VisitLoad(source);
+        projectSerializer.LoadProperties(Script, source.ProjectProperties).Wait();
+        LinkedAuras.Properties = source.ScriptReferences ?? new AuraEvaluatorProperties();
+        EnableBrowserHotkeys = source.EnableBrowserHotkeys;
+    }
+
+    protected override void VisitSave(CsharpAuraOverlayProperties target)
+    {
+        base.VisitSave(target);
+        target.ProjectProperties = projectSerializer.SaveProperties(Script);
+        target.ScriptReferences = LinkedAuras.Properties;
+        target.EnableBrowserHotkeys = EnableBrowserHotkeys;
+    }
+
+    private async Task RunScript(CancellationToken cancellationToken)
+    {
+        try
+        {
+            await scriptRunner.Run<object>(cancellationToken).ConfigureAwait(false);
+        }
+        catch (Exception e)
+        {
+            // The runner has already logged the failure and published it to LoggingEvents.
+            Log.Debug($"Overlay script failed: {e.Message}");
+        }
+    }
+}
