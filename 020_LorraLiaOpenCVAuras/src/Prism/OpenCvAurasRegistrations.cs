@@ -1,6 +1,7 @@
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.ColorSearch;
 using LorraLia.OpenCVAuras.Triggers.ImageSearch;
+using LorraLia.OpenCVAuras.Triggers.TextSearch;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using LorraLia.Shared.Services;
 using Unity;
@@ -17,15 +18,18 @@ public class OpenCvAurasRegistrations : UnityContainerExtension
     protected override void Initialize()
     {
         Container.RegisterSingleton<IWindowImageCapture, DesktopDuplicationWindowCapture>();
+        Container.RegisterSingleton<IRecognitionEngineProvider, RecognitionEngineProvider>();
         // Built by factories: the triggers' WPF-typed members (colours, images) stay unread until a caller uses them.
         Container
             .RegisterFactory<WindowCaptureTrigger>(x => new WindowCaptureTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
             .RegisterFactory<ColorSearchTrigger>(x => new ColorSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
-            .RegisterFactory<ImageSearchTrigger>(x => new ImageSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()));
+            .RegisterFactory<ImageSearchTrigger>(x => new ImageSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
+            .RegisterFactory<TextSearchTrigger>(x => new TextSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>(), x.Resolve<IRecognitionEngineProvider>()));
 
         var registrator = Container.Resolve<IAuraRegistrator>();
         registrator.Register<WindowCaptureTrigger>();
         registrator.Register<ColorSearchTrigger>();
         registrator.Register<ImageSearchTrigger>();
+        registrator.Register<TextSearchTrigger>();
     }
 }

@@ -56,12 +56,6 @@ public enum ThresholdType
     Otsu = 8,
 }
 
-public enum ImreadModes
-{
-    Grayscale = 0,
-    Color = 1,
-}
-
 public enum TemplateMatchingType
 {
     Sqdiff = 0,

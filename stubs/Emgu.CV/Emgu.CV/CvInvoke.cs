@@ -147,16 +147,6 @@ public static class CvInvoke
     }
 
     /// <summary>
-    /// Decodes an encoded image (PNG, JPEG, BMP, ...) from buf into dst; dst stays empty when buf holds no
-    /// image that OpenCV reads.
-    /// </summary>
-    public static void Imdecode(byte[] buf, ImreadModes loadType, Mat dst)
-    {
-        using var decoded = Cv2.ImDecode(buf, (OpenCvSharp.ImreadModes)loadType);
-        decoded.CopyTo(dst.CvMat);
-    }
-
-    /// <summary>
     /// Slides templ over image; result holds the score of each position, (W - w + 1) x (H - h + 1).
     /// </summary>
     public static void MatchTemplate(IInputArray image, IInputArray templ, IOutputArray result, TemplateMatchingType method, IInputArray mask = null)

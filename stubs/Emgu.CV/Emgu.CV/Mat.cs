@@ -84,18 +84,6 @@ public class Mat : IInputOutputArray, IDisposable
         return result;
     }
 
-    /// <summary>
-    /// A copy of the pixels as an image of that colour and depth (the channel counts must agree).
-    /// </summary>
-    public Image<TColor, TDepth> ToImage<TColor, TDepth>()
-        where TColor : struct, IColor
-        where TDepth : new()
-    {
-        var image = new Image<TColor, TDepth>(Cols, Rows);
-        CvMat.ConvertTo(image.GetOutputArray(), Image<TColor, TDepth>.CvType);
-        return image;
-    }
-
     public OpenCvSharp.InputArray GetInputArray() => CvMat;
 
     public OpenCvSharp.OutputArray GetOutputArray() => CvMat;

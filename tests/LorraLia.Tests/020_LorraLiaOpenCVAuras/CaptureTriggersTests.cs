@@ -3,6 +3,7 @@ using Emgu.CV.Structure;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.ColorSearch;
 using LorraLia.OpenCVAuras.Triggers.ImageSearch;
+using LorraLia.OpenCVAuras.Triggers.TextSearch;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
@@ -37,6 +38,8 @@ namespace LorraLia.Tests.OpenCVAuras
         [InlineData("ColorCiede2000", false)]
         [InlineData("Image", true)]
         [InlineData("Image", false)]
+        [InlineData("Text", true)]
+        [InlineData("Text", false)]
         public void TriggerFindsTargetInFrameAndTurnsActiveNative(string kind, bool withTarget)
         {
             using var frame = MakeFrame(kind, withTarget);
@@ -50,7 +53,8 @@ namespace LorraLia.Tests.OpenCVAuras
             Assert.Equal(withTarget, detected.Success);
             if (withTarget)
             {
-                Assert.True(detected.Bounds.Value.IntersectsWith(new System.Drawing.Rectangle(30, 20, PatternSize, PatternSize)), $"{detected.Bounds} at the target");
+                var target = kind == "Text" ? new System.Drawing.Rectangle(20, 25, 200, 35) : new System.Drawing.Rectangle(30, 20, PatternSize, PatternSize);
+                Assert.True(detected.Bounds.Value.IntersectsWith(target), $"{detected.Bounds} at the target");
             }
 
             Wait.Until(() => ((IAuraTrigger)trigger).IsActive == withTarget, $"trigger active = {withTarget}");
@@ -65,15 +69,24 @@ namespace LorraLia.Tests.OpenCVAuras
                 ColorComparisonGranularity = ColorComparisonGranularity.AverageBlock4By4,
             },
             "Image" => new ImageSearchTriggerProperties { ImageData = new BinaryResourceRef { Value = EncodePattern() } },
+            "Text" => new TextSearchTriggerProperties { TargetText = "*hello*", IgnoreCase = true, IncludeTextSegments = true },
             _ => throw new ArgumentOutOfRangeException(nameof(kind))
         };
 
         /// <summary>
         /// Noise, with the target at (30, 20) when asked for: a red square for the colour search, the pattern for
-        /// the image search.
+        /// the image search; for the text search a page with HELLO (or another word) on it.
         /// </summary>
         private static Image<Bgr, byte> MakeFrame(string kind, bool withTarget)
         {
+            if (kind == "Text")
+            {
+                using var page = new OpenCvSharp.Mat(80, 240, OpenCvSharp.MatType.CV_8UC3, OpenCvSharp.Scalar.All(255));
+                OpenCvSharp.Cv2.PutText(page, withTarget ? "HELLO 42" : "WORLD 42", new OpenCvSharp.Point(20, 55), OpenCvSharp.HersheyFonts.HersheySimplex, 1.2, OpenCvSharp.Scalar.All(0), 2);
+                using var wrapped = new Image<Bgr, byte>(page.Cols, page.Rows, (int)page.Step(), page.Data);
+                return wrapped.Clone();
+            }
+
             var frame = new Image<Bgr, byte>(80, 60);
             CvInvoke.Randn(frame, new MCvScalar(60, 90, 60), new MCvScalar(20, 20, 20));
             if (withTarget)

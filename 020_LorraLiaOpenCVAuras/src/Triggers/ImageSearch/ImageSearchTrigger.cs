@@ -5,6 +5,7 @@ using System.Threading;
 using Emgu.CV;
 using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
+using SixLabors.ImageSharp.PixelFormats;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using LorraLia.Shared.Services;
@@ -14,7 +15,7 @@ using TordaLor.Scaffolding;
 namespace LorraLia.OpenCVAuras.Triggers.ImageSearch;
 
 /// <summary>
-/// Looks for the template picture (ImageData, an encoded image) in the target region by normalized correlation
+/// Looks for the template picture (ImageData, an encoded image file) in the target region by normalized correlation
 /// (OpenCV's TM_CCOEFF_NORMED); a position whose similarity (0-100) reaches SimilarityThreshold is a match. With
 /// IncludeAllMatches every match is kept whose overlap with a better one stays at most OverlapThreshold percent.
 /// </summary>
@@ -127,16 +128,24 @@ internal sealed class ImageSearchTrigger : WindowCaptureTriggerBase<ImageSearchT
         return unionArea <= 0 ? 0 : 100 * intersectionArea / unionArea;
     }
 
-    private static Image<Bgr, byte> DecodeTemplate(BinaryResourceRef resource)
+    /// <summary>
+    /// The picture decoded by ImageSharp (PNG, JPEG, BMP, GIF, ...); null when there are no bytes.
+    /// </summary>
+    private static unsafe Image<Bgr, byte> DecodeTemplate(BinaryResourceRef resource)
     {
         if (resource?.Value is not { Length: > 0 } bytes)
         {
             return null;
         }
 
-        using var decoded = new Mat();
-        CvInvoke.Imdecode(bytes, ImreadModes.Color, decoded);
-        return decoded.IsEmpty ? null : decoded.ToImage<Bgr, byte>();
+        using var decoded = SixLabors.ImageSharp.Image.Load<Bgr24>(bytes);
+        var pixels = new byte[decoded.Width * decoded.Height * 3];
+        decoded.CopyPixelDataTo(pixels);
+        fixed (byte* scan0 = pixels)
+        {
+            using var wrapped = new Image<Bgr, byte>(decoded.Width, decoded.Height, decoded.Width * 3, (IntPtr)scan0);
+            return wrapped.Clone();
+        }
     }
 
     protected override void VisitLoad(ImageSearchTriggerProperties source)
