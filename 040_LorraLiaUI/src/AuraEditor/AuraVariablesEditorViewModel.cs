@@ -1,5 +1,7 @@
 using System;
 using System.Reactive;
+using System.Reactive.Linq;
+using ReactiveUI;
 using LorraLia.Shared;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
@@ -33,6 +35,41 @@ public readonly record struct AuraVariableInfo : IEquatable<AuraVariableInfo>
 
 public class AuraVariablesEditorViewModel : AuraPropertiesEditorBase<IHasVariables>, IAuraVariablesEditor, IHasName, ICanBeSelected
 {
+    public AuraVariablesEditorViewModel()
+    {
+        Name = "Variables";
+        var variables = new SourceCache<AuraVariableInfo, string>(x => x.Name).AddTo(Anchors);
+        AuraVariables = variables;
+
+        this.WhenAnyValue(x => x.Source)
+            .Do(_ => variables.Clear())
+            .Select(source => source == null
+                ? Observable.Return(ChangeSet<AuraVariable, string>.Empty)
+                : source.Variables.Connect())
+            .Switch()
+            .Subscribe(changes => variables.Edit(cache =>
+            {
+                foreach (var change in changes)
+                {
+                    if (change.Reason == ChangeReason.Remove)
+                    {
+                        cache.RemoveKey(change.Key);
+                    }
+                    else
+                    {
+                        cache.AddOrUpdate(ToInfo(change.Current));
+                    }
+                }
+            }))
+            .AddTo(Anchors);
+
+        variables.CountChanged
+            .Subscribe(x => HasVariables = x > 0)
+            .AddTo(Anchors);
+
+        RemoveVariableCommand = CommandWrapper.Create<string>(name => Source?.Variables.RemoveKey(name));
+    }
+
     /// <summary>
     /// Keyed by variable name, so each name appears at most once in the cache.
     /// </summary>
@@ -48,4 +85,16 @@ public class AuraVariablesEditorViewModel : AuraPropertiesEditorBase<IHasVariabl
     public bool IsSelected { get; set; }
 
     public ICommandWrapper RemoveVariableCommand { get; }
+
+    private static AuraVariableInfo ToInfo(AuraVariable variable)
+    {
+        return new AuraVariableInfo
+        {
+            Name = variable.Name,
+            Value = variable.Value,
+            ValueType = variable.Value?.GetType(),
+            ValueAsString = variable.Value?.ToString(),
+            LastUpdateTimestamp = variable.LastUpdateTimestamp
+        };
+    }
 }

@@ -24,6 +24,29 @@ namespace LorraLia.UI.EventViewer;
 /// </summary>
 public sealed class AuraEventLogViewerViewModel : DisposableReactiveObjectWithLogger, IHasName, ICanBeSelected
 {
+    public AuraEventLogViewerViewModel(IAuraEventLoggingService eventLoggingService)
+    {
+        var events = new SourceList<AuraEvent>().AddTo(Anchors);
+        Events = events;
+        var eventLog = new DynamicData.Binding.ObservableCollectionExtended<EventLogRecord>();
+        EventLog = new ReadOnlyObservableCollectionEx<EventLogRecord>(eventLog);
+        events.Connect()
+            .Transform(x => new EventLogRecord(x))
+            .Bind(eventLog)
+            .Subscribe()
+            .AddTo(Anchors);
+
+        eventLoggingService.Events
+            .Where(_ => IsEnabled && !IsPaused)
+            .Subscribe(x => events.Add(x))
+            .AddTo(Anchors);
+
+        Filter = record => PassesFilter(record);
+        Clear = CommandWrapper.Create(() => events.Clear());
+        ScrollToTop = CommandWrapper.Create(() => RefreshIndex--);
+        ScrollToBottom = CommandWrapper.Create(() => RefreshIndex++);
+    }
+
     /// <summary>
     /// The filter bar starts visible.
     /// </summary>
@@ -44,7 +67,7 @@ public sealed class AuraEventLogViewerViewModel : DisposableReactiveObjectWithLo
 
     public IObservableList<AuraEvent> Events { get; }
 
-    public int RefreshIndex { get; }
+    public int RefreshIndex { get; private set; }
 
     public string FilterText { get; set; } = "";
 
@@ -86,4 +109,32 @@ public sealed class AuraEventLogViewerViewModel : DisposableReactiveObjectWithLo
     public string Name => "Events";
 
     public bool IsSelected { get; set; }
+
+    private AnnotatedBoolean PassesFilter(EventLogRecord record)
+    {
+        var auraEvent = record.Event;
+        if (auraEvent.Loglevel < MinLogLevel)
+        {
+            return new AnnotatedBoolean(false, $"Level {auraEvent.Loglevel} is below {MinLogLevel}");
+        }
+
+        var categoryIsShown = auraEvent.Category switch
+        {
+            AuraEventCategory.Compiler => ShowCompilerMessages,
+            AuraEventCategory.Aura => ShowAuraMessages,
+            AuraEventCategory.Script => ShowScriptMessages,
+            AuraEventCategory.System => ShowSystemMessages,
+            AuraEventCategory.Communications => ShowCommunicationMessages,
+            AuraEventCategory.Inputs => ShowInputs,
+            _ => true
+        };
+        if (!categoryIsShown)
+        {
+            return new AnnotatedBoolean(false, $"Category {auraEvent.Category} is hidden");
+        }
+
+        return string.IsNullOrEmpty(FilterText) || (auraEvent.Text ?? string.Empty).Contains(FilterText, StringComparison.OrdinalIgnoreCase)
+            ? new AnnotatedBoolean(true)
+            : new AnnotatedBoolean(false, $"Text does not contain {FilterText}");
+    }
 }

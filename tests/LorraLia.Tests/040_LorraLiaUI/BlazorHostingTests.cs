@@ -13,7 +13,7 @@ public class BlazorHostingTests
     public async Task PresenterRendersTheViewRegisteredForTheModelAndKey()
     {
         var container = StartContainer.Create();
-        using var model = new AuraEventLogViewerViewModel();
+        using var model = container.Resolve<AuraEventLogViewerViewModel>();
 
         var html = await BlazorScreen.RenderAsync<BlazorContentPresenter>(container, new Dictionary<string, object>
         {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TordaLor.UI;
 
 namespace LorraLia.Shared.Bindings;
@@ -8,4 +9,14 @@ public interface IWebAuraTreeAdapter
     /// Only exposes the current selection; nothing here changes it.
     /// </summary>
     ITreeViewItemViewModel SelectedItem { get; }
+
+    /// <summary>
+    /// The top nodes of the tree (the items outside any folder).
+    /// </summary>
+    IReadOnlyList<ITreeViewItemViewModel> Items { get; }
+
+    /// <summary>
+    /// Text the shown items' names contain; empty shows all.
+    /// </summary>
+    string FilterText { get; set; }
 }
