@@ -2,15 +2,26 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommandLine;
+using LorraLia.AdvancedAuras.Prism;
 using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
+using LorraLia.DefaultAuras.Prism;
+using LorraLia.Controls.Prism;
+using LorraLia.CsScriptAuras.Prism;
 using LorraLia.FileNexus.Scaffolding;
+using LorraLia.Loader.Hub;
+using LorraLia.Loader.Services;
+using LorraLia.Loader.Shared.Api;
 using LorraLia.Loader.Shared.Prism;
+using LorraLia.NetworkAuras.Prism;
+using LorraLia.OpenCVAuras.Prism;
 using LorraLia.Repl.Scaffolding;
+using LorraLia.Shared.Prism;
 using LorraLia.Shared.Services;
 using LorraLia.UI.Core;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.Web.Repl.Prism;
+using LorraLia.Zenvato.Prism;
 using AntDesign;
 using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Blazor.Prism;
@@ -51,15 +62,29 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
             .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>();
 
+        // The licence state and the hub login popup stay here, outside the modules --moduleBlacklist can drop.
+        Container.RegisterSingleton<ISecurityTokenProvider, SecurityTokenProvider>()
+            .RegisterSingleton<ILicenseAccessor, LicenseAccessor>()
+            .RegisterSingleton<IEyeHubConnectionPopup, EyeHubConnectionPopup>();
+
         var modules = new PrismModulesConfig
         {
             Modules = new List<DiscoveredPrismModuleInfo>
             {
+                PrismModuleLoader.Describe<NativeRegistrations>(),
                 PrismModuleLoader.Describe<LoaderSharedModule>(),
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),
                 PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
+                PrismModuleLoader.Describe<ComplexAurasRegistrations>(),
+                PrismModuleLoader.Describe<DefaultAurasRegistrations>(),
+                PrismModuleLoader.Describe<AdvancedAurasRegistrations>(),
+                PrismModuleLoader.Describe<NetworkAurasRegistrations>(),
+                PrismModuleLoader.Describe<ZenvatoRegistrations>(),
+                PrismModuleLoader.Describe<EyeControlsRegistrations>(),
+                PrismModuleLoader.Describe<CsScriptAurasRegistrations>(),
+                PrismModuleLoader.Describe<OpenCvAurasRegistrations>(),
             }
         };
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
