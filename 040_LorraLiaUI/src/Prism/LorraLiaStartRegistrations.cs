@@ -16,6 +16,7 @@ using LorraLia.UI.Prism.Modularity;
 using LorraLia.Web.Repl.Prism;
 using TordaLor.Blazor.Prism;
 using TordaLor.Native;
+using TordaLor.Squirrel.Prism;
 using Unity;
 using Unity.Extension;
 
@@ -60,6 +61,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         {
             Modules = new List<DiscoveredPrismModuleInfo>
             {
+                PrismModuleLoader.Describe<UpdaterRegistrations>(),
                 PrismModuleLoader.Describe<NativeRegistrations>(),
                 PrismModuleLoader.Describe<LoaderSharedModule>(),
                 PrismModuleLoader.Describe<RegistratorsExtension>(),

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using TordaLor.Logging;
+using TordaLor.Modularity;
 using TordaLor.Scaffolding;
 using TordaLor.Services;
 using Squirrel;
@@ -13,10 +14,12 @@ namespace TordaLor.Squirrel.Updater
     {
         private static readonly IFluentLog Log = typeof(UpdaterEventsHandler).PrepareLogger();
         private readonly IApplicationAccessor applicationAccessor;
+        private readonly IAppArguments appArguments;
 
-        public UpdaterEventsHandler(IApplicationAccessor applicationAccessor)
+        public UpdaterEventsHandler(IApplicationAccessor applicationAccessor, IAppArguments appArguments)
         {
             this.applicationAccessor = applicationAccessor;
+            this.appArguments = appArguments;
             HandleSquirrelAppEvents();
         }
 
