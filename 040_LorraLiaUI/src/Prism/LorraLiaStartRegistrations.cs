@@ -2,19 +2,30 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommandLine;
+using LorraLia.AdvancedAuras.Prism;
 using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
+using LorraLia.DefaultAuras.Prism;
+using LorraLia.Controls.Prism;
+using LorraLia.CsScriptAuras.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Hub;
 using LorraLia.Loader.Services;
 using LorraLia.Loader.Shared.Api;
 using LorraLia.Loader.Shared.Prism;
+using LorraLia.NetworkAuras.Prism;
+using LorraLia.OpenCVAuras.Prism;
 using LorraLia.Repl.Scaffolding;
+using LorraLia.Shared.Prism;
 using LorraLia.Shared.Services;
 using LorraLia.UI.Core;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.Web.Repl.Prism;
+using LorraLia.Zenvato.Prism;
+using AntDesign;
+using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Blazor.Prism;
+using TordaLor.Blazor.Services;
 using TordaLor.Native;
 using TordaLor.Squirrel.Prism;
 using Unity;
@@ -68,11 +79,22 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),
                 PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
+                PrismModuleLoader.Describe<ComplexAurasRegistrations>(),
+                PrismModuleLoader.Describe<DefaultAurasRegistrations>(),
+                PrismModuleLoader.Describe<AdvancedAurasRegistrations>(),
+                PrismModuleLoader.Describe<NetworkAurasRegistrations>(),
+                PrismModuleLoader.Describe<ZenvatoRegistrations>(),
+                PrismModuleLoader.Describe<EyeControlsRegistrations>(),
+                PrismModuleLoader.Describe<CsScriptAurasRegistrations>(),
+                PrismModuleLoader.Describe<OpenCvAurasRegistrations>(),
             }
         };
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
 
         BlazorServiceCollection.Instance.AddRepl(Container);
+        BlazorServiceCollection.Instance.AddWpfBlazorWebView();
+        BlazorServiceCollection.Instance.AddAntDesign();
+        Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
     }
 
     /// <summary>
