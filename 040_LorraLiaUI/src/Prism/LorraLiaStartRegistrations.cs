@@ -33,6 +33,7 @@ using TordaLor.Blazor.Prism;
 using TordaLor.Modularity;
 using TordaLor.Blazor.Services;
 using TordaLor.Native;
+using TordaLor.Squirrel.Prism;
 using Unity;
 using Unity.Extension;
 
@@ -96,6 +97,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         {
             Modules = new List<DiscoveredPrismModuleInfo>
             {
+                PrismModuleLoader.Describe<UpdaterRegistrations>(),
                 PrismModuleLoader.Describe<NativeRegistrations>(),
                 PrismModuleLoader.Describe<LoaderSharedModule>(),
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
