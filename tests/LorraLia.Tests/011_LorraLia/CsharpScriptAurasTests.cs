@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using LorraLia.CsScriptAuras.Actions.CsharpScript;
 using LorraLia.CsScriptAuras.Triggers.CsharpScript;
 using LorraLia.Scripting.Projects;
 using LorraLia.Shared;
+using LorraLia.Shared.Items;
 using LorraLia.Shared.Actions;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
@@ -17,50 +19,49 @@ using Xunit;
 
 namespace LorraLia.Tests.CsScriptAuras;
 
-public sealed class CsharpScriptAurasTests
+/// <summary>
+/// C# script triggers and actions of auras of the tree the start reads from its data folder.
+/// </summary>
+public sealed class CsharpScriptAurasTests : IDisposable
 {
-    private static EyeProjectProperties Project(string source) => new()
-    {
-        Files = new[] { new EyeProjectFile { Name = "Script.csx", Path = "Script.csx", Content = source } }
-    };
+    private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "LorraLiaTests", Guid.NewGuid().ToString("N"));
 
-    private static T Create<T>(IAuraProperties properties) where T : IAuraObject
+    public void Dispose()
     {
-        var model = StartContainer.Create().Resolve<IAuraObjectFactory>().CreateModel<T>(properties);
-        model.Context = new EyeContext();
-        return model;
-    }
-
-    private static async Task WaitFor(Func<bool> condition)
-    {
-        var watch = Stopwatch.StartNew();
-        while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(60))
+        if (Directory.Exists(dataDirectory))
         {
-            await Task.Delay(50);
+            Directory.Delete(dataDirectory, true);
         }
     }
 
     [Fact]
-    public async Task SavedScriptTriggerReturningTrueBecomesActiveAndSavesItsScript()
+    public async Task ScriptTriggerOfASavedAuraRunsItsSavedScriptAfterTheStart()
     {
-        using var trigger = Create<IAuraTrigger>(new CsharpScriptTriggerProperties
+        using (var container = Start())
         {
-            ProjectProperties = Project("return true;"),
-            EvaluationPeriod = TimeSpan.FromMilliseconds(50),
-        });
+            var aura = await container.Resolve<IEyeSharedServices>().CreateAura();
+            var trigger = Create<ICsharpScriptTrigger>(container, aura, new CsharpScriptTriggerProperties { ProjectProperties = Project("return true;") });
+            aura.Model.Triggers.Add(trigger);
+            trigger.EvaluationPeriod = TimeSpan.FromMilliseconds(50);
+            await WaitFor(() => Directory.GetFiles(dataDirectory, "*.json", SearchOption.AllDirectories).Any(x => File.ReadAllText(x).Contains("return true;")));
+        }
 
-        await WaitFor(() => trigger.IsActive == true);
+        using (var container = Start())
+        {
+            var aura = Assert.Single(container.Resolve<IEyeSharedServices>().Auras.Items);
+            var trigger = Assert.IsAssignableFrom<ICsharpScriptTrigger>(Assert.Single(aura.Model.Triggers.Items));
+            await WaitFor(() => trigger.IsActive == true);
 
-        Assert.True(trigger.IsActive);
-        var saved = Assert.IsType<CsharpScriptTriggerProperties>(trigger.Properties);
-        Assert.Equal("return true;", Assert.Single(saved.ProjectProperties.Files).Content);
+            Assert.True(trigger.IsActive);
+        }
     }
 
     [Fact]
     public async Task SavedScriptActionRunsItsScript()
     {
-        var file = Path.GetTempFileName();
-        using var action = Create<IAuraAction>(new CsharpScriptActionProperties
+        using var container = Start();
+        var file = Path.Combine(Directory.CreateDirectory(dataDirectory).FullName, "ran.txt");
+        using var action = Create<IAuraAction>(container, await CreateAura(container, "Scripted"), new CsharpScriptActionProperties
         {
             ProjectProperties = Project($"System.IO.File.WriteAllText(@\"{file}\", \"ran\");"),
         });
@@ -68,13 +69,32 @@ public sealed class CsharpScriptAurasTests
         await action.ExecuteAsync();
 
         Assert.Equal("ran", File.ReadAllText(file));
-        File.Delete(file);
+    }
+
+    [Fact]
+    public async Task ScriptReadsAnotherAuraAndAVariableThroughTheScriptingApis()
+    {
+        using var container = Start();
+        var other = await CreateAura(container, "Other");
+        ((IHasVariables) other)["answer"] = 42;
+        var aura = await CreateAura(container, "Scripted");
+        using var trigger = Create<IAuraTrigger>(container, aura, new CsharpScriptTriggerProperties
+        {
+            ProjectProperties = Project("var other = AuraTree.GetAuraByPath(\"Other\");\nVariables.AddOrUpdate(\"seen\", other.FullPath);\nreturn Variables.Get<int>(\"Other\", \"answer\").Value == 42;"),
+            EvaluationPeriod = TimeSpan.FromMilliseconds(50),
+        });
+
+        await WaitFor(() => trigger.IsActive == true);
+
+        Assert.True(trigger.IsActive);
+        Assert.Equal("Other", ((IHasVariables) aura)["seen"]);
     }
 
     [Fact]
     public async Task ScriptWithSyntaxErrorReportsItsLineAndTriggerStaysInactive()
     {
-        using var trigger = Create<IAuraTrigger>(new CsharpScriptTriggerPropertiesV2
+        using var container = Start();
+        using var trigger = Create<IAuraTrigger>(container, await CreateAura(container, "Scripted"), new CsharpScriptTriggerPropertiesV2
         {
             ProjectProperties = Project("var x = 1;\nreturn x + ;"),
             EvaluationPeriod = TimeSpan.FromMilliseconds(50),
@@ -88,11 +108,33 @@ public sealed class CsharpScriptAurasTests
         Assert.NotEqual(true, trigger.IsActive);
     }
 
-    private sealed class EyeContext : IEyeContext
+    private UnityContainer Start() => StartContainer.Create("--appDataDirectory", dataDirectory);
+
+    private static EyeProjectProperties Project(string source) => new()
     {
-        public IEyeSharedServices EyeSharedServices => null;
-        public string Name => "Aura";
-        public string FullPath => "Folder/Aura";
-        public string Path => "Folder";
+        Files = new[] { new EyeProjectFile { Name = "Script.csx", Path = "Script.csx", Content = source } }
+    };
+
+    private static async Task<IAura> CreateAura(IUnityContainer container, string name)
+    {
+        var aura = (EyeAura) await container.Resolve<IEyeSharedServices>().CreateAura();
+        aura.Name = name;
+        return aura;
+    }
+
+    private static T Create<T>(IUnityContainer container, IAura aura, IAuraProperties properties) where T : IAuraObject
+    {
+        var model = container.Resolve<IAuraObjectFactory>().CreateModel<T>(properties);
+        model.Context = aura;
+        return model;
+    }
+
+    private static async Task WaitFor(Func<bool> condition)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(60))
+        {
+            await Task.Delay(50);
+        }
     }
 }

@@ -23,7 +23,7 @@ public sealed class LegacyScriptCompilerTests
     [Fact]
     public async Task SavedLegacyScriptTriggerCompilesAndRuns()
     {
-        using var trigger = StartContainerX().Resolve<IAuraObjectFactory>().CreateModel<IAuraTrigger>(new ExecuteScriptTriggerProperties
+        using var trigger = StartContainer.Create().Resolve<IAuraObjectFactory>().CreateModel<IAuraTrigger>(new ExecuteScriptTriggerProperties
         {
             SourceCode = "return 1 + 1 == 2;",
             EvaluationPeriod = TimeSpan.FromMilliseconds(50),
@@ -42,7 +42,7 @@ public sealed class LegacyScriptCompilerTests
     [Fact]
     public async Task BrokenScriptReportsCompilerError()
     {
-        var compiler = StartContainerX().Resolve<IScriptCompiler>();
+        var compiler = StartContainer.Create().Resolve<IScriptCompiler>();
 
         var prepared = await compiler.PrepareFunction<bool>("return 1 + ;", null, Log);
 
@@ -50,7 +50,6 @@ public sealed class LegacyScriptCompilerTests
         Assert.Contains("CS1525", error.Message);
     }
 
-    private static IUnityContainer StartContainerX() { var c = StartContainer.Create(); c.RegisterInstance<IEyeSharedServices>(null); return c; }
     private sealed class EyeContext : IEyeContext
     {
         public IEyeSharedServices EyeSharedServices => null;

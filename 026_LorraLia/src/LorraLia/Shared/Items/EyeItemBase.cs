@@ -1,3 +1,4 @@
+using DynamicData;
 using System.Reactive.Linq;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
@@ -16,9 +17,10 @@ namespace LorraLia.Shared.Items;
 /// saved metadata through the entity factory. An item is enabled while its parent folder is and its enabling
 /// conditions, when it has any, are active.
 /// </summary>
-public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IEyeItem
+public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IEyeItem, IHasVariables
     where TProperties : EyeItemProperties, new()
 {
+    private readonly HierarchicalSourceCache<AuraVariable, string> variables = new(x => x.Name);
     private PoeConfigMetadata<IAuraProperties>[] unknownConditions = Array.Empty<PoeConfigMetadata<IAuraProperties>>();
 
     protected EyeItemBase(IEyeSharedServices sharedServices, IEyeEntityFactory entityFactory)
@@ -36,6 +38,11 @@ public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IE
                 enablingConditions.WhenAnyValue(x => x.IsActive, x => x.IsReady, (isActive, isReady) => !isReady || isActive == true),
                 (parentIsEnabled, conditionsAreMet) => parentIsEnabled && conditionsAreMet)
             .Subscribe(x => IsEnabled = x)
+            .AddTo(Anchors);
+        // Variables the item does not hold are those of its folder.
+        variables.AddTo(Anchors);
+        this.WhenAnyValue(x => x.ParentFolder)
+            .Subscribe(x => variables.Parent = (x as IHasVariables)?.Variables)
             .AddTo(Anchors);
         this.WhenAnyValue(x => x.ParentFolder)
             .Select(x => x == null ? Observable.Return(-1) : x.WhenAnyValue(y => y.Depth))
@@ -61,6 +68,17 @@ public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IE
     public bool IsSelected { get; set; }
 
     public DateTime CreatedAt { get; set; }
+
+    /// <summary>
+    /// The item's runtime variables (not saved), read and written by its scripts.
+    /// </summary>
+    public IHierarchicalSourceCache<AuraVariable, string> Variables => variables;
+
+    public object this[string key]
+    {
+        get => variables.Lookup(key) is { HasValue: true } variable ? variable.Value.Value : null;
+        set => variables.AddOrUpdate(new AuraVariable(key, value, DateTimeOffset.Now));
+    }
 
     protected IEyeEntityFactory EntityFactory { get; }
 
