@@ -67,9 +67,15 @@ public sealed class Program : ProgramBase
         services.AddSingleton<ICryptoTransformProcessor, DataProtectionCryptoTransformProcessor>();
 
         services.AddAuthentication(LorraLiaAuthenticationDefaults.BrowserCookieScheme)
-            .AddCookie(LorraLiaAuthenticationDefaults.BrowserCookieScheme);
-        services.AddAuthorization(x => x.AddPolicy(LorraLiaAuthenticationDefaults.BrowserCookiePolicy,
-            policy => policy.AddAuthenticationSchemes(LorraLiaAuthenticationDefaults.BrowserCookieScheme).RequireAuthenticatedUser()));
+            .AddCookie(LorraLiaAuthenticationDefaults.BrowserCookieScheme)
+            .AddLorraLiaJwtBearer(configuration.GetSection("JwtValidation").Get<LorraLiaJwtValidationConfiguration>() ?? new LorraLiaJwtValidationConfiguration());
+        services.AddAuthorization(x =>
+        {
+            x.AddPolicy(LorraLiaAuthenticationDefaults.BrowserCookiePolicy,
+                policy => policy.AddAuthenticationSchemes(LorraLiaAuthenticationDefaults.BrowserCookieScheme).RequireAuthenticatedUser());
+            x.AddPolicy(LorraLiaAuthenticationDefaults.LegacyDesktopBearerPolicy,
+                policy => policy.AddAuthenticationSchemes(LorraLiaAuthenticationDefaults.LegacyDesktopBearerScheme).RequireAuthenticatedUser());
+        });
 
         services.AddSingleton<IAuraMarkdownService, AuraMarkdownService>();
         services.AddSingleton<IAuraMarkdownRazorAdapter, AuraMarkdownRazorAdapter>();

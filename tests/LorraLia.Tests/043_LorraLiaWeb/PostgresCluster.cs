@@ -35,6 +35,11 @@ public sealed class PostgresCluster : IDisposable
     }
 
     /// <summary>
+    /// A folder deleted with the cluster.
+    /// </summary>
+    public string CreateFolder() => Directory.CreateDirectory(Path.Combine(folder, Guid.NewGuid().ToString("N"))).FullName;
+
+    /// <summary>
     /// A new empty database with the schema applied; its connection string.
     /// </summary>
     public string CreateDatabase()

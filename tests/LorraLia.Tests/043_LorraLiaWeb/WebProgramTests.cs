@@ -29,7 +29,7 @@ public sealed class WebProgramTests : IClassFixture<PostgresCluster>
     [Fact]
     public async Task UsageUpsertUpdatesTheDeviceRowAndShareUsageIsInserted()
     {
-        await using var host = CreateHost(out _);
+        await using var host = CreateHost();
         using var scope = host.Services.CreateScope();
         var userManager = scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>();
         var user = new ApplicationUser { UserName = "user" };
@@ -50,9 +50,9 @@ public sealed class WebProgramTests : IClassFixture<PostgresCluster>
     [Fact]
     public async Task ProgramAnswersRobotsTxtAndAsksForCredentialsOfTheProtectedFolder()
     {
-        await using var host = CreateHost(out var client);
+        await using var host = CreateHost();
         await host.StartAsync();
-        client.BaseAddress = new Uri(host.Urls.Single());
+        using var client = new HttpClient { BaseAddress = new Uri(host.Urls.Single()) };
 
         var robots = await client.GetStringAsync("/robots.txt");
         var protectedFolder = await client.GetAsync("/expert-strategies/index.html");
@@ -65,9 +65,9 @@ public sealed class WebProgramTests : IClassFixture<PostgresCluster>
     [Fact]
     public async Task ProtectedFolderLetsInAnAdminWithProtectedPasswordOnly()
     {
-        await using var host = CreateHost(out var client);
+        await using var host = CreateHost();
         await host.StartAsync();
-        client.BaseAddress = new Uri(host.Urls.Single());
+        using var client = new HttpClient { BaseAddress = new Uri(host.Urls.Single()) };
         using (var scope = host.Services.CreateScope())
         {
             var userManager = scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>();
@@ -91,13 +91,12 @@ public sealed class WebProgramTests : IClassFixture<PostgresCluster>
         Assert.Equal(HttpStatusCode.Forbidden, await Get("user", protector.Protect("Secret-123")));
     }
 
-    private WebApplication CreateHost(out HttpClient client)
+    private WebApplication CreateHost()
     {
-        client = new HttpClient();
         return new Program([
             "--urls", "http://127.0.0.1:0",
             $"--ConnectionStrings:LorraLia={cluster.CreateDatabase()}",
-            $"--DataDirectory={System.IO.Directory.CreateTempSubdirectory("lorralia-web-").FullName}",
+            $"--DataDirectory={cluster.CreateFolder()}",
         ]).CreateHost();
     }
 }
