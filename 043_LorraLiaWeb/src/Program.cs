@@ -21,6 +21,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Modularity;
 using Unity;
+using Unity.Lifetime;
 
 namespace LorraLia.Web;
 
@@ -57,7 +58,7 @@ public sealed class Program : ProgramBase
 
         services.AddSingleton(Container);
         Container.RegisterInstance<IConfiguration>(configuration);
-        Container.RegisterType(typeof(IConfigProvider<>), typeof(SettingsConfigProvider<>));
+        Container.RegisterType(typeof(IConfigProvider<>), typeof(SettingsConfigProvider<>), new ContainerControlledLifetimeManager());
 
         services.AddDbContext<ApplicationDbContext>(x => x.UseNpgsql(configuration.GetConnectionString("LorraLia")));
         services.AddIdentity<ApplicationUser, ApplicationRole>(null, ServiceLifetime.Scoped)
