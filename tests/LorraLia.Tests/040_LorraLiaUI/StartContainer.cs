@@ -1,8 +1,14 @@
+using System;
+using System.IO;
 using TordaLor.Modularity;
 using TordaLor.Prism;
 using TordaLor.Services;
 using LorraLia.UI.Prism;
 using Unity;
+using Xunit;
+
+// The start parses the shared AppArguments.Instance, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace LorraLia.Tests.UI;
 
@@ -14,7 +20,14 @@ public static class StartContainer
 {
     public static UnityContainer Create(params string[] args)
     {
-        var arguments = new AppArguments();
+        // Without arguments, a test gets an empty data folder of its own, not the user's.
+        if (args.Length == 0)
+        {
+            args = new[] { "--appDataDirectory", Path.Combine(Path.GetTempPath(), "LorraLiaTests", Guid.NewGuid().ToString("N")) };
+        }
+
+        // ApplicationBase parses the shared instance, which 010's EyeControlsRegistrations hands out again.
+        var arguments = AppArguments.Instance;
         arguments.Parse("LorraLia", args);
         var container = new UnityContainer();
         container.RegisterInstance<IAppArguments>(arguments);
