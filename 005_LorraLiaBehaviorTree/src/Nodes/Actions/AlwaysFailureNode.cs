@@ -8,6 +8,7 @@ using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Nodes.Actions;
 
+[AuraEntity(Name = "Always Failure", Category = "Behavior Tree")]
 public sealed class AlwaysFailureNode : ActionNode<AlwaysFailureNodeProperties>
 {
     /// <summary>

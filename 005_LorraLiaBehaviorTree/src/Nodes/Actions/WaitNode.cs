@@ -39,8 +39,11 @@ namespace LorraLia.BehaviorTree.Nodes.Actions
         {
             base.VisitLoad(source);
 
-            // Replaces the default one-second wait with the stored period.
-            WaitDuration = source.Timeout.ToRandomTimeSpan();
+            // Replaces the default one-second wait with the stored period, where one is stored.
+            if (source.Timeout != null)
+            {
+                WaitDuration = source.Timeout.ToRandomTimeSpan();
+            }
         }
 
         protected override void VisitSave(WaitNodeProperties target)

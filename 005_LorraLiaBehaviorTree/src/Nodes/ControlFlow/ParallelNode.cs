@@ -4,9 +4,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using DynamicData;
 using LorraLia.Shared;
+using LorraLia.Shared.Services;
 
 namespace LorraLia.BehaviorTree.Nodes.ControlFlow;
 
+[AuraEntity(Name = "Parallel", Category = "Behavior Tree")]
 public class ParallelNode : ControlFlowNode<ParallelNodeProperties>
 {
     /// <summary>

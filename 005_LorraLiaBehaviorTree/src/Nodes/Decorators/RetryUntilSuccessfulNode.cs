@@ -3,10 +3,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using LorraLia.Shared;
+using LorraLia.Shared.Services;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Nodes.Decorators;
 
+[AuraEntity(Name = "Retry Until Successful", Category = "Behavior Tree")]
 public class RetryUntilSuccessfulNode : DecoratorNode<RetryUntilSuccessfulNodeProperties>
 {
     /// <summary>

@@ -14,6 +14,11 @@ namespace LorraLia.DefaultAuras.Triggers.WinActive
         public WindowMatchExpression WindowMatchParams { get; set; } = new();
 
         /// <summary>
+        /// Text that the command line or name of the window's process contains; empty takes any process.
+        /// </summary>
+        public string CommandLine { get; set; }
+
+        /// <summary>
         /// The default of 0 is the version number written into the description.
         /// </summary>
         public override int Version { get; set; } = 0;
