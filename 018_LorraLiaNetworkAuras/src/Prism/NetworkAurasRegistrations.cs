@@ -1,3 +1,4 @@
+using LorraLia.NetworkAuras.Services;
 using LorraLia.Shared.Services;
 using Unity;
 using Unity.Extension;
@@ -7,10 +8,11 @@ namespace LorraLia.NetworkAuras.Prism;
 public class NetworkAurasRegistrations : UnityContainerExtension
 {
     /// <summary>
-    /// Registers the network triggers and actions of this assembly, so they can be created from their stored properties.
+    /// Registers the message service and the network triggers and actions of this assembly, so they can be created from their stored properties.
     /// </summary>
     protected override void Initialize()
     {
+        Container.RegisterSingleton<IMessageService, MessageService>();
         Container.Resolve<IAuraRegistrator>().RegisterModelsOf(typeof(NetworkAurasRegistrations).Assembly);
     }
 }

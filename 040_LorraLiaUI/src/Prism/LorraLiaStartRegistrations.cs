@@ -18,8 +18,10 @@ using LorraLia.Web.Repl.Prism;
 using LorraLia.Zenvato.Prism;
 using TordaLor.Blazor.Prism;
 using TordaLor.Native;
+using TordaLor.Prism;
 using Unity;
 using Unity.Extension;
+using WindowsHook;
 
 namespace LorraLia.UI.Prism;
 
@@ -51,7 +53,9 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterSingleton<IWindowListProvider, WindowListProvider>()
             .RegisterType<IWindowSelector, WindowSelector>()
             .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
-            .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>();
+            .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>()
+            .RegisterInstance<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.System, new KeyboardMouseEventsFactory(Hook.GlobalEvents))
+            .RegisterInstance<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.Application, new KeyboardMouseEventsFactory(Hook.AppEvents));
 
         var modules = new PrismModulesConfig
         {

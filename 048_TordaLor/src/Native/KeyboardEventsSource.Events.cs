@@ -6,7 +6,7 @@ using KeyEventHandler = System.Windows.Forms.KeyEventHandler;
 
 namespace TordaLor.Native;
 
-internal sealed partial class KeyboardEventsSource
+public sealed partial class KeyboardEventsSource
 {
     public IObservable<KeyEventArgs> WhenKeyDown => FromSystemHook<KeyEventHandler, KeyEventArgs>(
         handler => (_, args) => handler(args), (hook, handler) => hook.KeyDown += handler, (hook, handler) => hook.KeyDown -= handler);

@@ -24,7 +24,7 @@ namespace TordaLor.Native;
 /// Exposes two reference-counted input hooks, system-wide and application-only, each created on
 /// first subscription and destroyed after the last one ends.
 /// </summary>
-internal sealed partial class KeyboardEventsSource : DisposableReactiveObject, IKeyboardEventsSource
+public sealed partial class KeyboardEventsSource : DisposableReactiveObject, IKeyboardEventsSource
 {
     private static readonly Binder<KeyboardEventsSource> Binder = new();
     private static readonly IFluentLog Log = typeof(KeyboardEventsSource).PrepareLogger();
@@ -48,7 +48,7 @@ internal sealed partial class KeyboardEventsSource : DisposableReactiveObject, I
             .To(x => x.SystemHookIsActive);
     }
 
-    internal KeyboardEventsSource(IFactory<IKeyboardMouseEvents> globalHookFactory, IFactory<IKeyboardMouseEvents> appHookFactory, IScheduler scheduler)
+    public KeyboardEventsSource(IFactory<IKeyboardMouseEvents> globalHookFactory, IFactory<IKeyboardMouseEvents> appHookFactory, IScheduler scheduler)
     {
         systemHook = new SharedHook(
             () => new HookSession("GlobalHook", globalHookFactory)).AddTo(Anchors);

@@ -2,16 +2,20 @@ using System.Reactive.Concurrency;
 using System.Windows.Threading;
 using TordaLor.Dialogs.Services;
 using TordaLor.Modularity;
+using TordaLor.Native;
+using TordaLor.Prism;
 using TordaLor.Wpf.Services;
 using Unity;
 using Unity.Extension;
 using Unity.Lifetime;
+using WindowsHook;
 
 namespace TordaLor.UI;
 
 /// <summary>
 /// Registers the WPF side of the core: the named schedulers (UI, UI when idle, background), the
-/// scheduler provider, crash reporting, message boxes and the hotkey services. Added on the UI
+/// scheduler provider, crash reporting, message boxes and the hotkey services (the keyboard events source over the
+/// hook factories the start registers, installed on the UI thread; the hotkey tracker). Added on the UI
 /// thread, whose dispatcher the UI schedulers run on.
 /// </summary>
 public sealed class WpfCommonRegistrations : UnityContainerExtension
@@ -33,6 +37,11 @@ public sealed class WpfCommonRegistrations : UnityContainerExtension
             .RegisterType<IMessageBoxService, MessageBoxService>(new ContainerControlledLifetimeManager())
             .RegisterType<IUserInputFilterConfigurator, HotkeyWhitelist>(new ContainerControlledLifetimeManager())
             .RegisterType<IRandomPeriodSelector, RandomPeriodSelector>()
-            .RegisterInstance<IHotkeyConverter>(HotkeyGestureConverter.Instance);
+            .RegisterInstance<IHotkeyConverter>(HotkeyGestureConverter.Instance)
+            .RegisterFactory<IKeyboardEventsSource>(x => new KeyboardEventsSource(
+                x.Resolve<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.System),
+                x.Resolve<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.Application),
+                x.Resolve<IScheduler>(WellKnownSchedulers.UI)), new ContainerControlledLifetimeManager())
+            .RegisterType<IHotkeyTracker, HotkeyTracker>();
     }
 }
