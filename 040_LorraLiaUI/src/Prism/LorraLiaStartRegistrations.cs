@@ -77,7 +77,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
             .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>()
             .RegisterInstance<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.System, new KeyboardMouseEventsFactory(Hook.GlobalEvents))
-            .RegisterInstance<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.Application, new KeyboardMouseEventsFactory(Hook.AppEvents));
+            .RegisterInstance<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.Application, new KeyboardMouseEventsFactory(Hook.AppEvents))
             .RegisterFactory<ConfigProviderFromFile>(
                 x => new ConfigProviderFromFile(Path.Combine(x.Resolve<IAppArguments>().AppDataDirectory, ConfigFileName), x.Resolve<IConfigSerializer>()),
                 FactoryLifetime.Singleton)
