@@ -33,9 +33,11 @@ using TordaLor.Blazor.Prism;
 using TordaLor.Modularity;
 using TordaLor.Blazor.Services;
 using TordaLor.Native;
+using TordaLor.Prism;
 using TordaLor.Squirrel.Prism;
 using Unity;
 using Unity.Extension;
+using WindowsHook;
 
 namespace LorraLia.UI.Prism;
 
@@ -74,6 +76,8 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterType<IWindowSelector, WindowSelector>()
             .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
             .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>()
+            .RegisterInstance<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.System, new KeyboardMouseEventsFactory(Hook.GlobalEvents))
+            .RegisterInstance<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.Application, new KeyboardMouseEventsFactory(Hook.AppEvents))
             .RegisterFactory<ConfigProviderFromFile>(
                 x => new ConfigProviderFromFile(Path.Combine(x.Resolve<IAppArguments>().AppDataDirectory, ConfigFileName), x.Resolve<IConfigSerializer>()),
                 FactoryLifetime.Singleton)
