@@ -5,6 +5,7 @@ using CommandLine;
 using LorraLia.AdvancedAuras.Prism;
 using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
+using LorraLia.BlazorAuras.Overlays.WebUI.Prism;
 using LorraLia.DefaultAuras.Prism;
 using LorraLia.Controls.Prism;
 using LorraLia.CsScriptAuras.Prism;
@@ -83,6 +84,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<NetworkAurasRegistrations>(),
                 PrismModuleLoader.Describe<ZenvatoRegistrations>(),
                 PrismModuleLoader.Describe<EyeControlsRegistrations>(),
+                PrismModuleLoader.Describe<WebUIOverlayRegistrations>(),
                 PrismModuleLoader.Describe<CsScriptAurasRegistrations>(),
                 PrismModuleLoader.Describe<OpenCvAurasRegistrations>(),
             }

@@ -110,6 +110,9 @@ namespace LorraLia.Shared
                 .AddTo(Anchors);
         }
 
+        // Loading must run even when the given properties equal the current ones by their record equality (which
+        // may leave out the Id), so the woven setter gets no equality check.
+        [PropertyChanged.DoNotCheckEquality]
         public IAuraProperties Properties
         {
             get

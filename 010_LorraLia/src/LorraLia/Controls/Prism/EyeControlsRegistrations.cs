@@ -2,6 +2,7 @@ using System;
 using System.Reactive.Concurrency;
 using System.Globalization;
 using LorraLia.Controls.Models;
+using LorraLia.Controls.Overlay;
 using LorraLia.Controls.Overlay.ViewModels;
 using LorraLia.Controls.Services;
 using LorraLia.Controls.Services.Regions;
@@ -45,6 +46,7 @@ public class EyeControlsRegistrations : UnityContainerExtension
             new StringPrefixMatcher(factory.Resolve<IAppArguments>().OverlayTitlePrefix)), FactoryLifetime.Singleton);
         Container.RegisterType<IComplexPositionModel, ComplexPositionModel>();
         Container.RegisterType<IAuraOverlayWindowViewModel, AuraOverlayWindowViewModel>();
+        Container.RegisterSingleton<AuraOverlaysController>();
     
         // One instance per container.
         Container.RegisterType<TextEditorSettings>(new ContainerControlledLifetimeManager());

@@ -11,6 +11,7 @@ public abstract class AuraObjectBase<TProperties> : AuraObjectBase, IAuraObject<
 
     public string Description { get; set; }
 
+    [PropertyChanged.DoNotCheckEquality]
     public new TProperties Properties
     {
         get => (TProperties) base.Properties;
