@@ -1,6 +1,7 @@
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.ColorSearch;
 using LorraLia.OpenCVAuras.Triggers.ImageSearch;
+using LorraLia.OpenCVAuras.Triggers.MLSearch;
 using LorraLia.OpenCVAuras.Triggers.TextSearch;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using LorraLia.Shared.Services;
@@ -24,6 +25,7 @@ public class OpenCvAurasRegistrations : UnityContainerExtension
             .RegisterFactory<WindowCaptureTrigger>(x => new WindowCaptureTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
             .RegisterFactory<ColorSearchTrigger>(x => new ColorSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
             .RegisterFactory<ImageSearchTrigger>(x => new ImageSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
+            .RegisterFactory<MLSearchTrigger>(x => new MLSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
             .RegisterFactory<TextSearchTrigger>(x => new TextSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>(), x.Resolve<IRecognitionEngineProvider>()));
 
         var registrator = Container.Resolve<IAuraRegistrator>();
@@ -31,5 +33,6 @@ public class OpenCvAurasRegistrations : UnityContainerExtension
         registrator.Register<ColorSearchTrigger>();
         registrator.Register<ImageSearchTrigger>();
         registrator.Register<TextSearchTrigger>();
+        registrator.Register<MLSearchTrigger>();
     }
 }

@@ -3,6 +3,7 @@ using Emgu.CV.Structure;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.ColorSearch;
 using LorraLia.OpenCVAuras.Triggers.ImageSearch;
+using LorraLia.OpenCVAuras.Triggers.MLSearch;
 using LorraLia.OpenCVAuras.Triggers.TextSearch;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using LorraLia.Shared.Services;
@@ -38,6 +39,8 @@ namespace LorraLia.Tests.OpenCVAuras
         [InlineData("ColorCiede2000", false)]
         [InlineData("Image", true)]
         [InlineData("Image", false)]
+        [InlineData("ML", true)]
+        [InlineData("ML", false)]
         [InlineData("Text", true)]
         [InlineData("Text", false)]
         public void TriggerFindsTargetInFrameAndTurnsActiveNative(string kind, bool withTarget)
@@ -69,13 +72,14 @@ namespace LorraLia.Tests.OpenCVAuras
                 ColorComparisonGranularity = ColorComparisonGranularity.AverageBlock4By4,
             },
             "Image" => new ImageSearchTriggerProperties { ImageData = new BinaryResourceRef { Value = EncodePattern() } },
+            "ML" => new MLSearchTriggerProperties { MLModelData = new BinaryResourceRef { Value = TinyYoloModel.Create() }, MLClassName = "red", SimilarityThreshold = 80 },
             "Text" => new TextSearchTriggerProperties { TargetText = "*hello*", IgnoreCase = true, IncludeTextSegments = true },
             _ => throw new ArgumentOutOfRangeException(nameof(kind))
         };
 
         /// <summary>
-        /// Noise, with the target at (30, 20) when asked for: a red square for the colour search, the pattern for
-        /// the image search; for the text search a page with HELLO (or another word) on it.
+        /// Noise, with the target at (30, 20) when asked for: a red square for the colour and ML searches, the
+        /// pattern for the image search; for the text search a page with HELLO (or another word) on it.
         /// </summary>
         private static Image<Bgr, byte> MakeFrame(string kind, bool withTarget)
         {
@@ -94,7 +98,7 @@ namespace LorraLia.Tests.OpenCVAuras
                 for (var y = 0; y < PatternSize; y++)
                 for (var x = 0; x < PatternSize; x++)
                 {
-                    frame[20 + y, 30 + x] = kind == "Image" ? PatternAt(x, y) : new Bgr(30, 30, 200);
+                    frame[20 + y, 30 + x] = kind == "Image" ? PatternAt(x, y) : kind == "ML" ? new Bgr(0, 0, 255) : new Bgr(30, 30, 200);
                 }
             }
 
