@@ -31,6 +31,27 @@ public sealed class YoloModel : IYoloModel, IMLModel
         OutputParser = new YoloOutputParser();
     }
 
+    /// <summary>
+    /// The model run on the execution provider chosen, with the thread counts given (0 lets ONNX Runtime choose).
+    /// </summary>
+    public static YoloModel Load(byte[] modelData, MLExecutionProvider executionProvider, int interOpNumThreads, int intraOpNumThreads)
+    {
+        using var options = new SessionOptions { InterOpNumThreads = interOpNumThreads, IntraOpNumThreads = intraOpNumThreads };
+        switch (executionProvider)
+        {
+            case MLExecutionProvider.Cuda:
+                options.AppendExecutionProvider_CUDA();
+                break;
+            case MLExecutionProvider.TensorRt:
+                options.AppendExecutionProvider_Tensorrt();
+                break;
+            case MLExecutionProvider.DirectML:
+                throw new NotSupportedException("DirectML needs the DirectML build of ONNX Runtime, which the program does not ship");
+        }
+
+        return new YoloModel(modelData, options);
+    }
+
     public IReadOnlyList<byte> ModelData => modelData;
 
     public InferenceSession InferenceSession { get; }

@@ -5,7 +5,6 @@ using System.Threading;
 using Emgu.CV;
 using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
-using SixLabors.ImageSharp.PixelFormats;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using LorraLia.Shared.Services;
@@ -15,15 +14,13 @@ using TordaLor.Scaffolding;
 namespace LorraLia.OpenCVAuras.Triggers.ImageSearch;
 
 /// <summary>
-/// Looks for the template picture (ImageData, an encoded image file) in the target region by normalized correlation
-/// (OpenCV's TM_CCOEFF_NORMED); a position whose similarity (0-100) reaches SimilarityThreshold is a match. With
-/// IncludeAllMatches every match is kept whose overlap with a better one stays at most OverlapThreshold percent.
+/// Looks for the template picture (ImageData, an encoded image file) in the target region (TemplateSearch): a
+/// position whose similarity (0-100) reaches SimilarityThreshold is a match; with IncludeAllMatches every match is
+/// kept whose overlap with a better one stays at most OverlapThreshold percent.
 /// </summary>
 [AuraEntity(Name = "Image Search", Category = "Computer Vision")]
 internal sealed class ImageSearchTrigger : WindowCaptureTriggerBase<ImageSearchTriggerProperties, IImageSearchDetectionResult>, IImageSearchTrigger
 {
-    private const int MaxMatches = 100;
-
     private BinaryResourceRef imageData;
     private Image<Bgr, byte> template;
 
@@ -61,45 +58,8 @@ internal sealed class ImageSearchTrigger : WindowCaptureTriggerBase<ImageSearchT
 
     protected override IImageSearchDetectionResult Detect(Image<Bgr, byte> image, Image<Bgr, byte> output, CancellationToken cancellationToken)
     {
-        var picture = template ??= DecodeTemplate(imageData);
-        var matches = new List<TemplateMatchResult>();
-        var best = TemplateMatchResult.Empty;
-        if (picture != null && picture.Width <= image.Width && picture.Height <= image.Height)
-        {
-            using var scores = new Mat();
-            CvInvoke.MatchTemplate(image, picture, scores, TemplateMatchingType.CcoeffNormed);
-            while (matches.Count < MaxMatches)
-            {
-                cancellationToken.ThrowIfCancellationRequested();
-                double minValue = 0, maxValue = 0;
-                Point minLocation = default, maxLocation = default;
-                CvInvoke.MinMaxLoc(scores, ref minValue, ref maxValue, ref minLocation, ref maxLocation);
-                var match = new TemplateMatchResult(maxValue * 100, new Rectangle(maxLocation, picture.Size));
-                if (matches.Count == 0)
-                {
-                    best = match;
-                }
-
-                if (match.Similarity < SimilarityThreshold)
-                {
-                    break;
-                }
-
-                if (matches.All(x => OverlapPercent(x.Bounds, match.Bounds) <= OverlapThreshold))
-                {
-                    matches.Add(match);
-                }
-
-                if (!IncludeAllMatches)
-                {
-                    break;
-                }
-
-                // The neighbours of a peak score nearly as high: clear the positions within half a template of it.
-                CvInvoke.Rectangle(scores, new Rectangle(maxLocation.X - picture.Width / 2, maxLocation.Y - picture.Height / 2, picture.Width, picture.Height), new MCvScalar(-1), -1);
-            }
-        }
-
+        var picture = template ??= TemplateSearch.Decode(imageData);
+        var (best, matches) = TemplateSearch.Find(image, picture, SimilarityThreshold, OverlapThreshold, IncludeAllMatches, cancellationToken);
         matches.ForEach(x => DrawBounds(output, x.Bounds));
         Similarity = best.Similarity;
         var isMatch = matches.Count > 0;
@@ -118,34 +78,6 @@ internal sealed class ImageSearchTrigger : WindowCaptureTriggerBase<ImageSearchT
             Bounds = isMatch ? matches[0].Bounds : null,
             SuccessState = new Annotated<bool?>(isMatch, picture == null ? "No picture to search for" : $"Best similarity {best.Similarity:F1}% at {best.Bounds}"),
         };
-    }
-
-    private static double OverlapPercent(Rectangle first, Rectangle second)
-    {
-        var intersection = Rectangle.Intersect(first, second);
-        var intersectionArea = (double)intersection.Width * intersection.Height;
-        var unionArea = (double)first.Width * first.Height + (double)second.Width * second.Height - intersectionArea;
-        return unionArea <= 0 ? 0 : 100 * intersectionArea / unionArea;
-    }
-
-    /// <summary>
-    /// The picture decoded by ImageSharp (PNG, JPEG, BMP, GIF, ...); null when there are no bytes.
-    /// </summary>
-    private static unsafe Image<Bgr, byte> DecodeTemplate(BinaryResourceRef resource)
-    {
-        if (resource?.Value is not { Length: > 0 } bytes)
-        {
-            return null;
-        }
-
-        using var decoded = SixLabors.ImageSharp.Image.Load<Bgr24>(bytes);
-        var pixels = new byte[decoded.Width * decoded.Height * 3];
-        decoded.CopyPixelDataTo(pixels);
-        fixed (byte* scan0 = pixels)
-        {
-            using var wrapped = new Image<Bgr, byte>(decoded.Width, decoded.Height, decoded.Width * 3, (IntPtr)scan0);
-            return wrapped.Clone();
-        }
     }
 
     protected override void VisitLoad(ImageSearchTriggerProperties source)

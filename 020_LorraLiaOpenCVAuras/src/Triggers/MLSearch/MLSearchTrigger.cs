@@ -9,7 +9,6 @@ using LorraLia.OpenCVAuras.ML.Yolo;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using LorraLia.Shared.Services;
-using Microsoft.ML.OnnxRuntime;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
 
@@ -127,20 +126,7 @@ internal sealed class MLSearchTrigger : WindowCaptureTriggerBase<MLSearchTrigger
             return null;
         }
 
-        using var options = new SessionOptions { InterOpNumThreads = InterOpNumThreads, IntraOpNumThreads = IntraOpNumThreads };
-        switch (ExecutionProvider)
-        {
-            case MLExecutionProvider.Cuda:
-                options.AppendExecutionProvider_CUDA();
-                break;
-            case MLExecutionProvider.TensorRt:
-                options.AppendExecutionProvider_Tensorrt();
-                break;
-            case MLExecutionProvider.DirectML:
-                throw new NotSupportedException("DirectML needs the DirectML build of ONNX Runtime, which the program does not ship");
-        }
-
-        return new YoloModel(bytes, options);
+        return ML.YoloModel.Load(bytes, ExecutionProvider, InterOpNumThreads, IntraOpNumThreads);
     }
 
     protected override void VisitLoad(MLSearchTriggerProperties source)
