@@ -1,3 +1,6 @@
+using LorraLia.OpenCVAuras.Nodes.ColorCheck;
+using LorraLia.OpenCVAuras.Nodes.ImageSearch;
+using LorraLia.OpenCVAuras.Nodes.MLSearch;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.ColorSearch;
 using LorraLia.OpenCVAuras.Triggers.ImageSearch;
@@ -34,5 +37,8 @@ public class OpenCvAurasRegistrations : UnityContainerExtension
         registrator.Register<ImageSearchTrigger>();
         registrator.Register<TextSearchTrigger>();
         registrator.Register<MLSearchTrigger>();
+        registrator.Register<ColorCheckNode>();
+        registrator.Register<ImageSearchNode>();
+        registrator.Register<MLSearchNode>();
     }
 }

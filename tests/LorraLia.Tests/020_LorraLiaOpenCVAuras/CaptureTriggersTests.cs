@@ -1,11 +1,17 @@
 using Emgu.CV;
 using Emgu.CV.Structure;
+using LorraLia.BehaviorTree.Nodes;
+using LorraLia.OpenCVAuras.Nodes.ColorCheck;
+using LorraLia.OpenCVAuras.Nodes.ImageSearch;
+using LorraLia.OpenCVAuras.Nodes.MLFindClass;
+using LorraLia.OpenCVAuras.Nodes.MLSearch;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.ColorSearch;
 using LorraLia.OpenCVAuras.Triggers.ImageSearch;
 using LorraLia.OpenCVAuras.Triggers.MLSearch;
 using LorraLia.OpenCVAuras.Triggers.TextSearch;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
+using LorraLia.Shared;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using LorraLia.Tests.Shared;
@@ -14,14 +20,15 @@ using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using TordaLor.Modularity;
 using TordaLor.Native;
+using TordaLor.Scaffolding;
 using Unity;
 using Xunit;
 
 namespace LorraLia.Tests.OpenCVAuras
 {
     /// <summary>
-    /// Each capture trigger is made at the start from its saved properties and searches a frame the test hands in
-    /// through the capture service (the real one captures the screen on Windows).
+    /// Each capture trigger and node is made at the start from its saved properties and searches a frame the test
+    /// hands in through the capture service (the real one captures the screen on Windows).
     /// </summary>
     public class CaptureTriggersTests
     {
@@ -61,6 +68,30 @@ namespace LorraLia.Tests.OpenCVAuras
             }
 
             Wait.Until(() => ((IAuraTrigger)trigger).IsActive == withTarget, $"trigger active = {withTarget}");
+        }
+
+        [Theory]
+        [InlineData("ColorEuclidean", true)]
+        [InlineData("ColorEuclidean", false)]
+        [InlineData("Image", true)]
+        [InlineData("Image", false)]
+        [InlineData("ML", true)]
+        [InlineData("ML", false)]
+        public async Task NodeSucceedsOnlyWhenTheScreenHoldsTheTargetNative(string kind, bool withTarget)
+        {
+            using var frame = MakeFrame(kind, withTarget);
+            using var container = StartContainer.Create();
+            container.RegisterInstance<IWindowImageCapture>(new HandedInCapture(frame));
+            var threshold = new ValueRange<Percentage> { Min = new Percentage(90) };
+            IAuraProperties properties = kind switch
+            {
+                "ColorEuclidean" => new ColorCheckNodeProperties { TargetColor = Color.FromRgb(200, 30, 30), SimilarityThreshold = threshold, ColorComparisonGranularity = ColorComparisonGranularity.AverageBlock4By4 },
+                "Image" => new ImageSearchNodeProperties { ImageData = new BinaryResourceRef { Value = EncodePattern() }, SimilarityThreshold = threshold },
+                _ => new MLSearchNodeProperties { MLModelData = new BinaryResourceRef { Value = TinyYoloModel.Create() }, MLClassName = "red", ConfidenceThreshold = 80 },
+            };
+            using var node = container.Resolve<IAuraObjectFactory>().CreateModel<INode>(properties);
+
+            Assert.Equal(withTarget ? NodeStatus.Success : NodeStatus.Failure, await node.Tick(CancellationToken.None));
         }
 
         private static WindowCaptureTriggerProperties MakeProperties(string kind) => kind switch
