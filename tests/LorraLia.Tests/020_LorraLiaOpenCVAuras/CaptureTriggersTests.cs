@@ -40,6 +40,7 @@ namespace LorraLia.Tests.OpenCVAuras
         }
 
         [Theory]
+        [InlineData("Capture", true)]
         [InlineData("ColorEuclidean", true)]
         [InlineData("ColorEuclidean", false)]
         [InlineData("ColorCiede2000", true)]
@@ -102,6 +103,7 @@ namespace LorraLia.Tests.OpenCVAuras
                 SimilarityMethod = kind == "ColorEuclidean" ? ColorSimilarityMethod.EuclideanDistance : ColorSimilarityMethod.CIEDE2000,
                 ColorComparisonGranularity = ColorComparisonGranularity.AverageBlock4By4,
             },
+            "Capture" => new DebugWindowCaptureTriggerProperties(),
             "Image" => new ImageSearchTriggerProperties { ImageData = new BinaryResourceRef { Value = EncodePattern() } },
             "ML" => new MLSearchTriggerProperties { MLModelData = new BinaryResourceRef { Value = TinyYoloModel.Create() }, MLClassName = "red", SimilarityThreshold = 80 },
             "Text" => new TextSearchTriggerProperties { TargetText = "*hello*", IgnoreCase = true, IncludeTextSegments = true },
