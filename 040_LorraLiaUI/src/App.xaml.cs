@@ -1,4 +1,7 @@
+using System.Windows;
+using LorraLia.UI.MainWindow.ViewModels;
 using LorraLia.UI.Prism;
+using TordaLor.Blazor.Wpf;
 using Unity;
 
 namespace LorraLia.UI;
@@ -11,5 +14,19 @@ public partial class App
     protected override void RegisterParts(IUnityContainer container)
     {
         container.AddExtension(new LorraLiaStartRegistrations(TordaLor.Modularity.AppArguments.Instance.Arguments));
+    }
+
+    /// <summary>
+    /// The main window shows the main-window view model through its Blazor view.
+    /// </summary>
+    protected override Window CreateMainWindow()
+    {
+        var window = base.CreateMainWindow();
+        window.Content = new BlazorContentControl
+        {
+            Container = Container,
+            DataContext = Container.Resolve<MainWindowViewModel>()
+        };
+        return window;
     }
 }

@@ -10,7 +10,7 @@ using System.Reactive.Linq;
 
 namespace LorraLia.UI.EventViewer;
 
-public class AuraEventLogViewer : BlazorReactiveComponent<AuraEventLogViewerViewModel>
+public partial class AuraEventLogViewer : BlazorReactiveComponent<AuraEventLogViewerViewModel>
 {
     protected override void OnParametersSet()
     {

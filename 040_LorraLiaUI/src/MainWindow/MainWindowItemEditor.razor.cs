@@ -17,6 +17,6 @@ namespace LorraLia.UI.MainWindow;
 /// Blazor component for the main window item editor; its markup and logic live in the paired razor
 /// file.
 /// </summary>
-public class MainWindowItemEditor : BlazorReactiveComponent
+public partial class MainWindowItemEditor : BlazorReactiveComponent
 {
 }

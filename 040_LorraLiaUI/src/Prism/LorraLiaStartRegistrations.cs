@@ -18,7 +18,9 @@ using LorraLia.OpenCVAuras.Prism;
 using LorraLia.Repl.Scaffolding;
 using LorraLia.Shared.Prism;
 using LorraLia.Shared.Services;
+using LorraLia.UI.AuraEditor;
 using LorraLia.UI.Core;
+using LorraLia.UI.EventViewer;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.Web.Repl.Prism;
 using LorraLia.Zenvato.Prism;
@@ -93,6 +95,9 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         BlazorServiceCollection.Instance.AddWpfBlazorWebView();
         BlazorServiceCollection.Instance.AddAntDesign();
         Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraEventLogViewer));
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraVariablesEditor));
+
     }
 
     /// <summary>

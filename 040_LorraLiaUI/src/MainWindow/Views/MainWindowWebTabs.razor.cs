@@ -14,6 +14,6 @@ namespace LorraLia.UI.MainWindow.Views;
 /// <summary>
 /// Blazor tabs component bound to an IMainWindowSecondaryPanel as its data context.
 /// </summary>
-public class MainWindowWebTabs : BlazorReactiveComponent<IMainWindowSecondaryPanel>
+public partial class MainWindowWebTabs : BlazorReactiveComponent<IMainWindowSecondaryPanel>
 {
 }

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using LorraLia.Shared;
+using LorraLia.Shared.Model;
+using LorraLia.Shared.Services;
+using LorraLia.UI.AuraEditor;
+using LorraLia.UI.AuraTree.ViewModels;
+using LorraLia.UI.EventViewer;
+using LorraLia.UI.MainWindow.Models;
+using LorraLia.UI.Prism.Modularity;
+using ReactiveUI;
+using TordaLor.Modularity;
+using TordaLor.Scaffolding;
+using Unity;
+
+namespace LorraLia.UI.MainWindow.ViewModels;
+
+/// <summary>
+/// The main window: the aura tree, the editor of the selected item, the secondary panel (event log, aura variables)
+/// and the blocks other parts add to its areas; its settings are LorraLiaMainWindowConfig.
+/// </summary>
+public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IMainWindowBlocksRegistrator
+{
+    private readonly IUnityContainer container;
+
+    public MainWindowViewModel(
+        IUnityContainer container,
+        WebAuraTreeAdapter auraTree,
+        MainWindowSecondaryPanel secondaryPanel,
+        IConfigProvider<LorraLiaMainWindowConfig> configProvider)
+    {
+        this.container = container;
+        AuraTree = auraTree.AddTo(Anchors);
+        SecondaryPanel = secondaryPanel.AddTo(Anchors);
+        Config = configProvider.ActualConfig;
+        SecondaryPanel.IsExpanded = Config.ShowEventLog || Config.SecondaryPanelHeight > 0;
+
+        AddSecondaryPanelItem<AuraEventLogViewerViewModel>().AddTo(Anchors);
+        AddSecondaryPanelItem<AuraVariablesEditorViewModel>().AddTo(Anchors);
+
+        AuraTree.WhenAnyValue(x => x.SelectedItem)
+            .Select(x => (x?.Content as EyeItemTreeViewItemViewModel)?.Item)
+            .Subscribe(x =>
+            {
+                SelectedItem = x;
+                foreach (var tab in SecondaryPanel.Tabs)
+                {
+                    if (tab.Content is AuraVariablesEditorViewModel variablesEditor)
+                    {
+                        variablesEditor.Source = x as IHasVariables;
+                    }
+                }
+            })
+            .AddTo(Anchors);
+    }
+
+    public WebAuraTreeAdapter AuraTree { get; }
+
+    public MainWindowSecondaryPanel SecondaryPanel { get; }
+
+    public LorraLiaMainWindowConfig Config { get; }
+
+    /// <summary>
+    /// The item selected in the tree, which MainWindowItemEditor edits.
+    /// </summary>
+    public IEyeItem SelectedItem { get; private set; }
+
+    public ObservableCollection<ContentBlock> StatusBarItemsLeft { get; } = new();
+
+    public ObservableCollection<ContentBlock> StatusBarItemsRight { get; } = new();
+
+    public ObservableCollection<ContentBlock> TitleBarItemsLeft { get; } = new();
+
+    public ObservableCollection<ContentBlock> TitleBarItemsRight { get; } = new();
+
+    public ObservableCollection<ContentBlock> TreeHeaderItems { get; } = new();
+
+    public ObservableCollection<ContentBlock> MainPanelItems { get; } = new();
+
+    public IDisposable AddStatusBarItemLeft<T>(object dataTemplateKey = null) => AddTo<T>(StatusBarItemsLeft, dataTemplateKey);
+
+    public IDisposable AddStatusBarItemRight<T>(object dataTemplateKey = null) => AddTo<T>(StatusBarItemsRight, dataTemplateKey);
+
+    public IDisposable AddTitleBarRightItem<T>(object dataTemplateKey = null) => AddTo<T>(TitleBarItemsRight, dataTemplateKey);
+
+    public IDisposable AddTitleBarLeftItem<T>(object dataTemplateKey = null) => AddTo<T>(TitleBarItemsLeft, dataTemplateKey);
+
+    public IDisposable AddTreeHeaderItem<T>(object dataTemplateKey = null) => AddTo<T>(TreeHeaderItems, dataTemplateKey);
+
+    public IDisposable AddMainPanelItem<T>(object dataTemplateKey = null) => AddTo<T>(MainPanelItems, dataTemplateKey);
+
+    public IDisposable AddSecondaryPanelItem<T>(object dataTemplateKey = null)
+    {
+        var block = CreateBlock<T>(dataTemplateKey);
+        SecondaryPanel.Add(block);
+        return Disposable.Create(() =>
+        {
+            SecondaryPanel.Remove(block);
+            block.Dispose();
+        });
+    }
+
+    private IDisposable AddTo<T>(ObservableCollection<ContentBlock> area, object dataTemplateKey)
+    {
+        var block = CreateBlock<T>(dataTemplateKey);
+        area.Add(block);
+        return Disposable.Create(() =>
+        {
+            area.Remove(block);
+            block.Dispose();
+        });
+    }
+
+    /// <summary>
+    /// The block's content comes from the container; it is disposed with the block.
+    /// </summary>
+    private ContentBlock CreateBlock<T>(object dataTemplateKey)
+    {
+        var content = container.Resolve<T>();
+        var block = new ContentBlock(content, dataTemplateKey);
+        if (content is IDisposable disposable)
+        {
+            block.Anchors.Add(disposable);
+        }
+        return block;
+    }
+}
