@@ -21,6 +21,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Modularity;
 using Unity;
+using Unity.Lifetime;
 
 namespace LorraLia.Web;
 
@@ -57,7 +58,7 @@ public sealed class Program : ProgramBase
 
         services.AddSingleton(Container);
         Container.RegisterInstance<IConfiguration>(configuration);
-        Container.RegisterType(typeof(IConfigProvider<>), typeof(SettingsConfigProvider<>));
+        Container.RegisterType(typeof(IConfigProvider<>), typeof(SettingsConfigProvider<>), new ContainerControlledLifetimeManager());
 
         services.AddDbContext<ApplicationDbContext>(x => x.UseNpgsql(configuration.GetConnectionString("LorraLia")));
         services.AddIdentity<ApplicationUser, ApplicationRole>(null, ServiceLifetime.Scoped)
@@ -67,9 +68,15 @@ public sealed class Program : ProgramBase
         services.AddSingleton<ICryptoTransformProcessor, DataProtectionCryptoTransformProcessor>();
 
         services.AddAuthentication(LorraLiaAuthenticationDefaults.BrowserCookieScheme)
-            .AddCookie(LorraLiaAuthenticationDefaults.BrowserCookieScheme);
-        services.AddAuthorization(x => x.AddPolicy(LorraLiaAuthenticationDefaults.BrowserCookiePolicy,
-            policy => policy.AddAuthenticationSchemes(LorraLiaAuthenticationDefaults.BrowserCookieScheme).RequireAuthenticatedUser()));
+            .AddCookie(LorraLiaAuthenticationDefaults.BrowserCookieScheme)
+            .AddLorraLiaJwtBearer(configuration.GetSection("JwtValidation").Get<LorraLiaJwtValidationConfiguration>() ?? new LorraLiaJwtValidationConfiguration());
+        services.AddAuthorization(x =>
+        {
+            x.AddPolicy(LorraLiaAuthenticationDefaults.BrowserCookiePolicy,
+                policy => policy.AddAuthenticationSchemes(LorraLiaAuthenticationDefaults.BrowserCookieScheme).RequireAuthenticatedUser());
+            x.AddPolicy(LorraLiaAuthenticationDefaults.LegacyDesktopBearerPolicy,
+                policy => policy.AddAuthenticationSchemes(LorraLiaAuthenticationDefaults.LegacyDesktopBearerScheme).RequireAuthenticatedUser());
+        });
 
         services.AddSingleton<IAuraMarkdownService, AuraMarkdownService>();
         services.AddSingleton<IAuraMarkdownRazorAdapter, AuraMarkdownRazorAdapter>();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using CommandLine;
 using LorraLia.AdvancedAuras.Prism;
@@ -16,9 +17,13 @@ using LorraLia.Loader.Shared.Prism;
 using LorraLia.NetworkAuras.Prism;
 using LorraLia.OpenCVAuras.Prism;
 using LorraLia.Repl.Scaffolding;
+using LorraLia.Shared;
+using LorraLia.Shared.Items;
 using LorraLia.Shared.Prism;
 using LorraLia.Shared.Services;
 using LorraLia.UI.AuraEditor;
+using LorraLia.UI.AuraTree.Services;
+using LorraLia.UI.Core.Models;
 using LorraLia.UI.Core;
 using LorraLia.UI.EventViewer;
 using LorraLia.UI.Prism.Modularity;
@@ -27,8 +32,10 @@ using LorraLia.Zenvato.Prism;
 using AntDesign;
 using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Blazor.Prism;
+using TordaLor.Modularity;
 using TordaLor.Blazor.Services;
 using TordaLor.Native;
+using TordaLor.Squirrel.Prism;
 using Unity;
 using Unity.Extension;
 
@@ -36,11 +43,17 @@ namespace LorraLia.UI.Prism;
 
 /// <summary>
 /// The program's own registrations, added by App after the core ones (046 CommonRegistrations, 049
-/// WpfCommonRegistrations): the shared aura services, then the parts listed as the module configuration and loaded
-/// through it; modules named by --moduleBlacklist stay out. Tests build their container through this class.
+/// WpfCommonRegistrations): the shared aura services and the settings file, then the parts listed as the module
+/// configuration and loaded through it; modules named by --moduleBlacklist stay out. At the end the aura tree is
+/// loaded from the data folder and its auras run. Tests build their container through this class.
 /// </summary>
 public sealed class LorraLiaStartRegistrations : UnityContainerExtension
 {
+    /// <summary>
+    /// The program's settings file (ConfigProviderFromFile) in the data folder.
+    /// </summary>
+    public const string ConfigFileName = "config.json";
+
     private readonly string[] arguments;
 
     public LorraLiaStartRegistrations(string[] arguments)
@@ -62,7 +75,20 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterSingleton<IWindowListProvider, WindowListProvider>()
             .RegisterType<IWindowSelector, WindowSelector>()
             .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
-            .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>();
+            .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>()
+            .RegisterFactory<ConfigProviderFromFile>(
+                x => new ConfigProviderFromFile(Path.Combine(x.Resolve<IAppArguments>().AppDataDirectory, ConfigFileName), x.Resolve<IConfigSerializer>()),
+                FactoryLifetime.Singleton)
+            .RegisterFactory<IConfigProvider>(x => x.Resolve<ConfigProviderFromFile>())
+            .RegisterType(typeof(IConfigProvider<>), typeof(ConfigProviderFromFile<>))
+            .RegisterSingleton<IAuraTreeFileReaderWriterV1, AuraTreeFileReaderWriterV1>()
+            .RegisterSingleton<IEyePropertiesFileAccessorV1<EyeItemProperties>, EyePropertiesFileAccessorV1>()
+            .RegisterSingleton<EyeSharedServices>()
+            .RegisterFactory<IEyeSharedServices>(x => x.Resolve<EyeSharedServices>());
+        var registrator = Container.Resolve<IAuraRegistrator>();
+        registrator.Register<EyeAura>();
+        registrator.Register<EyeFolder>();
+        registrator.Register<EyeBehaviorTree>();
 
         // The licence state and the hub login popup stay here, outside the modules --moduleBlacklist can drop.
         Container.RegisterSingleton<ISecurityTokenProvider, SecurityTokenProvider>()
@@ -73,6 +99,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         {
             Modules = new List<DiscoveredPrismModuleInfo>
             {
+                PrismModuleLoader.Describe<UpdaterRegistrations>(),
                 PrismModuleLoader.Describe<NativeRegistrations>(),
                 PrismModuleLoader.Describe<LoaderSharedModule>(),
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
@@ -92,6 +119,10 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
 
         BlazorServiceCollection.Instance.AddRepl(Container);
+
+        // The start is over: AppStarted is raised, then the aura tree is read from the data folder and its auras run.
+        Container.Resolve<ILifecycleEventsProvider>();
+        Container.Resolve<EyeSharedServices>().Load();
         BlazorServiceCollection.Instance.AddWpfBlazorWebView();
         BlazorServiceCollection.Instance.AddAntDesign();
         Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();

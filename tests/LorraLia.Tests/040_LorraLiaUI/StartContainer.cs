@@ -1,60 +1,39 @@
+using System;
+using System.IO;
 using TordaLor.Modularity;
 using TordaLor.Prism;
+using TordaLor.Services;
 using LorraLia.UI.Prism;
 using Unity;
-using System;
-using System.ComponentModel;
-using System.Reactive.Linq;
-using TordaLor.Services;
+using Xunit;
+
+// The start parses the shared AppArguments.Instance, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace LorraLia.Tests.UI;
 
 /// <summary>
 /// The container as ApplicationBase builds it, less the WPF side (049 WpfCommonRegistrations), which does not run
-/// here: the parsed arguments, the application accessor, the core registrations, then the program's own start
-/// registrations. ApplicationBase registers its WPF lifetime object as IApplicationAccessor; here it is TestApplication.
+/// here: the parsed arguments, the application (a stand-in for its WPF-bound lifetime), the core registrations, then the program's own start registrations.
 /// </summary>
 public static class StartContainer
 {
     public static UnityContainer Create(params string[] args)
     {
-        var arguments = new AppArguments();
+        // Without arguments, a test gets an empty data folder of its own, not the user's.
+        if (args.Length == 0)
+        {
+            args = new[] { "--appDataDirectory", Path.Combine(Path.GetTempPath(), "LorraLiaTests", Guid.NewGuid().ToString("N")) };
+        }
+
+        // ApplicationBase parses the shared instance, which 010's EyeControlsRegistrations hands out again.
+        var arguments = AppArguments.Instance;
         arguments.Parse("LorraLia", args);
         var container = new UnityContainer();
         container.RegisterInstance<IAppArguments>(arguments);
-        container.RegisterInstance<IApplicationAccessor>(new TestApplication(arguments.AppName));
+        container.RegisterInstance<IApplicationAccessor>(new TestApplicationAccessor());
         container.AddExtension(new CommonRegistrations());
         container.AddExtension(new LorraLiaStartRegistrations(args));
         return container;
     }
-}
-
-/// <summary>
-/// The application as the tests' container gives it: loaded, never exiting.
-/// </summary>
-public sealed class TestApplication(string applicationName) : IApplicationAccessor
-{
-    public event PropertyChangedEventHandler PropertyChanged;
-
-    public string ApplicationName => applicationName;
-
-    public bool IsLoaded => true;
-
-    public bool IsExiting => false;
-
-    public bool LastExitWasGraceful => true;
-
-    public bool LastLoadWasSuccessful => true;
-
-    public IObservable<int> WhenExit => Observable.Never<int>();
-
-    public IObservable<int> WhenTerminate => Observable.Never<int>();
-
-    public void ReportIsLoaded()
-    {
-    }
-
-    public void Exit() => throw new NotSupportedException("Tests don't exit");
-
-    public void Terminate(int exitCode) => throw new NotSupportedException("Tests don't exit");
 }
