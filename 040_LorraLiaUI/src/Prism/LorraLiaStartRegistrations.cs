@@ -22,9 +22,11 @@ using LorraLia.Shared;
 using LorraLia.Shared.Items;
 using LorraLia.Shared.Prism;
 using LorraLia.Shared.Services;
+using LorraLia.UI.AuraEditor;
 using LorraLia.UI.AuraTree.Services;
 using LorraLia.UI.Core.Models;
 using LorraLia.UI.Core;
+using LorraLia.UI.EventViewer;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.Web.Repl.Prism;
 using LorraLia.Zenvato.Prism;
@@ -130,6 +132,12 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         // The start is over: AppStarted is raised, then the aura tree is read from the data folder and its auras run.
         Container.Resolve<ILifecycleEventsProvider>();
         Container.Resolve<EyeSharedServices>().Load();
+        BlazorServiceCollection.Instance.AddWpfBlazorWebView();
+        BlazorServiceCollection.Instance.AddAntDesign();
+        Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraEventLogViewer));
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraVariablesEditor));
+
     }
 
     /// <summary>
