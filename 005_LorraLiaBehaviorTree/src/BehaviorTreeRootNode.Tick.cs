@@ -1,9 +1,13 @@
+using System;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DynamicData;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
+using LorraLia.Shared.Scaffolding;
+using ReactiveUI;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree;
@@ -11,7 +15,8 @@ namespace LorraLia.BehaviorTree;
 public sealed partial class BehaviorTreeRootNode
 {
     /// <summary>
-    /// The trees are the root's children, by id.
+    /// The trees are the root's children, by id. While EnableTicking is on the root ticks itself, waiting a period
+    /// drawn from TickPeriod after each tick.
     /// </summary>
     public BehaviorTreeRootNode()
     {
@@ -19,6 +24,16 @@ public sealed partial class BehaviorTreeRootNode
             .Filter(x => x is IBehaviorTreeNode)
             .Transform(x => (IBehaviorTreeNode) x)
             .AsObservableCache()
+            .AddTo(Anchors);
+
+        this.WhenAnyValue(x => x.EnableTicking, x => x.TickPeriod, (enabled, period) => new { IsEnabled = enabled == true, Period = period })
+            .Select(x => x.IsEnabled
+                ? Observable.Defer(() => Observable.Timer(x.Period.GenerateRandomValue()))
+                    .SelectMany(_ => Observable.FromAsync(Tick))
+                    .Repeat()
+                : Observable.Empty<NodeStatus>())
+            .Switch()
+            .Subscribe()
             .AddTo(Anchors);
     }
 
@@ -29,5 +44,19 @@ public sealed partial class BehaviorTreeRootNode
     {
         var mainTree = MainTree;
         return mainTree == null ? Task.FromResult(NodeStatus.Idle) : mainTree.Tick(cancellationToken);
+    }
+
+    protected override void VisitLoad(BehaviorTreeRootProperties source)
+    {
+        base.VisitLoad(source);
+        MainTreeId = source.MainTreeId;
+        TickPeriod = source.TickPeriod?.ToRandomTimeSpan() ?? TickPeriod;
+    }
+
+    protected override void VisitSave(BehaviorTreeRootProperties target)
+    {
+        base.VisitSave(target);
+        target.MainTreeId = MainTreeId;
+        target.TickPeriod = TickPeriod.ToProperties();
     }
 }

@@ -7,6 +7,7 @@ using LorraLia.Shared.Triggers;
 using TordaLor.Scaffolding;
 using BlazorReteJs.Api;
 using LorraLia.Shared.Model;
+using ReactiveUI;
 
 namespace LorraLia.BehaviorTree;
 
@@ -15,8 +16,11 @@ namespace LorraLia.BehaviorTree;
 /// pausing, layout and enabling that apply to them.
 /// </summary>
 [AuraEntity(Name = "Behavior Tree Root")]
-public sealed partial class BehaviorTreeRootNode : NodeBase<BTRootNodeProperties>, IBehaviorTreeRootNode
+public sealed partial class BehaviorTreeRootNode : NodeBase<BehaviorTreeRootProperties>, IBehaviorTreeRootNode
 {
+    private RandomTimeSpan tickPeriod = TimeSpan.FromSeconds(1);
+    private AnnotatedBoolean enableTicking = new(true);
+
     [AuraProperty] 
     public string MainTreeId { get; set; }
     
@@ -34,10 +38,15 @@ public sealed partial class BehaviorTreeRootNode : NodeBase<BTRootNodeProperties
     public override int MaxOutputs => 1;
     
     /// <summary>
-    /// The tick period is a RandomTimeSpan, so the interval between ticks may vary.
+    /// The tick period is a RandomTimeSpan, so the interval between ticks may vary; one second until a period is
+    /// loaded.
     /// </summary>
     [AuraProperty] 
-    public RandomTimeSpan TickPeriod { get; set; }
+    public RandomTimeSpan TickPeriod
+    {
+        get => tickPeriod;
+        set => this.RaiseAndSetIfChanged(ref tickPeriod, value);
+    }
     
     [AuraProperty]
     public BTDisplayMode DisplayMode { get; set; }
@@ -61,7 +70,14 @@ public sealed partial class BehaviorTreeRootNode : NodeBase<BTRootNodeProperties
     
     public ReteArrangeAlgorithm ArrangeAlgorithm { get; set; }
     
-    public AnnotatedBoolean EnableTicking { get; set; }
+    /// <summary>
+    /// While on (as it is from the start), the root ticks itself every TickPeriod.
+    /// </summary>
+    public AnnotatedBoolean EnableTicking
+    {
+        get => enableTicking;
+        set => this.RaiseAndSetIfChanged(ref enableTicking, value);
+    }
 
     public ReteArrangeDirection ArrangeDirection { get; set; }
     

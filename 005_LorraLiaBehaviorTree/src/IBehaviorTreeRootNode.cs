@@ -17,7 +17,7 @@ namespace LorraLia.BehaviorTree;
 /// Root of a behavior-tree document: holds every tree, which tree is main and which is selected,
 /// and the tick and canvas layout settings.
 /// </summary>
-public interface IBehaviorTreeRootNode : INode<BTRootNodeProperties>
+public interface IBehaviorTreeRootNode : INode<BehaviorTreeRootProperties>
 {
     /// <summary>
     /// MainTree and SelectedTree are read-only and paired with these id setters, so a tree is

@@ -5,7 +5,7 @@ namespace LorraLia.BehaviorTree;
 /// <summary>
 /// Saved root settings: which tree runs, how often it ticks, and when it is enabled.
 /// </summary>
-public sealed record BehaviorTreeRootProperties : NodePropertiesBase
+public sealed record BehaviorTreeRootProperties : BTNodePropertiesBase
 {
     public string MainTreeId { get; set; }
 

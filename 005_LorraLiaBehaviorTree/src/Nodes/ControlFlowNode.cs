@@ -7,7 +7,8 @@ namespace LorraLia.BehaviorTree.Nodes;
 
 /// <summary>
 /// Ticks its children in turn, then steps down into the children of the node the tick reports back,
-/// until a child stays Running or Idle or nothing is left to step into.
+/// until a child stays Running or Idle or nothing is left to step into; the walk ends with the status of its
+/// last pass (Idle when there were no children).
 /// </summary>
 public abstract class ControlFlowNode<T> : NodeBase<T>, IControlFlowNode where T : BTControlFlowNodePropertiesBase, new()
 {
@@ -16,6 +17,7 @@ public abstract class ControlFlowNode<T> : NodeBase<T>, IControlFlowNode where T
     protected sealed override async Task<NodeStatus> TickInternal(CancellationToken cancellationToken)
     {
         var node = default(IBTNode);
+        var status = NodeStatus.Idle;
         var children = Children.Items.ToArray();
 
         while (children.Length > 0)
@@ -30,7 +32,7 @@ public abstract class ControlFlowNode<T> : NodeBase<T>, IControlFlowNode where T
             // The node stays frozen only for one pass through the loop, so it thaws between
             // passes.
             using var _ = Freeze("Ticking children");
-            (node, var status) = await TickChildrenInternal(children, cancellationToken);
+            (node, status) = await TickChildrenInternal(children, cancellationToken);
 
             // Running or Idle ends the tick here; any other status moves the walk one level down.
             if (status is NodeStatus.Running or NodeStatus.Idle)
@@ -39,11 +41,11 @@ public abstract class ControlFlowNode<T> : NodeBase<T>, IControlFlowNode where T
             }
 
             // A node with no children, or no node at all, leaves the array empty and the loop
-            // falls through to Idle.
+            // ends with the status of this pass.
             children = node is { ChildrenAsList.Count: > 0 } ? node.ChildrenAsList.Items.ToArray() : new IBTNode[] { };
         }
 
-        return NodeStatus.Idle;
+        return status;
     }
 
     protected abstract Task<(IBTNode node, NodeStatus status)> TickChildrenInternal(ArraySegment<IBTNode> children, CancellationToken cancellationToken);

@@ -26,6 +26,7 @@ public abstract partial class NodeBase<T> : IBTNodeContainer
     private readonly object frozenGate = new();
     private int frozenCount;
     private CancellationTokenSource tickCancellation;
+    private PoeConfigMetadata<IAuraProperties>[] unknownChildren = Array.Empty<PoeConfigMetadata<IAuraProperties>>();
 
     /// <summary>
     /// Children are kept in ChildrenSource by their id; a node added there gets this node as its
@@ -68,6 +69,52 @@ public abstract partial class NodeBase<T> : IBTNodeContainer
             .AsObservableCache()
             .AddTo(Anchors);
         NodeId = new BTNodeId(Guid.NewGuid().ToString());
+        // Adding or removing a child, and a change saved inside one, change this node's saved properties.
+        RaisePropertiesWhen(ChildrenSource.Connect());
+        RaisePropertiesWhen(ChildrenSource.Connect().MergeMany(x => x.PropertiesChanges));
+    }
+
+    /// <summary>
+    /// Loads the stored settings and builds the children from their metadata through the node factory; metadata of
+    /// kinds this program does not know is kept and saved again.
+    /// </summary>
+    protected override void VisitLoad(T source)
+    {
+        base.VisitLoad(source);
+        Name = source.Name;
+        Position = source.Position;
+        IsEnabled = source.IsEnabled;
+        var unknown = new List<PoeConfigMetadata<IAuraProperties>>();
+        var children = new List<INode>();
+        foreach (var item in source.Children ?? Array.Empty<PoeConfigMetadata<IAuraProperties>>())
+        {
+            if (item?.Value == null || !NodeFactory.CanCreateModel(item.Value))
+            {
+                Log.Warn($"Unknown node kind {item?.TypeName} ({item?.AssemblyName}) in {this}, it is kept as it is");
+                unknown.Add(item);
+                continue;
+            }
+
+            children.Add(NodeFactory.Create<INode>(null, item));
+        }
+
+        unknownChildren = unknown.ToArray();
+        ChildrenSource.Edit(x =>
+        {
+            var previous = x.Items.ToArray();
+            x.Clear();
+            x.AddOrUpdate(children);
+            previous.ForEach(y => y.Dispose());
+        });
+    }
+
+    protected override void VisitSave(T target)
+    {
+        base.VisitSave(target);
+        target.Name = Name;
+        target.Position = Position;
+        target.IsEnabled = IsEnabled;
+        target.Children = ChildrenAsList.Items.OfType<INode>().Select(x => new PoeConfigMetadata<IAuraProperties>(x.Properties)).Concat(unknownChildren).ToList();
     }
 
     /// <summary>
@@ -205,7 +252,7 @@ public abstract partial class NodeBase<T> : IBTNodeContainer
 
     /// <summary>
     /// The node's properties; with includeChildren the children's properties, with theirs, are
-    /// stored in Children, otherwise Children is left empty.
+    /// stored in Children (as VisitSave stores them), otherwise Children is left empty.
     /// </summary>
     public IBTNodeProperties CloneProperties(bool includeChildren = false)
     {

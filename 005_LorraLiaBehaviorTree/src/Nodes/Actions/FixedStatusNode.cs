@@ -12,5 +12,17 @@ public sealed class FixedStatusNode : ActionNode<FixedStatusNodeProperties>
     /// </summary>
     public NodeStatus StatusValue { get; set; }
 
+    protected override void VisitLoad(FixedStatusNodeProperties source)
+    {
+        base.VisitLoad(source);
+        StatusValue = source.Status;
+    }
+
+    protected override void VisitSave(FixedStatusNodeProperties target)
+    {
+        base.VisitSave(target);
+        target.Status = StatusValue;
+    }
+
     protected override Task<NodeStatus> TickAction(CancellationToken cancellationToken) => Task.FromResult(StatusValue);
 }

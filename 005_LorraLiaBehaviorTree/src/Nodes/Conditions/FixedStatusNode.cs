@@ -13,5 +13,17 @@ public sealed class FixedStatusNode : ConditionNode<FixedStatusNodeProperties>
 {
     public NodeStatus StatusValue { get; set; }
 
+    protected override void VisitLoad(FixedStatusNodeProperties source)
+    {
+        base.VisitLoad(source);
+        StatusValue = source.Status;
+    }
+
+    protected override void VisitSave(FixedStatusNodeProperties target)
+    {
+        base.VisitSave(target);
+        target.Status = StatusValue;
+    }
+
     protected override Task<NodeStatus> TickCondition(CancellationToken cancellationToken) => Task.FromResult(StatusValue);
 }

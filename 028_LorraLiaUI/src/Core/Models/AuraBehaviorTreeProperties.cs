@@ -8,7 +8,7 @@ public sealed record AuraBehaviorTreeProperties : EyeItemProperties
 
     public bool IsLoaded { get; set; }
 
-    public BTRootNodeProperties TreeRoot { get; set; }
+    public BehaviorTreeRootProperties TreeRoot { get; set; }
 
     /// <summary>
     /// Overrides the base Version so behaviour-tree items can set it; IdPrefix "BT" marks their

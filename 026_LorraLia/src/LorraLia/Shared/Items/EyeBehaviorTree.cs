@@ -1,8 +1,10 @@
+using System.Reactive.Disposables;
 using System.Threading;
 using LorraLia.BehaviorTree;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.Shared.Services;
 using LorraLia.UI.Core.Models;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.Shared.Items;
 
@@ -12,10 +14,12 @@ namespace LorraLia.Shared.Items;
 /// </summary>
 public sealed class EyeBehaviorTree : EyeItemBase<AuraBehaviorTreeProperties>, IBehaviorTree
 {
+    private readonly SerialDisposable rootAnchors = new();
     private bool isLoaded;
 
     public EyeBehaviorTree(IEyeSharedServices sharedServices, IEyeEntityFactory entityFactory) : base(sharedServices, entityFactory)
     {
+        rootAnchors.AddTo(Anchors);
     }
 
     public IBTNode BehaviorTreeRoot { get; private set; }
@@ -30,7 +34,7 @@ public sealed class EyeBehaviorTree : EyeItemBase<AuraBehaviorTreeProperties>, I
         base.VisitLoad(source);
         isLoaded = source.IsLoaded;
         (BehaviorTreeRoot as IDisposable)?.Dispose();
-        var rootProperties = source.TreeRoot ?? new BTRootNodeProperties();
+        var rootProperties = source.TreeRoot ?? new BehaviorTreeRootProperties();
         if (!EntityFactory.CanCreateModel(rootProperties))
         {
             Log.Warn($"Behavior tree nodes are not registered, {this} has no root");
@@ -40,13 +44,17 @@ public sealed class EyeBehaviorTree : EyeItemBase<AuraBehaviorTreeProperties>, I
         var root = EntityFactory.Create<IAuraObject>(rootProperties);
         root.Context = this;
         BehaviorTreeRoot = (IBTNode) root;
+        // A change saved in the root (its nodes included) is a change of the tree, which the shared services save.
+        var anchors = new CompositeDisposable();
+        rootAnchors.Disposable = anchors;
+        RaisePropertiesWhen(root.PropertiesChanges, anchors);
     }
 
     protected override void VisitSave(AuraBehaviorTreeProperties target)
     {
         base.VisitSave(target);
         target.IsLoaded = isLoaded;
-        target.TreeRoot = (BTRootNodeProperties) ((IAuraObject) BehaviorTreeRoot)?.Properties;
+        target.TreeRoot = (BehaviorTreeRootProperties) ((IAuraObject) BehaviorTreeRoot)?.Properties;
     }
 
     public override void Dispose()

@@ -1,0 +1,94 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using LorraLia.BehaviorTree;
+using LorraLia.BehaviorTree.Nodes;
+using WaitNodeProperties = LorraLia.BehaviorTree.Nodes.Actions.WaitNodeProperties;
+using LorraLia.BehaviorTree.Nodes.Conditions;
+using LorraLia.BehaviorTree.Nodes.ControlFlow;
+using LorraLia.BehaviorTree.Nodes.Decorators;
+using LorraLia.Shared;
+using LorraLia.Shared.Items;
+using LorraLia.Shared.Model;
+using LorraLia.Shared.Services;
+using LorraLia.Tests.UI;
+using LorraLia.UI.AuraTree.Services;
+using LorraLia.UI.Core.Models;
+using TordaLor.Modularity;
+using Unity;
+using Xunit;
+
+namespace LorraLia.Tests.BehaviorTreeEditor;
+
+/// <summary>
+/// Behavior trees of the aura tree: saved through their model, read again at the next start, and ticked by their
+/// root every TickPeriod.
+/// </summary>
+public class BehaviorTreeStartTests : IDisposable
+{
+    private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "LorraLiaTests", Guid.NewGuid().ToString("N"));
+
+    public void Dispose()
+    {
+        if (Directory.Exists(dataDirectory))
+        {
+            Directory.Delete(dataDirectory, true);
+        }
+    }
+
+    [Theory]
+    [InlineData("sequence", NodeStatus.Failure)]
+    [InlineData("fallback", NodeStatus.Success)]
+    [InlineData("inverter", NodeStatus.Failure)]
+    [InlineData("wait", NodeStatus.Success)]
+    public async Task ASavedTreeIsReloadedWithItsNodesAndTicksToTheStatusOfItsRules(string kind, NodeStatus expected)
+    {
+        var node = kind switch
+        {
+            "sequence" => Node(new SequenceNodeProperties(), Fixed(NodeStatus.Success), Fixed(NodeStatus.Failure), Fixed(NodeStatus.Success)),
+            "fallback" => Node(new SelectorNodeProperties(), Fixed(NodeStatus.Failure), Fixed(NodeStatus.Success)),
+            "inverter" => Node(new InverterNodeProperties(), Fixed(NodeStatus.Success)),
+            _ => Node(new WaitNodeProperties { Timeout = new TimePeriodProperties { Min = TimeSpan.FromMilliseconds(100), Max = TimeSpan.FromMilliseconds(100) } })
+        };
+        SaveTree(node);
+
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var tree = Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items);
+        var root = Assert.IsAssignableFrom<IBehaviorTreeRootNode>(tree.BehaviorTreeRoot);
+
+        Assert.Equal("Main", root.MainTreeId);
+        Assert.Equal(node.GetType(), ((IAuraObject) Assert.Single(root.MainTree.ChildrenAsList.Items)).Properties.GetType());
+        var watch = Stopwatch.StartNew();
+        while (root.Status != expected && watch.Elapsed < TimeSpan.FromSeconds(10))
+        {
+            await Task.Delay(10);
+        }
+
+        Assert.Equal(expected, root.Status);
+    }
+
+    /// <summary>
+    /// Saves a tree built from the properties through the first start's model, as the program saves it.
+    /// </summary>
+    internal void SaveTree(BTNodePropertiesBase node)
+    {
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var rootProperties = Node(new BehaviorTreeRootProperties { MainTreeId = "Main", TickPeriod = new TimePeriodProperties { Min = TimeSpan.FromMilliseconds(20), Max = TimeSpan.FromMilliseconds(20) } },
+            Node(new BehaviorTreeNodeProperties(), node) with { Id = "Main" });
+        var properties = new AuraBehaviorTreeProperties { Id = "BT1", Name = "Tree", Path = string.Empty, IsLoaded = true, TreeRoot = (BehaviorTreeRootProperties) rootProperties };
+        using var tree = container.Resolve<IEyeEntityFactory>().Create<IEyeItem>(properties);
+        container.Resolve<IEyePropertiesFileAccessorV1<EyeItemProperties>>()
+            .Save(container.Resolve<EyeSharedServices>().AurasFolder, false, (EyeItemProperties) tree.Properties).GetAwaiter().GetResult();
+    }
+
+    private static BTNodePropertiesBase Fixed(NodeStatus status) => Node(new FixedStatusNodeProperties { Status = status });
+
+    internal static BTNodePropertiesBase Node(BTNodePropertiesBase properties, params BTNodePropertiesBase[] children)
+    {
+        properties.Id = Guid.NewGuid().ToString("N");
+        properties.Children = children.Select(x => new PoeConfigMetadata<IAuraProperties>(x)).ToList();
+        return properties;
+    }
+}
