@@ -12,6 +12,7 @@ public sealed class LoaderSharedModule : UnityContainerExtension
         Container.RegisterSingleton<Microsoft.Extensions.Logging.ILoggerFactory, CheckingNullLoggerFactory>()
             .RegisterSingleton<Microsoft.Extensions.Logging.ILoggerProvider, IeLogFactory>()
             .RegisterSingleton<ILicenseKeyEncryption, LicenseKeyEncryption>()
-            .RegisterSingleton<ILicenseUniqueIdGenerator, LicenseUniqueIdGenerator>();
+            .RegisterSingleton<ILicenseUniqueIdGenerator, LicenseUniqueIdGenerator>()
+            .RegisterSingleton<IHashService, HashService>();
     }
 }

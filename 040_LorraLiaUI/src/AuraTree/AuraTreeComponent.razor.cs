@@ -28,10 +28,11 @@ public partial class AuraTreeComponent : BlazorReactiveComponent
     public IEyeHubConnectionPopup HubConnectionPopup { get; init; }
 
     /// <summary>
-    /// This override only calls the base method, so initialization is the base component's.
+    /// Without a valid licence the tree shows the licence warning.
     /// </summary>
     protected override void OnInitialized()
     {
         base.OnInitialized();
+        ShowLicenseWarning = LicenseAccessor.ActiveLicense == null;
     }
 }

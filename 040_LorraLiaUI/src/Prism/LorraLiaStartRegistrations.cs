@@ -10,6 +10,7 @@ using LorraLia.Controls.Prism;
 using LorraLia.CsScriptAuras.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Hub;
+using LorraLia.Loader.Prism;
 using LorraLia.Loader.Services;
 using LorraLia.Loader.Shared.Api;
 using LorraLia.Loader.Shared.Prism;
@@ -75,6 +76,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<UpdaterRegistrations>(),
                 PrismModuleLoader.Describe<NativeRegistrations>(),
                 PrismModuleLoader.Describe<LoaderSharedModule>(),
+                PrismModuleLoader.Describe<LoaderRegistrations>(),
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),

@@ -20,7 +20,13 @@ namespace LorraLia.Loader.Services
     {
         public GrpcChannel ActiveChannel { get; private set; }
         public TClient ActiveClient { get; private set; }
-        public ConnectionState State { get; private set; }
+        private ConnectionState state;
+
+        public ConnectionState State
+        {
+            get => state;
+            protected set => RaiseAndSetIfChanged(ref state, value);
+        }
         public string Address { get; }
         public System.Globalization.CultureInfo Locale { get; }
 
@@ -163,10 +169,23 @@ namespace LorraLia.Loader.Services
                 }
             };
 
-            // The channel uses TLS, and cancellation surfaces as OperationCanceledException.
+            // An https hub is reached over TLS, an http one (the local hub) in plain text; each call carries the
+            // token provider's token, or before there is one its credentials. Cancellation surfaces as
+            // OperationCanceledException.
+            var channelCredentials = serverAddress.Scheme == Uri.UriSchemeHttp ? ChannelCredentials.Insecure : ChannelCredentials.SecureSsl;
+            if (tokenProvider != null)
+            {
+                channelCredentials = ChannelCredentials.Create(channelCredentials, CallCredentials.FromInterceptor((context, metadata) =>
+                {
+                    AddAuthorization(metadata, tokenProvider);
+                    return Task.CompletedTask;
+                }));
+            }
+
             instance.ActiveChannel = GrpcChannel.ForAddress(serverAddress, new GrpcChannelOptions()
             {
-                Credentials = ChannelCredentials.SecureSsl,
+                Credentials = channelCredentials,
+                UnsafeUseInsecureChannelCallCredentials = serverAddress.Scheme == Uri.UriSchemeHttp,
                 ThrowOperationCanceledOnCancellation = true,
                 LoggerFactory = loggerFactory,                
                 ServiceConfig = new ServiceConfig { MethodConfigs = { methodConfig } },
@@ -176,6 +195,22 @@ namespace LorraLia.Loader.Services
             // points at a disposed channel.
             instance.ActiveClient = instance.CreateClient(instance.ActiveChannel);
             oldChannel?.Dispose();
-        }       
+        }
+
+        /// <summary>
+        /// Bearer token once the hub issued one, else the user name and password hash (Basic).
+        /// </summary>
+        private static void AddAuthorization(Metadata metadata, ISecurityTokenProvider tokenProvider)
+        {
+            if (tokenProvider.Token != null)
+            {
+                metadata.Add("Authorization", $"Bearer {tokenProvider.Token.RawData}");
+            }
+            else if (tokenProvider.Credentials is { } credentials)
+            {
+                var basic = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes($"{credentials.Username}:{credentials.PasswordHash}"));
+                metadata.Add("Authorization", $"Basic {basic}");
+            }
+        }
     }
 }
