@@ -5,7 +5,7 @@ namespace LorraLia.Loader
     /// <summary>
     /// Code-behind for the loader view; markup supplies the content.
     /// </summary>
-    public class LoaderView : ComponentBase
+    public partial class LoaderView : ComponentBase
     {
     }
 }

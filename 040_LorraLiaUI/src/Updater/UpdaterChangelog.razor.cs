@@ -44,7 +44,7 @@ namespace LorraLia.UI.Updater
     /// name. The class itself adds no members; everything shown comes from the base and the view
     /// model.
     /// </summary>
-    public class UpdaterChangelog : TordaLor.Blazor.BlazorReactiveComponent<UpdaterChangelogViewModel>
+    public partial class UpdaterChangelog : TordaLor.Blazor.BlazorReactiveComponent<UpdaterChangelogViewModel>
     {
     }
 }

@@ -11,6 +11,17 @@ namespace LorraLia.UI.Updater;
 /// </summary>
 public sealed class UpdaterChangelogViewModel : DisposableReactiveComponent
 {
+    /// <summary>
+    /// The hub's changelog: its entries and their text as HTML.
+    /// </summary>
+    public UpdaterChangelogViewModel(IClock clock, ChangelogEntry[] changelogs, string html)
+    {
+        Clock = clock;
+        Changelogs = changelogs;
+        HasChangelogs = changelogs is { Length: > 0 };
+        Html = html;
+    }
+
     public IClock Clock { get; }
 
     public Version LatestVersion { get; set; }

@@ -5,6 +5,6 @@ namespace LorraLia.Loader.Hub;
 /// <summary>
 /// Code-behind for the connection status form.
 /// </summary>
-public class ConnectionStatusForm : BlazorReactiveComponent
+public partial class ConnectionStatusForm : BlazorReactiveComponent
 {
 }

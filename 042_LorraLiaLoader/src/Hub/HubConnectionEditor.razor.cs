@@ -10,7 +10,7 @@ namespace LorraLia.Loader.Hub
     /// <summary>
     /// Editor for the hub connection held in the loader config.
     /// </summary>
-    public class HubConnectionEditor : BlazorReactiveComponent
+    public partial class HubConnectionEditor : BlazorReactiveComponent
     {
         [Inject] public IConfigProvider<PlusLoaderConfig> ConfigProvider { get; init; }
 
