@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using LorraLia.CsScriptAuras.Actions.CsharpScript;
+using LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
 using LorraLia.CsScriptAuras.Triggers.CsharpScript;
 using LorraLia.Scripting.Projects;
 using LorraLia.Shared;
@@ -69,6 +70,21 @@ public sealed class CsharpScriptAurasTests : IDisposable
         await action.ExecuteAsync();
 
         Assert.Equal("ran", File.ReadAllText(file));
+    }
+
+    [Fact]
+    public async Task ScriptOverlayRunsItsSavedScriptWhenItGetsItsAura()
+    {
+        using var container = Start();
+        var file = Path.Combine(Directory.CreateDirectory(dataDirectory).FullName, "overlay.txt");
+        using var overlay = Create<IAuraObject>(container, await CreateAura(container, "Scripted"), new CsharpAuraOverlayProperties
+        {
+            ProjectProperties = Project($"System.IO.File.WriteAllText(@\"{file}\", \"shown\");"),
+        });
+
+        await WaitFor(() => File.Exists(file));
+
+        Assert.Equal("shown", File.ReadAllText(file));
     }
 
     [Fact]
