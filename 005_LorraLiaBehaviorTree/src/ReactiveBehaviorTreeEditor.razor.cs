@@ -1,4 +1,9 @@
+using System.Reactive;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
+using DynamicData;
+using ReactiveUI;
+using TordaLor.Scaffolding;
 using LorraLia.BehaviorTree.Scaffolding;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
@@ -10,12 +15,23 @@ namespace LorraLia.BehaviorTree;
 public partial class ReactiveBehaviorTreeEditor : BlazorReactiveComponent<IReactiveBehaviorTreeEditor>
 {
     /// <summary>
-    /// Overrides only forward to the base, so lifecycle behaviour comes entirely from the reactive
-    /// base component.
+    /// The view is drawn again when the editor opens another tree or selects another node, and when the nodes of
+    /// the open tree change.
     /// </summary>
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync();
+        DataContextProperty
+            .Select(x => x == null
+                ? Observable.Return(Unit.Default)
+                : x.WhenAnyValue(y => y.SelectedBehaviorTree, y => y.SelectedNode, (tree, _) => tree)
+                    .Select(tree => tree == null
+                        ? Observable.Return(Unit.Default)
+                        : tree.FlattenChildren.Connect().Select(_ => Unit.Default).StartWith(Unit.Default))
+                    .Switch())
+            .Switch()
+            .Subscribe(_ => Update())
+            .AddTo(Anchors);
     }
 
     protected override async Task OnAfterFirstRenderAsync()

@@ -16,12 +16,13 @@ namespace LorraLia.BehaviorTree.Prism;
 public class BehaviorTreeRegistrations : UnityContainerExtension
 {
     /// <summary>
-    /// Registers the node storage and every node class of this assembly that is marked with [AuraEntity], so
+    /// Registers the node storage, the editor and every node class of this assembly that is marked with [AuraEntity], so
     /// nodes can be created from their stored properties.
     /// </summary>
     protected override void Initialize()
     {
         Container.RegisterSingleton<IBTNodeStorage, BTNodeStorage>();
+        Container.RegisterType<IReactiveBehaviorTreeEditor, ReactiveBehaviorTreeEditorViewModel>();
         var registrator = Container.Resolve<IAuraRegistrator>();
         var register = typeof(IAuraRegistrator).GetMethods()
             .Single(x => x.Name == nameof(IAuraRegistrator.Register) && x.GetGenericArguments().Length == 1);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -15,6 +16,7 @@ using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using LorraLia.Tests.UI;
 using LorraLia.UI.AuraTree.Services;
+using LorraLia.UI.BehaviorTreeEditor;
 using LorraLia.UI.Core.Models;
 using TordaLor.Modularity;
 using Unity;
@@ -24,14 +26,21 @@ namespace LorraLia.Tests.BehaviorTreeEditor;
 
 /// <summary>
 /// Behavior trees of the aura tree: saved through their model, read again at the next start, and ticked by their
-/// root every TickPeriod.
+/// root every TickPeriod; the editor shows them and saves what is added through it.
 /// </summary>
 public class BehaviorTreeStartTests : IDisposable
 {
     private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "LorraLiaTests", Guid.NewGuid().ToString("N"));
+    private readonly string treeId = $"BT{Guid.NewGuid():N}";
+    private string savedFile;
 
     public void Dispose()
     {
+        if (savedFile != null)
+        {
+            File.Delete(savedFile);
+        }
+
         if (Directory.Exists(dataDirectory))
         {
             Directory.Delete(dataDirectory, true);
@@ -55,7 +64,7 @@ public class BehaviorTreeStartTests : IDisposable
         SaveTree(node);
 
         using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
-        var tree = Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items);
+        var tree = Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId);
         var root = Assert.IsAssignableFrom<IBehaviorTreeRootNode>(tree.BehaviorTreeRoot);
 
         Assert.Equal("Main", root.MainTreeId);
@@ -69,6 +78,31 @@ public class BehaviorTreeStartTests : IDisposable
         Assert.Equal(expected, root.Status);
     }
 
+    [Fact]
+    public async Task TheEditorShowsALoadedTreeAndANodeAddedThroughItIsSaved()
+    {
+        SaveTree(Fixed(NodeStatus.Success));
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var tree = Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId);
+
+        var html = await BlazorScreen.RenderAsync<EyeBehaviorTreeComponent>(container, new Dictionary<string, object> { { "DataContext", tree } });
+        Assert.Contains(nameof(FixedStatusNode), html);
+
+        using var editor = container.Resolve<IReactiveBehaviorTreeEditor>();
+        editor.Root = (IBehaviorTreeRootNode) tree.BehaviorTreeRoot;
+        await editor.AddNewNodeCommand.ExecuteAsync(editor.KnownNodes.Items.Single(x => x.Name == "Sequence"));
+        html = await BlazorScreen.RenderAsync<ReactiveBehaviorTreeEditor>(container, new Dictionary<string, object> { { "DataContext", editor } });
+
+        Assert.Contains(nameof(SequenceNode), html);
+        var watch = Stopwatch.StartNew();
+        while (!File.ReadAllText(savedFile).Contains(nameof(SequenceNodeProperties)) && watch.Elapsed < TimeSpan.FromSeconds(10))
+        {
+            await Task.Delay(50);
+        }
+
+        Assert.Contains(nameof(SequenceNodeProperties), File.ReadAllText(savedFile));
+    }
+
     /// <summary>
     /// Saves a tree built from the properties through the first start's model, as the program saves it.
     /// </summary>
@@ -77,10 +111,10 @@ public class BehaviorTreeStartTests : IDisposable
         using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
         var rootProperties = Node(new BehaviorTreeRootProperties { MainTreeId = "Main", TickPeriod = new TimePeriodProperties { Min = TimeSpan.FromMilliseconds(20), Max = TimeSpan.FromMilliseconds(20) } },
             Node(new BehaviorTreeNodeProperties(), node) with { Id = "Main" });
-        var properties = new AuraBehaviorTreeProperties { Id = "BT1", Name = "Tree", Path = string.Empty, IsLoaded = true, TreeRoot = (BehaviorTreeRootProperties) rootProperties };
+        var properties = new AuraBehaviorTreeProperties { Id = treeId, Name = treeId, Path = string.Empty, IsLoaded = true, TreeRoot = (BehaviorTreeRootProperties) rootProperties };
         using var tree = container.Resolve<IEyeEntityFactory>().Create<IEyeItem>(properties);
-        container.Resolve<IEyePropertiesFileAccessorV1<EyeItemProperties>>()
-            .Save(container.Resolve<EyeSharedServices>().AurasFolder, false, (EyeItemProperties) tree.Properties).GetAwaiter().GetResult();
+        savedFile = container.Resolve<IEyePropertiesFileAccessorV1<EyeItemProperties>>()
+            .Save(container.Resolve<EyeSharedServices>().AurasFolder, false, (EyeItemProperties) tree.Properties).GetAwaiter().GetResult().FullName;
     }
 
     private static BTNodePropertiesBase Fixed(NodeStatus status) => Node(new FixedStatusNodeProperties { Status = status });
