@@ -16,7 +16,8 @@ using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using LorraLia.Tests.UI;
 using LorraLia.UI.AuraTree.Services;
-using LorraLia.UI.BehaviorTreeEditor;
+using LorraLia.UI.MainWindow;
+using LorraLia.UI.MainWindow.ViewModels;
 using LorraLia.UI.Core.Models;
 using TordaLor.Modularity;
 using Unity;
@@ -85,7 +86,9 @@ public class BehaviorTreeStartTests : IDisposable
         using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
         var tree = Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId);
 
-        var html = await BlazorScreen.RenderAsync<EyeBehaviorTreeComponent>(container, new Dictionary<string, object> { { "DataContext", tree } });
+        using var mainWindow = container.Resolve<MainWindowViewModel>();
+        mainWindow.AuraTree.SelectedItem = mainWindow.AuraTree.FindNode(tree);
+        var html = await BlazorScreen.RenderAsync<MainWindowItemEditor>(container, new Dictionary<string, object> { { "DataContext", mainWindow } });
         Assert.Contains(nameof(FixedStatusNode), html);
 
         using var editor = container.Resolve<IReactiveBehaviorTreeEditor>();
