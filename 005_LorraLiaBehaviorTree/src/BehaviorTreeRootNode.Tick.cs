@@ -15,6 +15,11 @@ namespace LorraLia.BehaviorTree;
 public sealed partial class BehaviorTreeRootNode
 {
     /// <summary>
+    /// The saved enabling condition, which nothing here evaluates yet: kept as it is and saved again.
+    /// </summary>
+    private LorraLia.Shared.Modularity.AuraEvaluatorProperties enablingConditionProperties;
+
+    /// <summary>
     /// The trees are the root's children, by id. While EnableTicking is on the root ticks itself, waiting a period
     /// drawn from TickPeriod after each tick.
     /// </summary>
@@ -51,6 +56,7 @@ public sealed partial class BehaviorTreeRootNode
         base.VisitLoad(source);
         MainTreeId = source.MainTreeId;
         TickPeriod = source.TickPeriod?.ToRandomTimeSpan() ?? TickPeriod;
+        enablingConditionProperties = source.EnablingCondition;
     }
 
     protected override void VisitSave(BehaviorTreeRootProperties target)
@@ -58,5 +64,6 @@ public sealed partial class BehaviorTreeRootNode
         base.VisitSave(target);
         target.MainTreeId = MainTreeId;
         target.TickPeriod = TickPeriod.ToProperties();
+        target.EnablingCondition = enablingConditionProperties;
     }
 }
