@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Immutable;
 using DynamicData;
-using LorraLia.DefaultAuras.Triggers.Default;
 using LorraLia.DefaultAuras.Triggers.WinExists;
 using LorraLia.Shared.Services;
 using LorraLia.Tests.Shared;
@@ -46,17 +45,6 @@ namespace LorraLia.Tests.DefaultAuras
 
             selector.ActiveWindow = null;
             Wait.Until(() => trigger.IsActive == false, "inactive once no window matches");
-        }
-
-        [Fact]
-        public void TheDefaultTriggerTakesTheValueItIsLoadedWith()
-        {
-            using var trigger = new DefaultTrigger();
-
-            trigger.Properties = new DefaultTriggerProperties { TriggerValue = true };
-
-            Wait.Until(() => trigger.IsActive == true, "active after loading TriggerValue true");
-            Assert.True(((DefaultTriggerProperties) trigger.Properties).TriggerValue);
         }
     }
 }

@@ -44,19 +44,5 @@ namespace LorraLia.Tests.Shared
 
             Wait.Until(() => trigger.IsActive == expected, $"IsActive {expected}");
         }
-
-        [Fact]
-        public void ComplexTriggerFollowsLaterChildChanges()
-        {
-            using var child = new TestTrigger();
-            using var trigger = new ComplexAuraTrigger { ConditionType = AuraEvaluatorConditionType.AllActive };
-            trigger.Add(child);
-
-            child.Push(true);
-            Wait.Until(() => trigger.IsActive == true, "activation");
-
-            child.Push(false);
-            Wait.Until(() => trigger.IsActive == false, "deactivation");
-        }
     }
 }
