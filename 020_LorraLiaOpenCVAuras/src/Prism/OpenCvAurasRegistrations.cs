@@ -7,6 +7,7 @@ using LorraLia.OpenCVAuras.Triggers.ImageSearch;
 using LorraLia.OpenCVAuras.Triggers.MLSearch;
 using LorraLia.OpenCVAuras.Triggers.TextSearch;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using Unity;
 using Unity.Extension;
@@ -25,11 +26,11 @@ public class OpenCvAurasRegistrations : UnityContainerExtension
         Container.RegisterSingleton<IRecognitionEngineProvider, RecognitionEngineProvider>();
         // Built by factories: the triggers' WPF-typed members (colours, images) stay unread until a caller uses them.
         Container
-            .RegisterFactory<WindowCaptureTrigger>(x => new WindowCaptureTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
-            .RegisterFactory<ColorSearchTrigger>(x => new ColorSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
-            .RegisterFactory<ImageSearchTrigger>(x => new ImageSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
-            .RegisterFactory<MLSearchTrigger>(x => new MLSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>()))
-            .RegisterFactory<TextSearchTrigger>(x => new TextSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>(), x.Resolve<IRecognitionEngineProvider>()));
+            .RegisterFactory<WindowCaptureTrigger>(x => new WindowCaptureTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>(), x.Resolve<IComplexPositionModel>()))
+            .RegisterFactory<ColorSearchTrigger>(x => new ColorSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>(), x.Resolve<IComplexPositionModel>()))
+            .RegisterFactory<ImageSearchTrigger>(x => new ImageSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>(), x.Resolve<IComplexPositionModel>()))
+            .RegisterFactory<MLSearchTrigger>(x => new MLSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>(), x.Resolve<IComplexPositionModel>()))
+            .RegisterFactory<TextSearchTrigger>(x => new TextSearchTrigger(x.Resolve<IWindowSelector>(), x.Resolve<IWindowImageCapture>(), x.Resolve<IComplexPositionModel>(), x.Resolve<IRecognitionEngineProvider>()));
 
         var registrator = Container.Resolve<IAuraRegistrator>();
         registrator.Register<WindowCaptureTrigger>();

@@ -12,6 +12,7 @@ using LorraLia.OpenCVAuras.Triggers.MLSearch;
 using LorraLia.OpenCVAuras.Triggers.TextSearch;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
 using LorraLia.Shared;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using LorraLia.Tests.Shared;
@@ -69,6 +70,27 @@ namespace LorraLia.Tests.OpenCVAuras
             }
 
             Wait.Until(() => ((IAuraTrigger)trigger).IsActive == withTarget, $"trigger active = {withTarget}");
+        }
+
+        [Theory]
+        [InlineData(20, 10, 50, 40, true)]
+        [InlineData(50, 0, 30, 60, false)]
+        public void TriggerSearchesOnlyItsWindowRegionNative(int x, int y, int width, int height, bool found)
+        {
+            using var frame = MakeFrame("ColorEuclidean", true);
+            using var container = StartContainer.Create();
+            container.RegisterInstance<IWindowImageCapture>(new HandedInCapture(frame));
+            var properties = (ColorSearchTriggerProperties)MakeProperties("ColorEuclidean");
+            properties.TargetWindowRegion = new ComplexPositionProperties { Bounds = new Rectangle(x, y, width, height) };
+            using var trigger = container.Resolve<IAuraObjectFactory>().CreateModel<IColorSearchTrigger>(properties);
+
+            var processed = trigger.Refresh();
+
+            Assert.Equal(found, processed.Detected.Success);
+            if (found)
+            {
+                Assert.True(processed.ToWindow(processed.Detected.Bounds.Value).IntersectsWith(new System.Drawing.Rectangle(30, 20, PatternSize, PatternSize)));
+            }
         }
 
         [Theory]

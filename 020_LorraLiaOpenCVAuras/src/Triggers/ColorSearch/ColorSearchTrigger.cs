@@ -6,6 +6,7 @@ using Emgu.CV.Structure;
 using LorraLia.OpenCVAuras.Scaffolding;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using TordaLor.Scaffolding;
 
@@ -22,7 +23,7 @@ internal sealed class ColorSearchTrigger : WindowCaptureTriggerBase<ColorSearchT
     private Bgr targetColor;
     private Bgr? sourceColor;
 
-    public ColorSearchTrigger(IWindowSelector windowSelector, IWindowImageCapture imageCapture) : base(windowSelector, imageCapture)
+    public ColorSearchTrigger(IWindowSelector windowSelector, IWindowImageCapture imageCapture, IComplexPositionModel windowRegion) : base(windowSelector, imageCapture, windowRegion)
     {
     }
 

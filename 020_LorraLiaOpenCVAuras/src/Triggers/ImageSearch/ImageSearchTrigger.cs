@@ -7,6 +7,7 @@ using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
@@ -24,7 +25,7 @@ internal sealed class ImageSearchTrigger : WindowCaptureTriggerBase<ImageSearchT
     private BinaryResourceRef imageData;
     private Image<Bgr, byte> template;
 
-    public ImageSearchTrigger(IWindowSelector windowSelector, IWindowImageCapture imageCapture) : base(windowSelector, imageCapture)
+    public ImageSearchTrigger(IWindowSelector windowSelector, IWindowImageCapture imageCapture, IComplexPositionModel windowRegion) : base(windowSelector, imageCapture, windowRegion)
     {
     }
 

@@ -8,6 +8,7 @@ using LorraLia.OpenCVAuras.ML;
 using LorraLia.OpenCVAuras.ML.Yolo;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
@@ -25,7 +26,7 @@ internal sealed class MLSearchTrigger : WindowCaptureTriggerBase<MLSearchTrigger
     private BinaryResourceRef modelData;
     private YoloModel yoloModel;
 
-    public MLSearchTrigger(IWindowSelector windowSelector, IWindowImageCapture imageCapture) : base(windowSelector, imageCapture)
+    public MLSearchTrigger(IWindowSelector windowSelector, IWindowImageCapture imageCapture, IComplexPositionModel windowRegion) : base(windowSelector, imageCapture, windowRegion)
     {
         Disposable.Create(() => yoloModel?.Dispose()).AddTo(Anchors);
     }

@@ -6,6 +6,7 @@ using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.WindowCapture;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using TordaLor.Evaluators;
 using TordaLor.Scaffolding;
@@ -23,7 +24,7 @@ internal sealed class TextSearchTrigger : WindowCaptureTriggerBase<TextSearchTri
     private readonly IRecognitionEngineProvider engineProvider;
     private readonly SwitchableTextEvaluatorViewModel textEvaluator = new();
 
-    public TextSearchTrigger(IWindowSelector windowSelector, IWindowImageCapture imageCapture, IRecognitionEngineProvider engineProvider) : base(windowSelector, imageCapture)
+    public TextSearchTrigger(IWindowSelector windowSelector, IWindowImageCapture imageCapture, IComplexPositionModel windowRegion, IRecognitionEngineProvider engineProvider) : base(windowSelector, imageCapture, windowRegion)
     {
         this.engineProvider = engineProvider;
         textEvaluator.AddTo(Anchors);

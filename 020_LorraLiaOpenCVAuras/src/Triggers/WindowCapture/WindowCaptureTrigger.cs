@@ -3,6 +3,7 @@ using System.Threading;
 using Emgu.CV;
 using Emgu.CV.Structure;
 using LorraLia.OpenCVAuras.Services;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using TordaLor.Scaffolding;
 
@@ -14,7 +15,7 @@ namespace LorraLia.OpenCVAuras.Triggers.WindowCapture;
 [AuraEntity(Name = "Window Capture (debug)", Category = "Computer Vision")]
 internal sealed class WindowCaptureTrigger : WindowCaptureTriggerBase<DebugWindowCaptureTriggerProperties, WindowCaptureTriggerResult>
 {
-    public WindowCaptureTrigger(IWindowSelector windowSelector, IWindowImageCapture imageCapture) : base(windowSelector, imageCapture)
+    public WindowCaptureTrigger(IWindowSelector windowSelector, IWindowImageCapture imageCapture, IComplexPositionModel windowRegion) : base(windowSelector, imageCapture, windowRegion)
     {
     }
 

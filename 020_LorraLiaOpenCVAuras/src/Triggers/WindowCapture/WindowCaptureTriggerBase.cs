@@ -19,7 +19,7 @@ namespace LorraLia.OpenCVAuras.Triggers.WindowCapture;
 
 /// <summary>
 /// Base of the capture triggers: takes the image of the target window (through IWindowImageCapture), cuts it to the
-/// target region, hands that to Detect and turns active while the detection succeeds. On Windows frames are taken
+/// target region (WindowRegion, relative to the window), hands that to Detect and turns active while the detection succeeds. On Windows frames are taken
 /// on a timer at MaxFramesPerSecond; Refresh takes one on demand. Detected bounds are in the coordinates of the
 /// searched region ("world"); the transforms map them to the window and the screen.
 /// </summary>
@@ -35,10 +35,11 @@ public abstract class WindowCaptureTriggerBase<TProperties, TDetectionResult> : 
     private WindowImageProcessedEventArgs<TDetectionResult> lastProcessed;
     private WindowCaptureFrameStats frameStats;
 
-    protected WindowCaptureTriggerBase(IWindowSelector windowSelector, IWindowImageCapture imageCapture)
+    protected WindowCaptureTriggerBase(IWindowSelector windowSelector, IWindowImageCapture imageCapture, IComplexPositionModel windowRegion)
     {
         this.windowSelector = windowSelector;
         this.imageCapture = imageCapture;
+        WindowRegion = windowRegion.AddTo(Anchors);
         detectedState.AddTo(Anchors);
         whenImageProcessed.AddTo(Anchors);
 
@@ -55,9 +56,9 @@ public abstract class WindowCaptureTriggerBase<TProperties, TDetectionResult> : 
     public IComplexPositionModel WindowRegion { get; }
 
     /// <summary>
-    /// The searched part of the window, relative to the window; empty for the whole window.
+    /// The searched part of the window (WindowRegion's bounds), relative to the window; empty for the whole window.
     /// </summary>
-    public Rectangle TargetRegion { get; set; }
+    public Rectangle TargetRegion => new(WindowRegion.Bounds.X, WindowRegion.Bounds.Y, WindowRegion.Bounds.Width, WindowRegion.Bounds.Height);
 
     public Rectangle? WindowBorders => windowSelector.ActiveWindow?.WindowBounds;
 
@@ -200,8 +201,11 @@ public abstract class WindowCaptureTriggerBase<TProperties, TDetectionResult> : 
     {
         base.VisitLoad(source);
         TargetWindow = source.WindowMatchParams;
-        var bounds = source.TargetWindowRegion?.Bounds ?? default;
-        TargetRegion = new Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height);
+        if (source.TargetWindowRegion != null)
+        {
+            WindowRegion.Properties = source.TargetWindowRegion;
+        }
+
         IsPreviewEnabled = source.EnablePreview;
         if (source.MaxFramesPerSecond > 0)
         {
@@ -223,10 +227,7 @@ public abstract class WindowCaptureTriggerBase<TProperties, TDetectionResult> : 
     {
         base.VisitSave(target);
         target.WindowMatchParams = TargetWindow;
-        target.TargetWindowRegion = (target.TargetWindowRegion ?? new ComplexPositionProperties()) with
-        {
-            Bounds = new SixLabors.ImageSharp.Rectangle(TargetRegion.X, TargetRegion.Y, TargetRegion.Width, TargetRegion.Height)
-        };
+        target.TargetWindowRegion = (ComplexPositionProperties)WindowRegion.Properties;
         target.EnablePreview = IsPreviewEnabled;
         target.MaxFramesPerSecond = MaxFramesPerSecond;
         target.MinFramesPerSecond = MinFramesPerSecond;
