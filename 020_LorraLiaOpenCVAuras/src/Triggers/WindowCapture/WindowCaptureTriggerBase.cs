@@ -48,7 +48,7 @@ public abstract class WindowCaptureTriggerBase<TProperties, TDetectionResult> : 
             Observable.Defer(() => Observable.Timer(TimeSpan.FromSeconds(1 / Math.Max(MaxFramesPerSecond, 0.1))))
                 .Repeat()
                 .Where(_ => IsEnabled && windowSelector.ActiveWindow != null)
-                .SubscribeSafe(_ => Refresh(), Log.HandleUiException)
+                .SubscribeSafe(_ => RefreshFrame(), Log.HandleUiException)
                 .AddTo(Anchors);
         }
     }
@@ -101,6 +101,21 @@ public abstract class WindowCaptureTriggerBase<TProperties, TDetectionResult> : 
     public IObservable<WindowImageProcessedEventArgs<TDetectionResult>> WhenImageProcessed => whenImageProcessed;
 
     public WindowCaptureFrameStats GetFrameStats() => frameStats;
+
+    /// <summary>
+    /// A frame of the capture loop: a frame that fails is logged and the loop goes on with the next one.
+    /// </summary>
+    private void RefreshFrame()
+    {
+        try
+        {
+            Refresh();
+        }
+        catch (Exception e)
+        {
+            Log.Warn($"Failed to process a frame of {TargetWindow}: {e.Message}", e);
+        }
+    }
 
     public Task<WindowImageProcessedEventArgs<TDetectionResult>> RefreshAsync(CancellationToken cancellationToken = default)
     {
