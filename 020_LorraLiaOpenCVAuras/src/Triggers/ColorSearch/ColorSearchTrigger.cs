@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Threading;
 using Emgu.CV;
-using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
 using LorraLia.OpenCVAuras.Scaffolding;
 using LorraLia.OpenCVAuras.Services;
@@ -13,9 +12,8 @@ using TordaLor.Scaffolding;
 namespace LorraLia.OpenCVAuras.Triggers.ColorSearch;
 
 /// <summary>
-/// Compares the colours of the target region with TargetColor at the chosen granularity (the average of the whole
-/// area, each pixel, or the averages of pixel blocks); the most similar sample is the result, found while its
-/// similarity (0-100) lies between the minimum and maximum thresholds.
+/// Compares the colours of the target region with TargetColor at the chosen granularity (ColorMatcher); the most
+/// similar sample is the result, found while its similarity (0-100) lies between the minimum and maximum thresholds.
 /// </summary>
 [AuraEntity(Name = "Color Search", Category = "Computer Vision")]
 internal sealed class ColorSearchTrigger : WindowCaptureTriggerBase<ColorSearchTriggerProperties, IColorSearchDetectionResult>, IColorSearchTrigger
