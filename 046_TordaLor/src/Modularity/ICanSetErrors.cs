@@ -1,3 +1,5 @@
+using DynamicData;
+
 namespace TordaLor.Modularity;
 
 /// <summary>
@@ -5,4 +7,12 @@ namespace TordaLor.Modularity;
 /// </summary>
 public interface ICanSetErrors
 {
+    /// <summary>
+    /// The errors reported since the last clear, oldest first.
+    /// </summary>
+    IObservableList<ErrorInfo> Errors { get; }
+
+    void SetError(ErrorInfo error);
+
+    void ClearErrors();
 }

@@ -50,9 +50,15 @@ namespace LorraLia.Shared
         private string id;
         private int propertiesLoadCounter = 0;
         private int propertiesSaveCounter = 0;
+
+        /// <summary>
+        /// The errors this object reports (see TordaLor.Modularity.ICanSetErrors).
+        /// </summary>
+        public TordaLor.Modularity.ICanSetErrors ErrorProvider { get; }
         
         protected AuraObjectBase()
         {
+            ErrorProvider = new TordaLor.Modularity.ErrorProvider().AddTo(Anchors);
             loadingLock = new NamedLock("Aura Model Loading Lock " + ObjectId);
             // The suffixes are lambdas, so the Id appears in log lines as soon as the first load
             // assigns it.

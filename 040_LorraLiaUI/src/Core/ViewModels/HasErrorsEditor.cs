@@ -1,3 +1,7 @@
+using System;
+using System.Linq;
+using System.Reactive.Linq;
+using ReactiveUI;
 using LorraLia.Shared;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.ViewModels;
@@ -21,6 +25,35 @@ namespace LorraLia.UI.Core.ViewModels;
 /// </summary>
 public sealed class HasErrorsEditor : AuraPropertiesEditorBase<IHasErrors>, IHasErrorsEditor
 {
+    private static readonly IObservableList<ErrorInfo> NoErrors = new SourceList<ErrorInfo>();
+
+    public HasErrorsEditor()
+    {
+        MinWidth = 300;
+        MinHeight = 100;
+        MaxWidth = 1200;
+        MaxHeight = 800;
+        Width = 600;
+        Height = 300;
+
+        this.WhenAnyValue(x => x.Source)
+            .Subscribe(x => ErrorsController = (x as IHasErrorProvider)?.ErrorProvider)
+            .AddTo(Anchors);
+        Errors = this.WhenAnyValue(x => x.ErrorsController)
+            .Select(x => x?.Errors ?? NoErrors)
+            .Switch()
+            .AsObservableList()
+            .AddTo(Anchors);
+        Errors.Connect()
+            .ToCollection()
+            .Subscribe(x => LastError = x.LastOrDefault())
+            .AddTo(Anchors);
+
+        ClearCommand = CommandWrapper.Create(() => ErrorsController?.ClearErrors());
+        CloseCommand = CommandWrapper.Create(() => IsOpen = false);
+        PopupCommand = CommandWrapper.Create(() => IsOpen = !IsOpen);
+    }
+
     public IObservableList<ErrorInfo> Errors { get; }
 
     public ErrorInfo? LastError { get; private set; }

@@ -16,6 +16,6 @@ namespace LorraLia.UI.Core.Views;
 /// Only registered by hand, never picked up by automatic view discovery.
 /// </summary>
 [BlazorView(IsForManualRegistrationOnly = true)]
-public class ErrorsTableComponent : BlazorReactiveComponent<ICanSetErrors>
+public partial class ErrorsTableComponent : BlazorReactiveComponent<ICanSetErrors>
 {
 }

@@ -8,6 +8,6 @@ namespace LorraLia.UI.Core.Views;
 /// <summary>
 /// Blazor view for a HasErrorsEditor model.
 /// </summary>
-public class HasErrorsEditorComponent : BlazorReactiveComponent<HasErrorsEditor>
+public partial class HasErrorsEditorComponent : BlazorReactiveComponent<HasErrorsEditor>
 {
 }

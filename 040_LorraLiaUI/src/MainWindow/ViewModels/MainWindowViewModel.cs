@@ -7,6 +7,7 @@ using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using LorraLia.UI.AuraEditor;
 using LorraLia.UI.AuraTree.ViewModels;
+using LorraLia.UI.Core.ViewModels;
 using LorraLia.UI.EventViewer;
 using LorraLia.UI.MainWindow.Models;
 using LorraLia.UI.Prism.Modularity;
@@ -29,11 +30,13 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
         IUnityContainer container,
         WebAuraTreeAdapter auraTree,
         MainWindowSecondaryPanel secondaryPanel,
+        HasErrorsEditor errorsEditor,
         IConfigProvider<LorraLiaMainWindowConfig> configProvider)
     {
         this.container = container;
         AuraTree = auraTree.AddTo(Anchors);
         SecondaryPanel = secondaryPanel.AddTo(Anchors);
+        ErrorsEditor = errorsEditor.AddTo(Anchors);
         Config = configProvider.ActualConfig;
         SecondaryPanel.IsExpanded = Config.ShowEventLog || Config.SecondaryPanelHeight > 0;
 
@@ -45,6 +48,7 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
             .Subscribe(x =>
             {
                 SelectedItem = x;
+                ErrorsEditor.Source = x as IHasErrors;
                 foreach (var tab in SecondaryPanel.Tabs)
                 {
                     if (tab.Content is AuraVariablesEditorViewModel variablesEditor)
@@ -61,6 +65,11 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
     public MainWindowSecondaryPanel SecondaryPanel { get; }
 
     public LorraLiaMainWindowConfig Config { get; }
+
+    /// <summary>
+    /// The errors of the selected item, where it lists them (IHasErrors).
+    /// </summary>
+    public HasErrorsEditor ErrorsEditor { get; }
 
     /// <summary>
     /// The item selected in the tree, which MainWindowItemEditor edits.
