@@ -6,6 +6,6 @@ namespace LorraLia.AdvancedAuras.Triggers.TelegramMessage;
 /// Blazor view picked for a TelegramSubscriptionTrigger data context via the BlazorView attribute.
 /// </summary>
 [BlazorView(DataContextType = typeof(TelegramSubscriptionTrigger))]
-public class TelegramSubscriptionTriggerComponent : TordaLor.Blazor.BlazorReactiveComponent 
+public partial class TelegramSubscriptionTriggerComponent : TordaLor.Blazor.BlazorReactiveComponent 
 {
 }

@@ -7,6 +7,6 @@ namespace LorraLia.DefaultAuras.Actions.Delay;
 /// Registered as the view for DelayActionViewModel; all rendering comes from markup.
 /// </summary>
 [BlazorView(DataContextType = typeof(DelayActionViewModel))]
-public class DelayActionComponent : BlazorReactiveComponent
+public partial class DelayActionComponent : BlazorReactiveComponent
 {
 }

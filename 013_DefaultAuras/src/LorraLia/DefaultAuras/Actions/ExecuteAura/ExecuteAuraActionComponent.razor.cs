@@ -13,7 +13,7 @@ namespace LorraLia.DefaultAuras.Actions.ExecuteAura;
 /// depends on the base component.
 /// </summary>
 [BlazorView(DataContextType = typeof(ExecuteAuraActionViewModel))]
-public class ExecuteAuraActionComponent : BlazorReactiveComponent
+public partial class ExecuteAuraActionComponent : BlazorReactiveComponent
 {
     protected override void OnInitialized()
     {

@@ -13,7 +13,7 @@ namespace LorraLia.DefaultAuras.Actions.ExecuteMacro;
 /// depends on the base component.
 /// </summary>
 [BlazorView(DataContextType = typeof(ExecuteMacroActionViewModel))]
-public class ExecuteMacroActionComponent : BlazorReactiveComponent
+public partial class ExecuteMacroActionComponent : BlazorReactiveComponent
 {
     protected override void OnInitialized()
     {

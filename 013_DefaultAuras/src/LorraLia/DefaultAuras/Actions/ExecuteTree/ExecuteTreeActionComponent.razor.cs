@@ -7,7 +7,7 @@ namespace LorraLia.DefaultAuras.Actions.ExecuteTree;
 /// Registered as the view for ExecuteTreeActionViewModel; only base initialization runs here.
 /// </summary>
 [BlazorView(DataContextType = typeof(ExecuteTreeActionViewModel))]
-public class ExecuteTreeActionComponent : BlazorReactiveComponent
+public partial class ExecuteTreeActionComponent : BlazorReactiveComponent
 {
     protected override void OnInitialized()
     {

@@ -7,7 +7,7 @@ namespace LorraLia.DefaultAuras.Actions.PlaySound;
 /// Registered as the view for PlaySoundActionViewModel; only base initialization runs here.
 /// </summary>
 [BlazorView(DataContextType = typeof(PlaySoundActionViewModel))]
-public class PlaySoundActionComponent : BlazorReactiveComponent
+public partial class PlaySoundActionComponent : BlazorReactiveComponent
 {
     protected override void OnInitialized()
     {

@@ -7,7 +7,7 @@ namespace LorraLia.DefaultAuras.Actions.WaitForAura;
 /// Bound directly to WaitForAuraAction, not to a separate view model.
 /// </summary>
 [BlazorView(DataContextType = typeof(WaitForAuraAction))]
-public class WaitForAuraActionComponent : BlazorReactiveComponent
+public partial class WaitForAuraActionComponent : BlazorReactiveComponent
 {
     protected override void OnInitialized()
     {

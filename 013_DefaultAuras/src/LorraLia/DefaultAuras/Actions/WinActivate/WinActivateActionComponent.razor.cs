@@ -7,7 +7,7 @@ namespace LorraLia.DefaultAuras.Actions.WinActivate;
 /// Registered as the view for WinActivateActionViewModel; only base initialization runs here.
 /// </summary>
 [BlazorView(DataContextType = typeof(WinActivateActionViewModel))]
-public class WinActivateActionComponent : BlazorReactiveComponent
+public partial class WinActivateActionComponent : BlazorReactiveComponent
 {
     protected override void OnInitialized()
     {

@@ -11,7 +11,7 @@ namespace LorraLia.DefaultAuras.Triggers.Timer;
 /// Trigger that stays inactive for TimerActivationPeriod, then active for TimerDeactivationPeriod, and repeats;
 /// changing either period restarts the cycle from the inactive state.
 /// </summary>
-internal sealed class TimerTrigger : LegacyAuraTriggerBase<TimerTriggerProperties>, ITimerTrigger
+public sealed class TimerTrigger : LegacyAuraTriggerBase<TimerTriggerProperties>, ITimerTrigger
 {
     private readonly IScheduler scheduler;
 

@@ -1,7 +1,7 @@
 namespace LorraLia.DefaultAuras.Triggers.Timer;
 
 [BlazorView(DataContextType = typeof(TimerTrigger))]
-internal partial class TimerTriggerComponent : BlazorReactiveComponent<TimerTrigger>
+public partial class TimerTriggerComponent : BlazorReactiveComponent<TimerTrigger>
 {
     [Inject]
     public IClock Clock { get; init; }
