@@ -27,7 +27,9 @@ public class UpdaterEventsTests
         }
         finally
         {
+            // Unconfigured again, so later tests log nothing (hidden-string log lines throw when they are written).
             repository.Root.RemoveAppender(appender);
+            repository.Configured = false;
         }
 
         var messages = appender.GetEvents()
