@@ -130,16 +130,12 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         BlazorServiceCollection.Instance.AddWpfBlazorWebView();
         BlazorServiceCollection.Instance.AddAntDesign();
         Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraEventLogViewer));
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraVariablesEditor));
 
         // The start is over: AppStarted is raised, then the aura tree is read from the data folder and its auras run.
         Container.Resolve<ILifecycleEventsProvider>();
         Container.Resolve<EyeSharedServices>().Load();
-        BlazorServiceCollection.Instance.AddWpfBlazorWebView();
-        BlazorServiceCollection.Instance.AddAntDesign();
-        Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
-        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraEventLogViewer));
-        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraVariablesEditor));
-
     }
 
     /// <summary>
