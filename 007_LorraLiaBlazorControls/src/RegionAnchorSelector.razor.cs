@@ -10,7 +10,7 @@ namespace LorraLia.Blazor.Controls;
 /// <summary>
 /// Picks a region anchor; pairs Anchor with AnchorChanged so callers can two-way bind it.
 /// </summary>
-public class RegionAnchorSelector : BlazorReactiveComponent
+public partial class RegionAnchorSelector : BlazorReactiveComponent
 {
     [Parameter]
     public RegionAnchorType Anchor { get; set; } 

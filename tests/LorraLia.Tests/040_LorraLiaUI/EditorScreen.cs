@@ -29,7 +29,7 @@ public sealed class EditorScreen : Renderer
     public override Dispatcher Dispatcher { get; } = Dispatcher.CreateDefault();
 
     /// <summary>
-    /// The input whose title is the given text gets the value; returns the model's view as HTML afterwards.
+    /// The first input whose title is the given text gets the value; returns the model's view as HTML afterwards.
     /// </summary>
     public static async Task<string> ChangeAsync(IUnityContainer container, object model, string inputTitle, object value)
     {
@@ -66,7 +66,7 @@ public sealed class EditorScreen : Renderer
             }
             else if (frame.FrameType == RenderTreeFrameType.Attribute && frame.AttributeName == "onchange" && frame.AttributeEventHandlerId != 0 && title != null)
             {
-                changeHandlers[title] = frame.AttributeEventHandlerId;
+                changeHandlers.TryAdd(title, frame.AttributeEventHandlerId);
             }
         }
 

@@ -13,6 +13,6 @@ namespace LorraLia.DefaultAuras.Overlays.Graph;
 /// from BlazorReactiveComponent.
 /// </summary>
 [BlazorView(DataContextType = typeof(DependenciesGraphAuraOverlay))]
-public class DependenciesGraphAuraOverlayEditorComponent : BlazorReactiveComponent
+public partial class DependenciesGraphAuraOverlayEditorComponent : BlazorReactiveComponent
 {
 }

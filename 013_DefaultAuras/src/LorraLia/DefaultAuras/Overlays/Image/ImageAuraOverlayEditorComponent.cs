@@ -15,6 +15,6 @@ namespace LorraLia.DefaultAuras.Overlays.Image;
 /// BlazorReactiveComponent.
 /// </summary>
 [BlazorView(DataContextType = typeof(ImageAuraOverlay))]
-public class ImageAuraOverlayEditorComponent : BlazorReactiveComponent
+public partial class ImageAuraOverlayEditorComponent : BlazorReactiveComponent
 {
 }

@@ -13,6 +13,6 @@ namespace LorraLia.DefaultAuras.Overlays.Text;
 /// BlazorReactiveComponent.
 /// </summary>
 [BlazorView(DataContextType = typeof(TextAuraOverlay))]
-public class TextAuraOverlayEditorComponent : BlazorReactiveComponent
+public partial class TextAuraOverlayEditorComponent : BlazorReactiveComponent
 {
 }
