@@ -1,5 +1,7 @@
 using System.Threading.Tasks;
+using LorraLia.DefaultAuras.Overlays.Text;
 using LorraLia.DefaultAuras.Triggers.Default;
+using LorraLia.Shared.Overlays;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using LorraLia.Tests.UI;
@@ -20,5 +22,18 @@ public class EditorsTests
 
         Assert.False(((DefaultTriggerProperties)trigger.Properties).TriggerValue);
         Assert.Contains("TriggerValue", html);
+    }
+
+    [Fact]
+    public async Task TheTextOverlayEditorChangesTheOverlaysFontAndItsPositionOffset()
+    {
+        using var container = StartContainer.Create();
+        using var overlay = container.Resolve<IAuraObjectFactory>().CreateModel<IAuraOverlay>(new OverlayTextCoreProperties { FontSize = 16 });
+
+        await EditorScreen.ChangeAsync(container, overlay, "FontSize", "20");
+        await EditorScreen.ChangeAsync(container, overlay, "X", "30");
+
+        var saved = (OverlayTextCoreProperties)overlay.Properties;
+        Assert.Equal((20d, 30), (saved.FontSize, saved.OverlayPosition.Offset.X));
     }
 }
