@@ -11,7 +11,7 @@ using Unity;
 namespace LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
 
 [BlazorView(DataContextType = typeof(CsharpAuraOverlay))]
-public class CsharpAuraOverlayComponent : BlazorReactiveComponent
+public partial class CsharpAuraOverlayComponent : BlazorReactiveComponent
 {
     /// <summary>
     /// Overrides with no added behaviour, so base initialization still runs.

@@ -9,6 +9,6 @@ namespace LorraLia.CsScriptAuras.Triggers.CsharpScript;
 /// Action view that sits in the trigger namespace despite its folder.
 /// </summary>
 [BlazorView(DataContextType = typeof(CsharpScriptAction))]
-public class CsharpScriptActionComponent : BlazorReactiveComponent
+public partial class CsharpScriptActionComponent : BlazorReactiveComponent
 {
 }

@@ -9,6 +9,6 @@ namespace LorraLia.CsScriptAuras.Triggers.CsharpScript;
 /// View for the trigger itself, with no extra members.
 /// </summary>
 [BlazorView(DataContextType = typeof(CsharpScriptTrigger))]
-public class CsharpScriptTriggerComponent : BlazorReactiveComponent
+public partial class CsharpScriptTriggerComponent : BlazorReactiveComponent
 {
 }
