@@ -6,6 +6,6 @@ namespace LorraLia.AdvancedAuras.Defaults;
 /// Blazor view bound to ChatIdVariableEditor through the BlazorView attribute mapping.
 /// </summary>
 [BlazorView(DataContextType = typeof(ChatIdVariableEditor))]
-public partial class ChatIdVariableEditorComponent : TordaLor.Blazor.BlazorReactiveComponent
+public class ChatIdVariableEditorComponent : TordaLor.Blazor.BlazorReactiveComponent
 {
 }

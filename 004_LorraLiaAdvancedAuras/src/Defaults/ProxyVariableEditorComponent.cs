@@ -6,6 +6,6 @@ namespace LorraLia.AdvancedAuras.Defaults;
 /// Blazor view bound to ProxyVariableEditor through the BlazorView attribute mapping.
 /// </summary>
 [BlazorView(DataContextType = typeof(ProxyVariableEditor))]
-public partial class ProxyVariableEditorComponent : TordaLor.Blazor.BlazorReactiveComponent
+public class ProxyVariableEditorComponent : TordaLor.Blazor.BlazorReactiveComponent
 {
 }

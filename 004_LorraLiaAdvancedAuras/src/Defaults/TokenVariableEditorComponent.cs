@@ -6,6 +6,6 @@ namespace LorraLia.AdvancedAuras.Defaults;
 /// Blazor view bound to TokenVariableEditor through the BlazorView attribute mapping.
 /// </summary>
 [BlazorView(DataContextType = typeof(TokenVariableEditor))]
-public partial class TokenVariableEditorComponent : TordaLor.Blazor.BlazorReactiveComponent
+public class TokenVariableEditorComponent : TordaLor.Blazor.BlazorReactiveComponent
 {
 }
