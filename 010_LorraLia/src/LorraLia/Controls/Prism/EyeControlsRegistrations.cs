@@ -2,6 +2,7 @@ using System;
 using System.Reactive.Concurrency;
 using System.Globalization;
 using LorraLia.Controls.Models;
+using LorraLia.Controls.Overlay;
 using LorraLia.Controls.Overlay.ViewModels;
 using LorraLia.Controls.Services;
 using LorraLia.Controls.Services.Regions;
@@ -26,8 +27,12 @@ public class EyeControlsRegistrations : UnityContainerExtension
     protected override void Initialize()
     {
         // Factories without a FactoryLifetime run on every resolve, but returning a static
-        // Instance still yields the same object each time.
-        Container.RegisterFactory<IAppArguments>(factory => AppArguments.Instance);
+        // Instance still yields the same object each time. The start (ApplicationBase) registers the arguments it
+        // parsed; they are not replaced.
+        if (!Container.IsRegistered<IAppArguments>())
+        {
+            Container.RegisterFactory<IAppArguments>(factory => AppArguments.Instance);
+        }
         // The title prefix filter is applied once, when the singleton is created, so later changes
         // to the app arguments do not reach it.
         Container.RegisterFactory<IOverlayWindowController>(factory =>
@@ -45,6 +50,7 @@ public class EyeControlsRegistrations : UnityContainerExtension
             new StringPrefixMatcher(factory.Resolve<IAppArguments>().OverlayTitlePrefix)), FactoryLifetime.Singleton);
         Container.RegisterType<IComplexPositionModel, ComplexPositionModel>();
         Container.RegisterType<IAuraOverlayWindowViewModel, AuraOverlayWindowViewModel>();
+        Container.RegisterSingleton<AuraOverlaysController>();
     
         // One instance per container.
         Container.RegisterType<TextEditorSettings>(new ContainerControlledLifetimeManager());
