@@ -27,7 +27,7 @@ public class UpdaterEventsTests
         }
         finally
         {
-            repository.Root.RemoveAppender(appender);
+            repository.ResetConfiguration();
         }
 
         var messages = appender.GetEvents()
