@@ -1,11 +1,23 @@
 // Stand-in for BlazorMonacoEditor's language-provider contracts (library not in the tree). LorraLia's
-// providers implement them and the editor is handed them by these types; LorraLia calls no member on
-// them, so they carry none.
+// providers implement them and the editor is handed them by these types. The editor asks completion,
+// hover and signature help of the text model (by its URI or text model id) at a position (1-based line
+// and column); the other contracts carry no member, as LorraLia's providers answer none.
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using BlazorMonacoEditor.Interop;
+
 namespace BlazorMonacoEditor.Services;
 
 public interface ICompletionProvider
 {
+    Task<IReadOnlyList<CompletionItem>> ProvideCompletionItems(string modelUri, MonacoPosition position, CancellationToken cancellationToken = default);
 }
+
+/// <summary>
+/// One entry of the editor's completion list: shown as Label, inserted as InsertText.
+/// </summary>
+public sealed record CompletionItem(string Label, string Kind, string InsertText, string SortText);
 
 public interface ISemanticTokensProvider
 {
@@ -21,11 +33,18 @@ public interface IDefinitionProvider
 
 public interface IHoverProvider
 {
+    Task<Hover> ProvideHover(string modelUri, MonacoPosition position, CancellationToken cancellationToken = default);
 }
 
 public interface ISignatureHelpProvider
 {
+    Task<SignatureHelp> ProvideSignatureHelp(string modelUri, MonacoPosition position, CancellationToken cancellationToken = default);
 }
+
+/// <summary>
+/// The signatures shown for a call, with the one and the parameter the caret is at.
+/// </summary>
+public sealed record SignatureHelp(IReadOnlyList<SignatureInformation> Signatures, int ActiveSignature, int ActiveParameter);
 
 public interface ICodeActionProvider
 {

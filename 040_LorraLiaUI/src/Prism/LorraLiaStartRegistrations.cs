@@ -6,6 +6,7 @@ using CommandLine;
 using LorraLia.AdvancedAuras.Prism;
 using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
+using LorraLia.Blazor.Shared.Prism;
 using LorraLia.BlazorAuras.Overlays.WebUI.Prism;
 using LorraLia.DefaultAuras.Prism;
 using LorraLia.Controls.Prism;
@@ -112,6 +113,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),
+                PrismModuleLoader.Describe<BlazorSharedRegistrations>(),
                 PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
                 PrismModuleLoader.Describe<ComplexAurasRegistrations>(),
                 PrismModuleLoader.Describe<DefaultAurasRegistrations>(),

@@ -1,3 +1,7 @@
+using System.Collections.Immutable;
+using Microsoft.CodeAnalysis.QuickInfo;
+using Microsoft.CodeAnalysis.Text;
+
 namespace LorraLia.Scripting.Services.QuickInfo;
 
 /// <summary>
@@ -5,4 +9,19 @@ namespace LorraLia.Scripting.Services.QuickInfo;
 /// </summary>
 public sealed class RoslynQuickInfoItem
 {
+    public RoslynQuickInfoItem(TextSpan span, ImmutableArray<QuickInfoSection> sections)
+    {
+        Span = span;
+        Sections = sections;
+    }
+
+    /// <summary>
+    /// The text the tip is about.
+    /// </summary>
+    public TextSpan Span { get; }
+
+    /// <summary>
+    /// Description, documentation comments and the other parts of the tip, in order.
+    /// </summary>
+    public ImmutableArray<QuickInfoSection> Sections { get; }
 }

@@ -1,0 +1,54 @@
+using System;
+using System.Linq;
+using BlazorMonacoEditor.Interop;
+using LorraLia.Blazor.Shared.CodeEditor.Completion;
+using LorraLia.Blazor.Shared.CodeEditor.Hover;
+using LorraLia.Blazor.Shared.CodeEditor.Signatures;
+using LorraLia.Repl;
+using LorraLia.Tests.UI;
+using Microsoft.CodeAnalysis.Text;
+using TordaLor.Prism;
+using Unity;
+using Xunit;
+
+namespace LorraLia.Tests.BlazorShared
+{
+    public class ScriptEditorProviderTests
+    {
+        private static readonly Uri ModelUri = new("inmemory://model/1");
+
+        [Fact]
+        public async Task CompletesMembersOfScriptVariable()
+        {
+            var container = StartContainer.Create();
+            using var script = container.Resolve<IFactory<IAuraScript, AuraScriptArgs>>().Create(new AuraScriptArgs { ProjectName = "Test" });
+            script.SourceCode = SourceText.From("var x = \"a\";\nx.");
+            var provider = container.Resolve<IScriptCompletionProvider>();
+            using var registration = provider.RegisterDocument(ModelUri, script, script.ScriptDocumentId);
+
+            var items = await provider.ProvideCompletionItems(ModelUri.ToString(), new MonacoPosition { LineNumber = 2, Column = 3 });
+
+            Assert.Contains(items, x => x.Label == "Length");
+        }
+
+        [Fact]
+        public async Task HoverAndSignatureHelpDescribeTheCall()
+        {
+            var container = StartContainer.Create();
+            using var script = container.Resolve<IFactory<IAuraScript, AuraScriptArgs>>().Create(new AuraScriptArgs { ProjectName = "Test" });
+            script.SourceCode = SourceText.From("var x = \"a\";\nx.Substring(1, ");
+            var hover = container.Resolve<IRoslynHoverProvider>();
+            var signatures = container.Resolve<IRoslynSignatureHelpProvider>();
+            await hover.SetDocument(script.Workspace, script.ScriptDocumentId);
+            using var registration = signatures.RegisterDocument(ModelUri, script.Workspace, script.ScriptDocumentId);
+
+            var tip = await hover.ProvideHover(ModelUri.ToString(), new MonacoPosition { LineNumber = 2, Column = 5 });
+            var help = await signatures.ProvideSignatureHelp(ModelUri.ToString(), new MonacoPosition { LineNumber = 2, Column = 16 });
+
+            Assert.Contains(tip.Contents, x => x.Value.Contains("Substring"));
+            Assert.Equal(2, help.Signatures.Count);
+            Assert.Equal(1, help.ActiveParameter);
+            Assert.Equal(2, help.Signatures[help.ActiveSignature].Parameters.Count);
+        }
+    }
+}
