@@ -28,7 +28,7 @@ public partial class CsharpCodeEditor : BlazorReactiveComponent
     [Parameter]
     public DocumentId DocumentId { get; set; } = null!;
     
-    public MonacoEditor MonacoEditorRef { get; }
+    public MonacoEditor MonacoEditorRef { get; set; }
 
     public string DocumentIdAsString
     {

@@ -1,3 +1,4 @@
+using BlazorMonacoEditor.Roslyn.Services;
 using LorraLia.Blazor.Shared.CodeEditor.Completion;
 using LorraLia.Blazor.Shared.CodeEditor.Hover;
 using LorraLia.Blazor.Shared.CodeEditor.Services;
@@ -11,7 +12,7 @@ namespace LorraLia.Blazor.Shared.Prism;
 
 /// <summary>
 /// Registers the C# script editor's language services: completion, hover (quick info), signature help and code
-/// actions, each over Roslyn, one per editor.
+/// actions, each over Roslyn, one per editor; and 002's completion controller of the single-document code editor.
 /// </summary>
 public sealed class BlazorSharedRegistrations : UnityContainerExtension
 {
@@ -23,6 +24,7 @@ public sealed class BlazorSharedRegistrations : UnityContainerExtension
             .RegisterType<IScriptCompletionProvider, ScriptCompletionProvider>()
             .RegisterType<IRoslynHoverProvider, RoslynHoverProvider>()
             .RegisterType<IRoslynSignatureHelpProvider, RoslynSignatureHelpProvider>()
-            .RegisterType<IRoslynCodeActionProvider, RoslynCodeActionProvider>();
+            .RegisterType<IRoslynCodeActionProvider, RoslynCodeActionProvider>()
+            .RegisterType<IRoslynCompletionProviderController, RoslynCompletionProviderController>();
     }
 }
