@@ -32,7 +32,9 @@ public sealed class BlazorServiceProvider : IServiceProvider, IDisposable
             return service;
         }
 
-        return container.IsRegistered(serviceType) || IsOwnClass(serviceType)
+        // A closed generic service (IConfigProvider<T>) is registered through its open form.
+        return container.IsRegistered(serviceType) || IsOwnClass(serviceType) ||
+               serviceType.IsGenericType && container.IsRegistered(serviceType.GetGenericTypeDefinition())
             ? container.Resolve(serviceType)
             : null;
     }
