@@ -82,6 +82,9 @@ public abstract class AuraTriggerBase<TAuraProperties>
                     .Take(1);
             })
             .Switch()
+            // Set outside Switch's gate: a notification raised from another thread holds its object's notification
+            // gate while it waits for Switch's, so setting here under Switch's gate could deadlock.
+            .ObserveOn(triggerScheduler)
             .SubscribeSafe(x =>
             {
                 // Pending state is cleared before IsActive is set, so observers of IsActive see no
