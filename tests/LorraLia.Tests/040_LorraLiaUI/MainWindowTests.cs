@@ -84,6 +84,24 @@ public class MainWindowTests : IDisposable
         Assert.Contains("Variables", html);
     }
 
+    [Fact]
+    public async Task AnEmptyAuraNameIsReportedByTheErrorsTable()
+    {
+        using var container = await StartWithFolderAndAura();
+        var mainWindow = container.Resolve<MainWindowViewModel>();
+        var aura = container.Resolve<IEyeSharedServices>().Auras.Items.Single();
+        mainWindow.AuraTree.SelectedItem = mainWindow.AuraTree.FindNode(aura);
+
+        ((ICanSetName) aura).Name = string.Empty;
+        var html = await BlazorScreen.RenderAsync<MainWindowItemEditor>(container, new Dictionary<string, object>
+        {
+            { "DataContext", mainWindow }
+        });
+
+        Assert.Contains("errors-table", html);
+        Assert.Contains("Name must not be empty", html);
+    }
+
     private async Task<UnityContainer> StartWithFolderAndAura()
     {
         using (var first = StartContainer.Create("--appDataDirectory", dataDirectory))

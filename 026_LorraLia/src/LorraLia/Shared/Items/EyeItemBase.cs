@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Reactive.Linq;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
@@ -16,7 +17,7 @@ namespace LorraLia.Shared.Items;
 /// saved metadata through the entity factory. An item is enabled while its parent folder is and its enabling
 /// conditions, when it has any, are active.
 /// </summary>
-public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IEyeItem
+public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IEyeItem, ICanSetName
     where TProperties : EyeItemProperties, new()
 {
     private PoeConfigMetadata<IAuraProperties>[] unknownConditions = Array.Empty<PoeConfigMetadata<IAuraProperties>>();
@@ -41,6 +42,11 @@ public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IE
             .Select(x => x == null ? Observable.Return(-1) : x.WhenAnyValue(y => y.Depth))
             .Switch()
             .Subscribe(x => Depth = x + 1)
+            .AddTo(Anchors);
+        // The name is the last segment of the item's path, so a name that is set empty is reported as an error.
+        Observable.FromEventPattern<PropertyChangedEventHandler, PropertyChangedEventArgs>(h => PropertyChanged += h, h => PropertyChanged -= h)
+            .Where(x => x.EventArgs.PropertyName == nameof(Name) && string.IsNullOrWhiteSpace(Name))
+            .Subscribe(_ => ErrorProvider.SetError(new ErrorInfo("Name must not be empty", DateTimeOffset.Now)))
             .AddTo(Anchors);
     }
 
