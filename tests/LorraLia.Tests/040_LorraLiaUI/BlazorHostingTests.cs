@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using LorraLia.UI.Core.Views;
 using LorraLia.UI.EventViewer;
+using TordaLor.Modularity;
 using TordaLor.Blazor.Services;
 using Unity;
 using Xunit;
@@ -23,5 +25,17 @@ public class BlazorHostingTests
 
         Assert.Equal("<span>Events</span>", html.Trim());
         Assert.Null(container.Resolve<IBlazorViewRepository>().FindViewType(typeof(AuraEventLogViewerViewModel), "NoSuchKey"));
+    }
+
+    [Fact]
+    public void ViewsForManualRegistrationAreFoundOnlyOnceRegisteredAlsoThroughTheModelsInterface()
+    {
+        var repository = StartContainer.Create().Resolve<IBlazorViewRepository>();
+
+        var beforeRegistration = repository.FindViewType(typeof(ErrorProvider));
+        repository.RegisterViewType(typeof(ErrorsTableComponent));
+
+        Assert.Null(beforeRegistration);
+        Assert.Equal(typeof(ErrorsTableComponent), repository.FindViewType(typeof(ErrorProvider)));
     }
 }

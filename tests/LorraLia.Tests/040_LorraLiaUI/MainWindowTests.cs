@@ -8,7 +8,10 @@ using LorraLia.Shared.Services;
 using LorraLia.UI.MainWindow;
 using LorraLia.UI.MainWindow.ViewModels;
 using LorraLia.UI.MainWindow.Views;
+using LorraLia.UI.EventViewer;
 using TordaLor.Blazor.Services;
+using TordaLor.Logging;
+using TordaLor.UI;
 using Unity;
 using Xunit;
 
@@ -100,6 +103,36 @@ public class MainWindowTests : IDisposable
 
         Assert.Contains("errors-table", html);
         Assert.Contains("Name must not be empty", html);
+    }
+
+    [Fact]
+    public async Task TheTreeFilterKeepsTheItemsWhoseNameContainsTheText()
+    {
+        using var container = await StartWithFolderAndAura();
+        var tree = container.Resolve<MainWindowViewModel>().AuraTree;
+
+        tree.FilterText = "new aura";
+        var filtered = tree.Items.Select(x => ((ITreeViewItemViewModelWithIcon) x.Content).DisplayName).ToArray();
+        tree.FilterText = "no such item";
+
+        Assert.Equal(new[] { "New Aura" }, filtered);
+        Assert.Empty(tree.Items);
+    }
+
+    [Fact]
+    public async Task TheEventLogHidesTheCategoriesAndLevelsTurnedOff()
+    {
+        using var container = await StartWithFolderAndAura();
+        var eventLog = container.Resolve<MainWindowViewModel>().SecondaryPanel.Tabs.Select(x => x.Content).OfType<AuraEventLogViewerViewModel>().Single();
+        var logging = container.Resolve<IAuraEventLoggingService>();
+        logging.LogMessage(new AuraEvent { Text = "aura", Category = AuraEventCategory.Aura });
+        logging.LogMessage(new AuraEvent { Text = "debug", Category = AuraEventCategory.System, Loglevel = FluentLogLevel.Debug });
+
+        eventLog.ShowAuraMessages = false;
+        eventLog.MinLogLevel = FluentLogLevel.Info;
+
+        Assert.Equal(2, eventLog.EventLog.Count);
+        Assert.DoesNotContain(eventLog.EventLog, x => eventLog.Filter(x));
     }
 
     private async Task<UnityContainer> StartWithFolderAndAura()
