@@ -38,7 +38,6 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
         SecondaryPanel = secondaryPanel.AddTo(Anchors);
         ErrorsEditor = errorsEditor.AddTo(Anchors);
         Config = configProvider.ActualConfig;
-        SecondaryPanel.IsExpanded = Config.ShowEventLog || Config.SecondaryPanelHeight > 0;
 
         AddSecondaryPanelItem<AuraEventLogViewerViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<AuraVariablesEditorViewModel>().AddTo(Anchors);
