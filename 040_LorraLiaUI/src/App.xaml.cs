@@ -1,6 +1,7 @@
 using System.Windows;
 using LorraLia.UI.MainWindow.ViewModels;
 using LorraLia.UI.Prism;
+using LorraLia.UI.Sharing.Services;
 using TordaLor.Blazor.Wpf;
 using Unity;
 
@@ -8,6 +9,23 @@ namespace LorraLia.UI;
 
 public partial class App
 {
+    /// <summary>
+    /// A start with an import link while another instance of the same data folder runs hands the link to that
+    /// instance (its IPC pipe) and exits.
+    /// </summary>
+    protected override void OnStartup(StartupEventArgs e)
+    {
+        var arguments = TordaLor.Modularity.AppArguments.Instance;
+        arguments.Parse(null, e.Args);
+        if (ImportLinkListener.TryHandOn(arguments, e.Args))
+        {
+            Shutdown(0);
+            return;
+        }
+
+        base.OnStartup(e);
+    }
+
     /// <summary>
     /// The parts' own registrations (LorraLiaStartRegistrations), after the core ones.
     /// </summary>

@@ -29,6 +29,9 @@ using LorraLia.UI.Core.Models;
 using LorraLia.UI.Core;
 using LorraLia.UI.EventViewer;
 using LorraLia.UI.Prism.Modularity;
+using LorraLia.UI.Sharing.Services;
+using LorraLia.UI.Sharing.ViewModels;
+using LorraLia.Shared.Sharing.Services;
 using LorraLia.Web.Repl.Prism;
 using LorraLia.Zenvato.Prism;
 using AntDesign;
@@ -101,6 +104,16 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterSingleton<ILicenseAccessor, LicenseAccessor>()
             .RegisterSingleton<IEyeHubConnectionPopup, EyeHubConnectionPopup>();
 
+        // Sharing: the share server of the settings (ShareProviderConfig), the export and import screens (tabs of the
+        // main window) and the IPC pipe that hands import links to the import screen.
+        Container.RegisterSingleton<IShareProvider, ShareProvider>()
+            .RegisterSingleton<ExportMessageBoxViewModel>()
+            .RegisterFactory<IExportMessageBoxViewModel>(x => x.Resolve<ExportMessageBoxViewModel>())
+            .RegisterSingleton<IImportMessageBoxViewModel, ImportMessageBoxViewModel>()
+            .RegisterSingleton<IImportWindowDisplayer, ImportWindowDisplayer>()
+            .RegisterSingleton<IExportWindowDisplayer, ExportWindowDisplayer>()
+            .RegisterSingleton<ImportLinkListener>();
+
         var modules = new PrismModulesConfig
         {
             Modules = new List<DiscoveredPrismModuleInfo>
@@ -134,6 +147,11 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         // The start is over: AppStarted is raised, then the aura tree is read from the data folder and its auras run.
         Container.Resolve<ILifecycleEventsProvider>();
         Container.Resolve<EyeSharedServices>().Load();
+        var importLinkListener = Container.Resolve<ImportLinkListener>();
+        if (ImportLinkListener.FindLink(arguments) != null)
+        {
+            importLinkListener.Import(arguments);
+        }
         BlazorServiceCollection.Instance.AddWpfBlazorWebView();
         BlazorServiceCollection.Instance.AddAntDesign();
         Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();

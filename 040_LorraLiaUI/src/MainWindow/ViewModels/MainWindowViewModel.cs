@@ -11,6 +11,7 @@ using LorraLia.UI.Core.ViewModels;
 using LorraLia.UI.EventViewer;
 using LorraLia.UI.MainWindow.Models;
 using LorraLia.UI.Prism.Modularity;
+using LorraLia.UI.Sharing.ViewModels;
 using ReactiveUI;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
@@ -42,6 +43,8 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
 
         AddSecondaryPanelItem<AuraEventLogViewerViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<AuraVariablesEditorViewModel>().AddTo(Anchors);
+        AddSecondaryPanelItem<IExportMessageBoxViewModel>().AddTo(Anchors);
+        AddSecondaryPanelItem<IImportMessageBoxViewModel>().AddTo(Anchors);
 
         AuraTree.WhenAnyValue(x => x.SelectedItem)
             .Select(x => (x?.Content as EyeItemTreeViewItemViewModel)?.Item)
@@ -54,6 +57,10 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
                     if (tab.Content is AuraVariablesEditorViewModel variablesEditor)
                     {
                         variablesEditor.Source = x as IHasVariables;
+                    }
+                    else if (tab.Content is ExportMessageBoxViewModel exportScreen)
+                    {
+                        exportScreen.Source = x;
                     }
                 }
             })

@@ -43,7 +43,8 @@ namespace LorraLia.UI.Sharing.ViewModels
     /// interface by member name, so renaming or removing an interface member breaks the markup
     /// rather than this file. Any state the box needs belongs on the view model, not here.
     /// </summary>
-    public class ExportMessageBox : TordaLor.Blazor.BlazorReactiveComponent<IExportMessageBoxViewModel>
+    [TordaLor.Blazor.Services.BlazorView]
+    public partial class ExportMessageBox : TordaLor.Blazor.BlazorReactiveComponent<IExportMessageBoxViewModel>
     {
     }
 }

@@ -20,6 +20,11 @@ public interface IExportMessageBoxViewModel : IWindowViewModel, IHasError
     /// </summary>
     string PublicationUri { get; set; }
 
+    /// <summary>
+    /// What went wrong in the last command, null when it succeeded.
+    /// </summary>
+    string Error { get; }
+
     ICommandWrapper ShareCommand { get; }
     ICommandWrapper UpdateShareCommand { get; }
     IObservable<NotificationConfig> Notifications{ get; }

@@ -10,6 +10,11 @@ namespace LorraLia.UI.Sharing.ViewModels;
 
 public interface IImportMessageBoxViewModel : IWindowViewModel, IHasError
 {
+    /// <summary>
+    /// What went wrong in the last command, null when it succeeded.
+    /// </summary>
+    string Error { get; }
+
     ICommandWrapper ImportCommand { get; }
 
     ICommandWrapper DownloadCommand { get; }

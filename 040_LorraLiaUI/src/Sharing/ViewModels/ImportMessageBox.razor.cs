@@ -43,7 +43,8 @@ namespace LorraLia.UI.Sharing.ViewModels
     /// member name, so changing or removing a member there breaks the markup. Any new state the
     /// import dialog needs must be added to the view model, not to this class.
     /// </summary>
-    public class ImportMessageBox : TordaLor.Blazor.BlazorReactiveComponent<IImportMessageBoxViewModel>
+    [TordaLor.Blazor.Services.BlazorView]
+    public partial class ImportMessageBox : TordaLor.Blazor.BlazorReactiveComponent<IImportMessageBoxViewModel>
     {
     }
 }

@@ -118,6 +118,7 @@ public sealed class EyeSharedServices : DisposableReactiveObject, IEyeSharedServ
     {
         using var busy = Busy();
         var loaded = new List<IEyeItem>();
+        AurasFolder.Refresh();
         if (AurasFolder.Exists)
         {
             foreach (var directory in AurasFolder.EnumerateDirectories("*", SearchOption.AllDirectories).Prepend(AurasFolder))
