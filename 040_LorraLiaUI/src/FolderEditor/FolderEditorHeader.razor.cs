@@ -16,7 +16,7 @@ using System.Security.Policy;
 
 namespace LorraLia.UI.FolderEditor;
 
-public class FolderEditorHeader : BlazorReactiveComponent
+public partial class FolderEditorHeader : BlazorReactiveComponent
 {
     /// <summary>
     /// Two-way choice for folder sharing: None shows as "Readable" and All as "Editable", so no

@@ -84,6 +84,34 @@ public class MainWindowTests : IDisposable
         Assert.Contains("Variables", html);
     }
 
+    [Fact]
+    public async Task AFolderPasswordSetInTheFolderEditorIsSavedAndAnEmptyOneRemovesIt()
+    {
+        foreach (var (password, shown) in new[] { ("secret", "No password"), (string.Empty, "Protected by a password") })
+        {
+            using var container = password == "secret" ? await StartWithFolderAndAura() : StartContainer.Create("--appDataDirectory", dataDirectory);
+            var mainWindow = SelectFolder(container);
+            var html = await BlazorScreen.RenderAsync<MainWindowItemEditor>(container, new Dictionary<string, object> { { "DataContext", mainWindow } });
+            Assert.Contains(shown, html);
+
+            mainWindow.FolderEditor.SetPassword(password);
+
+            var saved = Path.Combine(dataDirectory, "Auras", FolderName, ".folder.json");
+            for (var i = 0; i < 100 && File.ReadAllText(saved).Contains("\"AccessPasswordHash\": null") == (password == "secret"); i++)
+            {
+                await Task.Delay(100);
+            }
+            Assert.Equal(password == "secret", !File.ReadAllText(saved).Contains("\"AccessPasswordHash\": null"));
+        }
+    }
+
+    private static MainWindowViewModel SelectFolder(IUnityContainer container)
+    {
+        var mainWindow = container.Resolve<MainWindowViewModel>();
+        mainWindow.AuraTree.SelectedItem = mainWindow.AuraTree.FindNode(container.Resolve<IEyeSharedServices>().Folders.Items.Single());
+        return mainWindow;
+    }
+
     private async Task<UnityContainer> StartWithFolderAndAura()
     {
         using (var first = StartContainer.Create("--appDataDirectory", dataDirectory))

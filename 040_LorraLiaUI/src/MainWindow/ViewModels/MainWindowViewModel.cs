@@ -12,6 +12,8 @@ using LorraLia.UI.EventViewer;
 using LorraLia.UI.MainWindow.Models;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.UI.Sharing.ViewModels;
+using LorraLia.UI.FolderEditor;
+using LorraLia.Shared.Items;
 using ReactiveUI;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
@@ -51,6 +53,8 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
             .Subscribe(x =>
             {
                 SelectedItem = x;
+                FolderEditor?.Dispose();
+                FolderEditor = x is EyeFolder folder ? new FolderEditorViewModel(folder) : null;
                 ErrorsEditor.Source = x as IHasErrors;
                 foreach (var tab in SecondaryPanel.Tabs)
                 {
@@ -82,6 +86,11 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
     /// The item selected in the tree, which MainWindowItemEditor edits.
     /// </summary>
     public IEyeItem SelectedItem { get; private set; }
+
+    /// <summary>
+    /// The editor of the selected item when it is a folder.
+    /// </summary>
+    public FolderEditorViewModel FolderEditor { get; private set; }
 
     public ObservableCollection<ContentBlock> StatusBarItemsLeft { get; } = new();
 
