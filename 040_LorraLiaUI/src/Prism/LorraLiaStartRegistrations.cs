@@ -32,6 +32,7 @@ using LorraLia.UI.Prism.Modularity;
 using LorraLia.UI.Sharing.Services;
 using LorraLia.UI.Sharing.ViewModels;
 using LorraLia.Shared.Sharing.Services;
+using LorraLia.Shared.Bindings;
 using LorraLia.Web.Repl.Prism;
 using LorraLia.Zenvato.Prism;
 using AntDesign;
@@ -113,6 +114,10 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterSingleton<IImportWindowDisplayer, ImportWindowDisplayer>()
             .RegisterSingleton<IExportWindowDisplayer, ExportWindowDisplayer>()
             .RegisterSingleton<ImportLinkListener>();
+
+        // The bindings editor of the main window: the bindable properties of a type, and its own tree to pick a source.
+        Container.RegisterSingleton<IBindablePropertyRepository, BindablePropertyRepository>()
+            .RegisterType<IWebAuraTreeAdapter, LorraLia.UI.AuraTree.ViewModels.WebAuraTreeAdapter>();
 
         var modules = new PrismModulesConfig
         {

@@ -105,6 +105,26 @@ public class MainWindowTests : IDisposable
         }
     }
 
+    [Fact]
+    public async Task ABindingAddedInTheBindingsEditorIsSavedWithTheAura()
+    {
+        using var container = await StartWithFolderAndAura();
+        var mainWindow = container.Resolve<MainWindowViewModel>();
+        var aura = container.Resolve<IEyeSharedServices>().Auras.Items.Single();
+        mainWindow.AuraTree.SelectedItem = mainWindow.AuraTree.FindNode(aura);
+
+        mainWindow.BindingsEditor.PropertyPath = nameof(IAura.IsArchived);
+        mainWindow.BindingsEditor.AddBindingCommand.Execute(nameof(IAura.IsLoaded));
+
+        var saved = Directory.GetFiles(Path.Combine(dataDirectory, "Auras"), aura.Id + ".json").Single();
+        for (var i = 0; i < 100 && !File.ReadAllText(saved).Contains("\"TargetPropertyPath\": \"IsArchived\""); i++)
+        {
+            await Task.Delay(100);
+        }
+        Assert.Contains("\"SourcePropertyPath\": \"IsLoaded\"", File.ReadAllText(saved));
+        Assert.Contains("IsArchived is bound", await BlazorScreen.RenderAsync<MainWindowItemEditor>(container, new Dictionary<string, object> { { "DataContext", mainWindow } }));
+    }
+
     private static MainWindowViewModel SelectFolder(IUnityContainer container)
     {
         var mainWindow = container.Resolve<MainWindowViewModel>();

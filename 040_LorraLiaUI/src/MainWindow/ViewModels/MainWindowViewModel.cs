@@ -13,6 +13,7 @@ using LorraLia.UI.MainWindow.Models;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.UI.Sharing.ViewModels;
 using LorraLia.UI.FolderEditor;
+using LorraLia.UI.Bindings.ViewModels;
 using LorraLia.Shared.Items;
 using ReactiveUI;
 using TordaLor.Modularity;
@@ -43,6 +44,7 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
         Config = configProvider.ActualConfig;
         SecondaryPanel.IsExpanded = Config.ShowEventLog || Config.SecondaryPanelHeight > 0;
 
+        BindingsEditor = container.Resolve<AuraBindingsEditorViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<AuraEventLogViewerViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<AuraVariablesEditorViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<IExportMessageBoxViewModel>().AddTo(Anchors);
@@ -53,6 +55,7 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
             .Subscribe(x =>
             {
                 SelectedItem = x;
+                BindingsEditor.Value = x;
                 FolderEditor?.Dispose();
                 FolderEditor = x is EyeFolder folder ? new FolderEditorViewModel(folder) : null;
                 ErrorsEditor.Source = x as IHasErrors;
@@ -86,6 +89,11 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
     /// The item selected in the tree, which MainWindowItemEditor edits.
     /// </summary>
     public IEyeItem SelectedItem { get; private set; }
+
+    /// <summary>
+    /// The bindings of the selected item.
+    /// </summary>
+    public AuraBindingsEditorViewModel BindingsEditor { get; }
 
     /// <summary>
     /// The editor of the selected item when it is a folder.
