@@ -125,6 +125,20 @@ public class MainWindowTests : IDisposable
         Assert.Contains("IsArchived is bound", await BlazorScreen.RenderAsync<MainWindowItemEditor>(container, new Dictionary<string, object> { { "DataContext", mainWindow } }));
     }
 
+    [Fact]
+    public async Task TheSettingsTabSavesTheWindowOptionsAndShowsTheDefaultAurasSettings()
+    {
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var settings = container.Resolve<MainWindowViewModel>().SecondaryPanel.Tabs.Select(x => x.Content).OfType<MainWindowSettingsViewModel>().Single();
+
+        settings.Topmost = true;
+        settings.DefaultAuras.RegionSelectHotkey = "F5";
+        var html = await BlazorScreen.RenderAsync<BlazorContentPresenter>(container, new Dictionary<string, object> { { nameof(BlazorContentPresenter.Content), settings } });
+
+        Assert.Contains("value=\"F5\"", html);
+        Assert.True(container.Resolve<global::TordaLor.Modularity.IConfigProvider<LorraLia.UI.Prism.Modularity.LorraLiaMainWindowConfig>>().ActualConfig.Topmost);
+    }
+
     private static MainWindowViewModel SelectFolder(IUnityContainer container)
     {
         var mainWindow = container.Resolve<MainWindowViewModel>();

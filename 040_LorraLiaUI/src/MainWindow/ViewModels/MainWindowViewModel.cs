@@ -49,6 +49,7 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
         AddSecondaryPanelItem<AuraVariablesEditorViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<IExportMessageBoxViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<IImportMessageBoxViewModel>().AddTo(Anchors);
+        AddSecondaryPanelItem<MainWindowSettingsViewModel>().AddTo(Anchors);
 
         AuraTree.WhenAnyValue(x => x.SelectedItem)
             .Select(x => (x?.Content as EyeItemTreeViewItemViewModel)?.Item)

@@ -3,7 +3,7 @@ namespace LorraLia.DefaultAuras.Prism;
 /// <summary>
 /// Settings page of the module: edits DefaultAurasConfig, saving each change through the config provider.
 /// </summary>
-internal sealed class DefaultAurasSettingsViewModel : DisposableReactiveObject
+public sealed class DefaultAurasSettingsViewModel : DisposableReactiveObject
 {
     private readonly IConfigProvider<DefaultAurasConfig> configProvider;
 
