@@ -4,6 +4,7 @@ using System.Text;
 using LorraLia.Shared.Items;
 using LorraLia.UI.AuraTree.ViewModels;
 using TordaLor.Scaffolding;
+using LorraLia.UI.Sync;
 
 namespace LorraLia.UI.FolderEditor;
 
@@ -13,10 +14,32 @@ namespace LorraLia.UI.FolderEditor;
 /// </summary>
 public sealed class FolderEditorViewModel : DisposableReactiveObject
 {
-    public FolderEditorViewModel(EyeFolder folder)
+    public FolderEditorViewModel(EyeFolder folder, AuraFolderSyncService syncService)
     {
         Folder = folder;
+        Sync = syncService.Read(folder);
+        SynchronizeCommand = CommandWrapper.Create(async () =>
+        {
+            try
+            {
+                Error = null;
+                await syncService.Synchronize(folder);
+            }
+            catch (Exception e)
+            {
+                Error = e.Message;
+            }
+        });
     }
+
+    /// <summary>
+    /// The share the folder follows (AuraFolderSyncComponent), null when it follows none.
+    /// </summary>
+    public AuraFolderSyncProperties Sync { get; }
+
+    public ICommandWrapper SynchronizeCommand { get; }
+
+    public string Error { get; private set; }
 
     public EyeFolder Folder { get; }
 

@@ -44,7 +44,7 @@ namespace LorraLia.UI.Sync
     /// and ShareAge have getters only, so their values are derived from other state rather than
     /// assigned from outside.
     /// </summary>
-    public class AuraFolderSyncComponent : TordaLor.Blazor.BlazorReactiveComponent
+    public partial class AuraFolderSyncComponent : TordaLor.Blazor.BlazorReactiveComponent
     {
         [Inject()]
         public TordaLor.IClock Clock { get; init; }
@@ -52,7 +52,7 @@ namespace LorraLia.UI.Sync
         public AntDesign.INotificationService NotificationService { get; init; }
         public string SelectedPath { get; set; }
         public bool ShowLocalMetadata { get; set; }
-        public LorraLia.Shared.Sharing.ShareInfoMetadata Metadata { get; }
-        public string ShareAge { get; }
+        public LorraLia.Shared.Sharing.ShareInfoMetadata Metadata => (DataContext as LorraLia.UI.FolderEditor.FolderEditorViewModel)?.Sync?.LocalMetadata;
+        public string ShareAge => Metadata == null || Metadata.UploadTimestamp == default ? null : $"{(Clock.UtcNow - Metadata.UploadTimestamp.UtcDateTime).TotalDays:F0} day(s) old";
     }
 }

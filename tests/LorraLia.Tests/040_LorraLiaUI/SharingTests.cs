@@ -103,6 +103,46 @@ public sealed class SharingTests : IAsyncLifetime
         Assert.Null(import.AuraTree);
     }
 
+    [Fact]
+    public async Task AFolderImportedToFollowItsShareGetsItsItemsBackWhenSynchronized()
+    {
+        Directory.CreateDirectory(Path.Combine(root, "sharing", "Auras", "Shared"));
+        string link;
+        using (var container = Start("sharing"))
+        {
+            var services = container.Resolve<IEyeSharedServices>();
+            var export = container.Resolve<ExportMessageBoxViewModel>();
+            var folder = services.Folders.Items.Single();
+            var aura = (LorraLia.Shared.Items.EyeAura) await services.CreateAura();
+            aura.Path = folder.FullPath;
+            export.Source = folder;
+            await export.ShareCommand.ExecuteAsync();
+            link = export.PublicationUri;
+        }
+
+        using (var container = Start("receiving"))
+        {
+            var import = container.Resolve<IImportMessageBoxViewModel>();
+            import.Content = link;
+            import.Synchronize = true;
+            await import.ImportCommand.ExecuteAsync();
+            var services = container.Resolve<IEyeSharedServices>();
+            var auraId = services.Auras.Items.Single().Id;
+            File.Delete(Directory.GetFiles(Path.Combine(root, "receiving", "Auras"), auraId + ".json", SearchOption.AllDirectories).Single());
+            container.Resolve<LorraLia.Shared.Items.EyeSharedServices>().Load();
+            Assert.Empty(services.Auras.Items);
+
+            var mainWindow = container.Resolve<MainWindowViewModel>();
+            mainWindow.AuraTree.SelectedItem = mainWindow.AuraTree.FindNode(services.Folders.Items.Single());
+            var editor = mainWindow.FolderEditor;
+            Assert.Contains("Follows share", await BlazorScreen.RenderAsync<LorraLia.UI.Sync.AuraFolderSyncComponent>(container, new Dictionary<string, object> { { "DataContext", editor } }));
+            await editor.SynchronizeCommand.ExecuteAsync();
+
+            Assert.Null(editor.Error);
+            Assert.Equal(auraId, Assert.Single(services.Auras.Items).Id);
+        }
+    }
+
     private UnityContainer Start(string name)
     {
         var container = StartContainer.Create("--appDataDirectory", Path.Combine(root, name));

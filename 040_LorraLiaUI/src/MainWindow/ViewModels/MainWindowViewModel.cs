@@ -58,7 +58,7 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
                 SelectedItem = x;
                 BindingsEditor.Value = x;
                 FolderEditor?.Dispose();
-                FolderEditor = x is EyeFolder folder ? new FolderEditorViewModel(folder) : null;
+                FolderEditor = x is EyeFolder folder ? new FolderEditorViewModel(folder, container.Resolve<LorraLia.UI.Sync.AuraFolderSyncService>()) : null;
                 ErrorsEditor.Source = x as IHasErrors;
                 foreach (var tab in SecondaryPanel.Tabs)
                 {

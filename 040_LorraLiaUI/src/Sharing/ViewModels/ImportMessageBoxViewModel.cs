@@ -13,6 +13,7 @@ using LorraLia.UI.AuraTree.Services;
 using AuraFolderProperties = LorraLia.UI.AuraTree.ViewModels.AuraFolderProperties;
 using LorraLia.UI.Core.Models;
 using LorraLia.UI.Prism.Modularity;
+using LorraLia.UI.Sync;
 using Newtonsoft.Json.Linq;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
@@ -31,15 +32,18 @@ public sealed class ImportMessageBoxViewModel : DisposableReactiveObject, IImpor
     private readonly IEyePropertiesFileAccessorV1<EyeItemProperties> fileAccessor;
     private readonly IConfigSerializer configSerializer;
     private readonly IEyeEntityFactory entityFactory;
+    private readonly AuraFolderSyncService syncService;
 
     public ImportMessageBoxViewModel(
         IShareProvider shareProvider,
         EyeSharedServices sharedServices,
         IEyePropertiesFileAccessorV1<EyeItemProperties> fileAccessor,
         IConfigSerializer configSerializer,
-        IEyeEntityFactory entityFactory)
+        IEyeEntityFactory entityFactory,
+        AuraFolderSyncService syncService)
     {
         this.entityFactory = entityFactory;
+        this.syncService = syncService;
         this.shareProvider = shareProvider;
         this.sharedServices = sharedServices;
         this.fileAccessor = fileAccessor;
@@ -140,14 +144,23 @@ public sealed class ImportMessageBoxViewModel : DisposableReactiveObject, IImpor
             await Download();
         }
 
+        var mapping = new Dictionary<string, string>();
         foreach (var slim in AuraTree!.AuraList.Values)
         {
             var item = configSerializer.Deserialize<EyeItemProperties>(slim.Token.ToString());
-            item.Id = item is AuraFolderProperties ? entityFactory.Next(AuraFolderProperties.IdPrefix) : entityFactory.Next();
+            var sharedId = item.Id;
+            item.Id = mapping[sharedId] = item is AuraFolderProperties ? entityFactory.Next(AuraFolderProperties.IdPrefix) : entityFactory.Next();
             await fileAccessor.Save(sharedServices.AurasFolder, false, item);
         }
 
         sharedServices.Load();
+        // A folder imported from a share with Synchronize follows that share (its .sync.json, AuraFolderSyncService).
+        var root = AuraTree.AuraList.Keys.Select(x => sharedServices.ItemsById.Lookup(mapping[x.Value])).Where(x => x.HasValue).Select(x => x.Value)
+            .OfType<EyeFolder>().FirstOrDefault(x => string.IsNullOrEmpty(x.Path));
+        if (Synchronize && root != null && !string.IsNullOrEmpty(ShareInfo?.ShareId.Value))
+        {
+            await syncService.Subscribe(root, ShareInfo is LorraLia.Shared.Sharing.ShareInfo share ? share with { Content = null } : ShareInfo, SynchronizeAsLocalClone, mapping);
+        }
         AuraTree = null;
         ShareInfo = null;
         Content = null;
