@@ -4,8 +4,10 @@ using System.IO;
 using System.Linq;
 using CommandLine;
 using LorraLia.AdvancedAuras.Prism;
+using LorraLia.Blazor.Shared.Services;
 using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
+using LorraLia.Blazor.Shared.Prism;
 using LorraLia.BlazorAuras.Overlays.WebUI.Prism;
 using LorraLia.DefaultAuras.Prism;
 using LorraLia.Controls.Prism;
@@ -40,6 +42,7 @@ using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Blazor.Prism;
 using TordaLor.Modularity;
 using TordaLor.Blazor.Services;
+using TordaLor.Blazor.Wpf;
 using TordaLor.Native;
 using TordaLor.Prism;
 using TordaLor.Squirrel.Prism;
@@ -130,6 +133,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),
+                PrismModuleLoader.Describe<BlazorSharedRegistrations>(),
                 PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
                 PrismModuleLoader.Describe<ComplexAurasRegistrations>(),
                 PrismModuleLoader.Describe<DefaultAurasRegistrations>(),
@@ -147,6 +151,9 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         BlazorServiceCollection.Instance.AddRepl(Container);
         BlazorServiceCollection.Instance.AddWpfBlazorWebView();
         BlazorServiceCollection.Instance.AddAntDesign();
+        BlazorServiceCollection.Instance.AddScoped<IJsPoeBlazorUtils, JsPoeBlazorUtils>();
+        BlazorServiceCollection.Instance.AddScoped<IAuraNotificationService, AuraNotificationService>();
+        Container.RegisterType<IBlazorWindowController, BlazorWindowController>();
         Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
         Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraEventLogViewer));
         Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraVariablesEditor));
