@@ -145,4 +145,66 @@ public class MainWindowTests : IDisposable
         Directory.CreateDirectory(Path.Combine(dataDirectory, "Auras", FolderName));
         return StartContainer.Create("--appDataDirectory", dataDirectory);
     }
+
+    [Fact]
+    public async Task AFolderPasswordSetInTheFolderEditorIsSavedAndAnEmptyOneRemovesIt()
+    {
+        foreach (var (password, shown) in new[] { ("secret", "No password"), (string.Empty, "Protected by a password") })
+        {
+            using var container = password == "secret" ? await StartWithFolderAndAura() : StartContainer.Create("--appDataDirectory", dataDirectory);
+            var mainWindow = SelectFolder(container);
+            var html = await BlazorScreen.RenderAsync<MainWindowItemEditor>(container, new Dictionary<string, object> { { "DataContext", mainWindow } });
+            Assert.Contains(shown, html);
+
+            mainWindow.FolderEditor.SetPassword(password);
+
+            var saved = Path.Combine(dataDirectory, "Auras", FolderName, ".folder.json");
+            for (var i = 0; i < 100 && File.ReadAllText(saved).Contains("\"AccessPasswordHash\": null") == (password == "secret"); i++)
+            {
+                await Task.Delay(100);
+            }
+            Assert.Equal(password == "secret", !File.ReadAllText(saved).Contains("\"AccessPasswordHash\": null"));
+        }
+    }
+
+    [Fact]
+    public async Task ABindingAddedInTheBindingsEditorIsSavedWithTheAura()
+    {
+        using var container = await StartWithFolderAndAura();
+        var mainWindow = container.Resolve<MainWindowViewModel>();
+        var aura = container.Resolve<IEyeSharedServices>().Auras.Items.Single();
+        mainWindow.AuraTree.SelectedItem = mainWindow.AuraTree.FindNode(aura);
+
+        mainWindow.BindingsEditor.PropertyPath = nameof(IAura.IsArchived);
+        mainWindow.BindingsEditor.AddBindingCommand.Execute(nameof(IAura.IsLoaded));
+
+        var saved = Directory.GetFiles(Path.Combine(dataDirectory, "Auras"), aura.Id + ".json").Single();
+        for (var i = 0; i < 100 && !File.ReadAllText(saved).Contains("\"TargetPropertyPath\": \"IsArchived\""); i++)
+        {
+            await Task.Delay(100);
+        }
+        Assert.Contains("\"SourcePropertyPath\": \"IsLoaded\"", File.ReadAllText(saved));
+        Assert.Contains("IsArchived is bound", await BlazorScreen.RenderAsync<MainWindowItemEditor>(container, new Dictionary<string, object> { { "DataContext", mainWindow } }));
+    }
+
+    [Fact]
+    public async Task TheSettingsTabSavesTheWindowOptionsAndShowsTheDefaultAurasSettings()
+    {
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var settings = container.Resolve<MainWindowViewModel>().SecondaryPanel.Tabs.Select(x => x.Content).OfType<MainWindowSettingsViewModel>().Single();
+
+        settings.Topmost = true;
+        settings.DefaultAuras.RegionSelectHotkey = "F5";
+        var html = await BlazorScreen.RenderAsync<BlazorContentPresenter>(container, new Dictionary<string, object> { { nameof(BlazorContentPresenter.Content), settings } });
+
+        Assert.Contains("value=\"F5\"", html);
+        Assert.True(container.Resolve<global::TordaLor.Modularity.IConfigProvider<LorraLia.UI.Prism.Modularity.LorraLiaMainWindowConfig>>().ActualConfig.Topmost);
+    }
+
+    private static MainWindowViewModel SelectFolder(IUnityContainer container)
+    {
+        var mainWindow = container.Resolve<MainWindowViewModel>();
+        mainWindow.AuraTree.SelectedItem = mainWindow.AuraTree.FindNode(container.Resolve<IEyeSharedServices>().Folders.Items.Single());
+        return mainWindow;
+    }
 }
