@@ -4,13 +4,17 @@ using System.IO;
 using System.Linq;
 using CommandLine;
 using LorraLia.AdvancedAuras.Prism;
+using LorraLia.Blazor.Shared.Services;
 using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
+using LorraLia.Blazor.Shared.Prism;
+using LorraLia.BlazorAuras.Overlays.WebUI.Prism;
 using LorraLia.DefaultAuras.Prism;
 using LorraLia.Controls.Prism;
 using LorraLia.CsScriptAuras.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Hub;
+using LorraLia.Loader.Prism;
 using LorraLia.Loader.Services;
 using LorraLia.Loader.Shared.Api;
 using LorraLia.Loader.Shared.Prism;
@@ -21,10 +25,16 @@ using LorraLia.Shared;
 using LorraLia.Shared.Items;
 using LorraLia.Shared.Prism;
 using LorraLia.Shared.Services;
+using LorraLia.UI.AuraEditor;
 using LorraLia.UI.AuraTree.Services;
 using LorraLia.UI.Core.Models;
 using LorraLia.UI.Core;
+using LorraLia.UI.EventViewer;
 using LorraLia.UI.Prism.Modularity;
+using LorraLia.UI.Sharing.Services;
+using LorraLia.UI.Sharing.ViewModels;
+using LorraLia.Shared.Sharing.Services;
+using LorraLia.Shared.Bindings;
 using LorraLia.Web.Repl.Prism;
 using LorraLia.Zenvato.Prism;
 using AntDesign;
@@ -32,9 +42,13 @@ using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Blazor.Prism;
 using TordaLor.Modularity;
 using TordaLor.Blazor.Services;
+using TordaLor.Blazor.Wpf;
 using TordaLor.Native;
+using TordaLor.Prism;
+using TordaLor.Squirrel.Prism;
 using Unity;
 using Unity.Extension;
+using WindowsHook;
 
 namespace LorraLia.UI.Prism;
 
@@ -73,6 +87,8 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterType<IWindowSelector, WindowSelector>()
             .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
             .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>()
+            .RegisterInstance<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.System, new KeyboardMouseEventsFactory(Hook.GlobalEvents))
+            .RegisterInstance<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.Application, new KeyboardMouseEventsFactory(Hook.AppEvents))
             .RegisterFactory<ConfigProviderFromFile>(
                 x => new ConfigProviderFromFile(Path.Combine(x.Resolve<IAppArguments>().AppDataDirectory, ConfigFileName), x.Resolve<IConfigSerializer>()),
                 FactoryLifetime.Singleton)
@@ -92,15 +108,32 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterSingleton<ILicenseAccessor, LicenseAccessor>()
             .RegisterSingleton<IEyeHubConnectionPopup, EyeHubConnectionPopup>();
 
+        // Sharing: the share server of the settings (ShareProviderConfig), the export and import screens (tabs of the
+        // main window) and the IPC pipe that hands import links to the import screen.
+        Container.RegisterSingleton<IShareProvider, ShareProvider>()
+            .RegisterSingleton<ExportMessageBoxViewModel>()
+            .RegisterFactory<IExportMessageBoxViewModel>(x => x.Resolve<ExportMessageBoxViewModel>())
+            .RegisterSingleton<IImportMessageBoxViewModel, ImportMessageBoxViewModel>()
+            .RegisterSingleton<IImportWindowDisplayer, ImportWindowDisplayer>()
+            .RegisterSingleton<IExportWindowDisplayer, ExportWindowDisplayer>()
+            .RegisterSingleton<ImportLinkListener>();
+
+        // The bindings editor of the main window: the bindable properties of a type, and its own tree to pick a source.
+        Container.RegisterSingleton<IBindablePropertyRepository, BindablePropertyRepository>()
+            .RegisterType<IWebAuraTreeAdapter, LorraLia.UI.AuraTree.ViewModels.WebAuraTreeAdapter>();
+
         var modules = new PrismModulesConfig
         {
             Modules = new List<DiscoveredPrismModuleInfo>
             {
+                PrismModuleLoader.Describe<UpdaterRegistrations>(),
                 PrismModuleLoader.Describe<NativeRegistrations>(),
                 PrismModuleLoader.Describe<LoaderSharedModule>(),
+                PrismModuleLoader.Describe<LoaderRegistrations>(),
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),
+                PrismModuleLoader.Describe<BlazorSharedRegistrations>(),
                 PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
                 PrismModuleLoader.Describe<ComplexAurasRegistrations>(),
                 PrismModuleLoader.Describe<DefaultAurasRegistrations>(),
@@ -108,6 +141,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<NetworkAurasRegistrations>(),
                 PrismModuleLoader.Describe<ZenvatoRegistrations>(),
                 PrismModuleLoader.Describe<EyeControlsRegistrations>(),
+                PrismModuleLoader.Describe<WebUIOverlayRegistrations>(),
                 PrismModuleLoader.Describe<CsScriptAurasRegistrations>(),
                 PrismModuleLoader.Describe<OpenCvAurasRegistrations>(),
             }
@@ -117,11 +151,27 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         BlazorServiceCollection.Instance.AddRepl(Container);
         BlazorServiceCollection.Instance.AddWpfBlazorWebView();
         BlazorServiceCollection.Instance.AddAntDesign();
+        BlazorServiceCollection.Instance.AddScoped<IJsPoeBlazorUtils, JsPoeBlazorUtils>();
+        BlazorServiceCollection.Instance.AddScoped<IAuraNotificationService, AuraNotificationService>();
+        Container.RegisterType<IBlazorWindowController, BlazorWindowController>();
         Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraEventLogViewer));
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraVariablesEditor));
 
         // The start is over: AppStarted is raised, then the aura tree is read from the data folder and its auras run.
         Container.Resolve<ILifecycleEventsProvider>();
         Container.Resolve<EyeSharedServices>().Load();
+        var importLinkListener = Container.Resolve<ImportLinkListener>();
+        if (ImportLinkListener.FindLink(arguments) != null)
+        {
+            importLinkListener.Import(arguments);
+        }
+        BlazorServiceCollection.Instance.AddWpfBlazorWebView();
+        BlazorServiceCollection.Instance.AddAntDesign();
+        Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraEventLogViewer));
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraVariablesEditor));
+
     }
 
     /// <summary>

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using LorraLia.UI.Core.Views;
 using LorraLia.UI.EventViewer;
+using TordaLor.Modularity;
 using TordaLor.Blazor.Services;
 using Unity;
 using Xunit;
@@ -13,7 +15,7 @@ public class BlazorHostingTests
     public async Task PresenterRendersTheViewRegisteredForTheModelAndKey()
     {
         var container = StartContainer.Create();
-        using var model = new AuraEventLogViewerViewModel();
+        using var model = container.Resolve<AuraEventLogViewerViewModel>();
 
         var html = await BlazorScreen.RenderAsync<BlazorContentPresenter>(container, new Dictionary<string, object>
         {
@@ -23,5 +25,17 @@ public class BlazorHostingTests
 
         Assert.Equal("<span>Events</span>", html.Trim());
         Assert.Null(container.Resolve<IBlazorViewRepository>().FindViewType(typeof(AuraEventLogViewerViewModel), "NoSuchKey"));
+    }
+
+    [Fact]
+    public void ViewsForManualRegistrationAreFoundOnlyOnceRegisteredAlsoThroughTheModelsInterface()
+    {
+        var repository = StartContainer.Create().Resolve<IBlazorViewRepository>();
+
+        var beforeRegistration = repository.FindViewType(typeof(ErrorProvider));
+        repository.RegisterViewType(typeof(ErrorsTableComponent));
+
+        Assert.Null(beforeRegistration);
+        Assert.Equal(typeof(ErrorsTableComponent), repository.FindViewType(typeof(ErrorProvider)));
     }
 }

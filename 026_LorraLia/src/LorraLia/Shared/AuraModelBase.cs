@@ -50,9 +50,15 @@ namespace LorraLia.Shared
         private string id;
         private int propertiesLoadCounter = 0;
         private int propertiesSaveCounter = 0;
+
+        /// <summary>
+        /// The errors this object reports (see TordaLor.Modularity.ICanSetErrors).
+        /// </summary>
+        public TordaLor.Modularity.ICanSetErrors ErrorProvider { get; }
         
         protected AuraObjectBase()
         {
+            ErrorProvider = new TordaLor.Modularity.ErrorProvider().AddTo(Anchors);
             loadingLock = new NamedLock("Aura Model Loading Lock " + ObjectId);
             // The suffixes are lambdas, so the Id appears in log lines as soon as the first load
             // assigns it.
@@ -110,6 +116,9 @@ namespace LorraLia.Shared
                 .AddTo(Anchors);
         }
 
+        // Loading must run even when the given properties equal the current ones by their record equality (which
+        // may leave out the Id), so the woven setter gets no equality check.
+        [PropertyChanged.DoNotCheckEquality]
         public IAuraProperties Properties
         {
             get

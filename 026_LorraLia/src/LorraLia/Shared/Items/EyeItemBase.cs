@@ -1,3 +1,5 @@
+using System.ComponentModel;
+using DynamicData;
 using System.Reactive.Linq;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
@@ -15,9 +17,10 @@ namespace LorraLia.Shared.Items;
 /// saved metadata through the entity factory. An item is enabled while its parent folder is and its enabling
 /// conditions, when it has any, are active.
 /// </summary>
-public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IEyeItem
+public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IEyeItem, IHasVariables, ICanSetName
     where TProperties : EyeItemProperties, new()
 {
+    private readonly HierarchicalSourceCache<AuraVariable, string> variables = new(x => x.Name);
     private PoeConfigMetadata<IAuraProperties>[] unknownConditions = Array.Empty<PoeConfigMetadata<IAuraProperties>>();
 
     protected EyeItemBase(IEyeSharedServices sharedServices, IEyeEntityFactory entityFactory)
@@ -37,10 +40,20 @@ public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IE
                 (parentIsEnabled, isActive, isReady) => parentIsEnabled && (!isReady || isActive == true))
             .Subscribe(x => IsEnabled = x)
             .AddTo(Anchors);
+        // Variables the item does not hold are those of its folder.
+        variables.AddTo(Anchors);
+        this.Observe(x => x.ParentFolder)
+            .Subscribe(x => variables.Parent = (x as IHasVariables)?.Variables)
+            .AddTo(Anchors);
         this.Observe(x => x.ParentFolder)
             .Select(x => x == null ? Observable.Return(-1) : x.Observe(y => y.Depth))
             .Switch()
             .Subscribe(x => Depth = x + 1)
+            .AddTo(Anchors);
+        // The name is the last segment of the item's path, so a name that is set empty is reported as an error.
+        Observable.FromEventPattern<PropertyChangedEventHandler, PropertyChangedEventArgs>(h => PropertyChanged += h, h => PropertyChanged -= h)
+            .Where(x => x.EventArgs.PropertyName == nameof(Name) && string.IsNullOrWhiteSpace(Name))
+            .Subscribe(_ => ErrorProvider.SetError(new ErrorInfo("Name must not be empty", DateTimeOffset.Now)))
             .AddTo(Anchors);
     }
 
@@ -61,6 +74,17 @@ public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IE
     public bool IsSelected { get; set; }
 
     public DateTime CreatedAt { get; set; }
+
+    /// <summary>
+    /// The item's runtime variables (not saved), read and written by its scripts.
+    /// </summary>
+    public IHierarchicalSourceCache<AuraVariable, string> Variables => variables;
+
+    public object this[string key]
+    {
+        get => variables.Lookup(key) is { HasValue: true } variable ? variable.Value.Value : null;
+        set => variables.AddOrUpdate(new AuraVariable(key, value, DateTimeOffset.Now));
+    }
 
     protected IEyeEntityFactory EntityFactory { get; }
 

@@ -2,6 +2,7 @@ using System.Reactive.Subjects;
 using System.Windows;
 using System.Windows.Interop;
 using JetBrains.Annotations;
+using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
 using TordaLor.Native;
 using TordaLor.Scaffolding;
@@ -10,7 +11,7 @@ using Unity;
 namespace LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
 
 [BlazorView(DataContextType = typeof(CsharpAuraOverlay))]
-public class CsharpAuraOverlayComponent : BlazorReactiveComponent
+public partial class CsharpAuraOverlayComponent : BlazorReactiveComponent
 {
     /// <summary>
     /// Overrides with no added behaviour, so base initialization still runs.
