@@ -1,3 +1,4 @@
+using LorraLia.Controls.Overlay;
 using LorraLia.UI.Prism;
 using Unity;
 
@@ -6,10 +7,12 @@ namespace LorraLia.UI;
 public partial class App
 {
     /// <summary>
-    /// The parts' own registrations (LorraLiaStartRegistrations), after the core ones.
+    /// The parts' own registrations (LorraLiaStartRegistrations), after the core ones; then the overlays of the
+    /// active auras are shown (010 AuraOverlaysController over 049's overlay window controller, WPF-bound).
     /// </summary>
     protected override void RegisterParts(IUnityContainer container)
     {
         container.AddExtension(new LorraLiaStartRegistrations(TordaLor.Modularity.AppArguments.Instance.Arguments));
+        container.Resolve<AuraOverlaysController>();
     }
 }

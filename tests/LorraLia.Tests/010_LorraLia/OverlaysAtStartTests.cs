@@ -1,24 +1,34 @@
-using System.Reflection;
+using System.ComponentModel;
+using System.Reactive.Disposables;
+using LorraLia.Controls.Overlay;
+using LorraLia.Controls.Overlay.ViewModels;
 using LorraLia.BlazorAuras.Overlays.WebUI;
 using LorraLia.DefaultAuras.Overlays.Graph;
 using LorraLia.DefaultAuras.Overlays.Image;
 using LorraLia.DefaultAuras.Overlays.Replica;
 using LorraLia.DefaultAuras.Overlays.Text;
+using LorraLia.DefaultAuras.Triggers.Default;
 using LorraLia.DefaultAuras.Overlays.BehaviorTree;
+using LorraLia.Shared;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Modularity;
 using LorraLia.Shared.Overlays;
 using LorraLia.Shared.Services;
+using LorraLia.Tests.Shared;
 using LorraLia.Tests.UI;
-using TordaLor.Services;
+using LorraLia.UI.Core.Models;
+using TordaLor.Modularity;
+using TordaLor.Native;
 using Unity;
 using Xunit;
 using Rectangle = SixLabors.ImageSharp.Rectangle;
 
 namespace LorraLia.Tests.Controls;
 
-public sealed class OverlaysAtStartTests
+public sealed class OverlaysAtStartTests : IDisposable
 {
+    private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "LorraLiaTests", Guid.NewGuid().ToString("N"));
+
     public static TheoryData<AuraOverlayPropertiesBase> SavedOverlays => new()
     {
         new OverlayTextCoreProperties { Text = "Flask ready" },
@@ -37,9 +47,7 @@ public sealed class OverlaysAtStartTests
     [MemberData(nameof(SavedOverlays))]
     public void EachOverlayKindIsCreatedFromItsSavedProperties(AuraOverlayPropertiesBase saved)
     {
-        using var container = StartContainer.Create();
-        container.RegisterInstance(DispatchProxy.Create<IApplicationAccessor, HostProxy>());
-        container.RegisterInstance(DispatchProxy.Create<LorraLia.Shared.IEyeSharedServices, HostProxy>());
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
         saved.Id = "overlay-1";
         saved.IsLocked = true;
         saved.OverlayPosition = new ComplexPositionProperties { Bounds = new Rectangle(10, 20, 300, 200) };
@@ -55,11 +63,87 @@ public sealed class OverlaysAtStartTests
     }
 
     /// <summary>
-    /// The host program's application accessor (049 ApplicationLifetime is WPF-bound) and the shared aura services;
-    /// the overlays only hold them.
+    /// The overlay window controller (App resolves AuraOverlaysController after the start's registrations) gets a
+    /// window for each overlay of an active aura, at the overlay's position, until the aura turns inactive.
     /// </summary>
-    public class HostProxy : DispatchProxy
+    [Fact]
+    public async Task TheOverlaysOfAnActiveAuraAreHandedToTheOverlayWindow()
     {
-        protected override object Invoke(MethodInfo targetMethod, object[] args) => throw new NotSupportedException(targetMethod.Name);
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var overlayWindow = new RecordingOverlayWindowController();
+        container.RegisterInstance<IOverlayWindowController>(overlayWindow);
+        container.Resolve<AuraOverlaysController>();
+        var aura = await container.Resolve<IEyeSharedServices>().CreateAura();
+
+        aura.Properties = (OverlayAuraProperties) aura.Properties with
+        {
+            TriggerProperties = new[] { new PoeConfigMetadata<IAuraProperties>(new DefaultTriggerProperties { TriggerValue = true }) },
+            CoresProperties = new[]
+            {
+                new PoeConfigMetadata<IAuraProperties>(new OverlayTextCoreProperties
+                {
+                    Id = "text-1",
+                    Text = "Flask ready",
+                    OverlayPosition = new ComplexPositionProperties { Bounds = new Rectangle(10, 20, 300, 200) },
+                }),
+            },
+        };
+
+        Wait.Until(() => overlayWindow.Children.Count == 1, "the overlay window");
+        var window = Assert.IsType<AuraOverlayWindowViewModel>(Assert.Single(overlayWindow.Children));
+        Assert.Equal("text-1", window.Overlay.Id);
+        Assert.Equal(new System.Drawing.Rectangle(10, 20, 300, 200), window.Bounds);
+
+        await aura.Disable();
+
+        Wait.Until(() => overlayWindow.Children.Count == 0, "the overlay window to close");
+    }
+
+    public void Dispose()
+    {
+        if (Directory.Exists(dataDirectory))
+        {
+            Directory.Delete(dataDirectory, true);
+        }
+    }
+
+    /// <summary>
+    /// The overlay window controller, less its WPF windows: the view models it shows.
+    /// </summary>
+    private sealed class RecordingOverlayWindowController : IOverlayWindowController
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public List<IOverlayViewModel> Children { get; } = new();
+
+        public bool IsEnabled => true;
+
+        public bool IsVisible => true;
+
+        public bool ShowWireframes => false;
+
+        public IWindowHandle LastActiveWindow => null;
+
+        public IOverlayViewModel[] GetChildren() => Children.ToArray();
+
+        public void ActivateLastActiveWindow()
+        {
+        }
+
+        public IDisposable RegisterChild(IOverlayViewModel viewModel)
+        {
+            lock (Children)
+            {
+                Children.Add(viewModel);
+            }
+
+            return Disposable.Create(() =>
+            {
+                lock (Children)
+                {
+                    Children.Remove(viewModel);
+                }
+            });
+        }
     }
 }

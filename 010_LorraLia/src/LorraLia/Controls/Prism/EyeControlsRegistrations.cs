@@ -27,8 +27,12 @@ public class EyeControlsRegistrations : UnityContainerExtension
     protected override void Initialize()
     {
         // Factories without a FactoryLifetime run on every resolve, but returning a static
-        // Instance still yields the same object each time.
-        Container.RegisterFactory<IAppArguments>(factory => AppArguments.Instance);
+        // Instance still yields the same object each time. ApplicationBase registers the same parsed Instance
+        // before the parts; a host that hands in its own arguments keeps them.
+        if (!Container.IsRegistered<IAppArguments>())
+        {
+            Container.RegisterFactory<IAppArguments>(factory => AppArguments.Instance);
+        }
         // The title prefix filter is applied once, when the singleton is created, so later changes
         // to the app arguments do not reach it.
         Container.RegisterFactory<IOverlayWindowController>(factory =>
