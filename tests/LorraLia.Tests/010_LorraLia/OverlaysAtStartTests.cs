@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Reactive.Disposables;
 using LorraLia.Controls.Overlay;
+using LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
 using LorraLia.Controls.Overlay.ViewModels;
 using LorraLia.BlazorAuras.Overlays.WebUI;
 using LorraLia.DefaultAuras.Overlays.Graph;
@@ -37,6 +38,7 @@ public sealed class OverlaysAtStartTests : IDisposable
         new BehaviorTreeAuraOverlayProperties { EvaluatorProperties = new AuraEvaluatorProperties() },
         new OverlayDependenciesViewerProperties { EvaluatorProperties = new AuraEvaluatorProperties() },
         new WebUIOverlayProperties { EnableBrowserHotkeys = true },
+        new CsharpAuraOverlayProperties(),
     };
 
     /// <summary>
