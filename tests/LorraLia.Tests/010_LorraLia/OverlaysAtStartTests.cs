@@ -1,4 +1,6 @@
 using System.ComponentModel;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Reactive.Disposables;
 using LorraLia.Controls.Overlay;
 using LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
@@ -95,6 +97,11 @@ public sealed class OverlaysAtStartTests : IDisposable
         var window = Assert.IsType<AuraOverlayWindowViewModel>(Assert.Single(overlayWindow.Children));
         Assert.Equal("text-1", window.Overlay.Id);
         Assert.Equal(new System.Drawing.Rectangle(10, 20, 300, 200), window.Bounds);
+
+        var moved = window.Overlay.PropertiesChanges.FirstAsync().Timeout(TimeSpan.FromSeconds(10)).ToTask();
+        window.X = 50;
+        await moved;
+        Assert.Equal(50, ((OverlayTextCoreProperties) window.Overlay.Properties).OverlayPosition.Bounds.X);
 
         await aura.Disable();
 

@@ -7,6 +7,7 @@ using DynamicData.Binding;
 using LorraLia.Shared;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Overlays;
+using LorraLia.Shared.Scaffolding;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using JetBrains.Annotations;
@@ -35,6 +36,7 @@ public abstract class AuraOverlayBase<TProperties> : AuraObjectBase<TProperties>
     private bool isLocked;
     private bool isUnlockable;
     private bool isMinimized;
+    private IComplexPositionModel overlayPosition;
     
     public bool IsLoaded
     {
@@ -243,7 +245,18 @@ public abstract class AuraOverlayBase<TProperties> : AuraObjectBase<TProperties>
     /// constructor.
     /// </summary>
     [Dependency]
-    public IComplexPositionModel OverlayPosition { get; init; }
+    public IComplexPositionModel OverlayPosition
+    {
+        get => overlayPosition;
+        init
+        {
+            // The position shares the overlay's context (its linked auras are looked up there) and a move is saved
+            // with the overlay.
+            overlayPosition = value;
+            value.InheritContext(this);
+            RaisePropertiesWhen(value.PropertiesChanges);
+        }
+    }
 
     [Dependency]
     public IEyeSharedServices SharedServices { get; init; }
