@@ -1,5 +1,8 @@
+using System.Windows;
+using LorraLia.UI.MainWindow.ViewModels;
 using LorraLia.Controls.Overlay;
 using LorraLia.UI.Prism;
+using TordaLor.Blazor.Wpf;
 using Unity;
 
 namespace LorraLia.UI;
@@ -14,5 +17,19 @@ public partial class App
     {
         container.AddExtension(new LorraLiaStartRegistrations(TordaLor.Modularity.AppArguments.Instance.Arguments));
         container.Resolve<AuraOverlaysController>();
+    }
+
+    /// <summary>
+    /// The main window shows the main-window view model through its Blazor view.
+    /// </summary>
+    protected override Window CreateMainWindow()
+    {
+        var window = base.CreateMainWindow();
+        window.Content = new BlazorContentControl
+        {
+            Container = Container,
+            DataContext = Container.Resolve<MainWindowViewModel>()
+        };
+        return window;
     }
 }

@@ -12,6 +12,7 @@ using LorraLia.Controls.Prism;
 using LorraLia.CsScriptAuras.Prism;
 using LorraLia.FileNexus.Scaffolding;
 using LorraLia.Loader.Hub;
+using LorraLia.Loader.Prism;
 using LorraLia.Loader.Services;
 using LorraLia.Loader.Shared.Api;
 using LorraLia.Loader.Shared.Prism;
@@ -22,9 +23,11 @@ using LorraLia.Shared;
 using LorraLia.Shared.Items;
 using LorraLia.Shared.Prism;
 using LorraLia.Shared.Services;
+using LorraLia.UI.AuraEditor;
 using LorraLia.UI.AuraTree.Services;
 using LorraLia.UI.Core.Models;
 using LorraLia.UI.Core;
+using LorraLia.UI.EventViewer;
 using LorraLia.UI.Prism.Modularity;
 using LorraLia.Web.Repl.Prism;
 using LorraLia.Zenvato.Prism;
@@ -34,9 +37,11 @@ using TordaLor.Blazor.Prism;
 using TordaLor.Modularity;
 using TordaLor.Blazor.Services;
 using TordaLor.Native;
+using TordaLor.Prism;
 using TordaLor.Squirrel.Prism;
 using Unity;
 using Unity.Extension;
+using WindowsHook;
 
 namespace LorraLia.UI.Prism;
 
@@ -75,6 +80,8 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterType<IWindowSelector, WindowSelector>()
             .RegisterType<IAuraListStateEvaluator, AuraListStateEvaluator>()
             .RegisterSingleton<ILifecycleEventsProvider, LifecycleEventsProvider>()
+            .RegisterInstance<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.System, new KeyboardMouseEventsFactory(Hook.GlobalEvents))
+            .RegisterInstance<IFactory<IKeyboardMouseEvents>>(KeyboardMouseEventsFactory.Application, new KeyboardMouseEventsFactory(Hook.AppEvents))
             .RegisterFactory<ConfigProviderFromFile>(
                 x => new ConfigProviderFromFile(Path.Combine(x.Resolve<IAppArguments>().AppDataDirectory, ConfigFileName), x.Resolve<IConfigSerializer>()),
                 FactoryLifetime.Singleton)
@@ -101,6 +108,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<UpdaterRegistrations>(),
                 PrismModuleLoader.Describe<NativeRegistrations>(),
                 PrismModuleLoader.Describe<LoaderSharedModule>(),
+                PrismModuleLoader.Describe<LoaderRegistrations>(),
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),
@@ -119,6 +127,9 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
 
         BlazorServiceCollection.Instance.AddRepl(Container);
+        BlazorServiceCollection.Instance.AddWpfBlazorWebView();
+        BlazorServiceCollection.Instance.AddAntDesign();
+        Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
 
         // The start is over: AppStarted is raised, then the aura tree is read from the data folder and its auras run.
         Container.Resolve<ILifecycleEventsProvider>();
@@ -126,6 +137,9 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         BlazorServiceCollection.Instance.AddWpfBlazorWebView();
         BlazorServiceCollection.Instance.AddAntDesign();
         Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraEventLogViewer));
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraVariablesEditor));
+
     }
 
     /// <summary>

@@ -81,7 +81,7 @@ public sealed class OverlaysAtStartTests : IDisposable
 
         aura.Properties = (OverlayAuraProperties) aura.Properties with
         {
-            TriggerProperties = new[] { new PoeConfigMetadata<IAuraProperties>(new DefaultTriggerProperties { TriggerValue = true }) },
+            TriggerProperties = new[] { new PoeConfigMetadata<IAuraProperties>(new DefaultTriggerProperties { TriggerValue = false }) },
             CoresProperties = new[]
             {
                 new PoeConfigMetadata<IAuraProperties>(new OverlayTextCoreProperties
@@ -92,6 +92,10 @@ public sealed class OverlaysAtStartTests : IDisposable
                 }),
             },
         };
+
+        var trigger = (IDefaultTrigger) aura.Model.Triggers.Items.Single();
+        Wait.Until(() => aura.Model.Triggers.IsActive == false, "the aura's triggers");
+        trigger.TriggerValue = true;
 
         Wait.Until(() => overlayWindow.Children.Count == 1, "the overlay window");
         var window = Assert.IsType<AuraOverlayWindowViewModel>(Assert.Single(overlayWindow.Children));

@@ -27,8 +27,8 @@ public class EyeControlsRegistrations : UnityContainerExtension
     protected override void Initialize()
     {
         // Factories without a FactoryLifetime run on every resolve, but returning a static
-        // Instance still yields the same object each time. ApplicationBase registers the same parsed Instance
-        // before the parts; a host that hands in its own arguments keeps them.
+        // Instance still yields the same object each time. The start (ApplicationBase) registers the arguments it
+        // parsed; they are not replaced.
         if (!Container.IsRegistered<IAppArguments>())
         {
             Container.RegisterFactory<IAppArguments>(factory => AppArguments.Instance);

@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using DynamicData;
+using DynamicData.Binding;
 using System.Threading;
 using LorraLia.Shared.Actions;
 using LorraLia.Shared.Model;
@@ -76,8 +77,10 @@ public sealed class EyeAura : EyeItemBase<OverlayAuraProperties>, IAura, IEyeAur
 
         var isPaused = this.WhenAnyValue(x => x.IsPaused)
             .CombineLatest(sharedServices.WhenAnyValue(x => x.IsPaused), (auraIsPaused, servicesArePaused) => auraIsPaused || servicesArePaused);
-        this.WhenAnyValue(x => x.IsLoaded, x => x.IsEnabled, (isLoaded, isEnabled) => isLoaded && isEnabled)
-            .CombineLatest(triggers.WhenAnyValue(x => x.IsActive), (canBeActive, triggersAreActive) => canBeActive ? triggersAreActive : false)
+        // Followed through PropertyChanged (WhenValueChanged): the woven IsLoaded, IsEnabled and IsActive raise it only.
+        this.WhenValueChanged(x => x.IsLoaded)
+            .CombineLatest(this.WhenValueChanged(x => x.IsEnabled), (isLoaded, isEnabled) => isLoaded && isEnabled)
+            .CombineLatest(triggers.WhenValueChanged(x => x.IsActive), (canBeActive, triggersAreActive) => canBeActive ? triggersAreActive : false)
             .CombineLatest(isPaused, (isActive, paused) => new { isActive, paused })
             .Where(x => !x.paused)
             .Select(x => x.isActive)
