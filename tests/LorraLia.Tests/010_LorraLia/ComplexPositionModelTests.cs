@@ -53,6 +53,11 @@ public sealed class ComplexPositionModelTests
 
         Assert.Equal((120, 60), (twoWay.SourceBounds.X, twoWay.SourceBounds.Y));
 
+        Set(twoWay.SourceBounds, 100, 50, 40, 20);
+        twoWay.ContentAnchor = RegionAnchorType.BottomRight;
+
+        Assert.Equal((150, 75), (twoWay.Bounds.X, twoWay.Bounds.Y));
+
         twoWay.Reset();
 
         Assert.False(twoWay.IsLinkedToSource);

@@ -54,7 +54,7 @@ public sealed class ComplexPositionModel : AuraObjectBase<ComplexPositionPropert
 
         SourceBounds.WhenAnyProperty().Select(_ => nameof(SourceBounds))
             .Merge(BoundsOffset.WhenAnyProperty().Select(_ => nameof(BoundsOffset)))
-            .Merge(this.WhenAnyValue(x => x.ContentAnchor, x => x.PositionAnchor, x => x.IsLinkedToSource).Select(_ => nameof(ContentAnchor)))
+            .Merge(this.WhenAnyProperty(x => x.ContentAnchor, x => x.PositionAnchor, x => x.IsLinkedToSource).Select(_ => nameof(ContentAnchor)))
             .Subscribe(_ => Recalculate())
             .AddTo(Anchors);
 
