@@ -4,8 +4,10 @@ using System.IO;
 using System.Linq;
 using CommandLine;
 using LorraLia.AdvancedAuras.Prism;
+using LorraLia.Blazor.Shared.Services;
 using LorraLia.BehaviorTree.Prism;
 using LorraLia.Blazor.Controls.Prism;
+using LorraLia.Blazor.Shared.Prism;
 using LorraLia.BlazorAuras.Overlays.WebUI.Prism;
 using LorraLia.DefaultAuras.Prism;
 using LorraLia.Controls.Prism;
@@ -29,6 +31,10 @@ using LorraLia.UI.Core.Models;
 using LorraLia.UI.Core;
 using LorraLia.UI.EventViewer;
 using LorraLia.UI.Prism.Modularity;
+using LorraLia.UI.Sharing.Services;
+using LorraLia.UI.Sharing.ViewModels;
+using LorraLia.Shared.Sharing.Services;
+using LorraLia.Shared.Bindings;
 using LorraLia.Web.Repl.Prism;
 using LorraLia.Zenvato.Prism;
 using AntDesign;
@@ -36,6 +42,7 @@ using Microsoft.Extensions.DependencyInjection;
 using TordaLor.Blazor.Prism;
 using TordaLor.Modularity;
 using TordaLor.Blazor.Services;
+using TordaLor.Blazor.Wpf;
 using TordaLor.Native;
 using TordaLor.Prism;
 using TordaLor.Squirrel.Prism;
@@ -101,6 +108,20 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterSingleton<ILicenseAccessor, LicenseAccessor>()
             .RegisterSingleton<IEyeHubConnectionPopup, EyeHubConnectionPopup>();
 
+        // Sharing: the share server of the settings (ShareProviderConfig), the export and import screens (tabs of the
+        // main window) and the IPC pipe that hands import links to the import screen.
+        Container.RegisterSingleton<IShareProvider, ShareProvider>()
+            .RegisterSingleton<ExportMessageBoxViewModel>()
+            .RegisterFactory<IExportMessageBoxViewModel>(x => x.Resolve<ExportMessageBoxViewModel>())
+            .RegisterSingleton<IImportMessageBoxViewModel, ImportMessageBoxViewModel>()
+            .RegisterSingleton<IImportWindowDisplayer, ImportWindowDisplayer>()
+            .RegisterSingleton<IExportWindowDisplayer, ExportWindowDisplayer>()
+            .RegisterSingleton<ImportLinkListener>();
+
+        // The bindings editor of the main window: the bindable properties of a type, and its own tree to pick a source.
+        Container.RegisterSingleton<IBindablePropertyRepository, BindablePropertyRepository>()
+            .RegisterType<IWebAuraTreeAdapter, LorraLia.UI.AuraTree.ViewModels.WebAuraTreeAdapter>();
+
         var modules = new PrismModulesConfig
         {
             Modules = new List<DiscoveredPrismModuleInfo>
@@ -112,6 +133,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
                 PrismModuleLoader.Describe<RegistratorsExtension>(),
                 PrismModuleLoader.Describe<ReplExtensions>(),
                 PrismModuleLoader.Describe<BlazorControlsModule>(),
+                PrismModuleLoader.Describe<BlazorSharedRegistrations>(),
                 PrismModuleLoader.Describe<BehaviorTreeRegistrations>(),
                 PrismModuleLoader.Describe<ComplexAurasRegistrations>(),
                 PrismModuleLoader.Describe<DefaultAurasRegistrations>(),
@@ -129,11 +151,21 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         BlazorServiceCollection.Instance.AddRepl(Container);
         BlazorServiceCollection.Instance.AddWpfBlazorWebView();
         BlazorServiceCollection.Instance.AddAntDesign();
+        BlazorServiceCollection.Instance.AddScoped<IJsPoeBlazorUtils, JsPoeBlazorUtils>();
+        BlazorServiceCollection.Instance.AddScoped<IAuraNotificationService, AuraNotificationService>();
+        Container.RegisterType<IBlazorWindowController, BlazorWindowController>();
         Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraEventLogViewer));
+        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraVariablesEditor));
 
         // The start is over: AppStarted is raised, then the aura tree is read from the data folder and its auras run.
         Container.Resolve<ILifecycleEventsProvider>();
         Container.Resolve<EyeSharedServices>().Load();
+        var importLinkListener = Container.Resolve<ImportLinkListener>();
+        if (ImportLinkListener.FindLink(arguments) != null)
+        {
+            importLinkListener.Import(arguments);
+        }
         BlazorServiceCollection.Instance.AddWpfBlazorWebView();
         BlazorServiceCollection.Instance.AddAntDesign();
         Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();

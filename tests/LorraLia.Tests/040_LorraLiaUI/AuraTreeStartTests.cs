@@ -1,7 +1,16 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using System.Diagnostics;
+using LorraLia.CsScriptAuras.Actions.CsharpScript;
+using LorraLia.DefaultAuras.Actions.WaitForAura;
+using LorraLia.DefaultAuras.Triggers.Default;
+using LorraLia.DefaultAuras.Triggers.Lifecycle;
+using LorraLia.Scripting.Projects;
 using LorraLia.Shared;
+using LorraLia.Shared.Items;
+using AuraFolderProperties = LorraLia.UI.AuraTree.ViewModels.AuraFolderProperties;
+using LorraLia.UI.Core.Models;
 using LorraLia.UI.Prism.Modularity;
 using TordaLor.Modularity;
 using Unity;
@@ -22,6 +31,53 @@ public class AuraTreeStartTests : IDisposable
         {
             Directory.Delete(dataDirectory, true);
         }
+    }
+
+    [Fact]
+    public async Task AnAuraSavedInAFolderIsLoadedAtTheStartAndRunsItsActions()
+    {
+        var enterFile = Path.Combine(dataDirectory, "entered.txt");
+        var exitFile = Path.Combine(dataDirectory, "exited.txt");
+        Save(Path.Combine("Folder", ".folder.json"), new AuraFolderProperties { Id = "F1", Name = "Folder" });
+        Save(Path.Combine("Folder", "A1.json"), new OverlayAuraProperties
+        {
+            Id = "A1",
+            Name = "Aura",
+            IsLoaded = true,
+            TriggerProperties = new[] { Metadata(new DefaultTriggerProperties { Id = "T1", TriggerValue = true }) },
+            OnEnterActionProperties = new[] { Metadata(WriteFile(enterFile)) },
+            OnExitActionProperties = new[] { Metadata(WriteFile(exitFile)) },
+        });
+
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+
+        var services = container.Resolve<IEyeSharedServices>();
+        var aura = services.FindAuraByPath(string.Empty, "Folder/Aura");
+        Assert.Equal("F1", aura.ParentFolder.Id);
+        Assert.Same(aura.ParentFolder, services.FindFolderByPath(aura.Path, "../Folder"));
+        await WaitFor(() => aura.IsActive == true && File.Exists(enterFile));
+        Assert.False(File.Exists(exitFile));
+
+        ((IDefaultTrigger) services.ModelsById.Lookup("T1").Value).TriggerValue = false;
+        await WaitFor(() => aura.IsActive == false && File.Exists(exitFile));
+    }
+
+    [Fact]
+    public async Task AnAuraWaitingForAppStartedIsActiveAfterTheStart()
+    {
+        Save("A1.json", new OverlayAuraProperties
+        {
+            Id = "A1",
+            Name = "Aura",
+            IsLoaded = true,
+            TriggerProperties = new[] { Metadata(new LifecycleTriggerProperties { EventNames = new[] { "AppStarted" } }) },
+            OnEnterActionProperties = new[] { Metadata(new WaitForAuraActionProperties()) },
+        });
+
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+
+        var aura = Assert.Single(container.Resolve<IEyeSharedServices>().Auras.Items);
+        await WaitFor(() => aura.IsActive == true);
     }
 
     [Fact]
@@ -56,6 +112,33 @@ public class AuraTreeStartTests : IDisposable
         using (var container = StartContainer.Create("--appDataDirectory", dataDirectory))
         {
             Assert.Equal(123, container.Resolve<IConfigProvider<LorraLiaMainWindowConfig>>().ActualConfig.ListWidth);
+        }
+    }
+
+    private void Save(string file, object properties)
+    {
+        var path = Path.Combine(dataDirectory, EyeSharedServices.AurasFolderName, file);
+        Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+        File.WriteAllText(path, new JsonConfigSerializer(null).Serialize(properties));
+    }
+
+    private static PoeConfigMetadata<IAuraProperties> Metadata(IAuraProperties properties) => new(properties);
+
+    private static CsharpScriptActionProperties WriteFile(string file) => new()
+    {
+        ProjectProperties = new EyeProjectProperties
+        {
+            Files = new[] { new EyeProjectFile { Name = "Script.csx", Path = "Script.csx", Content = $"System.IO.File.WriteAllText(@\"{file}\", \"ran\");" } }
+        }
+    };
+
+    private static async Task WaitFor(Func<bool> condition)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "timed out");
+            await Task.Delay(50);
         }
     }
 

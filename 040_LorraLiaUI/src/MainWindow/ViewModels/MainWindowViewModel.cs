@@ -11,6 +11,10 @@ using LorraLia.UI.Core.ViewModels;
 using LorraLia.UI.EventViewer;
 using LorraLia.UI.MainWindow.Models;
 using LorraLia.UI.Prism.Modularity;
+using LorraLia.UI.Sharing.ViewModels;
+using LorraLia.UI.FolderEditor;
+using LorraLia.UI.Bindings.ViewModels;
+using LorraLia.Shared.Items;
 using ReactiveUI;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
@@ -38,22 +42,32 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
         SecondaryPanel = secondaryPanel.AddTo(Anchors);
         ErrorsEditor = errorsEditor.AddTo(Anchors);
         Config = configProvider.ActualConfig;
-        SecondaryPanel.IsExpanded = Config.ShowEventLog || Config.SecondaryPanelHeight > 0;
 
+        BindingsEditor = container.Resolve<AuraBindingsEditorViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<AuraEventLogViewerViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<AuraVariablesEditorViewModel>().AddTo(Anchors);
+        AddSecondaryPanelItem<IExportMessageBoxViewModel>().AddTo(Anchors);
+        AddSecondaryPanelItem<IImportMessageBoxViewModel>().AddTo(Anchors);
+        AddSecondaryPanelItem<MainWindowSettingsViewModel>().AddTo(Anchors);
 
         AuraTree.WhenAnyValue(x => x.SelectedItem)
             .Select(x => (x?.Content as EyeItemTreeViewItemViewModel)?.Item)
             .Subscribe(x =>
             {
                 SelectedItem = x;
+                BindingsEditor.Value = x;
+                FolderEditor?.Dispose();
+                FolderEditor = x is EyeFolder folder ? new FolderEditorViewModel(folder, container.Resolve<LorraLia.UI.Sync.AuraFolderSyncService>()) : null;
                 ErrorsEditor.Source = x as IHasErrors;
                 foreach (var tab in SecondaryPanel.Tabs)
                 {
                     if (tab.Content is AuraVariablesEditorViewModel variablesEditor)
                     {
                         variablesEditor.Source = x as IHasVariables;
+                    }
+                    else if (tab.Content is ExportMessageBoxViewModel exportScreen)
+                    {
+                        exportScreen.Source = x;
                     }
                 }
             })
@@ -75,6 +89,16 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
     /// The item selected in the tree, which MainWindowItemEditor edits.
     /// </summary>
     public IEyeItem SelectedItem { get; private set; }
+
+    /// <summary>
+    /// The bindings of the selected item.
+    /// </summary>
+    public AuraBindingsEditorViewModel BindingsEditor { get; }
+
+    /// <summary>
+    /// The editor of the selected item when it is a folder.
+    /// </summary>
+    public FolderEditorViewModel FolderEditor { get; private set; }
 
     public ObservableCollection<ContentBlock> StatusBarItemsLeft { get; } = new();
 
