@@ -1,5 +1,6 @@
 using System.Windows;
 using LorraLia.UI.MainWindow.ViewModels;
+using LorraLia.Controls.Overlay;
 using LorraLia.UI.Prism;
 using LorraLia.UI.Sharing.Services;
 using TordaLor.Blazor.Wpf;
@@ -27,11 +28,13 @@ public partial class App
     }
 
     /// <summary>
-    /// The parts' own registrations (LorraLiaStartRegistrations), after the core ones.
+    /// The parts' own registrations (LorraLiaStartRegistrations), after the core ones; then the overlays of the
+    /// active auras are shown (010 AuraOverlaysController over 049's overlay window controller, WPF-bound).
     /// </summary>
     protected override void RegisterParts(IUnityContainer container)
     {
         container.AddExtension(new LorraLiaStartRegistrations(TordaLor.Modularity.AppArguments.Instance.Arguments));
+        container.Resolve<AuraOverlaysController>();
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using DynamicData;
+using DynamicData.Binding;
 using System.Threading;
 using LorraLia.Shared.Actions;
 using LorraLia.Shared.Model;
