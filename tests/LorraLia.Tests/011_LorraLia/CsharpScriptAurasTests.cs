@@ -50,10 +50,10 @@ public sealed class CsharpScriptAurasTests : IDisposable
         using (var container = Start())
         {
             var aura = Assert.Single(container.Resolve<IEyeSharedServices>().Auras.Items);
-            var trigger = Assert.IsAssignableFrom<ICsharpScriptTrigger>(Assert.Single(aura.Model.Triggers.Items));
-            await WaitFor(() => trigger.IsActive == true);
+            Assert.IsAssignableFrom<ICsharpScriptTrigger>(Assert.Single(aura.Model.Triggers.Items));
+            await WaitFor(() => aura.IsActive == true);
 
-            Assert.True(trigger.IsActive);
+            Assert.True(aura.IsActive);
         }
     }
 
