@@ -166,12 +166,6 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         {
             importLinkListener.Import(arguments);
         }
-        BlazorServiceCollection.Instance.AddWpfBlazorWebView();
-        BlazorServiceCollection.Instance.AddAntDesign();
-        Container.RegisterSingleton<IBlazorViewRepository, BlazorViewRepository>();
-        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraEventLogViewer));
-        Container.Resolve<IBlazorViewRepository>().RegisterViewType(typeof(AuraVariablesEditor));
-
     }
 
     /// <summary>
