@@ -1,7 +1,8 @@
 // Stand-in for BlazorMonacoEditor's language-provider contracts (library not in the tree). LorraLia's
 // providers implement them and the editor is handed them by these types. The editor asks completion,
 // hover and signature help of the text model (by its URI or text model id) at a position (1-based line
-// and column); the other contracts carry no member, as LorraLia's providers answer none.
+// and column), and its code actions for a range; the other contracts carry no member, as LorraLia's
+// providers answer none.
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
@@ -48,7 +49,13 @@ public sealed record SignatureHelp(IReadOnlyList<SignatureInformation> Signature
 
 public interface ICodeActionProvider
 {
+    Task<IReadOnlyList<CodeAction>> ProvideCodeActions(string modelUri, MonacoRange range, CancellationToken cancellationToken = default);
 }
+
+/// <summary>
+/// A quick fix or refactoring offered for a range (Kind "quickfix" or "refactor"): applying it makes the edits to the model.
+/// </summary>
+public sealed record CodeAction(string Title, string Kind, IReadOnlyList<SingleEditOperation> Edits);
 
 /// <summary>
 /// The script-side interop of the editor, injected into the components that drive it.

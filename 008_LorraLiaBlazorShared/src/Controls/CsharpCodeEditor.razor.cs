@@ -16,6 +16,13 @@ namespace LorraLia.Blazor.Shared.Controls;
 
 public partial class CsharpCodeEditor : BlazorReactiveComponent
 {
+    private readonly SourceList<CompilationDiagnostic> diagnostics = new();
+
+    public CsharpCodeEditor()
+    {
+        Diagnostics = diagnostics.AsObservableList();
+    }
+
     [Parameter]
     public SourceText SourceText { get; set; } = SourceText.From("");
 
@@ -38,10 +45,22 @@ public partial class CsharpCodeEditor : BlazorReactiveComponent
         set => DocumentId = DocumentId.CreateFromSerialized(DocumentId.ProjectId, Guid.Parse(value));
     }
 
+    /// <summary>
+    /// The compile errors and warnings of the document as it stands in the workspace, taken again each time the
+    /// editor's parameters are set (a change of the document re-renders the parent through SourceTextChanged).
+    /// </summary>
     public IObservableList<CompilationDiagnostic> Diagnostics { get; }
 
     [Inject]
     public IRoslynCompletionProviderController RoslynCompletionProviderController { get; set; }
+
+    protected override async Task OnParametersSetAsync()
+    {
+        await base.OnParametersSetAsync();
+        var model = Workspace?.CurrentSolution.GetDocument(DocumentId) is { } document ? await document.GetSemanticModelAsync() : null;
+        var current = model?.GetDiagnostics().Where(x => x.Severity != DiagnosticSeverity.Hidden).Select(CompilationDiagnostic.FromCSharpDiagnostic).ToList();
+        diagnostics.EditDiff(current ?? []);
+    }
 
     /// <summary>
     /// Runs only after the first render, because the editor reference and its UUID exist only once

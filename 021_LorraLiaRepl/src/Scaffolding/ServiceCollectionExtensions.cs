@@ -1,6 +1,7 @@
 using System.IO;
 using LorraLia.Repl.Internal;
 using LorraLia.Repl.Nuget;
+using LorraLia.Repl.Roslyn;
 using LorraLia.Repl.Scaffolding;
 using LorraLia.Repl.Services;
 using Microsoft.CodeAnalysis;
@@ -15,7 +16,7 @@ public static class ServiceCollectionExtensions
     /// <summary>
     /// Registers the script engine in the container: scripts (IAuraScript, made through IFactory with AuraScriptArgs),
     /// the NuGet resolvers (the shared one keeps its packages under the user's application data) and the references
-    /// resolver.
+    /// resolver, and Roslyn's code fix and refactoring providers (read once) for the script editor's code actions.
     /// </summary>
     public static void AddRepl(this IServiceCollection services, IUnityContainer container)
     {
@@ -29,6 +30,7 @@ public static class ServiceCollectionExtensions
                 NugetDataDirectory = ICustomNuGetResolver.GetNugetDirectory(AppDataDirectory),
                 NugetCache = ICustomNuGetResolver.GetNugetCacheDirectory(AppDataDirectory),
             }), new ContainerControlledLifetimeManager())
+            .RegisterType<ICodeFixProviderRepository, CodeFixProviderRepository>(new ContainerControlledLifetimeManager())
             .RegisterType<IAuraScript, AuraScript>();
     }
 

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using BlazorMonacoEditor.Interop;
 using LorraLia.Blazor.Shared.CodeEditor.Completion;
+using LorraLia.Blazor.Shared.CodeEditor.Services;
+using LorraLia.Blazor.Shared.Controls;
 using LorraLia.Blazor.Shared.CodeEditor.Hover;
 using LorraLia.Blazor.Shared.CodeEditor.Signatures;
 using LorraLia.Repl;
@@ -49,6 +51,38 @@ namespace LorraLia.Tests.BlazorShared
             Assert.Equal(2, help.Signatures.Count);
             Assert.Equal(1, help.ActiveParameter);
             Assert.Equal(2, help.Signatures[help.ActiveSignature].Parameters.Count);
+        }
+    
+        [Fact]
+        public async Task CodeActionsFixTheErrorAtTheRange()
+        {
+            var container = StartContainer.Create();
+            using var script = container.Resolve<IFactory<IAuraScript, AuraScriptArgs>>().Create(new AuraScriptArgs { ProjectName = "Test" });
+            script.SourceCode = SourceText.From("var x = new StringBuilder();");
+            var provider = container.Resolve<IRoslynCodeActionProvider>();
+            using var registration = provider.RegisterDocument(ModelUri, script.Workspace, script.ScriptDocumentId, default);
+
+            var actions = await provider.ProvideCodeActions(ModelUri.ToString(), new MonacoRange { StartLineNumber = 1, StartColumn = 13, EndLineNumber = 1, EndColumn = 13 });
+
+            var fix = Assert.Single(actions, x => x.Kind == "quickfix" && x.Title == "using System.Text;");
+            Assert.Equal("using System.Text;", Assert.Single(fix.Edits).Text.Trim());
+        }
+
+        [Fact]
+        public async Task TheEditorListsTheCompileErrorsOfItsDocument()
+        {
+            var container = StartContainer.Create();
+            using var script = container.Resolve<IFactory<IAuraScript, AuraScriptArgs>>().Create(new AuraScriptArgs { ProjectName = "Test" });
+            script.SourceCode = SourceText.From("var x = 1;\nx = y;");
+
+            var html = await BlazorScreen.RenderAsync<CsharpCodeEditor>(container, new Dictionary<string, object>
+            {
+                { nameof(CsharpCodeEditor.Workspace), script.Workspace },
+                { nameof(CsharpCodeEditor.DocumentId), script.ScriptDocumentId },
+                { nameof(CsharpCodeEditor.SourceText), script.SourceCode },
+            });
+
+            Assert.Contains("Error CS0103 (2)", html);
         }
     }
 }
