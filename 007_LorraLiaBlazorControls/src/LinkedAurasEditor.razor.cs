@@ -5,10 +5,12 @@ using LorraLia.Shared.Services;
 using Microsoft.AspNetCore.Components;
 using TordaLor;
 using TordaLor.Blazor;
+using TordaLor.Blazor.Services;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.Blazor.Controls;
 
+[BlazorView]
 public partial class LinkedAurasEditor : BlazorReactiveComponent<IAuraListStateEvaluator>
 {
     /// <summary>

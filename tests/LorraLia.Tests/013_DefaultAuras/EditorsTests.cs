@@ -1,10 +1,14 @@
+using System.Reactive.Concurrency;
 using System.Threading.Tasks;
 using LorraLia.DefaultAuras.Overlays.Text;
+using LorraLia.DefaultAuras.Triggers.AuraIsActive;
 using LorraLia.DefaultAuras.Triggers.Default;
+using LorraLia.DefaultAuras.Triggers.WinActive;
 using LorraLia.Shared.Overlays;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using LorraLia.Tests.UI;
+using TordaLor.Modularity;
 using Unity;
 using Xunit;
 
@@ -35,5 +39,30 @@ public class EditorsTests
 
         var saved = (OverlayTextCoreProperties)overlay.Properties;
         Assert.Equal((20d, 30), (saved.FontSize, saved.OverlayPosition.Offset.X));
+    }
+
+    [Fact]
+    public async Task TheAuraIsActiveEditorLinksAnAuraThroughTheLinkedAurasEditor()
+    {
+        using var container = StartContainer.Create();
+        using var trigger = container.Resolve<IAuraObjectFactory>().CreateModel<IAuraTrigger>(new AuraIsActiveTriggerProperties());
+
+        await EditorScreen.ChangeAsync(container, trigger, "LinkItemId", "aura-1");
+
+        Assert.Equal(new[] { "aura-1" }, ((AuraIsActiveTriggerProperties)trigger.Properties).EvaluatorProperties.LinkedAuraIds);
+    }
+
+    [Fact]
+    public async Task TheWinActiveEditorChangesTheWindowTitleAndProcessTheTriggerWatches()
+    {
+        using var container = StartContainer.Create();
+        container.RegisterInstance<IScheduler>(WellKnownSchedulers.Background, new HistoricalScheduler());
+        using var trigger = container.Resolve<IAuraObjectFactory>().CreateModel<IAuraTrigger>(new WinActiveTriggerProperties());
+
+        await EditorScreen.ChangeAsync(container, trigger, "WindowMatchParams", "Untitled*");
+        await EditorScreen.ChangeAsync(container, trigger, "CommandLine", "notepad");
+
+        var saved = (WinActiveTriggerProperties)trigger.Properties;
+        Assert.Equal(("Untitled*", "notepad"), (saved.WindowMatchParams.Expression, saved.CommandLine));
     }
 }

@@ -9,7 +9,7 @@ namespace LorraLia.DefaultAuras.Triggers.WinActive;
 /// Trigger that is active while the foreground window is one of the windows that Test takes (title matching
 /// WindowMatchParams, process matching CommandLine); the foreground window is read every PollPeriod.
 /// </summary>
-internal sealed class WinActiveTrigger : LegacyAuraTriggerBase<WinActiveTriggerProperties>, IWinActiveTrigger
+public sealed class WinActiveTrigger : LegacyAuraTriggerBase<WinActiveTriggerProperties>, IWinActiveTrigger
 {
     private static readonly TimeSpan PollPeriod = TimeSpan.FromMilliseconds(250);
 

@@ -1,7 +1,7 @@
 namespace LorraLia.DefaultAuras.Triggers.WinActive;
 
 [BlazorView(DataContextType = typeof(WinActiveTrigger))]
-internal partial class WinActiveTriggerComponent : BlazorReactiveComponent<WinActiveTrigger>
+public partial class WinActiveTriggerComponent : BlazorReactiveComponent<WinActiveTrigger>
 {
     protected override void OnInitialized()
     {
