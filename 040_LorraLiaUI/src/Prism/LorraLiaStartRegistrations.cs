@@ -122,6 +122,9 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
         Container.RegisterSingleton<IBindablePropertyRepository, BindablePropertyRepository>()
             .RegisterType<IWebAuraTreeAdapter, LorraLia.UI.AuraTree.ViewModels.WebAuraTreeAdapter>();
 
+        // The errors editor that views inject to list an item's errors (e.g. 011's script synchronizer view).
+        Container.RegisterType<LorraLia.Shared.ViewModels.IHasErrorsEditor, LorraLia.UI.Core.ViewModels.HasErrorsEditor>();
+
         var modules = new PrismModulesConfig
         {
             Modules = new List<DiscoveredPrismModuleInfo>

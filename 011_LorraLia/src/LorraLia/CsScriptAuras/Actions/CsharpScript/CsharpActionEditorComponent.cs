@@ -1,12 +1,13 @@
 using LorraLia.Shared;
 using JetBrains.Annotations;
+using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.CsScriptAuras.Actions.CsharpScript;
 
 [BlazorView(DataContextType = typeof(CsharpScriptActionEditor))]
-public class CsharpActionEditorComponent : BlazorReactiveComponent
+public partial class CsharpActionEditorComponent : BlazorReactiveComponent
 {
     [Inject]
     public IEyeSharedServices SharedServices { get; init; }

@@ -20,4 +20,22 @@ public partial class CsharpAuraOverlayComponent : BlazorReactiveComponent
     {
         base.OnInitialized();
     }
+
+    /// <summary>
+    /// The overlay's editor (CsharpAuraOverlayEditor), shown through the editor's view.
+    /// </summary>
+    [Inject]
+    public CsharpAuraOverlayEditor Editor { get; init; }
+
+    protected override void OnParametersSet()
+    {
+        base.OnParametersSet();
+        Editor.Source = DataContext as ICsharpAuraOverlay;
+    }
+
+    public override async ValueTask DisposeAsync()
+    {
+        Editor.Dispose();
+        await base.DisposeAsync();
+    }
 }

@@ -2,6 +2,7 @@ using LorraLia.CsScriptAuras.Actions.CsharpScript;
 using LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
 using LorraLia.Shared;
 using JetBrains.Annotations;
+using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
 using TordaLor.Scaffolding;
 
@@ -11,7 +12,7 @@ namespace LorraLia.CsScriptAuras.Overlays.CsharpScript;
 /// Blazor view for the overlay editor; each instance gets its own event panel id.
 /// </summary>
 [BlazorView(DataContextType = typeof(CsharpAuraOverlayEditor))]
-public class CsharpOverlayComponent : BlazorReactiveComponent
+public partial class CsharpOverlayComponent : BlazorReactiveComponent
 {
     [Inject]
     public IEyeSharedServices SharedServices { get; init; }

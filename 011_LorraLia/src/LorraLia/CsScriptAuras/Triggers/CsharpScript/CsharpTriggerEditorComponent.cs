@@ -1,12 +1,13 @@
 using LorraLia.Shared;
 using JetBrains.Annotations;
+using TordaLor.Blazor;
 using TordaLor.Blazor.Services;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.CsScriptAuras.Triggers.CsharpScript;
 
 [BlazorView(DataContextType = typeof(CsharpScriptTriggerEditor))]
-public class CsharpTriggerEditorComponent : BlazorReactiveComponent
+public partial class CsharpTriggerEditorComponent : BlazorReactiveComponent
 {
     [Inject]
     public IEyeSharedServices SharedServices { get; init; }
