@@ -5,4 +5,7 @@ namespace TordaLor;
 /// </summary>
 public interface IClipboardManager
 {
+    string GetText();
+
+    void SetText(string text);
 }

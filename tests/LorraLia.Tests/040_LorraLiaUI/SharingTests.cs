@@ -5,10 +5,12 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
+using LorraLia.Blazor.Shared.Services;
 using LorraLia.DefaultAuras.Actions.ExecuteAura;
 using LorraLia.DefaultAuras.Triggers.Default;
 using LorraLia.Shared;
 using LorraLia.Shared.Actions;
+using LorraLia.Shared.Modularity;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using LorraLia.UI.MainWindow.ViewModels;
@@ -16,7 +18,10 @@ using LorraLia.UI.Sharing.Services;
 using LorraLia.UI.Sharing.ViewModels;
 using ShareServer;
 using TordaLor.Blazor.Services;
+using TordaLor;
 using TordaLor.Modularity;
+using TordaLor.Scaffolding;
+using TordaLor.UI;
 using Unity;
 using Xunit;
 
@@ -143,6 +148,83 @@ public sealed class SharingTests : IAsyncLifetime
         }
     }
 
+    [Fact]
+    public async Task AnAuraSavedToAFileIsReadBackByTheImportScreen()
+    {
+        var file = new FileInfo(Path.Combine(root, "export.json"));
+        using (var container = Start("sharing"))
+        {
+            container.RegisterInstance<IBlazorSaveFileDialog>(new SaveFileDialogStandIn { LastFile = file });
+            var export = container.Resolve<ExportMessageBoxViewModel>();
+            var aura = await container.Resolve<IEyeSharedServices>().CreateAura();
+            aura.Model.Triggers.Add(container.Resolve<IAuraObjectFactory>().CreateModel<IAuraTrigger>(new DefaultTriggerProperties { TriggerValue = true }));
+            export.Source = aura;
+
+            await export.SaveToFileCommand.ExecuteAsync();
+            Assert.Null(export.Error);
+        }
+
+        using (var container = Start("receiving"))
+        {
+            var import = container.Resolve<IImportMessageBoxViewModel>();
+            import.ImportPath = file.FullName;
+            await import.ImportFromFileCommand.ExecuteAsync();
+            await import.ImportCommand.ExecuteAsync();
+
+            var aura = Assert.Single(container.Resolve<IEyeSharedServices>().Auras.Items);
+            Assert.Equal(true, Assert.IsType<DefaultTriggerProperties>(Assert.Single(aura.Model.Triggers.Items).Properties).TriggerValue);
+        }
+    }
+
+    [Fact]
+    public async Task AnAuraCopiedToTheClipboardIsShownByTheImportScreenFromIt()
+    {
+        using var container = Start("sharing");
+        var clipboard = new ClipboardStandIn();
+        container.RegisterInstance<IClipboardManager>(clipboard);
+        var export = container.Resolve<ExportMessageBoxViewModel>();
+        export.Source = await container.Resolve<IEyeSharedServices>().CreateAura();
+
+        await export.CopyToClipboardCommand.ExecuteAsync();
+        var import = container.Resolve<IImportMessageBoxViewModel>();
+        import.Content = clipboard.GetText();
+        await import.DownloadCommand.ExecuteAsync();
+
+        Assert.Equal("New Aura", import.Name);
+    }
+
+    [Fact]
+    public async Task TheExportScreenFindsTheLinkedAurasThatAreNotExported()
+    {
+        using var container = Start("sharing");
+        var services = container.Resolve<IEyeSharedServices>();
+        var linked = await services.CreateAura();
+        var aura = await services.CreateAura();
+        aura.Model.OnEnterActions.Add(container.Resolve<IAuraObjectFactory>().CreateModel<IAuraAction>(new ExecuteAuraActionProperties
+        {
+            EvaluatorProperties = AuraEvaluatorProperties.FromObsoleteAuraIds(new[] { linked.Id }, AuraEvaluatorOperationMode.All)
+        }));
+        var export = container.Resolve<IExportMessageBoxViewModel>();
+        ((ExportMessageBoxViewModel) export).Source = aura;
+
+        await export.FindLinkedAurasCommand.ExecuteAsync();
+
+        Assert.Equal(linked.Id, Assert.Single(export.MissingLinkedAuras).Id);
+        Assert.Contains("Linked auras not exported", await Render(container, export));
+    }
+
+    [Fact]
+    public async Task TheImportScreenReportsAProblemThroughTheProblemReporter()
+    {
+        using var container = Start("receiving");
+        var reporter = new ProblemReporterStandIn();
+        container.RegisterInstance<IExceptionReportingService>(reporter);
+
+        await container.Resolve<IImportMessageBoxViewModel>().ReportProblemCommand.ExecuteAsync();
+
+        Assert.Equal(1, reporter.Reports);
+    }
+
     private UnityContainer Start(string name)
     {
         var container = StartContainer.Create("--appDataDirectory", Path.Combine(root, name));
@@ -156,5 +238,40 @@ public sealed class SharingTests : IAsyncLifetime
         {
             { nameof(BlazorContentPresenter.Content), viewModel }
         });
+    }
+
+    private sealed class SaveFileDialogStandIn : DisposableReactiveObject, IBlazorSaveFileDialog
+    {
+        public string Title { get; set; }
+
+        public string InitialDirectory { get; set; }
+
+        public string InitialFileName { get; set; }
+
+        public string Filter { get; set; }
+
+        public FileInfo LastFile { get; init; }
+
+        public Task<FileInfo> ShowDialog() => Task.FromResult(LastFile);
+    }
+
+    private sealed class ClipboardStandIn : IClipboardManager
+    {
+        private string text;
+
+        public string GetText() => text;
+
+        public void SetText(string value) => text = value;
+    }
+
+    private sealed class ProblemReporterStandIn : IExceptionReportingService
+    {
+        public int Reports { get; private set; }
+
+        public void ReportProblem() => Reports++;
+
+        public IDisposable AddExceptionReportItemProvider(IExceptionReportItemProvider provider) => throw new NotSupportedException();
+
+        public void SetReportHandler(IExceptionReportHandler reportHandler) => throw new NotSupportedException();
     }
 }

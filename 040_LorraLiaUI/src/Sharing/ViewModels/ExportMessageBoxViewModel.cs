@@ -5,6 +5,7 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using AntDesign;
 using ByteSizeLib;
+using LorraLia.Blazor.Shared.Services;
 using LorraLia.Loader.Shared.Api;
 using LorraLia.Shared;
 using LorraLia.Shared.Services;
@@ -15,38 +16,58 @@ using LorraLia.UI.Prism.Modularity;
 using Newtonsoft.Json.Linq;
 using ReactiveUI;
 using TordaLor.Modularity;
+using TordaLor;
 using TordaLor.Scaffolding;
+using TordaLor.UI;
 
 namespace LorraLia.UI.Sharing.ViewModels;
 
 /// <summary>
 /// Exports the item of the main window (Source: an aura, a tree or a folder with everything under it) as a share
-/// through the share provider; the items keep their places relative to the exported one.
+/// through the share provider, to a file or to the clipboard (the content import reads back); the items keep their
+/// places relative to the exported one. The clipboard and the problem reporter are the WPF side's, taken when used.
 /// </summary>
 public sealed class ExportMessageBoxViewModel : DisposableReactiveObject, IExportMessageBoxViewModel
 {
     private readonly IShareProvider shareProvider;
     private readonly IEyeSharedServices sharedServices;
     private readonly IConfigSerializer configSerializer;
+    private readonly IBlazorSaveFileDialog saveFileDialog;
+    private readonly Lazy<IClipboardManager> clipboardManager;
+    private readonly Lazy<IExceptionReportingService> problemReporter;
     private readonly ISubject<NotificationConfig> notifications = new Subject<NotificationConfig>();
 
-    public ExportMessageBoxViewModel(IShareProvider shareProvider, IEyeSharedServices sharedServices, IConfigSerializer configSerializer)
+    public ExportMessageBoxViewModel(
+        IShareProvider shareProvider,
+        IEyeSharedServices sharedServices,
+        IConfigSerializer configSerializer,
+        IBlazorSaveFileDialog saveFileDialog,
+        Lazy<IClipboardManager> clipboardManager,
+        Lazy<IExceptionReportingService> problemReporter)
     {
         this.shareProvider = shareProvider;
         this.sharedServices = sharedServices;
         this.configSerializer = configSerializer;
+        this.saveFileDialog = saveFileDialog;
+        this.clipboardManager = clipboardManager;
+        this.problemReporter = problemReporter;
         ShareCommand = CommandWrapper.Create(() => ShareAndReport(null));
         UpdateShareCommand = CommandWrapper.Create(() => ShareAndReport(ShareInfo?.ShareId));
-        FindLinkedAurasCommand = CommandWrapper.Create(() => throw new NotSupportedException("Linked auras are not looked up"));
-        SaveToFileCommand = CommandWrapper.Create(() => throw new NotSupportedException("No file dialog"));
-        CopyToClipboardCommand = CommandWrapper.Create(() => throw new NotSupportedException("No clipboard"));
-        ReportProblemCommand = CommandWrapper.Create(() => throw new NotSupportedException("No problem reporter"));
+        FindLinkedAurasCommand = CommandWrapper.Create(() => MissingLinkedAuras = FindMissingLinkedAuras());
+        SaveToFileCommand = CommandWrapper.Create(() => Run(SaveToFile));
+        CopyToClipboardCommand = CommandWrapper.Create(() => Run(() =>
+        {
+            clipboardManager.Value.SetText(ToJson(AuraTree ?? throw new InvalidOperationException("Nothing to export")));
+            return Task.CompletedTask;
+        }));
+        ReportProblemCommand = CommandWrapper.Create(async () => await Task.Run(() => problemReporter.Value.ReportProblem()));
         CloseCommand = CommandWrapper.Create(() => Source = null);
 
         this.WhenAnyValue(x => x.Source)
             .Subscribe(x =>
             {
                 AuraTree = x == null ? null : ToTree(x);
+                MissingLinkedAuras = Array.Empty<OverlayAuraProperties>();
                 ShareInfo = null;
                 PublicationUri = null;
                 Error = null;
@@ -81,7 +102,7 @@ public sealed class ExportMessageBoxViewModel : DisposableReactiveObject, IExpor
 
     public AuraTreeConfig AuraTree { get; set; }
 
-    public OverlayAuraProperties[] MissingLinkedAuras { get; } = Array.Empty<OverlayAuraProperties>();
+    public OverlayAuraProperties[] MissingLinkedAuras { get; private set; } = Array.Empty<OverlayAuraProperties>();
 
     public ShareInfoMetadata ShareInfo { get; private set; }
 
@@ -99,8 +120,7 @@ public sealed class ExportMessageBoxViewModel : DisposableReactiveObject, IExpor
 
     public async Task<ShareInfoMetadata> Share(AuraTreeConfig dataToUpload, AuraShareId? shareId)
     {
-        var content = dataToUpload.AuraList.Values.Select(x => configSerializer.Deserialize<IAuraProperties>(x.Token.ToString())).ToArray();
-        return await shareProvider.Update(new ShareInfo { ShareId = shareId ?? default, Content = content });
+        return await shareProvider.Update(new ShareInfo { ShareId = shareId ?? default, Content = ToContent(dataToUpload) });
     }
 
     public override string ToString() => "Export";
@@ -123,6 +143,67 @@ public sealed class ExportMessageBoxViewModel : DisposableReactiveObject, IExpor
         {
             IsBusy = false;
         }
+    }
+
+    private async Task Run(Func<Task> action)
+    {
+        try
+        {
+            Error = null;
+            await action();
+        }
+        catch (Exception e)
+        {
+            Error = e.Message;
+        }
+    }
+
+    private IAuraProperties[] ToContent(AuraTreeConfig tree)
+    {
+        return tree.AuraList.Values.Select(x => configSerializer.Deserialize<IAuraProperties>(x.Token.ToString())).ToArray();
+    }
+
+    /// <summary>
+    /// The shared content as the share server keeps it and import reads it from a file or the clipboard.
+    /// </summary>
+    private string ToJson(AuraTreeConfig tree) => configSerializer.Serialize(ToContent(tree));
+
+    private async Task SaveToFile()
+    {
+        var tree = AuraTree ?? throw new InvalidOperationException("Nothing to export");
+        saveFileDialog.Title = "Export";
+        saveFileDialog.InitialFileName = $"{Source.Name}.json";
+        saveFileDialog.Filter = "JSON|*.json";
+        var file = await saveFileDialog.ShowDialog();
+        if (file != null)
+        {
+            await System.IO.File.WriteAllTextAsync(file.FullName, ToJson(tree));
+        }
+    }
+
+    /// <summary>
+    /// The auras that the exported triggers and actions link to (IHasLinkedAuraIds) and that are not exported with them.
+    /// </summary>
+    private OverlayAuraProperties[] FindMissingLinkedAuras()
+    {
+        var exported = AuraTree?.AuraList.Keys.Select(x => x.Value).ToHashSet() ?? new();
+        return exported
+            .Select(x => sharedServices.ItemsById.Lookup(x))
+            .Where(x => x.HasValue)
+            .Select(x => x.Value.Properties)
+            .OfType<AuraModelProperties>()
+            .SelectMany(x => new[] { x.TriggerProperties, x.OnEnterActionProperties, x.WhileActiveActionProperties, x.OnExitActionProperties, x.CoresProperties, x.EnablingConditions?.TriggerProperties })
+            .SelectMany(x => x ?? Array.Empty<PoeConfigMetadata<IAuraProperties>>())
+            .Select(x => x.Value)
+            .OfType<IHasLinkedAuraIds>()
+            .SelectMany(x => x.LinkedAuraIds)
+            .Where(x => !exported.Contains(x))
+            .Distinct()
+            .Select(x => sharedServices.ItemsById.Lookup(x))
+            .Where(x => x.HasValue)
+            .Select(x => x.Value.Properties)
+            .OfType<OverlayAuraProperties>()
+            .ToArray();
     }
 
     /// <summary>

@@ -17,6 +17,7 @@ using LorraLia.UI.Sync;
 using Newtonsoft.Json.Linq;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
+using TordaLor.UI;
 
 namespace LorraLia.UI.Sharing.ViewModels;
 
@@ -40,7 +41,8 @@ public sealed class ImportMessageBoxViewModel : DisposableReactiveObject, IImpor
         IEyePropertiesFileAccessorV1<EyeItemProperties> fileAccessor,
         IConfigSerializer configSerializer,
         IEyeEntityFactory entityFactory,
-        AuraFolderSyncService syncService)
+        AuraFolderSyncService syncService,
+        Lazy<IExceptionReportingService> problemReporter)
     {
         this.entityFactory = entityFactory;
         this.syncService = syncService;
@@ -62,7 +64,8 @@ public sealed class ImportMessageBoxViewModel : DisposableReactiveObject, IImpor
             ShareInfo = null;
             Error = null;
         });
-        ReportProblemCommand = CommandWrapper.Create(() => throw new NotSupportedException("No problem reporter"));
+        // The WPF side's problem reporter (049), taken when used.
+        ReportProblemCommand = CommandWrapper.Create(async () => await Task.Run(() => problemReporter.Value.ReportProblem()));
     }
 
     public ICommandWrapper ImportCommand { get; }

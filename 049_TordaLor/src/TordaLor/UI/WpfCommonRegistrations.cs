@@ -14,7 +14,7 @@ namespace TordaLor.UI;
 
 /// <summary>
 /// Registers the WPF side of the core: the named schedulers (UI, UI when idle, background), the
-/// scheduler provider, crash reporting, message boxes and the hotkey services (the keyboard events source over the
+/// scheduler provider, crash reporting, message boxes, the clipboard and the hotkey services (the keyboard events source over the
 /// hook factories the start registers, installed on the UI thread; the hotkey tracker). Added on the UI
 /// thread, whose dispatcher the UI schedulers run on.
 /// </summary>
@@ -35,6 +35,7 @@ public sealed class WpfCommonRegistrations : UnityContainerExtension
             .RegisterType<IExceptionDialogDisplayer, ExceptionDialogPresenter>()
             .RegisterType<IErrorMonitorViewModel, ErrorMonitorViewModel>(new ContainerControlledLifetimeManager())
             .RegisterType<IMessageBoxService, MessageBoxService>(new ContainerControlledLifetimeManager())
+            .RegisterType<IClipboardManager, ClipboardManager>(new ContainerControlledLifetimeManager())
             .RegisterType<IUserInputFilterConfigurator, HotkeyWhitelist>(new ContainerControlledLifetimeManager())
             .RegisterType<IRandomPeriodSelector, RandomPeriodSelector>()
             .RegisterInstance<IHotkeyConverter>(HotkeyGestureConverter.Instance)
