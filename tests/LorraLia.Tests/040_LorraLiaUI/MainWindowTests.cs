@@ -188,10 +188,11 @@ public class MainWindowTests : IDisposable
     }
 
     [Fact]
-    public async Task TheSettingsTabSavesTheWindowOptionsAndShowsTheDefaultAurasSettings()
+    public async Task TheSettingsTabSavesTheWindowOptionsWhichReachTheWindowAndShowsTheDefaultAurasSettings()
     {
         using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
-        var settings = container.Resolve<MainWindowViewModel>().SecondaryPanel.Tabs.Select(x => x.Content).OfType<MainWindowSettingsViewModel>().Single();
+        var mainWindow = container.Resolve<MainWindowViewModel>();
+        var settings = mainWindow.SecondaryPanel.Tabs.Select(x => x.Content).OfType<MainWindowSettingsViewModel>().Single();
 
         settings.Topmost = true;
         settings.DefaultAuras.RegionSelectHotkey = "F5";
@@ -199,6 +200,7 @@ public class MainWindowTests : IDisposable
 
         Assert.Contains("value=\"F5\"", html);
         Assert.True(container.Resolve<global::TordaLor.Modularity.IConfigProvider<LorraLia.UI.Prism.Modularity.LorraLiaMainWindowConfig>>().ActualConfig.Topmost);
+        Assert.True(mainWindow.Config.Topmost);
     }
 
     private static MainWindowViewModel SelectFolder(IUnityContainer container)

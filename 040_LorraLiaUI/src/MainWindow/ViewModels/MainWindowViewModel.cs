@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using LorraLia.Shared;
@@ -15,6 +16,7 @@ using LorraLia.UI.Sharing.ViewModels;
 using LorraLia.UI.FolderEditor;
 using LorraLia.UI.Bindings.ViewModels;
 using LorraLia.Shared.Items;
+using DynamicData.Binding;
 using ReactiveUI;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
@@ -50,6 +52,12 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
         AddSecondaryPanelItem<IImportMessageBoxViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<MainWindowSettingsViewModel>().AddTo(Anchors);
 
+        // An option changed in the settings tab is saved there; the window (App) applies it from Config.
+        SecondaryPanel.Tabs.Select(x => x.Content).OfType<MainWindowSettingsViewModel>().Single()
+            .WhenAnyPropertyChanged()
+            .Subscribe(_ => Config = configProvider.ActualConfig)
+            .AddTo(Anchors);
+
         AuraTree.WhenAnyValue(x => x.SelectedItem)
             .Select(x => (x?.Content as EyeItemTreeViewItemViewModel)?.Item)
             .Subscribe(x =>
@@ -78,7 +86,10 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
 
     public MainWindowSecondaryPanel SecondaryPanel { get; }
 
-    public LorraLiaMainWindowConfig Config { get; }
+    /// <summary>
+    /// The window's options as last saved.
+    /// </summary>
+    public LorraLiaMainWindowConfig Config { get; private set; }
 
     /// <summary>
     /// The errors of the selected item, where it lists them (IHasErrors).
