@@ -37,6 +37,11 @@ public sealed record PackAurasConfig : IPoeEyeConfigVersioned, IEquatable<PackAu
 
     public Version CompatibleVersion { get; set; }
 
+    /// <summary>
+    /// The other settings of a preset, one entry each (PackConfigEditorContext.SavePreset).
+    /// </summary>
+    public IPackConfigInitializer[] Extensions { get; set; }
+
     public int Version { get; set; }
 
     /// <summary>

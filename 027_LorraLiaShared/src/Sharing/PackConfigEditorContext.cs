@@ -60,8 +60,6 @@ public sealed class PackConfigEditorContext : DisposableReactiveObject, IPackCon
     /// </summary>
     public PackAurasConfig SavePreset()
     {
-        var metadataProvider = App.Container.Resolve<IMetadataProvider>();
-        
         // Each entry takes what it needs from this context when created. SaveStartMinimized
         // appears twice, so the saved extension list holds two entries of that type.
         var extensions = new IPackConfigInitializer[]
@@ -90,7 +88,7 @@ public sealed class PackConfigEditorContext : DisposableReactiveObject, IPackCon
             TargetDirectory = TargetDirectory,
             ConfigurationType = ConfigurationType,
             PackingMode = PackingMode,
-            Extensions = metadataProvider.Save(extensions)
+            Extensions = extensions
         };
     }
 
@@ -105,10 +103,13 @@ public sealed class PackConfigEditorContext : DisposableReactiveObject, IPackCon
             return;
         }
 
-        var metadataProvider = App.Container.Resolve<IMetadataProvider>();
         // Each stored extension is dispatched to the matching Execute overload of
         // PackConfigInitializer, which copies its value back into this context.
-        metadataProvider.TryLoad<IPackConfigInitializer>(preset.Extensions, new PackConfigInitializer(this));
+        var initializer = new PackConfigInitializer(this);
+        foreach (var extension in preset.Extensions ?? Array.Empty<IPackConfigInitializer>())
+        {
+            ((dynamic) initializer).Execute((dynamic) extension);
+        }
         TargetDirectory = preset.TargetDirectory;
         ApplicationName = preset.ApplicationName;
         ConfigurationType = preset.ConfigurationType;
@@ -178,29 +179,29 @@ public sealed class PackConfigEditorContext : DisposableReactiveObject, IPackCon
         }
 
         /// <summary>
-        /// Enum values are stored as strings; a missing or unrecognised name falls back to Default
-        /// rather than failing the load.
+        /// Enum values are stored as strings; a missing or unrecognised name falls back to the
+        /// default (UseDefault here, None for the protection mode) rather than failing the load.
         /// </summary>
         public void Execute(SaveApplicationIconPath sample)
         {
-            owner.ApplicationIconType = Enum.TryParse<PackApplicationIconType>(sample.ApplicationIconType, out var value) ? value : PackApplicationIconType.Default;
+            owner.ApplicationIconType = Enum.TryParse<PackApplicationIconType>(sample.ApplicationIconType, out var value) ? value : PackApplicationIconType.UseDefault;
         }
 
         public void Execute(SaveVersionCompatibility sample)
         {
-            // An unparseable compatibility name falls back to Self.
-            owner.ClientVersionType = Enum.TryParse<PackCompatibilityType>(sample.Type, out var value) ? value : PackCompatibilityType.Self;
+            // An unparseable compatibility name falls back to CurrentVersion.
+            owner.ClientVersionType = Enum.TryParse<PackCompatibilityType>(sample.Type, out var value) ? value : PackCompatibilityType.CurrentVersion;
         }
 
         public void Execute(SaveAutoupdates sample)
         {
-            // An unparseable distribution policy name falls back to Failsafe.
-            owner.DistributionPolicy = Enum.TryParse<PackDistributionPolicy>(sample.distributionPolicy, out var value) ? value : PackDistributionPolicy.Failsafe;
+            // An unparseable distribution policy name falls back to Any.
+            owner.DistributionPolicy = Enum.TryParse<PackDistributionPolicy>(sample.distributionPolicy, out var value) ? value : PackDistributionPolicy.Any;
         }
 
         public void Execute(SaveScriptProtectionMode sample)
         {
-            owner.ScriptProtectionMode = Enum.TryParse<PackScriptProtectionMode>(sample.Mode, out var value) ? value : PackScriptProtectionMode.Default;
+            owner.ScriptProtectionMode = Enum.TryParse<PackScriptProtectionMode>(sample.Mode, out var value) ? value : PackScriptProtectionMode.None;
         }
         
         /// <summary>

@@ -108,14 +108,17 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterSingleton<ILicenseAccessor, LicenseAccessor>()
             .RegisterSingleton<IEyeHubConnectionPopup, EyeHubConnectionPopup>();
 
-        // Sharing: the share server of the settings (ShareProviderConfig), the export and import screens (tabs of the
-        // main window) and the IPC pipe that hands import links to the import screen.
+        // Sharing: the share server of the settings (ShareProviderConfig), the export, import and pack screens (tabs of
+        // the main window) and the IPC pipe that hands import links to the import screen.
         Container.RegisterSingleton<IShareProvider, ShareProvider>()
             .RegisterSingleton<ExportMessageBoxViewModel>()
             .RegisterFactory<IExportMessageBoxViewModel>(x => x.Resolve<ExportMessageBoxViewModel>())
             .RegisterSingleton<IImportMessageBoxViewModel, ImportMessageBoxViewModel>()
             .RegisterSingleton<IImportWindowDisplayer, ImportWindowDisplayer>()
             .RegisterSingleton<IExportWindowDisplayer, ExportWindowDisplayer>()
+            .RegisterSingleton<PackMessageBoxViewModel>()
+            .RegisterFactory<IPackMessageBoxViewModel>(x => x.Resolve<PackMessageBoxViewModel>())
+            .RegisterSingleton<IPackWindowDisplayer, PackWindowDisplayer>()
             .RegisterSingleton<ImportLinkListener>();
 
         // The bindings editor of the main window: the bindable properties of a type, and its own tree to pick a source.

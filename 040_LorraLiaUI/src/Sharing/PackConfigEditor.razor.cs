@@ -44,11 +44,16 @@ namespace LorraLia.UI.Sharing
     /// otherwise messages are recorded but never shown. IsReadOnly is the only value a parent may
     /// set.
     /// </summary>
-    public class PackConfigEditor : TordaLor.Blazor.BlazorReactiveComponent<LorraLia.Shared.Sharing.IPackConfigEditorContext>
+    public partial class PackConfigEditor : TordaLor.Blazor.BlazorReactiveComponent<LorraLia.Shared.Sharing.IPackConfigEditorContext>
     {
-        public Microsoft.AspNetCore.Components.Forms.ValidationMessageStore ValidationMessage { get; }
-        public Microsoft.AspNetCore.Components.Forms.EditContext EditContextRef { get; }
-        public FluentValidation.InlineValidator<LorraLia.Shared.Sharing.IPackConfigEditorContext> PackConfigValidator { get; }
+        public PackConfigEditor()
+        {
+            PickTargetDirectoryCommand = CommandWrapper.Create(() => FolderBrowserDialog.PickTargetDirectory(DataContext));
+        }
+
+        public Microsoft.AspNetCore.Components.Forms.ValidationMessageStore ValidationMessage { get; private set; }
+        public Microsoft.AspNetCore.Components.Forms.EditContext EditContextRef { get; private set; }
+        public FluentValidation.InlineValidator<LorraLia.Shared.Sharing.IPackConfigEditorContext> PackConfigValidator { get; } = PackConfigValidation.CreateValidator();
         /// <summary>
         /// Parameter set by the parent, so a value assigned inside the component is overwritten on
         /// the next parent render.
@@ -56,5 +61,7 @@ namespace LorraLia.UI.Sharing
         [Parameter()]
         public bool IsReadOnly { get; set; }
         public TordaLor.Scaffolding.ICommandWrapper PickTargetDirectoryCommand { get; }
+        [Inject()]
+        public LorraLia.Blazor.Shared.Services.IBlazorFolderBrowserDialog FolderBrowserDialog { get; init; }
     }
 }

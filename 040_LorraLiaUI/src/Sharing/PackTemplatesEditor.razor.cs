@@ -45,19 +45,32 @@ namespace LorraLia.UI.Sharing
     /// ImportPresetCommand act on that storage, and outcomes are reported through the injected
     /// NotificationService.
     /// </summary>
-    public class PackTemplatesEditor : TordaLor.Blazor.BlazorReactiveComponent<LorraLia.Shared.Sharing.IPackConfigEditorContext>
+    public partial class PackTemplatesEditor : TordaLor.Blazor.BlazorReactiveComponent<LorraLia.Shared.Sharing.IPackConfigEditorContext>
     {
+        public PackTemplatesEditor()
+        {
+            ExportPresetCommand = CommandWrapper.Create(ExportPreset);
+            ImportPresetCommand = CommandWrapper.Create<System.IO.FileInfo>(ImportPreset);
+        }
+
         /// <summary>
         /// Parameter set by the parent, so a local assignment is replaced on the next parent
         /// render.
         /// </summary>
         [Parameter()]
         public bool IsReadOnly { get; set; }
-        public System.Collections.Generic.IReadOnlyList<System.IO.FileInfo> Presets { get; }
-        public System.IO.DirectoryInfo PresetsStorage { get; }
+        public System.Collections.Generic.IReadOnlyList<System.IO.FileInfo> Presets { get; private set; } = System.Array.Empty<System.IO.FileInfo>();
+        /// <summary>
+        /// The PackPresets folder of the data folder.
+        /// </summary>
+        public System.IO.DirectoryInfo PresetsStorage => new(System.IO.Path.Combine(AppArguments.AppDataDirectory, "PackPresets"));
         public TordaLor.Scaffolding.ICommandWrapper ExportPresetCommand { get; }
         public TordaLor.Scaffolding.ICommandWrapper ImportPresetCommand { get; }
         [Inject()]
         public AntDesign.INotificationService NotificationService { get; init; }
+        [Inject()]
+        public TordaLor.Modularity.IAppArguments AppArguments { get; init; }
+        [Inject()]
+        public TordaLor.Modularity.IConfigSerializer ConfigSerializer { get; init; }
     }
 }

@@ -48,6 +48,7 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
         AddSecondaryPanelItem<AuraVariablesEditorViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<IExportMessageBoxViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<IImportMessageBoxViewModel>().AddTo(Anchors);
+        AddSecondaryPanelItem<IPackMessageBoxViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<MainWindowSettingsViewModel>().AddTo(Anchors);
 
         AuraTree.WhenAnyValue(x => x.SelectedItem)
@@ -68,6 +69,10 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
                     else if (tab.Content is ExportMessageBoxViewModel exportScreen)
                     {
                         exportScreen.Source = x;
+                    }
+                    else if (tab.Content is PackMessageBoxViewModel packScreen)
+                    {
+                        packScreen.Source = x;
                     }
                 }
             })

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using LorraLia.Shared;
@@ -50,6 +51,25 @@ public sealed class ExportWindowDisplayer : IExportWindowDisplayer
     public Task ShowDialog(object arg)
     {
         viewModel.Source = arg as IEyeItem ?? throw new ArgumentException($"Only items of the aura tree are exported, got {arg}");
+        return Task.CompletedTask;
+    }
+}
+
+/// <summary>
+/// Hands the items to pack to the pack screen (the pack tab of the main window).
+/// </summary>
+public sealed class PackWindowDisplayer : IPackWindowDisplayer
+{
+    private readonly PackMessageBoxViewModel viewModel;
+
+    public PackWindowDisplayer(PackMessageBoxViewModel viewModel)
+    {
+        this.viewModel = viewModel;
+    }
+
+    public Task ShowDialog(IReadOnlyList<IEyeItem> items)
+    {
+        viewModel.Show(items);
         return Task.CompletedTask;
     }
 }

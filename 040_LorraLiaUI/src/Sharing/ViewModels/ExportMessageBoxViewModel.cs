@@ -46,7 +46,7 @@ public sealed class ExportMessageBoxViewModel : DisposableReactiveObject, IExpor
         this.WhenAnyValue(x => x.Source)
             .Subscribe(x =>
             {
-                AuraTree = x == null ? null : ToTree(x);
+                AuraTree = x == null ? null : ToTree(sharedServices, configSerializer, x);
                 ShareInfo = null;
                 PublicationUri = null;
                 Error = null;
@@ -126,9 +126,10 @@ public sealed class ExportMessageBoxViewModel : DisposableReactiveObject, IExpor
     }
 
     /// <summary>
-    /// The item and, for a folder, every item under it; paths are made relative to the item's parent.
+    /// The item and, for a folder, every item under it; paths are made relative to the item's parent (also what the
+    /// pack screen packs).
     /// </summary>
-    private AuraTreeConfig ToTree(IEyeItem root)
+    internal static AuraTreeConfig ToTree(IEyeSharedServices sharedServices, IConfigSerializer configSerializer, IEyeItem root)
     {
         var items = sharedServices.ItemsById.Items
             .Where(x => x == root || root is IFolder && x.FullPath.StartsWith(root.FullPath + "/", StringComparison.OrdinalIgnoreCase))

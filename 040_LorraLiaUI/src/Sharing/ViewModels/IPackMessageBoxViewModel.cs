@@ -46,6 +46,11 @@ public interface IPackConfigEditorContext : INotifyPropertyChanged
 public interface IPackMessageBoxViewModel : IWindowViewModel, IDisposableReactiveObject, IHasError
 {
     bool IsBusy { get; }
+
+    /// <summary>
+    /// What went wrong in the last pack, null when it succeeded.
+    /// </summary>
+    string Error { get; }
     
     int CurrentPage { get; set; }
 

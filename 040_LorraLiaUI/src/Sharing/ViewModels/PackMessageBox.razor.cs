@@ -44,16 +44,31 @@ namespace LorraLia.UI.Sharing.ViewModels
     /// EditContextRef. PackCommand should run only after validation passes, and
     /// PickTargetDirectoryCommand supplies the target folder that validation checks.
     /// </summary>
-    public class PackMessageBox : TordaLor.Blazor.BlazorReactiveComponent<IPackMessageBoxViewModel>
+    [TordaLor.Blazor.Services.BlazorView]
+    public partial class PackMessageBox : TordaLor.Blazor.BlazorReactiveComponent<IPackMessageBoxViewModel>
     {
-        public Microsoft.AspNetCore.Components.Forms.ValidationMessageStore ValidationMessage { get; }
-        public Microsoft.AspNetCore.Components.Forms.EditContext EditContextRef { get; }
+        public PackMessageBox()
+        {
+            PackCommand = CommandWrapper.Create(async () =>
+            {
+                if (PackConfigValidator.Validate(EditContextRef, ValidationMessage))
+                {
+                    await DataContext.PackCommand.ExecuteAsync();
+                }
+            });
+            PickTargetDirectoryCommand = CommandWrapper.Create(() => FolderBrowserDialog.PickTargetDirectory(DataContext.EditorContext));
+        }
+
+        public Microsoft.AspNetCore.Components.Forms.ValidationMessageStore ValidationMessage { get; private set; }
+        public Microsoft.AspNetCore.Components.Forms.EditContext EditContextRef { get; private set; }
         public TordaLor.Scaffolding.ICommandWrapper PackCommand { get; }
         /// <summary>
         /// Typed on IPackConfigEditorContext, not the view model type, so the context it validates
         /// must implement that interface.
         /// </summary>
-        public FluentValidation.InlineValidator<LorraLia.Shared.Sharing.IPackConfigEditorContext> PackConfigValidator { get; }
+        public FluentValidation.InlineValidator<LorraLia.Shared.Sharing.IPackConfigEditorContext> PackConfigValidator { get; } = PackConfigValidation.CreateValidator();
         public TordaLor.Scaffolding.ICommandWrapper PickTargetDirectoryCommand { get; }
+        [Inject()]
+        public LorraLia.Blazor.Shared.Services.IBlazorFolderBrowserDialog FolderBrowserDialog { get; init; }
     }
 }
