@@ -10,9 +10,12 @@ public sealed record OSPath
 {
     public static readonly OSPath Empty = new(string.Empty);
 
-    public OSPath(string path)
+    /// <summary>
+    /// The parameter is named as the property, so a path written as JSON ({"FullName": …}) reads back.
+    /// </summary>
+    public OSPath(string fullName)
     {
-        FullName = (path ?? string.Empty).Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar);
+        FullName = (fullName ?? string.Empty).Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar);
     }
 
     public string FullName { get; }

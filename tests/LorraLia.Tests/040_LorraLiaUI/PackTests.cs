@@ -94,6 +94,7 @@ public sealed class PackTests : IDisposable
         var saved = new PackConfigEditorContext
         {
             ApplicationName = "My Pack",
+            TargetDirectory = new OSPath(Path.Combine(root, "pack")),
             OverrideSafeMode = false,
             EnableComputerVision = true,
             DistributionPolicy = PackDistributionPolicy.PackedOnly,
@@ -104,6 +105,7 @@ public sealed class PackTests : IDisposable
         loaded.LoadPreset(serializer.Deserialize<PackAurasConfig>(serializer.Serialize(saved.SavePreset())));
 
         Assert.Equal("My Pack", loaded.ApplicationName);
+        Assert.Equal(Path.Combine(root, "pack"), loaded.TargetDirectory.FullName);
         Assert.False(loaded.OverrideSafeMode);
         Assert.True(loaded.EnableComputerVision);
         Assert.Equal(PackDistributionPolicy.PackedOnly, loaded.DistributionPolicy);
