@@ -50,6 +50,7 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
         AddSecondaryPanelItem<AuraVariablesEditorViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<IExportMessageBoxViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<IImportMessageBoxViewModel>().AddTo(Anchors);
+        AddSecondaryPanelItem<IPackMessageBoxViewModel>().AddTo(Anchors);
         AddSecondaryPanelItem<MainWindowSettingsViewModel>().AddTo(Anchors);
 
         // An option changed in the settings tab is saved there; the window (App) applies it from Config.
@@ -76,6 +77,10 @@ public sealed class MainWindowViewModel : DisposableReactiveObjectWithLogger, IM
                     else if (tab.Content is ExportMessageBoxViewModel exportScreen)
                     {
                         exportScreen.Source = x;
+                    }
+                    else if (tab.Content is PackMessageBoxViewModel packScreen)
+                    {
+                        packScreen.Source = x;
                     }
                 }
             })

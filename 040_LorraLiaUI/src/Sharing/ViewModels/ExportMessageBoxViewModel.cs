@@ -66,7 +66,7 @@ public sealed class ExportMessageBoxViewModel : DisposableReactiveObject, IExpor
         this.WhenAnyValue(x => x.Source)
             .Subscribe(x =>
             {
-                AuraTree = x == null ? null : ToTree(x);
+                AuraTree = x == null ? null : ToTree(sharedServices, configSerializer, x);
                 MissingLinkedAuras = Array.Empty<OverlayAuraProperties>();
                 ShareInfo = null;
                 PublicationUri = null;
@@ -207,9 +207,10 @@ public sealed class ExportMessageBoxViewModel : DisposableReactiveObject, IExpor
     }
 
     /// <summary>
-    /// The item and, for a folder, every item under it; paths are made relative to the item's parent.
+    /// The item and, for a folder, every item under it; paths are made relative to the item's parent (also what the
+    /// pack screen packs).
     /// </summary>
-    private AuraTreeConfig ToTree(IEyeItem root)
+    internal static AuraTreeConfig ToTree(IEyeSharedServices sharedServices, IConfigSerializer configSerializer, IEyeItem root)
     {
         var items = sharedServices.ItemsById.Items
             .Where(x => x == root || root is IFolder && x.FullPath.StartsWith(root.FullPath + "/", StringComparison.OrdinalIgnoreCase))
