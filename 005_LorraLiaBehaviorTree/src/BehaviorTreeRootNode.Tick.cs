@@ -15,11 +15,6 @@ namespace LorraLia.BehaviorTree;
 public sealed partial class BehaviorTreeRootNode
 {
     /// <summary>
-    /// The saved enabling condition, which nothing here evaluates yet: kept as it is and saved again.
-    /// </summary>
-    private LorraLia.Shared.Modularity.AuraEvaluatorProperties enablingConditionProperties;
-
-    /// <summary>
     /// The trees are the root's children, by id. While EnableTicking is on the root ticks itself, waiting a period
     /// drawn from TickPeriod after each tick.
     /// </summary>
@@ -43,12 +38,12 @@ public sealed partial class BehaviorTreeRootNode
     }
 
     /// <summary>
-    /// Ticks the main tree; without one the root is Idle.
+    /// Ticks the main tree while the enabling condition is met; without a main tree, or while it is not met, the root is Idle.
     /// </summary>
     protected override Task<NodeStatus> TickInternal(CancellationToken cancellationToken)
     {
         var mainTree = MainTree;
-        return mainTree == null ? Task.FromResult(NodeStatus.Idle) : mainTree.Tick(cancellationToken);
+        return mainTree == null || !IsEnablingConditionMet ? Task.FromResult(NodeStatus.Idle) : mainTree.Tick(cancellationToken);
     }
 
     protected override void VisitLoad(BehaviorTreeRootProperties source)
@@ -56,7 +51,10 @@ public sealed partial class BehaviorTreeRootNode
         base.VisitLoad(source);
         MainTreeId = source.MainTreeId;
         TickPeriod = source.TickPeriod?.ToRandomTimeSpan() ?? TickPeriod;
-        enablingConditionProperties = source.EnablingCondition;
+        if (EnablingCondition != null && source.EnablingCondition != null)
+        {
+            EnablingCondition.Properties = source.EnablingCondition;
+        }
     }
 
     protected override void VisitSave(BehaviorTreeRootProperties target)
@@ -64,6 +62,6 @@ public sealed partial class BehaviorTreeRootNode
         base.VisitSave(target);
         target.MainTreeId = MainTreeId;
         target.TickPeriod = TickPeriod.ToProperties();
-        target.EnablingCondition = enablingConditionProperties;
+        target.EnablingCondition = (LorraLia.Shared.Modularity.AuraEvaluatorProperties) EnablingCondition?.Properties;
     }
 }

@@ -7,6 +7,7 @@ using LorraLia.Shared.Triggers;
 using TordaLor.Scaffolding;
 using BlazorReteJs.Api;
 using LorraLia.Shared.Model;
+using LorraLia.Shared.Scaffolding;
 using ReactiveUI;
 
 namespace LorraLia.BehaviorTree;
@@ -20,6 +21,7 @@ public sealed partial class BehaviorTreeRootNode : NodeBase<BehaviorTreeRootProp
 {
     private RandomTimeSpan tickPeriod = TimeSpan.FromSeconds(1);
     private AnnotatedBoolean enableTicking = new(true);
+    private readonly IAuraListStateEvaluator enablingCondition;
 
     [AuraProperty] 
     public string MainTreeId { get; set; }
@@ -85,7 +87,10 @@ public sealed partial class BehaviorTreeRootNode : NodeBase<BehaviorTreeRootProp
     
     public AnnotatedBoolean IsActive { get; }
     
-    public AnnotatedBoolean IsEnablingConditionMet { get; }
+    /// <summary>
+    /// Met while the enabling condition links nothing or its linked items are active (as its evaluator combines them).
+    /// </summary>
+    public AnnotatedBoolean IsEnablingConditionMet => EnablingCondition == null || EnablingCondition.Count == 0 || EnablingCondition.IsActive == true;
     
     public bool IsPaused { get; }
 
@@ -102,6 +107,14 @@ public sealed partial class BehaviorTreeRootNode : NodeBase<BehaviorTreeRootProp
     public IObservableCache<IBehaviorTreeNode, string> BehaviorTrees { get; }
     
     public ISourceList<string> RecentlyOpenedBehaviorTreeIds { get; }
-    public IAuraListStateEvaluator EnablingCondition { get; }
+    /// <summary>
+    /// Made by the container; it follows the root's context, in whose shared services it finds the linked items.
+    /// </summary>
+    [Unity.Dependency]
+    public IAuraListStateEvaluator EnablingCondition
+    {
+        get => enablingCondition;
+        init => enablingCondition = value.InheritContext(this).AddTo(Anchors);
+    }
     public IAuraListStateEvaluator LinkedAuras { get; }
 }

@@ -11,8 +11,15 @@ public sealed class BlazorWindowController : IBlazorWindowController
 {
     public BlazorWindowController()
     {
+        // WPF's types are only touched on Windows, so the components that ask for their window also render elsewhere.
+        BlazorWindow = OperatingSystem.IsWindows() ? FindHostWindow() : null;
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static IBlazorWindow FindHostWindow()
+    {
         var window = BlazorUtilities.Host is DependencyObject host ? Window.GetWindow(host) : null;
-        BlazorWindow = window == null ? null : new HostWindow(window);
+        return window == null ? null : new HostWindow(window);
     }
 
     public IBlazorWindow BlazorWindow { get; }

@@ -10,8 +10,10 @@ using WaitNodeProperties = LorraLia.BehaviorTree.Nodes.Actions.WaitNodePropertie
 using LorraLia.BehaviorTree.Nodes.Conditions;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
 using LorraLia.BehaviorTree.Nodes.Decorators;
+using LorraLia.DefaultAuras.Triggers.Default;
 using LorraLia.Shared;
 using LorraLia.Shared.Items;
+using LorraLia.Shared.Modularity;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using LorraLia.Tests.UI;
@@ -106,18 +108,72 @@ public class BehaviorTreeStartTests : IDisposable
         Assert.Contains(nameof(SequenceNodeProperties), File.ReadAllText(savedFile));
     }
 
+    [Fact]
+    public async Task ANodeSelectedInTheEditorShowsItsEditorAndAValueChangedThereIsSaved()
+    {
+        SaveTree(Node(new WaitNodeProperties { Timeout = new TimePeriodProperties { Min = TimeSpan.FromSeconds(1), Max = TimeSpan.FromSeconds(1) } }));
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var tree = Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId);
+        using var editor = container.Resolve<IReactiveBehaviorTreeEditor>();
+        editor.Root = (IBehaviorTreeRootNode) tree.BehaviorTreeRoot;
+
+        await editor.SelectNodes(new[] { editor.Root.MainTree.ChildrenAsList.Items.Single() });
+        var html = await EditorScreen.ChangeAsync(container, editor, "Wait max (ms)", "2500");
+
+        Assert.Contains("Wait min (ms)", html);
+        await WaitFor(() => File.ReadAllText(savedFile).Contains("00:00:02.5"));
+    }
+
+    [Fact]
+    public async Task ATreeTicksOnlyWhileItsEnablingConditionIsActive()
+    {
+        var aura = new OverlayAuraProperties
+        {
+            Id = $"A{Guid.NewGuid():N}", Name = "Condition", Path = string.Empty, IsLoaded = true,
+            TriggerProperties = new[] { new PoeConfigMetadata<IAuraProperties>(new DefaultTriggerProperties { Id = $"T{Guid.NewGuid():N}", TriggerValue = false }) }
+        };
+        SaveTree(Fixed(NodeStatus.Success), new AuraEvaluatorProperties { Conditions = new[] { new AuraStateDescriptor { AuraId = aura.Id } } }, aura);
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var services = container.Resolve<IEyeSharedServices>();
+        var root = (IBehaviorTreeRootNode) Assert.Single(services.BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
+
+        await Task.Delay(300);
+        Assert.Null(root.MainTree.Status);
+
+        ((IDefaultTrigger) services.ModelsById.Lookup(aura.TriggerProperties[0].Value.Id).Value).TriggerValue = true;
+        await WaitFor(() => root.Status == NodeStatus.Success);
+    }
+
+    private static async Task WaitFor(Func<bool> condition)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(10))
+        {
+            await Task.Delay(20);
+        }
+
+        Assert.True(condition());
+    }
+
     /// <summary>
-    /// Saves a tree built from the properties through the first start's model, as the program saves it.
+    /// Saves a tree built from the properties (and the given items beside it) through the first start's model, as the
+    /// program saves them.
     /// </summary>
-    internal void SaveTree(BTNodePropertiesBase node)
+    internal void SaveTree(BTNodePropertiesBase node, AuraEvaluatorProperties enablingCondition = null, params EyeItemProperties[] items)
     {
         using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
-        var rootProperties = Node(new BehaviorTreeRootProperties { MainTreeId = "Main", TickPeriod = new TimePeriodProperties { Min = TimeSpan.FromMilliseconds(20), Max = TimeSpan.FromMilliseconds(20) } },
+        var rootProperties = Node(new BehaviorTreeRootProperties { MainTreeId = "Main", EnablingCondition = enablingCondition, TickPeriod = new TimePeriodProperties { Min = TimeSpan.FromMilliseconds(20), Max = TimeSpan.FromMilliseconds(20) } },
             Node(new BehaviorTreeNodeProperties(), node) with { Id = "Main" });
         var properties = new AuraBehaviorTreeProperties { Id = treeId, Name = treeId, Path = string.Empty, IsLoaded = true, TreeRoot = (BehaviorTreeRootProperties) rootProperties };
+        var accessor = container.Resolve<IEyePropertiesFileAccessorV1<EyeItemProperties>>();
+        var folder = container.Resolve<EyeSharedServices>().AurasFolder;
+        foreach (var item in items)
+        {
+            accessor.Save(folder, false, item).GetAwaiter().GetResult();
+        }
+
         using var tree = container.Resolve<IEyeEntityFactory>().Create<IEyeItem>(properties);
-        savedFile = container.Resolve<IEyePropertiesFileAccessorV1<EyeItemProperties>>()
-            .Save(container.Resolve<EyeSharedServices>().AurasFolder, false, (EyeItemProperties) tree.Properties).GetAwaiter().GetResult().FullName;
+        savedFile = accessor.Save(folder, false, (EyeItemProperties) tree.Properties).GetAwaiter().GetResult().FullName;
     }
 
     private static BTNodePropertiesBase Fixed(NodeStatus status) => Node(new FixedStatusNodeProperties { Status = status });

@@ -9,6 +9,7 @@ using ReactiveUI;
 
 namespace LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes
 {
+    [BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
     public partial class SetBlackboardNodeEditor : BlazorReactiveComponent<SetBlackboardNode>
     {
     }

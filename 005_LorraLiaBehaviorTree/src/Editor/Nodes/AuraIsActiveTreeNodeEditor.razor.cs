@@ -10,7 +10,8 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// Editor for an Aura Is Active node; its commands open the popup editor, remove an evaluator and
 /// navigate to an item.
 /// </summary>
-public class AuraIsActiveTreeNodeEditor : TordaLor.Blazor.BlazorReactiveComponent<AuraIsActiveNode>
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class AuraIsActiveTreeNodeEditor : TordaLor.Blazor.BlazorReactiveComponent<AuraIsActiveNode>
 {
     public ICommandWrapper ShowPopupEditor { get; } = null!;
 

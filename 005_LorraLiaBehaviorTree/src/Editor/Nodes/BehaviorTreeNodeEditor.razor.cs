@@ -8,6 +8,7 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// <summary>
 /// Editor view for a tree node.
 /// </summary>
-public class BehaviorTreeNodeEditor : TordaLor.Blazor.BlazorReactiveComponent<BehaviorTreeNode>
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class BehaviorTreeNodeEditor : TordaLor.Blazor.BlazorReactiveComponent<BehaviorTreeNode>
 {
 }

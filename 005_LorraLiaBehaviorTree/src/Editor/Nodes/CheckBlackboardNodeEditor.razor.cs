@@ -1,3 +1,4 @@
+using TordaLor.Blazor.Services;
 using LorraLia.BehaviorTree.Nodes.Conditions;
 using LorraLia.Repl;
 using TordaLor.Blazor;
@@ -5,6 +6,7 @@ using System.Reactive.Linq;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
 public partial class CheckBlackboardNodeEditor : BlazorReactiveComponent<CheckBlackboardNode>
 {
 }

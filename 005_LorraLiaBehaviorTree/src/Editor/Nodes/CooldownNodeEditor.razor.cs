@@ -10,6 +10,7 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// <summary>
 /// Editor view for cooldown nodes.
 /// </summary>
-public class CooldownNodeEditor : TordaLor.Blazor.BlazorReactiveComponent<CooldownNode>
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class CooldownNodeEditor : TordaLor.Blazor.BlazorReactiveComponent<CooldownNode>
 {
 }

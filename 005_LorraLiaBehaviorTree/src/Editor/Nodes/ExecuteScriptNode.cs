@@ -15,7 +15,8 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// <summary>
 /// Settings panel for a script step, with access to the editor host context.
 /// </summary>
-public class ExecuteScriptNodeEditor : BlazorReactiveComponent<ExecuteScriptNode>
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class ExecuteScriptNodeEditor : BlazorReactiveComponent<ExecuteScriptNode>
 {
     /// <summary>
     /// Passed down from an ancestor component, so it stays null when the panel is rendered outside

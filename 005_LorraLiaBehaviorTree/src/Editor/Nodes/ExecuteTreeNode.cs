@@ -11,7 +11,8 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// <summary>
 /// Settings panel for a step that runs another tree; it has no code-behind members.
 /// </summary>
-public class ExecuteTreeNodeEditor : BlazorReactiveComponent<ExecuteTreeNode>;
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class ExecuteTreeNodeEditor : BlazorReactiveComponent<ExecuteTreeNode>;
    
 /// <summary>
 /// Icon view for the run-tree step, found through the icon template key.

@@ -9,7 +9,8 @@ using TordaLor.Blazor.Services;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 
-public class FixedStatusNodeEditor : BlazorReactiveComponent<FixedStatusNode>
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class FixedStatusNodeEditor : BlazorReactiveComponent<FixedStatusNode>
 {
     /// <summary>
     /// Maps a status to a three-state flag: null when no status is set, true only for Success,

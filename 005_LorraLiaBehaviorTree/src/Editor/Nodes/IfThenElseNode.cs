@@ -12,7 +12,8 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// <summary>
 /// Settings panel for the if/then/else step; it has no code-behind members.
 /// </summary>
-public class IfThenElseNodeEditor : BlazorReactiveComponent<IfThenElseNode>;
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class IfThenElseNodeEditor : BlazorReactiveComponent<IfThenElseNode>;
 
 /// <summary>
 /// Icon view for the if/then/else step, found through the icon template key.

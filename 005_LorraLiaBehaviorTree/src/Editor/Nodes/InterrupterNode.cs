@@ -12,7 +12,8 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// <summary>
 /// Settings panel for the interrupter step; it has no code-behind members.
 /// </summary>
-public class InterrupterNodeEditor : BlazorReactiveComponent<InterrupterNode>;
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class InterrupterNodeEditor : BlazorReactiveComponent<InterrupterNode>;
 
 /// <summary>
 /// Icon view for the interrupter step, found through the icon template key.

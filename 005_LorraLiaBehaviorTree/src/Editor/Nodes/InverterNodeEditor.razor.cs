@@ -1,3 +1,4 @@
+using TordaLor.Blazor.Services;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.Decorators;
 using Microsoft.AspNetCore.Components;
@@ -7,6 +8,7 @@ using TordaLor.Blazor.Controls.Services;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
 public partial class InverterNodeEditor : BlazorReactiveComponent<InverterNode>
 {
     /// <summary>

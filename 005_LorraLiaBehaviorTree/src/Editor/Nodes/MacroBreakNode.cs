@@ -11,7 +11,8 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// <summary>
 /// Settings panel for the macro break step; it has no code-behind members.
 /// </summary>
-public class MacroBreakNodeEditor : BlazorReactiveComponent<MacroBreakNode>;
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class MacroBreakNodeEditor : BlazorReactiveComponent<MacroBreakNode>;
 
 /// <summary>
 /// Icon view for the macro break step, found through the icon template key.

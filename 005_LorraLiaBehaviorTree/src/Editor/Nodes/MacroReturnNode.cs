@@ -12,7 +12,8 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// <summary>
 /// Settings panel for the macro return step; it has no code-behind members.
 /// </summary>
-public class MacroReturnNodeEditor: BlazorReactiveComponent<MacroReturnNode>;
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class MacroReturnNodeEditor: BlazorReactiveComponent<MacroReturnNode>;
 
 [BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
 public class MacroReturnNodeIcon: BlazorReactiveComponent<MacroReturnNode>;

@@ -1,3 +1,4 @@
+using TordaLor.Blazor.Services;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.Decorators;
 using Microsoft.AspNetCore.Components;
@@ -5,6 +6,7 @@ using TordaLor.Blazor;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
 public partial class RepeatNodeEditor : BlazorReactiveComponent<RepeatNode>
 {
     /// <summary>

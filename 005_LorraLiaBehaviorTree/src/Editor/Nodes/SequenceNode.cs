@@ -26,6 +26,7 @@ public class SequenceNodeIcon : BlazorReactiveComponent<SequenceNode>
 {
 }
 
-public class SequenceNodeEditor : BlazorReactiveComponent<SequenceNode>
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class SequenceNodeEditor : BlazorReactiveComponent<SequenceNode>
 {
 }

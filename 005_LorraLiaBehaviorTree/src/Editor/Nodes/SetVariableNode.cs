@@ -13,7 +13,8 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// <summary>
 /// Settings panel for the set-variable step, with access to the editor host context.
 /// </summary>
-public class SetVariableNodeEditor : BlazorReactiveComponent<SetVariableNode>
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class SetVariableNodeEditor : BlazorReactiveComponent<SetVariableNode>
 {
     /// <summary>
     /// Passed down from an ancestor component, so it stays null when the panel is rendered outside

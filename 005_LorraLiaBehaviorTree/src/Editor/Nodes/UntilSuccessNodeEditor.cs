@@ -9,7 +9,8 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// <summary>
 /// Editor view for the until-success decorator; it has no BlazorView key, unlike the icon view.
 /// </summary>
-public class UntilSuccessNodeEditor: BlazorReactiveComponent<UntilSuccessNode>
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class UntilSuccessNodeEditor: BlazorReactiveComponent<UntilSuccessNode>
 {
 }
 

@@ -50,6 +50,7 @@ public class WaitNodeIcon : BlazorReactiveComponent<WaitNode>
 {
 }
 
-public class WaitNodeEditor : BlazorReactiveComponent<WaitNode>
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
+public partial class WaitNodeEditor : BlazorReactiveComponent<WaitNode>
 {
 }
