@@ -15,7 +15,7 @@ namespace LorraLia.BehaviorTree;
 public partial class ReactiveBehaviorTreeEditor : BlazorReactiveComponent<IReactiveBehaviorTreeEditor>
 {
     /// <summary>
-    /// The view is drawn again when the editor opens another tree or selects another node, and when the nodes of
+    /// The view is drawn again when the editor opens another tree, selects or maximizes another node, and when the nodes of
     /// the open tree change.
     /// </summary>
     protected override async Task OnInitializedAsync()
@@ -24,7 +24,7 @@ public partial class ReactiveBehaviorTreeEditor : BlazorReactiveComponent<IReact
         DataContextProperty
             .Select(x => x == null
                 ? Observable.Return(Unit.Default)
-                : x.WhenAnyValue(y => y.SelectedBehaviorTree, y => y.SelectedNode, (tree, _) => tree)
+                : x.WhenAnyValue(y => y.SelectedBehaviorTree, y => y.SelectedNode, y => y.MaximizedNode, (tree, _, _) => tree)
                     .Select(tree => tree == null
                         ? Observable.Return(Unit.Default)
                         : tree.FlattenChildren.Connect().Select(_ => Unit.Default).StartWith(Unit.Default))
