@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Reflection;
 using DynamicData;
 using LorraLia.Controls.Overlay.Models;
 using LorraLia.Repl;
@@ -9,7 +10,10 @@ using LorraLia.Scripting.Services;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
 using ReactiveUI;
+using TordaLor.Modularity;
+using TordaLor.Prism;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.BlazorAuras.Overlays.WebUI
@@ -17,20 +21,28 @@ namespace LorraLia.BlazorAuras.Overlays.WebUI
     /// <summary>
     /// Overlay that shows a Blazor page written in its own script project. The saved project (ProjectProperties)
     /// fills Project and is saved back as loaded; the auras the scripts refer to are ScriptReferences, linked through
-    /// LinkedAuras. No part compiles the project yet: Compiler and ViewType stay null, Diagnostics empty.
+    /// LinkedAuras. The project is a library compiled against the program's loaded assemblies; its Compiler rebuilds
+    /// it on each change of its files, and ViewType is the first component of the last successful build that is an
+    /// IWebUIComponent (a page deriving from WebUIComponent). A failed build keeps the previous ViewType and reports its errors to ErrorProvider.
     /// </summary>
     public sealed class WebUIAuraOverlay : AuraOverlayBase<WebUIOverlayProperties>, IWebUIAuraOverlay
     {
         private readonly ReplProject project;
-        private readonly ISourceList<CompilationDiagnostic> diagnostics = new SourceList<CompilationDiagnostic>();
         private EyeProjectProperties projectProperties;
 
-        public WebUIAuraOverlay(IAuraListStateEvaluator linkedAuras)
+        public WebUIAuraOverlay(IAuraListStateEvaluator linkedAuras, IFactory<IContinuousCompiler, IReplProject> compilerFactory)
         {
             LinkedAuras = linkedAuras.AddTo(Anchors);
             project = new ReplProject(nameof(WebUIAuraOverlay)).AddTo(Anchors);
-            diagnostics.AddTo(Anchors);
-            Diagnostics = diagnostics.AsObservableList().AddTo(Anchors);
+            project.ParseOptions = new CSharpParseOptions(LanguageVersion.Preview);
+            project.CompilationOptions = new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, nullableContextOptions: NullableContextOptions.Disable);
+            project.AddAssemblies(AppDomain.CurrentDomain.GetAssemblies());
+            Compiler = compilerFactory.Create(project);
+            (Compiler as IDisposable)?.AddTo(Anchors);
+            Diagnostics = Compiler.Diagnostics;
+            Compiler.Compile
+                .Subscribe(x => OnCompiled(x.scriptResult, x.assembly))
+                .AddTo(Anchors);
             this.WhenAnyValue(x => x.Context)
                 .Subscribe(x => LinkedAuras.Context = x)
                 .AddTo(Anchors);
@@ -48,7 +60,7 @@ namespace LorraLia.BlazorAuras.Overlays.WebUI
         [AuraProperty]
         public bool EnableBrowserHotkeys { get; set; }
 
-        public Type ViewType { get; }
+        public Type ViewType { get; private set; }
 
         protected override void VisitLoad(WebUIOverlayProperties source)
         {
@@ -76,6 +88,26 @@ namespace LorraLia.BlazorAuras.Overlays.WebUI
                     });
                 }
             });
+        }
+
+        private void OnCompiled(CompileToAssemblyResult result, Assembly assembly)
+        {
+            ErrorProvider.ClearErrors();
+            foreach (var error in result.Diagnostics.Where(x => x.Severity == DiagnosticSeverity.Error))
+            {
+                ErrorProvider.SetError(new ErrorInfo($"{error.File}({error.Line}): {error.Code} {error.Description}", DateTimeOffset.Now));
+            }
+
+            if (assembly == null)
+            {
+                return;
+            }
+
+            ViewType = assembly.ExportedTypes.FirstOrDefault(x => !x.IsAbstract && typeof(IWebUIComponent).IsAssignableFrom(x));
+            if (ViewType == null)
+            {
+                ErrorProvider.SetError(new ErrorInfo($"The project has no component that is an {nameof(IWebUIComponent)}", DateTimeOffset.Now));
+            }
         }
 
         protected override void VisitSave(WebUIOverlayProperties target)

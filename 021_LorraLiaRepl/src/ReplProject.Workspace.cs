@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Text;
 using DynamicData;
 using LorraLia.Repl.Services;
+using LorraLia.Repl.Visitors;
 using LorraLia.Repl.Weavers;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.Text;
@@ -131,12 +132,20 @@ public sealed partial class ReplProject
     public Task<CompileToAssemblyResult> Compile() => Compile(CancellationToken.None);
 
     /// <summary>
-    /// Compiles the current files; assembly bytes are null when the compilation has errors.
+    /// Compiles the current files, .razor components turned into C# first (RazorVisitor, the global usings as their
+    /// imports); assembly bytes are null when the compilation has errors.
     /// </summary>
     public async Task<CompileToAssemblyResult> Compile(CancellationToken cancellationToken)
     {
         var revision = Revision;
         var project = Project;
+        if (project.Documents.Any(x => x.GetFileType() == CodeFileType.Razor))
+        {
+            using var benchmark = new BenchmarkTimer(Log, $"Razor components of {Name}");
+            var solution = await RazorVisitor.CompileRazor(project.Solution, ImmutableArray.Create(ProjectId), GlobalUsing.Items.ToImmutableArray(), benchmark, cancellationToken).ConfigureAwait(false);
+            project = solution.GetRequiredProject(ProjectId);
+        }
+
         var compilation = await project.GetRequiredCompilationAsync(cancellationToken).ConfigureAwait(false);
         using var assemblyStream = new MemoryStream();
         var emitResult = compilation.Emit(assemblyStream, cancellationToken: cancellationToken);

@@ -1,3 +1,4 @@
+using LorraLia.Scripting.Services;
 using LorraLia.Shared.Services;
 using Unity;
 using Unity.Extension;
@@ -5,12 +6,13 @@ using Unity.Extension;
 namespace LorraLia.BlazorAuras.Overlays.WebUI.Prism
 {
     /// <summary>
-    /// Registers the WebUI overlay, so it is created from its saved properties.
+    /// Registers the WebUI overlay, so it is created from its saved properties, and the compiler of its project.
     /// </summary>
     public sealed class WebUIOverlayRegistrations : UnityContainerExtension
     {
         protected override void Initialize()
         {
+            Container.RegisterType<IContinuousCompiler, ContinuousCompiler>();
             Container.Resolve<IAuraRegistrator>().Register<WebUIAuraOverlay>();
         }
     }

@@ -17,7 +17,7 @@ internal sealed partial class RazorVisitor
     /// then the full components against the project's references and those declarations. Each .razor document is
     /// replaced by its generated .razor.g.cs document.
     /// </summary>
-    private async Task<Solution> CompileRazor(
+    internal static async Task<Solution> CompileRazor(
         Solution solution,
         ImmutableArray<ProjectId> projectIds,
         ImmutableArray<string> imports,

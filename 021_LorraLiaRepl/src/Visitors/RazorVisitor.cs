@@ -47,7 +47,7 @@ internal sealed partial class RazorVisitor : AuraScriptVisitorBase
         "Microsoft.JSInterop",
     }.ToImmutableArray();
 
-    private readonly RazorConfiguration configuration = RazorConfiguration.Create(
+    private static readonly RazorConfiguration configuration = RazorConfiguration.Create(
             RazorLanguageVersion.Latest, "Blazor", Array.Empty<RazorExtension>(), false);
 
     private readonly GlobalImportsVisitor importsVisitor;

@@ -13,9 +13,14 @@ namespace LorraLia.Tests.UI;
 /// </summary>
 public static class BlazorScreen
 {
-    public static async Task<string> RenderAsync<TComponent>(IUnityContainer container, IDictionary<string, object> parameters = null)
+    public static Task<string> RenderAsync<TComponent>(IUnityContainer container, IDictionary<string, object> parameters = null)
+    {
+        return RenderAsync(container, typeof(TComponent), parameters);
+    }
+
+    public static async Task<string> RenderAsync(IUnityContainer container, Type componentType, IDictionary<string, object> parameters = null)
     {
         using var services = new BlazorServiceProvider(BlazorServiceCollection.Instance, container);
-        return await BlazorWebViewRenderer.RenderAsync(services, typeof(TComponent), parameters);
+        return await BlazorWebViewRenderer.RenderAsync(services, componentType, parameters);
     }
 }
