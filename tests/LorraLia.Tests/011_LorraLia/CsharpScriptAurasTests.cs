@@ -88,6 +88,21 @@ public sealed class CsharpScriptAurasTests : IDisposable
     }
 
     [Fact]
+    public async Task ScriptPlaysANotificationThroughThePlaySoundApi()
+    {
+        using var container = Start();
+        var file = Path.Combine(Directory.CreateDirectory(dataDirectory).FullName, "sound.txt");
+        using var action = Create<IAuraAction>(container, await CreateAura(container, "Scripted"), new CsharpScriptActionProperties
+        {
+            ProjectProperties = Project($"#r \"assemblyName: LorraLia.DefaultAuras.Actions\"\n#r \"assemblyName: TordaLor.Native\"\ntry {{ await GetService<LorraLia.DefaultAuras.Scripting.IPlaySoundScriptingApi>().PlaySound(new TordaLor.Audio.Services.AudioNotificationType(\"no-such-sound\")); }}\ncatch (System.Collections.Generic.KeyNotFoundException e) {{ System.IO.File.WriteAllText(@\"{file}\", e.Message); }}"),
+        });
+
+        await action.ExecuteAsync();
+
+        Assert.Equal("Notification no-such-sound is not found", File.ReadAllText(file));
+    }
+
+    [Fact]
     public async Task ScriptReadsAnotherAuraAndAVariableThroughTheScriptingApis()
     {
         using var container = Start();

@@ -68,6 +68,16 @@ internal sealed class PlaySoundActionViewModel : AuraActionBase<PlaySoundActionP
             return;
         }
 
+        await Play(data, volume, playInBackground, cancellationToken);
+    }
+
+    /// <summary>
+    /// Plays the WAV data at the volume through the default output device (winmm); unless playInBackground is on,
+    /// the task lasts until playback ends, and cancelling it stops the sound. The PlaySound scripting API plays
+    /// through it too.
+    /// </summary>
+    internal static async Task Play(byte[] data, float volume, bool playInBackground, CancellationToken cancellationToken)
+    {
         var reader = new WaveFileReader(new MemoryStream(data));
         var output = new WaveOutEvent();
         var completion = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
