@@ -63,3 +63,10 @@ public sealed record CodeAction(string Title, string Kind, IReadOnlyList<SingleE
 public interface IMonacoInterop
 {
 }
+
+/// <summary>
+/// The interop of the stand-in editor, which runs no script: it has nothing to call.
+/// </summary>
+public sealed class MonacoInterop : IMonacoInterop
+{
+}

@@ -12,7 +12,7 @@ namespace LorraLia.Blazor.Shared.Prism;
 
 /// <summary>
 /// Registers the C# script editor's language services: completion, hover (quick info), signature help and code
-/// actions, each over Roslyn, one per editor; and 002's completion controller of the single-document code editor.
+/// actions, each over Roslyn, one per editor; 002's completion controller of the single-document code editor and the editor's interop (the stand-in's).
 /// </summary>
 public sealed class BlazorSharedRegistrations : UnityContainerExtension
 {
@@ -25,6 +25,7 @@ public sealed class BlazorSharedRegistrations : UnityContainerExtension
             .RegisterType<IRoslynHoverProvider, RoslynHoverProvider>()
             .RegisterType<IRoslynSignatureHelpProvider, RoslynSignatureHelpProvider>()
             .RegisterType<IRoslynCodeActionProvider, RoslynCodeActionProvider>()
-            .RegisterType<IRoslynCompletionProviderController, RoslynCompletionProviderController>();
+            .RegisterType<IRoslynCompletionProviderController, RoslynCompletionProviderController>()
+            .RegisterSingleton<BlazorMonacoEditor.Services.IMonacoInterop, BlazorMonacoEditor.Services.MonacoInterop>();
     }
 }

@@ -8,6 +8,11 @@ namespace LorraLia.Blazor.Shared.CodeEditor.Tabs;
 /// </summary>
 public abstract class CEItemBase : DisposableReactiveObjectWithLogger
 {
+    protected CEItemBase(CsharpCodeEditor parent)
+    {
+        Parent = parent;
+    }
+
     public CsharpCodeEditor Parent { get; }
 
     public CodeEditorReadonlyState ReadOnly { get; protected set; } = CodeEditorReadonlyState.None;

@@ -19,7 +19,9 @@ public sealed record CsharpFileTemplate : CodeEditorFileTemplate
 
     public override IEnumerable<CodeFile> Generate(Project project, string baseNameOverride = null)
     {
-        // Yields no files, so nothing is added to the project for this template.
-        return [];
+        // One C# file under the first free name derived from the base name, holding a class of that name.
+        var fileName = project.GetCodeFileName(baseNameOverride ?? BaseName);
+        var className = System.IO.Path.GetFileNameWithoutExtension(fileName);
+        return [project.CreateCodeFile(fileName, $"public class {className}\n{{\n}}\n")];
     }
 }

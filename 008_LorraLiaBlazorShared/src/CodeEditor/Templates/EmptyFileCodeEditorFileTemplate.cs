@@ -18,7 +18,7 @@ public record EmptyFileCodeEditorFileTemplate : CodeEditorFileTemplate
     
     public override IEnumerable<CodeFile> Generate(Project project, string baseNameOverride = null)
     {
-        // Yields no files, so nothing is added to the project for this template.
-        return [];
+        // One empty file under the first free name derived from the base name.
+        return [project.CreateCodeFile(project.GetCodeFileName(baseNameOverride ?? BaseName), string.Empty)];
     }
 }
