@@ -6,6 +6,7 @@ using LorraLia.Blazor.Shared.CodeEditor.Services;
 using LorraLia.Blazor.Shared.Controls;
 using LorraLia.Blazor.Shared.CodeEditor.Hover;
 using LorraLia.Blazor.Shared.CodeEditor.Signatures;
+using LorraLia.Blazor.Shared.CodeEditor.Templates;
 using LorraLia.Repl;
 using LorraLia.Tests.UI;
 using Microsoft.CodeAnalysis.Text;
@@ -83,6 +84,24 @@ namespace LorraLia.Tests.BlazorShared
             });
 
             Assert.Contains("Error CS0103 (2)", html);
+        }
+
+        [Fact]
+        public async Task TheProjectEditorAddsADocumentFromATemplateToTheScriptsProject()
+        {
+            var container = StartContainer.Create();
+            using var script = container.Resolve<IFactory<IAuraScript, AuraScriptArgs>>().Create(new AuraScriptArgs { ProjectName = "Test" });
+            var templates = new CodeEditorFileTemplate[] { new CsharpFileTemplate { Name = "Helper", FileType = CodeFileType.CSharp } };
+
+            var html = await EditorScreen.ChangeAsync(container, typeof(LorraLia.Blazor.Shared.CodeEditor.CsharpCodeEditor), new Dictionary<string, object>
+            {
+                { "Script", script },
+                { "FileTemplates", templates },
+            }, "AddItem", "Helper");
+
+            var document = Assert.Single(script.Workspace.CurrentSolution.GetProject(script.ContainerProjectId)!.Documents, x => x.Name == "Helper.cs");
+            Assert.Contains("public class Helper", (await document.GetTextAsync()).ToString());
+            Assert.Contains(">Helper.cs</option>", html);
         }
     }
 }

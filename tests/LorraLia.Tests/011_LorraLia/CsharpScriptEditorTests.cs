@@ -26,6 +26,7 @@ public class CsharpScriptEditorTests
 
         Assert.Equal("return false;", Assert.Single(((CsharpScriptTriggerProperties)trigger.Properties).ProjectProperties.Files).Content);
         Assert.Contains("return false;", html);
+        Assert.Contains(">Script.csx</option>", html);
     }
 
     [Fact]

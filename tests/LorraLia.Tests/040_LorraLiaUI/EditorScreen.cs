@@ -31,18 +31,26 @@ public sealed class EditorScreen : Renderer
     /// <summary>
     /// The first input whose title is the given text gets the value; returns the model's view as HTML afterwards.
     /// </summary>
-    public static async Task<string> ChangeAsync(IUnityContainer container, object model, string inputTitle, object value)
+    public static Task<string> ChangeAsync(IUnityContainer container, object model, string inputTitle, object value)
+    {
+        return ChangeAsync(container, typeof(BlazorContentPresenter), new Dictionary<string, object> { { nameof(BlazorContentPresenter.Content), model } }, inputTitle, value);
+    }
+
+    /// <summary>
+    /// The same for a component rendered with the given parameters.
+    /// </summary>
+    public static async Task<string> ChangeAsync(IUnityContainer container, Type componentType, Dictionary<string, object> parameters, string inputTitle, object value)
     {
         using var services = new BlazorServiceProvider(BlazorServiceCollection.Instance, container);
         await using var screen = new EditorScreen(services);
         await screen.Dispatcher.InvokeAsync(async () =>
         {
-            var presenter = screen.InstantiateComponent(typeof(BlazorContentPresenter));
-            await screen.RenderRootComponentAsync(screen.AssignRootComponentId(presenter), ParameterView.FromDictionary(new Dictionary<string, object> { { nameof(BlazorContentPresenter.Content), model } }));
-            Xunit.Assert.True(screen.changeHandlers.ContainsKey(inputTitle), $"No input titled '{inputTitle}' in [{string.Join(", ", screen.changeHandlers.Keys)}]: " + await BlazorWebViewRenderer.RenderAsync(services, typeof(BlazorContentPresenter), new Dictionary<string, object> { { nameof(BlazorContentPresenter.Content), model } }));
+            var component = screen.InstantiateComponent(componentType);
+            await screen.RenderRootComponentAsync(screen.AssignRootComponentId(component), ParameterView.FromDictionary(parameters));
+            Xunit.Assert.True(screen.changeHandlers.ContainsKey(inputTitle), $"No input titled '{inputTitle}' in [{string.Join(", ", screen.changeHandlers.Keys)}]: " + await BlazorWebViewRenderer.RenderAsync(services, componentType, parameters));
             await screen.DispatchEventAsync(screen.changeHandlers[inputTitle], null, new ChangeEventArgs { Value = value });
         });
-        return await BlazorWebViewRenderer.RenderAsync(services, typeof(BlazorContentPresenter), new Dictionary<string, object> { { nameof(BlazorContentPresenter.Content), model } });
+        return await BlazorWebViewRenderer.RenderAsync(services, componentType, parameters);
     }
 
     protected override void HandleException(Exception exception)
