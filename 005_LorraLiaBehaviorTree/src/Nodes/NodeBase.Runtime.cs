@@ -7,6 +7,7 @@ using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DynamicData;
+using ReactiveUI;
 using LorraLia.Shared;
 using TordaLor.Modularity;
 using TordaLor.Scaffolding;
@@ -30,13 +31,17 @@ public abstract partial class NodeBase<T> : IBTNodeContainer
 
     /// <summary>
     /// Children are kept in ChildrenSource by their id; a node added there gets this node as its
-    /// Parent, and loses it again when removed.
+    /// Parent, and loses it again when removed. Children follow this node's context (that of the tree).
     /// </summary>
     protected NodeBase()
     {
         ChildrenSource = new SourceCache<INode, string>(x => x.Id);
         ChildrenSource.Connect()
-            .OnItemAdded(x => ((IBTNode) x).Parent = this)
+            .OnItemAdded(x =>
+            {
+                ((IBTNode) x).Parent = this;
+                x.Context = Context;
+            })
             .OnItemRemoved(x =>
             {
                 if (ReferenceEquals(((IBTNode) x).Parent, this))
@@ -68,6 +73,7 @@ public abstract partial class NodeBase<T> : IBTNodeContainer
             .ChangeKey(x => x is IHasId hasId ? hasId.Id : x.NodeId.ToString())
             .AsObservableCache()
             .AddTo(Anchors);
+        this.WhenAnyValue(x => x.Context).Subscribe(x => ChildrenSource.Items.ForEach(y => y.Context = x)).AddTo(Anchors);
         NodeId = new BTNodeId(Guid.NewGuid().ToString());
         // Adding or removing a child, and a change saved inside one, change this node's saved properties.
         RaisePropertiesWhen(ChildrenSource.Connect());

@@ -1,8 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using LorraLia.Repl;
+using LorraLia.Scripting.Projects;
+using LorraLia.Scripting.Services;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp.Scripting;
 using Microsoft.CodeAnalysis.Scripting;
@@ -31,12 +34,32 @@ public static class BTScriptExtensions
     /// </summary>
     public static async Task<object> RunWithBlackboard(this IAuraScript script, IBehaviorTreeBlackboard blackboard, CancellationToken cancellationToken)
     {
-        if (script.Host.Value is BTExpressionSandbox sandbox)
+        var host = script.Host?.Value;
+        if (host is BTExpressionSandbox sandbox)
         {
             sandbox.Blackboard = blackboard;
         }
 
-        var state = await script.RunAsync(cancellationToken: cancellationToken);
+        var state = await script.RunAsync(host, cancellationToken);
         return state.ReturnValue;
+    }
+
+    /// <summary>
+    /// A script of a tree node whose host is a tree sandbox, which RunWithBlackboard hands the blackboard.
+    /// </summary>
+    public static IAuraScript CreateExpressionScript(this IAuraScriptFactory scriptFactory)
+    {
+        var script = scriptFactory.Create<BTExpressionSandbox>();
+        script.Host = new Lazy<object>(() => new BTExpressionSandbox());
+        return script;
+    }
+
+    /// <summary>
+    /// The source of the saved project's script file (else its first file); none gives an empty script.
+    /// </summary>
+    public static string GetScriptSource(this EyeProjectProperties projectProperties)
+    {
+        var files = projectProperties?.Files ?? Array.Empty<EyeProjectFile>();
+        return (files.FirstOrDefault(x => x.Name == EyeProjectSerializer.ScriptFileName) ?? files.FirstOrDefault())?.Content ?? string.Empty;
     }
 }

@@ -144,6 +144,36 @@ public class BehaviorTreeStartTests : IDisposable
         await WaitFor(() => root.Status == NodeStatus.Success);
     }
 
+    [Theory]
+    [InlineData("condition")]
+    [InlineData("action")]
+    public async Task AScriptNodeRunsItsSavedScriptAndSavesAnEditedOne(string kind)
+    {
+        var project = new LorraLia.Scripting.Projects.EyeProjectProperties { Files = new[] { new LorraLia.Scripting.Projects.EyeProjectFile { Name = "Script.csx", Path = "Script.csx", Content = "return true;" } } };
+        SaveTree(kind == "condition"
+            ? Node(new ExecuteScriptNodeProperties { ProjectProperties = project })
+            : Node(new LorraLia.BehaviorTree.Nodes.Actions.ExecuteScriptNodeProperties { ProjectProperties = project }));
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var root = (IBehaviorTreeRootNode) Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
+
+        await WaitFor(() => root.Status == NodeStatus.Success);
+
+        var edited = Microsoft.CodeAnalysis.Text.SourceText.From("return false;");
+        switch (root.MainTree.ChildrenAsList.Items.Single())
+        {
+            case ExecuteScriptNode condition:
+                condition.Script.SourceCode = edited;
+                project = condition.Properties.ProjectProperties;
+                break;
+            case LorraLia.BehaviorTree.Nodes.Actions.ExecuteScriptNode action:
+                action.Script.SourceCode = edited;
+                project = action.Properties.ProjectProperties;
+                break;
+        }
+
+        Assert.Equal("return false;", project.Files.Single().Content);
+    }
+
     private static async Task WaitFor(Func<bool> condition)
     {
         var watch = Stopwatch.StartNew();

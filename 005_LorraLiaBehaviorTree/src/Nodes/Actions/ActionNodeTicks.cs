@@ -5,9 +5,13 @@ using System.Threading.Tasks;
 using LorraLia.BehaviorTree.Scaffolding;
 using LorraLia.DefaultAuras.Actions.ExecuteAura;
 using LorraLia.Repl;
+using LorraLia.Scripting.Projects;
+using LorraLia.Scripting.Services;
 using LorraLia.Scripting.UserSpace;
 using LorraLia.Shared;
 using LorraLia.Shared.Actions;
+using Microsoft.CodeAnalysis.Text;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Nodes.Actions;
 
@@ -128,6 +132,29 @@ public sealed partial class ExecuteMacroNode
 public sealed partial class ExecuteScriptNode
 {
     /// <summary>
+    /// The script's source is that of the saved project's script file; it is saved back as that file.
+    /// </summary>
+    public ExecuteScriptNode()
+    {
+        Script = new ReplScript<object>().AddTo(Anchors);
+    }
+
+    protected override void VisitLoad(ExecuteScriptNodeProperties source)
+    {
+        base.VisitLoad(source);
+        Script.SourceCode = SourceText.From(source.ProjectProperties.GetScriptSource());
+    }
+
+    protected override void VisitSave(ExecuteScriptNodeProperties target)
+    {
+        base.VisitSave(target);
+        target.ProjectProperties = new EyeProjectProperties
+        {
+            Files = new[] { new EyeProjectFile { Name = EyeProjectSerializer.ScriptFileName, Path = EyeProjectSerializer.ScriptFileName, Content = Script.SourceCode?.ToString() } }
+        };
+    }
+
+    /// <summary>
     /// Runs the script; fails when there is no script.
     /// </summary>
     protected override async Task<NodeStatus> TickAction(CancellationToken cancellationToken)
@@ -144,6 +171,28 @@ public sealed partial class ExecuteScriptNode
 
 public sealed partial class SetBlackboardNode
 {
+    private readonly IEyeProjectSerializer projectSerializer;
+
+    public SetBlackboardNode(IAuraScriptFactory scriptFactory, IEyeProjectSerializer projectSerializer)
+    {
+        this.projectSerializer = projectSerializer;
+        Script = scriptFactory.CreateExpressionScript().AddTo(Anchors);
+    }
+
+    protected override void VisitLoad(SetBlackboardNodeProperties source)
+    {
+        base.VisitLoad(source);
+        VariableName = source.VariableName;
+        projectSerializer.LoadProperties(Script, source.ProjectProperties).Wait();
+    }
+
+    protected override void VisitSave(SetBlackboardNodeProperties target)
+    {
+        base.VisitSave(target);
+        target.VariableName = VariableName;
+        target.ProjectProperties = projectSerializer.SaveProperties(Script);
+    }
+
     /// <summary>
     /// Runs the script and stores what it returns in the blackboard under VariableName.
     /// </summary>
@@ -162,6 +211,26 @@ public sealed partial class SetBlackboardNode
 
 public sealed partial class SetVariableNode
 {
+    private readonly IEyeProjectSerializer projectSerializer;
+
+    public SetVariableNode(IAuraScriptFactory scriptFactory, IEyeProjectSerializer projectSerializer)
+    {
+        this.projectSerializer = projectSerializer;
+        Script = scriptFactory.CreateExpressionScript().AddTo(Anchors);
+    }
+
+    protected override void VisitLoad(SetVariableNodeProperties source)
+    {
+        base.VisitLoad(source);
+        projectSerializer.LoadProperties(Script, source.ProjectProperties).Wait();
+    }
+
+    protected override void VisitSave(SetVariableNodeProperties target)
+    {
+        base.VisitSave(target);
+        target.ProjectProperties = projectSerializer.SaveProperties(Script);
+    }
+
     /// <summary>
     /// Writes the value chosen by EditorType (the literal text converted to VariableType, another
     /// variable, or what the script returns) into VariableName of VariableScope: the tree's own

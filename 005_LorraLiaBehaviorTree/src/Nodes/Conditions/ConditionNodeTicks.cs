@@ -1,7 +1,14 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using LorraLia.BehaviorTree.Scaffolding;
 using LorraLia.Repl;
+using LorraLia.Scripting;
+using LorraLia.Scripting.Api;
+using LorraLia.Scripting.Services;
+using ReactiveUI;
+using TordaLor.Scaffolding;
+using Unity;
 
 namespace LorraLia.BehaviorTree.Nodes.Conditions;
 
@@ -74,6 +81,26 @@ public sealed partial class CheckIsActiveNode
 
 public sealed partial class CheckBlackboardNode
 {
+    private readonly IEyeProjectSerializer projectSerializer;
+
+    public CheckBlackboardNode(IAuraScriptFactory scriptFactory, IEyeProjectSerializer projectSerializer)
+    {
+        this.projectSerializer = projectSerializer;
+        Script = scriptFactory.CreateExpressionScript().AddTo(Anchors);
+    }
+
+    protected override void VisitLoad(CheckBlackboardNodeProperties source)
+    {
+        base.VisitLoad(source);
+        projectSerializer.LoadProperties(Script, source.ProjectProperties).Wait();
+    }
+
+    protected override void VisitSave(CheckBlackboardNodeProperties target)
+    {
+        base.VisitSave(target);
+        target.ProjectProperties = projectSerializer.SaveProperties(Script);
+    }
+
     /// <summary>
     /// Holds when the script, run against the blackboard, returns true.
     /// </summary>
@@ -85,6 +112,26 @@ public sealed partial class CheckBlackboardNode
 
 public sealed partial class CheckVariableNode
 {
+    private readonly IEyeProjectSerializer projectSerializer;
+
+    public CheckVariableNode(IAuraScriptFactory scriptFactory, IEyeProjectSerializer projectSerializer)
+    {
+        this.projectSerializer = projectSerializer;
+        Script = scriptFactory.CreateExpressionScript().AddTo(Anchors);
+    }
+
+    protected override void VisitLoad(CheckVariableNodeProperties source)
+    {
+        base.VisitLoad(source);
+        projectSerializer.LoadProperties(Script, source.ProjectProperties).Wait();
+    }
+
+    protected override void VisitSave(CheckVariableNodeProperties target)
+    {
+        base.VisitSave(target);
+        target.ProjectProperties = projectSerializer.SaveProperties(Script);
+    }
+
     /// <summary>
     /// Holds when the script testing the variable returns true.
     /// </summary>
@@ -96,6 +143,33 @@ public sealed partial class CheckVariableNode
 
 public sealed partial class ExecuteScriptNode
 {
+    private readonly IEyeProjectSerializer projectSerializer;
+
+    /// <summary>
+    /// The script runs through the aura script runner, over the context of the tree the node is in.
+    /// </summary>
+    public ExecuteScriptNode(IAuraScriptFactory scriptFactory, IEyeProjectSerializer projectSerializer, IUnityContainer container)
+    {
+        this.projectSerializer = projectSerializer;
+        Script = scriptFactory.Create<AuraScriptSandbox>().AddTo(Anchors);
+        var scriptRunner = new AuraScriptRunner<AuraScriptSandbox>(Script, container).AddTo(Anchors);
+        ScriptRunner = scriptRunner;
+        LoggingEvents = scriptRunner.LoggingEvents;
+        this.WhenAnyValue(x => x.Context).Subscribe(x => scriptRunner.Context = x).AddTo(Anchors);
+    }
+
+    protected override void VisitLoad(ExecuteScriptNodeProperties source)
+    {
+        base.VisitLoad(source);
+        projectSerializer.LoadProperties(Script, source.ProjectProperties).Wait();
+    }
+
+    protected override void VisitSave(ExecuteScriptNodeProperties target)
+    {
+        base.VisitSave(target);
+        target.ProjectProperties = projectSerializer.SaveProperties(Script);
+    }
+
     /// <summary>
     /// Holds when the script project returns true; fails when no runner is set up.
     /// </summary>
