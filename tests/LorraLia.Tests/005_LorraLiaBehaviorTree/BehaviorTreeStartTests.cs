@@ -147,31 +147,31 @@ public class BehaviorTreeStartTests : IDisposable
     [Theory]
     [InlineData("condition")]
     [InlineData("action")]
-    public async Task AScriptNodeRunsItsSavedScriptAndSavesAnEditedOne(string kind)
+    public async Task AScriptNodeRunsItsSavedScript(string kind)
     {
-        var project = new LorraLia.Scripting.Projects.EyeProjectProperties { Files = new[] { new LorraLia.Scripting.Projects.EyeProjectFile { Name = "Script.csx", Path = "Script.csx", Content = "return true;" } } };
         SaveTree(kind == "condition"
-            ? Node(new ExecuteScriptNodeProperties { ProjectProperties = project })
-            : Node(new LorraLia.BehaviorTree.Nodes.Actions.ExecuteScriptNodeProperties { ProjectProperties = project }));
+            ? Node(new ExecuteScriptNodeProperties { ProjectProperties = Project("return true;") })
+            : Node(new LorraLia.BehaviorTree.Nodes.Actions.ExecuteScriptNodeProperties { ProjectProperties = Project("return true;") }));
         using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
         var root = (IBehaviorTreeRootNode) Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
 
         await WaitFor(() => root.Status == NodeStatus.Success);
+    }
 
-        var edited = Microsoft.CodeAnalysis.Text.SourceText.From("return false;");
-        switch (root.MainTree.ChildrenAsList.Items.Single())
-        {
-            case ExecuteScriptNode condition:
-                condition.Script.SourceCode = edited;
-                project = condition.Properties.ProjectProperties;
-                break;
-            case LorraLia.BehaviorTree.Nodes.Actions.ExecuteScriptNode action:
-                action.Script.SourceCode = edited;
-                project = action.Properties.ProjectProperties;
-                break;
-        }
+    [Fact]
+    public async Task AScriptEditedInTheNodeEditorIsSaved()
+    {
+        SaveTree(Node(new ExecuteScriptNodeProperties { ProjectProperties = Project("return true;") }));
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var written = File.GetLastWriteTimeUtc(savedFile);
+        using var editor = container.Resolve<IReactiveBehaviorTreeEditor>();
+        editor.Root = (IBehaviorTreeRootNode) Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
+        await editor.SelectNodes(new[] { editor.Root.MainTree.ChildrenAsList.Items.Single() });
+        await WaitFor(() => File.GetLastWriteTimeUtc(savedFile) > written); // the tree selected in the editor is saved first
 
-        Assert.Equal("return false;", project.Files.Single().Content);
+        await EditorScreen.ChangeAsync(container, editor, "SourceCode", "return false;");
+
+        await WaitFor(() => File.ReadAllText(savedFile).Contains("return false;"));
     }
 
     private static async Task WaitFor(Func<bool> condition)
@@ -205,6 +205,11 @@ public class BehaviorTreeStartTests : IDisposable
         using var tree = container.Resolve<IEyeEntityFactory>().Create<IEyeItem>(properties);
         savedFile = accessor.Save(folder, false, (EyeItemProperties) tree.Properties).GetAwaiter().GetResult().FullName;
     }
+
+    private static LorraLia.Scripting.Projects.EyeProjectProperties Project(string source) => new()
+    {
+        Files = new[] { new LorraLia.Scripting.Projects.EyeProjectFile { Name = "Script.csx", Path = "Script.csx", Content = source } }
+    };
 
     private static BTNodePropertiesBase Fixed(NodeStatus status) => Node(new FixedStatusNodeProperties { Status = status });
 

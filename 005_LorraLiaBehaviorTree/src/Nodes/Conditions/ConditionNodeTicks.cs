@@ -156,6 +156,8 @@ public sealed partial class ExecuteScriptNode
         ScriptRunner = scriptRunner;
         LoggingEvents = scriptRunner.LoggingEvents;
         this.WhenAnyValue(x => x.Context).Subscribe(x => scriptRunner.Context = x).AddTo(Anchors);
+        // An edit of the script in the node's editor is a change of the node, so its tree is saved.
+        RaisePropertiesWhen(Script.WhenAnyProperty(x => x.SourceCode));
     }
 
     protected override void VisitLoad(ExecuteScriptNodeProperties source)
