@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using DynamicData;
 using LorraLia.BehaviorTree.Nodes;
 using LorraLia.BehaviorTree.Nodes.ControlFlow;
+using LorraLia.BehaviorTree.Scaffolding;
 using LorraLia.Shared.Scaffolding;
 using ReactiveUI;
 using TordaLor.Scaffolding;
@@ -16,10 +17,11 @@ public sealed partial class BehaviorTreeRootNode
 {
     /// <summary>
     /// The trees are the root's children, by id. While EnableTicking is on the root ticks itself, waiting a period
-    /// drawn from TickPeriod after each tick.
+    /// drawn from TickPeriod after each tick. The root holds the blackboard its nodes share.
     /// </summary>
     public BehaviorTreeRootNode()
     {
+        Blackboard = new BehaviorTreeBlackboard().AddTo(Anchors);
         BehaviorTrees = ChildrenSource.Connect()
             .Filter(x => x is IBehaviorTreeNode)
             .Transform(x => (IBehaviorTreeNode) x)

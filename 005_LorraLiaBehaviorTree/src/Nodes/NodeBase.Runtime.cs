@@ -31,7 +31,8 @@ public abstract partial class NodeBase<T> : IBTNodeContainer
 
     /// <summary>
     /// Children are kept in ChildrenSource by their id; a node added there gets this node as its
-    /// Parent, and loses it again when removed. Children follow this node's context (that of the tree).
+    /// Parent, and loses it again when removed. Children follow this node's context (that of the tree) and
+    /// blackboard (the root's).
     /// </summary>
     protected NodeBase()
     {
@@ -41,6 +42,7 @@ public abstract partial class NodeBase<T> : IBTNodeContainer
             {
                 ((IBTNode) x).Parent = this;
                 x.Context = Context;
+                x.Blackboard = Blackboard;
             })
             .OnItemRemoved(x =>
             {
@@ -73,7 +75,11 @@ public abstract partial class NodeBase<T> : IBTNodeContainer
             .ChangeKey(x => x is IHasId hasId ? hasId.Id : x.NodeId.ToString())
             .AsObservableCache()
             .AddTo(Anchors);
-        this.WhenAnyValue(x => x.Context).Subscribe(x => ChildrenSource.Items.ForEach(y => y.Context = x)).AddTo(Anchors);
+        this.WhenAnyValue(x => x.Context, x => x.Blackboard).Subscribe(x => ChildrenSource.Items.ForEach(y =>
+        {
+            y.Context = x.Item1;
+            y.Blackboard = x.Item2;
+        })).AddTo(Anchors);
         NodeId = new BTNodeId(Guid.NewGuid().ToString());
         // Adding or removing a child, and a change saved inside one, change this node's saved properties.
         RaisePropertiesWhen(ChildrenSource.Connect());

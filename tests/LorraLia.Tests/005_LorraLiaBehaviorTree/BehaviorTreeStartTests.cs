@@ -159,6 +159,21 @@ public class BehaviorTreeStartTests : IDisposable
     }
 
     [Fact]
+    public async Task SetBlackboardStoresItsScriptsValueWhichCheckBlackboardReads()
+    {
+        SaveTree(Node(new SequenceNodeProperties(),
+            Node(new LorraLia.BehaviorTree.Nodes.Actions.SetBlackboardNodeProperties { VariableName = "answer", ProjectProperties = Project("return 42;") }),
+            Node(new CheckBlackboardNodeProperties { ProjectProperties = Project("return Blackboard.GetValue<int>(\"answer\") == 42;") })));
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var root = (IBehaviorTreeRootNode) Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
+
+        var check = root.MainTree.ChildrenAsList.Items.Single().ChildrenAsList.Items.OfType<CheckBlackboardNode>().Single();
+
+        await WaitFor(() => check.Status == NodeStatus.Success);
+        Assert.Equal(42, root.Blackboard["answer"]);
+    }
+
+    [Fact]
     public async Task AScriptEditedInTheNodeEditorIsSaved()
     {
         SaveTree(Node(new ExecuteScriptNodeProperties { ProjectProperties = Project("return true;") }));
