@@ -159,10 +159,11 @@ public class BehaviorTreeStartTests : IDisposable
     }
 
     [Fact]
-    public async Task SetBlackboardStoresItsScriptsValueWhichCheckBlackboardReads()
+    public async Task BlackboardNodesStoreTheirSavedValuesWhichCheckBlackboardReads()
     {
         SaveTree(Node(new SequenceNodeProperties(),
             Node(new LorraLia.BehaviorTree.Nodes.Actions.SetBlackboardNodeProperties { VariableName = "answer", ProjectProperties = Project("return 42;") }),
+            Node(new LorraLia.BehaviorTree.Nodes.Actions.SetVariableNodeProperties { VariableName = "seven", VariableType = LorraLia.BehaviorTree.BTScriptVariableType.Integer, VariableValueAsString = "7" }),
             Node(new CheckBlackboardNodeProperties { ProjectProperties = Project("return Blackboard.GetValue<int>(\"answer\") == 42;") })));
         using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
         var root = (IBehaviorTreeRootNode) Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
@@ -171,6 +172,7 @@ public class BehaviorTreeStartTests : IDisposable
 
         await WaitFor(() => check.Status == NodeStatus.Success);
         Assert.Equal(42, root.Blackboard["answer"]);
+        Assert.Equal(7, root.Blackboard["seven"]);
     }
 
     [Fact]

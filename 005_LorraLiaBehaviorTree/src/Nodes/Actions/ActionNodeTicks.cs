@@ -222,12 +222,20 @@ public sealed partial class SetVariableNode
     protected override void VisitLoad(SetVariableNodeProperties source)
     {
         base.VisitLoad(source);
+        VariableName = source.VariableName;
+        VariableScope = source.VariableScope;
+        VariableType = source.VariableType;
+        LiteralVariableValueAsString = source.VariableValueAsString;
         projectSerializer.LoadProperties(Script, source.ProjectProperties).Wait();
     }
 
     protected override void VisitSave(SetVariableNodeProperties target)
     {
         base.VisitSave(target);
+        target.VariableName = VariableName;
+        target.VariableScope = VariableScope;
+        target.VariableType = VariableType;
+        target.VariableValueAsString = LiteralVariableValueAsString;
         target.ProjectProperties = projectSerializer.SaveProperties(Script);
     }
 
