@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Controls;
 using Microsoft.AspNetCore.Components.WebView.Wpf;
 using TordaLor.Blazor.Prism;
@@ -10,8 +11,8 @@ namespace TordaLor.Blazor.Wpf;
 
 /// <summary>
 /// Hosts a Blazor root component in WPF through the Blazor web view: ViewType with the control's DataContext as its
-/// DataContext, or, without a ViewType, the view the view repository holds for the DataContext. The components get
-/// BlazorServiceCollection.Instance's services, then the container's.
+/// DataContext, or, without a ViewType, the view the view repository holds for the DataContext (under ViewTypeKey). The
+/// components get BlazorServiceCollection.Instance's services, then the container's (bindable, e.g. in a data template).
 /// </summary>
 public class BlazorContentControl : ContentControl, IBlazorContentControl
 {
@@ -20,9 +21,18 @@ public class BlazorContentControl : ContentControl, IBlazorContentControl
         Loaded += (_, _) => Show();
     }
 
-    public IUnityContainer Container { get; set; }
+    public static readonly DependencyProperty ContainerProperty =
+        DependencyProperty.Register(nameof(Container), typeof(IUnityContainer), typeof(BlazorContentControl));
+
+    public IUnityContainer Container
+    {
+        get => (IUnityContainer) GetValue(ContainerProperty);
+        set => SetValue(ContainerProperty, value);
+    }
 
     public Type ViewType { get; set; }
+
+    public string ViewTypeKey { get; set; }
 
     private void Show()
     {
@@ -41,10 +51,9 @@ public class BlazorContentControl : ContentControl, IBlazorContentControl
         {
             Selector = "#app",
             ComponentType = ViewType ?? typeof(BlazorContentPresenter),
-            Parameters = new Dictionary<string, object>
-            {
-                { ViewType == null ? nameof(BlazorContentPresenter.Content) : nameof(BlazorReactiveComponent.DataContext), DataContext }
-            }
+            Parameters = ViewType == null
+                ? new Dictionary<string, object> { { nameof(BlazorContentPresenter.Content), DataContext }, { nameof(BlazorContentPresenter.ViewTypeKey), ViewTypeKey } }
+                : new Dictionary<string, object> { { nameof(BlazorReactiveComponent.DataContext), DataContext } }
         });
         Content = webView;
     }

@@ -11,8 +11,8 @@ public sealed class BlazorWindowController : IBlazorWindowController
 {
     public BlazorWindowController()
     {
-        var window = BlazorUtilities.Host is DependencyObject host ? Window.GetWindow(host) : null;
-        BlazorWindow = window == null ? null : new HostWindow(window);
+        // Without a host (no WPF control shows the content) there is no window, and no WPF type is touched.
+        BlazorWindow = BlazorUtilities.Host == null ? null : FindWindow(BlazorUtilities.Host);
     }
 
     public IBlazorWindow BlazorWindow { get; }
@@ -27,6 +27,12 @@ public sealed class BlazorWindowController : IBlazorWindowController
                 BlazorWindow.Title = value;
             }
         }
+    }
+
+    private static IBlazorWindow FindWindow(object host)
+    {
+        var window = host is DependencyObject element ? Window.GetWindow(element) : null;
+        return window == null ? null : new HostWindow(window);
     }
 
     private sealed class HostWindow : IBlazorWindow

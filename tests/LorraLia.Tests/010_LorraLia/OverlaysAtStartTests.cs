@@ -1,6 +1,4 @@
 using System.ComponentModel;
-using System.Reactive.Linq;
-using System.Reactive.Threading.Tasks;
 using System.Reactive.Disposables;
 using LorraLia.Controls.Overlay;
 using LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
@@ -16,10 +14,12 @@ using LorraLia.Shared;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Modularity;
 using LorraLia.Shared.Overlays;
+using LorraLia.Shared.Items;
 using LorraLia.Shared.Services;
 using LorraLia.Tests.Shared;
 using LorraLia.Tests.UI;
 using LorraLia.UI.Core.Models;
+using TordaLor.Blazor.Services;
 using TordaLor.Modularity;
 using TordaLor.Native;
 using Unity;
@@ -68,7 +68,9 @@ public sealed class OverlaysAtStartTests : IDisposable
 
     /// <summary>
     /// The overlay window controller (App resolves AuraOverlaysController after the start's registrations) gets a
-    /// window for each overlay of an active aura, at the overlay's position, until the aura turns inactive.
+    /// window for each overlay of an active aura, at the overlay's position, until the aura turns inactive. The window
+    /// shows the overlay's body view (its BlazorContentControl: the overlay under the body key), and a window moved or
+    /// resized is saved with its aura.
     /// </summary>
     [Fact]
     public async Task TheOverlaysOfAnActiveAuraAreHandedToTheOverlayWindow()
@@ -102,14 +104,27 @@ public sealed class OverlaysAtStartTests : IDisposable
         Assert.Equal("text-1", window.Overlay.Id);
         Assert.Equal(new System.Drawing.Rectangle(10, 20, 300, 200), window.Bounds);
 
-        var moved = window.Overlay.PropertiesChanges.FirstAsync().Timeout(TimeSpan.FromSeconds(10)).ToTask();
+        var body = await BlazorScreen.RenderAsync<BlazorContentPresenter>(container, new Dictionary<string, object>
+        {
+            { nameof(BlazorContentPresenter.Content), window.Overlay },
+            { nameof(BlazorContentPresenter.ViewTypeKey), AuraOverlayWindowViewModel.BodyViewKey },
+        });
+        Assert.Equal("<div>Flask ready</div>", body.Trim());
+
         window.X = 50;
-        await moved;
-        Assert.Equal(50, ((OverlayTextCoreProperties) window.Overlay.Properties).OverlayPosition.Bounds.X);
+        window.Width = 320;
+        var auraFile = Path.Combine(dataDirectory, EyeSharedServices.AurasFolderName, aura.Id + ".json");
+        Wait.Until(() => File.Exists(auraFile) && ReadShared(auraFile).Contains("\"X\": 50") && ReadShared(auraFile).Contains("\"Width\": 320"), "the moved overlay to be saved");
 
         await aura.Disable();
 
         Wait.Until(() => overlayWindow.Children.Count == 0, "the overlay window to close");
+    }
+
+    private static string ReadShared(string path)
+    {
+        using var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete));
+        return reader.ReadToEnd();
     }
 
     public void Dispose()

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Data;
 using System.Windows.Media;
 
 namespace TordaLor.Native;
@@ -54,7 +55,9 @@ public interface IWindowViewController
 }
 
 /// <summary>
-/// A borderless, transparent, topmost window without a taskbar button that holds one overlay.
+/// A borderless, transparent, topmost window without a taskbar button that holds one overlay: it shows the overlay
+/// view model of its data context (through the view model's data template) at the view model's bounds, and a move or
+/// resize of the window is written back to them.
 /// </summary>
 public class OverlayWindowView : Window
 {
@@ -66,6 +69,12 @@ public class OverlayWindowView : Window
         Topmost = true;
         ShowInTaskbar = false;
         ShowActivated = false;
+        ResizeMode = ResizeMode.CanResizeWithGrip;
+        SetBinding(ContentProperty, nameof(OverlayContentControl.Content));
+        SetBinding(LeftProperty, new Binding("Content.X") { Mode = BindingMode.TwoWay });
+        SetBinding(TopProperty, new Binding("Content.Y") { Mode = BindingMode.TwoWay });
+        SetBinding(WidthProperty, new Binding("Content.Width") { Mode = BindingMode.TwoWay });
+        SetBinding(HeightProperty, new Binding("Content.Height") { Mode = BindingMode.TwoWay });
     }
 }
 

@@ -15,10 +15,16 @@ namespace LorraLia.Controls.Overlay.ViewModels;
 /// <summary>
 /// The overlay window of one aura overlay: its bounds are the overlay's position (OverlayPosition.Bounds), a size
 /// set here stays within the overlay's MinSize and MaxSize (an empty side sets no limit), and it may be dragged
-/// unless the overlay is locked and not MovableIfLocked.
+/// unless the overlay is locked and not MovableIfLocked. The window shows the overlay's view under BodyViewKey.
 /// </summary>
 public sealed class AuraOverlayWindowViewModel : DisposableReactiveObject, IAuraOverlayWindowViewModel
 {
+    /// <summary>
+    /// The [BlazorView] key of an overlay kind's body, the view shown inside its overlay window (the view without a
+    /// key is its editor).
+    /// </summary>
+    public const string BodyViewKey = "AuraOverlayBodyTemplate";
+
     private IAuraOverlay overlay;
 
     public AuraOverlayWindowViewModel(IOverlayWindowController overlayController)
