@@ -4,9 +4,11 @@ using TordaLor.Scaffolding;
 namespace LorraLia.DefaultAuras.Overlays.BehaviorTree;
 
 /// <summary>
-/// Body view of the behaviour tree overlay, bound to the overlay interface.
+/// Body view of the behaviour tree overlay, bound to the overlay interface: shown in its overlay window (the node it
+/// names, the tree itself is not drawn yet).
 /// </summary>
-public class BehaviorTreeAuraOverlayBodyComponent : BlazorReactiveComponent<IBehaviorTreeAuraOverlay>
+[BlazorView(ViewTypeKey = AuraOverlayWindowViewModel.BodyViewKey)]
+public partial class BehaviorTreeAuraOverlayBodyComponent : BlazorReactiveComponent<IBehaviorTreeAuraOverlay>
 {
     protected override void OnInitialized()
     {

@@ -4,9 +4,11 @@ using TordaLor.Scaffolding;
 namespace LorraLia.DefaultAuras.Overlays.Graph;
 
 /// <summary>
-/// Body view of the graph overlay, bound to the overlay interface rather than a view model.
+/// Body view of the graph overlay, bound to the overlay interface rather than a view model: shown in its overlay window
+/// (the number of linked auras, the graph itself is not drawn yet).
 /// </summary>
-public class DependenciesGraphAuraOverlayBodyComponent : BlazorReactiveComponent<IDependenciesGraphAuraOverlay>
+[BlazorView(ViewTypeKey = AuraOverlayWindowViewModel.BodyViewKey)]
+public partial class DependenciesGraphAuraOverlayBodyComponent : BlazorReactiveComponent<IDependenciesGraphAuraOverlay>
 {
     protected override void OnInitialized()
     {
