@@ -42,9 +42,15 @@ namespace TordaLor.Native
         public IDisposable RegisterChild(IOverlayViewModel viewModel)
         {
             Log.Debug(() => $"[{windowName}] Showing overlay {viewModel}");
-            var window = new OverlayWindowView { DataContext = new OverlayContentControl(viewModel), Title = $"{titlePrefix}{windowName}" };
-            overlayWindowsSource.Add(window);
-            window.Show();
+            // Overlays are handed over from any thread (e.g. an aura turning active on its triggers' scheduler): the window
+            // is made on the UI scheduler, before the close that the returned handle schedules there.
+            OverlayWindowView window = null;
+            scheduler.Schedule(() =>
+            {
+                window = new OverlayWindowView { DataContext = new OverlayContentControl(viewModel), Title = $"{titlePrefix}{windowName}" };
+                overlayWindowsSource.Add(window);
+                window.Show();
+            });
             return Disposable.Create(() => scheduler.Schedule(() =>
             {
                 overlayWindowsSource.Remove(window);
