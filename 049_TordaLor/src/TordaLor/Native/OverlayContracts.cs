@@ -55,16 +55,16 @@ public interface IWindowViewController
 }
 
 /// <summary>
-/// A borderless, transparent, topmost window without a taskbar button that holds one overlay: it shows the overlay
-/// view model of its data context (through the view model's data template) at the view model's bounds, and a move or
-/// resize of the window is written back to them.
+/// A borderless, topmost window without a taskbar button that holds one overlay: it shows the overlay view model of its
+/// data context (through the view model's data template) at the view model's bounds, and a move or resize of the window
+/// is written back to them. It is not a layered (AllowsTransparency) window: the web view that shows an overlay's body is
+/// a hosted native window, which a layered WPF window does not draw.
 /// </summary>
 public class OverlayWindowView : Window
 {
     public OverlayWindowView()
     {
         WindowStyle = WindowStyle.None;
-        AllowsTransparency = true;
         Background = Brushes.Transparent;
         Topmost = true;
         ShowInTaskbar = false;
