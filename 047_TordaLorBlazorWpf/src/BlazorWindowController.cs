@@ -11,8 +11,15 @@ public sealed class BlazorWindowController : IBlazorWindowController
 {
     public BlazorWindowController()
     {
-        // Without a host (no WPF control shows the content) there is no window, and no WPF type is touched.
-        BlazorWindow = BlazorUtilities.Host == null ? null : FindWindow(BlazorUtilities.Host);
+        // WPF's types are only touched on Windows, so the components that ask for their window also render elsewhere.
+        BlazorWindow = OperatingSystem.IsWindows() ? FindHostWindow() : null;
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static IBlazorWindow FindHostWindow()
+    {
+        var window = BlazorUtilities.Host is DependencyObject host ? Window.GetWindow(host) : null;
+        return window == null ? null : new HostWindow(window);
     }
 
     public IBlazorWindow BlazorWindow { get; }
@@ -27,12 +34,6 @@ public sealed class BlazorWindowController : IBlazorWindowController
                 BlazorWindow.Title = value;
             }
         }
-    }
-
-    private static IBlazorWindow FindWindow(object host)
-    {
-        var window = host is DependencyObject element ? Window.GetWindow(element) : null;
-        return window == null ? null : new HostWindow(window);
     }
 
     private sealed class HostWindow : IBlazorWindow
