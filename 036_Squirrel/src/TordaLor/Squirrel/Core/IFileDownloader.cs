@@ -1,13 +1,10 @@
-using System;
-using System.Threading.Tasks;
-
 namespace TordaLor.Squirrel.Core
 {
     /// <summary>
-    /// Downloads update files; progress is reported as a percentage from 0 to 100.
+    /// Downloads update files for the update manager (its downloader contract, DownloadFile); progress is reported
+    /// as a percentage from 0 to 100.
     /// </summary>
-    internal interface IFileDownloader
+    internal interface IFileDownloader : global::Squirrel.IFileDownloader
     {
-        Task DownloadFile(string url, string targetFile, Action<int> progress);
     }
 }

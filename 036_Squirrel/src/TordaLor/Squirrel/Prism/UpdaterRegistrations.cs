@@ -5,8 +5,8 @@ using Unity.Extension;
 namespace TordaLor.Squirrel.Prism;
 
 /// <summary>
-/// Registers the updater services of this part and runs the events handler, which acts on the install,
-/// update and uninstall arguments the updater starts the program with.
+/// Registers the updater services of this part (the updater, its window and view model) and runs the events
+/// handler, which acts on the install, update and uninstall arguments the updater starts the program with.
 /// </summary>
 public sealed class UpdaterRegistrations : UnityContainerExtension
 {
@@ -14,7 +14,10 @@ public sealed class UpdaterRegistrations : UnityContainerExtension
     {
         Container
             .RegisterSingleton<ISquirrelEventsHandler, UpdaterEventsHandler>()
-            .RegisterSingleton<IUpdateSourceProvider, UpdateSourceProvider>();
+            .RegisterSingleton<IUpdateSourceProvider, UpdateSourceProvider>()
+            .RegisterSingleton<WindowsUpdater>()
+            .RegisterSingleton<IUpdaterWindowDisplayer, UpdaterWindowDisplayer>()
+            .RegisterType<IUpdaterWindowViewModel, UpdaterWindowViewModel>();
         Container.Resolve<ISquirrelEventsHandler>();
     }
 }

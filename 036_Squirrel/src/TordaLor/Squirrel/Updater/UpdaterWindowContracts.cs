@@ -5,6 +5,7 @@ namespace TordaLor.Squirrel.Updater
     /// </summary>
     internal interface IUpdaterWindowDisplayer
     {
+        void Show(UpdaterWindowArgs args);
     }
 
     /// <summary>

@@ -19,5 +19,15 @@ namespace TordaLor.Squirrel.Updater
             this.viewModelFactory = viewModelFactory;
             this.updaterWindowFactory = updaterWindowFactory;
         }
+
+        /// <summary>
+        /// A new updater window, its view model created over the window (its controller) and the arguments.
+        /// </summary>
+        public void Show(UpdaterWindowArgs args)
+        {
+            var window = updaterWindowFactory.Create();
+            window.DataContext = viewModelFactory.Create(window, args);
+            window.Show();
+        }
     }
 }
