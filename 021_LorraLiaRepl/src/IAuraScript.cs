@@ -91,6 +91,8 @@ public interface IAuraScript : IDisposableReactiveObject
 
     void AddPackageReferences(params CsharpPackageReference[] packageReferences);
 
+    void RemovePackageReferences(params CsharpPackageReference[] packageReferences);
+
     void AddImports(params string[] imports);
 
     void SetProjectName(string projectName);

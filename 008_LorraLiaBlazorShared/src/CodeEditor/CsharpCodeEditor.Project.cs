@@ -8,7 +8,9 @@ using BlazorMonacoEditor;
 using DynamicData;
 using LorraLia.Blazor.Shared.CodeEditor.Tabs;
 using LorraLia.Blazor.Shared.CodeEditor.Templates;
+using LorraLia.Blazor.Shared.Services;
 using LorraLia.Repl;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.Text;
 using TordaLor.Scaffolding;
@@ -19,7 +21,8 @@ namespace LorraLia.Blazor.Shared.CodeEditor
     /// The project editor of a script: its items are the documents of the script's projects (the script's own
     /// document first; names matching HideFilesByNameRegex are left out), each shown through its text model, which
     /// the language services know it by. Text set on an item's model goes into the script's document; files are
-    /// added from the templates to the script's container project (the script project holds the script alone).
+    /// added from the templates to the script's container project (the script project holds the script alone). The
+    /// script's properties open in the script properties editor through the web view's displayer.
     /// </summary>
     public partial class CsharpCodeEditor
     {
@@ -37,6 +40,7 @@ namespace LorraLia.Blazor.Shared.CodeEditor
             AddItemCommand = CommandWrapper.Create<CodeEditorFileTemplate>(AddItem);
             RemoveItemCommand = CommandWrapper.Create<CEItemBase>(RemoveItem);
             RenameItemCommand = CommandWrapper.Create<string>(RenameSelectedItem);
+            ShowScriptPropertiesCommand = CommandWrapper.Create(() => ServiceProvider.GetRequiredService<IAuraScriptPropertiesEditorDisplayer>().ShowDialogAsync(new AuraScriptPropertiesEditorArgs(Script)));
         }
 
         protected override async Task OnInitializedAsync()

@@ -15,7 +15,7 @@ namespace LorraLia.Blazor.Shared.ScriptPropertyEditor;
 /// <summary>
 /// Binds to the editor view model; the override only forwards to the base initialization.
 /// </summary>
-public class AuraScriptPropertiesEditor : BlazorReactiveComponent<IScriptPropertyEditorViewModel>
+public partial class AuraScriptPropertiesEditor : BlazorReactiveComponent<IScriptPropertyEditorViewModel>
 {
     protected override void OnInitialized()
     {

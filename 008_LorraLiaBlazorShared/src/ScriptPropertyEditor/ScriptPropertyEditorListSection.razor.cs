@@ -7,7 +7,7 @@ namespace LorraLia.Blazor.Shared.ScriptPropertyEditor;
 /// Count, CountText, HasItems and IsBusy are independent parameters; the caller must keep them
 /// consistent, as nothing here derives one from another.
 /// </summary>
-public class ScriptPropertyEditorListSection : BlazorReactiveComponent
+public partial class ScriptPropertyEditorListSection : BlazorReactiveComponent
 {
     [Parameter]
     public string Title { get; set; }

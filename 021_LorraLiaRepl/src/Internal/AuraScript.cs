@@ -194,6 +194,11 @@ internal sealed class AuraScript : DisposableReactiveObjectWithLogger, IAuraScri
         PackageReferences = PackageReferences.AddRange(packageReferences.Except(PackageReferences));
     }
 
+    public void RemovePackageReferences(params CsharpPackageReference[] packageReferences)
+    {
+        PackageReferences = PackageReferences.RemoveRange(packageReferences);
+    }
+
     public void AddImports(params string[] imports)
     {
         var allImports = Imports.AddRange(imports).Distinct().ToImmutableArray();
