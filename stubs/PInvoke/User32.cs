@@ -110,6 +110,18 @@ public static partial class User32
 
     [DllImport("user32.dll", EntryPoint = "GetClassLongPtr")]
     public static extern IntPtr GetClassLongPtr(IntPtr hWnd, int nIndex);
+
+    [DllImport("user32.dll", SetLastError = true)]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    public static extern bool GetCursorPos(out POINT lpPoint);
+
+    /// <summary>
+    /// The mouse cursor in screen coordinates.
+    /// </summary>
+    public static System.Drawing.Point GetMouseCursorPosition()
+    {
+        return GetCursorPos(out var point) ? new System.Drawing.Point(point.x, point.y) : throw new System.ComponentModel.Win32Exception();
+    }
 }
 
 [StructLayout(LayoutKind.Sequential)]

@@ -1,5 +1,6 @@
 using LorraLia.OpenCVAuras.Nodes.ColorCheck;
 using LorraLia.OpenCVAuras.Nodes.ImageSearch;
+using LorraLia.OpenCVAuras.Nodes.MLFindClass;
 using LorraLia.OpenCVAuras.Nodes.MLSearch;
 using LorraLia.OpenCVAuras.Services;
 using LorraLia.OpenCVAuras.Triggers.ColorSearch;
@@ -41,5 +42,6 @@ public class OpenCvAurasRegistrations : UnityContainerExtension
         registrator.Register<ColorCheckNode>();
         registrator.Register<ImageSearchNode>();
         registrator.Register<MLSearchNode>();
+        registrator.Register<MLFindClassNode>();
     }
 }
