@@ -72,8 +72,8 @@ public sealed class S3VaultRegistrator : S3StorageRegistratorBase<S3VaultConfig>
 }
 
 /// <summary>
-/// Makes the storage registry and both registrators container-wide singletons, so a realm
-/// container resolves the same registrator at registration and at unregistration.
+/// Makes the storage registry (also the resource materialization service) and both registrators container-wide
+/// singletons, so a realm container resolves the same registrator at registration and at unregistration.
 /// </summary>
 public sealed class RegistratorsExtension : UnityContainerExtension
 {
@@ -82,6 +82,7 @@ public sealed class RegistratorsExtension : UnityContainerExtension
         Container.RegisterType<BinaryResourceMaterializationService>(new ContainerControlledLifetimeManager());
         Container.RegisterFactory<IResourceRefStorageRegistrator>(x => x.Resolve<BinaryResourceMaterializationService>());
         Container.RegisterFactory<IResourceRefStorageRepository>(x => x.Resolve<BinaryResourceMaterializationService>());
+        Container.RegisterFactory<IResourceRefMaterializationService>(x => x.Resolve<BinaryResourceMaterializationService>());
         Container.RegisterType<S3StorageRegistrator>(new ContainerControlledLifetimeManager());
         Container.RegisterType<S3VaultRegistrator>(new ContainerControlledLifetimeManager());
     }

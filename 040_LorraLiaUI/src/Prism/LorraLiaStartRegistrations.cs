@@ -13,6 +13,7 @@ using LorraLia.DefaultAuras.Prism;
 using LorraLia.Controls.Prism;
 using LorraLia.CsScriptAuras.Prism;
 using LorraLia.FileNexus.Scaffolding;
+using LorraLia.FileNexus.Services;
 using LorraLia.Loader.Hub;
 using LorraLia.Loader.Prism;
 using LorraLia.Loader.Services;
@@ -153,6 +154,12 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             }
         };
         new PrismModuleLoader(blacklistManager).LoadModules(Container, modules);
+
+        // The resources that auras name by reference (e.g. an image overlay's image) are kept in the data folder (015's
+        // LocalFileStorage), the storage the materialization service (015's RegistratorsExtension) loads them from.
+        var localStorage = LocalFileStorage.ForDataFolder(new DirectoryInfo(Container.Resolve<IAppArguments>().AppDataDirectory));
+        Container.RegisterInstance<ILocalResourceRefStorage>(localStorage);
+        Container.Resolve<IResourceRefStorageRegistrator>().RegisterStorage(localStorage);
 
         BlazorServiceCollection.Instance.AddRepl(Container);
         BlazorServiceCollection.Instance.AddWpfBlazorWebView();

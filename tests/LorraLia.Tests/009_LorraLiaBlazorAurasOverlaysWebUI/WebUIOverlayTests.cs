@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LorraLia.BlazorAuras.Overlays.WebUI;
+using LorraLia.Controls.Overlay.ViewModels;
 using LorraLia.Scripting.Projects;
 using LorraLia.Shared;
 using LorraLia.Shared.Overlays;
@@ -9,13 +10,14 @@ using LorraLia.Shared.Services;
 using LorraLia.Tests.Shared;
 using LorraLia.Tests.UI;
 using Microsoft.CodeAnalysis;
+using TordaLor.Blazor.Services;
 using Unity;
 using Xunit;
 
 namespace LorraLia.Tests.BlazorAuras;
 
 /// <summary>
-/// A WebUI overlay made at the start compiles the Razor page of its saved project.
+/// A WebUI overlay made at the start compiles the Razor page of its saved project, which its body shows.
 /// </summary>
 public sealed class WebUIOverlayTests
 {
@@ -58,8 +60,15 @@ public sealed class WebUIOverlayTests
         },
     };
 
+    /// <summary>
+    /// The overlay window's content: the overlay's body, which shows the compiled page.
+    /// </summary>
     private static Task<string> Render(IUnityContainer container, IWebUIAuraOverlay overlay)
     {
-        return BlazorScreen.RenderAsync(container, overlay.ViewType, new Dictionary<string, object> { ["DataContext"] = overlay });
+        return BlazorScreen.RenderAsync<BlazorContentPresenter>(container, new Dictionary<string, object>
+        {
+            { nameof(BlazorContentPresenter.Content), overlay },
+            { nameof(BlazorContentPresenter.ViewTypeKey), AuraOverlayWindowViewModel.BodyViewKey },
+        });
     }
 }

@@ -1,4 +1,6 @@
 using System.ComponentModel;
+using System.Security.Cryptography;
+using LorraLia.FileNexus.Services;
 using System.Reactive.Disposables;
 using LorraLia.Controls.Overlay;
 using LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
@@ -24,6 +26,8 @@ using TordaLor.Modularity;
 using TordaLor.Native;
 using Unity;
 using Xunit;
+using SixLabors.ImageSharp.PixelFormats;
+using SixLabors.ImageSharp;
 using Rectangle = SixLabors.ImageSharp.Rectangle;
 
 namespace LorraLia.Tests.Controls;
@@ -104,12 +108,7 @@ public sealed class OverlaysAtStartTests : IDisposable
         Assert.Equal("text-1", window.Overlay.Id);
         Assert.Equal(new System.Drawing.Rectangle(10, 20, 300, 200), window.Bounds);
 
-        var body = await BlazorScreen.RenderAsync<BlazorContentPresenter>(container, new Dictionary<string, object>
-        {
-            { nameof(BlazorContentPresenter.Content), window.Overlay },
-            { nameof(BlazorContentPresenter.ViewTypeKey), AuraOverlayWindowViewModel.BodyViewKey },
-        });
-        Assert.Equal("<div>Flask ready</div>", body.Trim());
+        Assert.Equal("<div>Flask ready</div>", (await RenderBody(container, window.Overlay)).Trim());
 
         window.X = 50;
         window.Width = 320;
@@ -119,6 +118,38 @@ public sealed class OverlaysAtStartTests : IDisposable
         await aura.Disable();
 
         Wait.Until(() => overlayWindow.Children.Count == 0, "the overlay window to close");
+    }
+
+    /// <summary>
+    /// An image overlay's body shows the image its ImageData names, read from the data folder's resource storage.
+    /// </summary>
+    [Fact]
+    public async Task TheImageOverlayBodyShowsItsStoredImage()
+    {
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        using var png = new MemoryStream();
+        using (var image = new Image<Rgba32>(2, 2))
+        {
+            image.SaveAsPng(png);
+        }
+
+        var hash = Convert.ToHexStringLower(SHA256.HashData(png.ToArray()));
+        File.WriteAllBytes(Path.Combine(container.Resolve<ILocalResourceRefStorage>().StorageDirectory.FullName, hash), png.ToArray());
+        var overlay = container.Resolve<IAuraObjectFactory>().CreateModel<IAuraOverlay>(new OverlayImageCoreProperties { ImageData = new BinaryResourceRef(new Uri($"file:///{hash}")) });
+
+        Assert.Equal($"<img src=\"data:image/png;base64,{Convert.ToBase64String(png.ToArray())}\" />", (await RenderBody(container, overlay)).Trim());
+    }
+
+    /// <summary>
+    /// The overlay window's content: the overlay's view under the body key.
+    /// </summary>
+    private static Task<string> RenderBody(IUnityContainer container, IAuraOverlay overlay)
+    {
+        return BlazorScreen.RenderAsync<BlazorContentPresenter>(container, new Dictionary<string, object>
+        {
+            { nameof(BlazorContentPresenter.Content), overlay },
+            { nameof(BlazorContentPresenter.ViewTypeKey), AuraOverlayWindowViewModel.BodyViewKey },
+        });
     }
 
     private static string ReadShared(string path)
