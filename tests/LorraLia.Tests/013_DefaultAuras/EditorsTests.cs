@@ -1,5 +1,6 @@
 using System.Reactive.Concurrency;
 using System.Threading.Tasks;
+using LorraLia.DefaultAuras.Overlays.Image;
 using LorraLia.DefaultAuras.Overlays.Text;
 using LorraLia.DefaultAuras.Triggers.AuraIsActive;
 using LorraLia.DefaultAuras.Triggers.Default;
@@ -39,6 +40,21 @@ public class EditorsTests
 
         var saved = (OverlayTextCoreProperties)overlay.Properties;
         Assert.Equal((20d, 30), (saved.FontSize, saved.OverlayPosition.Offset.X));
+    }
+
+    [Fact]
+    public async Task TheImageOverlayEditorKeepsTheChosenImageFileInTheOverlay()
+    {
+        using var container = StartContainer.Create();
+        using var overlay = container.Resolve<IAuraObjectFactory>().CreateModel<IAuraOverlay>(new OverlayImageCoreProperties());
+        var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"{System.Guid.NewGuid():N}.png");
+        await System.IO.File.WriteAllBytesAsync(file, new byte[] { 0x89, 0x50, 0x4E, 0x47 });
+
+        await EditorScreen.ChangeAsync(container, overlay, "ImageFile", file);
+
+        var saved = ((OverlayImageCoreProperties)overlay.Properties).ImageData;
+        System.IO.File.Delete(file);
+        Assert.Equal((System.IO.Path.GetFileName(file), 4), (saved.Name, saved.Length));
     }
 
     [Fact]
