@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Data;
 using System.Windows.Media;
 
 namespace TordaLor.Native;
@@ -54,18 +55,26 @@ public interface IWindowViewController
 }
 
 /// <summary>
-/// A borderless, transparent, topmost window without a taskbar button that holds one overlay.
+/// A borderless, topmost window without a taskbar button that holds one overlay: it shows the overlay view model of its
+/// data context (through the view model's data template) at the view model's bounds, and a move or resize of the window
+/// is written back to them. It is not a layered (AllowsTransparency) window: the web view that shows an overlay's body is
+/// a hosted native window, which a layered WPF window does not draw.
 /// </summary>
 public class OverlayWindowView : Window
 {
     public OverlayWindowView()
     {
         WindowStyle = WindowStyle.None;
-        AllowsTransparency = true;
         Background = Brushes.Transparent;
         Topmost = true;
         ShowInTaskbar = false;
         ShowActivated = false;
+        ResizeMode = ResizeMode.CanResizeWithGrip;
+        SetBinding(ContentProperty, nameof(OverlayContentControl.Content));
+        SetBinding(LeftProperty, new Binding("Content.X") { Mode = BindingMode.TwoWay });
+        SetBinding(TopProperty, new Binding("Content.Y") { Mode = BindingMode.TwoWay });
+        SetBinding(WidthProperty, new Binding("Content.Width") { Mode = BindingMode.TwoWay });
+        SetBinding(HeightProperty, new Binding("Content.Height") { Mode = BindingMode.TwoWay });
     }
 }
 
