@@ -151,7 +151,7 @@ internal sealed class AuraScript : DisposableReactiveObjectWithLogger, IAuraScri
 
     public ImmutableArray<MetadataReference> MetadataReferences { get; private set; }
 
-    public ImmutableArray<CsharpPackageReference> PackageReferences { get; private set; } = ImmutableArray<CsharpPackageReference>.Empty;
+    public ImmutableArray<CsharpPackageReference> PackageReferences { get; private set => RaiseAndSetIfChanged(ref field, value); } = ImmutableArray<CsharpPackageReference>.Empty;
 
     public ImmutableArray<string> Imports => importsVisitor.GetImports(Workspace.CurrentSolution);
 

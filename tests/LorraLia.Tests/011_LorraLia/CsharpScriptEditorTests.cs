@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using LorraLia.CsScriptAuras.Triggers.CsharpScript;
 using LorraLia.Repl;
@@ -21,10 +23,12 @@ public class CsharpScriptEditorTests
     {
         using var container = StartContainer.Create();
         using var trigger = CreateTrigger(container);
+        var changed = trigger.PropertiesChanges.FirstAsync().Timeout(TimeSpan.FromSeconds(10)).ToTask();
 
         var html = await EditorScreen.ChangeAsync(container, trigger, "SourceCode", "return false;");
 
         Assert.Equal("return false;", Assert.Single(((CsharpScriptTriggerProperties)trigger.Properties).ProjectProperties.Files).Content);
+        await changed; // the edit is a change of the trigger, so its aura is saved
         Assert.Contains("return false;", html);
         Assert.Contains(">Script.csx</option>", html);
     }
@@ -34,8 +38,11 @@ public class CsharpScriptEditorTests
     {
         using var container = StartContainer.Create();
         using var trigger = CreateTrigger(container);
+        var changed = trigger.PropertiesChanges.FirstAsync().Timeout(TimeSpan.FromSeconds(10)).ToTask();
 
         var html = await EditorScreen.ChangeAsync(container, trigger, "AddPackage", "Newtonsoft.Json 13.0.3");
+
+        await changed; // the new package is a change of the trigger, so its aura is saved
 
         Assert.Equal(new CsharpPackageReference("Newtonsoft.Json", "13.0.3"), Assert.Single(((CsharpScriptTriggerProperties)trigger.Properties).ProjectProperties.PackageReferences));
         Assert.Contains("Newtonsoft.Json 13.0.3", html);
