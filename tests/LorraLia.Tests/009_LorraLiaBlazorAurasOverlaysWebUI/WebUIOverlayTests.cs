@@ -5,6 +5,7 @@ using LorraLia.BlazorAuras.Overlays.WebUI;
 using LorraLia.Controls.Overlay.ViewModels;
 using LorraLia.Scripting.Projects;
 using LorraLia.Shared;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Overlays;
 using LorraLia.Shared.Services;
 using LorraLia.Tests.Shared;
@@ -37,6 +38,19 @@ public sealed class WebUIOverlayTests
 
         Wait.Until(() => overlay.ViewType != first, "the recompiled page");
         Assert.Contains("<h1>Bye overlay-1</h1>", await Render(container, overlay));
+    }
+
+    [Fact]
+    public async Task PageShowsAVariableOfTheOverlaysAuraThroughItsScriptingApi()
+    {
+        using var container = StartContainer.Create();
+        var aura = await container.Resolve<IEyeSharedServices>().CreateAura();
+        ((IHasVariables) aura.Model)["greeting"] = "Hi";
+        var overlay = (IWebUIAuraOverlay) container.Resolve<IAuraObjectFactory>().CreateModel<IAuraOverlay>(Saved("@inherits LorraLia.BlazorAuras.Overlays.WebUI.WebUIComponent\n<p>@Variables[\"greeting\"]</p>\n"));
+        overlay.Context = aura;
+
+        Wait.Until(() => overlay.ViewType != null, "the compiled page");
+        Assert.Contains("<p>Hi</p>", await Render(container, overlay));
     }
 
     [Fact]
