@@ -5,13 +5,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using LorraLia.Repl;
 using LorraLia.Scripting.Projects;
+using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.Text;
 
 namespace LorraLia.Scripting.Services;
 
 /// <summary>
-/// Saves a script as project properties (its name, package references and the script file with its source) and
-/// loads them back into a script; the full state (the project as saved to the file system, with what was compiled)
+/// Saves a script as project properties (its name, package references, the script file with its source and the files
+/// of its projects that the project editor shows) and loads them back into a script; the full state (the project as saved to the file system, with what was compiled)
 /// goes into a zip archive.
 /// </summary>
 public sealed class EyeProjectSerializer : IEyeProjectSerializer
@@ -23,20 +24,24 @@ public sealed class EyeProjectSerializer : IEyeProjectSerializer
 
     public EyeProjectProperties SaveProperties(IAuraScript script)
     {
+        var solution = script.Workspace.CurrentSolution;
         return new EyeProjectProperties
         {
             ProjectName = script.Title,
             PackageReferences = script.PackageReferences.ToArray(),
-            Files = new[]
-            {
-                new EyeProjectFile { Name = ScriptFileName, Path = ScriptFileName, Content = script.SourceCode?.ToString() }
-            },
+            Files = new[] { new EyeProjectFile { Name = ScriptFileName, Path = ScriptFileName, Content = script.SourceCode?.ToString() } }
+                .Concat(script.Projects.Select(solution.GetProject).Where(x => x != null)
+                    .SelectMany(x => x.Documents.Concat<TextDocument>(x.AdditionalDocuments))
+                    .Where(x => x.Id != script.ScriptDocumentId && !x.Name.Contains('_')) // the editor hides these: files the script generates
+                    .Select(x => new EyeProjectFile { Name = x.Name, Path = x.Name, Content = x.GetTextAsync().GetAwaiter().GetResult().ToString() }))
+                .ToArray(),
         };
     }
 
     /// <summary>
     /// Null properties (nothing saved yet) leave the script as it is; the script's source comes from the project's
-    /// script file, else its first code file.
+    /// script file, else its first code file; the other files go to the script's container project as the project editor
+    /// adds them (C# files as documents, the others as additional documents), or replace the text of its file of that name.
     /// </summary>
     public Task LoadProperties(IAuraScript script, EyeProjectProperties projectProperties)
     {
@@ -62,6 +67,24 @@ public sealed class EyeProjectSerializer : IEyeProjectSerializer
         if (file != null)
         {
             script.SourceCode = SourceText.From(file.Content ?? string.Empty);
+        }
+
+        var solution = script.Workspace.CurrentSolution;
+        foreach (var other in projectProperties.Files.Where(x => !ReferenceEquals(x, file)))
+        {
+            var name = other.Name ?? Path.GetFileName(other.Path);
+            var text = SourceText.From(other.Content ?? string.Empty);
+            var container = solution.GetProject(script.ContainerProjectId)!;
+            var existing = container.Documents.Concat<TextDocument>(container.AdditionalDocuments).FirstOrDefault(x => x.Name == name);
+            solution = existing is Document ? solution.WithDocumentText(existing.Id, text)
+                : existing != null ? solution.WithAdditionalDocumentText(existing.Id, text)
+                : name.GetFileType() == CodeFileType.CSharp ? solution.AddDocument(DocumentId.CreateNewId(container.Id, name), name, text, filePath: name)
+                : solution.AddAdditionalDocument(DocumentId.CreateNewId(container.Id, name), name, text, filePath: name);
+        }
+
+        if (solution != script.Workspace.CurrentSolution)
+        {
+            script.Workspace.SetCurrentSolutionEx(solution);
         }
 
         return Task.CompletedTask;

@@ -191,6 +191,28 @@ public class BehaviorTreeStartTests : IDisposable
         await WaitFor(() => File.ReadAllText(savedFile).Contains("return false;"));
     }
 
+    [Fact]
+    public async Task AFileAddedToAScriptNodeFromATemplateIsSavedAndBackInItsProjectAtTheNextStart()
+    {
+        SaveTree(Node(new ExecuteScriptNodeProperties { ProjectProperties = Project("return false;") }));
+        using (var container = StartContainer.Create("--appDataDirectory", dataDirectory))
+        {
+            using var editor = container.Resolve<IReactiveBehaviorTreeEditor>();
+            editor.Root = (IBehaviorTreeRootNode) Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
+            await editor.SelectNodes(new[] { editor.Root.MainTree.ChildrenAsList.Items.Single() });
+            await EditorScreen.ChangeAsync(container, editor, "AddItem", "Script");
+            await EditorScreen.ChangeAsync(container, editor, "AddItem", "Script"); // Script1.cs: a class named Script is the script's own
+            await EditorScreen.ChangeAsync(container, editor, "SourceCode", "return new Script1() != null;");
+            await WaitFor(() => File.ReadAllText(savedFile).Contains("return new Script1() != null;") && File.ReadAllText(savedFile).Contains("public class Script1"));
+        }
+
+        using var next = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var root = (IBehaviorTreeRootNode) Assert.Single(next.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
+        var script = ((ExecuteScriptNode) root.MainTree.ChildrenAsList.Items.Single()).Script;
+        Assert.Contains(script.Workspace.CurrentSolution.GetProject(script.ContainerProjectId)!.Documents, x => x.Name == "Script1.cs");
+        await WaitFor(() => root.Status == NodeStatus.Success); // the script compiles with the class of the added file
+    }
+
     private static async Task WaitFor(Func<bool> condition)
     {
         var watch = Stopwatch.StartNew();
