@@ -12,8 +12,8 @@ namespace LorraLia.Scripting.Services;
 
 /// <summary>
 /// Saves a script as project properties (its name, package references, the script file with its source and the files
-/// of its projects that the project editor shows) and loads them back into a script; the full state (the project as saved to the file system, with what was compiled)
-/// goes into a zip archive.
+/// of its projects that the project editor shows) and loads them back into a script; the full state (the project as
+/// saved to the file system, with what was compiled) goes into a zip archive.
 /// </summary>
 public sealed class EyeProjectSerializer : IEyeProjectSerializer
 {
@@ -70,7 +70,7 @@ public sealed class EyeProjectSerializer : IEyeProjectSerializer
         }
 
         var solution = script.Workspace.CurrentSolution;
-        foreach (var other in projectProperties.Files.Where(x => !ReferenceEquals(x, file)))
+        foreach (var other in (projectProperties.Files ?? Array.Empty<EyeProjectFile>()).Where(x => !ReferenceEquals(x, file)))
         {
             var name = other.Name ?? Path.GetFileName(other.Path);
             var text = SourceText.From(other.Content ?? string.Empty);
