@@ -41,6 +41,9 @@ public abstract partial class NodeBase<T> : AuraObjectBase<T>, INode<T> where T 
     
     [Dependency]
     public IClock Clock { get; init; }
+
+    [Dependency]
+    public IUnityContainer Container { get; init; }
     
     /// <summary>
     /// Members marked with AuraProperty are the node's stored settings; IsSelected, IsRemoving and

@@ -6,9 +6,12 @@ using System.Threading.Tasks;
 using LorraLia.Repl;
 using LorraLia.Scripting.Projects;
 using LorraLia.Scripting.Services;
+using LorraLia.Shared.Model;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp.Scripting;
 using Microsoft.CodeAnalysis.Scripting;
+using Unity;
+using Unity.Lifetime;
 
 namespace LorraLia.BehaviorTree.Scaffolding;
 
@@ -30,28 +33,26 @@ public static class BTScriptExtensions
     }
 
     /// <summary>
-    /// Runs the script with the blackboard handed to its tree sandbox and returns what it returns.
+    /// Runs the script in a tree sandbox built up, as a script run's is, from a child container holding the node's
+    /// context (so its AuraTree and Variables work over that context), with the blackboard handed to it; returns what
+    /// the script returns.
     /// </summary>
-    public static async Task<object> RunWithBlackboard(this IAuraScript script, IBehaviorTreeBlackboard blackboard, CancellationToken cancellationToken)
+    public static async Task<object> RunWithBlackboard(this IAuraScript script, IUnityContainer container, IEyeContext context, IBehaviorTreeBlackboard blackboard, CancellationToken cancellationToken)
     {
-        var host = script.Host?.Value;
-        if (host is BTExpressionSandbox sandbox)
-        {
-            sandbox.Blackboard = blackboard;
-        }
-
-        var state = await script.RunAsync(host, cancellationToken);
+        using var scriptContainer = container.CreateChildContainer();
+        scriptContainer.RegisterInstance(context, new ExternallyControlledLifetimeManager());
+        var sandbox = scriptContainer.Resolve<BTExpressionSandbox>();
+        sandbox.Blackboard = blackboard;
+        var state = await script.RunAsync(sandbox, cancellationToken);
         return state.ReturnValue;
     }
 
     /// <summary>
-    /// A script of a tree node whose host is a tree sandbox, which RunWithBlackboard hands the blackboard.
+    /// A script of a tree node whose host is a tree sandbox, which RunWithBlackboard makes for each run.
     /// </summary>
     public static IAuraScript CreateExpressionScript(this IAuraScriptFactory scriptFactory)
     {
-        var script = scriptFactory.Create<BTExpressionSandbox>();
-        script.Host = new Lazy<object>(() => new BTExpressionSandbox());
-        return script;
+        return scriptFactory.Create<BTExpressionSandbox>();
     }
 
     /// <summary>

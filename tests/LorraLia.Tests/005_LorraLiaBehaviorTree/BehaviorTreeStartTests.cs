@@ -176,6 +176,17 @@ public class BehaviorTreeStartTests : IDisposable
     }
 
     [Fact]
+    public async Task CheckVariableReadsAVariableOfItsTreeThroughTheScriptingApi()
+    {
+        SaveTree(Node(new CheckVariableNodeProperties { ProjectProperties = Project("return Variables.GetValue<int>(\"limit\") == 3;") }));
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var tree = Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId);
+        ((IHasVariables) tree)["limit"] = 3;
+
+        await WaitFor(() => ((IBehaviorTreeRootNode) tree.BehaviorTreeRoot).Status == NodeStatus.Success);
+    }
+
+    [Fact]
     public async Task AScriptEditedInTheNodeEditorIsSaved()
     {
         SaveTree(Node(new ExecuteScriptNodeProperties { ProjectProperties = Project("return true;") }));

@@ -203,7 +203,7 @@ public sealed partial class SetBlackboardNode
             return NodeStatus.Failure;
         }
 
-        var value = await Script.RunWithBlackboard(Blackboard, cancellationToken);
+        var value = await Script.RunWithBlackboard(Container, Context, Blackboard, cancellationToken);
         Blackboard.AddOrUpdate(VariableName, value);
         return NodeStatus.Success;
     }
@@ -267,7 +267,7 @@ public sealed partial class SetVariableNode
 
                 break;
             case BTScriptVariableEditorType.CustomCode when Script != null:
-                value = await Script.RunWithBlackboard(Blackboard, cancellationToken);
+                value = await Script.RunWithBlackboard(Container, Context, Blackboard, cancellationToken);
                 break;
             default:
                 return NodeStatus.Failure;

@@ -6,6 +6,7 @@ using LorraLia.Repl;
 using LorraLia.Scripting;
 using LorraLia.Scripting.Api;
 using LorraLia.Scripting.Services;
+using LorraLia.Shared.Model;
 using ReactiveUI;
 using TordaLor.Scaffolding;
 using Unity;
@@ -20,11 +21,11 @@ internal static class ConditionResults
     public static NodeStatus ToStatus(object result) => result is true ? NodeStatus.Success : NodeStatus.Failure;
 
     /// <summary>
-    /// Runs the script with the tree's blackboard; no script means the condition does not hold.
+    /// Runs the script over the node's context with the tree's blackboard; no script means the condition does not hold.
     /// </summary>
-    public static async Task<NodeStatus> Check(IAuraScript script, IBehaviorTreeBlackboard blackboard, CancellationToken cancellationToken)
+    public static async Task<NodeStatus> Check(IAuraScript script, IUnityContainer container, IEyeContext context, IBehaviorTreeBlackboard blackboard, CancellationToken cancellationToken)
     {
-        return script == null ? NodeStatus.Failure : ToStatus(await script.RunWithBlackboard(blackboard, cancellationToken));
+        return script == null ? NodeStatus.Failure : ToStatus(await script.RunWithBlackboard(container, context, blackboard, cancellationToken));
     }
 }
 
@@ -106,7 +107,7 @@ public sealed partial class CheckBlackboardNode
     /// </summary>
     protected override Task<NodeStatus> TickCondition(CancellationToken cancellationToken)
     {
-        return ConditionResults.Check(Script, Blackboard, cancellationToken);
+        return ConditionResults.Check(Script, Container, Context, Blackboard, cancellationToken);
     }
 }
 
@@ -137,7 +138,7 @@ public sealed partial class CheckVariableNode
     /// </summary>
     protected override Task<NodeStatus> TickCondition(CancellationToken cancellationToken)
     {
-        return ConditionResults.Check(Script, Blackboard, cancellationToken);
+        return ConditionResults.Check(Script, Container, Context, Blackboard, cancellationToken);
     }
 }
 
