@@ -63,6 +63,9 @@ public interface IAuraScript : IDisposableReactiveObject
     /// </summary>
     ProjectId ContainerProjectId { get; }
 
+    /// <summary>
+    /// Projects of the script; raised as changed when a file of them is added, renamed or removed.
+    /// </summary>
     ImmutableArray<ProjectId> Projects { get; }
 
     /// <summary>

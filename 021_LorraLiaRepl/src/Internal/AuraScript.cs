@@ -105,6 +105,15 @@ internal sealed class AuraScript : DisposableReactiveObjectWithLogger, IAuraScri
             new StampWorkspaceVersionVisitor());
 
         Manager = new AuraScriptManager(this, workspaceStateSerializer).AddTo(Anchors);
+        // A file of the script's projects added, renamed or removed (the generated `_…` ones aside) is a change of
+        // Projects, raised as the change is made (so within a load, not after it).
+        Workspace.RegisterWorkspaceChangedImmediateHandler(x =>
+        {
+            if (!Files(x.OldSolution).SequenceEqual(Files(x.NewSolution)))
+            {
+                RaisePropertyChanged(nameof(Projects));
+            }
+        }).AddTo(Anchors);
 
         Disposable.Create(() =>
         {
@@ -118,6 +127,9 @@ internal sealed class AuraScript : DisposableReactiveObjectWithLogger, IAuraScri
             whenDisposed.OnCompleted();
         }).AddTo(Anchors);
     }
+
+    private IEnumerable<(DocumentId, string)> Files(Solution solution) => Projects.Select(solution.GetProject).Where(x => x != null)
+        .SelectMany(x => x.Documents.Concat<TextDocument>(x.AdditionalDocuments)).Where(x => !x.Name.Contains('_')).Select(x => (x.Id, x.Name));
 
     public SourceText SourceCode
     {

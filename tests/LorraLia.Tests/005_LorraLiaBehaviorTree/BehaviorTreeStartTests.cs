@@ -213,15 +213,16 @@ public class BehaviorTreeStartTests : IDisposable
             await editor.SelectNodes(new[] { editor.Root.MainTree.ChildrenAsList.Items.Single() });
             await EditorScreen.ChangeAsync(container, editor, "AddItem", "Script");
             await EditorScreen.ChangeAsync(container, editor, "AddItem", "Script"); // Script1.cs: a class named Script is the script's own
-            await EditorScreen.ChangeAsync(container, editor, "SourceCode", "return new Script1() != null;");
-            await WaitFor(() => File.ReadAllText(savedFile).Contains("return new Script1() != null;") && File.ReadAllText(savedFile).Contains("public class Script1"));
+            await WaitFor(() => File.ReadAllText(savedFile).Contains("public class Script1")); // no other edit: the file alone is a change
         }
 
+        var written = File.GetLastWriteTimeUtc(savedFile);
         using var next = StartContainer.Create("--appDataDirectory", dataDirectory);
         var root = (IBehaviorTreeRootNode) Assert.Single(next.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
         var script = ((ExecuteScriptNode) root.MainTree.ChildrenAsList.Items.Single()).Script;
         Assert.Contains(script.Workspace.CurrentSolution.GetProject(script.ContainerProjectId)!.Documents, x => x.Name == "Script1.cs");
-        await WaitFor(() => root.Status == NodeStatus.Success); // the script compiles with the class of the added file
+        await Task.Delay(1500); // past the autosave period: loading the files is no change, the tree is not written again
+        Assert.Equal(written, File.GetLastWriteTimeUtc(savedFile));
     }
 
     private static async Task WaitFor(Func<bool> condition)

@@ -157,8 +157,8 @@ public sealed partial class ExecuteScriptNode
         ScriptRunner = scriptRunner;
         LoggingEvents = scriptRunner.LoggingEvents;
         this.WhenAnyValue(x => x.Context).Subscribe(x => scriptRunner.Context = x).AddTo(Anchors);
-        // An edit of the script in the node's editor is a change of the node, so its tree is saved.
-        RaisePropertiesWhen(Script.WhenAnyProperty(x => x.SourceCode));
+        // An edit of the script in the node's editor (its source or files) is a change of the node, so its tree is saved.
+        RaisePropertiesWhen(Script.WhenAnyProperty(x => x.SourceCode, x => x.Projects));
     }
 
     protected override void VisitLoad(ExecuteScriptNodeProperties source)

@@ -31,8 +31,8 @@ internal sealed class CsharpScriptAction : AuraActionBase<CsharpScriptActionProp
         this.projectSerializer = projectSerializer;
         Script = scriptFactory.Create<AuraScriptSandbox>().AddTo(Anchors);
         scriptRunner = new AuraScriptRunner<AuraScriptSandbox>(Script, container).AddTo(Anchors);
-        // An edit of the script (its source or packages) is a change of this object, so its aura is saved.
-        RaisePropertiesWhen(Script.WhenAnyProperty(x => x.SourceCode, x => x.PackageReferences));
+        // An edit of the script (its source, packages or files) is a change of this object, so its aura is saved.
+        RaisePropertiesWhen(Script.WhenAnyProperty(x => x.SourceCode, x => x.PackageReferences, x => x.Projects));
         LinkedAuras = linkedAuras.AddTo(Anchors);
 
         // The script sees the context of the aura that holds the action.

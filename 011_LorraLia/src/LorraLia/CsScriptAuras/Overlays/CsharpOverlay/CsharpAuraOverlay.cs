@@ -31,8 +31,8 @@ internal sealed class CsharpAuraOverlay : AuraOverlayBase<CsharpAuraOverlayPrope
         this.projectSerializer = projectSerializer;
         Script = scriptFactory.Create<AuraScriptSandbox>().AddTo(Anchors);
         scriptRunner = new AuraScriptRunner<AuraScriptSandbox>(Script, container).AddTo(Anchors);
-        // An edit of the script (its source or packages) is a change of this object, so its aura is saved.
-        RaisePropertiesWhen(Script.WhenAnyProperty(x => x.SourceCode, x => x.PackageReferences));
+        // An edit of the script (its source, packages or files) is a change of this object, so its aura is saved.
+        RaisePropertiesWhen(Script.WhenAnyProperty(x => x.SourceCode, x => x.PackageReferences, x => x.Projects));
         LinkedAuras = linkedAuras.AddTo(Anchors);
 
         this.WhenAnyValue(x => x.Context)
