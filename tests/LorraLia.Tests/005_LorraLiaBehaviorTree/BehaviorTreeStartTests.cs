@@ -221,7 +221,7 @@ public class BehaviorTreeStartTests : IDisposable
         var root = (IBehaviorTreeRootNode) Assert.Single(next.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
         var script = ((ExecuteScriptNode) root.MainTree.ChildrenAsList.Items.Single()).Script;
         Assert.Contains(script.Workspace.CurrentSolution.GetProject(script.ContainerProjectId)!.Documents, x => x.Name == "Script1.cs");
-        await Task.Delay(1500); // past the autosave period: loading the files is no change, the tree is not written again
+        await Task.Delay(3500); // past the autosave periods of node, root and tree: loading the files is no change, the tree is not written again
         Assert.Equal(written, File.GetLastWriteTimeUtc(savedFile));
     }
 
