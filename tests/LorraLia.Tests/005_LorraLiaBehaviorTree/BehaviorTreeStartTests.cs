@@ -125,6 +125,21 @@ public class BehaviorTreeStartTests : IDisposable
     }
 
     [Fact]
+    public async Task AnAuraLinkedInTheRootSettingsIsSavedAsTheTreesEnablingCondition()
+    {
+        SaveTree(Fixed(NodeStatus.Success));
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        using var editor = container.Resolve<IReactiveBehaviorTreeEditor>();
+        editor.Root = (IBehaviorTreeRootNode) Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
+
+        await editor.SelectNodes(new IBTNode[] { editor.Root });
+        var html = await EditorScreen.ChangeAsync(container, editor, "LinkItemId", "condition-aura");
+
+        Assert.Contains("Tick period min (ms)", html);
+        await WaitFor(() => File.ReadAllText(savedFile).Contains("condition-aura"));
+    }
+
+    [Fact]
     public async Task ATreeTicksOnlyWhileItsEnablingConditionIsActive()
     {
         var aura = new OverlayAuraProperties

@@ -3,6 +3,7 @@ using DynamicData;
 using DynamicData.Alias;
 using TordaLor;
 using TordaLor.Blazor;
+using TordaLor.Blazor.Services;
 using TordaLor.Scaffolding;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
@@ -10,6 +11,7 @@ using TreeNode = AntDesign.TreeNode<LorraLia.BehaviorTree.Nodes.IBTNode>;
 
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 
+[BlazorView(ViewTypeKey = "BehaviorTreeNodeEditorTemplate")]
 public partial class BehaviorTreeRootNodeEditor : BlazorReactiveComponent<BehaviorTreeRootNode>
 {
     /// <summary>
