@@ -16,7 +16,7 @@ namespace LorraLia.OpenCVAuras.Triggers.ColorSearch;
 /// similar sample is the result, found while its similarity (0-100) lies between the minimum and maximum thresholds.
 /// </summary>
 [AuraEntity(Name = "Color Search", Category = "Computer Vision")]
-internal sealed class ColorSearchTrigger : WindowCaptureTriggerBase<ColorSearchTriggerProperties, IColorSearchDetectionResult>, IColorSearchTrigger
+public sealed class ColorSearchTrigger : WindowCaptureTriggerBase<ColorSearchTriggerProperties, IColorSearchDetectionResult>, IColorSearchTrigger
 {
     private Bgr targetColor;
     private Bgr? sourceColor;

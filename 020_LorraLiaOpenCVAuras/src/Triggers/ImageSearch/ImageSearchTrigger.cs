@@ -20,7 +20,7 @@ namespace LorraLia.OpenCVAuras.Triggers.ImageSearch;
 /// kept whose overlap with a better one stays at most OverlapThreshold percent.
 /// </summary>
 [AuraEntity(Name = "Image Search", Category = "Computer Vision")]
-internal sealed class ImageSearchTrigger : WindowCaptureTriggerBase<ImageSearchTriggerProperties, IImageSearchDetectionResult>, IImageSearchTrigger
+public sealed class ImageSearchTrigger : WindowCaptureTriggerBase<ImageSearchTriggerProperties, IImageSearchDetectionResult>, IImageSearchTrigger
 {
     private BinaryResourceRef imageData;
     private Image<Bgr, byte> template;

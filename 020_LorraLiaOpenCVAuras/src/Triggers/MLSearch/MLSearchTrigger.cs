@@ -21,7 +21,7 @@ namespace LorraLia.OpenCVAuras.Triggers.MLSearch;
 /// when empty) are found; the best one gives the bounds.
 /// </summary>
 [AuraEntity(Name = "ML Search", Category = "Computer Vision")]
-internal sealed class MLSearchTrigger : WindowCaptureTriggerBase<MLSearchTriggerProperties, IMLSearchDetectionResult>, IMLSearchTrigger
+public sealed class MLSearchTrigger : WindowCaptureTriggerBase<MLSearchTriggerProperties, IMLSearchDetectionResult>, IMLSearchTrigger
 {
     private BinaryResourceRef modelData;
     private YoloModel yoloModel;

@@ -19,7 +19,7 @@ namespace LorraLia.OpenCVAuras.Triggers.TextSearch;
 /// ScaleFactor and optionally inverting and thresholding it (Otsu); found while the text matches TargetText.
 /// </summary>
 [AuraEntity(Name = "Text Search", Category = "Computer Vision")]
-internal sealed class TextSearchTrigger : WindowCaptureTriggerBase<TextSearchTriggerProperties, ITextSearchDetectionResult>, ITextSearchTrigger
+public sealed class TextSearchTrigger : WindowCaptureTriggerBase<TextSearchTriggerProperties, ITextSearchDetectionResult>, ITextSearchTrigger
 {
     private readonly IRecognitionEngineProvider engineProvider;
     private readonly SwitchableTextEvaluatorViewModel textEvaluator = new();

@@ -1,0 +1,10 @@
+using TordaLor.Blazor;
+
+namespace LorraLia.OpenCVAuras.Triggers.WindowCapture;
+
+/// <summary>
+/// The capture settings every computer-vision trigger keeps (source, frame rates, cursor, border, latency, preview).
+/// </summary>
+public partial class WindowCaptureTriggerCommonEditor : BlazorReactiveComponent<IWindowCaptureTrigger>
+{
+}
