@@ -9,18 +9,7 @@ using TordaLor.Blazor.Services;
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 
 /// <summary>
-/// Settings panel for a step that runs a macro; it has no code-behind members.
-/// </summary>
-public class ExecuteMacroNodeEditor : BlazorReactiveComponent<ExecuteMacroNode>;
-
-/// <summary>
 /// Icon view for the run-macro step, found through the icon template key.
 /// </summary>
 [BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
 public class ExecuteMacroNodeIcon: BlazorReactiveComponent<ExecuteMacroNode>;
-
-/// <summary>
-/// Short description view for the run-macro step, found through the description template key.
-/// </summary>
-[BlazorView(ViewTypeKey = "BehaviorTreeNodeDescriptionTemplate")]
-public class ExecuteMacroNodeDescription : BlazorReactiveComponent<ExecuteMacroNode>;

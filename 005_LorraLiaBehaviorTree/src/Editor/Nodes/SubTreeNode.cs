@@ -14,18 +14,7 @@ using ReactiveUI;
 namespace LorraLia.BehaviorTree.Editor.Nodes;
 
 /// <summary>
-/// Settings panel for the subtree step; it has no code-behind members.
-/// </summary>
-public class SubTreeNodeEditor : BlazorReactiveComponent<SubTreeNode>;
-
-/// <summary>
 /// Icon view for the subtree step, found through the icon template key.
 /// </summary>
 [BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
 public class SubTreeNodeIcon: BlazorReactiveComponent<SubTreeNode>;
-
-/// <summary>
-/// Description view for the subtree step, found through the description template key.
-/// </summary>
-[BlazorView(ViewTypeKey = "BehaviorTreeNodeDescriptionTemplate")]
-public class SubTreeNodeDescription : BlazorReactiveComponent<SubTreeNode>;
