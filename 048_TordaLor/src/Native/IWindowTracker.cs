@@ -3,14 +3,6 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Native;
 
-internal sealed class OwnWindowMatcher : IWindowTrackerMatcher
-{
-  public bool IsMatch(IWindowHandle handle)
-  {
-    return handle.IsOwnWindow();
-  }
-}
-
 internal sealed class LayeredNonOwnWindowMatcher : IWindowTrackerMatcher
 {
   public bool IsMatch(IWindowHandle handle)

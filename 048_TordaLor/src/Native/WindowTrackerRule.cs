@@ -9,28 +9,6 @@ using static PInvoke.User32;
 
 namespace TordaLor.Native;
 
-internal sealed class WindowHandleProvider : IWindowHandleProvider
-{
-    public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
-    {
-        // Each call returns a new wrapper.
-        return new WindowHandle(windowHandle);
-    }
-}
-internal sealed class WindowTitleMatcher : IWindowTrackerMatcher
-{
-    private readonly IStringMatcher titleMatcher;
-    public WindowTitleMatcher(IStringMatcher titleMatcher)
-    {
-        this.titleMatcher = titleMatcher;
-    }
-
-    public bool IsMatch(IWindowHandle windowHandle)
-    {
-        return titleMatcher.IsMatch(windowHandle.Title);
-    }
-}
-
 internal sealed class WinEventHookFactoryCache : IFactory<IWinEventHookWrapper, WinEventHookArguments>
 {
     private readonly IFactory<WinEventHookWrapper, WinEventHookArguments> wrappedFactory;

@@ -3,30 +3,6 @@ using TordaLor.Prism;
 
 namespace TordaLor.Native;
 
-internal sealed class WindowHandleProvider : IWindowHandleProvider
-{
-    public IWindowHandle GetByWindowHandle(nint handle)
-    {
-        return new ForegroundHelpers(handle);
-    }
-}
-
-internal sealed class TitleWindowMatcher : IWindowTrackerMatcher
-{
-    private readonly IStringMatcher matcher;
-
-    public TitleWindowMatcher(IStringMatcher matcher)
-    {
-        this.matcher = matcher;
-    }
-
-    public bool IsMatch(IWindowHandle windowHandle)
-    {
-        // Only the title is tested, so windows with equal titles match alike.
-        return matcher.IsMatch(windowHandle.Title);
-    }
-}
-
 internal sealed class NativeCodeProvider : IFactory<IWinEventHookWrapper, WinEventHookArguments>
 {
     private readonly IFactory<WinEventHookWrapper, WinEventHookArguments> internalFactory;
