@@ -25,6 +25,7 @@ using LorraLia.Repl.Scaffolding;
 using LorraLia.Shared;
 using LorraLia.Shared.Items;
 using LorraLia.Shared.Prism;
+using LorraLia.Shared.Scaffolding;
 using LorraLia.Shared.Services;
 using LorraLia.UI.AuraEditor;
 using LorraLia.UI.AuraTree.Services;
@@ -99,6 +100,7 @@ public sealed class LorraLiaStartRegistrations : UnityContainerExtension
             .RegisterSingleton<IEyePropertiesFileAccessorV1<EyeItemProperties>, EyePropertiesFileAccessorV1>()
             .RegisterSingleton<EyeSharedServices>()
             .RegisterFactory<IEyeSharedServices>(x => x.Resolve<EyeSharedServices>());
+        Container.RegisterLorraLiaSharedConfigSerializerConverters();
         var registrator = Container.Resolve<IAuraRegistrator>();
         registrator.Register<EyeAura>();
         registrator.Register<EyeFolder>();

@@ -117,6 +117,22 @@ namespace LorraLia.Tests.OpenCVAuras
             Assert.Equal(withTarget ? NodeStatus.Success : NodeStatus.Failure, await node.Tick(CancellationToken.None));
         }
 
+        [Fact]
+        public void ColourSearchKeepsItsColourThroughSaveAndReloadNative()
+        {
+            using var frame = MakeFrame("ColorEuclidean", false);
+            using var container = StartContainer.Create();
+            container.RegisterInstance<IWindowImageCapture>(new HandedInCapture(frame));
+            var serializer = container.Resolve<IConfigSerializer>();
+            var search = serializer.Deserialize<ColorSearchTriggerProperties>(serializer.Serialize(MakeProperties("ColorEuclidean")));
+            var check = serializer.Deserialize<ColorCheckNodeProperties>(serializer.Serialize(new ColorCheckNodeProperties { TargetColor = Color.FromRgb(200, 30, 30) }));
+            using var trigger = container.Resolve<IAuraObjectFactory>().CreateModel<IColorSearchTrigger>(search);
+
+            Assert.False(trigger.Refresh().Detected.Success);
+            Assert.Equal(Color.FromRgb(200, 30, 30), search.TargetColor);
+            Assert.Equal(Color.FromRgb(200, 30, 30), check.TargetColor);
+        }
+
         private static WindowCaptureTriggerProperties MakeProperties(string kind) => kind switch
         {
             "ColorEuclidean" or "ColorCiede2000" => new ColorSearchTriggerProperties

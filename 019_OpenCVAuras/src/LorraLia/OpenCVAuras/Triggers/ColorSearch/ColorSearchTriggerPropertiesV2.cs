@@ -16,6 +16,7 @@ public record ColorSearchTriggerPropertiesV2 : WindowCaptureTriggerProperties
     
     public ColorComparisonGranularity ColorComparisonGranularity { get; set; }
     
+    [Newtonsoft.Json.JsonConverter(typeof(LorraLia.OpenCVAuras.Scaffolding.ImageSharpColorJsonConverter))]
     public Color TargetColor { get; set; }
     /// <summary>
     /// Reports 3 even though the type is named V2; the setter ignores assigned values.
