@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Reactive.Subjects;
+using System.Threading;
 using System.Threading.Tasks;
 using DynamicData;
 using DynamicData.Binding;
@@ -124,7 +125,7 @@ namespace LorraLia.CsScriptAuras.Scripting
         /// Disposes any previous executor before compiling, so a failed compile leaves
         /// ScriptExecutor at default rather than a stale executor from older code.
         /// </summary>
-        private async Task CompileScriptAsync()
+        private async Task CompileScriptAsync(CancellationToken cancellationToken)
         {
             ScriptExecutor?.Dispose();
             ScriptExecutor = default!;
@@ -144,6 +145,13 @@ namespace LorraLia.CsScriptAuras.Scripting
                 // A throw from either CompileAsync or CreateExecutorAsync lands in the catch and
                 // sets NotReady; FullScriptCode may then already hold the new code.
                 var executor = await CreateExecutorAsync(sourceCode, log);
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    // A newer compilation (of the current source and context) replaced this one.
+                    executor?.Dispose();
+                    return;
+                }
+
                 // ReadyToRun is raised before ScriptExecutor is assigned, so a handler reacting to
                 // the state change still sees the default executor.
                 CompilationState = ScriptState.ReadyToRun;
