@@ -25,7 +25,16 @@ namespace LorraLia.IPC
             if (arguments.PipeName != null)
             {
                 using var pipe = new NamedPipeClientStream(".", arguments.PipeName, PipeDirection.Out);
-                pipe.Connect(ConnectTimeout);
+                try
+                {
+                    pipe.Connect(ConnectTimeout);
+                }
+                catch (TimeoutException)
+                {
+                    Console.Error.WriteLine($"The pipe {arguments.PipeName} is unreachable");
+                    return 1;
+                }
+
                 JsonSerializer.Serialize(pipe, arguments);
                 return 0;
             }

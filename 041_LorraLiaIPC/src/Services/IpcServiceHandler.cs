@@ -4,6 +4,7 @@ using System.Reactive.Disposables;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
+using TordaLor.Logging;
 using TordaLor.Scaffolding;
 
 namespace LorraLia.IPC.Services;
@@ -14,6 +15,8 @@ namespace LorraLia.IPC.Services;
 /// </summary>
 public sealed class IpcServiceHandler : DisposableReactiveObject, IIpcServiceHandler
 {
+    private static readonly IFluentLog Log = typeof(IpcServiceHandler).PrepareLogger();
+
     private readonly ConcurrentDictionary<string, IIpcMethodHandler> handlers = new();
 
     public IDisposable AddHandler(IIpcMethodHandler handler)
@@ -43,7 +46,8 @@ public sealed class IpcServiceHandler : DisposableReactiveObject, IIpcServiceHan
     }
 
     /// <summary>
-    /// Serves the pipe until cancelled: each client writes one request (IpcArguments as JSON), which is handled here.
+    /// Serves the pipe until cancelled: each client writes one request (IpcArguments as JSON), which is handled here;
+    /// one of a method without handler is logged and skipped.
     /// </summary>
     public async Task ListenAsync(string pipeName, CancellationToken cancellationToken)
     {
@@ -52,7 +56,15 @@ public sealed class IpcServiceHandler : DisposableReactiveObject, IIpcServiceHan
             await using var pipe = new NamedPipeServerStream(pipeName, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
             await pipe.WaitForConnectionAsync(cancellationToken);
             var arguments = await JsonSerializer.DeserializeAsync<IpcArguments>(pipe, cancellationToken: cancellationToken);
-            Handle(arguments);
+            try
+            {
+                Handle(arguments);
+            }
+            catch (NotSupportedException e)
+            {
+                // A request no handler knows is logged; the pipe stays served.
+                Log.Warn($"Unhandled IPC request on {pipeName}: {e.Message}");
+            }
         }
     }
 }

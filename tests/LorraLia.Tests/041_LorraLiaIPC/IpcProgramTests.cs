@@ -3,6 +3,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using LorraLia.IPC;
 using LorraLia.IPC.Services;
+using LorraLia.Tests.UI;
+using LorraLia.UI.Sharing.Services;
+using LorraLia.UI.Sharing.ViewModels;
+using Unity;
 using Xunit;
 
 namespace LorraLia.Tests.LorraLiaIPC
@@ -27,6 +31,30 @@ namespace LorraLia.Tests.LorraLiaIPC
             Assert.Equal("ImportFromUrl", arguments.Method);
             Assert.True(arguments.IsSilent);
             Assert.Contains("lorralia://import/1", arguments.CommandLineArgs);
+        }
+
+        [Fact]
+        public async Task TheProgramsListenerHandsOnALinkAfterARequestItCannotHandle()
+        {
+            using var container = StartContainer.Create();
+            var listener = container.Resolve<ImportLinkListener>();
+            var import = container.Resolve<IImportMessageBoxViewModel>();
+
+            Assert.Equal(0, await Task.Run(() => Program.Main(new[] { "--pipe", listener.PipeName, "--method", "Version" })));
+            Assert.Equal(0, await Task.Run(() => Program.Main(new[] { "--pipe", listener.PipeName, "--method", "ImportFromUrl", "http://localhost/share/x" })));
+            for (var i = 0; i < 100 && import.Content == null; i++)
+            {
+                await Task.Delay(50);
+            }
+
+            Assert.Equal("http://localhost/share/x", import.Content);
+            Assert.False(listener.Listening.IsCompleted);
+        }
+
+        [Fact]
+        public void ReportsAPipeNothingListensOn()
+        {
+            Assert.Equal(1, Program.Main(new[] { "--pipe", "lorralia-ipc-test-" + Guid.NewGuid().ToString("N"), "--method", "Version" }));
         }
 
         [Theory]
