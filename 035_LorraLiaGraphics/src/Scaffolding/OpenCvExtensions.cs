@@ -25,20 +25,24 @@ namespace LorraLia.Graphics.Scaffolding;
 public static partial class OpenCvExtensions
 {
     /// <summary>
-    /// Maps originalSize to targetSize. Fit and Fill use one uniform scale: Fit divides the smaller
-    /// target side by the larger source side, Fill the larger by the larger. Example: 200x100 into
-    /// 100x50 gives Fit 0.25 and Fill 0.5.
+    /// Maps originalSize to targetSize. Fit (and Letterbox) and Fill use one uniform scale, centred: Fit the smaller
+    /// of the two side ratios, Fill the larger. Example: 200x100 into 100x80 gives Fit 0.5 (100x50) and Fill 0.8
+    /// (160x80).
     /// </summary>
     public static Matrix3x2 CalculateTransformation(this ResizeImageMethod resizeImageMethod, Size originalSize, Size targetSize)
     {
+        var widthRatio = targetSize.Width / (float)originalSize.Width;
+        var heightRatio = targetSize.Height / (float)originalSize.Height;
         return resizeImageMethod switch
         {
             ResizeImageMethod.Stretch => Matrix3x2.CreateScale(targetSize.Width / (float)originalSize.Width, targetSize.Height / (float)originalSize.Height),
             ResizeImageMethod.Original => Matrix3x2.CreateTranslation((float)(targetSize.Width - originalSize.Width) / 2, (float)(targetSize.Height - originalSize.Height) / 2),
-            ResizeImageMethod.Fit => Matrix3x2.CreateScale(Math.Min(targetSize.Width, targetSize.Height) / (float)Math.Max(originalSize.Width, originalSize.Height)),
-            ResizeImageMethod.Fill => Matrix3x2.CreateScale(Math.Max(targetSize.Width, targetSize.Height) / (float)Math.Max(originalSize.Width, originalSize.Height)),
+            ResizeImageMethod.Fit or ResizeImageMethod.Letterbox or ResizeImageMethod.LetterboxWhite => Centred(Math.Min(widthRatio, heightRatio)),
+            ResizeImageMethod.Fill => Centred(Math.Max(widthRatio, heightRatio)),
             _ => throw new ArgumentOutOfRangeException($"Invalid mode: {resizeImageMethod}", nameof(resizeImageMethod))
         };
+
+        Matrix3x2 Centred(float scale) => Matrix3x2.CreateScale(scale) * Matrix3x2.CreateTranslation((targetSize.Width - originalSize.Width * scale) / 2, (targetSize.Height - originalSize.Height * scale) / 2);
     }
     
     public static void AddNoise(this Mat mat)

@@ -18,8 +18,9 @@ namespace LorraLia.Tests.Graphics
     {
         [Theory]
         [InlineData(ResizeImageMethod.Stretch, 0.5f, 0.8f, 0f, 0f)]
-        [InlineData(ResizeImageMethod.Fit, 0.4f, 0.4f, 0f, 0f)]
-        [InlineData(ResizeImageMethod.Fill, 0.5f, 0.5f, 0f, 0f)]
+        [InlineData(ResizeImageMethod.Fit, 0.5f, 0.5f, 0f, 15f)]
+        [InlineData(ResizeImageMethod.Fill, 0.8f, 0.8f, -30f, 0f)]
+        [InlineData(ResizeImageMethod.Letterbox, 0.5f, 0.5f, 0f, 15f)]
         [InlineData(ResizeImageMethod.Original, 1f, 1f, -50f, -10f)]
         public void CalculateTransformationMapsOriginalSizeToTarget(ResizeImageMethod method, float scaleX, float scaleY, float offsetX, float offsetY)
         {
