@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Drawing;
 using Emgu.CV;
 using Emgu.CV.Structure;
@@ -81,17 +80,14 @@ namespace LorraLia.Tests.OpenCVAuras
             var tree = BehaviorTreeStartTests.Node(new SequenceNodeProperties(),
                 BehaviorTreeStartTests.Node(new MLSearchNodeProperties { MLModelData = new BinaryResourceRef { Value = TinyYoloModel.Create() }, ConfidenceThreshold = 80 }),
                 BehaviorTreeStartTests.Node(new MLFindClassNodeProperties { ClassFilters = new[] { new MLFindClassFilter { ClassName = className } }, Strategy = MLFindClassStrategy.Closest }));
-            using var sequence = container.Resolve<IAuraObjectFactory>().CreateModel<INode>(tree);
-            var blackboard = new TreeBlackboard();
-            foreach (var child in sequence.ChildrenAsList.Items)
-            {
-                child.Blackboard = blackboard;
-            }
+            var rootProperties = BehaviorTreeStartTests.Node(new BehaviorTreeRootProperties { MainTreeId = "Main" },
+                BehaviorTreeStartTests.Node(new BehaviorTreeNodeProperties(), tree) with { Id = "Main" });
+            using var root = (IBehaviorTreeRootNode) container.Resolve<IAuraObjectFactory>().CreateModel<INode>(rootProperties);
 
-            await sequence.Tick(CancellationToken.None);
+            await root.Tick(CancellationToken.None);
 
-            Assert.Equal(found ? NodeStatus.Success : NodeStatus.Failure, sequence.ChildrenAsList.Items.Last().Status);
-            var bounds = blackboard.GetValue<Rectangle?>(WellKnownCvVariables.CvResultBounds);
+            Assert.Equal(found ? NodeStatus.Success : NodeStatus.Failure, root.MainTree.ChildrenAsList.Items.Single().ChildrenAsList.Items.OfType<MLFindClassNode>().Single().Status);
+            var bounds = root.Blackboard.GetValue<Rectangle?>(WellKnownCvVariables.CvResultBounds);
             Assert.Equal(found, bounds?.IntersectsWith(centre) == true && !bounds.Value.IntersectsWith(corner));
         }
 
@@ -103,47 +99,6 @@ namespace LorraLia.Tests.OpenCVAuras
         private sealed class CaptureOf(Image<Bgr, byte> frame) : IWindowImageCapture
         {
             public WindowImageCapturedEventArgs Capture(IWindowHandle window) => new() { InputImage = frame.Clone() };
-        }
-
-        /// <summary>
-        /// A tree's variables by name (the program's trees have no blackboard yet).
-        /// </summary>
-        private sealed class TreeBlackboard : IBehaviorTreeBlackboard
-        {
-            private readonly Dictionary<string, object> values = new();
-
-            public int Count => values.Count;
-
-            public IHierarchicalSourceCache<AuraVariable, string> Variables => throw new NotSupportedException();
-
-            public object this[string key]
-            {
-                get => values.GetValueOrDefault(key);
-                set => values[key] = value;
-            }
-
-            public bool Contains(string variableName) => values.ContainsKey(variableName);
-
-            public void AddOrUpdate<T>(string variableName, T value) => values[variableName] = value;
-
-            public void AddOrUpdate<T>(string variableName, T value, Func<T, T> updater) => values[variableName] = TryGetValue<T>(variableName, out var current) ? updater(current) : value;
-
-            public bool TryGetValue<T>(string variableName, out T result)
-            {
-                var found = values.TryGetValue(variableName, out var value) && value is T;
-                result = found ? (T)value : default;
-                return found;
-            }
-
-            public T GetValue<T>(string variableName, T defaultValue) => TryGetValue<T>(variableName, out var value) ? value : defaultValue;
-
-            public T GetValue<T>(string variableName) => GetValue(variableName, default(T));
-
-            public ScriptVariable<T> Get<T>(string variableName) => throw new NotSupportedException();
-
-            public IEnumerator<AuraVariable> GetEnumerator() => Enumerable.Empty<AuraVariable>().GetEnumerator();
-
-            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         }
     }
 }
