@@ -71,8 +71,10 @@ public sealed class AuraModelPropertyWatcher : DisposableReactiveObject, IAuraMo
 
         // Re-resolves whenever the owner's context changes; Switch drops the lookup for the
         // previous context so a stale model from an old context can never overwrite the current
-        // source. With no context the source becomes null, which also sets a resolution error.
+        // source. An item of the tree has no context, it is its own. With no context the source becomes null, which
+        // also sets a resolution error.
         owner.WhenAnyValue(x => x.Context)
+            .Select(context => context ?? owner as IEyeContext)
             .Select(context => context != null ? context.EyeSharedServices.ModelsById.WatchCurrentValue(properties.SourceId) : Observable.Return<IAuraObject>(null))
             .Switch()
             .Subscribe(source =>
