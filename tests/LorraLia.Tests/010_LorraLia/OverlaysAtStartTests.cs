@@ -121,6 +121,25 @@ public sealed class OverlaysAtStartTests : IDisposable
     }
 
     /// <summary>
+    /// The aura editor lists the overlays of an aura that is not active.
+    /// </summary>
+    [Fact]
+    public async Task TheEditorOfAnInactiveAuraListsItsOverlays()
+    {
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var aura = await container.Resolve<IEyeSharedServices>().CreateAura();
+
+        aura.Properties = (OverlayAuraProperties) aura.Properties with
+        {
+            TriggerProperties = new[] { new PoeConfigMetadata<IAuraProperties>(new DefaultTriggerProperties { TriggerValue = false }) },
+            CoresProperties = new[] { new PoeConfigMetadata<IAuraProperties>(new OverlayTextCoreProperties { Text = "Flask ready" }) },
+        };
+
+        Wait.Until(() => aura.IsActive == false, "the aura to be inactive");
+        Assert.Contains("Flask ready", await BlazorScreen.RenderAsync<LorraLia.UI.AuraEditor.WebAuraEditor>(container, new Dictionary<string, object> { { "DataContext", aura } }));
+    }
+
+    /// <summary>
     /// An image overlay's body shows the image its ImageData names, read from the data folder's resource storage.
     /// </summary>
     [Fact]

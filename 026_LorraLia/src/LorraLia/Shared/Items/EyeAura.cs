@@ -10,6 +10,7 @@ using LorraLia.Shared.Overlays;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using LorraLia.UI.Core.Models;
+using TordaLor.Logging;
 using TordaLor.Modularity;
 using TordaLor.Native;
 using TordaLor.Scaffolding;
@@ -21,8 +22,9 @@ namespace LorraLia.Shared.Items;
 /// and overlays). Its triggers, actions and overlays are built from their saved metadata through the entity factory.
 /// It is active while it is loaded, enabled and its triggers are active; the state is held while the aura or the
 /// shared services are paused and evaluated again when they resume. Becoming active runs the on-enter actions,
-/// then the while-active actions over and over until the aura is no longer active, and creates its overlays;
-/// leaving the active state stops the while-active actions, removes the overlays and runs the on-exit actions.
+/// then the while-active actions over and over until the aura is no longer active; leaving the active state stops
+/// the while-active actions and runs the on-exit actions. Its overlays are built whatever its state (the overlay
+/// windows show them only while it is active). Turning active or inactive and failing actions go to the event log.
 /// </summary>
 public sealed class EyeAura : EyeItemBase<OverlayAuraProperties>, IAura, IEyeAuraModel
 {
@@ -35,7 +37,6 @@ public sealed class EyeAura : EyeItemBase<OverlayAuraProperties>, IAura, IEyeAur
     private readonly ComplexAuraAction onExitActions;
     private readonly SerialDisposable whileActiveCancellation = new();
     private int pauseCount;
-    private PoeConfigMetadata<IAuraProperties>[] overlayProperties = Array.Empty<PoeConfigMetadata<IAuraProperties>>();
     private PoeConfigMetadata<IAuraProperties>[] unknownOverlays = Array.Empty<PoeConfigMetadata<IAuraProperties>>();
     private PoeConfigMetadata<IAuraProperties>[] unknownTriggers = Array.Empty<PoeConfigMetadata<IAuraProperties>>();
     private PoeConfigMetadata<IAuraProperties>[] unknownOnEnter = Array.Empty<PoeConfigMetadata<IAuraProperties>>();
@@ -146,11 +147,7 @@ public sealed class EyeAura : EyeItemBase<OverlayAuraProperties>, IAura, IEyeAur
         unknownOnEnter = Load(OnEnterActions, source.OnEnterActionProperties);
         unknownWhileActive = Load(WhileActiveActions, source.WhileActiveActionProperties);
         unknownOnExit = Load(OnExitActions, source.OnExitActionProperties);
-        overlayProperties = source.CoresProperties ?? Array.Empty<PoeConfigMetadata<IAuraProperties>>();
-        if (IsActive == true)
-        {
-            CreateOverlays();
-        }
+        unknownOverlays = Load(overlays, source.CoresProperties);
         IsInitialized = true;
     }
 
@@ -164,7 +161,7 @@ public sealed class EyeAura : EyeItemBase<OverlayAuraProperties>, IAura, IEyeAur
         target.OnEnterActionProperties = Save(OnEnterActions.Items, unknownOnEnter);
         target.WhileActiveActionProperties = Save(WhileActiveActions.Items, unknownWhileActive);
         target.OnExitActionProperties = Save(OnExitActions.Items, unknownOnExit);
-        target.CoresProperties = IsActive == true ? Save(overlays.Items, unknownOverlays) : overlayProperties;
+        target.CoresProperties = Save(overlays.Items, unknownOverlays);
     }
 
     private void HandleIsActive(bool? isActive)
@@ -174,7 +171,7 @@ public sealed class EyeAura : EyeItemBase<OverlayAuraProperties>, IAura, IEyeAur
         if (isActive == true && !wasActive)
         {
             Log.Debug(() => "Aura is activated");
-            CreateOverlays();
+            LogEvent($"Aura {Name} is activated");
             var cancellation = new CancellationDisposable();
             whileActiveCancellation.Disposable = cancellation;
             Run(async token =>
@@ -190,22 +187,28 @@ public sealed class EyeAura : EyeItemBase<OverlayAuraProperties>, IAura, IEyeAur
         else if (isActive != true && wasActive)
         {
             Log.Debug(() => "Aura is deactivated");
+            LogEvent($"Aura {Name} is deactivated");
             whileActiveCancellation.Disposable = null;
-            overlayProperties = Save(overlays.Items, unknownOverlays);
-            Load(overlays, Array.Empty<PoeConfigMetadata<IAuraProperties>>());
             Run(token => onExitActions.ExecuteAsync(token), CancellationToken.None);
         }
     }
 
-    private void CreateOverlays()
+    private void LogEvent(string text, Exception error = null)
     {
-        unknownOverlays = Load(overlays, overlayProperties);
+        EyeSharedServices.EventLoggingService.LogMessage(new AuraEvent
+        {
+            Text = text, Error = error, Loglevel = error == null ? FluentLogLevel.Info : FluentLogLevel.Error, Context = this, Category = AuraEventCategory.Aura
+        });
     }
 
     private void Run(Func<CancellationToken, Task> actions, CancellationToken token)
     {
         Task.Run(() => actions(token), token).ContinueWith(
-            x => Log.Warn($"Actions of {this} failed", x.Exception),
+            x =>
+            {
+                Log.Warn($"Actions of {this} failed", x.Exception);
+                LogEvent($"Actions of aura {Name} failed: {x.Exception?.GetBaseException().Message}", x.Exception);
+            },
             TaskContinuationOptions.OnlyOnFaulted);
     }
 }
