@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using LorraLia.DefaultAuras.Triggers.Default;
 using LorraLia.Shared;
+using LorraLia.Shared.Triggers;
 using LorraLia.Shared.Services;
 using LorraLia.UI.MainWindow;
 using LorraLia.UI.MainWindow.ViewModels;
@@ -70,20 +72,24 @@ public class MainWindowTests : IDisposable
     }
 
     [Fact]
-    public async Task AnEventLoggedByAnAuraShowsInTheEventLog()
+    public async Task AnAuraTurningActiveShowsInTheEventLog()
     {
         using var container = await StartWithFolderAndAura();
         var mainWindow = container.Resolve<MainWindowViewModel>();
-        var services = container.Resolve<IEyeSharedServices>();
-        var aura = services.Auras.Items.Single();
+        var eventLog = mainWindow.SecondaryPanel.Tabs.Select(x => x.Content).OfType<AuraEventLogViewerViewModel>().Single().EventLog;
+        var aura = container.Resolve<IEyeSharedServices>().Auras.Items.Single();
 
-        services.EventLoggingService.LogMessage(new AuraEvent { Text = "Trigger fired", Context = aura, Category = AuraEventCategory.Aura });
+        aura.Model.Triggers.Add(container.Resolve<IAuraObjectFactory>().CreateModel<IAuraTrigger>(new DefaultTriggerProperties { TriggerValue = true }));
+        for (var i = 0; i < 100 && eventLog.Count == 0; i++)
+        {
+            await Task.Delay(100);
+        }
         var html = await BlazorScreen.RenderAsync<MainWindowWebTabs>(container, new Dictionary<string, object>
         {
             { "DataContext", mainWindow.SecondaryPanel }
         });
 
-        Assert.Contains("Trigger fired", html);
+        Assert.Contains("Aura New Aura is activated", html);
         Assert.Contains("Variables", html);
     }
 
@@ -168,7 +174,7 @@ public class MainWindowTests : IDisposable
     }
 
     [Fact]
-    public async Task ABindingAddedInTheBindingsEditorIsSavedWithTheAura()
+    public async Task ABindingAddedInTheBindingsEditorIsSavedWithTheAuraAndFollowsItsSource()
     {
         using var container = await StartWithFolderAndAura();
         var mainWindow = container.Resolve<MainWindowViewModel>();
@@ -185,6 +191,9 @@ public class MainWindowTests : IDisposable
         }
         Assert.Contains("\"SourcePropertyPath\": \"IsLoaded\"", File.ReadAllText(saved));
         Assert.Contains("IsArchived is bound", await BlazorScreen.RenderAsync<MainWindowItemEditor>(container, new Dictionary<string, object> { { "DataContext", mainWindow } }));
+        Assert.True(aura.IsArchived);
+        ((LorraLia.Shared.Items.EyeAura) aura).IsLoaded = false;
+        Assert.False(aura.IsArchived);
     }
 
     [Fact]

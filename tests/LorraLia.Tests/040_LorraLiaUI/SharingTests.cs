@@ -16,7 +16,11 @@ using LorraLia.Shared.Triggers;
 using LorraLia.UI.MainWindow.ViewModels;
 using LorraLia.UI.Sharing.Services;
 using LorraLia.UI.Sharing.ViewModels;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.Logging.Abstractions;
 using ShareServer;
+using TordaLor.Blazor.Prism;
 using TordaLor.Blazor.Services;
 using TordaLor;
 using TordaLor.Modularity;
@@ -211,6 +215,21 @@ public sealed class SharingTests : IAsyncLifetime
 
         Assert.Equal(linked.Id, Assert.Single(export.MissingLinkedAuras).Id);
         Assert.Contains("Linked auras not exported", await Render(container, export));
+    }
+
+    [Fact]
+    public async Task TheExportScreenShowsTheLinkOnceShareHasRun()
+    {
+        using var container = Start("sharing");
+        var export = container.Resolve<ExportMessageBoxViewModel>();
+        export.Source = await container.Resolve<IEyeSharedServices>().CreateAura();
+        using var services = new BlazorServiceProvider(BlazorServiceCollection.Instance, container);
+        await using var renderer = new HtmlRenderer(services, NullLoggerFactory.Instance);
+        var view = await renderer.Dispatcher.InvokeAsync(() => renderer.RenderComponentAsync<ExportMessageBox>(ParameterView.FromDictionary(new Dictionary<string, object> { { "DataContext", export } })));
+
+        await export.ShareCommand.ExecuteAsync();
+
+        Assert.Contains(export.PublicationUri, await renderer.Dispatcher.InvokeAsync(() => view.ToHtmlString()));
     }
 
     [Fact]

@@ -7,6 +7,7 @@ using AntDesign;
 using ByteSizeLib;
 using LorraLia.Blazor.Shared.Services;
 using LorraLia.Loader.Shared.Api;
+using LorraLia.Loader.Shared.Services;
 using LorraLia.Shared;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Sharing;
@@ -43,7 +44,8 @@ public sealed class ExportMessageBoxViewModel : DisposableReactiveObject, IExpor
         IConfigSerializer configSerializer,
         IBlazorSaveFileDialog saveFileDialog,
         Lazy<IClipboardManager> clipboardManager,
-        Lazy<IExceptionReportingService> problemReporter)
+        Lazy<IExceptionReportingService> problemReporter,
+        IBrowserAuthenticationService authenticationService)
     {
         this.shareProvider = shareProvider;
         this.sharedServices = sharedServices;
@@ -72,6 +74,9 @@ public sealed class ExportMessageBoxViewModel : DisposableReactiveObject, IExpor
                 PublicationUri = null;
                 Error = null;
             })
+            .AddTo(Anchors);
+        authenticationService.WhenAnyValue(x => x.State)
+            .Subscribe(x => IsAuthenticated = x?.Status == BrowserAuthenticationStatus.Authenticated)
             .AddTo(Anchors);
     }
 
@@ -110,7 +115,10 @@ public sealed class ExportMessageBoxViewModel : DisposableReactiveObject, IExpor
 
     public bool IsBusy { get; private set; }
 
-    public bool IsAuthenticated => false;
+    /// <summary>
+    /// Whether the user is signed in with the loader.
+    /// </summary>
+    public bool IsAuthenticated { get; private set; }
 
     public ByteSize ContentSize => ByteSize.FromBytes(AuraTree?.AuraList.Values.Sum(x => x.Token.ToString().Length) ?? 0);
 
