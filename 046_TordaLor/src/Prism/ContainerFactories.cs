@@ -3,29 +3,6 @@ using Unity;
 
 namespace TordaLor.Prism;
 
-/// <summary>
-/// Resolves T from the container on every call; whether the result is a new or shared instance
-/// depends on how T is registered.
-/// </summary>
-internal sealed class UnityFactory<T> : INamedFactory<T>, ICachingProxyFactory<T>, IFactory<T>
-{
-    private readonly IUnityContainer container;
-
-    public UnityFactory(IUnityContainer container)
-    {
-        // Fails at construction so a missing container is not first noticed inside Create.
-        Guard.ArgumentNotNull(container, nameof(container));
-
-        this.container = container;
-    }
-
-    public T Create()
-        => container.Resolve<T>();
-
-    public T Create(string name) 
-        => container.Resolve<T>(name);
-}
-
 internal sealed class UnityFactory2<T, TP1> : IFactory<T, TP1>, INamedFactory<T, TP1>
 {
     private readonly IUnityContainer container;

@@ -4,29 +4,6 @@ using Unity.Resolution;
 
 namespace TordaLor.Prism;
 
-/// <summary>
-/// Each Create call resolves through the container, so lifetime is whatever the registration
-/// defines, not a new instance per call.
-/// </summary>
-internal sealed class UnityFactory<TObject> : INamedFactory<TObject>, ICachingProxyFactory<TObject>, IFactory<TObject>
-{
-    private readonly IUnityContainer container;
-
-    public UnityFactory(IUnityContainer container)
-    {
-        Guard.ArgumentNotNull(container, nameof(container));
-        this.container = container;
-    }
-        
-    public TObject Create() => container.Resolve<TObject>();
-
-    /// <summary>
-    /// Resolves the registration with this name; resolving an unregistered name behaves as the
-    /// container does for that type.
-    /// </summary>
-    public TObject Create(string name) => container.Resolve<TObject>(name);
-}
-
 internal sealed class UnityFactoryOneParameter<TObject, TArg1> : IFactory<TObject, TArg1>, INamedFactory<TObject, TArg1>
 {
     private readonly IUnityContainer container;

@@ -7,34 +7,6 @@ using Unity.Resolution;
 
 namespace TordaLor.Prism;
 
-/// <summary>
-/// Every Create call goes to the container, so lifetime and sharing follow the container
-/// registration of T.
-/// </summary>
-internal sealed class ContainerFactory<T> : INamedFactory<T>, ICachingProxyFactory<T>, IFactory<T>
-{
-    private readonly IUnityContainer container;
-
-    public ContainerFactory(
-        IUnityContainer container)
-    {
-        Guard.ArgumentNotNull(container, nameof(container));
-        this.container = container;
-    }
-
-    public T Create()
-    {
-        return container.Resolve<T>();
-    }
-
-    public T Create(string name)
-    {
-        // Resolves the registration under this name; a different name can yield a different
-        // implementation of T.
-        return container.Resolve<T>(name);
-    }
-}
-
 internal sealed class ContainerFactoryWithArg1<T, TArg1> : IFactory<T, TArg1>, INamedFactory<T, TArg1>
 {
     private readonly IUnityContainer container;

@@ -14,45 +14,6 @@ using shortid.Configuration;
 
 namespace TordaLor.Services;
 
-internal sealed class ExactTypeComparer<T> : BaseTypeComparer
-{
-    private static readonly Type SpecializedType = typeof (T);
-    private static readonly IEqualityComparer<T> EqualityComparer = System.Collections.Generic.EqualityComparer<T>.Default;
-
-    public ExactTypeComparer(RootComparer rootComparer)
-        : base(rootComparer)
-    {
-    }
-
-    public override bool IsTypeMatch(Type type1, Type type2)
-    {
-        // Only an exact match on both sides applies; derived types and interfaces fall through to
-        // other comparers.
-        return type1 == SpecializedType && type2 == SpecializedType;
-    }
-
-    public override void CompareType(CompareParms parms)
-    {
-        // A null on either side adds no difference here.
-        if (parms.Object1 == null || parms.Object2 == null)
-            return;
-
-        if (parms.Object1 is not T left)
-        {
-            return;
-        }
-        if (parms.Object2 is not T right)
-        {
-            return;
-        }
-        // Only values unequal under the default equality comparer of T are recorded as a
-        // difference.
-        if (EqualityComparer.Equals(left, right))
-            return;
-        AddDifference(parms);
-    }
-}
-
 internal sealed class ReactiveTimer : DisposableReactiveObject, IObservable<long>
 {
     private static readonly IFluentLog Log = typeof(ReactiveTimer).PrepareLogger();
@@ -221,48 +182,5 @@ internal sealed class ReactiveTimer : DisposableReactiveObject, IObservable<long
     {
         base.FormatToString(builder);
         builder.Append(timerToStringValue.Value);
-    }
-}
-
-internal sealed class ShortIdGenerator : IUniqueIdGenerator
-{
-    private readonly IClock clock;
-    private static readonly GenerationOptions GenOptions = new GenerationOptions
-    {
-        UseSpecialCharacters = false,
-        UseNumbers = true,
-        Length = 12
-    };
-
-
-    public ShortIdGenerator(IClock clock)
-    {
-        this.clock = clock;
-        // This sets the alphabet globally for ShortId, so every generator instance shares it.
-        ShortId.SetCharacters("abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789");
-    }
-
-    public string Next()
-    {
-        return NextWithOptionalTimestamp(true);
-    }
-
-    public string NextWithOptionalTimestamp(bool dateTimePrefix)
-    {
-        // With the prefix, ids start with six digits of the UTC date, so they sort by day before
-        // the 12-character random part.
-        var datePrefix = dateTimePrefix ? $"{clock.UtcNow:yyMMdd}" : "";
-        return datePrefix + NextShortIdValue();
-    }
-
-    public string Next(string prefix)
-    {
-        // The given prefix comes before the date prefix.
-        return prefix + Next();
-    }
-
-    private static string NextShortIdValue()
-    {
-        return ShortId.Generate(GenOptions);
     }
 }

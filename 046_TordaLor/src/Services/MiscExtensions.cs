@@ -13,7 +13,6 @@ using DynamicData.Kernel;
 using KellermanSoftware.CompareNetObjects;
 using KellermanSoftware.CompareNetObjects.TypeComparers;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using TordaLor.Logging;
@@ -21,46 +20,6 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Services
 {
-    internal sealed class NumericTypeComparer<T> : BaseTypeComparer
-    {
-        private static readonly Type Type = typeof(T);
-
-        private static readonly IEqualityComparer<T> TypeComparer = EqualityComparer<T>.Default;
-
-        public NumericTypeComparer(RootComparer rootComparer) : base(rootComparer)
-        {
-        }
-
-        public override bool IsTypeMatch(Type type1, Type type2)
-        {
-            // Both sides must be exactly T. Derived or different types fall through to other
-            // comparers.
-            return type1 == Type && type2 == Type;
-        }
-
-        public override void CompareType(CompareParms parms)
-        {
-            if (parms.Object1 == null || parms.Object2 == null)
-            {
-                return;
-            }
-            
-            if (parms.Object1 is not T obj1 || parms.Object2 is not T obj2)
-            {
-                return;
-            }
-
-            // Equality uses T's default comparer, so values are compared by their own Equals
-            // rather than by reference.
-            if (TypeComparer.Equals(obj1, obj2))
-            {
-                return;
-            }
-
-            AddDifference(parms);
-        }
-    }
-
     internal sealed class FreeSleepController : ISleepController
     {
         private static readonly IFluentLog Log = typeof(FreeSleepController).PrepareLogger();
@@ -227,55 +186,6 @@ namespace TordaLor.Services
         {
             base.FormatToString(builder);
             builder.Append(toStringValue.Value);
-        }
-    }
-
-    internal sealed class UniqueIdGenerator : IUniqueIdGenerator
-    {
-        private readonly IClock clock;
-
-        public UniqueIdGenerator(IClock clock)
-        {
-            this.clock = clock;
-            // The character set is global to the shortid library, so every constructed generator
-            // resets it for the whole process.
-            shortid.ShortId.SetCharacters("-_abcdefghijklmnopqrstuvwxyzABCDEFGHJKLMNOPQRSTUVWXYZ1234567890");
-        }
-
-        public string Next()
-        {
-            return Next(true);
-        }
-
-        public string Next(bool useTimestamp)
-        {
-            // The timestamp is 12 digits (two-digit year through seconds, UTC). With it, an id is
-            // 24 characters; without it, 12.
-            string timestamp = useTimestamp
-                ? $"{clock.UtcNow:yyMMddHHmmss}"
-                : string.Empty; 
-            return timestamp + GenerateShortId();
-        }
-
-        /// <summary>
-        /// The prefix is prepended to a timestamped id. A null prefix concatenates as nothing.
-        /// </summary>
-        public string Next(string prefix)
-        {
-            return prefix + Next();
-        }
-
-        private static readonly shortid.Configuration.GenerationOptions ShortIdGenerationOptions = new()
-        {
-            UseSpecialCharacters = false,
-            UseNumbers = true,
-            Length = 12
-        };
-
-
-        private static string GenerateShortId()
-        {
-            return shortid.ShortId.Generate(ShortIdGenerationOptions);
         }
     }
 }

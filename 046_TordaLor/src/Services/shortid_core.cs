@@ -55,41 +55,6 @@ internal sealed class EqualityComparerTypeComparer<T> :
     }
 }
 
-internal sealed class SleepController : ISleepController
-{
-    private static readonly IFluentLog Log = typeof(SleepController).PrepareLogger();
-    /// <summary>
-    /// Lazy makes creation of the single instance thread-safe on first access.
-    /// </summary>
-    private static readonly Lazy<SleepController> InstanceSupplier = new(() => new SleepController());
-    private ISleepProvider _provider;
-
-    private SleepController()
-    {
-        Provider = new yidijandmh();
-    }
-
-    public static SleepController Instance => InstanceSupplier.Value;
-
-    public ISleepProvider Provider
-    {
-        get => _provider;
-        private set => _provider = value;
-    }
-
-    public void SetProvider(ISleepProvider provider)
-    {
-        // Null is rejected so Provider is never null after construction.
-        if (provider == null)
-        {
-            throw new ArgumentNullException(nameof(provider));
-        }
-
-        Log.Info($"Changing sleep provider; oldProvider: {Provider}; newProvider: {provider}");
-        Provider = provider;
-    }
-}
-
 internal sealed class SequentialTimer :
     DisposableReactiveObject,
     IObservable<long>
@@ -262,49 +227,5 @@ internal sealed class SequentialTimer :
     {
         base.FormatToString(stringBuilder);
         stringBuilder.Append(_description.Value);
-    }
-}
-
-internal sealed class ShortUniqueIdGenerator :
-    IUniqueIdGenerator
-{
-    private static readonly GenerationOptions Options = new()
-    {
-        UseSpecialCharacters = false, UseNumbers = true, Length = 12,
-    };
-    private readonly IClock _clock;
-
-    public ShortUniqueIdGenerator(IClock clock)
-    {
-        _clock = clock;
-        // This sets the character set for the shortid library globally, affecting every caller in
-        // the process, and it runs again for each new instance.
-        ShortId.SetCharacters("AH3WrP");
-    }
-
-    public string Next()
-    {
-        return Generate(true);
-    }
-
-    public string Generate(
-        bool includeDateTime)
-    {
-        // When includeDateTime is true, a timestamp formatted from the clock's UTC time is
-        // prepended. An empty string is used otherwise.
-        return (includeDateTime
-                   ? $"{_clock.UtcNow:HiWZyHJlcVr1}"
-                   : "") + GenerateShortId();
-    }
-
-    public string Next(string prefix)
-    {
-        // The prefix goes before the timestamp, so ids that share a prefix still group together.
-        return prefix + Next();
-    }
-
-    private static string GenerateShortId()
-    {
-        return ShortId.Generate(Options);
     }
 }
