@@ -18,28 +18,6 @@ namespace LorraLia.Loader.Api {
       public const int ChangesFieldNumber = 1;
     }
 
-    /// <summary>
-    ///   Represents a single changelog entry with version, date and content
-    /// </summary>
-    [global::System.Diagnostics.DebuggerDisplay("{ToString(),nq}")]
-    public sealed class ChangelogEntry
-    {
-      /// <summary>Field number for the "version" field.</summary>
-      public const int VersionFieldNumber = 1;
-
-      /// <summary>Field number for the "content" field.</summary>
-      public const int ContentFieldNumber = 2;
-
-      /// <summary>Field number for the "release_date" field.</summary>
-      public const int ReleaseDateFieldNumber = 3;
-
-      /// <summary>Field number for the "format" field.</summary>
-      public const int FormatFieldNumber = 4;
-
-      /// <summary>Field number for the "TwoLetterISOLanguageName" field.</summary>
-      public const int TwoLetterISOLanguageNameFieldNumber = 5;
-    }
-
     #endregion
 }
 #endregion Designer generated code

@@ -37,7 +37,7 @@ public sealed class ChangelogResponse
 /// cannot be swapped.
 /// </summary>
 [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-public sealed class ChangelogEntry
+public sealed partial class ChangelogEntry
 {
   /// <summary>Field number for the "Version" field.</summary>
   public const int VersionFieldNumber = 1;

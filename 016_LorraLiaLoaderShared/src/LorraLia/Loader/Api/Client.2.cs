@@ -51,13 +51,6 @@ public sealed class ClientInfoResponse
 
 }
 
-[global::System.Diagnostics.DebuggerDisplay("{ToString(),nq}")]
-public sealed class VersionCheckRequest
-{
-    /// <summary>Field number for the "client_version" field.</summary>
-    public const int ClientVersionFieldNumber = 1;
-}
-
 /// <summary>
 /// The map's only field is number 3, not 1, and must match the peer.
 /// </summary>

@@ -39,23 +39,6 @@ namespace LorraLia.Loader.Api {
     /// <summary>Field number for the "LicenseDuration" field.</summary>
     public const int LicenseDurationFieldNumber = 1;
   }
-  /// <summary>
-  /// EnvironmentInfo sits at 3 here but at 1 in ClientInfoRequest, because numbering is per message
-  /// and the two are never matched by number.
-  /// </summary>
-  [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-  public sealed class LoginRequest
-  {
-
-    /// <summary>Field number for the "User" field.</summary>
-    public const int UserFieldNumber = 1;
-
-    /// <summary>Field number for the "PasswordHash" field.</summary>
-    public const int PasswordHashFieldNumber = 2;
-
-    /// <summary>Field number for the "EnvironmentInfo" field.</summary>
-    public const int EnvironmentInfoFieldNumber = 3;
-  }
 
   #endregion
 

@@ -41,25 +41,6 @@ namespace LorraLia.Loader.Api {
 
   }
 
-  [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-  public sealed class ChatMessage
-      {
-    #region Properties
-    /// <summary>
-    /// Field numbers identify each field on the wire, so changing or reusing one breaks decoding
-    /// between sides built from different definitions.
-    /// </summary>
-    public const int IdFieldNumber = 1;
-    public const int UsernameFieldNumber = 2;
-    public const int ContentFieldNumber = 3;
-    public const int TimestampFieldNumber = 4;
-    public const int EditedTimestampFieldNumber = 5;
-    public const int IsReadFieldNumber = 6;
-
-    #endregion
-
-  }
-
   #endregion
 
 }

@@ -43,7 +43,7 @@ namespace LorraLia.Loader.Api {
   /// takes 3 must match what the server expects at 3, since peers match fields only by number.
   /// </summary>
   [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-  public sealed class LoginResponse {
+  public sealed partial class LoginResponse {
     /// <summary>Field number for the "license" field.</summary>
     public const int LicenseFieldNumber = 1;
 
