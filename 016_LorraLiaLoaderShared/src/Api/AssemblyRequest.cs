@@ -30,23 +30,3 @@ public sealed record ClientInfo : IEquatable<ClientInfo>
         return $"{nameof(Username)}: {Username}, {nameof(MachineName)}: {MachineName}, {nameof(EnvironmentInfo)}: {EnvironmentInfo}, {nameof(UserIp)}: {UserIp}, {nameof(ApplicationInstanceId)}: {ApplicationInstanceId}, {nameof(PasswordHash)}: {PasswordHash}";
     }
 }
-
-public sealed record LicenseResponse : IEquatable<LicenseResponse>
-{
-    public Version ServerVersion { get; set; }
-
-    public string License { get; set; }
-
-    public string Token { get; set; }
-
-    /// <summary>
-    /// Not part of the text output. Record equality compares this dictionary by reference.
-    /// </summary>
-    public IDictionary<string, string> AssemblyKeyByName { get; set; }
-
-    public override string ToString()
-    {
-        // Includes the full license and token text.
-        return $"{nameof(ServerVersion)}: {ServerVersion}, {nameof(License)}: {License}, {nameof(Token)}: {Token}";
-    }
-}

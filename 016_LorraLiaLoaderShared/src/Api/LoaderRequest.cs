@@ -27,21 +27,6 @@ namespace LorraLia.Loader.Shared.Api
         public Guid ApplicationInstanceId { get; set; }
     }
 
-    public sealed record LoaderResponse
-    {
-        public Version ServerVersion { get; set; }
-
-        public string License { get; set; }
-
-        public string Token { get; set; }
-
-        /// <summary>
-        /// Record equality compares this dictionary by reference, so two responses with equal
-        /// entries in different dictionaries are unequal.
-        /// </summary>
-        public IDictionary<string, string> AssemblyKeyByName { get; set; }
-    }
-
     public sealed record LoaderCredentials
     {
         public string Username { get; set; }

@@ -32,7 +32,7 @@ namespace LorraLia.Loader.Shared.Api
     /// <summary>	
     /// Interface IShareApi to simplify implement new instance of a proxy class exutable to communicate with server.	
     /// </summary>	
-    public interface IShareApi {
+    public partial interface IShareApi {
         [RestEase.PostAttribute("api/share/new")]
         System.Threading.Tasks.Task<EntityId> CreateShare([RestEase.BodyAttribute] ContentRequest request);
         [RestEase.PostAttribute("api/share/{shareId}")]
