@@ -1,7 +1,7 @@
 /// <summary>
 /// Holds two tree nodes; either may be null.
 /// </summary>
-internal sealed class NodePair
+internal sealed partial class NodePair
 {
     internal TreeNode First;
 
