@@ -8,7 +8,7 @@ using Grpc.Core;
 /// Helpers for gRPC streams and call metadata. The keys used here ("api_token", "client_version",
 /// "api_culture") must match on both the client and the server.
 /// </summary>
-public static class GrpcExtensions
+public static partial class GrpcExtensions
 {
     public static IObservable<T> ToObservable<T>(this IAsyncStreamReader<T> asyncStream)
     {

@@ -12,7 +12,7 @@ using Unity;
 
 namespace LorraLia.Loader.Shared.Scaffolding
 {
-    public static class GrpcExtensions
+    public static partial class GrpcExtensions
     {
         public static IObservable<T> AsObservable<T>([NotNull] this IAsyncStreamReader<T> reader)
         {
