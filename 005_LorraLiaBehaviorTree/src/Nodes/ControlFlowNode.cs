@@ -6,9 +6,9 @@ using System.Threading.Tasks;
 namespace LorraLia.BehaviorTree.Nodes;
 
 /// <summary>
-/// Ticks its children in turn, then steps down into the children of the node the tick reports back,
-/// until a child stays Running or Idle or nothing is left to step into; the walk ends with the status of its
-/// last pass (Idle when there were no children).
+/// Ticks its children in turn, in their shown and saved order (ChildrenAsList), then steps down into the children
+/// of the node the tick reports back, until a child stays Running or Idle or nothing is left to step into; the walk
+/// ends with the status of its last pass (Idle when there were no children).
 /// </summary>
 public abstract class ControlFlowNode<T> : NodeBase<T>, IControlFlowNode where T : BTControlFlowNodePropertiesBase, new()
 {
@@ -18,7 +18,7 @@ public abstract class ControlFlowNode<T> : NodeBase<T>, IControlFlowNode where T
     {
         var node = default(IBTNode);
         var status = NodeStatus.Idle;
-        var children = Children.Items.ToArray();
+        var children = ChildrenAsList.Items.ToArray();
 
         while (children.Length > 0)
         {
