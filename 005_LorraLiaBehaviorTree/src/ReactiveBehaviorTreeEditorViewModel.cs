@@ -16,8 +16,8 @@ namespace LorraLia.BehaviorTree;
 
 /// <summary>
 /// The editor of one behavior-tree root: the tree shown (SelectedBehaviorTree), the selected nodes, the node kinds
-/// that can be added (the [AuraEntity] nodes of this part) and the commands of the toolbar. Nodes are added to and
-/// removed from the root's trees, so every change reaches the tree's saved properties.
+/// that can be added (the [AuraEntity] nodes the parts register at the start) and the commands of the toolbar. Nodes
+/// are added to and removed from the root's trees, so every change reaches the tree's saved properties.
 /// The commands that need the node-graph canvas, a file dialog, the clipboard, a second window or an edit history
 /// (zoom, arrange, load/save to file, copy/paste, documentation, popouts, undo/redo, macros) fail with
 /// NotSupportedException: this program has none of those hosts yet.
@@ -47,7 +47,7 @@ public sealed class ReactiveBehaviorTreeEditorViewModel : DisposableReactiveObje
         KnownNodes = knownNodes.AsObservableList().AddTo(Anchors);
         TemplateNodes = templateNodes.AsObservableList().AddTo(Anchors);
         SharedNodes = sharedNodes.AsObservableList().AddTo(Anchors);
-        knownNodes.AddRange(typeof(INode).Assembly.GetTypes()
+        knownNodes.AddRange(sharedServices.AuraObjectFactory.ModelTypes
             .Where(x => !x.IsAbstract && typeof(INode).IsAssignableFrom(x) && x.IsDefined(typeof(AuraEntityAttribute), inherit: false))
             .Where(x => x != typeof(BehaviorTreeRootNode) && x != typeof(BehaviorTreeNode))
             .Select(x => new AuraEntityDescriptor

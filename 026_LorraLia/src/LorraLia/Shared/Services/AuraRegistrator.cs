@@ -25,6 +25,8 @@ public sealed class AuraRegistrator : IAuraRegistrator, IAuraObjectFactory
         this.container = container;
     }
 
+    public IEnumerable<Type> ModelTypes => modelTypeByPropertiesType.Values;
+
     public void Register<TAuraModelEditor, TAuraModel>()
         where TAuraModelEditor : IAuraPropertiesEditor<TAuraModel>
         where TAuraModel : IAuraObject

@@ -7,6 +7,11 @@ namespace LorraLia.Shared.Services;
 /// </summary>
 public interface IAuraObjectFactory
 {
+    /// <summary>
+    /// The model types registered, one per properties type.
+    /// </summary>
+    IEnumerable<Type> ModelTypes { get; }
+
     IDefaultVariableEditor CreateVariableEditor(Type modelType);
     /// <summary>
     /// Builds a placeholder entity for properties whose real model type is not available.
