@@ -1,4 +1,4 @@
-// Stand-in for PInvoke.User32 (not served): the user32.dll functions, enums and delegates the parts call,
+// Stand-in for PInvoke.User32 (not served): the user32.dll functions, enums, structs and delegates the parts call,
 // declared over the real user32.dll.
 using System;
 using System.Runtime.InteropServices;
@@ -45,6 +45,65 @@ public static partial class User32
     {
         MONITOR_DEFAULTTONEAREST = 0x00000002,
     }
+
+    public enum InputType : uint
+    {
+        INPUT_KEYBOARD = 1,
+    }
+
+    [Flags]
+    public enum KEYEVENTF : uint
+    {
+        KEYEVENTF_KEYUP = 0x0002,
+    }
+
+    public enum VirtualKey : ushort
+    {
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct INPUT
+    {
+        public InputType type;
+        public InputUnion Inputs;
+
+        /// <summary>
+        /// MOUSEINPUT, the largest of the union, gives INPUT the size that SendInput checks.
+        /// </summary>
+        [StructLayout(LayoutKind.Explicit)]
+        public struct InputUnion
+        {
+            [FieldOffset(0)]
+            public MOUSEINPUT mi;
+
+            [FieldOffset(0)]
+            public KEYBDINPUT ki;
+        }
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct KEYBDINPUT
+    {
+        public VirtualKey wVk;
+        public ushort wScan;
+        public KEYEVENTF dwFlags;
+        public uint time;
+        public IntPtr dwExtraInfo;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct MOUSEINPUT
+    {
+        public int dx;
+        public int dy;
+        public int mouseData;
+        public uint dwFlags;
+        public uint time;
+        public IntPtr dwExtraInfo;
+    }
+
+    [DllImport("user32.dll", SetLastError = true)]
+    public static extern uint SendInput(int nInputs, INPUT[] pInputs, int cbSize);
 
     [DllImport("user32.dll", SetLastError = true)]
     public static extern IntPtr SetWinEventHook(WindowsEventHookType eventMin, WindowsEventHookType eventMax, IntPtr hmodWinEventProc, WinEventProc lpfnWinEventProc, int idProcess, int idThread, WindowsEventHookFlags dwFlags);

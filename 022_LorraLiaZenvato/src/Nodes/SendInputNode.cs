@@ -1,13 +1,13 @@
+using LorraLia.BehaviorTree.Nodes;
 using LorraLia.Shared;
-using LorraLia.Shared.Model;
 
 namespace LorraLia.Zenvato.Nodes;
 
 /// <summary>
-/// Base of the nodes that send input. OwnConfiguration is the node's current settings: loading replaces it, saving
-/// hands out a copy of it.
+/// Base of the behavior-tree action nodes that send input. OwnConfiguration is the node's current settings: loading
+/// replaces it, saving hands out a copy of it with the node's own members (name, position, enabled) written in.
 /// </summary>
-public abstract class SendInputNode<TProperties> : AuraObjectBase<TProperties>
+public abstract class SendInputNode<TProperties> : ActionNode<TProperties>
     where TProperties : SendInputNodeProperties, new()
 {
     protected TProperties OwnConfiguration { get; private set; } = new();
@@ -20,6 +20,8 @@ public abstract class SendInputNode<TProperties> : AuraObjectBase<TProperties>
 
     protected override IAuraProperties SaveProperties()
     {
-        return ((SendInputNodeProperties)OwnConfiguration) with { };
+        var result = (TProperties)(((SendInputNodeProperties)OwnConfiguration) with { });
+        VisitSave(result);
+        return result;
     }
 }

@@ -21,6 +21,7 @@ using LorraLia.UI.AuraTree.Services;
 using LorraLia.UI.MainWindow;
 using LorraLia.UI.MainWindow.ViewModels;
 using LorraLia.UI.Core.Models;
+using LorraLia.Zenvato.Nodes;
 using TordaLor.Modularity;
 using Unity;
 using Xunit;
@@ -238,6 +239,51 @@ public class BehaviorTreeStartTests : IDisposable
         Assert.Contains(script.Workspace.CurrentSolution.GetProject(script.ContainerProjectId)!.Documents, x => x.Name == "Script1.cs");
         await Task.Delay(3500); // past the autosave periods of node, root and tree: loading the files is no change, the tree is not written again
         Assert.Equal(written, File.GetLastWriteTimeUtc(savedFile));
+    }
+
+    [Fact]
+    public async Task ChildrenTickInTheirShownAndSavedOrder()
+    {
+        SaveTree(Node(new SelectorNodeProperties(), Fixed(NodeStatus.Success), Fixed(NodeStatus.Success), Fixed(NodeStatus.Success)));
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        using var editor = container.Resolve<IReactiveBehaviorTreeEditor>();
+        editor.Root = (IBehaviorTreeRootNode) Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
+        var selector = editor.Root.MainTree.ChildrenAsList.Items.Single();
+
+        await editor.MoveNodeUpCommand.ExecuteAsync(selector.ChildrenAsList.Items.Last()); // shown and saved: first, third, second
+        var moved = DateTime.Now;
+        await WaitFor(() => selector.LastTickTimestamp > moved);
+
+        Assert.Equal(new NodeStatus?[] { NodeStatus.Success, null, null }, selector.ChildrenAsList.Items.Select(x => x.Status));
+    }
+
+    [Fact]
+    public void TheEditorOffersTheNodeKindsThePartsRegister()
+    {
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        using var editor = container.Resolve<IReactiveBehaviorTreeEditor>();
+
+        Assert.Superset(new HashSet<string> { "Sequence", "Color Check", "Image Search", "ML Search", "ML Find Class", "Key Press" }, editor.KnownNodes.Items.Select(x => x.Name).ToHashSet());
+    }
+
+    [Fact]
+    public async Task AKeyPressAddedThroughTheEditorIsSavedAndLoadedAtTheNextStart()
+    {
+        // The selector stops at its first child, so no key press is ticked (no key is sent here).
+        SaveTree(Node(new SelectorNodeProperties(), Fixed(NodeStatus.Success), Node(new KeyPressActionNodeProperties { Key = "A" })));
+        using (var container = StartContainer.Create("--appDataDirectory", dataDirectory))
+        {
+            using var editor = container.Resolve<IReactiveBehaviorTreeEditor>();
+            editor.Root = (IBehaviorTreeRootNode) Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
+            await editor.SelectNodes(new[] { editor.Root.MainTree.ChildrenAsList.Items.Single() });
+            await editor.AddNewNodeCommand.ExecuteAsync(editor.KnownNodes.Items.Single(x => x.Name == "Key Press"));
+            await WaitFor(() => File.ReadAllText(savedFile).Split("\"Key\":").Length == 3);
+        }
+
+        using var next = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var root = (IBehaviorTreeRootNode) Assert.Single(next.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
+        var keyPresses = root.MainTree.ChildrenAsList.Items.Single().ChildrenAsList.Items.Skip(1).Cast<KeyPressActionNode>().ToArray();
+        Assert.Equal(new[] { "A", null }, keyPresses.Select(x => x.Properties.Key));
     }
 
     private static async Task WaitFor(Func<bool> condition)
