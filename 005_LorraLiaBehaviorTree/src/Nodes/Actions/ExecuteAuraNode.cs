@@ -2,7 +2,9 @@ using LorraLia.DefaultAuras.Actions.ExecuteAura;
 using LorraLia.Shared;
 using LorraLia.Shared.Metadata;
 using LorraLia.Shared.Model;
+using LorraLia.Shared.Scaffolding;
 using LorraLia.Shared.Services;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Nodes.Actions;
 
@@ -20,6 +22,15 @@ public sealed partial class ExecuteAuraNode : ActionNode<ExecuteAuraNodeProperti
     [AuraProperty]
     public ExecuteAuraStrategy Strategy { get; set; }
 
+    private readonly IAuraListStateEvaluator linkedAuras;
+
+    /// <summary>
+    /// Made by the container; it follows the node's context, in whose shared services it finds the linked items.
+    /// </summary>
     [Unity.Dependency]
-    public IAuraListStateEvaluator LinkedAuras { get; init; }
+    public IAuraListStateEvaluator LinkedAuras
+    {
+        get => linkedAuras;
+        init => linkedAuras = value.InheritContext(this).AddTo(Anchors);
+    }
 }

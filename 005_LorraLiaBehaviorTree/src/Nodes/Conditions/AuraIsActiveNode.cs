@@ -1,6 +1,8 @@
 using LorraLia.Shared;
 using LorraLia.Shared.Metadata;
+using LorraLia.Shared.Scaffolding;
 using LorraLia.Shared.Services;
+using TordaLor.Scaffolding;
 
 namespace LorraLia.BehaviorTree.Nodes.Conditions;
 
@@ -10,6 +12,15 @@ namespace LorraLia.BehaviorTree.Nodes.Conditions;
 [AuraEntity(Name = "Aura Is Active")]
 public sealed partial class AuraIsActiveNode : ConditionNode<AuraIsActiveNodeProperties>, IHasLinkedAuras
 {
+    private readonly IAuraListStateEvaluator linkedAuras;
+
+    /// <summary>
+    /// Made by the container; it follows the node's context, in whose shared services it finds the linked items.
+    /// </summary>
     [Unity.Dependency]
-    public IAuraListStateEvaluator LinkedAuras { get; init; }
+    public IAuraListStateEvaluator LinkedAuras
+    {
+        get => linkedAuras;
+        init => linkedAuras = value.InheritContext(this).AddTo(Anchors);
+    }
 }

@@ -13,22 +13,30 @@ using TordaLor.Scaffolding;
 namespace LorraLia.Shared.Services;
 
 /// <summary>
-/// Links auras and folders by id, looked up in the shared services of its Context, and combines their states:
+/// Links auras and folders by id, looked up in the shared services of its Context, and combines their states;
+/// ItemsById, AurasById, FoldersById and BehaviorTreesById hold the linked items (its saved ids), not every item:
 /// OperationMode All needs every link active, Any at least one; a link whose state is unknown leaves the result
 /// unknown unless another link already decides it. Without links IsActive is DefaultEvaluatorIsActive.
 /// </summary>
 public sealed class AuraListStateEvaluator : AuraObjectBase<AuraEvaluatorProperties>, IAuraListStateEvaluator
 {
     private readonly SourceList<IAuraListEvaluator> listEvaluators = new();
+    private readonly IObservableCache<IEyeItem, string> allItemsById;
+    private readonly IObservableCache<IAura, string> allAurasById;
 
     public AuraListStateEvaluator()
     {
         listEvaluators.AddTo(Anchors);
-        ItemsById = this.WhenAnyValue(x => x.Context)
+        allItemsById = this.WhenAnyValue(x => x.Context)
             .Select(x => x?.EyeSharedServices?.ItemsById?.Connect() ?? Observable.Never<IChangeSet<IEyeItem, string>>())
             .Switch()
             .AsObservableCache()
             .AddTo(Anchors);
+        allAurasById = allItemsById.Connect().Filter(x => x is IAura).Transform(x => (IAura) x).AsObservableCache().AddTo(Anchors);
+        var isLinked = listEvaluators.Connect().Select(_ => Unit.Default).StartWith(Unit.Default)
+            .Select(_ => listEvaluators.Items.Select(x => x.ItemId).ToHashSet())
+            .Select(ids => (Func<IEyeItem, bool>) (x => ids.Contains(x.Id)));
+        ItemsById = allItemsById.Connect().Filter(isLinked).AsObservableCache().AddTo(Anchors);
         AurasById = ItemsById.Connect().Filter(x => x is IAura).Transform(x => (IAura) x).AsObservableCache().AddTo(Anchors);
         FoldersById = ItemsById.Connect().Filter(x => x is IFolder).Transform(x => (IFolder) x).AsObservableCache().AddTo(Anchors);
         BehaviorTreesById = ItemsById.Connect().Filter(x => x is IBehaviorTree).Transform(x => (IBehaviorTree) x).AsObservableCache().AddTo(Anchors);
@@ -88,7 +96,7 @@ public sealed class AuraListStateEvaluator : AuraObjectBase<AuraEvaluatorPropert
 
     public IAuraListEvaluator AddItemById(string itemId)
     {
-        return ItemsById.Lookup(itemId).ValueOr(() => null) is IFolder ? AddFolderById(itemId) : AddAuraById(itemId);
+        return allItemsById.Lookup(itemId).ValueOr(() => null) is IFolder ? AddFolderById(itemId) : AddAuraById(itemId);
     }
 
     public void Remove(IAuraListEvaluator evaluator)
@@ -180,8 +188,8 @@ public sealed class AuraListStateEvaluator : AuraObjectBase<AuraEvaluatorPropert
             evaluators.Add(this);
             Evaluators = evaluators.AsObservableList().AddTo(Anchors);
 
-            owner.AurasById.Connect().Select(_ => Unit.Default).StartWith(Unit.Default)
-                .Select(_ => owner.AurasById.Lookup(auraId).ValueOr(() => null))
+            owner.allAurasById.Connect().Select(_ => Unit.Default).StartWith(Unit.Default)
+                .Select(_ => owner.allAurasById.Lookup(auraId).ValueOr(() => null))
                 .DistinctUntilChanged()
                 .Do(x => Aura = x)
                 .Select(x => x == null ? Observable.Return<bool?>(null) : x.WhenAnyValue(y => y.IsActive))
@@ -227,7 +235,7 @@ public sealed class AuraListStateEvaluator : AuraObjectBase<AuraEvaluatorPropert
         public FolderLinkEvaluator(AuraListStateEvaluator owner, string folderId)
         {
             FolderId = folderId;
-            var auraEvaluators = owner.AurasById.Connect()
+            var auraEvaluators = owner.allAurasById.Connect()
                 .Filter(x => IsInFolder(x, folderId))
                 .Transform(x => new AuraLinkEvaluator(owner, x.Id))
                 .DisposeMany()
@@ -241,7 +249,7 @@ public sealed class AuraListStateEvaluator : AuraObjectBase<AuraEvaluatorPropert
                 .Subscribe(condition =>
                 {
                     var items = auraEvaluators.Items.ToArray();
-                    Folder = owner.FoldersById.Lookup(folderId).ValueOr(() => null);
+                    Folder = owner.allItemsById.Lookup(folderId).ValueOr(() => null) as IFolder;
                     HasCyclicReferences = items.Any(x => x.HasCyclicReferences);
                     IsActive = Combine(items.Select(x => x.IsActive), condition ?? AuraEvaluatorConditionType.AllActive);
                 })

@@ -11,6 +11,7 @@ using LorraLia.Scripting.Services;
 using LorraLia.Shared;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Modularity;
+using LorraLia.Shared.Scaffolding;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using ReactiveUI;
@@ -59,7 +60,7 @@ internal abstract class CsharpScriptTriggerBase<TProperties> : LegacyAuraTrigger
         scriptRunner = new AuraScriptRunner<AuraScriptSandbox>(Script, container).AddTo(Anchors);
         // An edit of the script (its source, packages or files) is a change of this object, so its aura is saved.
         RaisePropertiesWhen(Script.WhenAnyProperty(x => x.SourceCode, x => x.PackageReferences, x => x.Projects));
-        LinkedAuras = linkedAuras.AddTo(Anchors);
+        LinkedAuras = linkedAuras.InheritContext(this).AddTo(Anchors);
 
         // The script sees the context of the aura that holds the trigger.
         this.WhenAnyValue(x => x.Context).Subscribe(x => scriptRunner.Context = x).AddTo(Anchors);

@@ -1,3 +1,4 @@
+using LorraLia.Shared.Scaffolding;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
 using ReactiveUI;
@@ -12,7 +13,7 @@ internal sealed class AuraIsActiveTrigger : LegacyAuraTriggerBase<AuraIsActiveTr
 {
     public AuraIsActiveTrigger(IAuraListStateEvaluator linkedAuras)
     {
-        LinkedAuras = linkedAuras.AddTo(Anchors);
+        LinkedAuras = linkedAuras.InheritContext(this).AddTo(Anchors);
 
         linkedAuras
             .WhenAnyValue(x => x.IsActive)
