@@ -12,6 +12,7 @@ using LorraLia.Shared.Items;
 using AuraFolderProperties = LorraLia.UI.AuraTree.ViewModels.AuraFolderProperties;
 using LorraLia.UI.Core.Models;
 using LorraLia.UI.Prism.Modularity;
+using Newtonsoft.Json.Linq;
 using TordaLor.Modularity;
 using Unity;
 using Xunit;
@@ -115,11 +116,71 @@ public class AuraTreeStartTests : IDisposable
         }
     }
 
-    private void Save(string file, object properties)
+    [Fact]
+    public async Task ARenamedAuraIsFoundByItsNewNameAfterTheNextStart()
+    {
+        var file = Save("A1.json", new OverlayAuraProperties { Id = "A1", Name = "Aura" });
+        using (var container = StartContainer.Create("--appDataDirectory", dataDirectory))
+        {
+            var aura = container.Resolve<IEyeSharedServices>().FindAuraByPath(string.Empty, "Aura");
+            ((ICanSetName) aura).Name = " ";
+            ((ICanSetName) aura).Name = "Renamed";
+            Assert.Empty(aura.ErrorProvider.Errors.Items);
+            await WaitFor(() => File.ReadAllText(file).Contains("Renamed"));
+        }
+
+        using (var container = StartContainer.Create("--appDataDirectory", dataDirectory))
+        {
+            Assert.Equal("A1", container.Resolve<IEyeSharedServices>().FindAuraByPath(string.Empty, "Renamed")?.Id);
+        }
+    }
+
+    [Fact]
+    public async Task ARenamedFolderMovesItsDirectoryWithItsItems()
+    {
+        Save(Path.Combine("Folder", ".folder.json"), new AuraFolderProperties { Id = "F1", Name = "Folder" });
+        Save(Path.Combine("Folder", "A1.json"), new OverlayAuraProperties { Id = "A1", Name = "Aura" });
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        var services = container.Resolve<IEyeSharedServices>();
+
+        ((ICanSetName) services.FindFolderByPath(string.Empty, "Folder")).Name = "Renamed";
+
+        var aurasFolder = Path.Combine(dataDirectory, EyeSharedServices.AurasFolderName);
+        await WaitFor(() => File.Exists(Path.Combine(aurasFolder, "Renamed", ".folder.json")));
+        Assert.Equal(new[] { "Renamed" }, Directory.GetDirectories(aurasFolder).Select(Path.GetFileName));
+        Assert.True(File.Exists(Path.Combine(aurasFolder, "Renamed", "A1.json")));
+        Assert.Equal("A1", services.FindAuraByPath(string.Empty, "Renamed/Aura")?.Id);
+    }
+
+    [Fact]
+    public async Task ATriggerOfAKindNotLoadedIsKeptAndWrittenBackUnchanged()
+    {
+        var file = Save("A1.json", new OverlayAuraProperties
+        {
+            Id = "A1",
+            Name = "Aura",
+            TriggerProperties = new[] { Metadata(new DefaultTriggerProperties { Id = "T1" }), Metadata(new DefaultTriggerProperties { Id = "T2" }) },
+        });
+        var json = JObject.Parse(File.ReadAllText(file));
+        var unknown = json["TriggerProperties"]![1]!;
+        unknown["Value"]!["$type"] = "Missing.MissingTriggerProperties, Missing";
+        File.WriteAllText(file, json.ToString());
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+
+        var aura = container.Resolve<IEyeSharedServices>().FindAuraByPath(string.Empty, "Aura");
+        Assert.Equal("T1", Assert.Single(aura.Model.Triggers.Items).Id);
+
+        ((ICanSetName) aura).Name = "Renamed";
+        await WaitFor(() => File.ReadAllText(file).Contains("Renamed"));
+        Assert.True(JToken.DeepEquals(unknown, JObject.Parse(File.ReadAllText(file))["TriggerProperties"]![1]));
+    }
+
+    private string Save(string file, object properties)
     {
         var path = Path.Combine(dataDirectory, EyeSharedServices.AurasFolderName, file);
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);
         File.WriteAllText(path, new JsonConfigSerializer(null).Serialize(properties));
+        return path;
     }
 
     private static PoeConfigMetadata<IAuraProperties> Metadata(IAuraProperties properties) => new(properties);

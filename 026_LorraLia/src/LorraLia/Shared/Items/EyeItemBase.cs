@@ -50,10 +50,21 @@ public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IE
             .Switch()
             .Subscribe(x => Depth = x + 1)
             .AddTo(Anchors);
-        // The name is the last segment of the item's path, so a name that is set empty is reported as an error.
+        // The name is the last segment of the item's path, so a name that is set empty is reported as an error until
+        // a name is set again.
         Observable.FromEventPattern<PropertyChangedEventHandler, PropertyChangedEventArgs>(h => PropertyChanged += h, h => PropertyChanged -= h)
-            .Where(x => x.EventArgs.PropertyName == nameof(Name) && string.IsNullOrWhiteSpace(Name))
-            .Subscribe(_ => ErrorProvider.SetError(new ErrorInfo("Name must not be empty", DateTimeOffset.Now)))
+            .Where(x => x.EventArgs.PropertyName == nameof(Name))
+            .Subscribe(_ =>
+            {
+                if (string.IsNullOrWhiteSpace(Name))
+                {
+                    ErrorProvider.SetError(new ErrorInfo("Name must not be empty", DateTimeOffset.Now));
+                }
+                else
+                {
+                    ErrorProvider.ClearErrors();
+                }
+            })
             .AddTo(Anchors);
     }
 

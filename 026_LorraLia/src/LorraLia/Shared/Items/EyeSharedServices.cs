@@ -30,6 +30,7 @@ public sealed class EyeSharedServices : DisposableReactiveObject, IEyeSharedServ
     private readonly IAuraTreeFileReaderWriterV1 readerWriter;
     private readonly IEyePropertiesFileAccessorV1<EyeItemProperties> fileAccessor;
     private readonly IClock clock;
+    private readonly Dictionary<string, string> savedFolderPaths = new();
     private int pauseCount;
     private int busyCount;
 
@@ -159,6 +160,8 @@ public sealed class EyeSharedServices : DisposableReactiveObject, IEyeSharedServ
             x.AddOrUpdate(loaded);
             previous.ForEach(y => y.Dispose());
         });
+        savedFolderPaths.Clear();
+        loaded.OfType<IFolder>().ForEach(x => savedFolderPaths[x.Id] = x.FullPath);
         UpdateParents();
     }
 
@@ -256,10 +259,41 @@ public sealed class EyeSharedServices : DisposableReactiveObject, IEyeSharedServ
         }
     }
 
+    /// <summary>
+    /// A renamed folder moves its directory, and the items under it their Path, to its new FullPath.
+    /// </summary>
+    private void MoveFolder(string savedPath, string fullPath)
+    {
+        Directory.Move(Path.Combine(AurasFolder.FullName, savedPath), Path.Combine(AurasFolder.FullName, fullPath));
+        foreach (var item in items.Items.Where(x => x.Path == savedPath || x.Path.StartsWith(savedPath + "/")))
+        {
+            var path = fullPath + item.Path[savedPath.Length..];
+            switch (item)
+            {
+                case EyeAura aura:
+                    aura.Path = path;
+                    break;
+                case EyeFolder folder:
+                    folder.Path = path;
+                    savedFolderPaths[folder.Id] = folder.FullPath;
+                    break;
+                case EyeBehaviorTree tree:
+                    tree.Path = path;
+                    break;
+            }
+        }
+    }
+
     private void Save(IEyeItem item)
     {
         try
         {
+            if (item is IFolder && savedFolderPaths.TryGetValue(item.Id, out var savedPath) && savedPath != item.FullPath)
+            {
+                MoveFolder(savedPath, item.FullPath);
+                savedFolderPaths[item.Id] = item.FullPath;
+            }
+
             fileAccessor.Save(AurasFolder, false, (EyeItemProperties) item.Properties).GetAwaiter().GetResult();
         }
         catch (Exception e)

@@ -7,6 +7,7 @@ namespace LorraLia.Shared.Model;
 public abstract class AuraObjectBase<TProperties> : AuraObjectBase, IAuraObject<TProperties>
     where TProperties : class, IAuraProperties, new()
 {
+    [AuraProperty]
     public string Name { get; set; }
 
     public string Description { get; set; }
