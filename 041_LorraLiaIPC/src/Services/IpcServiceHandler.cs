@@ -47,14 +47,18 @@ public sealed class IpcServiceHandler : DisposableReactiveObject, IIpcServiceHan
 
     /// <summary>
     /// Serves the pipe until cancelled: each client writes one request (IpcArguments as JSON), which is handled here;
-    /// one of a method without handler is logged and skipped.
+    /// one of a method without handler is logged and skipped. The next instance of the pipe listens before the
+    /// connected one closes, so a client that connects meanwhile is not lost.
     /// </summary>
     public async Task ListenAsync(string pipeName, CancellationToken cancellationToken)
     {
+        var next = new NamedPipeServerStream(pipeName, PipeDirection.In, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+        using var listening = Disposable.Create(() => next.Dispose());
         while (!cancellationToken.IsCancellationRequested)
         {
-            await using var pipe = new NamedPipeServerStream(pipeName, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-            await pipe.WaitForConnectionAsync(cancellationToken);
+            await next.WaitForConnectionAsync(cancellationToken);
+            await using var pipe = next;
+            next = new NamedPipeServerStream(pipeName, PipeDirection.In, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
             var arguments = await JsonSerializer.DeserializeAsync<IpcArguments>(pipe, cancellationToken: cancellationToken);
             try
             {
