@@ -68,7 +68,8 @@ namespace LorraLia.Scripting
         }
 
         /// <summary>
-        /// A failed run is logged, published to <see cref="LoggingEvents"/> and rethrown.
+        /// A failed run is logged, published to <see cref="LoggingEvents"/> and rethrown; a cancelled run is only
+        /// rethrown.
         /// </summary>
         private async Task<TResult> ExecuteScript<TResult>(IScriptingApiContext context, CancellationToken cancellationToken)
         {
@@ -83,12 +84,13 @@ namespace LorraLia.Scripting
             {
                 return await Run<TResult>(globals, cancellationToken).ConfigureAwait(false);
             }
-            catch (Exception e)
+            catch (Exception e) when (!cancellationToken.IsCancellationRequested)
             {
                 Log.Warn($"Script {Script.Title} failed", e);
-                loggingEvents.OnNext(new AuraEvent
+                var text = $"Script {Script.Title} failed: {e.Message}";
+                loggingEvents.OnNext(new AuraEvent(text)
                 {
-                    Text = $"Script {Script.Title} failed: {e.Message}",
+                    Text = text,
                     Error = e,
                     Loglevel = FluentLogLevel.Error,
                     Context = Context,

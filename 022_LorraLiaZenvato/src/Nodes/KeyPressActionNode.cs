@@ -14,8 +14,8 @@ namespace LorraLia.Zenvato.Nodes;
 /// <summary>
 /// Behavior-tree action that presses its key (hotkey text such as "A" or "Ctrl+F1", the modifiers held around the key)
 /// through user32's SendInput: the down events when ButtonStateDown, then after PressDuration the up events when
-/// ButtonStateUp. It succeeds when every event was sent; the counters named for that outcome (…OnSuccess or
-/// …OnFailure) are then increased in the tree's blackboard. Windows only: elsewhere the tick fails (no user32).
+/// ButtonStateUp. It succeeds when every event was sent; its counter names are saved only. Windows only: elsewhere
+/// the tick fails (no user32).
 /// </summary>
 [AuraEntity(Name = "Key Press")]
 public sealed class KeyPressActionNode : SendInputNode<KeyPressActionNodeProperties>
@@ -36,12 +36,6 @@ public sealed class KeyPressActionNode : SendInputNode<KeyPressActionNodePropert
         {
             // The key is released also when the tick is cancelled while it is held.
             success &= !settings.ButtonStateUp || Send(keys.Reverse().ToArray(), User32.KEYEVENTF.KEYEVENTF_KEYUP);
-        }
-
-        var counters = success ? new[] { settings.CounterSuccessOnSuccess, settings.CounterFailureOnSuccess } : new[] { settings.CounterSuccessOnFailure, settings.CounterFailureOnFailure };
-        foreach (var counter in counters.Where(x => !string.IsNullOrEmpty(x)))
-        {
-            Blackboard?.AddOrUpdate(counter, 1, x => x + 1);
         }
 
         return success ? NodeStatus.Success : NodeStatus.Failure;

@@ -10,7 +10,8 @@ namespace LorraLia.Scripting.DependencyInjection;
 /// Unity extension of a script container: every disposable object the container builds for the script
 /// (the sandbox, the scripting APIs it resolves, their dependencies) is disposed together with that container.
 /// Singletons and registered instances come from their lifetime managers and are not built here, so they are
-/// left alone.
+/// left alone. The strategy chain is the root container's, so the strategy also sees what other containers build:
+/// only a build whose lifetime is this container's is tracked.
 /// </summary>
 public sealed class AuraScriptTrackingExtension : UnityContainerExtension
 {
@@ -30,7 +31,7 @@ public sealed class AuraScriptTrackingExtension : UnityContainerExtension
 
         public override void PostBuildUp(ref BuilderContext context)
         {
-            if (context.Existing is IDisposable disposable && !lifetime.Contains(disposable))
+            if (ReferenceEquals(context.Lifetime, lifetime) && context.Existing is IDisposable disposable && !lifetime.Contains(disposable))
             {
                 lifetime.Add(disposable);
             }

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using LorraLia.CsScriptAuras.Actions.CsharpScript;
 using LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
 using LorraLia.CsScriptAuras.Triggers.CsharpScript;
+using LorraLia.DefaultAuras.Triggers.Default;
 using LorraLia.Scripting.Projects;
 using LorraLia.Shared;
 using LorraLia.Shared.Items;
@@ -14,7 +15,9 @@ using LorraLia.Shared.Actions;
 using LorraLia.Shared.Model;
 using LorraLia.Shared.Services;
 using LorraLia.Shared.Triggers;
+using TordaLor.Modularity;
 using LorraLia.Tests.UI;
+using LorraLia.UI.Core.Models;
 using Unity;
 using Xunit;
 
@@ -73,18 +76,53 @@ public sealed class CsharpScriptAurasTests : IDisposable
     }
 
     [Fact]
-    public async Task ScriptOverlayRunsItsSavedScriptWhenItGetsItsAura()
+    public async Task ScriptOverlayRunsItsScriptEachTimeItsAuraTurnsActive()
     {
         using var container = Start();
         var file = Path.Combine(Directory.CreateDirectory(dataDirectory).FullName, "overlay.txt");
-        using var overlay = Create<IAuraObject>(container, await CreateAura(container, "Scripted"), new CsharpAuraOverlayProperties
+        var aura = await CreateAura(container, "Scripted");
+        aura.Properties = (OverlayAuraProperties) aura.Properties with
         {
-            ProjectProperties = Project($"System.IO.File.WriteAllText(@\"{file}\", \"shown\");"),
-        });
+            TriggerProperties = new[] { new PoeConfigMetadata<IAuraProperties>(new DefaultTriggerProperties { TriggerValue = false }) },
+            CoresProperties = new[] { new PoeConfigMetadata<IAuraProperties>(new CsharpAuraOverlayProperties { ProjectProperties = Project($"System.IO.File.AppendAllText(@\"{file}\", \"shown\\n\");") }) },
+        };
+        var trigger = (IDefaultTrigger) aura.Model.Triggers.Items.Single();
 
+        await WaitFor(() => aura.IsActive == false);
+        trigger.TriggerValue = true;
         await WaitFor(() => File.Exists(file));
+        trigger.TriggerValue = false;
+        await WaitFor(() => aura.IsActive == false);
+        trigger.TriggerValue = true;
 
-        Assert.Equal("shown", File.ReadAllText(file));
+        await WaitFor(() => File.ReadAllLines(file).Length == 2);
+        Assert.Equal(new[] { "shown", "shown" }, File.ReadAllLines(file));
+    }
+
+    /// <summary>
+    /// What the start's container builds while a script runs (here a C# action, while a C# trigger's script runs)
+    /// is not disposed when the run ends.
+    /// </summary>
+    [Fact]
+    public async Task ScriptActionBuiltWhileAnotherScriptRunsStillRuns()
+    {
+        using var container = Start();
+        var started = Path.Combine(Directory.CreateDirectory(dataDirectory).FullName, "started.txt");
+        var gate = Path.Combine(dataDirectory, "gate.txt");
+        var file = Path.Combine(dataDirectory, "ran.txt");
+        var aura = await CreateAura(container, "Scripted");
+        using var trigger = Create<IAuraTrigger>(container, aura, new CsharpScriptTriggerProperties
+        {
+            ProjectProperties = Project($"System.IO.File.WriteAllText(@\"{started}\", \"\");\nwhile (!System.IO.File.Exists(@\"{gate}\")) await System.Threading.Tasks.Task.Delay(20);\nreturn true;"),
+        });
+        await WaitFor(() => File.Exists(started));
+
+        using var action = Create<IAuraAction>(container, aura, new CsharpScriptActionProperties { ProjectProperties = Project($"System.IO.File.WriteAllText(@\"{file}\", \"ran\");") });
+        File.WriteAllText(gate, string.Empty);
+        await WaitFor(() => trigger.IsActive == true);
+        await action.ExecuteAsync();
+
+        Assert.Equal("ran", File.ReadAllText(file));
     }
 
     [Fact]

@@ -72,12 +72,13 @@ public class MainWindowTests : IDisposable
     }
 
     [Fact]
-    public async Task AnAuraTurningActiveShowsInTheEventLog()
+    public async Task AnAuraTurningActiveShowsInTheEventLogWithItsTime()
     {
         using var container = await StartWithFolderAndAura();
         var mainWindow = container.Resolve<MainWindowViewModel>();
         var eventLog = mainWindow.SecondaryPanel.Tabs.Select(x => x.Content).OfType<AuraEventLogViewerViewModel>().Single().EventLog;
         var aura = container.Resolve<IEyeSharedServices>().Auras.Items.Single();
+        var before = DateTimeOffset.Now;
 
         aura.Model.Triggers.Add(container.Resolve<IAuraObjectFactory>().CreateModel<IAuraTrigger>(new DefaultTriggerProperties { TriggerValue = true }));
         for (var i = 0; i < 100 && eventLog.Count == 0; i++)
@@ -91,6 +92,7 @@ public class MainWindowTests : IDisposable
 
         Assert.Contains("Aura New Aura is activated", html);
         Assert.Contains("Variables", html);
+        Assert.InRange(eventLog.Single(x => x.Event.Text == "Aura New Aura is activated").Event.Timestamp, before, DateTimeOffset.Now);
     }
 
     [Fact]

@@ -195,7 +195,7 @@ public sealed class EyeAura : EyeItemBase<OverlayAuraProperties>, IAura, IEyeAur
 
     private void LogEvent(string text, Exception error = null)
     {
-        EyeSharedServices.EventLoggingService.LogMessage(new AuraEvent
+        EyeSharedServices.EventLoggingService.LogMessage(new AuraEvent(text)
         {
             Text = text, Error = error, Loglevel = error == null ? FluentLogLevel.Info : FluentLogLevel.Error, Context = this, Category = AuraEventCategory.Aura
         });

@@ -1,4 +1,5 @@
 using System;
+using System.Reactive;
 using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -8,6 +9,7 @@ using LorraLia.Scripting;
 using LorraLia.Scripting.Api;
 using LorraLia.Scripting.Services;
 using LorraLia.Shared;
+using LorraLia.Shared.Model;
 using LorraLia.Shared.Modularity;
 using LorraLia.Shared.Services;
 using ReactiveUI;
@@ -17,8 +19,8 @@ using Unity;
 namespace LorraLia.CsScriptAuras.Overlays.CsharpOverlay;
 
 /// <summary>
-/// Script overlay: the saved project holds its script, which runs through the aura script runner each time the
-/// overlay gets the context of its aura; a failed run is published to LoggingEvents.
+/// Script overlay: the saved project holds its script, which runs through the aura script runner each time its
+/// aura turns active and is cancelled when the aura turns inactive; a failed run is published to LoggingEvents.
 /// </summary>
 internal sealed class CsharpAuraOverlay : AuraOverlayBase<CsharpAuraOverlayProperties>, ICsharpAuraOverlay
 {
@@ -37,8 +39,9 @@ internal sealed class CsharpAuraOverlay : AuraOverlayBase<CsharpAuraOverlayPrope
 
         this.WhenAnyValue(x => x.Context)
             .Do(x => scriptRunner.Context = x)
-            .Where(x => x != null)
-            .Select(_ => Observable.FromAsync(RunScript))
+            .Select(x => x is IAuraContext aura ? aura.WhenAnyValue(y => y.IsActive) : Observable.Return<bool?>(null))
+            .Switch()
+            .Select(x => x == true ? Observable.FromAsync(RunScript) : Observable.Empty<Unit>())
             .Switch()
             .SubscribeSafe(_ => { }, Log.HandleException)
             .AddTo(Anchors);
