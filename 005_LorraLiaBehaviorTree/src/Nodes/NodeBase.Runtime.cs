@@ -31,25 +31,26 @@ public abstract partial class NodeBase<T> : IBTNodeContainer
 
     /// <summary>
     /// Children are kept in ChildrenSource by their id; a node added there gets this node as its
-    /// Parent, and loses it again when removed. Children follow this node's context (that of the tree) and
+    /// Parent, and loses it again when removed (removals first, so a child removed and added again in one edit
+    /// keeps it). Children follow this node's context (that of the tree) and
     /// blackboard (the root's).
     /// </summary>
     protected NodeBase()
     {
         ChildrenSource = new SourceCache<INode, string>(x => x.Id);
         ChildrenSource.Connect()
-            .OnItemAdded(x =>
-            {
-                ((IBTNode) x).Parent = this;
-                x.Context = Context;
-                x.Blackboard = Blackboard;
-            })
             .OnItemRemoved(x =>
             {
                 if (ReferenceEquals(((IBTNode) x).Parent, this))
                 {
                     ((IBTNode) x).Parent = null;
                 }
+            })
+            .OnItemAdded(x =>
+            {
+                ((IBTNode) x).Parent = this;
+                x.Context = Context;
+                x.Blackboard = Blackboard;
             })
             .Subscribe()
             .AddTo(Anchors);

@@ -258,6 +258,24 @@ public class BehaviorTreeStartTests : IDisposable
     }
 
     [Fact]
+    public async Task TwoMovesAndADeleteInTheEditorAreSaved()
+    {
+        SaveTree(Node(new SelectorNodeProperties(), Fixed(NodeStatus.Success), Fixed(NodeStatus.Success), Fixed(NodeStatus.Success)));
+        using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
+        using var editor = container.Resolve<IReactiveBehaviorTreeEditor>();
+        editor.Root = (IBehaviorTreeRootNode) Assert.Single(container.Resolve<IEyeSharedServices>().BehaviorTrees.Items, x => x.Id == treeId).BehaviorTreeRoot;
+        var selector = editor.Root.MainTree.ChildrenAsList.Items.Single();
+        var ids = selector.ChildrenAsList.Items.Select(x => ((INode) x).Id).ToArray();
+
+        await editor.MoveNodeUpCommand.ExecuteAsync(selector.ChildrenAsList.Items.Last()); // first, third, second
+        await editor.MoveNodeUpCommand.ExecuteAsync(selector.ChildrenAsList.Items.ElementAt(1)); // third, first, second
+        await editor.SelectNodes(new[] { selector.ChildrenAsList.Items.Last() });
+        await editor.DeleteSelectedCommand.ExecuteAsync(); // third, first
+
+        await WaitFor(() => File.ReadAllText(savedFile) is var saved && !saved.Contains(ids[1]) && saved.IndexOf(ids[2]) < saved.IndexOf(ids[0]));
+    }
+
+    [Fact]
     public void TheEditorOffersTheNodeKindsThePartsRegister()
     {
         using var container = StartContainer.Create("--appDataDirectory", dataDirectory);
