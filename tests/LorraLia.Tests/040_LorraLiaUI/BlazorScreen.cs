@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.WebView.Wpf;
+using Microsoft.Extensions.Logging.Abstractions;
 using TordaLor.Blazor.Prism;
 using Unity;
 
@@ -22,5 +25,19 @@ public static class BlazorScreen
     {
         using var services = new BlazorServiceProvider(BlazorServiceCollection.Instance, container);
         return await BlazorWebViewRenderer.RenderAsync(services, componentType, parameters);
+    }
+
+    /// <summary>
+    /// Renders the component, makes the change on its dispatcher while it stays shown (as the web view keeps it) and
+    /// returns its HTML as it has drawn itself since.
+    /// </summary>
+    public static async Task<string> RenderAfterChangeAsync<TComponent>(IUnityContainer container, IDictionary<string, object> parameters, Action change) where TComponent : IComponent
+    {
+        using var services = new BlazorServiceProvider(BlazorServiceCollection.Instance, container);
+        await using var renderer = new HtmlRenderer(services, NullLoggerFactory.Instance);
+        var root = await renderer.Dispatcher.InvokeAsync(() => renderer.RenderComponentAsync<TComponent>(ParameterView.FromDictionary(parameters)));
+        await root.QuiescenceTask;
+        await renderer.Dispatcher.InvokeAsync(change);
+        return await renderer.Dispatcher.InvokeAsync(root.ToHtmlString);
     }
 }

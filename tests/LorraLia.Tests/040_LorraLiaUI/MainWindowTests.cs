@@ -126,6 +126,21 @@ public class MainWindowTests : IDisposable
     }
 
     [Fact]
+    public async Task TheTreeShowsTheNewTitleOfARenamedAura()
+    {
+        using var container = await StartWithFolderAndAura();
+        var aura = container.Resolve<IEyeSharedServices>().Auras.Items.Single();
+
+        var html = await BlazorScreen.RenderAfterChangeAsync<BlazorContentPresenter>(container, new Dictionary<string, object>
+        {
+            { nameof(BlazorContentPresenter.Content), container.Resolve<MainWindowViewModel>() }
+        }, () => ((ICanSetName) aura).Name = "Renamed Aura");
+
+        Assert.Contains("Renamed Aura", html);
+        Assert.DoesNotContain("New Aura", html);
+    }
+
+    [Fact]
     public async Task TheEventLogHidesTheCategoriesAndLevelsTurnedOff()
     {
         using var container = await StartWithFolderAndAura();

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Reactive.Linq;
 using LorraLia.Shared;
+using ReactiveUI;
 using TordaLor.UI;
 
 namespace LorraLia.UI.AuraTree.ViewModels;
@@ -13,6 +15,7 @@ public abstract class EyeItemTreeViewItemViewModel : TreeViewItemViewModel, ITre
     protected EyeItemTreeViewItemViewModel(IEyeItem item)
     {
         Content = item;
+        RaisePropertiesWhen(item.WhenAnyValue(x => x.Name).Skip(1).Select(_ => nameof(DisplayName)));
     }
 
     public IEyeItem Item => (IEyeItem) Content;

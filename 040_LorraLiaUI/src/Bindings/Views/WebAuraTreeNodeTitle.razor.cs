@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using TordaLor.Blazor;
@@ -24,12 +25,14 @@ public partial class WebAuraTreeNodeTitle : BlazorReactiveComponent<ITreeViewIte
     {
         base.OnInitialized();
         
-        // Rerun on every Content change, so the title follows the node's current content.
+        // Follows the DisplayName of the node's current content, so the title follows a rename, and draws it again.
         this.WhenAnyValue(x => x.DataContext.Content)
-            .Subscribe(x => { ItemName = x switch {
-                    ITreeViewItemViewModelWithIcon itemWithIcon => itemWithIcon.DisplayName,
-                    _ => ApplicationAccessor.ApplicationName
-                }; })
+            .Select(x => x switch {
+                    ITreeViewItemViewModelWithIcon itemWithIcon => itemWithIcon.WhenAnyValue(y => y.DisplayName),
+                    _ => Observable.Return(ApplicationAccessor.ApplicationName)
+                })
+            .Switch()
+            .Subscribe(x => { ItemName = x; Update(); })
             .AddTo(Anchors);
     }
 
