@@ -44,9 +44,19 @@ public sealed class InlayHintList : IEquatable<InlayHintList>
     {
         unchecked
         {
-            // Uses the list object's own GetHashCode, not the hashes of its elements. XOR with 31
+            // Combines the hashes of the elements in order. XOR with 31
             // turns a null list into 31.
-            return (Hints?.GetHashCode() ?? 0) ^ 31;
+            var hash = 0;
+            if (Hints != null)
+            {
+                hash = 17;
+                foreach (var hint in Hints)
+                {
+                    hash = hash * 31 + (hint?.GetHashCode() ?? 0);
+                }
+            }
+
+            return hash ^ 31;
         }
     }
 
@@ -75,6 +85,11 @@ public sealed class InlayHintList : IEquatable<InlayHintList>
     public bool Equals(InlayHintList other)
     {
         if (ReferenceEquals(null, other))
+        {
+            return false;
+        }
+
+        if ((Hints == null) != (other.Hints == null))
         {
             return false;
         }
