@@ -3,7 +3,7 @@ namespace LorraLia.BehaviorTree.BehaviorTreeEditor;
 /// <summary>
 /// Debugger view bound to a root node, with an optional tree view and variable panel.
 /// </summary>
-public class BehaviorTreeDebugger : BlazorReactiveComponent<BehaviorTreeRootNode>
+public partial class BehaviorTreeDebugger : BlazorReactiveComponent<BehaviorTreeRootNode>
 {
     public TreeNode<INodeBase>? SelectedNode { get; set; }
     
