@@ -9,7 +9,7 @@ namespace LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
 /// <summary>
 /// Editor for a scripted blackboard condition, showing its compile diagnostics.
 /// </summary>
-public class CheckBlackboardConditionNodeEditor : BlazorReactiveComponent<CheckBlackboardNode>
+public partial class CheckBlackboardConditionNodeEditor : BlazorReactiveComponent<CheckBlackboardNode>
 {
     public IObservableList<CompilationDiagnostic> Diagnostics { get; }
 }
