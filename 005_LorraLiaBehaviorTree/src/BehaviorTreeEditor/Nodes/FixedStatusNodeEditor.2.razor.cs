@@ -5,6 +5,6 @@ namespace LorraLia.BehaviorTree.BehaviorTreeEditor.Nodes;
 /// <summary>
 /// Editor for an action node that always reports one chosen status.
 /// </summary>
-public class FixedStatusNodeEditor : BlazorReactiveComponent<FixedStatusNode>
+public partial class FixedStatusNodeEditor : BlazorReactiveComponent<FixedStatusNode>
 {
 }
