@@ -8,7 +8,7 @@ namespace LorraLia.BehaviorTree.Editor;
 /// <summary>
 /// Settings panel for a root node.
 /// </summary>
-public class BehaviorTreeRootNodeSettingsEditor : BlazorReactiveComponent<BehaviorTreeRootNode>
+public partial class BehaviorTreeRootNodeSettingsEditor : BlazorReactiveComponent<BehaviorTreeRootNode>
 {
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder) { }
 }
