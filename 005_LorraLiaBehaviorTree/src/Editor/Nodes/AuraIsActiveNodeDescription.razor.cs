@@ -9,6 +9,6 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// Registered under the description view key, so it supplies the node's description text.
 /// </summary>
 [BlazorView(ViewTypeKey = "BehaviorTreeNodeDescriptionTemplate")]
-public class AuraIsActiveNodeDescription : TordaLor.Blazor.BlazorReactiveComponent<AuraIsActiveNode>
+public partial class AuraIsActiveNodeDescription : TordaLor.Blazor.BlazorReactiveComponent<AuraIsActiveNode>
 {
 }
