@@ -8,6 +8,6 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// Icon view for root nodes, picked by its view key.
 /// </summary>
 [BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
-public class BehaviorTreeRootNodeIcon : TordaLor.Blazor.BlazorReactiveComponent<BehaviorTreeRootNode>
+public partial class BehaviorTreeRootNodeIcon : TordaLor.Blazor.BlazorReactiveComponent<BehaviorTreeRootNode>
 {
 }
