@@ -11,6 +11,6 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// Description view for Is Active nodes, picked by its view key.
 /// </summary>
 [BlazorView(ViewTypeKey = "BehaviorTreeNodeDescriptionTemplate")]
-public class CheckIsActiveNodeDescription : TordaLor.Blazor.BlazorReactiveComponent<CheckIsActiveNode>
+public partial class CheckIsActiveNodeDescription : TordaLor.Blazor.BlazorReactiveComponent<CheckIsActiveNode>
 {
 }
