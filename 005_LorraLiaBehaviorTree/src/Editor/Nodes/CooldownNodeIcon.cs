@@ -14,4 +14,4 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// cooldown step.
 /// </summary>
 [BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
-public class CooldownNodeIcon: BlazorReactiveComponent<CooldownNode>;
+public partial class CooldownNodeIcon: BlazorReactiveComponent<CooldownNode>;
