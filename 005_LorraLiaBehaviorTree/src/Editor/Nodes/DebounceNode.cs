@@ -16,7 +16,7 @@ namespace LorraLia.BehaviorTree.Editor.Nodes;
 /// <summary>
 /// Settings panel for a debounce step; it holds no state of its own.
 /// </summary>
-public class DebounceNodeEditor : BlazorReactiveComponent<DebounceNode>
+public partial class DebounceNodeEditor : BlazorReactiveComponent<DebounceNode>
 {
 }
 
@@ -24,7 +24,7 @@ public class DebounceNodeEditor : BlazorReactiveComponent<DebounceNode>
 /// Icon view for a debounce step, found through the icon template key.
 /// </summary>
 [BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
-public class DebounceNodeIcon : BlazorReactiveComponent<DebounceNode>;
+public partial class DebounceNodeIcon : BlazorReactiveComponent<DebounceNode>;
 
 /// <summary>
 /// Description view that shows how much of the debounce delay is left while the step is running.
