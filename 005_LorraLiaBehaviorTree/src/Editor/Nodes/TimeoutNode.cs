@@ -35,8 +35,8 @@ public class TimeoutNodeDescription : BlazorReactiveComponent<TimeoutNode>
     public double TimeLeftPercentage => ReactiveObj.Duration.Ticks <= 0 ? 0 : Math.Clamp(100 * (TimeLeft.Ticks / (float)ReactiveObj.Duration.Ticks), 0, 100);
     
     /// <summary>
-    /// The setter does not call Update, so a changed value appears only when the component
-    /// re-renders for some other reason.
+    /// The setter does not call Update; the poll requests a re-render after each change so the
+    /// value is shown.
     /// </summary>
     public TimeSpan TimeLeft { get; private set; }
 
@@ -48,7 +48,11 @@ public class TimeoutNodeDescription : BlazorReactiveComponent<TimeoutNode>
         var timer = ReactiveObj.WhenAnyValue(x => x.Duration).StartWithEmpty()
             .Select(_ => Observable.Interval(TimeSpan.FromMilliseconds(50)))
             .Switch()
-            .Subscribe(_ => TimeLeft = ReactiveObj.TimeLeft);
+            .Subscribe(_ =>
+            {
+                TimeLeft = ReactiveObj.TimeLeft;
+                InvokeAsync(StateHasChanged);
+            });
         // Disposed together with the component, which stops the polling.
         TrackDisposable(timer);
         return Task.CompletedTask;
