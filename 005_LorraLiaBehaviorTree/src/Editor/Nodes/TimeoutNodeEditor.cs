@@ -8,7 +8,7 @@ namespace LorraLia.BehaviorTree.Editor.Nodes
     /// <summary>
     /// Editing panel for a timeout node; the component is bound to the TimeoutNode it edits.
     /// </summary>
-    public class TimeoutNodeEditor : BlazorReactiveComponent<TimeoutNode>
+    public partial class TimeoutNodeEditor : BlazorReactiveComponent<TimeoutNode>
     {
     }
 }
