@@ -10,7 +10,7 @@ namespace LorraLia.BehaviorTree.Editor.Nodes
     /// The shared view key lets the editor find this icon among the node icons for TimeoutNode.
     /// </summary>
     [BlazorView(ViewTypeKey = "BehaviorTreeNodeIconTemplate")]
-    public class TimeoutNodeIcon : BlazorReactiveComponent<TimeoutNode>
+    public partial class TimeoutNodeIcon : BlazorReactiveComponent<TimeoutNode>
     {
     }
 }
