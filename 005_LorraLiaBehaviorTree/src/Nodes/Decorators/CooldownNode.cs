@@ -22,8 +22,9 @@ public sealed class CooldownNode : DecoratorNode<CooldownNodeProperties>
     public TimeSpan GetCooldownTimeLeft()
     {
         var currentTicks = Stopwatch.GetTimestamp();
+        var now = TimeSpan.FromTicks((long)(currentTicks * ((double)TimeSpan.TicksPerSecond / Stopwatch.Frequency)));
         // `??` applies to the whole lifted difference. When StartTimestamp is null, the
         // subtraction gives null and the result is TimeSpan.Zero.
-        return TimeSpan.FromTicks(currentTicks) - StartTimestamp ?? TimeSpan.Zero;
+        return StartTimestamp + CurrentCooldownDuration - now ?? TimeSpan.Zero;
     }
 }
