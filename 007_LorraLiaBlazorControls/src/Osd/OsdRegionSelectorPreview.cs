@@ -84,15 +84,15 @@ public class OsdRegionSelectorPreview : BlazorReactiveComponent
     public void OnPointSelected(JsonElement regionData)
     {
         var roi = regionData.ToObject<Vector2>();
-        // Monitor DPI divided by 96 gives the scale factor, for example 144/96 = 1.5. No window
-        // offset is added here, unlike for regions. The null-forgiving Value throws if no DPI is
+        // Monitor DPI divided by 96 gives the scale factor, for example 144/96 = 1.5. The window
+        // offset is added here, as for regions. The null-forgiving Value throws if no DPI is
         // returned.
         var captureDpi = DpiHelper.CurrentMonitorDpi(BlazorWindowController.BlazorWindow.Handle.InnerHandle)!.Value.X / 96f;
         BlazorWindowController.BlazorWindow.Window.Invoke(
             (Action<object, PointF>) BlazorWindowController.BlazorWindow.Handle.RaisePointSelected,
             this, 
             new PointF(
-                roi.X * captureDpi,
-                roi.Y * captureDpi));
+                roi.X * captureDpi + BlazorWindowController.BlazorWindow.Bounds.X,
+                roi.Y * captureDpi + BlazorWindowController.BlazorWindow.Bounds.Y));
     }
 }
