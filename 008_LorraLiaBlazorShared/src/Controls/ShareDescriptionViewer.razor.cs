@@ -113,8 +113,8 @@ public partial class ShareDescriptionViewer : BlazorReactiveComponent
             return html;
         }
 
-        // Sources are HTML-encoded before comparison, so a raw "a&b" matches only a src attribute
-        // whose value reads "a&amp;b".
+        // Sources and src attribute values are both HTML-encoded before comparison, so a raw "a&b"
+        // matches a src attribute whose value reads "a&b".
         var normalizedHeaderImages = headerImages
             .Where(x => !string.IsNullOrWhiteSpace(x))
             .Select(WebUtility.HtmlEncode)
@@ -137,7 +137,7 @@ public partial class ShareDescriptionViewer : BlazorReactiveComponent
                 foreach (var image in scopedRoot.GetElementsByTagName("img").ToArray())
                 {
                     var source = image.GetAttribute("src");
-                    if (string.IsNullOrWhiteSpace(source) || !normalizedHeaderImages.Contains(source))
+                    if (string.IsNullOrWhiteSpace(source) || !normalizedHeaderImages.Contains(WebUtility.HtmlEncode(source)))
                     {
                         continue;
                     }
