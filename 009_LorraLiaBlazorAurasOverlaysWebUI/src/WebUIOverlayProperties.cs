@@ -14,14 +14,13 @@ namespace LorraLia.BlazorAuras.Overlays.WebUI
         public AuraEvaluatorProperties ScriptReferences { get; set; }
         
         /// <summary>
-        /// Not serialized, so these lists are not saved with the settings and must be rebuilt after
-        /// loading.
+        /// Derived from ScriptReferences, so these lists are not serialized.
         /// </summary>
         [JsonIgnore]
-        public IReadOnlyList<string> LinkedAuraIds { get; }
+        public IReadOnlyList<string> LinkedAuraIds => ScriptReferences?.LinkedAuraIds ?? Array.Empty<string>();
         
         [JsonIgnore]
-        public IReadOnlyList<string> LinkedFolderIds { get; }
+        public IReadOnlyList<string> LinkedFolderIds => ScriptReferences?.LinkedFolderIds ?? Array.Empty<string>();
 
         public void ReplaceId(string previousId, string newId)
         {
