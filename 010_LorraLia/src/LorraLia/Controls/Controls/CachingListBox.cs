@@ -77,9 +77,9 @@ namespace LorraLia.Controls.Controls
                 e.Action == NotifyCollectionChangedAction.Reset)
             {
                 // check whether the currently cached first-class instance is still present in the collection
-                var cachedItemAvailable = e.Action == NotifyCollectionChangedAction.Move
+                var cachedItemAvailable = firstClassInstance != null && (e.Action == NotifyCollectionChangedAction.Move
                     ? Items.Cast<object>().Any(item => item is not null && ReferenceEquals(item, firstClassInstance.Value))
-                    : Items.Count > 0 && ReferenceEquals(Items[0], firstClassInstance.Value);
+                    : Items.Count > 0 && ReferenceEquals(Items[0], firstClassInstance.Value));
 
                 if (!cachedItemAvailable)
                 {
