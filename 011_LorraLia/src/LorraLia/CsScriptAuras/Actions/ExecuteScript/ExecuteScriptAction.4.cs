@@ -34,7 +34,7 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
     internal sealed partial class ExecuteScriptAction : AuraActionBase<ExecuteScriptActionProperties>
     {
         private static readonly IFluentLog Log = typeof(ExecuteScriptAction).PrepareLogger();
-        private static readonly Regex FormattingRegex = new(@"\/\/\/<.*>\s*", RegexOptions.Compiled | RegexOptions.Multiline);
+        private static readonly Regex FormattingRegex = new(@"\/\/\/<(.*)>\s*", RegexOptions.Compiled | RegexOptions.Multiline);
 
         private readonly ObservableAsPropertyHelper<IScriptExecutor?> ScriptExecutorHelper;
         private string? sourceCode;
@@ -147,7 +147,6 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
 
             foreach (var item in action.ScriptReferences)
             {
-                executionQueue.Add(item);
                 BuildFlatNodeReferenceList(item, executionQueue);
             }
         }
