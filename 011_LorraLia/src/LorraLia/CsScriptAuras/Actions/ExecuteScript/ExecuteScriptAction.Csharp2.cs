@@ -24,7 +24,7 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
 
         public string Text { get; }
 
-        public object Content { get; }
+        public object Content => Text;
 
         public object Description { get; }
 
