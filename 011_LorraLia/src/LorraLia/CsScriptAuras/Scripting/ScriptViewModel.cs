@@ -31,7 +31,11 @@ namespace LorraLia.CsScriptAuras.Scripting
         public TScriptExecutor ScriptExecutor
         {
             get => scriptExecutor;
-            private set => scriptExecutor = value;
+            private set
+            {
+                scriptExecutor = value;
+                RaisePropertyChanged(nameof(ScriptExecutor));
+            }
         }
 
 
@@ -152,10 +156,10 @@ namespace LorraLia.CsScriptAuras.Scripting
                     return;
                 }
 
-                // ReadyToRun is raised before ScriptExecutor is assigned, so a handler reacting to
-                // the state change still sees the default executor.
-                CompilationState = ScriptState.ReadyToRun;
+                // ScriptExecutor is assigned before ReadyToRun is raised, so a handler reacting to
+                // the state change sees the new executor.
                 ScriptExecutor = executor;
+                CompilationState = ScriptState.ReadyToRun;
             }
             catch (Exception ex)
             {
