@@ -223,7 +223,7 @@ internal abstract class ScriptViewModelBase<TScriptExecutor> : DisposableReactiv
 }
 
 /// <summary>
-/// Completion entry for the script editor; Content, Image and Priority are never assigned here, so
+/// Completion entry for the script editor; Image and Priority are never assigned here, so
 /// they keep their defaults.
 /// </summary>
 internal sealed class ScriptCompletionData : ICompletionData
@@ -241,6 +241,7 @@ internal sealed class ScriptCompletionData : ICompletionData
     public ScriptCompletionData(string name)
     {
         text = name;
+        content = name;
         description = StringResolver.GetString(6538) + name;
     }
 
