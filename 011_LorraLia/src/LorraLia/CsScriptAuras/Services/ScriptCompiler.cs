@@ -121,7 +121,7 @@ internal sealed class ScriptCompiler : IScriptCompiler
 
         foreach (Match match in UsingsRegex.Matches(scriptFileContents))
         {
-            usings.Add(match.Groups["namespace"].Value);
+            usings.Add(match.Groups[2].Value);
         }
 
         return usings.Where(x => !string.IsNullOrEmpty(x)).Distinct().ToArray();
@@ -181,9 +181,11 @@ Using statements placeholder
 Using end placeholder
 Script body placeholder
 Misc code end placeholder
-".Replace(MiscCodeStart, MiscCodeStart)
-            .Replace(MiscCodeEnd, MiscCodeEnd)
-            .Replace(UsingsStatementStart, string.Join(Environment.NewLine, usings.Select(x => $"using static {x};")))
+".Replace(MiscCodeStart, string.Empty)
+            .Replace(MiscCodeEnd, string.Empty)
+            .Replace("Using start placeholder", string.Empty)
+            .Replace("Using end placeholder", string.Empty)
+            .Replace(UsingsStatementStart, string.Join(Environment.NewLine, usings.Select(x => $"using {x};")))
             .Replace(ScriptBody, userCode);
     }
 
@@ -212,7 +214,11 @@ Script body placeholder
 Misc code end placeholder
 ".Replace("Generic.ScriptExecutor<>", $"Generic.ScriptExecutor<{typeof(TComplexConstraint).Name}>")
             .Replace("//Display executor entry type:lorralia.executor.impl.ScriptExecutor<TEXECUTOR>", $"//Display executor entry type:lorralia.executor.impl.ScriptExecutor<{typeof(TComplexConstraint).Name}>")
-            .Replace(UsingsStatementStart, string.Join(Environment.NewLine, usings.Select(x => $"using static {x};")))
+            .Replace(MiscCodeStart, string.Empty)
+            .Replace(MiscCodeEnd, string.Empty)
+            .Replace("Using start placeholder", string.Empty)
+            .Replace("Using end placeholder", string.Empty)
+            .Replace(UsingsStatementStart, string.Join(Environment.NewLine, usings.Select(x => $"using {x};")))
             .Replace(ScriptBody, userCode);
     }
 
