@@ -102,7 +102,6 @@ namespace LorraLia.CsScriptAuras.Services
 
             foreach (var scriptReference in script.ScriptReferences)
             {
-                scripts.Add(scriptReference);
                 CollectScripts(scriptReference, scripts);
             }
         }
