@@ -33,7 +33,7 @@ internal sealed class ScriptLoader : ScriptLoaderBase
     /// matches, capturing "System.Linq". Each dotted segment needs at least two characters, and
     /// alias or static usings never match, so they stay in the user code.
     /// </summary>
-    private static readonly Regex UsingRegex = new(@"^\s*using (?<NamespacePath>(?:global::|)(?:[a-z_]+[a-z0-9_]+)(?:\.[a-z_]+[a-z0-9_]+)*);$",
+    private static readonly Regex UsingRegex = new(@"^\s*using (?<NamespacePath>(?:global::|)(?:[a-z_]+[a-z0-9_]+)(?:\.[a-z_]+[a-z0-9_]+)*);\r?$",
         RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.Multiline | RegexOptions.IgnoreCase);
 
     private readonly IUnityContainer container;
