@@ -54,6 +54,16 @@ public sealed class LegacyScriptCompilerTests
     }
 
     [Fact]
+    public async Task AScriptWithAUsingDeclarationCompiles()
+    {
+        var compiler = StartContainer.Create().Resolve<IScriptCompiler>();
+
+        var prepared = await compiler.PrepareFunction<bool>("using System.Text;\nusing var stream = new System.IO.MemoryStream();\nreturn stream.Length == 0;", null, Log);
+
+        Assert.NotNull(await compiler.CompileFunction<bool>(prepared, Log));
+    }
+
+    [Fact]
     public async Task LegacyScriptActionRunsWithTheContextSetAfterItsCreation()
     {
         using var container = StartContainer.Create();

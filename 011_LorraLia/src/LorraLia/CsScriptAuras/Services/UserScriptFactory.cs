@@ -19,10 +19,11 @@ internal sealed partial class ScriptCompiler : IScriptCompiler
     private static readonly IFluentLog Log = typeof(ScriptCompiler).PrepareLogger();
     private static readonly int MaxUserCodeLength = 4096;
     /// <summary>
-    /// The lazy capture stops at the first semicolon. For "using System.Linq ;" it yields
+    /// Matches using directives only (plain, static or alias); using statements such as
+    /// "using var x = ...;" or "using (...)" stay in the body. For "using System.Linq ;" it yields
     /// "System.Linq", and trailing spaces are trimmed by the \s* before the semicolon.
     /// </summary>
-    private static readonly Regex MatchNamespacesRegex = new(@"using\s(?<namespaceName>.*?)\s*;", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+    private static readonly Regex MatchNamespacesRegex = new(@"\busing\s+(?<namespaceName>(?:static\s+)?(?!var\s)[\w.]+(?:\s*=\s*[\w.<>,\s]+?)?)\s*;", RegexOptions.Compiled | RegexOptions.IgnoreCase);
     private readonly IUnityContainer container;
     private readonly IEyeSharedServices sharedContext;
 
