@@ -87,8 +87,8 @@ namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
                 }
 
                 // Blocks the calling thread until the script finishes or the executor token is
-                // cancelled; cancellation arrives wrapped and is caught below.
-                var result = executor.Execute().WaitAsync(executor.CancellationToken).Result;
+                // cancelled; cancellation is caught below.
+                var result = executor.Execute().WaitAsync(executor.CancellationToken).GetAwaiter().GetResult();
                 if (executor.CancellationToken.IsCancellationRequested)
                 {
                     Log.Debug("OperationIsCancelled while executing script");
