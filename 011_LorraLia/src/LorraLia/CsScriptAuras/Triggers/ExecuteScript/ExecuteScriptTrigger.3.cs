@@ -76,7 +76,7 @@ namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
                 
                 // Blocks the calling thread until the script completes or the executor's token is
                 // cancelled.
-                var scriptResult = executor.Execute().WaitAsync(executor.CancellationToken).Result;
+                var scriptResult = executor.Execute().WaitAsync(executor.CancellationToken).GetAwaiter().GetResult();
                 if (executor.CancellationToken.IsCancellationRequested)
                 {
                     Log.Debug($"User script execution is cancelled");
