@@ -81,7 +81,7 @@ namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
 
                 // Blocks the calling thread until the script completes or its cancellation token
                 // fires.
-                var result = executor.Execute().WaitAsync(executor.CancellationToken).Result;
+                var result = executor.Execute().WaitAsync(executor.CancellationToken).GetAwaiter().GetResult();
                 if (!executor.CancellationToken.IsCancellationRequested)
                 {
                     Log.Debug("Script execution finished successfully");
