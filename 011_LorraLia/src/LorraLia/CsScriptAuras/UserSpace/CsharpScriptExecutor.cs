@@ -69,13 +69,13 @@ public abstract class CsharpScriptExecutor<T> : DisposableReactiveObjectWithLogg
     public IObservableList<string> ScriptLog { get; }
 
     /// <summary>
-    /// Never assigned, so it is the default token that never cancels, and Sleep always waits the
-    /// full timeout.
+    /// Set from the token passed to Run, so Sleep wakes early when the run is cancelled.
     /// </summary>
-    public CancellationToken CancellationToken { get; }
+    public CancellationToken CancellationToken { get; private set; }
 
     public virtual Task<T> Run(CancellationToken cancellationToken)
     {
+        CancellationToken = cancellationToken;
         return RunInternal(cancellationToken);
     }
 
