@@ -12,7 +12,7 @@ namespace LorraLia.Loader.Security
         public override Microsoft.CodeAnalysis.SyntaxNode VisitNamespaceDeclaration(NamespaceDeclarationSyntax node)
         {
             node.Parent.RemoveNode(node, Microsoft.CodeAnalysis.SyntaxRemoveOptions.KeepNoTrivia);
-            return node;
+            return null;
         }
     }
 }
