@@ -12,13 +12,13 @@ namespace LorraLia.Loader.Security
     internal sealed class NamespaceRemover : CSharpSyntaxRewriter
     {
         /// <summary>
-        /// Returns the node it was given, so the rewritten tree holds whatever this method returns
-        /// for each namespace.
+        /// Returns null in place of the node it was given, so the namespace is dropped from the
+        /// rewritten tree.
         /// </summary>
         public override SyntaxNode VisitNamespaceDeclaration(NamespaceDeclarationSyntax node)
         {
             node.Parent.RemoveNode(node, SyntaxRemoveOptions.KeepNoTrivia);
-            return node;
+            return null;
         }
     }
 }
