@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using BlazorReteJs.Api;
 using LorraLia.Shared;
@@ -33,17 +34,17 @@ public sealed record OverlayDependenciesViewerProperties : AuraOverlayProperties
     /// lists.
     /// </summary>
     [JsonIgnore]
-    public IReadOnlyList<string> LinkedAuraIds => EvaluatorProperties.LinkedAuraIds;
+    public IReadOnlyList<string> LinkedAuraIds => EvaluatorProperties?.LinkedAuraIds ?? Array.Empty<string>();
     
     [JsonIgnore]
-    public IReadOnlyList<string> LinkedFolderIds => EvaluatorProperties.LinkedFolderIds;
+    public IReadOnlyList<string> LinkedFolderIds => EvaluatorProperties?.LinkedFolderIds ?? Array.Empty<string>();
 
     /// <summary>
     /// Delegates the id rewrite so the evaluator stays the single owner of linked ids.
     /// </summary>
     public void ReplaceId(string previousId, string newId)
     {
-        EvaluatorProperties.ReplaceId(previousId, newId);
+        EvaluatorProperties?.ReplaceId(previousId, newId);
     }
 
     public override int Version { get; set; }
