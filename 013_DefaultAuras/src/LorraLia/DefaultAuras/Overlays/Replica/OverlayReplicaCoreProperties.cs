@@ -48,10 +48,10 @@ public sealed record OverlayReplicaCoreProperties : AuraOverlayPropertiesBase, I
             return true;
         }
 
-        // Calls Equals on this record's own WindowMatch and SourceRegionProperties, so both must
-        // be set before comparing.
-        return WindowMatch.Equals(other.WindowMatch)
-               && SourceRegionProperties.Equals(other.SourceRegionProperties)
+        // Compares WindowMatch and SourceRegionProperties through the static object.Equals, so either
+        // may still be unset.
+        return object.Equals(WindowMatch, other.WindowMatch)
+               && object.Equals(SourceRegionProperties, other.SourceRegionProperties)
                && BackgroundColor.Equals(other.BackgroundColor)
                && Visibility == other.Visibility
                && Version == other.Version;
