@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using LorraLia.Blazor.Shared.Services;
 using LorraLia.DefaultAuras.Actions.ExecuteAura;
+using LorraLia.DefaultAuras.Actions.WaitForAura;
 using LorraLia.DefaultAuras.Triggers.Default;
 using LorraLia.Shared;
 using LorraLia.Shared.Actions;
@@ -215,6 +216,25 @@ public sealed class SharingTests : IAsyncLifetime
 
         Assert.Equal(linked.Id, Assert.Single(export.MissingLinkedAuras).Id);
         Assert.Contains("Linked auras not exported", await Render(container, export));
+    }
+
+    [Fact]
+    public async Task TheExportScreenFindsTheAuraAWaitForAuraActionLinks()
+    {
+        using var container = Start("sharing");
+        var services = container.Resolve<IEyeSharedServices>();
+        var linked = await services.CreateAura();
+        var aura = await services.CreateAura();
+        aura.Model.OnEnterActions.Add(container.Resolve<IAuraObjectFactory>().CreateModel<IAuraAction>(new WaitForAuraActionProperties
+        {
+            EvaluatorProperties = AuraEvaluatorProperties.FromObsoleteAuraIds(new[] { linked.Id }, AuraEvaluatorOperationMode.All)
+        }));
+        var export = container.Resolve<IExportMessageBoxViewModel>();
+        ((ExportMessageBoxViewModel) export).Source = aura;
+
+        await export.FindLinkedAurasCommand.ExecuteAsync();
+
+        Assert.Equal(linked.Id, Assert.Single(export.MissingLinkedAuras).Id);
     }
 
     [Fact]

@@ -21,15 +21,14 @@ public sealed record WaitForAuraActionProperties : AuraActionPropertiesBase, IHa
     public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(10);
 
     /// <summary>
-    /// Getter-only and never assigned in this type, so it stays null unless a base or initializer
-    /// sets it; it is also excluded from JSON.
+    /// Forwarded from the evaluator properties; it is also excluded from JSON.
     /// </summary>
     [JsonIgnore]
-    public IReadOnlyList<string> LinkedAuraIds { get; }
+    public IReadOnlyList<string> LinkedAuraIds => EvaluatorProperties.LinkedAuraIds;
     
 
     [JsonIgnore]
-    public IReadOnlyList<string> LinkedFolderIds { get; }
+    public IReadOnlyList<string> LinkedFolderIds => EvaluatorProperties.LinkedFolderIds;
 
     public void ReplaceId(string previousId, string newId)
     {
