@@ -47,7 +47,8 @@ namespace LorraLia.Loader.Shared.Api
         /// </summary>
         public bool Equals(ContentRequest other)
         {
-            return string.Equals(Username, other?.Username) && string.Equals(ClientVersion, other?.ClientVersion) &&
+            return !ReferenceEquals(other, null) &&
+                   string.Equals(Username, other?.Username) && string.Equals(ClientVersion, other?.ClientVersion) &&
                    string.Equals(Content, other?.Content);
         }
 
