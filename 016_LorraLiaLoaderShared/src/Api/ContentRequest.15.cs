@@ -45,11 +45,11 @@ namespace LorraLia.Loader.Shared.Api
         public override int GetHashCode()
         {
             int result = 17;
-            result = unchecked(31 * result + this.Username.GetHashCode());
-            result = unchecked(31 * result + this.ClientVersion.GetHashCode());
-            // A null Content makes the hash throw, while Equals still treats two null values as
+            result = unchecked(31 * result + (this.Username?.GetHashCode() ?? 0));
+            result = unchecked(31 * result + (this.ClientVersion?.GetHashCode() ?? 0));
+            // A null field hashes as 0, consistent with Equals treating two null values as
             // equal.
-            result = unchecked(31 * result + this.Content.GetHashCode());
+            result = unchecked(31 * result + (this.Content?.GetHashCode() ?? 0));
             return result;
         }
         
