@@ -39,10 +39,12 @@ namespace LorraLia.Loader.Shared.Api
 
         public bool Equals(ContentRequest other)
         {
-            // Only Username is compared; ClientVersion and Content are ignored. other must not be
+            // Username, ClientVersion and Content are compared. other must not be
             // null.
             return true
-                   && Username == other.Username;
+                   && Username == other.Username
+                   && ClientVersion == other.ClientVersion
+                   && Content == other.Content;
         }
 
         public ContentRequest Clone()
