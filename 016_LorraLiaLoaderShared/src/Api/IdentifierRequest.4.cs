@@ -20,14 +20,14 @@ public sealed class IdentifierRequest : IEquatable<IdentifierRequest>
         
     public static bool operator !=( IdentifierRequest left, IdentifierRequest right)
     {
-        // Compares references, so two requests with the same Id are still != unless they are the
-        // same instance.
-        return !ReferenceEquals(left, right);
+        // Compares by Id, so two requests with the same Id are not != even when they are
+        // different instances.
+        return !Equals(left, right);
     }
 
     public static bool operator ==(IdentifierRequest left, IdentifierRequest right)
     {
-        return ReferenceEquals(left, right);
+        return Equals(left, right);
     }
 
     public override int GetHashCode()
