@@ -35,8 +35,8 @@ namespace LorraLia.Loader.Shared.Api
         public override int GetHashCode()
         {
             int result = 17;
-            // A null Id throws here; Equals still matches two requests whose Ids are both null.
-            result = unchecked(31 * result + this.Id.GetHashCode());
+            // A null Id hashes as 0, so two requests whose Ids are both null hash alike, as Equals matches them.
+            result = unchecked(31 * result + (this.Id?.GetHashCode() ?? 0));
             return result;
         }
         
