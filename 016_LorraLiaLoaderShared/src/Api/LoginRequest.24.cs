@@ -47,9 +47,9 @@ namespace LorraLia.Loader.Shared.Api
 
         public override string ToString()
         {
-            // Every field, PasswordHash included, appears in the output, so anything that logs
-            // this object also logs the hash.
-            return $"{{ {nameof(Username)} = {this.Username}, {nameof(PasswordHash)} = {this.PasswordHash}, {nameof(ClientVersion)} = {this.ClientVersion}, {nameof(UserIp)} = {this.UserIp}, {nameof(MachineName)} = {this.MachineName}, {nameof(EnvironmentInfo)} = {this.EnvironmentInfo}, {nameof(ApplicationInstanceId)} = {this.ApplicationInstanceId} }}";
+            // Every field appears in the output; the PasswordHash value is masked so logging
+            // this object does not log the hash.
+            return $"{{ {nameof(Username)} = {this.Username}, {nameof(PasswordHash)} = ***, {nameof(ClientVersion)} = {this.ClientVersion}, {nameof(UserIp)} = {this.UserIp}, {nameof(MachineName)} = {this.MachineName}, {nameof(EnvironmentInfo)} = {this.EnvironmentInfo}, {nameof(ApplicationInstanceId)} = {this.ApplicationInstanceId} }}";
         }
         
         public static bool operator !=(LoginRequest left, LoginRequest right)
@@ -73,13 +73,13 @@ namespace LorraLia.Loader.Shared.Api
             // Hash of 17 seeded and multiplied by 31 per field; unchecked lets overflow wrap
             // instead of throwing.
             int result = 17;
-            // A null string property throws here, although Equals accepts nulls.
-            result = unchecked(31 * result + this.Username.GetHashCode());
-            result = unchecked(31 * result + this.PasswordHash.GetHashCode());
-            result = unchecked(31 * result + this.ClientVersion.GetHashCode());
-            result = unchecked(31 * result + this.UserIp.GetHashCode());
-            result = unchecked(31 * result + this.MachineName.GetHashCode());
-            result = unchecked(31 * result + this.EnvironmentInfo.GetHashCode());
+            // A null string property contributes 0, matching Equals, which accepts nulls.
+            result = unchecked(31 * result + (this.Username?.GetHashCode() ?? 0));
+            result = unchecked(31 * result + (this.PasswordHash?.GetHashCode() ?? 0));
+            result = unchecked(31 * result + (this.ClientVersion?.GetHashCode() ?? 0));
+            result = unchecked(31 * result + (this.UserIp?.GetHashCode() ?? 0));
+            result = unchecked(31 * result + (this.MachineName?.GetHashCode() ?? 0));
+            result = unchecked(31 * result + (this.EnvironmentInfo?.GetHashCode() ?? 0));
             result = unchecked(31 * result + this.ApplicationInstanceId.GetHashCode());
             return result;
         }
