@@ -21,7 +21,7 @@ namespace LorraLia.Loader.Shared.Api
 
         public override string ToString()
         {
-            return $"{nameof(Username)}: {Username}, {nameof(PasswordHash)}: {PasswordHash}, {nameof(ClientVersion)}: {ClientVersion}, {nameof(UserIp)}: {UserIp}, {nameof(MachineName)}: {MachineName}, {nameof(EnvironmentInfo)}: {EnvironmentInfo}, {nameof(ApplicationInstanceId)}: {ApplicationInstanceId}";
+            return $"{nameof(Username)}: {Username}, {nameof(PasswordHash)}: ***, {nameof(ClientVersion)}: {ClientVersion}, {nameof(UserIp)}: {UserIp}, {nameof(MachineName)}: {MachineName}, {nameof(EnvironmentInfo)}: {EnvironmentInfo}, {nameof(ApplicationInstanceId)}: {ApplicationInstanceId}";
         }
 
         public static bool operator !=(LoginRequest left, LoginRequest right)
