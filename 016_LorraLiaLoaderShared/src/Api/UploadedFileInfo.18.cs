@@ -39,6 +39,17 @@ namespace LorraLia.Loader.Shared.Api
             return Equals(obj as UploadedFileInfo);
         }
 
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                int hash = UploadedFileName?.GetHashCode() ?? 0;
+                hash = (hash * 397) ^ (Url?.GetHashCode() ?? 0);
+                hash = (hash * 397) ^ (Id?.GetHashCode() ?? 0);
+                return hash;
+            }
+        }
+
         /// <summary>
         /// Ordinal, case-sensitive comparison, so URLs differing only by letter case are unequal.
         /// </summary>
