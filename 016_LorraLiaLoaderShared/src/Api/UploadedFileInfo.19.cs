@@ -85,9 +85,7 @@ public sealed class UploadedFileInfo : IEquatable<UploadedFileInfo>
             return false;
         }
 
-        // Equality compares only hash codes, so two instances whose property hashes XOR to the
-        // same value count as equal even when their strings differ. Swapping two property values
-        // also leaves the XOR unchanged.
-        return GetType() == other.GetType() && GetHashCode() == other.GetHashCode();
+        // Equality compares each property value with ordinal string comparison.
+        return GetType() == other.GetType() && string.Equals(UploadedFileName, other.UploadedFileName, StringComparison.Ordinal) && string.Equals(Url, other.Url, StringComparison.Ordinal) && string.Equals(Id, other.Id, StringComparison.Ordinal);
     }
 }
