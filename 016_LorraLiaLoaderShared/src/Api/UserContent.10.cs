@@ -37,8 +37,8 @@ namespace LorraLia.Loader.Shared.Api
 
         public bool Equals(UserContent other)
         {
-            // Both fields take part in equality; other must not be null.
-            return true
+            // Both fields take part in equality; a null other is never equal.
+            return !(other is null)
                    && UserName == other.UserName
                    && Content == other.Content;
         }
