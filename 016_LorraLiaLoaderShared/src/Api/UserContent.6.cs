@@ -37,8 +37,17 @@ namespace LorraLia.Loader.Shared.Api
             return Equals(obj as UserContent);
         }
 
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                return ((UserName != null ? UserName.GetHashCode() : 0) * 397) ^
+                       (Content != null ? Content.GetHashCode() : 0);
+            }
+        }
+
         /// <summary>
-        /// No GetHashCode override here, so equal instances can hash differently in dictionaries or
+        /// GetHashCode is overridden to match, so equal instances hash the same in dictionaries or
         /// sets.
         /// </summary>
         public bool Equals(UserContent other)
