@@ -36,7 +36,7 @@ namespace LorraLia.Loader.Api {
   /// message.
   /// </summary>
   [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-  public sealed class ChannelMessage
+  public sealed partial class ChannelMessage
   {
     /// <summary>Field number for the "channel_id" field.</summary>
     public const int ChannelIdFieldNumber = 1;
@@ -50,7 +50,7 @@ namespace LorraLia.Loader.Api {
   /// Request naming a channel by its id alone, under field number 1.
   /// </summary>
   [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-  public sealed class ChannelRequest
+  public sealed partial class ChannelRequest
   {
     /// <summary>Field number for the "channel_id" field.</summary>
     public const int ChannelIdFieldNumber = 1;
