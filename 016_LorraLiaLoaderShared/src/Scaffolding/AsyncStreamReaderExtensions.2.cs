@@ -74,7 +74,7 @@ namespace LorraLia.Loader.Shared.Scaffolding
     /// <summary>
     /// Wraps a gRPC stream reader as an observable; each subscription gets its own handle.
     /// </summary>
-    public class StreamObservable<T> : IObservable<T>
+    public partial class StreamObservable<T> : IObservable<T>
     {
         private readonly IAsyncStreamReader<T> source;
 
