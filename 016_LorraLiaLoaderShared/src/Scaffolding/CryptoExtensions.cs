@@ -7,7 +7,7 @@ namespace LorraLia.Loader.Shared.Scaffolding
     {
         public static string ToBase64(byte[] data)
         {
-            return ASCIIEncoding.ASCII.GetString(data);
+            return Convert.ToBase64String(data);
         }
         
         public static string ComputeStringHash(string str)
