@@ -8,7 +8,7 @@ namespace LorraLia.Loader.Shared.Scaffolding;
 /// <summary>
 /// Dispose does nothing, so it can be called any number of times.
 /// </summary>
-public class DisposableHandle<T> : IDisposable
+public partial class DisposableHandle<T> : IDisposable
 {
     public void Dispose()
     {
