@@ -31,9 +31,9 @@ namespace LorraLia.Loader.Shared.Scaffolding
             {
                 return null;
             }
-            // ASCII encoding turns every non-ASCII character into '?', so two strings that differ
-            // only in those characters hash alike.
-            var inputBytes = Encoding.ASCII.GetBytes(input);
+            // UTF-8 encoding keeps every character distinct, and ASCII text gives the same bytes
+            // as before.
+            var inputBytes = Encoding.UTF8.GetBytes(input);
             return EncodeBytes(inputBytes);
         }
     }
