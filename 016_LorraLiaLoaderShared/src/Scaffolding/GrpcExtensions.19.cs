@@ -28,8 +28,8 @@ public static class GrpcExtensions
     {
         // Any missing or non-numeric part gives null, so a Version written with fewer than four
         // components (Build or Revision of -1) reads back as null, because "-1" fails no parse but
-        // Version rejects negatives and throws.
-        return int.TryParse(GetVersionPart(metadata, 0), out var major) && int.TryParse(GetVersionPart(metadata, 1), out var minor) && int.TryParse(GetVersionPart(metadata, 2), out var build) && int.TryParse(GetVersionPart(metadata, 3), out var revision) ? new Version(major, minor, build, revision) : null;
+        // negative parts are rejected here, as Version would throw on them.
+        return int.TryParse(GetVersionPart(metadata, 0), out var major) && int.TryParse(GetVersionPart(metadata, 1), out var minor) && int.TryParse(GetVersionPart(metadata, 2), out var build) && int.TryParse(GetVersionPart(metadata, 3), out var revision) && major >= 0 && minor >= 0 && build >= 0 && revision >= 0 ? new Version(major, minor, build, revision) : null;
     }
     
     public static void SetText([NotNull] this Metadata metadata, string text)
