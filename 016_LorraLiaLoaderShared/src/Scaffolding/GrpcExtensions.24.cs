@@ -64,7 +64,7 @@ public class ObservableStream<T> : IObservable<T>
     }
 }
 
-public class DisposableHandle<T> : IDisposable
+public partial class DisposableHandle<T> : IDisposable
 {
     public void Dispose()
     {
