@@ -14,7 +14,7 @@ namespace LorraLia.Loader.Shared.Scaffolding
     {
         public static IObservable<T> ToObservable<T>(this IAsyncStreamReader<T> streamReader)
         {
-            return new AsyncStreamObservable<T>();
+            return new AsyncStreamObservable<T>(streamReader);
         }
 
         /// <summary>
