@@ -37,7 +37,7 @@ public static class GrpcExtensions
         var minor = metadata.GetValue(LorraLia.Loader.Shared.Api.Constants.aqefpbagcn, defaultValue: 0);
         var build = metadata.GetValue(LorraLia.Loader.Shared.Api.Constants.pdoycpewol, defaultValue: 0);
         var revision = metadata.GetValue(LorraLia.Loader.Shared.Api.Constants.aydkdhshum, defaultValue: 0);
-        return new Version(major, minor, build, revision);
+        return build < 0 ? new Version(major, minor) : revision < 0 ? new Version(major, minor, build) : new Version(major, minor, build, revision);
     }
     
     public static void SetString(this Metadata metadata, string value)
