@@ -11,24 +11,31 @@ namespace LorraLia.Loader.Shared.Scaffolding
     public static class GrpcMetadataExtensions
     {
         /// <summary>
-        /// Pushes each streamed item into a hot subject from a dedicated background thread. Items
-        /// arriving before anyone subscribes are lost, and a failing MoveNext never reaches
-        /// OnError, so subscribers then see no completion.
+        /// Pushes each streamed item into a replaying subject from a dedicated background thread.
+        /// Items arriving before anyone subscribes are replayed, and a failing MoveNext is passed
+        /// to OnError.
         /// </summary>
         public static IObservable<T> ReadAllAsObservable<T>(this IAsyncStreamReader<T> asyncStreamReader)
         {
-            var result = new Subject<T>();
+            var result = new ReplaySubject<T>();
             
             // The async lambda becomes an async void delegate, so the thread only runs up to the
-            // first await and exceptions escape unobserved.
+            // first await; exceptions are caught and passed to subscribers.
             var thread = new Thread(async () =>
             {
-                while (await asyncStreamReader.MoveNext())
+                try
                 {
-                    result.OnNext(asyncStreamReader.Current);
-                }
+                    while (await asyncStreamReader.MoveNext())
+                    {
+                        result.OnNext(asyncStreamReader.Current);
+                    }
 
-                result.OnCompleted();
+                    result.OnCompleted();
+                }
+                catch (Exception ex)
+                {
+                    result.OnError(ex);
+                }
             }) {IsBackground = true, Name = $"StreamReader:{asyncStreamReader.GetType().GenericTypeArguments.First()}:{asyncStreamReader.GetHashCode()}"};
             thread.Start();
             
