@@ -12,7 +12,7 @@ namespace LorraLia.Loader.Shared.Scaffolding
     /// Helpers that turn a gRPC server stream into an observable and read or write the version,
     /// culture and session values carried in call metadata.
     /// </summary>
-    public static class GrpcMetadataExtensions
+    public static partial class GrpcMetadataExtensions
     {
         public static IObservable<T> ToObservable<T>(this IAsyncStreamReader<T> streamReader)
         {
