@@ -73,8 +73,15 @@ namespace LorraLia.Loader.Shared.Scaffolding
                 return LanguageManager.Instance.CurrentCulture;
             }
 
-            // A nonzero LCID the platform does not know makes GetCultureInfo throw here.
-            return CultureInfo.GetCultureInfo(lcid);
+            // A nonzero LCID the platform does not know also falls back to the current culture.
+            try
+            {
+                return CultureInfo.GetCultureInfo(lcid);
+            }
+            catch (CultureNotFoundException)
+            {
+                return LanguageManager.Instance.CurrentCulture;
+            }
         }
 
     }
