@@ -3,7 +3,7 @@ namespace LorraLia.Loader.Shared.Scaffolding
     /// <summary>
     /// Holds no members in this file.
     /// </summary>
-    public static class HashExtensions
+    public static partial class HashExtensions
     {
     }
 }
