@@ -27,17 +27,17 @@ namespace LorraLia.Loader.Shared.Scaffolding
                 case LogLevel.Trace:
                 case LogLevel.Debug:
                 case LogLevel.None:
-                    log.Debug(message);
+                    log.Debug(message, exception);
                     break;
                 case LogLevel.Information:
-                    log.Info(message);
+                    log.Info(message, exception);
                     break;
                 case LogLevel.Warning:
-                    log.Warn(message);
+                    log.Warn(message, exception);
                     break;
                 case LogLevel.Error:
                 case LogLevel.Critical:
-                    log.Error(message);
+                    log.Error(message, exception);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(logLevel), logLevel, null);
