@@ -24,17 +24,17 @@ public sealed class Log4NetLogger : ILogger
             case LogLevel.Trace:
             case LogLevel.Debug:
             case LogLevel.None:
-                log.Debug(text);
+                log.Debug(text, exception);
                 break;
             case LogLevel.Information:
-                log.Info(text);
+                log.Info(text, exception);
                 break;
             case LogLevel.Warning:
-                log.Warn(text);
+                log.Warn(text, exception);
                 break;
             case LogLevel.Error:
             case LogLevel.Critical:
-                log.Error(text);
+                log.Error(text, exception);
                 break;
             default:
                 throw new ArgumentOutOfRangeException("logLevel", logLevel, null);
