@@ -3,7 +3,7 @@ using Grpc.Core;
 
 namespace LorraLia.Loader.Shared.Scaffolding
 {
-    public static class MetadataExtensions
+    public static partial class MetadataExtensions
     {
         /// <summary>
         /// Each call wraps the reader in a new observable; every subscription then gets its own
