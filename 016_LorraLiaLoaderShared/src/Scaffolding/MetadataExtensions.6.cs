@@ -10,7 +10,7 @@ namespace LorraLia.Loader.Shared.Scaffolding;
 /// Extension helpers that read and write gRPC request headers under the names held in
 /// HeaderKnownNames.
 /// </summary>
-public static class MetadataExtensions
+public static partial class MetadataExtensions
 {
     [MustUseReturnValue]
     public static IObservable<T> ToObservable<T>(this IAsyncStreamReader<T> reader)
@@ -61,7 +61,7 @@ public static class MetadataExtensions
     public static CultureInfo GetCultureValue(this Metadata metadata)
     {
         // A header value that is not a known culture name makes GetCultureInfo throw.
-        return CultureInfo.GetCultureInfo(metadata.GetValue(HeaderKnownNames.ClientCultureHeader));
+        return CultureInfo.GetCultureInfo(metadata.GetValue(HeaderKnownNames.ClientCultureHeader) ?? string.Empty);
     }
 }
 
