@@ -98,7 +98,7 @@ public class GrpcStreamObservable<T> : IObservable<T>
 /// <summary>
 /// Dispose only signals cancellation; it does not wait for the reading loop to finish.
 /// </summary>
-public class StreamDisposable<T> : IDisposable
+public partial class StreamDisposable<T> : IDisposable
 {
     private readonly CancellationTokenSource cancellationTokenSource = new();
 
