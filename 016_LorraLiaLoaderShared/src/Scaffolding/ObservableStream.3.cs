@@ -7,7 +7,7 @@ namespace LorraLia.Loader.Shared.Scaffolding
     /// Exposes a gRPC reply stream as an observable; the reader is kept but subscriptions are
     /// handed only the observer.
     /// </summary>
-    public class ObservableStream<T> : IObservable<T>
+    public partial class ObservableStream<T> : IObservable<T>
     {
         private readonly IAsyncStreamReader<T> source;
 
