@@ -13,6 +13,6 @@ public static class TextHashing
     
     public static string ComputeHash(string clearText)
     {
-        return ToHexString(Encoding.UTF8.GetBytes(clearText));
+        return ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(clearText)));
     }
 }
