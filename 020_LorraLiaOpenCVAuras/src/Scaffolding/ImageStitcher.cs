@@ -13,7 +13,7 @@ namespace LorraLia.OpenCVAuras.Scaffolding;
 /// </summary>
 public sealed class ImageStitcher
 {
-    public Image<Bgr, byte> Canvas { get; } = new(1, 1);
+    public Image<Bgr, byte> Canvas { get; private set; } = new(1, 1);
 
     public VectorOfKeyPoint KeyPoints { get; } = new();
 
@@ -29,7 +29,7 @@ public sealed class ImageStitcher
         // appended below.
         KeyPoints.Clear();
         KeyPoints.Push(bounded.Canvas.MatchKeypoints);
-        canvasResult.CopyTo(Canvas);
+        Canvas = canvasResult;
 
         using var boundedCanvas = Rotate270(bounded.BoundedContent);
         boundedCanvas.CopyTo(imageWithKeyPoints.Image);
