@@ -17,7 +17,7 @@ public static class YoloMaskExtensions
     public static Image<Gray, byte> ToBinaryMask(this YoloMask mask, Size size, float threshold = 0.5f)
     {
         var resizedMask = new Image<Gray, byte>(size.Width, size.Height);
-        var extractedMask = new Image<Gray, byte>(mask.MaskBounds.Size.ToSize());
+        var extractedMask = new Image<Gray, byte>(Rectangle.Round(mask.MaskBounds).Size);
 
         CvInvoke.Resize(mask.MaskImage, extractedMask, extractedMask.Size);
         // The 0..1 threshold is scaled to the 0..255 byte range; 0.5 becomes 127.5.
