@@ -137,20 +137,22 @@ internal sealed class CompiledCsharpScriptExecutor<T> : IAuraScriptExecutor<T>
                     }
 
                     executeFunc = EntryPointMethod.CreateDelegate<Func<Task<T>>>(scriptObject);
-                    // Set only after the delegate has been created, so a failure above leaves the
-                    // executor uninitialised and the next call retries.
-                    this.scriptObject = scriptObject;
+                    trackers.Clear();
 
                     foreach (var visitor in visitors)
                     {
-                        // If a visitor throws here, the script object is already published, so the
-                        // remaining visitors are skipped and no later call runs them.
-                        var tracker = await visitor.OneTimeSetupScript(this.scriptObject, globals).ConfigureAwait(false);
+                        // If a visitor throws here, the script object is not yet published, so the
+                        // next call builds it again and reruns every visitor.
+                        var tracker = await visitor.OneTimeSetupScript(scriptObject, globals).ConfigureAwait(false);
                         if (tracker != null)
                         {
                             trackers.Add(tracker);
                         }
                     }
+
+                    // Set only after the delegate has been created and every visitor has run, so a
+                    // failure above leaves the executor uninitialised and the next call retries.
+                    this.scriptObject = scriptObject;
                 }
             }
             finally
