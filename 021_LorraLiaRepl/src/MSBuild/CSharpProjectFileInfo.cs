@@ -189,8 +189,26 @@ internal sealed record CSharpProjectFileInfo
       }
     }
 
-    // Assembly References are not written back, so Reference items with HintPath and Private are
-    // lost on save.
+    // Assembly References are written back with their HintPath and Private metadata as child
+    // elements.
+    if (References.Any())
+    {
+      var referenceGroup = projectRoot.AddItemGroup();
+      foreach (var reference in References)
+      {
+        var referenceNode = referenceGroup.AddItem(@"Reference", reference.Id);
+        if (!string.IsNullOrEmpty(reference.HintPath))
+        {
+          referenceNode.AddMetadata(@"HintPath", reference.HintPath);
+        }
+
+        if (reference.Private.HasValue)
+        {
+          referenceNode.AddMetadata(@"Private", reference.Private.Value ? @"true" : @"false");
+        }
+      }
+    }
+
     if (ProjectReferences.Any())
     {
       var projectReferenceGroup = projectRoot.AddItemGroup();
