@@ -293,12 +293,11 @@ internal sealed partial record CSharpSolutionFileInfo
 
         if (!string.IsNullOrWhiteSpace(solutionFileInfo.Prefix)) {
             // The prefix is trimmed and written without a trailing newline. The newline before the
-            // first project comes from the check below, so with no projects a Global block would
-            // start on the same line as the prefix.
+            // first project or the Global block comes from the check below.
             output.Write(solutionFileInfo.Prefix.Trim());
         }
 
-        if (solutionFileInfo.Projects.Any()) {
+        if (solutionFileInfo.Projects.Any() || solutionFileInfo.Global.Length > 0) {
             output.WriteLine();
         }
         foreach (var project in solutionFileInfo.Projects)
@@ -338,10 +337,9 @@ internal sealed partial record CSharpSolutionFileInfo
     }
 
     /// <summary>
-    /// Project names and paths are limited to word characters, dots, dashes and slashes. A name
-    /// containing a space fails to parse and throws in ParseProject.
+    /// Project names and paths are limited to word characters, whitespace, dots, dashes and slashes.
     /// </summary>
-    [GeneratedRegex("Project\\s*\\(\\s*\\\"\\s*\\{\\s*(?'projectTypeGuid'[\\w\\-]+)\\s*}\\s*\\\"\\s*\\)\\s*\\=\\s*\\\"(?'projectName'[\\w\\.\\-]+)\\\"\\s*\\,\\s*\\\"(?'projectPath'[\\w\\\\.\\/\\-]+)\\\"\\s*\\,\\s*\\\"\\s*\\{\\s*(?'projectGuid'[\\w\\-]+)\\s*\\}\\s*\\\"", RegexOptions.IgnoreCase | RegexOptions.Compiled)]
+    [GeneratedRegex("Project\\s*\\(\\s*\\\"\\s*\\{\\s*(?'projectTypeGuid'[\\w\\-]+)\\s*}\\s*\\\"\\s*\\)\\s*\\=\\s*\\\"(?'projectName'[\\w\\.\\-\\s]+)\\\"\\s*\\,\\s*\\\"(?'projectPath'[\\w\\\\.\\/\\-\\s]+)\\\"\\s*\\,\\s*\\\"\\s*\\{\\s*(?'projectGuid'[\\w\\-]+)\\s*\\}\\s*\\\"", RegexOptions.IgnoreCase | RegexOptions.Compiled)]
     private static partial Regex CreateProjectHeaderParser();
 
     [GeneratedRegex("^\\s*Microsoft\\s*Visual\\s*Studio\\s*Solution\\s*File\\s*,\\s*Format\\s*Version\\s*(?'solutionFormatVersion'[\\d\\.]+)\\s*$", RegexOptions.IgnoreCase | RegexOptions.Compiled)]
