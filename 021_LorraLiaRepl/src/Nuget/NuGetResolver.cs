@@ -491,8 +491,25 @@ internal sealed partial class NuGetResolver : DisposableReactiveObjectWithLogger
             {
                 // Only the lowest version in the allowed range is pinned. For a range like [2.1.0,
                 // 3.0.0) this gives 2.1.0, so the chosen versions never depend on what the feed
-                // currently offers. A range with no lower bound would pass a null version here.
-                var dependencyReference = new PackageIdentity(dependency.Id, dependency.VersionRange.MinVersion);
+                // currently offers. A range with no lower bound takes the lowest matching version
+                // that the current feed offers.
+                var dependencyVersion = dependency.VersionRange.MinVersion;
+                if (dependencyVersion == null)
+                {
+                    var candidates = await dependencyResource.ResolvePackages(
+                            dependency.Id,
+                            framework,
+                            nugetCache,
+                            packageLogger,
+                            cancellationToken)
+                        .ConfigureAwait(continueOnCapturedContext: false);
+                    dependencyVersion = candidates
+                        .Select(x => x.Version)
+                        .Where(x => dependency.VersionRange.Satisfies(x))
+                        .OrderBy(x => x)
+                        .FirstOrDefault() ?? throw new InvalidOperationException($"Failed to find any version of dependency {dependency} for {currentPackage} from {currentPackage.Repository}");
+                }
+                var dependencyReference = new PackageIdentity(dependency.Id, dependencyVersion);
                 toProcess.Enqueue(new PackageResolutionContext(this, dependencyReference));
             }
         }
