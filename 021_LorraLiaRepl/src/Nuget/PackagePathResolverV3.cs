@@ -38,10 +38,10 @@ namespace LorraLia.Repl.Nuget
       // see comment in GetPackageDirectoryName
       var id = GetId(packageIdentity).ToLowerInvariant();
       var version = GetVersion(packageIdentity).ToLowerInvariant();
-      // Produces "<id>/<version>/<id>.<version>.nupkg", all lowercase, so the file sits inside the
+      // Produces "<id>.<version>.nupkg", all lowercase, so the file sits inside the
       // folder returned by GetPackageDirectoryName; e.g. Foo.Bar 1.2.0-Beta gives
-      // "foo.bar/1.2.0-beta/foo.bar.1.2.0-beta.nupkg".
-      return Path.Combine(id, version, id + "." + version + PackagingCoreConstants.NupkgExtension);
+      // "foo.bar.1.2.0-beta.nupkg".
+      return id + "." + version + PackagingCoreConstants.NupkgExtension;
     }
 
     private string GetId(PackageIdentity identity)
