@@ -8,6 +8,10 @@ public sealed class CollectibleAssemblyLoadContext : AssemblyLoadContext, IDispo
 {
     private readonly CompositeDisposable anchors = new();
 
+    public CollectibleAssemblyLoadContext() : base(isCollectible: true)
+    {
+    }
+
     /// <summary>
     /// Anchors added after Dispose are disposed at once by CompositeDisposable.
     /// </summary>
@@ -27,6 +31,11 @@ public sealed class CollectibleAssemblyLoadContext : AssemblyLoadContext, IDispo
     public void Dispose()
     {
         anchors.Dispose();
+
+        if (!IsUnloaded)
+        {
+            Unload();
+        }
 
         IsUnloaded = true;
     }
