@@ -160,10 +160,20 @@ internal static class ScriptStubGenerator
                                   .Select(GetTypeName)
                                   .ToArray();
                     
-            return $"{genericTypeName}<{string.Join(", ", genericArgs)}>";
+            return $"{genericTypeName.Replace('+', '.')}<{string.Join(", ", genericArgs)}>";
         }
 
-        return !string.IsNullOrEmpty(type.FullName) ? type.FullName : type.Name;
+        if (type.IsByRef)
+        {
+            return GetTypeName(type.GetElementType()!);
+        }
+
+        if (type.IsArray)
+        {
+            return $"{GetTypeName(type.GetElementType()!)}[{new string(',', type.GetArrayRank() - 1)}]";
+        }
+
+        return !string.IsNullOrEmpty(type.FullName) ? type.FullName.Replace('+', '.') : type.Name;
     }       
 
     private static string GenerateMethodStub(MethodInfo method)
@@ -172,7 +182,7 @@ internal static class ScriptStubGenerator
 
         var returnType = GetTypeName(method.ReturnType);
         var parameters = string.Join(", ", method.GetParameters()
-                                                  .Select(p => $"{GetParameterName(p)} {p.Name}"));
+                                                  .Select(p => $"{(p.IsDefined(typeof(ParamArrayAttribute), false) ? "params " : "")}{GetParameterName(p)} {p.Name}{(p.IsOptional ? " = default" : "")}"));
 
         // Handle generic constraints
         var genericConstraints = "";
