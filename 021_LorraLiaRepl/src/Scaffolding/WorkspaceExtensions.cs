@@ -112,8 +112,7 @@ public static class WorkspaceExtensions
     public static DocumentId AddTextDocument(this Workspace workspace, ProjectId projectId, OSPath filePath, Microsoft.CodeAnalysis.Text.SourceText sourceText)
     {
         var documentId = DocumentId.CreateNewId(projectId);
-        // This goes through the DocumentInfo overload, which throws for Regular and Script kinds.
-        // So with this argument it always throws.
+        // This goes through the overload with an explicit kind, so it is added as a Document.
         workspace.AddTextDocument(
             DocumentInfo.Create(
                 id: documentId,
@@ -122,7 +121,7 @@ public static class WorkspaceExtensions
                 sourceCodeKind: filePath.IsCsx ? SourceCodeKind.Script : SourceCodeKind.Regular,
                 loader: TextLoader.From(TextAndVersion.Create(sourceText, VersionStamp.Create(DateTime.UtcNow))),
                 filePath: filePath,
-                isGenerated: false));
+                isGenerated: false), TextDocumentKind.Document);
         return documentId;
     }
 
