@@ -26,7 +26,7 @@ internal sealed partial class CsharpNamespacesCache : DisposableReactiveObject, 
         
     private readonly ConcurrentQueue<Assembly> unprocessedAssemblies = new();
     private readonly NamedLock migrationsLock = new(nameof(CsharpNamespacesCache));
-    private readonly ConcurrentDictionary<AssemblyName, ISet<string>> namespacesByAssemblyName = new();
+    private readonly ConcurrentDictionary<AssemblyName, ISet<string>> namespacesByAssemblyName = new(ReplHelper.AssemblyNameComparer);
     /// <summary>
     /// Values are immutable sets, so each addition makes a new set instead of changing one a reader
     /// may hold.
@@ -102,12 +102,11 @@ internal sealed partial class CsharpNamespacesCache : DisposableReactiveObject, 
 
         foreach (var @namespace in namespaces)
         {
-            // Read then write is not atomic. It relies on the lock held by callers, since two
-            // threads here may add to the same namespace.
-            var allDependentAssembles = assembliesByNamespace.TryGetValue(@namespace, out var dependentAssemblies) 
-                ? dependentAssemblies.Add(assembly)
-                : ImmutableHashSet.Create(ReplHelper.AssemblyComparer, assembly);
-            assembliesByNamespace[@namespace] = allDependentAssembles;
+            // Two threads here may add to the same namespace, so the update is done atomically.
+            assembliesByNamespace.AddOrUpdate(
+                @namespace,
+                _ => ImmutableHashSet.Create(ReplHelper.AssemblyComparer, assembly),
+                (_, dependentAssemblies) => dependentAssemblies.Add(assembly));
         }
     }
 
