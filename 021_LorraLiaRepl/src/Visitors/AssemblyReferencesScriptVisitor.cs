@@ -189,7 +189,18 @@ internal sealed partial class AssemblyReferencesScriptVisitor : AuraScriptVisito
                 throw new ArgumentException($"Failed to open the project @ {projectFileInfo} (exists: {projectFileInfo.Exists})");
             }
 
-            // Each call appends a fresh ItemGroup rather than reusing an existing one.
+            // Existing references with the same names are removed first, so saving into a folder
+            // whose project file already holds them replaces them instead of adding them again.
+            foreach (var existing in projectRootElement.Items.Where(x => x.ItemType == "Reference" && references.Any(y => string.Equals(y.Name, x.Include, StringComparison.OrdinalIgnoreCase))).ToArray())
+            {
+                var existingParent = existing.Parent;
+                existingParent.RemoveChild(existing);
+                if (existingParent.Count == 0)
+                {
+                    existingParent.Parent?.RemoveChild(existingParent);
+                }
+            }
+
             var referenceGroup = projectRootElement.AddItemGroup();
             foreach (var reference in references)
             {
@@ -250,9 +261,8 @@ internal sealed partial class AssemblyReferencesScriptVisitor : AuraScriptVisito
                 // CRLF.
                 var scriptContentWithSettings = SourceText.From($"{directives}\r\n{scriptContent}");
 
-                resolvedSolution = scriptDocument
-                    .WithText(scriptContentWithSettings)
-                    .Project.Solution;
+                resolvedSolution = resolvedSolution
+                    .WithDocumentText(scriptDocument.Id, scriptContentWithSettings);
             }
         }
 
