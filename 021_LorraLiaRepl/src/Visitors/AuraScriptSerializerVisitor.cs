@@ -99,7 +99,7 @@ internal sealed partial class AuraScriptSerializerVisitor : AuraScriptVisitorBas
                 continue;
             }
             Log.Debug($"Project {project} has {projectDependencies.Length} dependencies:\n\t{projectDependencies.Select(x => new {x.Id, x.Name}).DumpToTable("\n\t")}");
-            var itemGroup = projectRoot.AddItemGroup();
+            Microsoft.Build.Construction.ProjectItemGroupElement? itemGroup = null;
             foreach (var dependencyProject in projectDependencies)
             {
                 var dependencyFile = GetProjectFile(targetDir, dependencyProject);
@@ -108,7 +108,11 @@ internal sealed partial class AuraScriptSerializerVisitor : AuraScriptVisitorBas
                     throw new FileNotFoundException($"Dependency project not found @ {dependencyFile}");
                 }
                 var relativeProjectPath = Path.GetRelativePath(projectFilePath.DirectoryName!, dependencyFile.FullName);
-                itemGroup.AddItem("ProjectReference", relativeProjectPath);
+                if (projectRoot.Items.Any(x => x.ItemType == "ProjectReference" && string.Equals(x.Include, relativeProjectPath, StringComparison.OrdinalIgnoreCase)))
+                {
+                    continue;
+                }
+                (itemGroup ??= projectRoot.AddItemGroup()).AddItem("ProjectReference", relativeProjectPath);
             }
                     
             Log.Debug($"Saving changes back to {projectFilePath}");
@@ -162,8 +166,8 @@ internal sealed partial class AuraScriptSerializerVisitor : AuraScriptVisitorBas
 
         var newSolutionFile = solutionFile with
         {
-            Projects = solutionFile.Projects.Concat(solutionProject).ToImmutableArray(),
-            Global = solutionFile.Global.Concat(globalSection).ToImmutableArray(),
+            Projects = solutionFile.Projects.Where(x => solutionProject.All(y => y.Id != x.Id)).Concat(solutionProject).ToImmutableArray(),
+            Global = solutionFile.Global.Where(x => globalSection.All(y => y.Name != x.Name)).Concat(globalSection).ToImmutableArray(),
         };
 
         var newSolutionFileInfo = new FileInfo(solutionFilePath);
@@ -253,28 +257,31 @@ internal sealed partial class AuraScriptSerializerVisitor : AuraScriptVisitorBas
         }
 
         projectRoot.Sdk = "Microsoft.NET.Sdk.Razor";
-        var propertyGroup = projectRoot.AddPropertyGroup();
+        var propertyGroup = projectRoot.PropertyGroups.FirstOrDefault(x => string.IsNullOrEmpty(x.Condition)) ?? projectRoot.AddPropertyGroup();
 
-        propertyGroup.AddProperty("ProjectGuid", project.Id.Id.ToString().ToUpperInvariant());
-        propertyGroup.AddProperty("TargetFramework", TargetFramework);
-        propertyGroup.AddProperty("ImplicitUsings", "enable");
-        propertyGroup.AddProperty("Nullable", "enable");
-        propertyGroup.AddProperty("UseWPF", "true");
-        propertyGroup.AddProperty("UseWindowsForms", "true");
-        propertyGroup.AddProperty("OutputType", OutputType);
+        propertyGroup.SetProperty("ProjectGuid", project.Id.Id.ToString().ToUpperInvariant());
+        propertyGroup.SetProperty("TargetFramework", TargetFramework);
+        propertyGroup.SetProperty("ImplicitUsings", "enable");
+        propertyGroup.SetProperty("Nullable", "enable");
+        propertyGroup.SetProperty("UseWPF", "true");
+        propertyGroup.SetProperty("UseWindowsForms", "true");
+        propertyGroup.SetProperty("OutputType", OutputType);
 
         if (project.CompilationOptions is CSharpCompilationOptions compilationOptions)
         {
-            propertyGroup.AddProperty("AllowUnsafeBlocks", compilationOptions.AllowUnsafe.ToString());
+            propertyGroup.SetProperty("AllowUnsafeBlocks", compilationOptions.AllowUnsafe.ToString());
         }
 
         if (!string.IsNullOrWhiteSpace(project.DefaultNamespace))
         {
-            propertyGroup.AddProperty("DefaultNamespace", project.DefaultNamespace);
+            propertyGroup.SetProperty("DefaultNamespace", project.DefaultNamespace);
         }
             
-        var itemGroup = projectRoot.AddItemGroup();
-        itemGroup.AddItem("FrameworkReference", FrameworkReference);
+        if (!projectRoot.Items.Any(x => x.ItemType == "FrameworkReference" && x.Include == FrameworkReference))
+        {
+            var itemGroup = projectRoot.AddItemGroup();
+            itemGroup.AddItem("FrameworkReference", FrameworkReference);
+        }
 
         Log.Info($"Saving the project file into file {projectFilePath.FullName} (exists: {projectFilePath.Exists})");
         projectRoot.Save(projectFilePath.FullName);
