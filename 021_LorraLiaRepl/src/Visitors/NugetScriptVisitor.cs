@@ -187,8 +187,18 @@ internal sealed partial class NugetScriptVisitor : AuraScriptVisitorBase
             
             Log.Debug($"Project {project} has {allPackageReferences.Length} package references:\n\t{allPackageReferences.Select(x => new {x.Id, x.Version}).DumpToTable("\n\t")}");
 
-            // A new item group is appended each time, so saving into a folder whose project file
-            // already holds references adds them again instead of replacing them.
+            // Existing references with the same ids are removed first, so saving into a folder whose
+            // project file already holds references replaces them instead of adding them again.
+            foreach (var existing in projectXml.Items.Where(x => x.ItemType == "PackageReference" && allPackageReferences.Any(y => string.Equals(y.Id, x.Include, StringComparison.OrdinalIgnoreCase))).ToArray())
+            {
+                var existingParent = existing.Parent;
+                existingParent.RemoveChild(existing);
+                if (existingParent.Count == 0)
+                {
+                    existingParent.Parent?.RemoveChild(existingParent);
+                }
+            }
+
             var itemGroup = projectXml.AddItemGroup();
             
             foreach (var packageRef in allPackageReferences)
@@ -253,9 +263,8 @@ internal sealed partial class NugetScriptVisitor : AuraScriptVisitorBase
                 var text = await scriptDocument.GetTextAsync().ConfigureAwait(false);
                     
                 var scriptDocumentDirectives = SourceText.From($"{directives}\r\n{text}");
-                latestSolution = scriptDocument
-                    .WithText(scriptDocumentDirectives)
-                    .Project.Solution;
+                latestSolution = latestSolution
+                    .WithDocumentText(scriptDocument.Id, scriptDocumentDirectives);
             }
         }
             
@@ -289,6 +298,10 @@ internal sealed partial class NugetScriptVisitor : AuraScriptVisitorBase
                     case WorkspaceChangeKind.DocumentReloaded:
                     case WorkspaceChangeKind.DocumentChanged:
                     case WorkspaceChangeKind.DocumentInfoChanged:
+                    case WorkspaceChangeKind.AdditionalDocumentAdded:
+                    case WorkspaceChangeKind.AdditionalDocumentRemoved:
+                    case WorkspaceChangeKind.AdditionalDocumentReloaded:
+                    case WorkspaceChangeKind.AdditionalDocumentChanged:
                         if (x.DocumentId == ScriptDocumentId || x.DocumentId == packagesDocumentId)
                         {
                             return true;
@@ -377,12 +390,17 @@ internal sealed partial class NugetScriptVisitor : AuraScriptVisitorBase
 
     private static void UpdateSolutionWithNuGet(DirectoryInfo targetDir, Project scriptProject)
     {
-        // The solution file is named after the script project. Each save appends another
-        // Additional folder with a fresh GUID, even if one is already present.
+        // The solution file is named after the script project. An Additional folder with a fresh
+        // GUID is appended only if one is not already present.
         var solutionFile = targetDir.GetFileInfo(scriptProject.Name + ".sln");
         var solution = solutionFile.Exists 
             ? CSharpSolutionFileInfo.LoadFrom(solutionFile)
             : new CSharpSolutionFileInfo();
+
+        if (solution.Projects.Any(x => x.Name == "Additional" && Equals(x.ProjectTypeId, CSharpSolutionFileInfo.AdditionalFolderSolutionProjectTypeId)))
+        {
+            return;
+        }
         
         var newSolution = solution with
         {
