@@ -34,15 +34,16 @@ public sealed class ScriptEmbeddedResourceFileProvider : IScriptFileProvider
     {
         var names = GetManifestNames();
         var scriptsBase = typeof(ScriptEmbeddedResourceFileProvider).Assembly.GetName().Name + ".Resources.";
-        // One trailing separator is appended after trimming, so "scripts" matches only entries
-        // under "scripts/" and not "scripts2".
-        var continues = Path.TrimEndingDirectorySeparator(subpath ?? string.Empty) + Path.DirectorySeparatorChar;
+        // One trailing separator is appended after trimming a non-empty path, so "scripts" matches
+        // only entries under "scripts/" and not "scripts2".
+        var trimmedPath = Path.TrimEndingDirectorySeparator(subpath ?? string.Empty);
+        var continues = trimmedPath.Length == 0 ? string.Empty : trimmedPath + Path.DirectorySeparatorChar;
         var directContents = new List<IFileInfo>();
         foreach (var name in names)
         {
             // The assembly's ".Resources." prefix is stripped from each manifest name, which is
-            // then placed under subpath.
-            var normPath = Path.Combine(subpath, name.Replace(scriptsBase, ""));
+            // then compared against subpath.
+            var normPath = name.Replace(scriptsBase, "");
             // Both sides use forward slashes, so the prefix test ignores which separator was used.
             if (!normPath.Replace("\\", "/").StartsWith(continues.Replace("\\", "/")))
                 continue;
