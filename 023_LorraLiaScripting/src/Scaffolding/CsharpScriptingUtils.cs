@@ -137,11 +137,12 @@ public static class CsharpScriptingUtils
                 
                 log.Info($"Script compilation resulted in errors: {x.scriptResult.CompilerOutput.ToStringMultiline()}");
                 var exceptions = x.scriptResult.ReportDiagnostic(x.scriptResult.SourceCode).Exceptions;
-                // Errors are pushed to the provider before the throw so the UI shows them. The
-                // throw ends the stream for every shared subscriber.
+                // Errors are pushed to the provider so the UI shows them. The failed compilation
+                // is skipped and the shared stream stays alive for later compilations.
                 errorsProvider.SetError(exceptions);
-                throw new AggregateException("Script compilation failed", exceptions);
+                return (x.scriptResult, scriptType: (Type)null);
             })
+            .Where(x => x.scriptResult.Success)
             .Select(x => x.scriptType)
             .Publish()
             .RefCount();
