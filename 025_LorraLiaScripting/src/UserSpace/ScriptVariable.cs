@@ -44,10 +44,9 @@ namespace LorraLia.Scripting.UserSpace
         }
 
         /// <summary>
-        /// For value types GetValue returns default(T), which is never null, so this reports true
-        /// even when the variable is absent.
+        /// Reports true only when the variable is present and its value is not null.
         /// </summary>
-        public bool HasValue => variables.Variables.GetValue<T>(variableName) != null;
+        public bool HasValue => TryGetValue(out var current) && current != null;
 
         public readonly IHasVariables Source => variables;
 

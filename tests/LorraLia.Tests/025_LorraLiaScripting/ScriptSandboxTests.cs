@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using LorraLia.BehaviorTree.Scaffolding;
 using LorraLia.Scripting.Api;
 using Microsoft.CodeAnalysis.CSharp.Scripting;
 using Microsoft.CodeAnalysis.Scripting;
@@ -37,6 +38,17 @@ namespace LorraLia.Tests.Scripting
             using var sandbox = new ScriptSandbox { cancellationToken = cancellation.Token };
 
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => RunInSandbox("Sleep(TimeSpan.FromMinutes(1));", sandbox));
+        }
+
+        [Fact]
+        public void ScriptVariableOfAValueTypeHasNoValueUntilItIsSet()
+        {
+            using var blackboard = new BehaviorTreeBlackboard();
+            var variable = blackboard.Get<int>("count");
+
+            Assert.False(variable.HasValue);
+            variable.Set(0);
+            Assert.True(variable.HasValue);
         }
     }
 }
