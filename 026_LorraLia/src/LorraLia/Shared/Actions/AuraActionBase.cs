@@ -15,6 +15,7 @@ public abstract class AuraActionBase<TAuraProperties> : AuraObjectBase<TAuraProp
     /// </summary>
     private readonly SerialDisposable cancellationSubscription = new SerialDisposable();
     private bool isBusy;
+    private int runVersion;
 
     protected AuraActionBase()
     {
@@ -53,9 +54,12 @@ public abstract class AuraActionBase<TAuraProperties> : AuraObjectBase<TAuraProp
     public async Task ExecuteAsync(CancellationToken parentToken)
     {
         // The token is linked, so either the parent token or Cancel() stops this run. Replacing
-        // the entry below cancels any earlier run still in progress.
-        var cancellation = new CancellationDisposable(CancellationTokenSource.CreateLinkedTokenSource(parentToken));
-        cancellationSubscription.Disposable = cancellation;
+        // the entry below cancels any earlier run still in progress and disposes its linked source,
+        // so registrations on the parent token do not pile up.
+        var tokenSource = CancellationTokenSource.CreateLinkedTokenSource(parentToken);
+        var cancellation = new CancellationDisposable(tokenSource);
+        cancellationSubscription.Disposable = new CompositeDisposable(cancellation, tokenSource);
+        var currentRun = Interlocked.Increment(ref runVersion);
         SetIsBusy(true);
         try
         {
@@ -63,8 +67,11 @@ public abstract class AuraActionBase<TAuraProperties> : AuraObjectBase<TAuraProp
         }
         finally
         {
-            // IsBusy is cleared even when ExecuteInternal throws or is cancelled.
-            SetIsBusy(false);
+            // IsBusy is cleared by the latest run even when ExecuteInternal throws or is cancelled.
+            if (currentRun == Volatile.Read(ref runVersion))
+            {
+                SetIsBusy(false);
+            }
         }
     }
 
