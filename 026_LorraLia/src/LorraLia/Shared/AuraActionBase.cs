@@ -111,9 +111,10 @@ public abstract class AuraActionBase<TAuraProperties> : AuraModelBase<TAuraPrope
 
             // Without a parent token the own source is used directly. Otherwise a linked source
             // fires on either Cancel or parent cancellation.
-            var childTokenSource = Equals(parentToken, CancellationToken.None)
-                ? cancellationTokenSource
+            using var linkedTokenSource = Equals(parentToken, CancellationToken.None)
+                ? null
                 : CancellationTokenSource.CreateLinkedTokenSource(cancellationTokenSource.Token, parentToken);
+            var childTokenSource = linkedTokenSource ?? cancellationTokenSource;
 
             // This catches a cancellation that arrived between publishing the source and starting
             // the work.
