@@ -22,7 +22,7 @@ public static class AuraModelExtensions
         where TTarget : ICanSetContext
         where TSource : ICanSetContext, IDisposableReactiveObject
     {
-        target.WithContext(source, x => x.Context);
+        AuraModelExtensions.WithContext(target, source, x => x.Context);
         return target;
     }
 
