@@ -80,8 +80,8 @@ public static class AuraViewModelExtensions
     {
         // Non-matching items become null and are filtered out; AutoRefresh re-evaluates them when
         // an item raises a property change.
-        return auras.Transform(x => x as T)
-            .AutoRefresh()
+        return auras.AutoRefresh()
+            .Transform(x => x as T)
             .Filter(x => x != null)
             .Transform(x => x!);
     }
