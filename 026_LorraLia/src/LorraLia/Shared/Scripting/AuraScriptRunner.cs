@@ -42,9 +42,9 @@ public abstract class AuraScriptRunner<TResult, TSandbox> : DisposableReactiveOb
         return result;
     }
     
-    public Task<TResult> Run(CancellationToken cancellationToken = default)
+    public async Task<TResult> Run(CancellationToken cancellationToken = default)
     {
-        var scriptContainer = Script.Container.CreateChildContainer();
+        using var scriptContainer = Script.Container.CreateChildContainer();
         // Every instance resolved from the child container gets this runner's Context at resolve
         // time, so Context must be set before Run.
         scriptContainer.RegisterBehavior<ICanSetContext>((ctx, behave) =>
@@ -65,7 +65,7 @@ public abstract class AuraScriptRunner<TResult, TSandbox> : DisposableReactiveOb
         // not visible while CreateGlobals runs.
         var globals = CreateGlobals(scriptContainer);
         AddExtensions(scriptContainer);
-        return Run(globals, cancellationToken);
+        return await Run(globals, cancellationToken).ConfigureAwait(false);
     }
 
     public virtual void LoadProperties(EyeProjectProperties projectProperties)
