@@ -91,10 +91,11 @@ public static class AuraTreeConfigExtensions
     {
         var root = treeConfig.SourceFileOrFolder;
         var commonPath = treeConfig.FindLongestCommonPath();
-        // Splits on both separator kinds and drops empty segments; for example, root "C:/a" and
-        // common "b\\c" give C:, a, b, c. Source is used only if nothing is left.
-        var result = $"{root}/{commonPath}".Split(new[] { '/', '\\', Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
+        // Keeps the root of the path, then splits the rest on both separator kinds and drops empty segments;
+        // for example, root "C:/a" and common "b\\c" give C:/, a, b, c. Source is used only if nothing is left.
+        var rootPrefix = Path.GetPathRoot(root) ?? string.Empty;
+        var result = $"{root?.Substring(rootPrefix.Length)}/{commonPath}".Split(new[] { '/', '\\', Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
         
-        return result.Length > 0 ? Path.Combine(result) : treeConfig.Source;
+        return result.Length > 0 ? Path.Combine(result.Prepend(rootPrefix).ToArray()) : treeConfig.Source;
     }
 }
