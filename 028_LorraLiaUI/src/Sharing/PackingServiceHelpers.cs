@@ -133,6 +133,7 @@ public sealed partial class PackingServiceHelpers
         await using var _ = await materializationService.Materialize(externalResources, CancellationToken.None);
         var externalResourceChanges = externalResources
             .Select(x => x.WithPackageId(resourceStorage.PackageId))
+            .DistinctBy(x => x.ResourceId)
             .ToDictionary(x => x.ResourceId);
         foreach (var property in auraTree.AuraList.Values.SelectMany(x => x.EnumerateUsedProperties()))
         {
