@@ -443,9 +443,9 @@ namespace LorraLia.Web.Repl
                     var namespacesInfo = namespacesByDocumentId.Lookup(file.Id);
                     NamespacesFromSourceCodeInfo namespaceInfo;
                     // The namespace scan is cached per document by syntax version. It is
-                    // recomputed when there is no entry yet or when the current version compares
-                    // lower than the cached one; otherwise the cached list is reused.
-                    if (!namespacesInfo.HasValue || VersionStampComparer.Instance.Compare(syntaxVersion, namespacesInfo.Value.VersionStamp) < 0)
+                    // recomputed when there is no entry yet or when the current version differs
+                    // from the cached one; otherwise the cached list is reused.
+                    if (!namespacesInfo.HasValue || VersionStampComparer.Instance.Compare(syntaxVersion, namespacesInfo.Value.VersionStamp) != 0)
                     {
                         namespaceInfo = new NamespacesFromSourceCodeInfo
                         {

@@ -41,6 +41,21 @@ namespace LorraLia.Tests.WebRepl
         }
 
         [Fact]
+        public async Task EditedFileGetsTheReferencesOfItsNewUsings()
+        {
+            using var project = new ReplProject { ReferenceFromCode = true };
+            project.AddTypes(typeof(object));
+            project.AddCsharpFile("public class A\n{\n}\n", "A.cs");
+            Assert.NotNull((await project.Compile()).AssemblyBytes);
+
+            project.AddOrUpdate("A.cs", "using Unity;\npublic class A\n{\n    public IUnityContainer Container;\n}\n");
+            var result = await project.Compile();
+
+            Assert.DoesNotContain(result.Diagnostics, x => x.Severity == DiagnosticSeverity.Error);
+            Assert.NotNull(result.AssemblyBytes);
+        }
+
+        [Fact]
         public void DynamicFunctionCompilesExpressionIntoDelegate()
         {
             using var function = new CsharpDynamicFunction<int, int>("x");
