@@ -170,8 +170,15 @@ public static class ReplProjectExtensions
             {
                 switch (change.Reason)
                 {
+                    case DynamicData.ListChangeReason.Replace:
+                        if (change.Previous.HasValue && change.Previous.Value.DocumentId != change.Current.DocumentId && referencesMapping.Remove(change.Previous.Value.DocumentId, out var replacedFileKey))
+                        {
+                            project.Files.RemoveKey(replacedFileKey);
+                        }
+                        goto case DynamicData.ListChangeReason.Add;
                     case DynamicData.ListChangeReason.Add:
                     case DynamicData.ListChangeReason.AddRange:
+                    case DynamicData.ListChangeReason.Refresh:
                         // The copy needs an id that belongs to this project, not the source's id.
                         var movedFileId = referencesMapping.AddOrUpdate(change.Current.DocumentId, () => DocumentId.CreateNewId(project.ProjectId));
                         var movedFile = change.Current with
@@ -184,12 +191,16 @@ public static class ReplProjectExtensions
                         referencesMapping[change.Current.DocumentId] = movedFileId;
                         project.Files.AddOrUpdate(movedFile);
                         break;
+                    case DynamicData.ListChangeReason.Moved:
+                        break;
                     case DynamicData.ListChangeReason.Remove:
+                    case DynamicData.ListChangeReason.RemoveRange:
+                    case DynamicData.ListChangeReason.Clear:
                         // The indexer throws if the removed file was never added here.
                         var movedFileKey = referencesMapping[change.Current.DocumentId];
                         project.Files.RemoveKey(movedFileKey);
                         break;
-                    // Any other reason, such as Replace or Clear, throws inside the subscription.
+                    // Any other reason throws inside the subscription.
                     default:
                         throw new ArgumentOutOfRangeException(nameof(change), change.Reason, $"Unsupported change, reason: {change.Reason}, change: {change}");
                 }
