@@ -96,13 +96,15 @@ internal sealed class CsharpReferencesResolver : DisposableReactiveObject, ICsha
                     {
                         Log.Info($"Loaded assembly by name {namespacePart}: {loadedAssembly}");
                         newAssemblies.Add(loadedAssembly);
-                        namespaceToAssembly[namespacePart] = new[] {loadedAssembly};
+                        var partAssemblies = FindLoadedAssemblyByNamespace(namespacePart);
+                        if (partAssemblies.Any())
+                        {
+                            namespaceToAssembly[namespacePart] = partAssemblies;
+                        }
                     }
                     else
                     {
-                        // Failed prefixes are cached as empty, so later lookups never retry
-                        // loading them.
-                        namespaceToAssembly[namespacePart] = Array.Empty<Assembly>();
+                        // Failed prefixes are not cached, so later lookups retry loading them.
                     }
                 }
 
