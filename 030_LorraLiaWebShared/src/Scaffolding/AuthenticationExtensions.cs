@@ -56,7 +56,23 @@ public static class AuthenticationExtensions
         {
             return false;
         }
-        var attempt = await signInManager.UserManager.CheckPasswordAsync(user, passwordOrHash, cryptoTransformProcessor);
+        var userManager = signInManager.UserManager;
+        if (userManager.SupportsUserLockout && await userManager.IsLockedOutAsync(user))
+        {
+            return false;
+        }
+        var attempt = await userManager.CheckPasswordAsync(user, passwordOrHash, cryptoTransformProcessor);
+        if (userManager.SupportsUserLockout)
+        {
+            if (attempt)
+            {
+                await userManager.ResetAccessFailedCountAsync(user);
+            }
+            else
+            {
+                await userManager.AccessFailedAsync(user);
+            }
+        }
         return attempt;
     }
 }
