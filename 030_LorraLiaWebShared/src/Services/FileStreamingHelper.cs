@@ -34,7 +34,13 @@ public static class FileStreamingHelper
                 var filename = HeaderUtilities.RemoveQuotes(contentDisposition.FileName)
                     .Value;
                 var stream = new MemoryStream();
-                await section.Body.CopyToAsync(stream, maxLength).ConfigureAwait(false);
+                var buffer = new byte[maxLength];
+                int read;
+                while ((read = await section.Body.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false)) > 0)
+                {
+                    if (stream.Length + read > maxLength) throw new InvalidDataException($"File exceeds the maximum length of {maxLength} bytes");
+                    await stream.WriteAsync(buffer, 0, read).ConfigureAwait(false);
+                }
                 stream.Seek(0, SeekOrigin.Begin);
                 var name = contentDisposition.Name.Value.Replace("\"", string.Empty);
                 yield return (filename, name.Length > 0 ? name : "Anon_" + Guid.NewGuid().ToString("N"), stream);
