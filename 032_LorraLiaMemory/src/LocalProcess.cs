@@ -135,7 +135,7 @@ namespace LorraLia.Memory
                 .AppendProperty(nameof(ProcessId), ProcessId)
                 .AppendProperty(nameof(MainWindowHandle), MainWindowHandle.ToString("X8"))
                 .AppendProperty(nameof(OpenProcessHandle), OpenProcessHandle.ToString("X8"))
-                .AppendProperty(nameof(BaseAddress), BaseAddress.ToString("X8"));
+                .AppendProperty(nameof(BaseAddress), IsValid ? BaseAddress.ToString("X8") : null);
         }
     }
 }
