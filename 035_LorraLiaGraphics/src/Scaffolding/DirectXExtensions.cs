@@ -87,7 +87,7 @@ public static class DirectXExtensions
         Device device, 
         Rectangle region)
     {
-        // Intermediate render-target texture used as the resolve target; it is disposed in finally
+        // Intermediate render-target texture used as the copy target; it is disposed in finally
         // whether or not the conversion throws.
         var resultTexture = new Texture2D(
             device,
@@ -115,8 +115,9 @@ public static class DirectXExtensions
     }
     
     /// <summary>
-    /// Resolves textureToCopy into outputTexture, then into a staging texture, and copies rows into
-    /// a 32bpp Bitmap. outputTexture must be B8G8R8A8 and no smaller than region.
+    /// Copies region of textureToCopy, resolved first when multisampled, into outputTexture, then into
+    /// a staging texture, and copies rows into a 32bpp Bitmap. outputTexture must be B8G8R8A8 and no
+    /// smaller than region.
     /// </summary>
     public static Bitmap ToBitmap(
         this Texture2D textureToCopy, 
@@ -124,7 +125,40 @@ public static class DirectXExtensions
         Device device, 
         Rectangle region)
     {
-        device.ImmediateContext.ResolveSubresource(textureToCopy, 0, outputTexture, 0, Format.B8G8R8A8_UNorm);
+        var sourceBox = new ResourceRegion
+        {
+            Left = region.Left,
+            Top = region.Top,
+            Right = region.Right,
+            Bottom = region.Bottom,
+            Front = 0,
+            Back = 1
+        };
+        var sourceDesc = textureToCopy.Description;
+        if (sourceDesc.SampleDescription.Count > 1)
+        {
+            using var resolvedTexture = new Texture2D(
+                device,
+                new Texture2DDescription
+                {
+                    CpuAccessFlags = CpuAccessFlags.None,
+                    BindFlags = BindFlags.None,
+                    Format = Format.B8G8R8A8_UNorm,
+                    Width = sourceDesc.Width,
+                    Height = sourceDesc.Height,
+                    OptionFlags = ResourceOptionFlags.None,
+                    MipLevels = 1,
+                    ArraySize = 1,
+                    SampleDescription = { Count = 1, Quality = 0 },
+                    Usage = ResourceUsage.Default
+                });
+            device.ImmediateContext.ResolveSubresource(textureToCopy, 0, resolvedTexture, 0, Format.B8G8R8A8_UNorm);
+            device.ImmediateContext.CopySubresourceRegion(resolvedTexture, 0, sourceBox, outputTexture, 0);
+        }
+        else
+        {
+            device.ImmediateContext.CopySubresourceRegion(textureToCopy, 0, sourceBox, outputTexture, 0);
+        }
         
         using var frameTexture = new Texture2D(
             device,
@@ -141,7 +175,15 @@ public static class DirectXExtensions
                 SampleDescription = { Count = 1, Quality = 0 },
                 Usage = ResourceUsage.Staging
             });
-        device.ImmediateContext.ResolveSubresource(outputTexture, 0, frameTexture, 0, Format.B8G8R8A8_UNorm);
+        device.ImmediateContext.CopySubresourceRegion(outputTexture, 0, new ResourceRegion
+        {
+            Left = 0,
+            Top = 0,
+            Right = region.Width,
+            Bottom = region.Height,
+            Front = 0,
+            Back = 1
+        }, frameTexture, 0);
         
         var frameData = device.ImmediateContext.MapSubresource(frameTexture, 0, MapMode.Read, MapFlags.None);
         try
