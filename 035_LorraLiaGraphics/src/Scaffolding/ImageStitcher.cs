@@ -22,9 +22,13 @@ public sealed partial class ImageStitcher
         // Update the canvas size if necessary
         if (Canvas.Width < imageWithKeyPoints.Image.Width || Canvas.Height < imageWithKeyPoints.Image.Height)
         {
-            // The replacement canvas is a new blank image of the larger size, so the stitched
-            // result is replaced rather than copied over.
-            Canvas = new Image<Bgr, byte>(Math.Max(Canvas.Width, imageWithKeyPoints.Image.Width), Math.Max(Canvas.Height, imageWithKeyPoints.Image.Height));
+            // The replacement canvas is a new image of the larger size, and the stitched
+            // result is copied over into its top-left corner.
+            var grownCanvas = new Image<Bgr, byte>(Math.Max(Canvas.Width, imageWithKeyPoints.Image.Width), Math.Max(Canvas.Height, imageWithKeyPoints.Image.Height));
+            grownCanvas.ROI = new Rectangle(Point.Empty, Canvas.Size);
+            Canvas.CopyTo(grownCanvas);
+            grownCanvas.ROI = Rectangle.Empty;
+            Canvas = grownCanvas;
         }
     }
     

@@ -99,6 +99,20 @@ namespace LorraLia.Tests.Graphics
             Assert.True(Math.Abs(expected.Blue - actual.Blue) + Math.Abs(expected.Green - actual.Green) + Math.Abs(expected.Red - actual.Red) < 60, $"{actual} != {expected}");
         }
 
+        [Fact]
+        public void StitcherKeepsItsCanvasWhenItGrowsForAnUnmatchedFrameNative()
+        {
+            using var first = new Image<Bgr, byte>(20, 10);
+            first.SetValue(new Bgr(0, 0, 255));
+            var stitcher = new ImageStitcher();
+            stitcher.Add(first);
+
+            stitcher.Add(new Image<Bgr, byte>(40, 40));
+
+            Assert.Equal(new Size(40, 40), stitcher.Canvas.Size);
+            Assert.Equal(new Bgr(0, 0, 255), stitcher.Canvas[5, 10]);
+        }
+
         private static Image<Bgr, byte> Crop(Image<Bgr, byte> image, Rectangle region)
         {
             using var _ = image.UseROI(region);
