@@ -248,6 +248,7 @@ public static partial class OpenCvExtensions
         var roi = new System.Drawing.Rectangle(leftOffset, topOffset, Math.Min(canvas.Width, imageToDraw.Width), Math.Min(canvas.Height, imageToDraw.Height));
         // The ROI is restored when the scope ends; CopyTo inside writes only into the ROI.
         using var _ = canvas.UseROI(roi);
+        using var __ = imageToDraw.UseROI(new System.Drawing.Rectangle(0, 0, roi.Width, roi.Height));
         imageToDraw.CopyTo(canvas);
     }
 
@@ -399,12 +400,12 @@ public static partial class OpenCvExtensions
                     continue;
                 }
 
-                // The second test bounds y by hy but still walks the horizontal window starting at
-                // y-hy, so it can index columns outside the image.
+                // The second test also bounds y by hy and walks the same horizontal window starting
+                // at x-hx, inside the image.
                 if ((hx <= x && x < width - hx &&
                      AnyNeighborMatches(input, x, y, x - hx, (sum, neighbor) => sum + (int)neighbor.Intensity, condition)) ||
-                    (hy <= y && y < height - hy &&
-                     AnyNeighborMatches(input, x, y, y - hy, (sum, neighbor) => sum + (int)neighbor.Intensity, condition))
+                    (hy <= y && y < height - hy && hx <= x && x < width - hx &&
+                     AnyNeighborMatches(input, x, y, x - hx, (sum, neighbor) => sum + (int)neighbor.Intensity, condition))
                    )
                 {
                     var sourceValue = input[y, x];
