@@ -78,7 +78,7 @@ namespace TordaLor.Squirrel.Core
                 // read through the full lookup.
                 var realNuSpec = new FileInfo(Path.ChangeExtension(filePath, ".nuspec"));
                 
-                if (realNuSpec.Exists)
+                if (realNuSpec.Exists && !string.Equals(realNuSpec.FullName, filePath, StringComparison.OrdinalIgnoreCase))
                 {
                     return GetAssemblyVersion(realNuSpec.FullName);
                 }
@@ -90,7 +90,7 @@ namespace TordaLor.Squirrel.Core
         internal static int? GetVersionFromVersionInfo(string filePath)
         {
             var versionDataLength = NativeMethods.GetFileVersionInfoSize(filePath, IntPtr.Zero);
-            if (versionDataLength <= 0 || versionDataLength > 70)
+            if (versionDataLength <= 0)
             {
                 return default;
             }
