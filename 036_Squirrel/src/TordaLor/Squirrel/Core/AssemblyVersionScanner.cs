@@ -98,7 +98,7 @@ namespace TordaLor.Squirrel.Core
                 // another extension. That file goes back through ReadFileVersion, so it gets
                 // retries and its own native fallback.
                 var companionFile = new FileInfo(Path.ChangeExtension(filePath, StringResources.GetString(44314)));
-                if (companionFile.Exists)
+                if (companionFile.Exists && !string.Equals(companionFile.FullName, filePath, StringComparison.OrdinalIgnoreCase))
                 {
                     return ReadFileVersion(companionFile.FullName);
                 }
