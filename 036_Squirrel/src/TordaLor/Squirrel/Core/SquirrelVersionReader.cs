@@ -94,8 +94,8 @@ namespace TordaLor.Squirrel.Core
         static int? CheckForUpdateUsAlt(string exe)
         {
             var binaryVersion = NativeMethods.GetFileVersionInfoSize(exe, IntPtr.Zero);
-            // Only values from 1 to 70 become the buffer length.
-            if (binaryVersion <= 0 || binaryVersion > 70)
+            // Only positive values become the buffer length.
+            if (binaryVersion <= 0)
             {
                 return null;
             }
