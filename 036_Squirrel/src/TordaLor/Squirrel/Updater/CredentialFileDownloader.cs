@@ -90,11 +90,11 @@ internal sealed class CredentialFileDownloader : IFileDownloader
         {
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append(credentials.UserName);
+            stringBuilder.Append(':');
             if (!string.IsNullOrEmpty(credentials.Password))
             {
-                // The colon is appended only when a password exists, so user "u" with no password
-                // encodes "u" alone, not "u:".
-                stringBuilder.Append(":" + credentials.Password);
+                // The colon is always appended, so user "u" with no password encodes "u:".
+                stringBuilder.Append(credentials.Password);
             }
 
             // ASCII encoding turns non-ASCII characters into '?', changing the encoded
