@@ -43,7 +43,8 @@ namespace LorraLia.Blazor.Controls
             __builder.AddAttribute(18, "aria-label", "Default select example");
             __builder.AddMarkupContent(19, "<option selected>Filter</option>\n            <option value=\"1\">One</option>\n            <option value=\"2\">Two</option>\n            <option value=\"3\">Three</option>\n        ");
             __builder.CloseElement();
-            __builder.AddMarkupContent(20, "\n    </div>\n    ");
+            __builder.CloseElement();
+            __builder.AddMarkupContent(20, "\n    ");
             __builder.OpenElement(21, "div");
             __builder.AddAttribute(22, "class", "flex-grow-1");
             // Scrolling is forced here because Virtualize measures its scroll container to decide
