@@ -51,10 +51,21 @@ internal sealed class ChildCacheOperator
                 .Synchronize(childLock)
                 .OnItemRemoved(destination => cache.Remove(destination), true)
                 .OnItemAdded(destination => cache.AddOrUpdate(destination))
-                .OnItemUpdated((destination, destination1) => cache.AddOrUpdate(destination1))
+                .OnItemUpdated((destination1, destination) => cache.AddOrUpdate(destination1))
                 .Subscribe().AddTo(Anchors);
             // Removes the parent by its key when the entry is disposed.
-            Disposable.Create(() => cache.Remove(item)).AddTo(Anchors);
+            Disposable.Create(() => cache.Edit(updater =>
+            {
+                // Only remove the parent if no newer entry has replaced it under the same key.
+                var key = updater.GetKey(item);
+                var current = updater.Lookup(key);
+                if (current.HasValue && (typeof(TObject).IsValueType
+                        ? EqualityComparer<TObject>.Default.Equals(current.Value, item)
+                        : ReferenceEquals(current.Value, item)))
+                {
+                    updater.RemoveKey(key);
+                }
+            })).AddTo(Anchors);
         }
 
         public TObject Parent { get; }
