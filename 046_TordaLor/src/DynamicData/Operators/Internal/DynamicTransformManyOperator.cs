@@ -82,7 +82,7 @@ internal sealed class DynamicTransformManyOperator
 
             internal void UpdateChild(TObject current, TObject previous)
             {
-                Cache.AddOrUpdate(previous);
+                Cache.AddOrUpdate(current);
             }
 
             internal void RemoveParent()
