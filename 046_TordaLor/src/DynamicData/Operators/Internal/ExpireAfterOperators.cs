@@ -47,7 +47,7 @@ internal sealed class ExpireAfterOperators
                     .Synchronize(@lock)
                     .OnItemRemoved(e => destinations.Remove(e))
                     .OnItemAdded(e => destinations.AddOrUpdate(e))
-                    .OnItemUpdated((prev,next) => destinations.AddOrUpdate(next))
+                    .OnItemUpdated((next,prev) => destinations.AddOrUpdate(next))
                     .Subscribe()
             );
             // Registered after the child subscription, so disposal ends the child stream first and
