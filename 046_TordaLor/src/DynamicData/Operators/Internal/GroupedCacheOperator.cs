@@ -79,7 +79,7 @@ namespace TordaLor.DynamicData.Operators.Internal {
 
                 internal void ReplaceItem(TObject current, TObject previous)
                 {
-                    cache.AddOrUpdate(previous);
+                    cache.AddOrUpdate(current);
                 }
 
                 internal void RemoveOwnItem()
