@@ -56,7 +56,7 @@ internal sealed class HierarchyOperator
                     .Synchronize(nodeLock)
                     .OnItemRemoved(x => cache.Remove(x), invokeOnUnsubscribe: true)
                     .OnItemAdded(x => cache.AddOrUpdate(x))
-                    .OnItemUpdated((x, previous) => cache.AddOrUpdate(previous))
+                    .OnItemUpdated((x, previous) => cache.AddOrUpdate(x))
                     .Subscribe()
                 .AddTo(Anchors);
             // Registered last, so the children are removed before the parent.
