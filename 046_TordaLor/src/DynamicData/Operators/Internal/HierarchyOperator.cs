@@ -57,7 +57,7 @@ internal sealed class HierarchyOperator
                 .Synchronize(sourceLock)
                 .OnItemRemoved(x => cache.Remove(x), true)
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((x, y) => cache.AddOrUpdate(y))
+                .OnItemUpdated((x, y) => cache.AddOrUpdate(x))
                 .Subscribe()
                 .AddTo(Anchors);
             // On disposal the parent's key is removed from the output cache.
