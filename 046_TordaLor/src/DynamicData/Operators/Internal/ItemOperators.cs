@@ -57,7 +57,7 @@ internal sealed class ItemOperators
                 .Synchronize(namedLock)
                 .OnItemRemoved(removed => cache.Remove(removed), invokeOnUnsubscribe: true)
                 .OnItemAdded(added => cache.AddOrUpdate(added))
-                .OnItemUpdated((previous, current) => cache.AddOrUpdate(current))
+                .OnItemUpdated((current, previous) => cache.AddOrUpdate(current))
                 .Subscribe().AddTo(Anchors);
         }
 
