@@ -56,7 +56,7 @@ internal sealed class KeyedFlattenOperator
                 .Synchronize(itemLock)
                 .OnItemRemoved(removed => cache.Remove(removed), true)
                 .OnItemAdded(added => cache.AddOrUpdate(added))
-                .OnItemUpdated((_, value) => cache.AddOrUpdate(value))
+                .OnItemUpdated((value, _) => cache.AddOrUpdate(value))
                 .Subscribe()
                 .AddTo(Anchors);
 
