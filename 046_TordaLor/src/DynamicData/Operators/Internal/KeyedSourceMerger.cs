@@ -63,7 +63,7 @@ internal sealed class KeyedSourceMerger
             Parent = parent;
 
             void OnItemAdded(TParent newValue) => aggregateCache.AddOrUpdate(newValue);
-            void OnItemUpdated(TParent value, TParent oldValue) => aggregateCache.AddOrUpdate(oldValue);
+            void OnItemUpdated(TParent value, TParent oldValue) => aggregateCache.AddOrUpdate(value);
             void OnItemRemoved(TParent value) => aggregateCache.Remove(value);
 
             void Remove() => aggregateCache.Remove(parent);
