@@ -44,7 +44,7 @@ internal sealed class KeyedSubscriptionOperator
                 .Synchronize(namedLock)
                 .OnItemRemoved(n => cache.Remove(n))
                 .OnItemAdded(val => cache.AddOrUpdate(val))
-                .OnItemUpdated((oldVal, newVal) => cache.AddOrUpdate(newVal))
+                .OnItemUpdated((newVal, oldVal) => cache.AddOrUpdate(newVal))
                 .Subscribe()
                 .AddTo(Anchors);
         }
