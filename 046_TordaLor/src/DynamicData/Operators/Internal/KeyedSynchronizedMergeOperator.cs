@@ -67,7 +67,7 @@ namespace TordaLor.DynamicData.Operators.Internal
                     .Synchronize(rootLock)
                     .OnItemRemoved(removed => root.Remove(removed), true)
                     .OnItemAdded(added => root.AddOrUpdate(added))
-                    .OnItemUpdated((prev, latest) => root.AddOrUpdate(latest))
+                    .OnItemUpdated((latest, prev) => root.AddOrUpdate(latest))
                     .Subscribe()
                     .AddTo(Anchors);
 
