@@ -30,7 +30,7 @@ namespace TordaLor.DynamicData.Operators.Internal {
                 // The parent itself is published alongside its inner items, all keyed by the same
                 // selector, so an inner item with the parent's key overwrites it.
                 cache.AddOrUpdate(item);
-                changeSetFactory(item).Synchronize(gate).OnItemRemoved(x => cache.Remove(x)).OnItemAdded(x => cache.AddOrUpdate(x)).OnItemUpdated((@from, to) => cache.AddOrUpdate(to)).Subscribe().AddTo(Anchors);
+                changeSetFactory(item).Synchronize(gate).OnItemRemoved(x => cache.Remove(x)).OnItemAdded(x => cache.AddOrUpdate(x)).OnItemUpdated((to, @from) => cache.AddOrUpdate(to)).Subscribe().AddTo(Anchors);
                 // Registered after the inner subscription, so disposal removes the parent from the
                 // cache only after its inner stream has stopped writing.
                 Disposable.Create(() => cache.Remove(item)).AddTo(Anchors);
