@@ -66,7 +66,7 @@ internal sealed class MergeMany
 
             void HandleChildAdded(TObject child) => results.AddOrUpdate(child);
 
-            void HandleChildUpdated(TObject previous, TObject current) => results.AddOrUpdate(current);
+            void HandleChildUpdated(TObject current, TObject previous) => results.AddOrUpdate(current);
 
             void HandleParentRemoved() => results.Remove(parent);
         }
