@@ -62,7 +62,7 @@ internal sealed class MergeManyOperator
                 .Synchronize(cacheLock)
                 .OnItemRemoved(x => dstCache.Remove(x))
                 .OnItemAdded(x => dstCache.AddOrUpdate(x))
-                .OnItemUpdated((o, n) => dstCache.AddOrUpdate(n))
+                .OnItemUpdated((current, previous) => dstCache.AddOrUpdate(current))
                 .Subscribe()
                 .AddTo(Anchors);
 
