@@ -58,7 +58,7 @@ internal sealed class MergeManyOperator
                     },
                     invokeOnUnsubscribe: true)
                 .OnItemAdded(item => destination.AddOrUpdate(item))
-                .OnItemUpdated((prev, current) => destination.AddOrUpdate(current))
+                .OnItemUpdated((current, prev) => destination.AddOrUpdate(current))
                 .Subscribe()
                 .AddTo(Anchors);
             // Registered after the child subscription, so the parent is removed from the
