@@ -41,6 +41,7 @@ internal static class ArchiveExtractor
         // staging folders.
         var stagingFolder = CreateStagingFolder(destinationFolder, MirroredArchiveFolder);
         var completed = false;
+        var destinationDeleted = false;
         try
         {
             // The archive is disposed before the swap so its file handle is not held while the
@@ -65,6 +66,7 @@ internal static class ArchiveExtractor
                 // staging, so a corrupt or rejected archive leaves the existing destination
                 // untouched.
                 destinationFolder.Delete(true);
+                destinationDeleted = true;
             }
 
             // The staging folder is a sibling of the destination, so this move stays on the same
@@ -76,10 +78,11 @@ internal static class ArchiveExtractor
         }
         finally
         {
-            if (!completed)
+            if (!completed && !destinationDeleted)
             {
-                // Runs on any exception, including validation failures and a failed delete or
-                // move, so partly written staging folders do not pile up next to the destination.
+                // Runs on any exception before the old destination is deleted, including validation
+                // failures and a failed delete, so partly written staging folders do not pile up next
+                // to the destination; after the delete the staging folder holds the only copy and is kept.
                 DeleteFolderQuietly(stagingFolder);
             }
         }
