@@ -71,19 +71,38 @@ internal static class ArchiveExtractor
                 WriteMirrorMarker(mirrorStaging, archivePath);
             }
 
-            // The old destination is removed before the move because Directory.MoveTo fails when
-            // the target already exists. Between this delete and the move, the destination path
+            // The old destination is moved aside before the move because Directory.MoveTo fails when
+            // the target already exists. Between this rename and the move, the destination path
             // briefly does not exist.
+            string? previousDestinationPath = null;
             if (destinationPath.Exists)
             {
-                destinationPath.Delete(recursive: true);
+                previousDestinationPath = CreateUniqueSiblingDirectory(destinationPath, ".mirror-previous").FullName;
+                Directory.Move(destinationPath.FullName, previousDestinationPath);
             }
 
             // Staging is a sibling under the same parent, so this is a rename rather than a copy.
             // Once it succeeds, the staging folder is the destination and must not be cleaned up.
-            mirrorStaging.MoveTo(destinationPath.FullName);
+            try
+            {
+                mirrorStaging.MoveTo(destinationPath.FullName);
+            }
+            catch
+            {
+                if (previousDestinationPath != null)
+                {
+                    Directory.Move(previousDestinationPath, destinationPath.FullName);
+                }
+
+                throw;
+            }
+
             destinationWasPublished = true;
             replaced = true;
+            if (previousDestinationPath != null)
+            {
+                DeleteDirectoryBestEffort(new DirectoryInfo(previousDestinationPath));
+            }
         }
         finally
         {
