@@ -55,21 +55,40 @@ internal static class ArchiveExtractor
                 tempDirectory.WriteArchiveMarker(archive);
             }
 
-            // The old content is deleted only after the whole archive has unpacked into the
+            // The old content is moved aside only after the whole archive has unpacked into the
             // scratch folder, so a corrupt or rejected archive leaves the target untouched.
-            // Between this delete and the move below, neither version exists at the target path.
+            // Between this rename and the move below, neither version exists at the target path.
+            DirectoryInfo? backupDirectory = null;
             if (targetDirectory.Exists)
             {
-                targetDirectory.Delete(true);
+                backupDirectory = targetDirectory.GetTempScratchDirectory("previous-content");
+                Directory.Move(targetDirectory.FullName, backupDirectory.FullName);
             }
 
             // MoveTo is a rename, so the scratch folder must share the target's parent;
             // GetTempScratchDirectory guarantees that by building it as a sibling.
-            tempDirectory.MoveTo(targetDirectory.FullName);
+            try
+            {
+                tempDirectory.MoveTo(targetDirectory.FullName);
+            }
+            catch
+            {
+                if (backupDirectory != null)
+                {
+                    Directory.Move(backupDirectory.FullName, targetDirectory.FullName);
+                }
+
+                throw;
+            }
             // Once moved, the scratch path no longer exists, so the cleanup in finally must be
             // skipped.
             keepTempDirectory = true;
             replaced = true;
+            if (backupDirectory != null)
+            {
+                backupDirectory.Refresh();
+                DeleteDirectorySilently(backupDirectory);
+            }
         }
         finally
         {
