@@ -49,18 +49,35 @@ namespace TordaLor.Scaffolding
                     PreserveExtractionReport(priveteDestinationDirectory, file);
                 }
 
-                // The old destination is deleted only after every entry has been written to the
+                // The old destination is moved aside only after every entry has been written to the
                 // temporary folder. A bad archive therefore leaves the current contents untouched.
+                DirectoryInfo? backupDirectory = null;
                 if (destinationDirectoryName.Exists)
                 {
-                    destinationDirectoryName.Delete(recursive: true);
+                    backupDirectory = destinationDirectoryName.GetUnsafeDestinationDirectory("backup");
+                    Directory.Move(destinationDirectoryName.FullName, backupDirectory.FullName);
                 }
 
                 // The temporary folder is a sibling under the same parent, so this rename stays on
-                // one volume. Between the delete above and this move, the destination does not
+                // one volume. Between the move aside above and this move, the destination does not
                 // exist.
-                priveteDestinationDirectory.MoveTo(destinationDirectoryName.FullName);
+                try
+                {
+                    priveteDestinationDirectory.MoveTo(destinationDirectoryName.FullName);
+                }
+                catch
+                {
+                    if (backupDirectory != null)
+                    {
+                        Directory.Move(backupDirectory.FullName, destinationDirectoryName.FullName);
+                    }
+
+                    throw;
+                }
+
                 hasExistingDirectoryChanges = true;
+                backupDirectory?.Refresh();
+                SafeCleanupDirectory(backupDirectory);
                 return true;
             }
             catch
@@ -70,7 +87,7 @@ namespace TordaLor.Scaffolding
             finally
             {
                 // The flag is set only after the move succeeds, so any exception before that
-                // point, including one from deleting the old destination, removes the temporary
+                // point, including one from moving the old destination aside, removes the temporary
                 // folder and leaves no hidden sibling behind.
                 if (!hasExistingDirectoryChanges)
                 {
