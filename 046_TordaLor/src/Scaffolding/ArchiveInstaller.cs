@@ -54,22 +54,39 @@ internal static class ArchiveInstaller
                 WriteTransientSyncMarker(stagingDirectoryName, sourceArchiveFileName);
             }
 
-            // The old target is deleted only after the staging copy is fully extracted, so a bad
+            // The old target is set aside only after the staging copy is fully extracted, so a bad
             // entry or failed write leaves the existing folder untouched.
+            DirectoryInfo? backupDirectoryName = null;
             if (destinationDirectoryName.Exists)
             {
-                destinationDirectoryName.Delete(recursive: true);
+                backupDirectoryName = CreateSiblingPath(destinationDirectoryName, "previous");
+                Directory.Move(destinationDirectoryName.FullName, backupDirectoryName.FullName);
             }
 
-            stagingDirectoryName.MoveTo(destinationDirectoryName.FullName);
+            try
+            {
+                stagingDirectoryName.MoveTo(destinationDirectoryName.FullName);
+            }
+            catch
+            {
+                if (backupDirectoryName != null)
+                {
+                    Directory.Move(backupDirectoryName.FullName, destinationDirectoryName.FullName);
+                }
+
+                throw;
+            }
+
             // Once moved, the staging folder is the target, so the cleanup in finally must skip it
             // or it would delete the fresh install.
             stagingDirectoryRetained = true;
+            backupDirectoryName?.Refresh();
+            TryDeleteDirectory(backupDirectoryName);
             return true;
         }
         finally
         {
-            // Any throw before the move, including validation of an entry or a failed delete of
+            // Any throw before the move, including validation of an entry or a failed rename of
             // the old target, reaches here and removes the partial staging folder.
             if (!stagingDirectoryRetained)
             {
