@@ -99,8 +99,9 @@ internal sealed class ConcurrentPropertyChangedRelay : IPropertyChangedNotifier
                 LinkedListNode<HandlerEntry> next;
                 try
                 {
-                    // Next is read before the current node may be unlinked below.
-                    next = linkedListNode.Next;
+                    // Next is read before the current node may be unlinked below. A node that is
+                    // already unlinked continues from the successor it had when it was unlinked.
+                    next = linkedListNode.List != null ? linkedListNode.Next : value.NextAfterRemoval;
                 }
                 finally
                 {
@@ -123,6 +124,7 @@ internal sealed class ConcurrentPropertyChangedRelay : IPropertyChangedNotifier
                             entriesLock.EnterWriteLock();
                             try
                             {
+                                value.NextAfterRemoval = linkedListNode.Next;
                                 entries.Remove(linkedListNode);
                                 value.IsDeletedFromList = true;
                             }
@@ -164,6 +166,7 @@ internal sealed class ConcurrentPropertyChangedRelay : IPropertyChangedNotifier
         private readonly PropertyChangedEventHandler action;
         private bool isDeleted;
         private bool isDeletedFromList;
+        private LinkedListNode<HandlerEntry> nextAfterRemoval;
 
         public HandlerEntry(PropertyChangedEventHandler handler)
         {
@@ -175,5 +178,7 @@ internal sealed class ConcurrentPropertyChangedRelay : IPropertyChangedNotifier
         public bool IsDeleted { get => isDeleted; set => isDeleted = value; }
 
         public bool IsDeletedFromList { get => isDeletedFromList; set => isDeletedFromList = value; }
+
+        public LinkedListNode<HandlerEntry> NextAfterRemoval { get => nextAfterRemoval; set => nextAfterRemoval = value; }
     }
 }
