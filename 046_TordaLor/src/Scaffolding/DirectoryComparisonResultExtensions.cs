@@ -106,9 +106,10 @@ internal static class DirectoryComparisonResultExtensions
     private static bool CopyFiles(IEnumerable<ReportEntry> entries, IFluentLog log)
     {
         var anythingBeingCopied = false;
-        // Only DIFF entries are copied. NEW, IDENT and "#" entries are left untouched.
+        // Only DIFF and NEW entries are copied. IDENT and "#" entries are left untouched.
         foreach (var entry in entries
-                     .Where(x => x.Action.StartsWith("DIFF", StringComparison.OrdinalIgnoreCase)))
+                     .Where(x => x.Action.StartsWith("DIFF", StringComparison.OrdinalIgnoreCase)
+                                 || x.Action.StartsWith("NEW", StringComparison.OrdinalIgnoreCase)))
         {
             // Relative paths can point into nested subfolders, so the target folder is created
             // before the copy. Create does nothing if the folder already exists.
