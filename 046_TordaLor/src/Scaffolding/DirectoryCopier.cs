@@ -26,8 +26,9 @@ internal static class DirectoryCopier
 
         targetDir.Create();
         var hashFile = new FileInfo(Path.Combine(targetDir.FullName, "hashes.txt"));
-        // The marker's presence is the only switch for hashing. Without it, every action is "<not
-        // computed>", which does not start with "copy", so nothing is copied on this run.
+        // The marker's presence is the only switch for hashing. Without it, files missing from the
+        // target are copied, and every other action is "<not computed>", which does not start with
+        // "copy", so those files are skipped on this run.
         var computeHashes = hashFile.Exists;
         var plan = BuildCopyPlan(sourceDir, targetDir, computeHashes);
         var table = FormatTable(
@@ -65,13 +66,13 @@ internal static class DirectoryCopier
             }
 
             string action;
-            if (!computeHashes)
-            {
-                action = "<not computed>";
-            }
-            else if (!targetFile.Exists)
+            if (!targetFile.Exists)
             {
                 action = "copy (file is new)";
+            }
+            else if (!computeHashes)
+            {
+                action = "<not computed>";
             }
             else if (!string.Equals(srcHash, dstHash, StringComparison.OrdinalIgnoreCase) || sourceFile.Length != targetFile.Length)
             {
