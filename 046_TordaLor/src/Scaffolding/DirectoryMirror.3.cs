@@ -94,10 +94,10 @@ internal static class DirectoryMirror
     private static bool CopyFromList(IEnumerable<MirrorEntry> list, IFluentLog log)
     {
         var hasAnyFilesMoved = false;
-        // Only entries whose action starts with "skip" (case-insensitive) are copied here; entries
-        // marked "Copy (New)" or "Copy (Modified)" are passed over, so the return value is true
-        // only when at least one skip entry exists.
-        foreach (var file in list.Where(x => x.Action.StartsWith("skip", StringComparison.OrdinalIgnoreCase)))
+        // Only entries whose action starts with "copy" (case-insensitive) are copied here; entries
+        // marked "Skip (Not Modified)" are passed over, so the return value is true
+        // only when at least one copy entry exists.
+        foreach (var file in list.Where(x => x.Action.StartsWith("copy", StringComparison.OrdinalIgnoreCase)))
         {
             file.Destination.Directory.Create();
             if (log.IsDebugEnabled)
