@@ -129,10 +129,10 @@ internal static class DirectoryMirror
     private static bool CopyMissingFiles(IEnumerable<CopyEntry> files, IFluentLog log)
     {
         var updated = false;
-        // Only actions starting with "COPY", ignoring case, are copied. That matches
-        // "CopyMissing", which is set only when no marker file existed, so "MISSING", "DIFFERS"
-        // and "SKIP" rows are logged but never copied.
-        foreach (var copyItem in files.Where(x => x.Action.StartsWith("COPY", StringComparison.OrdinalIgnoreCase)))
+        // Every action except "SKIP", ignoring case, is copied. That covers "CopyMissing", which
+        // is set only when no marker file existed, as well as "MISSING" and "DIFFERS"; "SKIP"
+        // rows are logged but never copied.
+        foreach (var copyItem in files.Where(x => !string.Equals(x.Action, "SKIP", StringComparison.OrdinalIgnoreCase)))
         {
             // Nested relative paths need their parent folders created before the copy.
             copyItem.Destination.Directory!.Create();
