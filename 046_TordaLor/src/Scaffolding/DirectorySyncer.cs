@@ -89,7 +89,7 @@ internal static class DirectorySyncer
                 action = !string.Equals(srcHash, dstHash, StringComparison.OrdinalIgnoreCase) || srcFileInfo.Length != dstFileInfo.Length ? "Copy (changed)" : "Skip (same)";
             }
 
-            result.Add(new FileCopyEntry(srcFileInfo, dstFileInfo, relativePath, size, src.CreationTime.ToString(CultureInfo.InvariantCulture), src.LastWriteTime.ToString(CultureInfo.InvariantCulture), srcHash, dstHash, action));
+            result.Add(new FileCopyEntry(srcFileInfo, dstFileInfo, relativePath, size, srcFileInfo.CreationTime.ToString(CultureInfo.InvariantCulture), srcFileInfo.LastWriteTime.ToString(CultureInfo.InvariantCulture), srcHash, dstHash, action));
         }
         return result;
     }
