@@ -79,9 +79,9 @@ internal static class DirectorySynchronizer
     private static bool ReportCopiedData(IEnumerable<SyncEntry> dstSummary, IFluentLog log)
     {
         bool result = false;
-        // Only entries whose Action starts with "copy" (any case) are copied. The result is true
+        // Only entries whose Action is "NEW" or "CHANGED" are copied. The result is true
         // only if at least one such entry was copied.
-        foreach (var entry in dstSummary.Where(x => x.Action.StartsWith("copy", StringComparison.OrdinalIgnoreCase)))
+        foreach (var entry in dstSummary.Where(x => x.Action == "NEW" || x.Action == "CHANGED"))
         {
             // The relative path may include subfolders that do not exist yet in the destination.
             entry.Destination.Directory.Create();
