@@ -119,10 +119,9 @@ namespace TordaLor.Scaffolding
         {
             var anyCopied = false;
 
-            // Only entries whose action starts with OVERWRITE are copied here. NEW, COPY and SKIP
-            // rows pass through without a copy, so this returns false unless at least one
-            // OVERWRITE row exists.
-            foreach (var entry in entries.Where(x => x.Action.StartsWith("OVERWRITE", StringComparison.OrdinalIgnoreCase)))
+            // Every entry except SKIP is copied here. SKIP rows pass through without a copy, so
+            // this returns false unless at least one COPY, NEW or OVERWRITE row exists.
+            foreach (var entry in entries.Where(x => !x.Action.Equals("SKIP", StringComparison.OrdinalIgnoreCase)))
             {
                 // The target's subfolders may not exist yet, so they are created before the copy.
                 entry.Destination.Directory.Create();
