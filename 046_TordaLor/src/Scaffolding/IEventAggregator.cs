@@ -104,7 +104,9 @@ namespace TordaLor.Scaffolding
                     {
                         // Next is read before the node may be removed, because LinkedList.Remove
                         // clears the node's links.
-                        nextRef = delegateHandle.Next;
+                        // A node already unlinked by another raise has no links left, so the
+                        // successor recorded when it was unlinked is used instead.
+                        nextRef = delegateHandle.List != null ? delegateHandle.Next : prevHandler.NextAfterRemoval;
                     }
                     finally
                     {
@@ -124,6 +126,7 @@ namespace TordaLor.Scaffolding
                                 rwLock.EnterWriteLock();
                                 try
                                 {
+                                    prevHandler.NextAfterRemoval = delegateHandle.Next;
                                     delegatesList.Remove(delegateHandle);
                                     prevHandler.IsDeletedFromList = true;
                                 }
@@ -183,6 +186,8 @@ namespace TordaLor.Scaffolding
             }
 
             public PropertyChangedEventHandler Action => action;
+
+            public LinkedListNode<HandlerEntry> NextAfterRemoval { get; set; }
 
             public bool IsDeleted
             {
