@@ -88,7 +88,7 @@ internal sealed class LockedPropertyChangedRelay : IPropertyChangedRelay
                 LinkedListNode<SubscriptionEntry> next;
                 try
                 {
-                    next = current.Next;
+                    next = current.List != null ? current.Next : currentHandlerInfo.NextAfterRemoval;
                 }
                 finally
                 {
@@ -114,6 +114,7 @@ internal sealed class LockedPropertyChangedRelay : IPropertyChangedRelay
                             try
                             {
                                 // Remove handler from the list.
+                                currentHandlerInfo.NextAfterRemoval = current.Next;
                                 list.Remove(current);
                                 currentHandlerInfo.IsDeletedFromList = true;
                             }
@@ -168,5 +169,7 @@ internal sealed class LockedPropertyChangedRelay : IPropertyChangedRelay
         public bool IsDeleted { get; set; }
 
         public bool IsDeletedFromList { get; set; }
+
+        public LinkedListNode<SubscriptionEntry> NextAfterRemoval { get; set; }
     }
 }
