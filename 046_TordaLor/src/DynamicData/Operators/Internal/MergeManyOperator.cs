@@ -51,7 +51,7 @@ internal sealed class MergeManyOperator
             {
                 cache.AddOrUpdate(x);
             })
-                .OnItemUpdated(delegate(TModel x, TModel y)
+                .OnItemUpdated(delegate(TModel y, TModel x)
                 {
                     cache.AddOrUpdate(y);
                 })
