@@ -70,7 +70,7 @@ internal sealed class CacheChildBinder
                 .Synchronize(@lock)
                 .OnItemRemoved(subItem => cache.Remove(subItem))
                 .OnItemAdded(subItem => cache.AddOrUpdate(subItem))
-                .OnItemUpdated((_, subItem) => cache.AddOrUpdate(subItem))
+                .OnItemUpdated((subItem, _) => cache.AddOrUpdate(subItem))
                 .Subscribe()
                 .AddTo(Anchors);
         }
