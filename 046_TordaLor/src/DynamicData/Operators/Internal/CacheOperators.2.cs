@@ -56,7 +56,7 @@ internal sealed class CacheOperators
                 .Synchronize(aSynchronize)
                 .OnItemRemoved(x => aCache.Remove(x), true)
                 .OnItemAdded(x => aCache.AddOrUpdate(x))
-                .OnItemUpdated((oldItem, newItem) => aCache.AddOrUpdate(newItem))
+                .OnItemUpdated((newItem, oldItem) => aCache.AddOrUpdate(newItem))
                 .Subscribe()
                 .AddTo(Anchors);
             // Registered after the child subscription, so on disposal the parent is removed from
