@@ -62,7 +62,7 @@ internal sealed class CacheOperators
                 .Synchronize(groupNamedLock)
                 .OnItemRemoved(x => childSubscriptionsSource.Remove(x))
                 .OnItemAdded(x => childSubscriptionsSource.AddOrUpdate(x))
-                .OnItemUpdated((oldItem, newItem) => childSubscriptionsSource.AddOrUpdate(newItem))
+                .OnItemUpdated((newItem, oldItem) => childSubscriptionsSource.AddOrUpdate(newItem))
                 .Subscribe()
                 .AddTo(Anchors);
             // A nested item with the parent's key overwrites the parent, since the cache holds one
