@@ -63,7 +63,7 @@ internal sealed class CacheOperators
                 .Synchronize(namedLock)
                 .OnItemRemoved(x => outputCache.Remove(x), true)
                 .OnItemAdded(x => outputCache.AddOrUpdate(x))
-                .OnItemUpdated((_, x) => outputCache.AddOrUpdate(x))
+                .OnItemUpdated((x, _) => outputCache.AddOrUpdate(x))
                 .Subscribe()
                 .AddTo(Anchors);
 
