@@ -51,7 +51,7 @@ internal sealed class CachedTransformOperator
                 // cache ahead of them.
                 destins.AddOrUpdate(parent);
 
-                childQueryFn(parent).Synchronize(locker).OnItemRemoved(destins.Remove).OnItemAdded(destins.AddOrUpdate).OnItemUpdated((oldItem, newItem) => destins.AddOrUpdate(newItem)).Subscribe().AddTo(Anchors);
+                childQueryFn(parent).Synchronize(locker).OnItemRemoved(destins.Remove).OnItemAdded(destins.AddOrUpdate).OnItemUpdated((newItem, oldItem) => destins.AddOrUpdate(newItem)).Subscribe().AddTo(Anchors);
 
                 // Children are not removed here; only the parent's own key is removed when the
                 // holder is disposed.
