@@ -60,7 +60,7 @@ internal sealed class ChangeSetOperators
                 .Synchronize(locker)
                 .OnItemRemoved(valueCache.Remove)
                 .OnItemAdded(valueCache.AddOrUpdate)
-                .OnItemUpdated((_, newVal) => valueCache.AddOrUpdate(newVal))
+                .OnItemUpdated((newVal, _) => valueCache.AddOrUpdate(newVal))
                 .Subscribe()
                 .AddTo(Anchors);
 
