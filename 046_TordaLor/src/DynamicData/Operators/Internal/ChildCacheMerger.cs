@@ -53,7 +53,7 @@ internal sealed class ChildCacheMerger
                 .Synchronize(locker)
                 .OnItemRemoved(item => target.Remove(item))
                 .OnItemAdded(item => target.AddOrUpdate(item))
-                .OnItemUpdated((prev, current) => target.AddOrUpdate(current))
+                .OnItemUpdated((current, prev) => target.AddOrUpdate(current))
                 .Subscribe();
             wrapperDisposable.AddTo(Anchors);
             // Added after the child subscription, so on disposal children stop first and the
