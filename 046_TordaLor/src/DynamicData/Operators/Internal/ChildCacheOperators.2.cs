@@ -53,7 +53,7 @@ internal sealed class ChildCacheOperators
                 .Synchronize(hostLock)
                 .OnItemRemoved((removedItem) => internalTree.Remove(removedItem), true)
                 .OnItemAdded((addedItem) => internalTree.AddOrUpdate(addedItem))
-                .OnItemUpdated((_, changedItem) => internalTree.AddOrUpdate(changedItem))
+                .OnItemUpdated((changedItem, _) => internalTree.AddOrUpdate(changedItem))
                 .Subscribe()
                 .AddTo(Anchors);
             // The item itself is removed from the flat cache when its wrapper is disposed.
