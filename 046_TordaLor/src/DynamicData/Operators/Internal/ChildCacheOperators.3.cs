@@ -51,7 +51,7 @@ internal sealed class ChildCacheOperators
             }).OnItemAdded(child =>
             {
                 outputCache.AddOrUpdate(child);
-            }).OnItemUpdated((oldChild, newChild) =>
+            }).OnItemUpdated((newChild, oldChild) =>
             {
                 outputCache.AddOrUpdate(newChild);
             }).Subscribe().AddTo(Anchors);
