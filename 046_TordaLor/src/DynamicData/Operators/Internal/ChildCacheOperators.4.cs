@@ -68,7 +68,7 @@ internal sealed class ChildCacheOperators
              .Synchronize(@Lock)
              .OnItemRemoved(v => destructionCache.Remove(v), true)
              .OnItemAdded(v => destructionCache.AddOrUpdate(v))
-             .OnItemUpdated((o, n) => destructionCache.AddOrUpdate(n))
+             .OnItemUpdated((n, o) => destructionCache.AddOrUpdate(n))
              .Subscribe()
              .AddTo(Anchors);
       }
