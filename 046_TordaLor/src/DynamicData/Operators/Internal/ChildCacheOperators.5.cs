@@ -54,7 +54,7 @@ internal sealed class ChildCacheOperators
             extractInternalSource(Parent).Synchronize(gate)
                                             .OnItemRemoved(i => destination.Remove(i), true)
                                             .OnItemAdded(destination.AddOrUpdate)
-                                            .OnItemUpdated((_, updatedItem) => destination.AddOrUpdate(updatedItem))
+                                            .OnItemUpdated((updatedItem, _) => destination.AddOrUpdate(updatedItem))
                                             .Subscribe()
                                             .AddTo(Anchors);
             // Added after the child subscription, so disposing removes the parent from the
