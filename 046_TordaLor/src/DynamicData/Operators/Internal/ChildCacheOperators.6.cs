@@ -70,7 +70,7 @@ namespace TordaLor.DynamicData.Operators.Internal
                 /// Only the current value is written. Because the cache keys by KeySelector, an
                 /// update that changes the key adds a new entry and leaves the previous one.
                 /// </summary>
-                internal void UpdateItem(TObject previous, TObject current)
+                internal void UpdateItem(TObject current, TObject previous)
                 {
                     Cache.AddOrUpdate(current);
                 }
