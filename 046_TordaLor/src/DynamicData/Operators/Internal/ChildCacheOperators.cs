@@ -63,7 +63,7 @@ internal sealed class ChildCacheOperators
                 .Synchronize(namedLock)
                 .OnItemRemoved(x => cache.Remove(x))
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((x, y) => cache.AddOrUpdate(y))
+                .OnItemUpdated((y, x) => cache.AddOrUpdate(y))
                 .Subscribe()
                 .AddTo(Anchors);
         }
