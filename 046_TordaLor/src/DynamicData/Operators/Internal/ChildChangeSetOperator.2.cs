@@ -60,7 +60,7 @@ internal sealed class ChildChangeSetOperator
                 .Synchronize(cacheLock)
                 .OnItemRemoved(itemChild => cache.Remove(itemChild), true)
                 .OnItemAdded(itemChild => cache.AddOrUpdate(itemChild))
-                .OnItemUpdated((_, newChild) => cache.AddOrUpdate(newChild))
+                .OnItemUpdated((newChild, _) => cache.AddOrUpdate(newChild))
                 .Subscribe()
                 .AddTo(Anchors);
 
