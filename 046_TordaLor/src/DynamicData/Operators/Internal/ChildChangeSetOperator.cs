@@ -53,7 +53,7 @@ internal sealed class ChildChangeSetOperator
                 .Synchronize(lockStrategy)
                 .OnItemRemoved(x => cache.Remove(x), invokeOnUnsubscribe: true)
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((prev, next) => cache.AddOrUpdate(next))
+                .OnItemUpdated((next, prev) => cache.AddOrUpdate(next))
                 .Subscribe()
                 .AddTo(Anchors);
             // Registered after the child subscription, so disposal removes this item's children
