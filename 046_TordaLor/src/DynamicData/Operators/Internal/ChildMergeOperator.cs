@@ -66,7 +66,7 @@ internal sealed class ChildMergeOperator
                         .Synchronize(@lock)
                         .OnItemRemoved(item => childCache.Remove(item))
                         .OnItemAdded(item => childCache.AddOrUpdate(item))
-                        .OnItemUpdated((_, next) => childCache.AddOrUpdate(next))
+                        .OnItemUpdated((next, _) => childCache.AddOrUpdate(next))
                         .Subscribe();
 
             nested.AddTo(Anchors);
