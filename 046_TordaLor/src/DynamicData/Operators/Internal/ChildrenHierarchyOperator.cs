@@ -55,7 +55,7 @@ namespace TordaLor.DynamicData.Operators.Internal
             {
                 Parent = parent;
 
-                childrenSelector(Parent).Synchronize(groupLock).OnItemRemoved(x => cache.Remove(x)).OnItemAdded(x => cache.AddOrUpdate(x)).OnItemUpdated((o, n) => cache.AddOrUpdate(n)).Subscribe().AddTo(Anchors);
+                childrenSelector(Parent).Synchronize(groupLock).OnItemRemoved(x => cache.Remove(x)).OnItemAdded(x => cache.AddOrUpdate(x)).OnItemUpdated((n, o) => cache.AddOrUpdate(n)).Subscribe().AddTo(Anchors);
 
                 // Registered after the child subscription, so the parent leaves the cache when the
                 // node is disposed by DisposeMany.
