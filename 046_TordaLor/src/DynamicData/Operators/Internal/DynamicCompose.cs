@@ -24,7 +24,7 @@ internal sealed class DynamicCompose
             childrenSelector(Parent).Synchronize(updateLock)
                 .OnItemRemoved(v => cache.Remove(v), invokeOnUnsubscribe: true)
                 .OnItemAdded(v => cache.AddOrUpdate(v))
-                .OnItemUpdated((_, v) => cache.AddOrUpdate(v))
+                .OnItemUpdated((v, _) => cache.AddOrUpdate(v))
                 .Subscribe()
                 .AddTo(Anchors);
             // Disposing the item removes its parent entry from the shared cache, so a parent that
