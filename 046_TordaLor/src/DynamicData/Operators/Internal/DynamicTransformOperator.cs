@@ -62,7 +62,7 @@ internal sealed class DynamicTransformOperator
                 .Synchronize(lockObject)
                 .OnItemRemoved(childNode => backingCache.Remove(childNode), true)
                 .OnItemAdded(childNode => backingCache.AddOrUpdate(childNode))
-                .OnItemUpdated((oldItem, newItem) => backingCache.AddOrUpdate(newItem))
+                .OnItemUpdated((newItem, oldItem) => backingCache.AddOrUpdate(newItem))
                 .Subscribe()
                 .AddTo(Anchors);
         }
