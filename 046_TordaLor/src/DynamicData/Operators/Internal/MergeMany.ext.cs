@@ -70,7 +70,7 @@ namespace TordaLor.DynamicData.Operators.Internal
 
                 void AddOrUpdateCache(TDestination item) => destination.AddOrUpdate(item);
 
-                void UpdateCache(TDestination before, TDestination after) => destination.AddOrUpdate(after);
+                void UpdateCache(TDestination after, TDestination before) => destination.AddOrUpdate(after);
 
                 // invokeOnUnsubscribe removes the children still present when this subscription is
                 // disposed, so they do not outlive their parent.
