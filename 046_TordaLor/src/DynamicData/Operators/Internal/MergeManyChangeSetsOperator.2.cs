@@ -54,7 +54,7 @@ internal sealed class MergeManyChangeSetsOperator
             factory(parent).Synchronize(asyncLock)
                .OnItemRemoved(x => childrenCache.Remove(x), true)
                .OnItemAdded(attendee => childrenCache.AddOrUpdate(attendee))
-               .OnItemUpdated((oldValue, newValue) => childrenCache.AddOrUpdate(newValue))
+               .OnItemUpdated((newValue, oldValue) => childrenCache.AddOrUpdate(newValue))
                .Subscribe()
                .AddTo(Anchors);
             // Registered after the child subscription, so on dispose the parent leaves the shared
