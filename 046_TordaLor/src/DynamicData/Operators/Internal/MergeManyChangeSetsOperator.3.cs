@@ -62,7 +62,7 @@ internal sealed class MergeManyChangeSetsOperator
                 .Synchronize(globalLock)
                 .OnItemRemoved(x => cache.Remove(x), true)
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((_, x) => cache.AddOrUpdate(x))
+                .OnItemUpdated((x, _) => cache.AddOrUpdate(x))
                 .Subscribe()
                 .AddTo(Anchors);
 
