@@ -52,7 +52,7 @@ internal sealed class MergeManyChangeSetsOperator
                 .Synchronize(locker)
                 .OnItemRemoved(x => cache.Remove(x), true)
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((_, u) => cache.AddOrUpdate(u))
+                .OnItemUpdated((u, _) => cache.AddOrUpdate(u))
                 .Subscribe()
                 .AddTo(Anchors);
             // Registered after the child subscription, so children are removed before the parent.
