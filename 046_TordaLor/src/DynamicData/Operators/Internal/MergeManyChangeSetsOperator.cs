@@ -57,7 +57,7 @@ internal sealed class MergeManyChangeSetsOperator
 
             // The child stream shares the operator's lock, so child changes and parent changes
             // reach the cache one at a time.
-            selector(Parent).Synchronize(lockObj).OnItemRemoved(r => cache.Remove(r), true).OnItemAdded(a => cache.AddOrUpdate(a)).OnItemUpdated((p, c) => cache.AddOrUpdate(c)).Subscribe().AddTo(Anchors);
+            selector(Parent).Synchronize(lockObj).OnItemRemoved(r => cache.Remove(r), true).OnItemAdded(a => cache.AddOrUpdate(a)).OnItemUpdated((c, p) => cache.AddOrUpdate(c)).Subscribe().AddTo(Anchors);
             // On dispose the parent is removed from the cache; children already added stay unless
             // the child stream removed them before unsubscribing.
             Disposable.Create(() => cache.Remove(parent)).AddTo(Anchors);
