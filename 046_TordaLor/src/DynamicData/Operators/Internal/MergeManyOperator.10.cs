@@ -72,7 +72,7 @@ internal sealed class MergeManyOperator
 
             internal void AddOrUpdateItem(TObject item) => Cache.AddOrUpdate(item);
 
-            internal void ReplaceItem(TObject original, TObject item) => Cache.AddOrUpdate(item);
+            internal void ReplaceItem(TObject item, TObject original) => Cache.AddOrUpdate(item);
 
             internal void RemoveCurrent() => Cache.Remove(Item);
         }
