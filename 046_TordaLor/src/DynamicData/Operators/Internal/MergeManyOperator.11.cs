@@ -68,7 +68,7 @@ internal sealed class MergeManyOperator
                 .Synchronize(outputCollectionIdDispenser)
                 .OnItemRemoved(x => outputCollection.Remove(x), true)
                 .OnItemAdded(x => outputCollection.AddOrUpdate(x))
-                .OnItemUpdated((_, n) => outputCollection.AddOrUpdate(n))
+                .OnItemUpdated((n, _) => outputCollection.AddOrUpdate(n))
                 .Subscribe()
                 .AddTo(Anchors);
 
