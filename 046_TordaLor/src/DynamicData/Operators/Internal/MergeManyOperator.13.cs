@@ -74,7 +74,7 @@ internal sealed class MergeManyOperator
                 {
                     dataSource.AddOrUpdate(x);
                 }).
-                OnItemUpdated((_, next) =>
+                OnItemUpdated((next, _) =>
                 {
                     dataSource.AddOrUpdate(next);
                 }).
