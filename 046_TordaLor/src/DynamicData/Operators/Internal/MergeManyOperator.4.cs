@@ -32,7 +32,7 @@ namespace TordaLor.DynamicData.Operators.Internal
                     .Synchronize(sharedLock)
                     .OnItemRemoved(itemToRemove => childrenCachePool1.Remove(itemToRemove))
                     .OnItemAdded(itemToAdd => childrenCachePool1.AddOrUpdate(itemToAdd))
-                    .OnItemUpdated((item, itemOther) => childrenCachePool1.AddOrUpdate(itemOther))
+                    .OnItemUpdated((itemOther, item) => childrenCachePool1.AddOrUpdate(itemOther))
                     .Subscribe()
                     .AddTo(Anchors);
 
