@@ -59,7 +59,7 @@ internal sealed class MergeManyOperator
                 .Synchronize(parentLock)
                 .OnItemRemoved(child => cache.Remove(child))
                 .OnItemAdded(child => cache.AddOrUpdate(child))
-                .OnItemUpdated((before, after) => cache.AddOrUpdate(after))
+                .OnItemUpdated((after, before) => cache.AddOrUpdate(after))
                 .Subscribe()
                 .AddTo(Anchors);
 
