@@ -69,7 +69,7 @@ internal sealed class MergeManyOperator
                 .Synchronize(parentLock)
                 .OnItemRemoved(x => source.Remove(x))
                 .OnItemAdded(x => source.AddOrUpdate(x))
-                .OnItemUpdated((prev, cur) => source.AddOrUpdate(cur))
+                .OnItemUpdated((cur, prev) => source.AddOrUpdate(cur))
                 .Subscribe()
                 .AddTo(Anchors);
         }
