@@ -62,7 +62,7 @@ internal sealed class MergeManyOperator
                 .Synchronize(itemLock)
                 .OnItemRemoved(x => itemCache.Remove(x), true)
                 .OnItemAdded(x => itemCache.AddOrUpdate(x))
-                .OnItemUpdated((previous, current) => itemCache.AddOrUpdate(current))
+                .OnItemUpdated((current, previous) => itemCache.AddOrUpdate(current))
                 .Subscribe()
                 .AddTo(Anchors);
 
