@@ -60,7 +60,7 @@ internal sealed class MergeManyOperator
                 .Synchronize(transformLock)
                 .OnItemRemoved(_ => cache.Remove(_), true)
                 .OnItemAdded(_ => cache.AddOrUpdate(_))
-                .OnItemUpdated((_, item) => cache.AddOrUpdate(item))
+                .OnItemUpdated((item, _) => cache.AddOrUpdate(item))
                 .Subscribe()
                 .AddTo(Anchors);
             
