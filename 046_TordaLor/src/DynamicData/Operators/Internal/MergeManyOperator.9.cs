@@ -55,7 +55,7 @@ internal sealed class MergeManyOperator
                 .Synchronize(sharedLock)
                 .OnItemRemoved(x => destination.Remove(x), true)
                 .OnItemAdded(x => destination.AddOrUpdate(x))
-                .OnItemUpdated((_, x) => destination.AddOrUpdate(x))
+                .OnItemUpdated((x, _) => destination.AddOrUpdate(x))
                 .Subscribe()
                 .AddTo(Anchors);
             // Added after the inner subscription, so disposal removes the parent after its inner
