@@ -63,7 +63,7 @@ internal sealed class NestedCacheFlatten
                 .Synchronize(syncObject)
                 .OnItemRemoved(x => cache.Remove(x), true)
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((_, y) => cache.AddOrUpdate(y))
+                .OnItemUpdated((y, _) => cache.AddOrUpdate(y))
                 .Subscribe()
                 .AddTo(Anchors);
             
