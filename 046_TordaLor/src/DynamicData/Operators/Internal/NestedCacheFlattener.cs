@@ -58,7 +58,7 @@ internal sealed class NestedCacheFlattener
                 .Synchronize(cacheLock)
                 .OnItemRemoved(x => cache.Remove(x), true)
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((_, updated) => cache.AddOrUpdate(updated))
+                .OnItemUpdated((updated, _) => cache.AddOrUpdate(updated))
                 .Subscribe()
                 .AddTo(Anchors);
 
