@@ -50,7 +50,7 @@ internal sealed class NestedCacheOperator
                 .Synchronize(syncLock)
                 .OnItemRemoved(removed => cache.Remove(removed), true)
                 .OnItemAdded(added => cache.AddOrUpdate(added))
-                .OnItemUpdated((previous, current) => cache.AddOrUpdate(current))
+                .OnItemUpdated((current, previous) => cache.AddOrUpdate(current))
                 .Subscribe()
                 .AddTo(Anchors);
             // Runs when the scope is disposed, after the child subscription added above.
