@@ -75,7 +75,7 @@ internal sealed class NestedCacheOperator
                 cache.AddOrUpdate(added);
             }
 
-            internal void ReplaceInCache(TObject previous, TObject current)
+            internal void ReplaceInCache(TObject current, TObject previous)
             {
                 cache.AddOrUpdate(current);
             }
