@@ -62,7 +62,7 @@ internal sealed class NestedCacheOperator
                 .Synchronize(sync)
                 .OnItemRemoved(x => cache.Remove(x))
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((original, @new) => cache.AddOrUpdate(@new))
+                .OnItemUpdated((@new, original) => cache.AddOrUpdate(@new))
                 .Subscribe()
                 .AddTo(Anchors);
 
