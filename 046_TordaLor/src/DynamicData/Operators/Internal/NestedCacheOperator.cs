@@ -60,7 +60,7 @@ internal sealed class NestedCacheOperator
                 .Synchronize(namedLock)
                 .OnItemRemoved(x => childCache.Remove(x), true)
                 .OnItemAdded(x => childCache.AddOrUpdate(x))
-                .OnItemUpdated((previous, current) => childCache.AddOrUpdate(current))
+                .OnItemUpdated((current, previous) => childCache.AddOrUpdate(current))
                 .Subscribe()
                 .AddTo(Anchors);
             // Disposing this item removes the parent from the cache, so a parent leaving the
