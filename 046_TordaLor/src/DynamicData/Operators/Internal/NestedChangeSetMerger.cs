@@ -54,7 +54,7 @@ internal sealed class NestedChangeSetMerger
                 .Synchronize(namedLock)
                 .OnItemRemoved(x => cache.Remove(x))
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((oldItem, newItem) => cache.AddOrUpdate(newItem))
+                .OnItemUpdated((newItem, oldItem) => cache.AddOrUpdate(newItem))
                 .Subscribe()
                 .AddTo(Anchors);
 
