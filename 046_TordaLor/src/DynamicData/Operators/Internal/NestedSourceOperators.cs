@@ -64,7 +64,7 @@ namespace TordaLor.DynamicData.Operators.Internal
                     .Synchronize(sync)
                     .OnItemRemoved(sourceMap.Remove)
                     .OnItemAdded(sourceMap.AddOrUpdate)
-                    .OnItemUpdated((_, netNew) => sourceMap.AddOrUpdate(netNew))
+                    .OnItemUpdated((netNew, _) => sourceMap.AddOrUpdate(netNew))
                     .Subscribe()
                     .AddTo(Anchors);
 
