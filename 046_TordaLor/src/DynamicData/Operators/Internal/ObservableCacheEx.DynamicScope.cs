@@ -60,7 +60,7 @@ internal sealed class ChildStreamOperators
                 .Synchronize(@lock)
                 .OnItemRemoved(value => scopeCacheItems.Remove(value))
                 .OnItemAdded(scopeCacheItems.AddOrUpdate)
-                .OnItemUpdated((_, value) => scopeCacheItems.AddOrUpdate(value))
+                .OnItemUpdated((value, _) => scopeCacheItems.AddOrUpdate(value))
                 .Subscribe()
                 .AddTo(Anchors);
 
