@@ -51,7 +51,7 @@ internal sealed class ObservableCacheOperator
             createChildren(Parent).Synchronize(queue)
                 .OnItemRemoved((change) => destination.Remove(change))
                 .OnItemAdded((change) => destination.AddOrUpdate(change))
-                .OnItemUpdated((previous, change) => destination.AddOrUpdate(change))
+                .OnItemUpdated((change, previous) => destination.AddOrUpdate(change))
                 .Subscribe()
                 .AddTo(Anchors);
 
