@@ -60,7 +60,7 @@ internal sealed class ParentChildFlattener
                 .Synchronize(gate)
                 .OnItemRemoved(x => cache.Remove(x), true)
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((_, item) => cache.AddOrUpdate(item))
+                .OnItemUpdated((item, _) => cache.AddOrUpdate(item))
                 .Subscribe()
                 .AddTo(Anchors);
 
