@@ -64,7 +64,7 @@ internal sealed class PerItemCacheOperator
                 .Synchronize(namedLock)
                 .OnItemRemoved(item => sourceCache.Remove(item))
                 .OnItemAdded(item => sourceCache.AddOrUpdate(item))
-                .OnItemUpdated((_, updated) => sourceCache.AddOrUpdate(updated))
+                .OnItemUpdated((updated, _) => sourceCache.AddOrUpdate(updated))
             .Subscribe()
             .AddTo(Anchors);
 
