@@ -58,7 +58,7 @@ internal sealed class PerKeyCacheOperator
                 .Synchronize(itemLock)
                 .OnItemRemoved(x => cache.Remove(x), true)
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((_, item) => cache.AddOrUpdate(item))
+                .OnItemUpdated((item, _) => cache.AddOrUpdate(item))
                 .Subscribe()
                 .AddTo(Anchors);
         }
