@@ -58,7 +58,7 @@ internal sealed class SourceInjector
                 .Synchronize(lockRef)
                 .OnItemRemoved(removedItem => cache.Remove(removedItem), true)
                 .OnItemAdded(addedItem => cache.AddOrUpdate(addedItem))
-                .OnItemUpdated((removedItem, updatedItem) => cache.AddOrUpdate(updatedItem))
+                .OnItemUpdated((updatedItem, removedItem) => cache.AddOrUpdate(updatedItem))
                 .Subscribe()
                 .AddTo(Anchors);
             
