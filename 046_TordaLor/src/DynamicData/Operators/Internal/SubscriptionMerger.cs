@@ -68,7 +68,7 @@ internal sealed class SubscriptionMerger
                 .Synchronize(gate)
                 .OnItemRemoved(x => cache.Remove(x), true)
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((_, y) => cache.AddOrUpdate(y))
+                .OnItemUpdated((y, _) => cache.AddOrUpdate(y))
                 .Subscribe()
                 .AddTo(Anchors);
         }
