@@ -63,7 +63,7 @@ namespace TordaLor.DynamicData.Operators.Internal {
                     .Synchronize(namedLock)
                     .OnItemRemoved(x => source.Remove(x), invokeOnUnsubscribe: true)
                     .OnItemAdded(x => source.AddOrUpdate(x))
-                    .OnItemUpdated((oldItem, newItem) => source.AddOrUpdate(newItem))
+                    .OnItemUpdated((newItem, oldItem) => source.AddOrUpdate(newItem))
                     .Subscribe()
                     .AddTo(Anchors);
             }
