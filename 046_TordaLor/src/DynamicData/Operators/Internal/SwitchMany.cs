@@ -62,7 +62,7 @@ namespace TordaLor.DynamicData.Operators.Internal
                     .Synchronize(namedLock)
                     .OnItemRemoved(parentCache.Remove)
                     .OnItemAdded(parentCache.AddOrUpdate)
-                    .OnItemUpdated((_, item) => parentCache.AddOrUpdate(item))
+                    .OnItemUpdated((item, _) => parentCache.AddOrUpdate(item))
                     .Subscribe()
                     .AddTo(Anchors);
 
