@@ -57,7 +57,7 @@ internal sealed class SyncCacheOperator
                 .Synchronize(source)
                 .OnItemRemoved(lastEntries.Remove)
                 .OnItemAdded(lastEntries.AddOrUpdate)
-                .OnItemUpdated((_, current) => lastEntries.AddOrUpdate(current))
+                .OnItemUpdated((current, _) => lastEntries.AddOrUpdate(current))
                 .Subscribe()
                 .AddTo(Anchors);
             
