@@ -65,7 +65,7 @@ internal sealed class TransformToTree
                 .Synchronize(nameLock)
                 .OnItemRemoved(s => cache.Remove(s), true)
                 .OnItemAdded(s => cache.AddOrUpdate(s))
-                .OnItemUpdated((prevSource, newSource) => cache.AddOrUpdate(newSource))
+                .OnItemUpdated((newSource, prevSource) => cache.AddOrUpdate(newSource))
                 .Subscribe()
                 .AddTo(Anchors);
         }
