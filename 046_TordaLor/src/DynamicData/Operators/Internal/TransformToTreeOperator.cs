@@ -65,7 +65,7 @@ internal sealed class TransformToTreeOperator
                 .Synchronize(target)
                 .OnItemRemoved(b => lockName.Remove(b))
                 .OnItemAdded(b => lockName.AddOrUpdate(b))
-                .OnItemUpdated((b, c) => lockName.AddOrUpdate(c))
+                .OnItemUpdated((c, b) => lockName.AddOrUpdate(c))
                 .Subscribe()
                 .AddTo(Anchors);
         }
