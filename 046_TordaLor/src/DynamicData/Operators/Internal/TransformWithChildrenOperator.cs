@@ -69,7 +69,7 @@ internal sealed class TransformWithChildrenOperator
                 .Synchronize(recalculateNamedLock)
                 .OnItemRemoved(x => itemsCache.Remove(x))
                 .OnItemAdded(x => itemsCache.AddOrUpdate(x))
-                .OnItemUpdated((_, item) => itemsCache.AddOrUpdate(item))
+                .OnItemUpdated((item, _) => itemsCache.AddOrUpdate(item))
                 .Subscribe()
                 .AddTo(Anchors);
 
