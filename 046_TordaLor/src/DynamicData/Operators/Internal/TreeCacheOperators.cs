@@ -66,7 +66,7 @@ namespace TordaLor.DynamicData.Operators.Internal
                 selector(parent).Synchronize(namedLock)
                     .OnItemRemoved(x => sourceCache.Remove(x))
                     .OnItemAdded(x => sourceCache.AddOrUpdate(x))
-                    .OnItemUpdated(((x, y) => sourceCache.AddOrUpdate(y)))
+                    .OnItemUpdated(((y, x) => sourceCache.AddOrUpdate(y)))
                     .Subscribe()
                     .AddTo(Anchors);
                 // On disposal the parent key is removed, but child items this node added stay in
