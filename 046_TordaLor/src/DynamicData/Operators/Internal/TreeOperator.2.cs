@@ -55,7 +55,7 @@ internal sealed class TreeOperator
                 .Synchronize(lockObject)
                 .OnItemRemoved(x => cache.Remove(x))
                 .OnItemAdded(x => cache.AddOrUpdate(x))
-                .OnItemUpdated((previous, current) => cache.AddOrUpdate(current))
+                .OnItemUpdated((current, previous) => cache.AddOrUpdate(current))
                 .Subscribe()
                 .AddTo(Anchors);
             cache.AddOrUpdate(parent);
