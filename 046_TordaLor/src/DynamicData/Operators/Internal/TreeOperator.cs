@@ -65,7 +65,7 @@ internal sealed class TreeOperator
                 .Synchronize(locker)
                 .OnItemRemoved(observableCache.Remove, true)
                 .OnItemAdded(observableCache.AddOrUpdate)
-                .OnItemUpdated((_, next) => observableCache.AddOrUpdate(next))
+                .OnItemUpdated((next, _) => observableCache.AddOrUpdate(next))
                 .Subscribe()
                 .AddTo(this.Anchors);
             
