@@ -107,7 +107,7 @@ namespace TordaLor.Scaffolding
                         // LinkedListNode reports Next as null and the walk would stop early.
                         // Handlers appended after this read are not reached if this was the last
                         // node.
-                        nextItem = item.Next;
+                        nextItem = item.List != null ? item.Next : node.NextAfterRemoval;
                     }
                     finally
                     {
@@ -132,6 +132,7 @@ namespace TordaLor.Scaffolding
                                 subscriptionsLock.EnterWriteLock();
                                 try
                                 {
+                                    node.NextAfterRemoval = item.Next;
                                     subscriptions.Remove(item);
                                     node.IsDeletedFromList = true;
                                 }
@@ -187,6 +188,8 @@ namespace TordaLor.Scaffolding
             public bool IsDeleted { get; set; }
 
             public bool IsDeletedFromList { get; set; }
+
+            public LinkedListNode<Subscription> NextAfterRemoval { get; set; }
         }
     }
 }
