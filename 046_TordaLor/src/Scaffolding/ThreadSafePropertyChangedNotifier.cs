@@ -100,7 +100,7 @@ namespace TordaLor.Scaffolding
                     {
                         // Next is read before the node may be unlinked below, because unlinking
                         // detaches it from its neighbours.
-                        nextNode = node.Next;
+                        nextNode = node.List != null ? node.Next : handle.NextAfterRemoval;
                     }
                     finally
                     {
@@ -125,6 +125,7 @@ namespace TordaLor.Scaffolding
                                 handlersLock.EnterWriteLock();
                                 try
                                 {
+                                    handle.NextAfterRemoval = node.Next;
                                     handlers.Remove(node);
                                     handle.IsDeletedFromList = true;
                                 }
@@ -187,6 +188,8 @@ namespace TordaLor.Scaffolding
                 get => isDeletedFromList;
                 set => isDeletedFromList = value;
             }
+
+            public LinkedListNode<HandlerEntry> NextAfterRemoval { get; set; }
         }
     }
 }
