@@ -60,22 +60,37 @@ internal static class ArchiveMirror
                 ExtractArchiveToDirectory_MirroredMarkerFileMake(temporaryDestination, zippedFile);
             }
 
-            // The old target is deleted only after the temporary folder holds the full extraction
+            // The old target is moved aside only after the temporary folder holds the full extraction
             // and the marker, so a failed read or write leaves the existing target untouched.
+            string previousDestination = null;
             switch (destinationDir.Exists)
             {
                 case true:
-                    destinationDir.Delete(true);
+                    previousDestination = GetTemporaryOutput(destinationDir, "ZipPrevious").FullName;
+                    Directory.Move(destinationDir.FullName, previousDestination);
                     break;
             }
 
-            // Between the delete above and this move the target does not exist; if the move
-            // throws, the finally block removes the temporary copy and the old contents are gone.
-            temporaryDestination.MoveTo(destinationDir.FullName);
+            // Between the move aside above and this move the target does not exist; if the move
+            // throws, the old contents are moved back and the finally block removes the temporary copy.
+            try
+            {
+                temporaryDestination.MoveTo(destinationDir.FullName);
+            }
+            catch
+            {
+                if (previousDestination != null)
+                {
+                    Directory.Move(previousDestination, destinationDir.FullName);
+                }
+
+                throw;
+            }
             // Cleared only after the move succeeds, because the temporary path no longer exists
             // once it has become the target.
             shouldClearTemporaryDirectory = false;
             shouldReportChanges = true;
+            ExtractArchiveToDirectory_DisposeDirectory(previousDestination == null ? null : new DirectoryInfo(previousDestination));
                 
             return shouldReportChanges;
         }
