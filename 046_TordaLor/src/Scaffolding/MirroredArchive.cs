@@ -47,18 +47,34 @@ internal static class MirroredArchive
                 PlaceMarker(staging, archive);
             }
 
-            // The old folder is deleted only after the staged copy is complete, so a failed
-            // extraction leaves the destination untouched; between this delete and the move,
+            // The old folder is moved aside only after the staged copy is complete, so a failed
+            // extraction leaves the destination untouched; between this rename and the move,
             // neither folder exists at the destination path.
+            string previous = null;
             if (destination.Exists)
             {
-                destination.Delete(true);
+                previous = CreateStagingDirectory(destination, ".previous").FullName;
+                Directory.Move(destination.FullName, previous);
             }
 
             // Staging is a sibling under the same parent, so this is a rename on the same volume
-            // rather than a copy.
-            staging.MoveTo(destination.FullName);
+            // rather than a copy; if it fails, the old folder is moved back.
+            try
+            {
+                staging.MoveTo(destination.FullName);
+            }
+            catch
+            {
+                if (previous != null)
+                {
+                    Directory.Move(previous, destination.FullName);
+                }
+
+                throw;
+            }
+
             succeeded = true;
+            DeleteQuietly(previous == null ? null : new DirectoryInfo(previous));
             return true;
         }
         finally
