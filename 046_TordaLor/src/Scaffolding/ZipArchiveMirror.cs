@@ -55,15 +55,31 @@ internal static class ZipArchiveMirror
                 PreserveLogSettingsFile(createdPath, archive);
             }
 
-            // The old destination is removed only after the whole archive has been unpacked into
+            // The old destination is moved aside only after the whole archive has been unpacked into
             // the work folder, so a broken archive leaves the existing destination untouched.
+            string previousPath = null;
             if (destination.Exists)
             {
-                destination.Delete(recursive: true);
+                previousPath = CreateSiblingDirectory(destination, "previous").FullName;
+                Directory.Move(destination.FullName, previousPath);
             }
 
-            createdPath.MoveTo(destination.FullName);
+            try
+            {
+                createdPath.MoveTo(destination.FullName);
+            }
+            catch
+            {
+                if (previousPath != null)
+                {
+                    Directory.Move(previousPath, destination.FullName);
+                }
+
+                throw;
+            }
+
             archiveWritten = true;
+            DeleteDirectoryIfExists(previousPath == null ? null : new DirectoryInfo(previousPath));
             // In the shown code this method either returns true or throws; it never returns false.
             return true;
         }
