@@ -25,8 +25,8 @@ public sealed record ClientInfo : IEquatable<ClientInfo>
 
     public override string ToString()
     {
-        // The password hash appears in this text, so it ends up wherever the text is logged.
+        // The password hash is masked, so logging this text does not log the hash.
         // ClientVersion is not included.
-        return $"{nameof(Username)}: {Username}, {nameof(MachineName)}: {MachineName}, {nameof(EnvironmentInfo)}: {EnvironmentInfo}, {nameof(UserIp)}: {UserIp}, {nameof(ApplicationInstanceId)}: {ApplicationInstanceId}, {nameof(PasswordHash)}: {PasswordHash}";
+        return $"{nameof(Username)}: {Username}, {nameof(MachineName)}: {MachineName}, {nameof(EnvironmentInfo)}: {EnvironmentInfo}, {nameof(UserIp)}: {UserIp}, {nameof(ApplicationInstanceId)}: {ApplicationInstanceId}, {nameof(PasswordHash)}: ***";
     }
 }
