@@ -30,13 +30,13 @@ namespace LorraLia.DefaultAuras.Triggers.AuraIsActive
         public AuraEvaluatorProperties EvaluatorProperties { get; set; } = new AuraEvaluatorProperties().WithDefaults();
 
         /// <summary>
-        /// Left out of JSON and never filled here, so the list stays empty.
+        /// Left out of JSON; read from EvaluatorProperties.
         /// </summary>
         [JsonIgnore]
-        public IReadOnlyList<string> LinkedAuraIds { get; } = new List<string>();
+        public IReadOnlyList<string> LinkedAuraIds => EvaluatorProperties.LinkedAuraIds;
 
         [JsonIgnore]
-        public IReadOnlyList<string> LinkedFolderIds { get; } = new List<string>();
+        public IReadOnlyList<string> LinkedFolderIds => EvaluatorProperties.LinkedFolderIds;
 
         public void ReplaceId(string previousId, string newId)
         {
