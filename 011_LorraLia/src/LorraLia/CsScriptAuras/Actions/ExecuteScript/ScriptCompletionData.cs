@@ -25,6 +25,7 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
         public ScriptCompletionData(string text)
         {
             this.text = text;
+            this.content = text;
             this.description = "AvsRs" + text;
         }
 
