@@ -15,6 +15,7 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
         public CompletionData(string text)
         {
             this.text = text;
+            content = text;
             description = "Expected variable: " + text;
         }
  
@@ -29,9 +30,6 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
  
         public string Text { get => text; }
  
-        /// <summary>
-        /// Content is never assigned here, so it stays null.
-        /// </summary>
         public object Content { get => content; }
  
         public object Description{ get => description; }
