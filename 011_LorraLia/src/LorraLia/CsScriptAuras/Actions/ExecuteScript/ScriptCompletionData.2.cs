@@ -19,6 +19,7 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
         public ScriptCompletionData(string content)
         {
             this.text = content;
+            this.content = content;
             this.description = "Description for " + content;
         }
 
