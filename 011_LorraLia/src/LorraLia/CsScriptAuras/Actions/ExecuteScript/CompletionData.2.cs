@@ -30,7 +30,7 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
         public string Text { get; private set; }
 
         // Use this property if you want to show a fancy UIElement in the list.
-        public object Content { get; }
+        public object Content => Text;
 
         public object Description { get; }
 
