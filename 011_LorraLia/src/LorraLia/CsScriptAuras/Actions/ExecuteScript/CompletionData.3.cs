@@ -15,6 +15,7 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript
 		public CompletionData(string text)
 		{
 			this.text = text;
+			content = text;
 			description = StringResources.Get(14802) + text;
 		}
 
