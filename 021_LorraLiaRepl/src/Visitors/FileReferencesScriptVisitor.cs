@@ -244,10 +244,8 @@ internal sealed partial class FileReferencesScriptVisitor : AuraScriptVisitorBas
                 Log.Debug($"Script document: {new {scriptDocument.Id, scriptDocument.Name, scriptDocument.FilePath}}");
                 var scriptText = await scriptDocument.GetTextAsync().ConfigureAwait(false);
                 var updatedScriptText = SourceText.From($"{directives}\r\n{scriptText}");
-                var updatedScriptDocument = scriptDocument.WithText(updatedScriptText);
-                // The result is taken from the updated document, so each loop pass builds on the
-                // solution of that document, not on the previous pass.
-                result = updatedScriptDocument.Project.Solution;
+                // Each loop pass builds on the result of the previous pass.
+                result = result.WithDocumentText(scriptDocument.Id, updatedScriptText);
             }
         }
         
