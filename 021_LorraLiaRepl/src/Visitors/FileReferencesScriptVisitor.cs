@@ -190,8 +190,18 @@ internal sealed partial class FileReferencesScriptVisitor : AuraScriptVisitorBas
                 throw new ArgumentException($"Failed to open the project @ {projectFile} (exists: {projectFile.Exists})");
             }
             
-            // A new item group is added on each save, so repeated saves into an existing project
-            // file append further Reference items.
+            // Existing references with the same names are removed first, so repeated saves into an
+            // existing project file replace them instead of appending further Reference items.
+            foreach (var existing in projectRoot.Items.Where(x => x.ItemType == "Reference" && assemblyPathReferences.Any(y => string.Equals(Path.GetFileNameWithoutExtension(y.FullName), x.Include, StringComparison.OrdinalIgnoreCase))).ToArray())
+            {
+                var existingParent = existing.Parent;
+                existingParent.RemoveChild(existing);
+                if (existingParent.Count == 0)
+                {
+                    existingParent.Parent?.RemoveChild(existingParent);
+                }
+            }
+
             var itemGroup = projectRoot.AddItemGroup();
             foreach (var assemblyRefPath in assemblyPathReferences)
             {
