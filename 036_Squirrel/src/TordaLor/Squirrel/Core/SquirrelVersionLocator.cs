@@ -63,7 +63,7 @@ namespace TordaLor.Squirrel.Core
             catch (BadImageFormatException)
             {
                 var alternativeFile = new FileInfo(Path.ChangeExtension(filePath, StringTable.GetString(19321)));
-                return alternativeFile.Exists ? SquirrelVersionLocator.GetVersionFromFile(alternativeFile.FullName) : null;
+                return alternativeFile.Exists && !string.Equals(alternativeFile.FullName, filePath, StringComparison.OrdinalIgnoreCase) ? SquirrelVersionLocator.GetVersionFromFile(alternativeFile.FullName) : null;
             }
         }
 
