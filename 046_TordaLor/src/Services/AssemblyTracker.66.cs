@@ -35,10 +35,10 @@ internal sealed class AssemblyTracker : DisposableReactiveObjectWithLogger, IAss
             .Where(x =>
             {
                 var assemblyName = x.GetName();
-                // Own assemblies are filtered out by name prefix, so anything whose name starts
-                // with these never reaches the list.
-                if (assemblyName.Name.StartsWith("TordaLor") || 
-                    assemblyName.Name.StartsWith("PoeWatcher"))
+                // Only own assemblies are kept, selected by name prefix, so anything whose name does
+                // not start with these never reaches the list.
+                if (!(assemblyName.Name.StartsWith("TordaLor") || 
+                    assemblyName.Name.StartsWith("PoeWatcher")))
                 {
                     if (Log.IsDebugEnabled)
                     {
