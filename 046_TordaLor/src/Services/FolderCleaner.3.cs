@@ -41,7 +41,7 @@ namespace TordaLor.Services
                 .Merge(directories.Connect().CountChanged().ToUnit())
                 .Select(CreateCleanupTimer)
                 .Switch()
-                .Subscribe(RunCleanup)
+                .Subscribe(_ => RunCleanup())
                 .AddTo(Anchors);
 
             targetDirectories = boundDirectories;
