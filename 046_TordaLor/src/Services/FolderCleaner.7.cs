@@ -49,7 +49,8 @@ internal sealed class FolderCleaner : DisposableReactiveObject, IFolderCleanerSe
                 // on Never, which stops cleanup until a valid combination arrives.
                 if (CleanupTimeout is null ||
                     CleanupTimeout <= TimeSpan.Zero ||
-                    FileTimeToLive is null or <= TimeSpan.Zero ||
+                    FileTimeToLive is null ||
+                    FileTimeToLive <= TimeSpan.Zero ||
                     targetDirectoriesInternal.Count <= 0)
                 {
                     return Observable.Never<long>();
