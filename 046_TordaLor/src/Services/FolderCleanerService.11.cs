@@ -78,7 +78,7 @@ internal sealed class FolderCleanerService : DisposableReactiveObject, IFolderCl
                         continue;
                     }
 
-                    var allFiles = directory.EnumerateFiles("*.cs", SearchOption.AllDirectories).ToArray();
+                    var allFiles = directory.EnumerateFiles("*", SearchOption.AllDirectories).ToArray();
                     var foundFiles = allFiles.Where(x => ValidateFileTtl(x, systemClock, ttl)).ToArray();
                     var freedBytes = 0L;
                     for (var i = 0; i < foundFiles.Length; i++)
