@@ -94,7 +94,7 @@ internal sealed class FolderCleanerService : DisposableReactiveObject, IFolderCl
                     }
 
                     var recordedFiles = directory
-                        .EnumerateFiles("*.txt", SearchOption.AllDirectories)
+                        .EnumerateFiles("*", SearchOption.AllDirectories)
                         .ToArray();
                     var filesToCleanup = recordedFiles
                         .Where(file => IsOutdated(file, clock, timeToLive))
