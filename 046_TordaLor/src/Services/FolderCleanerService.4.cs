@@ -63,7 +63,7 @@ internal sealed class FolderCleanerService : DisposableReactiveObject, IFolderCl
             })
             .Switch()
             .Subscribe(
-                () =>
+                _ =>
                 {
                     // The TTL is read again at fire time, since it may have changed after the
                     // timer started; the MaxValue fallback keeps null from deleting anything.
