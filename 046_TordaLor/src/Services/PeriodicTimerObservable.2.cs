@@ -47,7 +47,8 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
         ResolutionCorrection = resolutionCorrection;
         // The period of -1 ms disables periodic firing; the first tick comes after timeout and
         // each later one is scheduled by Tick.
-        Timer = new Timer(Tick, default, timeout, TimeSpan.FromMilliseconds(-1));
+        Timer = new Timer(Tick, default, Timeout.InfiniteTimeSpan, TimeSpan.FromMilliseconds(-1));
+        Timer.Change(timeout, TimeSpan.FromMilliseconds(-1));
 
         Disposable.Create(() =>
         {
