@@ -35,7 +35,7 @@ internal sealed class ShortIdGenerator : IUniqueIdGenerator
     {
         // The timestamp comes first so that ids sort roughly by creation time. With useDate false,
         // only the random part is returned.
-        var datePrefix = useDate ? $"{clock.UtcNow:yyyyMMddhhmmss}" : "";
+        var datePrefix = useDate ? $"{clock.UtcNow:yyyyMMddHHmmss}" : "";
         var id = GenerateId();
 
         return $"{datePrefix}{id}";
