@@ -18,7 +18,7 @@ namespace TordaLor.Services
             this.clock = clock;
             // Sets the shortid alphabet globally each time an instance is created, not just for
             // this instance.
-            ShortId.SetCharacters("abcdefghijklmnopqrstuvwxyz0123456789");
+            ShortId.SetCharacters("abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789");
         }
 
         public string Next()
