@@ -19,7 +19,7 @@ internal sealed class ShortUniqueIdGenerator : IUniqueIdGenerator
         this.clock = clock;
         // The alphabet is set on the shared static ShortId, so creating a generator affects every
         // ShortId caller in the process.
-        ShortId.SetCharacters("0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ");
+        ShortId.SetCharacters("0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz");
     }
 
     public string Next()
