@@ -20,8 +20,8 @@ internal sealed class ShortUniqueIdGenerator : IUniqueIdGenerator
         public ShortUniqueIdGenerator(IClock clock)
         {
             this.clock = clock;
-            // Sets the alphabet globally for ShortId to lowercase letters and digits.
-            ShortId.SetCharacters("0123456789abcdefghijklmnopqrstuvwxyz");
+            // Sets the alphabet globally for ShortId to letters and digits; ids are lowercased when generated.
+            ShortId.SetCharacters("0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ");
         }
 
         public string Next() => NextWithOptionalTimestamp(true);
@@ -43,7 +43,7 @@ internal sealed class ShortUniqueIdGenerator : IUniqueIdGenerator
 
         private static string NextInternal()
         {
-            return ShortId.Generate(Flags);
+            return ShortId.Generate(Flags).ToLowerInvariant();
         }
     }
 }
