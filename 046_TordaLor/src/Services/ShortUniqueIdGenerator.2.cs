@@ -17,7 +17,7 @@ namespace TordaLor.Services
             this.clock = clock;
             // Replaces the shared ShortId alphabet for the whole process each time a generator is
             // built.
-            ShortId.SetCharacters("123456789ABCDEFGHIJKMLNPQRSTWXY");
+            ShortId.SetCharacters("123456789ABCDEFGHIJKMLNPQRSTWXYabcdefghijkmnpqrstwxy");
         }
 
         public string Next()
