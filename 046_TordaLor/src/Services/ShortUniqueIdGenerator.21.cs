@@ -24,7 +24,7 @@ internal sealed class ShortUniqueIdGenerator : IUniqueIdGenerator
             
         // Sets the shared alphabet of the static ShortId, so it affects every caller in the
         // process, not just this instance.
-        ShortId.SetCharacters("abcdefgijkmnopqrstwxyz0123456789-_");
+        ShortId.SetCharacters("abcdefgijkmnopqrstwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789-_");
     }
 
     public string Next()
