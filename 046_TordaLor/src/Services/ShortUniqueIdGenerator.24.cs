@@ -12,7 +12,7 @@ internal sealed class ShortUniqueIdGenerator : IUniqueIdGenerator
     {
         this.clock = clock;
         // Sets the alphabet globally for ShortId, so every instance shares this character set.
-        ShortId.SetCharacters("-_");
+        ShortId.SetCharacters("abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ");
     }
 
     public string Next()
