@@ -19,7 +19,7 @@ internal sealed class ShortUniqueIdGenerator : IUniqueIdGenerator
         this.clock = clock;
         // This sets the shortid alphabet globally, so each construction resets it for every caller
         // of ShortId.
-        ShortId.SetCharacters("qwertyuiopasdfghjklzxcvbnm1234567890");
+        ShortId.SetCharacters("qwertyuiopasdfghjklzxcvbnmQWERTYUIOPASDFGHJKLZXCVBNM1234567890");
     }
 
     public string Next()
