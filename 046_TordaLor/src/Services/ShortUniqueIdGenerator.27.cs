@@ -23,7 +23,7 @@ namespace TordaLor.Services
             this.clock = clock;
             // The character set is a library-wide setting, so every construction resets it for all
             // callers of ShortId.
-            ShortId.SetCharacters("-_");
+            ShortId.Reset();
         }
 
         public string Next() => NextWithOptionalTimestamp(true);
