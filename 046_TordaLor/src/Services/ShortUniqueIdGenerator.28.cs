@@ -18,9 +18,9 @@ internal sealed class ShortUniqueIdGenerator : IUniqueIdGenerator
     public ShortUniqueIdGenerator(IClock clock)
     {
         this.clock = clock;
-        // This sets the alphabet process-wide for every ShortId user, limiting ids to lowercase
+        // This sets the alphabet process-wide for every ShortId user, limiting ids to ASCII
         // letters plus the digits that UseNumbers allows.
-        ShortId.SetCharacters("abcdefghijklmnopqrstuvwxyz");
+        ShortId.SetCharacters("abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ");
     }
 
     public string Next()
