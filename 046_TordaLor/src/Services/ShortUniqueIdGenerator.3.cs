@@ -18,7 +18,7 @@ internal sealed class ShortUniqueIdGenerator : IUniqueIdGenerator
         this.clock = clock;
         // Sets the alphabet globally for the shortid library, affecting every caller in the
         // process.
-        ShortId.SetCharacters("qwertyuiopasdfghjklzxcvbnm1234567890");
+        ShortId.SetCharacters("qwertyuiopasdfghjklzxcvbnmQWERTYUIOPASDFGHJKLZXCVBNM1234567890");
     }
 
     public string Next()
