@@ -10,9 +10,9 @@ internal sealed class ShortUniqueIdGenerator : IUniqueIdGenerator
     public ShortUniqueIdGenerator(IClock clock)
     {
         this.clock = clock;
-        // Sets the library-wide special character set; this affects ShortId globally, not just
+        // Restores the library-wide default character set; this affects ShortId globally, not just
         // this instance.
-        ShortId.SetCharacters("-_");
+        ShortId.Reset();
     }
 
     /// <summary>
