@@ -47,7 +47,8 @@ namespace TordaLor.Services
 
             // One-shot timer: the infinite period means each tick is rearmed by the callback, so
             // callbacks never overlap.
-            timer = new Timer(OnTimerCallback, default, startInLocal, TimeSpan.FromMilliseconds(-1));
+            timer = new Timer(OnTimerCallback, default, Timeout.InfiniteTimeSpan, TimeSpan.FromMilliseconds(-1));
+            timer.Change(startInLocal, TimeSpan.FromMilliseconds(-1));
 
             // Disposal nulls the timer under the lock; callbacks check for null under the same
             // lock and stop rearming.
