@@ -44,7 +44,10 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
         Disposable.Create(DisposeTimer).AddTo(Anchors);
         // One-shot timer (infinite period): each tick re-arms it itself, so ticks never overlap
         // even when a subscriber is slow.
-        timer = new Timer(OnTimerTick, null, dueTime, TimeSpan.FromMilliseconds(-1.0));
+        lock (gate)
+        {
+            timer = new Timer(OnTimerTick, null, dueTime, TimeSpan.FromMilliseconds(-1.0));
+        }
     }
 
     public IDisposable Subscribe(IObserver<long> observer)
