@@ -46,7 +46,10 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
         this.duration = duration;
         this.accountForExecutionTime = accountForExecutionTime;
 
-        timer = new Timer(Tick, null, dueTime, TimeSpan.FromMilliseconds(-1));
+        lock (syncRoot)
+        {
+            timer = new Timer(Tick, null, dueTime, TimeSpan.FromMilliseconds(-1));
+        }
         
         // Disposal clears the timer under syncRoot, so a tick that is running sees null and stops
         // rescheduling.
