@@ -68,7 +68,10 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
 
         // A period of -1 ms makes the timer fire once; each callback schedules the next run
         // itself.
-        timer = new Timer(TimerHandlerCallback, null, initialDelay, TimeSpan.FromMilliseconds(-1));
+        lock (timerGuard)
+        {
+            timer = new Timer(TimerHandlerCallback, null, initialDelay, TimeSpan.FromMilliseconds(-1));
+        }
     }
 
     public string TimerName { get; }
