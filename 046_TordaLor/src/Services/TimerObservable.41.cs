@@ -49,7 +49,8 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
         this.adjustDueTimeToCompensateExecutionTime = adjustDueTimeToCompensateExecutionTime;
 
         // Created as one-shot, with an infinite period. Emit reschedules after each tick.
-        timer = new Timer(Emit, null, dueTime, TimeSpan.FromMilliseconds(Timeout.Infinite));
+        timer = new Timer(Emit, null, Timeout.InfiniteTimeSpan, TimeSpan.FromMilliseconds(Timeout.Infinite));
+        timer.Change(dueTime, TimeSpan.FromMilliseconds(Timeout.Infinite));
 
         // Disposing the anchors nulls the timer under the lock. Emit checks for that before
         // stopping or rearming.
