@@ -31,7 +31,10 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
         }
         
         // Fires once after dueTime with no period; each tick re-arms it, so ticks never overlap.
-        timer = new Timer(OnTimer, null, dueTime, TimeSpan.FromMilliseconds(-1));
+        lock (sync)
+        {
+            timer = new Timer(OnTimer, null, dueTime, TimeSpan.FromMilliseconds(-1));
+        }
         Disposable.Create(() =>
         {
             if (Log.IsDebugEnabled)
