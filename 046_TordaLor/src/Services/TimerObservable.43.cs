@@ -46,7 +46,8 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
     this.period = period;
     this.compensateForExecutionTime = compensateForExecutionTime;
     // An infinite period makes this a single shot; HandleTimerTick re-arms it after each tick.
-    this.timer = new Timer(new TimerCallback(this.HandleTimerTick), (object) null, dueTime, TimeSpan.FromMilliseconds(-1.0));
+    this.timer = new Timer(new TimerCallback(this.HandleTimerTick), (object) null, Timeout.InfiniteTimeSpan, TimeSpan.FromMilliseconds(-1.0));
+    this.timer.Change(dueTime, TimeSpan.FromMilliseconds(-1.0));
     ObjectExtensions.AddTo<IDisposable, IDisposable>(Disposable.Create(() =>
     {
       if (Log.IsDebugEnabled)
