@@ -63,7 +63,10 @@ namespace TordaLor.Services
 
             // The infinite period makes the first firing one-shot. TimerProc re-arms it after
             // every tick.
-            timer = new Timer(TimerProc, null, dueTime, TimeSpan.FromMilliseconds(-1));
+            lock (timerLock)
+            {
+                timer = new Timer(TimerProc, null, dueTime, TimeSpan.FromMilliseconds(-1));
+            }
         }
         
         public string TimerName { get; }
