@@ -48,7 +48,8 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
         this.ignoreIfNoSignals = ignoreIfNoSignals;
 
         // Period -1 ms makes the timer fire once; each later tick is scheduled by TimerElapsed.
-        timer = new Timer(TimerElapsed, null, dueTime, TimeSpan.FromMilliseconds(-1));
+        timer = new Timer(TimerElapsed, null, Timeout.Infinite, Timeout.Infinite);
+        timer.Change(dueTime, TimeSpan.FromMilliseconds(-1));
         CreateTimerDisposable().AddTo(Anchors);
     }
 
