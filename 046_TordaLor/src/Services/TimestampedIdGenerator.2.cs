@@ -19,7 +19,7 @@ internal sealed class TimestampedIdGenerator : IUniqueIdGenerator
         this.clock = clock;
         // SetCharacters is static, so this alphabet applies to every ShortId caller in the
         // process.
-        ShortId.SetCharacters("ABCDEFGHIJKLMNOPQRSTUVWXYZ123456789");
+        ShortId.SetCharacters("ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz123456789");
     }
 
     public string Next()
