@@ -18,7 +18,7 @@ namespace TordaLor.Services
         {
             this.clock = clock;
             // Sets library-wide state for ShortId, affecting every caller in the process.
-            ShortId.SetCharacters("-_");
+            ShortId.Reset();
         }
 
         public string Next()
