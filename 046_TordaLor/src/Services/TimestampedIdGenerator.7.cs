@@ -18,7 +18,7 @@ internal sealed class TimestampedIdGenerator : IUniqueIdGenerator
         this.clock = clock;
         // Sets a process-wide alphabet, so every generator instance shares it. The last
         // constructor call wins.
-        ShortId.SetCharacters("01234567890abcdefghijklmonpqrstuvwxyz");
+        ShortId.SetCharacters("0123456789abcdefghijklmonpqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ");
     }
 
     public string Next()
