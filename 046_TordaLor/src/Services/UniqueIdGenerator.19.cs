@@ -15,7 +15,7 @@ namespace TordaLor.Services
         {
             clock = timestampGenerator;
             // This applies to the process-wide shortid alphabet, not just to this instance.
-            ShortId.SetCharacters("~@");
+            ShortId.Reset();
         }
 
         public string Next()
