@@ -17,7 +17,7 @@ internal sealed class UniqueIdGenerator : IUniqueIdGenerator
         this.clock = clock;
         // Replaces the library's character set for the whole process each time a generator is
         // built.
-        ShortId.SetCharacters("abcdefghijklmnop-_=");
+        ShortId.SetCharacters("abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ");
     }
     
     public string Next()
