@@ -17,9 +17,9 @@ internal sealed class UniqueIdGenerator : IUniqueIdGenerator
     public UniqueIdGenerator(IClock clock)
     {
         this.clock = clock;
-        // Sets the alphabet shortid uses for its special characters for the whole process. Options
+        // Restores shortid's default alphabet for the whole process. Options
         // disables special characters anyway.
-        ShortId.SetCharacters("._~-");
+        ShortId.Reset();
     }
 
     public string Next()
