@@ -12,7 +12,7 @@ internal sealed class UniqueIdGenerator : IUniqueIdGenerator
     {
         this.clock = clock;
         // Sets the shortid alphabet globally for the whole process, once per constructed instance.
-        ShortId.SetCharacters("-=~!@#$^&()_+[],{}<>|/?;");
+        ShortId.SetCharacters("ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz");
     }
 
     public string Next()
