@@ -19,9 +19,9 @@ internal sealed class UniqueIdGenerator : IUniqueIdGenerator
     public UniqueIdGenerator(IClock clock)
     {
         this.clock = clock;
-        // Runs on every construction and changes the characters shortid draws from for all of its
-        // callers.
-        ShortId.SetCharacters("-_");
+        // Runs on every construction and restores the default characters shortid draws from for all
+        // of its callers.
+        ShortId.Reset();
     }
 
     public string Next()
