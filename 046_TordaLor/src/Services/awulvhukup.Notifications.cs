@@ -138,12 +138,15 @@ internal sealed class TickTimer : DisposableReactiveObject, IObservable<long>
                 timer = null;
             }
         }).AddTo(Anchors);
-        // Starts as one-shot after dueTime; the period is applied by OnTimerTick, not by the Timer
-        // itself.
-        timer = new Timer(OnTimerTick, null, dueTime, TimeSpan.FromMilliseconds(-1));
         compensateHandlerDuration = compensate;
         timerName = name;
         interval = period;
+        // Starts as one-shot after dueTime; the period is applied by OnTimerTick, not by the Timer
+        // itself.
+        lock (gate)
+        {
+            timer = new Timer(OnTimerTick, null, dueTime, TimeSpan.FromMilliseconds(-1));
+        }
     }
 
     public string TimerName => timerName;
