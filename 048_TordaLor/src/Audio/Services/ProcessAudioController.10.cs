@@ -58,7 +58,7 @@ internal sealed class ProcessAudioController : DisposableReactiveObjectWithLogge
     {
         TryToMute((session, audioStream) =>
         {
-            Log.Info($"Session: {session.GetProcessID}, IsSystemSoundSession: {session.IsSystemSoundSession}, Muted: {mute}, Audio stream: {audioStream}");
+            Log.Info($"Session: {session.GetProcessID}, IsSystemSoundSession: {session.IsSystemSoundsSession}, Muted: {mute}, Audio stream: {audioStream}");
             audioStream.Mute = mute;
         }, processId);
     }
