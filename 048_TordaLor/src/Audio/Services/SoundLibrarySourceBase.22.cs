@@ -28,6 +28,6 @@ internal abstract class SoundLibrarySourceBase : DisposableReactiveObject, ISoun
     {
         // Yields one candidate per fallback entry, built from the given file name; identical
         // results collapse into one.
-        return new HashSet<string>(GetFallbackFileNames().Select(x => Path.ChangeExtension(filename, x)));
+        return new HashSet<string>(GetFallbackFileNames().Select(x => Path.ChangeExtension(filename, Path.GetExtension(x))));
     }
 }
