@@ -12,7 +12,7 @@ internal abstract class SoundLibrarySourceBase : DisposableReactiveObject, ISoun
 
     protected ISet<string> GetRelatedFileNames(string sourceName)
     {
-        // Any existing extension is replaced, so "alert.mp3" gives "alert.wav" and "alert.txt";
+        // Any existing extension is replaced, so "alert.ogg" gives "alert.wav" and "alert.mp3";
         // the set drops duplicate names.
         return GetCandidateExtensions().Select(x => Path.ChangeExtension(sourceName, x)).ToHashSet();
     }
@@ -22,7 +22,7 @@ internal abstract class SoundLibrarySourceBase : DisposableReactiveObject, ISoun
         return new HashSet<string>
         {
             ".wav",
-            ".txt"
+            ".mp3"
         };
     }
 }
