@@ -19,13 +19,13 @@ internal abstract class SoundLibrarySourceBase : DisposableReactiveObject, ISoun
     /// </summary>
     protected ISet<string> GetSupportedExtensions()
     {
-        return new HashSet<string>(new[] { "beep.mp3", "beep.wav" });
+        return new HashSet<string>(new[] { ".mp3", ".wav" });
     }
 
     protected ISet<string> GetChangedFileNames(string fileName)
     {
-        // Each entry replaces the extension, so "alert.ogg" yields "alert.beep.mp3" and
-        // "alert.beep.wav".
+        // Each entry replaces the extension, so "alert.ogg" yields "alert.mp3" and
+        // "alert.wav".
         return new HashSet<string>(GetSupportedExtensions().Select(x => Path.ChangeExtension(fileName, x)));
     }
 }
