@@ -21,6 +21,6 @@ internal abstract class SoundLibrarySourceBase : DisposableReactiveObject, ISoun
     protected ISet<string> GetNamesWithExtension(string name)
     {
         // One candidate name per entry in GetReservedNames; duplicates collapse in the set.
-        return new HashSet<string>(GetReservedNames().Select(extension => Path.ChangeExtension(name, extension)));
+        return new HashSet<string>(GetReservedNames().Select(extension => Path.ChangeExtension(name, extension.TrimStart('*'))));
     }
 }
