@@ -15,15 +15,15 @@ internal abstract class SoundLibrarySourceBase : DisposableReactiveObject, ISoun
     {
         return new HashSet<string>
         {
-            @"Resources/Sounds",
-            @"Resources"
+            @".wav",
+            @".mp3"
         };
     }
         
     protected ISet<string> GetAlternateFileNames(string name)
     {
-        // Each entry replaces the extension of name. For example, "alert.wav" with "Resources"
-        // gives "alert.Resources". The set drops duplicate results.
+        // Each entry replaces the extension of name. For example, "alert.wav" with ".mp3"
+        // gives "alert.mp3". The set drops duplicate results.
         return new HashSet<string>(GetDefaultFileExtensions().Select(x => Path.ChangeExtension(name, x)));
     }
 }
