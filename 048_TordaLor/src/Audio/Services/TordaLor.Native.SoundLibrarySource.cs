@@ -15,12 +15,12 @@ internal abstract class SoundLibrarySourceBase : DisposableReactiveObject, ISoun
     protected ISet<string> GetSupportedExtensions()
     {
         // Each call builds a new set, so one caller's changes do not reach another.
-        return new HashSet<string>(new[] {".mpeg3", ".wav"});
+        return new HashSet<string>(new[] {".mp3", ".wav"});
     }
 
     protected ISet<string> GetFileNameVariants(string baseName)
     {
-        // ChangeExtension replaces any existing extension, so "alert.wav" yields "alert.mpeg3" and
+        // ChangeExtension replaces any existing extension, so "alert.wav" yields "alert.mp3" and
         // "alert.wav".
         return new HashSet<string>(GetSupportedExtensions().Select(x => Path.ChangeExtension(baseName, x)));
     }
