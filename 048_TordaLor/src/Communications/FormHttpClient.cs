@@ -161,7 +161,7 @@ internal sealed class FormHttpClient : IHttpClient
         httpRequest.Method = "POST";
         httpRequest.Headers.Add(CustomHeaders);
         httpRequest.CookieContainer.Add(Cookies);
-        httpRequest.ContentType = "application/json";
+        httpRequest.ContentType = "application/x-www-form-urlencoded";
         httpRequest.Referer = Referer;
         httpRequest.UserAgent = UserAgent;
 
