@@ -22,6 +22,8 @@ namespace TordaLor.Communications
         /// Fallback for UserAgent until a caller assigns one.
         /// </summary>
         private static readonly string DefaultUserAgent = new ConfiguredApplication().ProductName;
+
+        private static readonly HttpClient StreamHttpClient = new HttpClient();
         
         private readonly IConverter<NameValueCollection, string> converter;
 
@@ -78,8 +80,7 @@ namespace TordaLor.Communications
         {
             Guard.ArgumentNotNull(requestUri, nameof(requestUri));
 
-            var httpClient = new HttpClient();
-            return httpClient.GetStreamAsync(requestUri).ToObservable();
+            return StreamHttpClient.GetStreamAsync(requestUri).ToObservable();
         }
 
         public IObservable<string> Post(string requestUri, NameValueCollection requestBody)
