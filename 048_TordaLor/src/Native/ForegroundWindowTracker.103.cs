@@ -45,7 +45,7 @@ internal sealed class ForegroundWindowTracker : DisposableReactiveObjectWithLogg
         // before the first 250 ms tick; the timer also catches foreground changes the event stream
         // misses.
         Observable.Return(Unit.Default)
-            .Concat(Observable.Timer(WatchInterval, WatchInterval))
+            .Concat(Observable.Timer(WatchInterval, WatchInterval).Select(_ => Unit.Default))
             .Select(x => new { Reason = "active window watcher", ForegroundWindow = UnsafeNative.GetForegroundWindow() })
             .Subscribe(x =>
             {
