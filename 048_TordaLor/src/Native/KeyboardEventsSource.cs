@@ -121,8 +121,8 @@ public sealed partial class KeyboardEventsSource : DisposableReactiveObject, IKe
                 {
                     var anchors = new CompositeDisposable();
                     // The release action is registered before the lock is taken, so disposing the
-                    // returned subscription always decrements the count, including after a later
-                    // step in the lock throws.
+                    // returned subscription always decrements the count; if a later step in the
+                    // lock throws, the catch below gives the count back before rethrowing.
                     Disposable.Create(ReleaseRef).AddTo(anchors);
                     lock (gate)
                     {
@@ -130,28 +130,44 @@ public sealed partial class KeyboardEventsSource : DisposableReactiveObject, IKe
                         // together share one session: the first creates it, the second sees it
                         // already set.
                         refCount += 1;
-                        RefLog.Info($"Incrementing ref count {refCount - 1} -> {refCount}");
-                        if (session == null)
+                        try
                         {
-                            RefLog.Info("Creating new session");
-                            session = this.sessionFactory();
-                            RefLog.Info($"Session {session} is ready");
-                        }
+                            RefLog.Info($"Incrementing ref count {refCount - 1} -> {refCount}");
+                            if (session == null)
+                            {
+                                RefLog.Info("Creating new session");
+                                session = this.sessionFactory();
+                                RefLog.Info($"Session {session} is ready");
+                            }
 
-                        if (session == null)
+                            if (session == null)
+                            {
+                                throw new InvalidOperationException("Failed to create hook");
+                            }
+
+                            // Each subscriber receives the shared events object once and no
+                            // completion, so the subscription stays open until disposed, which is what
+                            // keeps the reference held.
+                            observer.OnNext(session.Source);
+                            // IsActive turns true on every subscription but only raises a change on
+                            // the first, since the setter ignores equal values.
+                            IsActive = true;
+
+                            return anchors;
+                        }
+                        catch
                         {
-                            throw new InvalidOperationException("Failed to create hook");
+                            if (session == null)
+                            {
+                                refCount -= 1;
+                            }
+                            else
+                            {
+                                anchors.Dispose();
+                            }
+
+                            throw;
                         }
-
-                        // Each subscriber receives the shared events object once and no
-                        // completion, so the subscription stays open until disposed, which is what
-                        // keeps the reference held.
-                        observer.OnNext(session.Source);
-                        // IsActive turns true on every subscription but only raises a change on
-                        // the first, since the setter ignores equal values.
-                        IsActive = true;
-
-                        return anchors;
                     }
                 });
         }
