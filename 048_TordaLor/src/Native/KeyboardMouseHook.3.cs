@@ -95,7 +95,7 @@ namespace TordaLor.Native
                         var anchors = new CompositeDisposable();
                         // The release action is built before the count rises, so it always pairs
                         // with the increment below. If the factory throws after refCount++,
-                        // disposing anchors still brings the count back down.
+                        // the count is brought back down before the exception propagates.
                         Disposable.Create(() =>
                         {
                             lock (gate)
@@ -135,7 +135,15 @@ namespace TordaLor.Native
                             if (instance == null)
                             {
                                 Log.Info("Creating new subscription...");
-                                instance = this.instanceFactory();
+                                try
+                                {
+                                    instance = this.instanceFactory();
+                                }
+                                catch
+                                {
+                                    refCount--;
+                                    throw;
+                                }
                                 Log.Info($"New subscription: {instance}");
                             }
 
