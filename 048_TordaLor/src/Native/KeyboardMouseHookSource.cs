@@ -108,8 +108,8 @@ namespace TordaLor.Native
             {
                 var disposables = new CompositeDisposable();
                 // The unsubscribe action is registered before the lock is taken; if the factory
-                // throws after refCount was raised, disposing this composite still runs
-                // Unsubscribe and lowers the count.
+                // throws after refCount was raised, the count is lowered again before the
+                // exception propagates.
                 Disposable.Create(Unsubscribe).AddTo(disposables);
 
                 lock (gate)
@@ -120,7 +120,15 @@ namespace TordaLor.Native
                     if (sharedKeyboardMouseEventsProxy == null)
                     {
                         Log.Info("[HOOK ACTIVATOR] Creating hook");
-                        sharedKeyboardMouseEventsProxy = proxyFactory();
+                        try
+                        {
+                            sharedKeyboardMouseEventsProxy = proxyFactory();
+                        }
+                        catch
+                        {
+                            refCount -= 1;
+                            throw;
+                        }
                         Log.Info($"[HOOK ACTIVATOR] Hook activated, source: {sharedKeyboardMouseEventsProxy}");
                     }
 
