@@ -16,7 +16,7 @@ internal sealed class LayeredOwnWindowMatcher : IWindowTrackerMatcher
             return false;
         }
 
-        // Own windows without the tool-window extended style are rejected.
-        return windowHandle.WindowStylesEx.HasFlag(WindowStylesEx.WS_EX_TOOLWINDOW);
+        // Own windows without the layered extended style are rejected.
+        return windowHandle.WindowStylesEx.HasFlag(WindowStylesEx.WS_EX_LAYERED);
     }
 }
