@@ -4,7 +4,7 @@ using System.Reactive;
 using System.Reactive.Linq;
 using JetBrains.Annotations;
 using PInvoke;
-using PInvoke.User32;
+using static PInvoke.User32;
 using TordaLor.Prism;
 using TordaLor.Scaffolding;
 using ReactiveUI;
