@@ -23,15 +23,15 @@ internal sealed class WindowBoundsTrackerFactory : IWindowBoundsTrackerFactory
     
     public IObservable<Rectangle?> Track(IWindowHandle windowHandle)
     {
-        // Hooks only EVENT_SYSTEM_MOVESIZEEND, so the rectangle is read once per finished move or
-        // resize, not during the drag. The hook is out of context and reports events for all
+        // Hooks EVENT_OBJECT_LOCATIONCHANGE, so the rectangle is read whenever the window moves or
+        // resizes, by the user or programmatically. The hook is out of context and reports events for all
         // windows, so it is filtered down to the tracked handle.
         return eventHookFactory
             .Create(new WinEventHookArguments
             {
                 Flags = User32.WindowsEventHookFlags.WINEVENT_OUTOFCONTEXT,
-                EventMin = User32.WindowsEventHookType.EVENT_SYSTEM_MOVESIZEEND,
-                EventMax = User32.WindowsEventHookType.EVENT_SYSTEM_MOVESIZEEND,
+                EventMin = User32.WindowsEventHookType.EVENT_OBJECT_LOCATIONCHANGE,
+                EventMax = User32.WindowsEventHookType.EVENT_OBJECT_LOCATIONCHANGE,
             })
             .WhenWindowEventTriggered
             .Where(x => x.WindowHandle == windowHandle.Handle)
