@@ -23,7 +23,7 @@ internal sealed class WindowBoundsTrackerFactory : IWindowBoundsTrackerFactory
         // window's handle; StartWithDefault emits once up front so the current rectangle is read
         // before any move happens.
         return winEventHookFactory
-            .Create(new WinEventHookArguments {Flags = User32.WindowsEventHookFlags.OUTOFCONTEXT, EventMin = User32.WindowsEventHookType.EVENT_OBJECT_LOCATIONCHANGE, EventMax = User32.WindowsEventHookType.EVENT_OBJECT_LOCATIONCHANGE})
+            .Create(new WinEventHookArguments {Flags = User32.WindowsEventHookFlags.WINEVENT_OUTOFCONTEXT, EventMin = User32.WindowsEventHookType.EVENT_OBJECT_LOCATIONCHANGE, EventMax = User32.WindowsEventHookType.EVENT_OBJECT_LOCATIONCHANGE})
             .WhenWindowEventTriggered
             .Where(x => x.WindowHandle == window.Handle)
             .StartWithDefault()
