@@ -18,10 +18,10 @@ namespace TordaLor.Native
         public bool IsMatch(IWindowHandle windowHandle)
         {
             // Both conditions must hold; the short-circuit skips reading extended styles for
-            // windows this application does not own, and an owned window without WS_EX_TOOLWINDOW
+            // windows this application does not own, and an owned window without WS_EX_LAYERED
             // is rejected.
             return windowHandle.IsOwnWindow() &&
-                   windowHandle.WindowStylesEx.HasFlag(User32.WindowStylesEx.WS_EX_TOOLWINDOW);
+                   windowHandle.WindowStylesEx.HasFlag(User32.WindowStylesEx.WS_EX_LAYERED);
         }
     }
 
