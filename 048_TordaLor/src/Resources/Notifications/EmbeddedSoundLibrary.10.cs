@@ -89,9 +89,10 @@ Public resources loaded: {names.DumpToString()}");
         {
             var assembly = Assembly.GetExecutingAssembly();
             
-            // Each candidate is qualified with this type's namespace plus ".Binaries.".
+            // Each candidate is qualified with this type's namespace, both as listed in SourceName
+            // and with ".Binaries." inserted.
             var assemblyLocalName = GetResourceNameCandidates(name)
-                .Select(x => GetType().Namespace + ".Binaries." + x)
+                .SelectMany(x => new[] { GetType().Namespace + "." + x, GetType().Namespace + ".Binaries." + x })
                 .ToArray();
             Log.Debug($@"Resource name candidates: {assemblyLocalName.DumpToString()}");
 
