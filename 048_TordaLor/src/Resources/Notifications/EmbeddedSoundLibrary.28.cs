@@ -11,7 +11,7 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Resources.Notifications;
 
-internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSoundLibrarySource
+internal sealed partial class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSoundLibrarySource
 {
     private static readonly IFluentLog Log = typeof(EmbeddedSoundLibrary).PrepareLogger();
     /// <summary>
