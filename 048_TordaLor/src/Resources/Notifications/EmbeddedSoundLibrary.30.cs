@@ -35,10 +35,10 @@ internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSo
 
         var resourceNamespace = typeof(EmbeddedSoundLibrary).Namespace;
         var supportedExtensions = sqjyelmhek();
-        // A source name is the resource name with the namespace plus ".SoundLibrary\" prefix
+        // A source name is the resource name with the namespace plus ".SoundLibrary." prefix
         // removed and the extension dropped. Only resources whose extension is in the supported
         // list are kept.
-        var sourceNames = (from resourceName in EmbeddedResourceNames select new {InternalResourceName = resourceName, SourceName = Path.GetFileNameWithoutExtension(resourceName.Replace(resourceNamespace + ".SoundLibrary\\", string.Empty))} into resource where supportedExtensions.Any(x=> string.Equals(x, Path.GetExtension(resource.InternalResourceName), StringComparison.OrdinalIgnoreCase)) select resource.SourceName).ToArray();
+        var sourceNames = (from resourceName in EmbeddedResourceNames select new {InternalResourceName = resourceName, SourceName = Path.GetFileNameWithoutExtension(resourceName.Replace(resourceNamespace + ".SoundLibrary.", string.Empty))} into resource where supportedExtensions.Any(x=> string.Equals(x, Path.GetExtension(resource.InternalResourceName), StringComparison.OrdinalIgnoreCase)) select resource.SourceName).ToArray();
         // The collection is built once here and never changes afterwards.
         knownSourceNames = new ReadOnlyObservableCollection<string>(new ObservableCollection<string>(sourceNames));
         if (Log.IsDebugEnabled)
