@@ -92,8 +92,8 @@ internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSo
     { 
         var resourceNamespace = typeof(EmbeddedSoundLibrary).Namespace;
         var assembly = Assembly.GetExecutingAssembly();
-        // Each candidate name is looked up under the Sounds folder of this namespace.
-        var themePaths = GetCandidateNames(nameId).Select(x => $"{resourceNamespace}.Sounds.{x}").ToArray();
+        // Each candidate name is looked up directly under this namespace, as listed, and under its Sounds folder.
+        var themePaths = GetCandidateNames(nameId).SelectMany(x => new[] { $"{resourceNamespace}.{x}", $"{resourceNamespace}.Sounds.{x}" }).ToArray();
         if (Log.IsDebugEnabled)
         {
             Log.Debug($"Theme paths: {themePaths.DumpToString()}");
