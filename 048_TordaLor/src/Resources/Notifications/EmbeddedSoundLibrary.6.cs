@@ -33,10 +33,10 @@ internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSo
             
         var resourceNamespace = typeof(EmbeddedSoundLibrary).Namespace;
         var allowedExtensions = GetDefaultExtensions();
-        var supportedSourceNames = ResourceNames.Select(item => new {SourceName = item, InternalResourceName = Path.GetFileNameWithoutExtension(item.Replace(resourceNamespace + ".", string.Empty))})
+        var supportedSourceNames = ResourceNames.Select(item => new {InternalResourceName = item.Replace(resourceNamespace + ".", string.Empty), SourceName = Path.GetFileNameWithoutExtension(item.Replace(resourceNamespace + ".", string.Empty))})
             .Where(item => allowedExtensions.Any(x => string.Equals(x, Path.GetExtension(item.InternalResourceName), StringComparison.OrdinalIgnoreCase)))
             .Select(x => x.SourceName).ToArray();
-        // Holds full manifest names, including the namespace prefix, not the short names callers
+        // Holds the short names, without namespace prefix or extension, that callers
         // pass to TryToLoadSourceByName.
         sourceNames = new(new ObservableCollection<string>(supportedSourceNames));
         if (Log.IsDebugEnabled)
