@@ -33,11 +33,11 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
         var namespaceName = GetType().Namespace;
         var handledExtensions = PrepareHandledExtensions();
         var allowedResources = AllManifestResourceNames
-            .Select(x => new {SourceName = x, InternalResourceName = Path.GetFileNameWithoutExtension(x.Replace(namespaceName + @".", string.Empty))})
+            .Select(x => new {SourceName = x, InternalResourceName = x.Replace(namespaceName + @".", string.Empty)})
             .Where(x => handledExtensions.Any(z => string.Equals(z, Path.GetExtension(x.InternalResourceName), StringComparison.OrdinalIgnoreCase)))
-            .Select(x => x.SourceName)
+            .Select(x => Path.GetFileNameWithoutExtension(x.InternalResourceName))
             .ToArray();
-        // Holds full manifest names, not the shortened names used in the extension check.
+        // Holds shortened names without the namespace prefix and extension.
         sourceNames = new ReadOnlyObservableCollection<string>(new ObservableCollection<string>(allowedResources));
         if (Log.IsDebugEnabled)
             Log.Debug($@"Allowed resources in {namespaceName}:\n{allowedResources.DumpToString()}");
