@@ -31,13 +31,13 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
         var assemblyNamespace = typeof(EmbeddedSoundLibrarySource).Namespace;
         ISet<string> supportedFormats = GetDefaultExtensions();
             
-        // The namespace prefix and the last extension are removed before testing, so the extension
-        // checked is the one in front of the last. The full manifest name is what gets kept.
+        // The namespace prefix is removed before testing the extension. The short name without
+        // the extension is what gets kept.
         var result = AllResourceNames
-            .Select(x => new { SourceName=x , InternalResourceName = Path.GetFileNameWithoutExtension(x.Replace(assemblyNamespace + ".", string.Empty))})
+            .Select(x => new { SourceName=x , InternalResourceName = x.Replace(assemblyNamespace + ".", string.Empty)})
             .Where(x => supportedFormats.Any(soundFormat =>
                 string.Equals(soundFormat, Path.GetExtension(x.InternalResourceName), StringComparison.OrdinalIgnoreCase)))
-            .Select(x => x.SourceName)
+            .Select(x => Path.GetFileNameWithoutExtension(x.InternalResourceName))
             .ToArray();
         sourceName = new ReadOnlyObservableCollection<string>(new ObservableCollection<string>(result));
         if (Log.IsDebugEnabled)
