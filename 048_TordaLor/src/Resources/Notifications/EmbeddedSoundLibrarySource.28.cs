@@ -109,13 +109,13 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
 
     /// <summary>
     /// Candidate names come from GetPossibleSourceNames and are prefixed with
-    /// "&lt;namespace&gt;.Sound.", for example a candidate "alert.wav" becomes
+    /// "&lt;namespace&gt;.", for example a candidate "Sound.alert.wav" becomes
     /// "TordaLor.Resources.Notifications.Sound.alert.wav".
     /// </summary>
     private bool TryLoadIcon(string name, out byte[] bytes)
     {
         var nameSpace = typeof(EmbeddedSoundLibrarySource).Namespace;
-        var possibleResources = GetPossibleSourceNames(name).Select(fileName => nameSpace + ".Sound." + fileName).ToArray();
+        var possibleResources = GetPossibleSourceNames(name).Select(fileName => nameSpace + "." + fileName).ToArray();
         var assembly = Assembly.GetExecutingAssembly();
         if (Log.IsDebugEnabled)
         {
