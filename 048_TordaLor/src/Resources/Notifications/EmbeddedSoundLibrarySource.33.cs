@@ -116,8 +116,8 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
     {
         var assembly = Assembly.GetExecutingAssembly();
 
-        // Each candidate name is prefixed with the namespace plus ".Notifications.".
-        var possibleEmbeddedResources = nfmnqndcbc(name).Select(x => $"{typeof(EmbeddedSoundLibrarySource).Namespace}.Notifications.{x}").ToArray();
+        // Each candidate name is prefixed with the namespace plus ".".
+        var possibleEmbeddedResources = nfmnqndcbc(name).Select(x => $"{typeof(EmbeddedSoundLibrarySource).Namespace}.{x}").ToArray();
 
         if (Log.IsDebugEnabled)
         {
