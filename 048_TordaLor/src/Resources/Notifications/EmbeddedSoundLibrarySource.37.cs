@@ -37,10 +37,10 @@ internal sealed partial class EmbeddedSoundLibrarySource : SoundLibrarySourceBas
         // Only resources whose extension matches one of these, ignoring case, become listed sound
         // names.
         var extensions = vpfaludpao();
-        // Each listed name is the resource name with the namespace plus "Base" removed and the
+        // Each listed name is the resource name with the namespace plus its trailing dot removed and the
         // extension dropped.
         var names = ResourceNames
-            .Select(x => new ResourceNameMapping<string, string>(x, Path.GetFileNameWithoutExtension(x.Replace(resourceNamespace + "Base", string.Empty))))
+            .Select(x => new ResourceNameMapping<string, string>(x, Path.GetFileNameWithoutExtension(x.Replace(resourceNamespace + ".", string.Empty))))
             .Where(x => extensions.Any(y => string.Equals(y, Path.GetExtension(x.InternalResourceName), StringComparison.OrdinalIgnoreCase)))
             .Select(x => x.SourceName)
             .ToArray();
