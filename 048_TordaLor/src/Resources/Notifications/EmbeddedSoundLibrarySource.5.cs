@@ -90,10 +90,10 @@ namespace TordaLor.Resources.Notifications
         {
             var namespacePrefix = typeof(EmbeddedSoundLibrarySource).Namespace;
             var assembly = Assembly.GetExecutingAssembly();
-            // Every allowed file-name variant is expected under the Sounds folder of this
-            // namespace.
+            // Every allowed file-name variant is looked up under the Sounds folder of this
+            // namespace and, for listed names that keep their folder part, directly under it.
             var filteredList = GetFileNameCandidates(sourceName)
-                .Select(fileName => namespacePrefix + @".Sounds." + fileName)
+                .SelectMany(fileName => new[] { namespacePrefix + @".Sounds." + fileName, namespacePrefix + @"." + fileName })
                 .ToArray();
             Log.Debug(() => $@"[{nameof(EmbeddedSoundLibrarySource)}] Preparing to look in list: {filteredList.DumpToString()}...");
 
