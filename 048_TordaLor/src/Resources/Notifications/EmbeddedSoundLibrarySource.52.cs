@@ -104,10 +104,10 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
     {
         var coreAssembly = Assembly.GetExecutingAssembly();
         var defaultNamespace = typeof(EmbeddedSoundLibrarySource).Namespace;
-        // Each candidate is prefixed with the namespace plus ".Sound.", so a candidate "x.wav"
-        // becomes "<namespace>.Sound.x.wav".
+        // Each candidate is prefixed with the namespace plus ".", so a candidate "x.wav"
+        // becomes "<namespace>.x.wav".
         var allowedExtensions = fatusaxagc(soundName)
-           .Select(x => $"{defaultNamespace}.Sound.{x}")
+           .Select(x => $"{defaultNamespace}.{x}")
            .ToArray();
 
         if (Log.IsDebugEnabled)
