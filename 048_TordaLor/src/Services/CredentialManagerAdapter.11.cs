@@ -11,12 +11,12 @@ internal sealed class CredentialManagerAdapter : ICredentialManager
 {
     public void DeleteCredential(string target)
     {
-        CredentialManager.DeleteCredential(target);
+        global::Meziantou.Framework.Win32.CredentialManager.DeleteCredential(target);
     }
 
     public void WriteCredential(string target, string? username, string secret, string? comment, CredentialPersistence persistence)
     {
-        CredentialManager.WriteCredential(target, username, secret, comment, persistence);
+        global::Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, username, secret, comment, persistence);
     }
 
     /// <summary>
@@ -25,27 +25,27 @@ internal sealed class CredentialManagerAdapter : ICredentialManager
     /// </summary>
     public void WriteCredential(string target, string? username, string secret, CredentialPersistence persistence)
     {
-        CredentialManager.WriteCredential(target, username, secret, persistence);
+        global::Meziantou.Framework.Win32.CredentialManager.WriteCredential(target, username, secret, persistence);
     }
 
     public Credential ReadCredential(string target)
     {
-        return CredentialManager.ReadCredential(target);
+        return global::Meziantou.Framework.Win32.CredentialManager.ReadCredential(target);
     }
 
     public CredentialResult PromptForCredentialsConsole(string target, string? message = null, CredentialSaveOption saveOption = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentialsConsole(target, message, saveOption);
+        return global::Meziantou.Framework.Win32.CredentialManager.PromptForCredentialsConsole(target, message, saveOption);
     }
 
     public CredentialResult PromptForCredentials(nint parentHandle = default, string? target = null, string? username = null, string? message = null, CredentialSaveOption saveOption = CredentialSaveOption.Unselected)
     {
-        return CredentialManager.PromptForCredentials(parentHandle, target, username, message, saveOption);
+        return global::Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(parentHandle, target, username, message, saveOption);
     }
 
     public IReadOnlyList<Credential> EnumerateCredentials(string filter)
     {
-        return CredentialManager.EnumerateCredentials(filter);
+        return global::Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials(filter);
     }
 
     /// <summary>
@@ -53,6 +53,6 @@ internal sealed class CredentialManagerAdapter : ICredentialManager
     /// </summary>
     public IReadOnlyList<Credential> EnumerateCredentials()
     {
-        return CredentialManager.EnumerateCredentials();
+        return global::Meziantou.Framework.Win32.CredentialManager.EnumerateCredentials();
     }
 }
