@@ -43,7 +43,7 @@ internal sealed class CredentialManagerAdapter : ICredentialManager
         string targetName = null,
         CredentialSaveOption saveCredential = default)
     {
-        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(owner, captionText, messageText, targetName, saveCredential);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(owner, messageText, captionText, targetName, saveCredential);
     }
 
     public IReadOnlyList<Credential> EnumerateCredentials(string filter)
