@@ -48,7 +48,7 @@ internal sealed class CredentialManagerAdapter : ICredentialManager
         string? message = null,
         string? caption = null,
         CredentialSaveOption saveOption = default)
-        => CredentialManager.PromptForCredentials(windowHandle, targetName, message, caption, saveOption);
+        => CredentialManager.PromptForCredentials(windowHandle, message, caption, null, saveOption);
 
     public IReadOnlyList<Credential> EnumerateCredentials(string filter)
         => CredentialManager.EnumerateCredentials(filter);
