@@ -45,7 +45,7 @@ internal sealed class CredentialManagerAdapter : ICredentialManager
     /// </summary>
     public Meziantou.Framework.Win32.CredentialResult PromptForCredentials(IntPtr target = default, string captionText = null, string messageText = null, string userName = null, Meziantou.Framework.Win32.CredentialSaveOption saveCredential = Meziantou.Framework.Win32.CredentialSaveOption.Unselected)
     {
-        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(target, captionText, messageText, userName, saveCredential);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(target, messageText, captionText, userName, saveCredential);
     }
 
     public IReadOnlyList<Meziantou.Framework.Win32.Credential> EnumerateCredentials(string nameFilter)
