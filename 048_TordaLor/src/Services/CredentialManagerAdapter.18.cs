@@ -44,7 +44,7 @@ internal sealed class CredentialManagerAdapter : ICredentialManager
     /// </summary>
     public Meziantou.Framework.Win32.CredentialResult? PromptForCredentials(nint owner = 0, string? message = null, string? userName = null, string? caption = null, Meziantou.Framework.Win32.CredentialSaveOption saveOption = Meziantou.Framework.Win32.CredentialSaveOption.Unselected)
     {
-        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(owner, message, userName, caption, saveOption);
+        return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(owner, message, caption, userName, saveOption);
     }
 
     public System.Collections.Generic.IReadOnlyList<Meziantou.Framework.Win32.Credential> EnumerateCredentials(string filter)
