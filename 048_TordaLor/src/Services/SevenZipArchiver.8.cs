@@ -67,7 +67,7 @@ internal sealed class SevenZipArchiver : ISevenZipWrapper
 
         var arguments = new List<string>
         {
-            "e",
+            "x",
             $@"""{dockerCli.Archive.FullName}""",
             $@"-o""{dockerCli.OutputDirectory.FullName}""",
             dockerCli.OverwriteAll ? "-aoa" : string.Empty,
