@@ -30,7 +30,7 @@ internal sealed class SevenZipArchiver : ISevenZipWrapper
         var startInfo = CreateProcess();
         var cmdArguments = new List<string>
         {
-            "a", "-spf", $"\"{outputFileName.FullName}\"",
+            "a", $"\"{outputFileName.FullName}\"",
         };
         uniqueFiles
            .Select(x => $"\"{x}\"")
