@@ -49,6 +49,12 @@ internal sealed class SevenZipProcessWrapper : ISevenZipWrapper
 
         processStartInfo.Arguments = string.Join(" ", arguments);
 
+        archiveFileInfo.Refresh();
+        if (archiveFileInfo.Exists)
+        {
+            archiveFileInfo.Delete();
+        }
+
         ProcessHelper.RunCmd(processStartInfo);
 
         // Refresh is needed because FileInfo caches Exists and Length from before 7za ran; without
@@ -100,6 +106,12 @@ internal sealed class SevenZipProcessWrapper : ISevenZipWrapper
         if (!sourceDirectory.Exists)
         {
             throw new DirectoryNotFoundException($"Cannot find source directory: {sourceDirectory.FullName}");
+        }
+
+        archiveFileInfo.Refresh();
+        if (archiveFileInfo.Exists)
+        {
+            archiveFileInfo.Delete();
         }
 
         var processStartInfo = CreateSevenZaProcessStartInfo();
