@@ -65,12 +65,12 @@ namespace TordaLor.Services
             }
 
             var cmd = GetProcessStartInfo();
-            // The "e" command puts every file straight into the output folder, dropping the
-            // archive's subfolders. When OverwriteAll is off, the empty entry only adds a trailing
+            // The "x" command extracts under the output folder, keeping the archive's
+            // subfolders. When OverwriteAll is off, the empty entry only adds a trailing
             // space.
             var cmdArguments = new List<string>
             {
-                "e",
+                "x",
                 "\"" + request.Archive.FullName + "\"",
                 "-o\"" + request.OutputDirectory.FullName + "\"",
                 request.OverwriteAll ? "-aoa" : string.Empty
