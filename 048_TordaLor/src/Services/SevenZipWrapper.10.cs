@@ -14,7 +14,7 @@ namespace TordaLor.Services
         private static readonly IFluentLog Log = typeof(SevenZipWrapper).PrepareLogger();
 
         private static readonly string SevenZipBinaryPath =
-            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, nameof(SevenZipBinaryPath));
+            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
 
         public void AddToArchive(FileInfo archive, IReadOnlyList<FileInfo> files)
         {
