@@ -29,7 +29,6 @@ namespace TordaLor.Services
             var startInfo = CreateProcessStartupInfo();
             var args = new List<string>
             {
-                "7z.exe",
                 "a",
                 "\"" + outputArchive.FullName + "\"",
             };
