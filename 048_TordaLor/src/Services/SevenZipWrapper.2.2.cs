@@ -44,6 +44,10 @@ internal sealed class SevenZipWrapper : ISevenZipWrapper
             Log.Warn($"Duplicate files were found, unique files to archive: \n\t{files.Select(x => x.FullName).JoinStrings()}");
         }
              
+        if (File.Exists(outputFile.FullName))
+        {
+            outputFile.Delete();
+        }
         var startInfo = GetStartInfo();
         var argumentList = new List<string>
         {
@@ -121,7 +125,7 @@ internal sealed class SevenZipWrapper : ISevenZipWrapper
             "a",
             compressionValue,
             $@"""{outputFile.FullName}""",
-            $@"""{Path.Combine(directory.FullName, "* ")}""",
+            $@"""{Path.Combine(directory.FullName, "*")}""",
             "-r"
         };
         startInfo.Arguments = arguments.JoinStrings(" ");
