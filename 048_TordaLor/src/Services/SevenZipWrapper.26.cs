@@ -64,7 +64,7 @@ internal sealed class SevenZipWrapper : ISevenZipWrapper
         var definition = GetDefaultExeConfiguration();
         var args = new List<string>
         {
-            "e",
+            "x",
             "\"" + arguments.Archive.FullName + "\"",
             "-o" + "\"" + arguments.OutputDirectory.FullName + "\"",
             arguments.OverwriteAll ? "-aoa" : string.Empty,
