@@ -73,7 +73,7 @@ internal sealed class SevenZipWrapper : ISevenZipWrapper
         {
             "x",
             "\"" + extractArguments.Archive.FullName + "\"",
-            "\"" + extractArguments.OutputDirectory.FullName + "\"",
+            "-o\"" + extractArguments.OutputDirectory.FullName + "\"",
             extractArguments.OverwriteAll ? "-y" : string.Empty
         };
         startInfo.Arguments = arguments.JoinStrings(" ");
