@@ -69,7 +69,7 @@ internal sealed class SevenZipWrapper : ISevenZipWrapper
         var pi = PrepareProcessStartInfo();
         var processArgs = new List<string>
         {
-            "e",
+            "x",
             $"\"{args.Archive.FullName}\"",
             $"-o\"{args.OutputDirectory.FullName}\"",
             args.OverwriteAll ? "-y" : string.Empty
