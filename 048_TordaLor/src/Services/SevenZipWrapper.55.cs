@@ -40,7 +40,7 @@ internal sealed class SevenZipWrapper : ISevenZipWrapper
         var args = new List<string>
         {
             "a",
-            "-yx1",
+            "-mx1",
             "\"" + archive.FullName + "\"",
         };
         distinctFiles
