@@ -68,7 +68,7 @@ internal sealed class SevenZipWrapper : ISevenZipWrapper
 
         var psi = CreateProcessStartInfo();
 
-        var arguments = new List<string> { "x", $"\"{args.Archive.FullName}\"", $"-o\"{args.OutputDirectory.FullName}\"", args.OverwriteAll ? "-aoa" : string.Empty };
+        var arguments = new List<string> { "x", $"\"{args.Archive.FullName}\"", $"-o\"{args.OutputDirectory.FullName}\"", args.OverwriteAll ? "-aoa" : "-aos" };
 
         psi.Arguments = arguments.JoinStrings(" ");
             
