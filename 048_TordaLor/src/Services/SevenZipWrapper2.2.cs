@@ -105,7 +105,7 @@ internal sealed class SevenZipWrapper2 : ISevenZipWrapper
         var addArgs = new List<string>
         {
             "a",
-            compressionLevelString,
+            $"-mx{compressionLevelString}",
             $"\"{archiveFile.FullName}\"",
             $"\"{Path.Combine(directoryItem.FullName, "*")}\"",
             "-mmt"
