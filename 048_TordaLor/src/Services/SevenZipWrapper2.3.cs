@@ -70,7 +70,7 @@ internal sealed class SevenZipWrapper2 : ISevenZipWrapper
         ProcessStartInfo processStartInfo = CreateStartInfo();
         List<string> list = new List<string>
         {
-            "e",
+            "x",
             "\"" + args.Archive.FullName + "\"",
             "-o\"" + args.OutputDirectory.FullName + "\"",
             args.OverwriteAll ? "-y" : string.Empty
