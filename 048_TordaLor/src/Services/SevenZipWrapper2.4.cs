@@ -13,7 +13,7 @@ namespace TordaLor.Services;
 internal sealed class SevenZipWrapper2 : ISevenZipWrapper
 {
     private static readonly IFluentLog Log = typeof(SevenZipWrapper2).PrepareLogger();
-    private static readonly string SevenZipPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Native\Win7\7z.dll");
+    private static readonly string SevenZipPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Native\Win7\7z.exe");
 
     public void CreateArchive([NotNull] FileInfo archive, [NotNull] [ItemNotNull] IReadOnlyList<FileInfo> files)
     {
