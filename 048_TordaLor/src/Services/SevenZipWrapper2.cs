@@ -43,6 +43,11 @@ namespace TordaLor.Services
             // argument; the first occurrence order is not guaranteed by the set.
             uniqueFiles.Select(x => "\"" + x + "\"").ForEach(args.Add);
             run.Arguments = string.Join(' ', args);
+            outputFileName.Refresh();
+            if (outputFileName.Exists)
+            {
+                outputFileName.Delete();
+            }
             run.RunCmd();
             // Refresh is needed because FileInfo caches Exists and Length from before the tool
             // ran; without it the check would see the stale state.
@@ -118,6 +123,11 @@ namespace TordaLor.Services
                 run.Arguments = string.Join(' ', command);
             }
 
+            archiveFile.Refresh();
+            if (archiveFile.Exists)
+            {
+                archiveFile.Delete();
+            }
             run.RunCmd();
             archiveFile.Refresh();
 
