@@ -47,7 +47,7 @@ namespace TordaLor.Services
         /// </summary>
         public CredentialResult PromptForCredentials(nint ownerWindowHandle = 0, string captionText = null, string message = null, string username = null, CredentialSaveOption saveOption = CredentialSaveOption.Unselected)
         {
-            return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(ownerWindowHandle, captionText, message, username, saveOption);
+            return Meziantou.Framework.Win32.CredentialManager.PromptForCredentials(ownerWindowHandle, message, captionText, username, saveOption);
         }
 
         public IReadOnlyList<Credential> EnumerateCredentials(string namePrefix)
