@@ -35,7 +35,11 @@ namespace TordaLor.Scaffolding.WPF
 
         private IFluentLog Log => log;
         public bool IsBusy => isBusy;
-        public bool IsPaused => isPaused;
+        public bool IsPaused
+        {
+            get => isPaused;
+            private set => isPaused = value;
+        }
 
         public IDisposable Busy()
         {
