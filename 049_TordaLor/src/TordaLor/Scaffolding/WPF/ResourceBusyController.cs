@@ -64,6 +64,15 @@ namespace TordaLor.Scaffolding.WPF
 		public bool IsPaused
 		{
 			get { return isPaused; }
+			private set
+			{
+				if (isPaused == value)
+				{
+					return;
+				}
+				isPaused = value;
+				RaisePropertyChanged(nameof(IsPaused));
+			}
 		}
 
 		/// <summary>
