@@ -36,7 +36,11 @@ internal sealed class SharedResourceController : DisposableReactiveObject, IUiSh
 
     public bool IsBusy => isBusy;
 
-    public bool IsPaused => isPaused;
+    public bool IsPaused
+    {
+        get => isPaused;
+        private set => isPaused = value;
+    }
 
     public IDisposable Busy() => busyLatch.Rent();
 
