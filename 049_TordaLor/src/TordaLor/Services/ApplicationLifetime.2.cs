@@ -75,13 +75,16 @@ internal sealed partial class ApplicationLifetime : DisposableReactiveObject, IA
             StopMainWindow();
                     
             Log.Info($"Monitor lock requested, waiting {ProcessExitTimeout}");
-            // Normal shutdown is expected to end the process during this wait; reaching the next
-            // line means it did not exit within five seconds.
-            Thread.Sleep(ProcessExitTimeout);
-            Log.Warn("Process did not exit in time");
-            // Thrown on purpose so the shared catch handles both a failed stop and a timeout the
-            // same way, by terminating with -1.
-            throw new TordaLor.Scaffolding.InvalidStateException("Exit Monitor lock was not released");
+            // Normal shutdown is expected to end the process during this wait, which runs off the
+            // dispatcher thread; reaching the end of the wait means it did not exit in time.
+            new Thread(() =>
+            {
+                Thread.Sleep(ProcessExitTimeout);
+                Log.Warn("Process did not exit in time");
+                // A timeout is handled the same way as a failed stop, by terminating with -1.
+                Log.Warn("Force exit due to error", new TordaLor.Scaffolding.InvalidStateException("Exit Monitor lock was not released"));
+                Terminate(-1);
+            }) { IsBackground = true }.Start();
         }
         catch (Exception ex)
         {
