@@ -72,11 +72,23 @@ internal sealed partial class ApplicationLifetime: DisposableReactiveObject, IAp
         {
             ExitInternal();
             Log.Info($"[AppKiller] Exit thread initiated, max allowed exit time {MaxExitTime}");
-            // If the process is still running after MaxExitTime, the throw below sends control to
-            // the catch, which forces Terminate(-1).
-            Thread.Sleep(MaxExitTime);
-            Log.Warn($"[AppKiller] Application did not manage to exit in allowed time, forcing kill right now");
-            throw new InvalidStateException(StringResolver.Resolve(5776));
+            // If the process is still running after MaxExitTime, the throw below (on a background
+            // thread, so the dispatcher stays free) sends control to a catch that forces Terminate(-1).
+            var exitWatchdog = new Thread(() =>
+            {
+                try
+                {
+                    Thread.Sleep(MaxExitTime);
+                    Log.Warn($"[AppKiller] Application did not manage to exit in allowed time, forcing kill right now");
+                    throw new InvalidStateException(StringResolver.Resolve(5776));
+                }
+                catch (Exception e)
+                {
+                    Log.Warn($"Exit finished with error", e);
+                    Terminate(-1);
+                }
+            }) { IsBackground = true };
+            exitWatchdog.Start();
         }
         catch (Exception e)
         {
