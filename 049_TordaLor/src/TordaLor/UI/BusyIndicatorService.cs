@@ -303,7 +303,10 @@ namespace TordaLor.UI {
             public BusyIndicatorAdorner(UIElement element) : base(element)
             {
                 host = new HostVisual();
+                AddVisualChild(host);
                 uiThread = new Thread(CreateVisualHost);
+                uiThread.SetApartmentState(ApartmentState.STA);
+                uiThread.IsBackground = true;
                 hostInitializedMutex = new AutoResetEvent(initialState: false);
                 uiThread.Start();
                 // Block until the background thread has set visualDispatcher and canvasHost;
@@ -327,11 +330,14 @@ namespace TordaLor.UI {
             protected override Size ArrangeOverride(Size finalSize)
             {
                 // Each tracked overlay asks its owner to re-arrange as well.
-                foreach (var registeredVisual in registeredVisuals)
+                lock (registeredVisuals)
                 {
-                    if (RegisteredAdornersById.TryGetValue(registeredVisual, out var adornerDescriptor))
+                    foreach (var registeredVisual in registeredVisuals)
                     {
-                        adornerDescriptor.InvalidateArrange2();
+                        if (RegisteredAdornersById.TryGetValue(registeredVisual, out var adornerDescriptor))
+                        {
+                            adornerDescriptor.InvalidateArrange2();
+                        }
                     }
                 }
 
@@ -355,9 +361,12 @@ namespace TordaLor.UI {
                     // An id that is already present returns early, so the rect passed by a later
                     // call is not applied here. Size and position changes go through ArrangeAt
                     // instead.
-                    if (!registeredVisuals.Add(id))
+                    lock (registeredVisuals)
                     {
-                        return;
+                        if (!registeredVisuals.Add(id))
+                        {
+                            return;
+                        }
                     }
                     var visual = contentBuilder();
                     visual.SetCurrentValue(FrameworkElement.WidthProperty, arrangement.Width);
@@ -374,7 +383,10 @@ namespace TordaLor.UI {
             {
                 ChangeVisualContent(id, control =>
                 {
-                    registeredVisuals.Remove(id);
+                    lock (registeredVisuals)
+                    {
+                        registeredVisuals.Remove(id);
+                    }
                     canvasHost.Children.Remove(control);
                 });
             }
