@@ -112,7 +112,7 @@ internal sealed class CollectionDropHandler : DefaultDropHandler
         
         // Dragged entries that are themselves collections are flattened, so each element is
         // inserted on its own.
-        var sourceItems = data.SelectMany(d => d is IEnumerable enumerable ? enumerable.OfType<object>() : new[] {d}).ToList();
+        var sourceItems = data.SelectMany(d => d is IEnumerable enumerable and not string ? enumerable.OfType<object>() : new[] {d}).ToList();
 
         //remove moved items from the source collection and correct insert index, if drop into the same collection where items came from
         if (!ShouldCopyData(dropInfo))
