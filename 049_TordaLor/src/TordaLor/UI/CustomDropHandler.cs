@@ -99,9 +99,9 @@ internal sealed class CustomDropHandler : DefaultDropHandler
 
         var targetCollection = TryGetList(dropInfo.TargetCollection);
 
-        // Dragged elements that are themselves enumerable are expanded one level, so a dragged
-        // selection yields its items.
-        var data = ExtractData(dropInfo.Data).OfType<object>().SelectMany(item => item is IEnumerable enumerable ? enumerable.OfType<object>() : new[] {item}).ToList();
+        // Dragged elements that are themselves enumerable, other than strings, are expanded one
+        // level, so a dragged selection yields its items.
+        var data = ExtractData(dropInfo.Data).OfType<object>().SelectMany(item => item is IEnumerable enumerable && item is not string ? enumerable.OfType<object>() : new[] {item}).ToList();
 
         if (!ShouldCopyData(dropInfo))
         {
