@@ -44,6 +44,21 @@ public sealed class ExceptionReportTests : IDisposable
     }
 
     [Fact]
+    public void AReportFolderThatCannotBeMadeStillLeavesTheReportReady()
+    {
+        // The data directory is taken by a file, so the report folder under it cannot be made.
+        var occupied = Path.Combine(dataDirectory.FullName, "occupied");
+        File.WriteAllText(occupied, "not a folder");
+        var arguments = new TestAppArguments(occupied);
+        var config = new ExceptionDialogConfig { AppName = arguments.AppName, Title = "Sample - Crash", Timestamp = DateTime.Now, Exception = new InvalidOperationException("boom") };
+
+        using var report = new ExceptionDialogViewModel2(config, new FixedClock(config.Timestamp), arguments, ImmediateScheduler.Instance);
+
+        Assert.True(report.IsReady);
+        Assert.Empty(report.ReportItems.Items);
+    }
+
+    [Fact]
     public void AnInvalidConfigIsRejected()
     {
         var arguments = new TestAppArguments(dataDirectory.FullName);

@@ -250,6 +250,10 @@ internal sealed partial class ExceptionDialogViewModel2 : DisposableReactiveObje
 
             Status = null;
         }
+        catch (Exception e)
+        {
+            Log.Warn($"Failed to prepare exception report", e);
+        }
         finally
         {
             // Set in finally so the dialog becomes usable even if folder creation or the exception
