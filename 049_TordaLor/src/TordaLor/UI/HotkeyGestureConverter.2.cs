@@ -72,11 +72,19 @@ internal sealed class HotkeyGestureConverter : TypeConverter, IHotkeyConverter
         
         Enum.GetValues(typeof(MouseButton))
             .OfType<MouseButton>()
-            .ForEach(x => serializedStringsToMouseButtons[x.ToString()] = x);
+            .ForEach(x =>
+            {
+                serializedStringsToMouseButtons[x.ToString()] = x;
+                mouseButtonsToSerializedStrings[x] = x.ToString();
+            });
         
         Enum.GetValues(typeof(MouseWheelAction))
             .OfType<MouseWheelAction>()
-            .ForEach(x => serializedStringsToMouseWheels[x.ToString()] = x);
+            .ForEach(x =>
+            {
+                serializedStringsToMouseWheels[x.ToString()] = x;
+                mouseWheelsToSerializedStrings[x] = x.ToString();
+            });
         
         // special alternative keys
         serializedStringsToKeys["*"] = Key.Multiply;
@@ -141,8 +149,8 @@ internal sealed class HotkeyGestureConverter : TypeConverter, IHotkeyConverter
         // A mouse button takes precedence; a wheel action is written only when no button is set.
         if (hotkeyGesture.MouseButton != null)
         {
-            // mouseButtonsToSerializedStrings and mouseWheelsToSerializedStrings are never filled
-            // in this class, so these lookups throw unless entries are added elsewhere.
+            // mouseButtonsToSerializedStrings and mouseWheelsToSerializedStrings are filled
+            // in the constructor from the enum names.
             mouseButtonsToSerializedStrings[hotkeyGesture.MouseButton.Value]
                 .AddTo(result);
         }
