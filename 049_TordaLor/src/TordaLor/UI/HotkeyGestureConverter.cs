@@ -74,6 +74,9 @@ internal sealed class HotkeyGestureConverter : TypeConverter, IHotkeyConverter
                     modifierColById[modifierKeys] = modifierName;
                 }
                 modifierColByHotkey[modifierName] = modifierKeys;
+                // Text is upper-cased invariantly when parsed, so the invariant spelling is read as
+                // well (SHIFT, where a Turkish culture gives a dotted capital I).
+                modifierColByHotkey[modifierVariation.Where(x => x.ModifierKey != ModifierKeys.None).Select(x => x.Name.ToUpperInvariant()).JoinStrings('+')] = modifierKeys;
             });
         
         Enum.GetValues(typeof(MouseButton)).OfType<MouseButton>().ForEach(button =>
@@ -216,8 +219,8 @@ internal sealed class HotkeyGestureConverter : TypeConverter, IHotkeyConverter
             throw GetConvertFromException(value);
         }
 
-        // Trimmed and upper-cased with the given culture. The lookup tables also ignore case.
-        string valueToConvert = valueAsString.Trim().ToUpper(culture);
+        // Trimmed and upper-cased with the invariant culture. The lookup tables also ignore case.
+        string valueToConvert = valueAsString.Trim().ToUpperInvariant();
         // Blank or whitespace-only text gives the shared empty gesture, not an error.
         if (string.IsNullOrWhiteSpace(valueToConvert))
         {
