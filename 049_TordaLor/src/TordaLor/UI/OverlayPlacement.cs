@@ -393,9 +393,12 @@ internal static class OverlayPlacement
             this.BeginInvokeOnRenderThread(delegate
             {
                 // A second add with the same id is ignored, and createElement is not called.
-                if (!this.overlayIds.Add(overlayId))
+                lock (this.overlayIds)
                 {
-                    return;
+                    if (!this.overlayIds.Add(overlayId))
+                    {
+                        return;
+                    }
                 }
 
                 // createElement runs on the render thread, so the element it returns belongs to
@@ -415,7 +418,11 @@ internal static class OverlayPlacement
             // Removing an id with no element on the canvas leaves overlayIds unchanged.
             this.UpdateOverlayElement(overlayId, delegate(UIElement element)
             {
-                this.overlayIds.Remove(overlayId);
+                lock (this.overlayIds)
+                {
+                    this.overlayIds.Remove(overlayId);
+                }
+
                 this.canvas.Children.Remove(element);
             });
         }
@@ -454,8 +461,14 @@ internal static class OverlayPlacement
 
         protected override global::System.Windows.Size ArrangeOverride(global::System.Windows.Size finalSize)
         {
-            // Reads overlayIds on the UI thread although the render thread writes it.
-            foreach (Guid item in this.overlayIds)
+            // Reads a copy of overlayIds taken under its lock, since the render thread writes it.
+            Guid[] ids;
+            lock (this.overlayIds)
+            {
+                ids = this.overlayIds.ToArray();
+            }
+
+            foreach (Guid item in ids)
             {
                 if (OverlayPlacement.Registrations.TryGetValue(item, out var value))
                 {
