@@ -46,7 +46,7 @@ internal sealed class LogBufferReportProvider : DisposableReactiveObject, IExcep
             var earliestEvent = buffer.Front();
             var latestEvent = buffer.Back();
             var destinationFile = new FileInfo(Path.Combine(outputDirectory.FullName, "recentlogs.txt"));
-            Log.Debug(() => $"[{destinationFile}] Copying log messages in range [{earliestEvent.TimeStamp}..{latestEvent.TimeStamp}], target file size {destinationFile.Length}");
+            Log.Debug(() => $"[{destinationFile}] Copying log messages in range [{earliestEvent.TimeStamp}..{latestEvent.TimeStamp}], target file size {(destinationFile.Exists ? destinationFile.Length : 0)}");
             // OpenWrite does not truncate, so an existing longer file keeps its trailing bytes
             // after the new text.
             using (var stream = destinationFile.OpenWrite())
