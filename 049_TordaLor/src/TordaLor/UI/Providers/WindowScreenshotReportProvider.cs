@@ -50,7 +50,8 @@ namespace TordaLor.UI.Providers
             {
                 // The file name carries the title, the image size and the window handle, e.g.
                 // "Main_800x600__0x1A2B.png".
-                var filePath = Path.Combine(directoryInfo.FullName, $"{item.Window.Title}_{item.Screenshot.Width}x{item.Screenshot.Height}__0x{item.Window.Handle.ToHexadecimal()}.png");
+                var safeTitle = string.Join("_", item.Window.Title.Split(Path.GetInvalidFileNameChars()));
+                var filePath = Path.Combine(directoryInfo.FullName, $"{safeTitle}_{item.Screenshot.Width}x{item.Screenshot.Height}__0x{item.Window.Handle.ToHexadecimal()}.png");
                 item.Screenshot.Save(filePath);
                 // The bitmap is disposed only after a successful save; if Save throws, it is not
                 // disposed here.
