@@ -52,6 +52,16 @@ internal static class ZipArchiveMirror
                 Log.Info(BuildArchiveReport("Successfully mirrored", archive, destination, BuildDestinationPreview(destination, entries)));
                 createdPath.Create();
                 ExtractArchive(createdPath, entries);
+                if (destination.Exists)
+                {
+                    foreach (var logSettings in destination.GetFiles("*", SearchOption.AllDirectories).Where(IsLogSettingsFile))
+                    {
+                        var target = new FileInfo(Path.Combine(createdPath.FullName, Path.GetRelativePath(destination.FullName, logSettings.FullName)));
+                        target.Directory?.Create();
+                        logSettings.CopyTo(target.FullName, overwrite: true);
+                    }
+                }
+
                 PreserveLogSettingsFile(createdPath, archive);
             }
 
