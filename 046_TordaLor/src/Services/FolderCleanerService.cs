@@ -150,9 +150,9 @@ namespace TordaLor.Services
                             benchmarkStep.Step($"Directory {directoryInfo} doesn't exist");
                             continue;
                         }
-                        // Only .dds files are considered, including those in all subfolders; the
-                        // listing is taken before any deletion.
-                        var filesInDirectory = directoryInfo.EnumerateFiles("*.dds", SearchOption.AllDirectories).ToArray();
+                        // Files of every type are considered, including those in all subfolders;
+                        // the listing is taken before any deletion.
+                        var filesInDirectory = directoryInfo.EnumerateFiles("*", SearchOption.AllDirectories).ToArray();
                         var filesToCleanup = filesInDirectory.Where(x => IsFileOutdated(x, clock, fileTimeToLive)).ToArray();
                         var filesSizeTotal = 0L;
                         for (var fileIndex = 0; fileIndex < filesToCleanup.Length; fileIndex++)

@@ -132,7 +132,7 @@ namespace LorraLia.Tests.TordaLor
         }
 
         [Fact]
-        public void OnlyExpiredDdsFilesAreDeleted()
+        public void OnlyExpiredFilesAreDeleted()
         {
             var now = DateTime.UtcNow;
             var expired = CreateFile("old.dds", now.AddDays(-3));
@@ -145,14 +145,14 @@ namespace LorraLia.Tests.TordaLor
             service.CleanupTimeout = TimeSpan.FromMilliseconds(50);
 
             var deadline = DateTime.UtcNow.AddSeconds(10);
-            while (File.Exists(expired.FullName) && DateTime.UtcNow < deadline)
+            while ((File.Exists(expired.FullName) || File.Exists(otherKind.FullName)) && DateTime.UtcNow < deadline)
             {
                 Thread.Sleep(20);
             }
 
             Assert.False(File.Exists(expired.FullName));
             Assert.True(File.Exists(fresh.FullName));
-            Assert.True(File.Exists(otherKind.FullName));
+            Assert.False(File.Exists(otherKind.FullName));
         }
     }
 
