@@ -31,8 +31,9 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
         bool keepDuration)
     {
         _timerName = timerName;
-        // Infinite period makes the timer fire once; the callback schedules each following tick.
-        Timer = new Timer(ExecuteTimerCallback, null, firstInterval, System.Threading.Timeout.InfiniteTimeSpan);
+        // Created unarmed and started below, once the fields the callback reads are set. Infinite
+        // period makes the timer fire once; the callback schedules each following tick.
+        Timer = new Timer(ExecuteTimerCallback, null, System.Threading.Timeout.InfiniteTimeSpan, System.Threading.Timeout.InfiniteTimeSpan);
         _interval = interval;
         friendlyNameLazyString = new Lazy<string>(() =>
         {
@@ -42,6 +43,7 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
                 : $"{ResourceStrings.GetString(22909)}{str1}{ResourceStrings.GetString(22906)}{firstInterval.TotalMilliseconds.ToString(ResourceStrings.GetString(22809))}{ResourceStrings.GetString(22855)}{interval.TotalMilliseconds.ToString(ResourceStrings.GetString(22809))}{ResourceStrings.GetString(22905)}";
         });
         _keepDuration = keepDuration;
+        Timer.Change(firstInterval, System.Threading.Timeout.InfiniteTimeSpan);
         // Disposal nulls the timer under the lock so a running callback sees null and stops
         // rearming.
         Disposable.Create(() =>
