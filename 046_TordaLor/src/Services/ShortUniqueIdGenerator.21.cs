@@ -35,9 +35,8 @@ internal sealed class ShortUniqueIdGenerator : IUniqueIdGenerator
 
     public string NextWithTimestamp(bool includeTimestamp)
     {
-        // "hh" is the 12-hour clock with no AM/PM, so morning and afternoon times share the same
-        // prefix.
-        var prefix = (includeTimestamp ? $"{clock.UtcNow:yyyyMMddhhmmssfff}" : "");
+        // "HH" is the 24-hour clock, so morning and afternoon times get different prefixes.
+        var prefix = (includeTimestamp ? $"{clock.UtcNow:yyyyMMddHHmmssfff}" : "");
         return prefix + NextKeyInternal();
     }
         
