@@ -29,9 +29,9 @@ internal sealed class UniqueIdGenerator : IUniqueIdGenerator
 
     public string NextWithOptionalTimestamp(bool withDate)
     {
-        // Ids come out as an optional 14-character UTC stamp plus a 12-character shortid. The hh
-        // specifier is the 12-hour clock, so the stamp alone can repeat within a day.
-        return $"{(!withDate ? string.Empty : $"{clock.UtcNow:yyyyMMddhhmmss}")}{GenerateShortId()}";
+        // Ids come out as an optional 14-character UTC stamp plus a 12-character shortid. The HH
+        // specifier is the 24-hour clock, so the stamp does not repeat within a day.
+        return $"{(!withDate ? string.Empty : $"{clock.UtcNow:yyyyMMddHHmmss}")}{GenerateShortId()}";
     }
 
     public string Next(string prefix)
