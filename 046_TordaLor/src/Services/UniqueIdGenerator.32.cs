@@ -29,9 +29,9 @@ internal sealed class UniqueIdGenerator : IUniqueIdGenerator
 
     public string NextTimestamped(bool includeTimestamp)
     {
-        // The "hh" format gives a 12-hour clock, so stamps taken 12 hours apart look alike; the
+        // The "HH" format gives a 24-hour clock, so stamps taken 12 hours apart differ; the
         // random part keeps ids apart.
-        return (!includeTimestamp ? "" : clock.UtcNow.ToString("hhmmssffff", provider: CultureInfo.InvariantCulture)) + GenerateShortId();
+        return (!includeTimestamp ? "" : clock.UtcNow.ToString("HHmmssffff", provider: CultureInfo.InvariantCulture)) + GenerateShortId();
     }
 
     public string Next(string prefix)
