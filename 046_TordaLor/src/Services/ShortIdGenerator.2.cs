@@ -40,9 +40,9 @@ internal sealed class ShortIdGenerator : IUniqueIdGenerator
         StringBuilder stringBuilder = new StringBuilder();
         if (includeDateTimePrefix)
         {
-            // The hh specifier is a 12-hour clock with no AM/PM, so the prefix repeats twice a
-            // day. Uniqueness rests on the random part.
-            stringBuilder = stringBuilder.Append($"{clock.UtcNow:yyyyMMdd_hhmm}_");
+            // The HH specifier is the 24-hour clock, so the prefix does not repeat within a day.
+            // Uniqueness rests on the random part.
+            stringBuilder = stringBuilder.Append($"{clock.UtcNow:yyyyMMdd_HHmm}_");
         }
         return stringBuilder + GenerateId();
     }
