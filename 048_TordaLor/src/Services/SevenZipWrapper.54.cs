@@ -39,6 +39,11 @@ namespace TordaLor.Services
             // argument.
             distinct.Select(x => $"\"{x}\"").ForEach(archivationOptions.Add);
             outputBuilder.Arguments = string.Join(" ", archivationOptions);
+            sevenZipPath.Refresh();
+            if (sevenZipPath.Exists)
+            {
+                sevenZipPath.Delete();
+            }
 
             ProcessHelper.RunCmd(outputBuilder);
             // FileInfo caches Exists and Length from when they were first read, so refresh it

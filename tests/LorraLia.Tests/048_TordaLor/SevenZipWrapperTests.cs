@@ -7,7 +7,8 @@ namespace LorraLia.Tests.TordaLorNative;
 
 /// <summary>
 /// The wrapper runs 7z.exe from the application folder; here a script stands in for it and records
-/// the arguments it was given (and, for "a", creates the archive).
+/// the arguments it was given (and, for "a", adds the first file's path to the archive, as 7z adds
+/// entries to an archive that already exists).
 /// </summary>
 public sealed class SevenZipWrapperTests : IDisposable
 {
@@ -16,7 +17,7 @@ public sealed class SevenZipWrapperTests : IDisposable
 
     public SevenZipWrapperTests()
     {
-        File.WriteAllText(toolPath, "#!/bin/sh\nprintf '%s\\n' \"$@\" > \"$0.args\"\nif [ \"$1\" = a ] && [ \"$CREATE_ARCHIVE\" = 1 ]; then : > \"$3\"; fi\n");
+        File.WriteAllText(toolPath, "#!/bin/sh\nprintf '%s\\n' \"$@\" > \"$0.args\"\nif [ \"$1\" = a ] && [ \"$CREATE_ARCHIVE\" = 1 ]; then echo \"$4\" >> \"$3\"; fi\n");
         File.SetUnixFileMode(toolPath, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
     }
 
@@ -45,6 +46,27 @@ public sealed class SevenZipWrapperTests : IDisposable
             new SevenZipWrapper().AddToArchive(archive, new[] { log, new FileInfo(log.FullName) });
 
             Assert.Equal(new[] { "a", "-ms=on", archive.FullName, log.FullName }, RecordedArguments());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("CREATE_ARCHIVE", null);
+        }
+    }
+
+    [Fact]
+    public void AddReplacesAnArchiveLeftAtTheSamePath()
+    {
+        Environment.SetEnvironmentVariable("CREATE_ARCHIVE", "1");
+        try
+        {
+            var archive = new FileInfo(Path.Combine(workDirectory.FullName, "report.7z"));
+            File.WriteAllText(archive.FullName, "old.txt\n");
+            var log = new FileInfo(Path.Combine(workDirectory.FullName, "app log.txt"));
+            File.WriteAllText(log.FullName, "log");
+
+            new SevenZipWrapper().AddToArchive(archive, new[] { log });
+
+            Assert.Equal(new[] { log.FullName }, File.ReadAllLines(archive.FullName));
         }
         finally
         {
