@@ -68,6 +68,9 @@ internal sealed class HotkeyGestureConverter : TypeConverter, IHotkeyConverter
                         modifierKeyCombationsToSerializedStrings[combinedModifierKey] = keys;
                     }
                     serializedStringsToModifierKeyCombinations[keys] = combinedModifierKey;
+                    // Text is upper-cased invariantly when read, so the invariant spelling is read
+                    // as well (SHIFT, where a Turkish culture gives a dotted capital I).
+                    serializedStringsToModifierKeyCombinations[x.Where(y => y.ModifierKey != ModifierKeys.None).Select(y => y.Name.ToUpperInvariant()).JoinStrings('+')] = combinedModifierKey;
                 });
         
         Enum.GetValues(typeof(MouseButton))
@@ -204,9 +207,9 @@ internal sealed class HotkeyGestureConverter : TypeConverter, IHotkeyConverter
         if (valueAsString == null)
             throw GetConvertFromException(value);
 
-        // Uppercasing uses the supplied culture, while the lookup maps compare case-insensitively
-        // with invariant culture.
-        valueAsString = ((string)value).Trim().ToUpper(culture);
+        // Uppercasing uses the invariant culture, as do the lookup maps, which compare
+        // case-insensitively.
+        valueAsString = ((string)value).Trim().ToUpperInvariant();
 
         if (string.IsNullOrWhiteSpace(valueAsString))
         {
