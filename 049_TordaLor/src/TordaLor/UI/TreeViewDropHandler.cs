@@ -98,8 +98,8 @@ internal sealed class TreeViewDropHandler : DefaultDropHandler
         }
 
         var destinationList = GetList(dropInfo.TargetCollection);
-        // A dragged item that is itself IEnumerable adds its elements, not itself.
-        var itemsToDrop = ExtractData(dropInfo.Data).OfType<object>().SelectMany(item => item is not IEnumerable ? new object[] {item} : (item as IEnumerable).OfType<object>()).ToList();
+        // A dragged item that is itself IEnumerable, other than a string, adds its elements, not itself.
+        var itemsToDrop = ExtractData(dropInfo.Data).OfType<object>().SelectMany(item => item is not IEnumerable or string ? new object[] {item} : (item as IEnumerable).OfType<object>()).ToList();
         if (!ShouldCopyData(dropInfo))
         {
             var sourceList = GetList(dropInfo.DragInfo.SourceCollection);
