@@ -56,7 +56,8 @@ internal sealed class WindowScreenshotProvider : IExceptionReportItemProvider
         {
             // Size and hex handle make the name unique when two windows share a title, e.g.
             // Screenshot_Main_800_600_<handle>.png.
-            var savePath = Path.Combine(targetFolder.FullName, $"Screenshot_{pair.Window.Title}_{pair.Screenshot.Width}_{pair.Screenshot.Height}_{pair.Window.Handle.ToHexadecimal()}.png");
+            var safeTitle = string.Join("_", pair.Window.Title.Split(Path.GetInvalidFileNameChars()));
+            var savePath = Path.Combine(targetFolder.FullName, $"Screenshot_{safeTitle}_{pair.Screenshot.Width}_{pair.Screenshot.Height}_{pair.Window.Handle.ToHexadecimal()}.png");
             pair.Screenshot.Save(savePath);
             // The bitmap is released only after saving; an exception from Save would skip this
             // Dispose.
