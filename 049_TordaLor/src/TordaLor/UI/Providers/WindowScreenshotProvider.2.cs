@@ -42,7 +42,8 @@ internal sealed class WindowScreenshotProvider : IExceptionReportItemProvider
         {
             // File name carries title, pixel size and hex handle, so two windows with the same
             // title still get distinct names.
-            var screenshotPath = Path.Combine(outputDirectory.FullName, $"window_{screenshot.Window.Title}_{screenshot.Screenshot.Width}x{screenshot.Screenshot.Height}_{screenshot.Window.Handle.ToHexadecimal()}{ResourceStrings.rgdserambp(889)}");
+            var safeTitle = string.Join("_", screenshot.Window.Title.Split(Path.GetInvalidFileNameChars()));
+            var screenshotPath = Path.Combine(outputDirectory.FullName, $"window_{safeTitle}_{screenshot.Screenshot.Width}x{screenshot.Screenshot.Height}_{screenshot.Window.Handle.ToHexadecimal()}{ResourceStrings.rgdserambp(889)}");
             screenshot.Screenshot.Save(screenshotPath);
             // Each bitmap is disposed right after saving, so only one capture is held at a time.
             screenshot.Screenshot.Dispose();
