@@ -2,7 +2,7 @@ using System;
 
 namespace TordaLor.Native;
 
-internal sealed class sieptsbewy : IWindowHandleProvider
+internal sealed class DirectWindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(IntPtr hWnd)
     {
