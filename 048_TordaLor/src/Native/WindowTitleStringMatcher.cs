@@ -1,10 +1,10 @@
 namespace TordaLor.Native;
 
-internal sealed class sieptsbewz : IWindowTrackerMatcher
+internal sealed class WindowTitleStringMatcher : IWindowTrackerMatcher
 {
     private readonly IStringMatcher windowTitleMatcher;
     
-    public sieptsbewz(IStringMatcher windowTitleMatcher)
+    public WindowTitleStringMatcher(IStringMatcher windowTitleMatcher)
     {
         this.windowTitleMatcher = windowTitleMatcher;
     }
