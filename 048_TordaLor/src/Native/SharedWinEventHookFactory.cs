@@ -3,12 +3,12 @@ using TordaLor.Prism;
 
 namespace TordaLor.Native;
 
-internal sealed class NativeCodeProvider : IFactory<IWinEventHookWrapper, WinEventHookArguments>
+internal sealed class SharedWinEventHookFactory : IFactory<IWinEventHookWrapper, WinEventHookArguments>
 {
     private readonly IFactory<WinEventHookWrapper, WinEventHookArguments> internalFactory;
     private readonly ConcurrentDictionary<WinEventHookArguments, IWinEventHookWrapper> map = new();
 
-    public NativeCodeProvider(IFactory<WinEventHookWrapper, WinEventHookArguments> internalFactory)
+    public SharedWinEventHookFactory(IFactory<WinEventHookWrapper, WinEventHookArguments> internalFactory)
     {
         this.internalFactory = internalFactory;
     }
