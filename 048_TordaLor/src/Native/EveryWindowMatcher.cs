@@ -1,6 +1,6 @@
 namespace TordaLor.Native;
 
-internal sealed class WtSkipNoneMatcher : IWindowTrackerMatcher
+internal sealed class EveryWindowMatcher : IWindowTrackerMatcher
 {
     /// <summary>
     /// Every handle matches; no window property is inspected, so null handles also match.

@@ -3,7 +3,7 @@ using static PInvoke.User32;
 
 namespace TordaLor.Native;
 
-internal sealed class WtSkipLightTransparentMatcher : IWindowTrackerMatcher
+internal sealed class OwnTransparentWindowMatcher : IWindowTrackerMatcher
 {
     public bool IsMatch(IWindowHandle handle)
     {

@@ -4,7 +4,7 @@ using static PInvoke.User32;
 
 namespace TordaLor.Native;
 
-internal sealed class WtSkipLightMatcher : IWindowTrackerMatcher
+internal sealed class AnyOwnWindowMatcher : IWindowTrackerMatcher
 {
     /// <summary>
     /// Matches any window this process owns, regardless of its extended styles.
