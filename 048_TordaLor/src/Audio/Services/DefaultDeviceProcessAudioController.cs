@@ -12,7 +12,7 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Audio.Services;
 
-internal sealed class AudioCodeTable :
+internal sealed class DefaultDeviceProcessAudioController :
     DisposableReactiveObjectWithLogger,
     IProcessAudioController
 {
