@@ -3,7 +3,7 @@ using WindowsHook;
 
 namespace TordaLor.Native;
 
-internal sealed class IndexResolver : TordaLor.Prism.IFactory<IWinEventHookWrapper, WinEventHookArguments>
+internal sealed class PerArgumentsWinEventHookFactory : TordaLor.Prism.IFactory<IWinEventHookWrapper, WinEventHookArguments>
 {
     private readonly TordaLor.Prism.IFactory<WinEventHookWrapper, WinEventHookArguments> winEventHookFactory;
     /// <summary>
@@ -11,7 +11,7 @@ internal sealed class IndexResolver : TordaLor.Prism.IFactory<IWinEventHookWrapp
     /// </summary>
     private readonly ConcurrentDictionary<WinEventHookArguments, IWinEventHookWrapper> hookCache = new(EqualityComparer<WinEventHookArguments>.Default);
 
-    public IndexResolver(TordaLor.Prism.IFactory<WinEventHookWrapper, WinEventHookArguments> winEventHookFactory)
+    public PerArgumentsWinEventHookFactory(TordaLor.Prism.IFactory<WinEventHookWrapper, WinEventHookArguments> winEventHookFactory)
     {
         this.winEventHookFactory = winEventHookFactory;
     }
