@@ -5,7 +5,7 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Audio.Services;
 
-internal sealed class AudioCodeLookup : DisposableReactiveObjectWithLogger, IProcessAudioController
+internal sealed class ProcessSessionMuter : DisposableReactiveObjectWithLogger, IProcessAudioController
 {
     public void SetIsMutedByProcessId(bool isMuted, int processId)
     {
