@@ -10,7 +10,7 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Audio.Services;
 
-internal sealed class ConstantGenerator : DisposableReactiveObjectWithLogger, IProcessAudioController
+internal sealed class ProcessAudioSessionMuter : DisposableReactiveObjectWithLogger, IProcessAudioController
 {
     public void SetIsMutedByProcessId(bool isMuted, int processId)
     {
