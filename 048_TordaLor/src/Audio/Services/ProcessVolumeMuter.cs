@@ -8,7 +8,7 @@ namespace TordaLor.Audio.Services;
 /// <summary>
 /// This class allows you to mute other processes
 /// </summary>
-internal sealed class ValueGenerator : DisposableReactiveObjectWithLogger,
+internal sealed class ProcessVolumeMuter : DisposableReactiveObjectWithLogger,
                                      IProcessAudioController
 {
     /// <summary>
