@@ -1,10 +1,10 @@
 namespace TordaLor.Native;
 
-internal sealed class NativeConstants : IWindowTrackerMatcher
+internal sealed class TitleStringWindowMatcher : IWindowTrackerMatcher
 {
 	private readonly IStringMatcher matcher;
 
-	public NativeConstants(IStringMatcher matcher)
+	public TitleStringWindowMatcher(IStringMatcher matcher)
 	{
 		this.matcher = matcher;
 	}
