@@ -4,7 +4,7 @@ using TordaLor.Prism;
 
 namespace TordaLor.Native;
 
-internal sealed class MonitorTrackerAggregator : IWindowHandleProvider
+internal sealed class PlainWindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(IntPtr hwnd)
     {
