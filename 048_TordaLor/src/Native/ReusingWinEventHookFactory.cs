@@ -3,12 +3,12 @@ using TordaLor.Prism;
 
 namespace TordaLor.Native;
 
-internal sealed class WindowTrackerFactory : IFactory<IWinEventHookWrapper, WinEventHookArguments>
+internal sealed class ReusingWinEventHookFactory : IFactory<IWinEventHookWrapper, WinEventHookArguments>
 {
     private readonly IFactory<WinEventHookWrapper, WinEventHookArguments> hookFactory;
     private readonly ConcurrentDictionary<WinEventHookArguments, IWinEventHookWrapper> map = new();
 
-    public WindowTrackerFactory(IFactory<WinEventHookWrapper, WinEventHookArguments> hookFactory)
+    public ReusingWinEventHookFactory(IFactory<WinEventHookWrapper, WinEventHookArguments> hookFactory)
     {
         this.hookFactory = hookFactory;
     }
