@@ -7,12 +7,12 @@ namespace TordaLor.Native;
 /// Each distinct set of hook arguments maps to one shared wrapper, so equal arguments reuse the
 /// same hook.
 /// </summary>
-internal sealed class WindowProcessTrackerWrapperFactory : IFactory<IWinEventHookWrapper, WinEventHookArguments>
+internal sealed class ReusingWinEventHookWrapperFactory : IFactory<IWinEventHookWrapper, WinEventHookArguments>
 {
     private readonly IFactory<WinEventHookWrapper, WinEventHookArguments> baseFactory;
     private readonly ConcurrentDictionary<WinEventHookArguments, IWinEventHookWrapper> cachedWrappers = new();
 
-    public WindowProcessTrackerWrapperFactory(IFactory<WinEventHookWrapper, WinEventHookArguments> baseFactory)
+    public ReusingWinEventHookWrapperFactory(IFactory<WinEventHookWrapper, WinEventHookArguments> baseFactory)
     {
         this.baseFactory = baseFactory;
     }
