@@ -8,11 +8,11 @@ using ReactiveUI;
 
 namespace TordaLor.Native;
 
-internal sealed class TriggerProgressPlannedValueFactory : IWindowBoundsTrackerFactory
+internal sealed class LocationChangeBoundsTrackerFactory : IWindowBoundsTrackerFactory
 {
     private readonly IFactory<IWinEventHookWrapper, WinEventHookArguments> winEventHookFactory;
 
-    public TriggerProgressPlannedValueFactory(
+    public LocationChangeBoundsTrackerFactory(
         IFactory<IWinEventHookWrapper, WinEventHookArguments> winEventHookFactory)
     {
         this.winEventHookFactory = winEventHookFactory;
@@ -41,16 +41,16 @@ internal sealed class TriggerProgressPlannedValueFactory : IWindowBoundsTrackerF
 
     public IWindowBoundsTracker CreateTracker()
     {
-        return new TriggerProgressPlannedValue(this);
+        return new LocationChangeBoundsTracker(this);
     }
 
-    private sealed class TriggerProgressPlannedValue : DisposableReactiveObject, IWindowBoundsTracker
+    private sealed class LocationChangeBoundsTracker : DisposableReactiveObject, IWindowBoundsTracker
     {
-        private readonly TriggerProgressPlannedValueFactory factory;
+        private readonly LocationChangeBoundsTrackerFactory factory;
         private IWindowHandle window;
         private Rectangle? bounds;
 
-        public TriggerProgressPlannedValue(TriggerProgressPlannedValueFactory factory)
+        public LocationChangeBoundsTracker(LocationChangeBoundsTrackerFactory factory)
         {
             this.factory = factory;
             // Switch drops the previous window's hook subscription whenever Window changes; a null
