@@ -6,7 +6,7 @@ namespace TordaLor.Services;
 /// Holds no state: every member forwards to the static CredentialManager, so consumers depend on
 /// ICredentialManager and can be given another implementation.
 /// </summary>
-internal sealed class NativeCodeMapper : ICredentialManager
+internal sealed class CredentialManagerProxy : ICredentialManager
 {
     public void DeleteCredential(string target)
     {
