@@ -9,7 +9,7 @@ namespace TordaLor.Services;
 /// validation, caching or error handling, so failure and missing-target behaviour are the library's
 /// own.
 /// </summary>
-internal sealed class NativeIdProvider : ICredentialManager
+internal sealed class CredentialManagerFacade : ICredentialManager
 {
     public void DeleteCredential(string target)
     {
