@@ -8,7 +8,7 @@ namespace TordaLor.Services;
 /// ICredentialManager and can substitute it. No argument checks are added here; null or empty
 /// targets reach the library as given.
 /// </summary>
-internal sealed class ScanCodes : ICredentialManager
+internal sealed class StaticCredentialManagerAdapter : ICredentialManager
 {
     public void DeleteCredential(string target)
     {
