@@ -8,7 +8,7 @@ namespace TordaLor.Services;
 /// Forwards every call unchanged to the static CredentialManager, so callers depend on
 /// ICredentialManager instead of the static API. It holds no state of its own.
 /// </summary>
-internal sealed class ServiceCodeResolver : ICredentialManager
+internal sealed class CredentialManagerPassThrough : ICredentialManager
 {
     public void DeleteCredential(string applicationName) => Meziantou.Framework.Win32.CredentialManager.DeleteCredential(applicationName);
     public void WriteCredential(string applicationName, string userName, string secret, string comment, CredentialPersistence persistence) => Meziantou.Framework.Win32.CredentialManager.WriteCredential(applicationName, userName, secret, comment, persistence);
