@@ -9,7 +9,7 @@ namespace TordaLor.Services;
 /// forwards its arguments unchanged and returns the library's result, so null input, missing
 /// targets and failures behave as the library defines.
 /// </summary>
-internal sealed class ServiceHelper : ICredentialManager
+internal sealed class CredentialManagerBridge : ICredentialManager
 {
     public void DeleteCredential(string target)
     {
