@@ -9,7 +9,7 @@ namespace TordaLor.Services;
 /// anything, so missing targets, cancelled prompts and store failures reach the caller exactly as
 /// the library reports them.
 /// </summary>
-internal sealed class ValueTable : ICredentialManager
+internal sealed class CredentialManagerRelay : ICredentialManager
 {
     public void DeleteCredential(string target)
     {
