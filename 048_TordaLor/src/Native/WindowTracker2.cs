@@ -5,7 +5,7 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Native;
 
-internal sealed class ForeignLayeredWindowMatcher : IWindowTrackerMatcher
+internal sealed class OwnAndLayeredWindowMatcher : IWindowTrackerMatcher
 {
     public bool IsMatch(IWindowHandle windowHandle)
     {

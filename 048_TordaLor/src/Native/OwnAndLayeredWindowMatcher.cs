@@ -7,7 +7,7 @@ namespace TordaLor.Native;
 /// Matches a window only when it belongs to this application and its extended styles include
 /// WS_EX_LAYERED.
 /// </summary>
-internal sealed class ForeignLayeredWindowMatcher : IWindowTrackerMatcher
+internal sealed class OwnAndLayeredWindowMatcher : IWindowTrackerMatcher
 {
     public bool IsMatch(IWindowHandle windowHandle)
     {
