@@ -5,7 +5,7 @@ namespace TordaLor.Native;
 /// <summary>
 /// Requires both: the window is this application's own and has WS_EX_LAYERED.
 /// </summary>
-internal sealed class LayeredForeignWindowMatcher : IWindowTrackerMatcher
+internal sealed class LayeredAndOwnWindowMatcher : IWindowTrackerMatcher
 {
     public bool IsMatch(IWindowHandle window)
     {
