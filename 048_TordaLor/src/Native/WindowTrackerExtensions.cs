@@ -15,7 +15,7 @@ internal sealed class OwnWindowMatcher : IWindowTrackerMatcher
 /// <summary>
 /// Despite the name, this accepts only the process's own windows, and only those that are layered.
 /// </summary>
-internal sealed class NonOwnLayeredWindowMatcher : IWindowTrackerMatcher
+internal sealed class OwnWindowLayeredStyleMatcher : IWindowTrackerMatcher
 {
     public bool IsMatch(IWindowHandle windowHandle)
     {

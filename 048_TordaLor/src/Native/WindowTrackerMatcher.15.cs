@@ -11,7 +11,7 @@ internal sealed class OwnWindowMatcher : IWindowTrackerMatcher
     }
 }
 
-internal sealed class NonOwnLayeredWindowMatcher : IWindowTrackerMatcher
+internal sealed class OwnWindowLayeredStyleMatcher : IWindowTrackerMatcher
 {
     public bool IsMatch(IWindowHandle? windowHandle)
     {

@@ -4,7 +4,7 @@ using static PInvoke.User32;
 
 namespace TordaLor.Native
 {
-    internal sealed class NonOwnLayeredWindowMatcher : IWindowTrackerMatcher
+    internal sealed class OwnWindowLayeredStyleMatcher : IWindowTrackerMatcher
     {
         public bool IsMatch(IWindowHandle windowHandle)
         {
