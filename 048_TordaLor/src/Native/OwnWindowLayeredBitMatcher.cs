@@ -3,7 +3,7 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Native;
 
-internal sealed class LayeredNonOwnWindowMatcher : IWindowTrackerMatcher
+internal sealed class OwnWindowLayeredBitMatcher : IWindowTrackerMatcher
 {
   public bool IsMatch(IWindowHandle handle)
   {
