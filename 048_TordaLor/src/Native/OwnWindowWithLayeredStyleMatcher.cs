@@ -8,7 +8,7 @@ namespace TordaLor.Native;
 /// Narrows the own-window rule further: both conditions must hold, so a layered window from another
 /// application is rejected.
 /// </summary>
-internal sealed class OwnToolWindowMatcher : IWindowTrackerMatcher
+internal sealed class OwnWindowWithLayeredStyleMatcher : IWindowTrackerMatcher
 {
     public bool IsMatch(IWindowHandle windowHandle)
     {
