@@ -14,7 +14,7 @@ namespace TordaLor.Native;
 /// Accepts every handle regardless of visibility or owner, so the tracker follows any window; the
 /// handle itself is never inspected.
 /// </summary>
-internal sealed class VisibleWindowMatcher : IWindowTrackerMatcher
+internal sealed class UnfilteredWindowMatcher : IWindowTrackerMatcher
 {
     public bool IsMatch(IWindowHandle windowHandle)
     {
