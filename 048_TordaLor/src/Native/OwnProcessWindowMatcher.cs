@@ -6,7 +6,7 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Native
 {
-    internal sealed class WinapiTopMostMatcher : IWindowTrackerMatcher
+    internal sealed class OwnProcessWindowMatcher : IWindowTrackerMatcher
     {
         public bool IsMatch(IWindowHandle window)
         {
@@ -14,7 +14,7 @@ namespace TordaLor.Native
         }
     }
 
-    internal sealed class WinapiTaskbarMatcher : IWindowTrackerMatcher
+    internal sealed class OwnProcessLayeredWindowMatcher : IWindowTrackerMatcher
     {
         public bool IsMatch(IWindowHandle window)
         {
@@ -24,7 +24,7 @@ namespace TordaLor.Native
         }
     }
 
-    internal sealed class WinapiAnyWindowMatcher : IWindowTrackerMatcher
+    internal sealed class AnyProcessWindowMatcher : IWindowTrackerMatcher
     {
         public bool IsMatch(IWindowHandle window)
         {
