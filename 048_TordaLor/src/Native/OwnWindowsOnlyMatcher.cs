@@ -3,7 +3,7 @@ using PInvoke;
 
 namespace TordaLor.Native
 {
-    internal sealed class FullscreenResolutionWindowMatcher : IWindowTrackerMatcher
+    internal sealed class OwnWindowsOnlyMatcher : IWindowTrackerMatcher
     {
         public bool IsMatch(IWindowHandle windowHandle)
         {
@@ -11,7 +11,7 @@ namespace TordaLor.Native
         }
     }
 
-    internal sealed class FullscreenResolutionTransparentWindowMatcher : IWindowTrackerMatcher
+    internal sealed class OwnTransparentWindowsOnlyMatcher : IWindowTrackerMatcher
     {
         public bool IsMatch(IWindowHandle windowHandle)
         {
