@@ -7,7 +7,7 @@ internal sealed partial class ListDropHandler
     /// <summary>
     /// Moves (or copies) the dragged items into the target list at the insert index.
     /// </summary>
-    private void hfotswkhgl(IDropInfo dropInfo)
+    private void BaseDrop(IDropInfo dropInfo)
     {
         base.Drop(dropInfo);
     }

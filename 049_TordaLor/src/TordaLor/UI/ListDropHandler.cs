@@ -57,7 +57,7 @@ internal sealed partial class ListDropHandler : DefaultDropHandler
             return;
         }
 
-        this.hfotswkhgl(dropInfo);
+        this.BaseDrop(dropInfo);
     }
 
     /// <summary>
