@@ -30,29 +30,29 @@ internal sealed partial class ListDropHandler : DefaultDropHandler
         dropInfo.Effects = DefaultDropHandler.ShouldCopyData(dropInfo) ? DragDropEffects.Copy : DragDropEffects.Move;
         // A drop after a tree item highlights it, treating the drop as going into the node, rather
         // than drawing an insert line.
-        bool num = dropInfo.InsertPosition.HasFlag(RelativeInsertPosition.AfterTargetItem) &&
+        bool dropsIntoTreeItem = dropInfo.InsertPosition.HasFlag(RelativeInsertPosition.AfterTargetItem) &&
                    dropInfo.VisualTargetItem is TreeViewItem;
-        dropInfo.DropTargetAdorner = num ? DropTargetAdorners.Highlight : DropTargetAdorners.Insert;
+        dropInfo.DropTargetAdorner = dropsIntoTreeItem ? DropTargetAdorners.Highlight : DropTargetAdorners.Insert;
     }
 
     public override void Drop(IDropInfo dropInfo)
     {
         // Both collections are resolved first; a missing source list blocks only moves, since a
         // copy never removes from it.
-        global::System.Collections.IList list = this.ResolveList(dropInfo.TargetCollection);
-        global::System.Collections.IList list2 = this.ResolveList(dropInfo.DragInfo.SourceCollection);
-        if (list == null)
+        global::System.Collections.IList targetList = this.ResolveList(dropInfo.TargetCollection);
+        global::System.Collections.IList sourceList = this.ResolveList(dropInfo.DragInfo.SourceCollection);
+        if (targetList == null)
         {
             return;
         }
 
-        if (list2 == null && dropInfo.Effects.HasFlag(DragDropEffects.Move))
+        if (sourceList == null && dropInfo.Effects.HasFlag(DragDropEffects.Move))
         {
             return;
         }
 
         // Rejects negative indexes. The upper check allows InsertIndex up to Count + 1.
-        if (dropInfo.InsertIndex < 0 || dropInfo.InsertIndex - 1 > list.Count)
+        if (dropInfo.InsertIndex < 0 || dropInfo.InsertIndex - 1 > targetList.Count)
         {
             return;
         }
