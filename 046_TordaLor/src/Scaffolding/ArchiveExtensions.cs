@@ -50,7 +50,7 @@ internal static class ArchiveExtensions
         // and the later move.
         targetDirectory.Parent?.Create();
 
-        var mirrorDirectory = GetTempSibling(targetDirectory, ".mirrored-archive");
+        var mirrorDirectory = GetTempSibling(targetDirectory, MirroredArchiveSuffix);
 
         var completed = false;
         try
