@@ -110,7 +110,7 @@ internal sealed class SequentialTimer :
         }).AddTo(Anchors);
         // Created last, once the dispose hook is registered. The infinite period makes this a
         // one-shot timer, and every later tick is scheduled by the callback itself.
-        _timer = new Timer(HandleTimerCallback, null, timerInterval, TimeSpan.FromMilliseconds(-1.0));
+        _timer = new Timer(HandleTimerCallback, null, timerInterval, Timeout.InfiniteTimeSpan);
     }
 
     public string TimerName => _timerName;
@@ -146,7 +146,7 @@ internal sealed class SequentialTimer :
 
                 // Stops the timer before observers run, so a slow observer can never cause an
                 // overlapping callback. The timer is re-armed only after the run finishes.
-                _timer.Change(-1, -1);
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
             }
 
             long timestamp = Stopwatch.GetTimestamp();
