@@ -10,7 +10,7 @@ public sealed record AuthApiSubmitCrashRequest
     public string UserName { get; set; }
     public string Content { get; set; }
     /// <summary>
-    /// Replaces the record's generated member listing with QuickGdaaxj's string form.
+    /// Replaces the record's generated member listing with the indented JSON of DumpToTextRaw.
     /// </summary>
     public override string ToString() => this.DumpToTextRaw();
 }

@@ -11,7 +11,7 @@ public sealed record AuthApiSubmitCrashResponse
     public string Url { get; set; }
     public string Id { get; set; }
     /// <summary>
-    /// Overrides the generated record ToString with the QuickGdaaxj form.
+    /// Overrides the generated record ToString with the indented JSON of DumpToTextRaw.
     /// </summary>
     public override string ToString() => this.DumpToTextRaw();
 }
