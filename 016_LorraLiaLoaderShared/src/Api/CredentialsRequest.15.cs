@@ -1,8 +1,0 @@
-namespace LorraLia.Loader.Shared.Api;
-
-public sealed record CredentialsRequest
-{
-    public string Username { get; set; }
-    
-    public string PasswordHash { get; set; }
-}
