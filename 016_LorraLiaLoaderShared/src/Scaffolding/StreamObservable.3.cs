@@ -1,8 +1,0 @@
-using Grpc.Core;
-using System;
-
-namespace LorraLia.Loader.Shared.Scaffolding;
-
-public partial class StreamObservable<T> : IObservable<T>
-{
-}
