@@ -1,8 +1,0 @@
-/// <summary>
-/// Holds two node references; either may be null.
-/// </summary>
-internal sealed class NodePair
-{
-    internal TreeNode First;
-    internal TreeNode Second;
-}
