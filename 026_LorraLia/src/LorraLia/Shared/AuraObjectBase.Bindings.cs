@@ -4,7 +4,7 @@ using LorraLia.Shared.Bindings;
 namespace LorraLia.Shared;
 
 /// <summary>
-/// The IAuraObject members of AuraObjectBase (AuraModelBase.cs holds the rest).
+/// The IAuraObject members of AuraObjectBase (AuraObjectBase.cs holds the rest).
 /// </summary>
 public abstract partial class AuraObjectBase
 {
