@@ -63,8 +63,8 @@ public static class ReactiveObjectExtensions
         var v1 = context.Listen(selector1);
         var v2 = context.Listen(selector2);
         return v1.CombineLatest(v2, (l, r) => (first: l, second: r))
-            .CombineLatest(context.Listen(selector3), (x, tr) => (x.first, x.second, third3: tr))
-            .CombineLatest(context.Listen(selector4), (x, tr) => (x.first, x.second, x.third3, third4: tr))
-            .Select(x => $"{x.first}_{x.second}_{x.third3}_{x.third4}");
+            .CombineLatest(context.Listen(selector3), (x, tr) => (x.first, x.second, third: tr))
+            .CombineLatest(context.Listen(selector4), (x, tr) => (x.first, x.second, x.third, fourth: tr))
+            .Select(x => $"{x.first}_{x.second}_{x.third}_{x.fourth}");
     }
 }
