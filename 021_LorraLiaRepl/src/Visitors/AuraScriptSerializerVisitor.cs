@@ -538,8 +538,7 @@ internal sealed partial class AuraScriptSerializerVisitor : AuraScriptVisitorBas
             var documentToUpdate = remoteDocuments[filePath];
             var sourceText = SourceText.From(content);
             var old = await documentToUpdate.Document.GetTextAsync().ConfigureAwait(false);
-            var t1 = sourceText.ContentEquals(old);
-            if (t1)
+            if (sourceText.ContentEquals(old))
             {
                 Log.Debug($"Skipping file {filePath} - content is equal (by hash/equals) with {documentToUpdate.Document}");
                 continue;
