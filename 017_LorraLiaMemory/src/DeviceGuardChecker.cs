@@ -69,7 +69,7 @@ public static class DeviceGuardChecker
             // bytes 0 to 3. On little-endian this gives 08 00 00 00.
             _ = BitConverter.TryWriteBytes(outputBuffer, BUFFER_LENGTH);
 
-            uint status = NtQuerySystemInformation(unchecked((uint)SystemCodeIntegrityInformation), outputBuffer, BUFFER_LENGTH, out _);
+            uint status = NtQuerySystemInformation(SystemCodeIntegrityInformation, outputBuffer, BUFFER_LENGTH, out _);
             // Only the lowest bit of the options word is tested; other option bits are ignored.
             return status == STATUS_SUCCESS && (BitConverter.ToInt32(outputBuffer, 4) & CODEINTEGRITY_OPTION_ENABLED) != 0;
         }
@@ -94,7 +94,7 @@ public static class DeviceGuardChecker
         {
             // The reply is two bytes and only the first one is read.
             byte[] output = new byte[SYSTEM_SECUREBOOT_INFORMATION_SIZE];
-            uint status = NtQuerySystemInformation(unchecked((uint)SystemSecureBootInformation), output, SYSTEM_SECUREBOOT_INFORMATION_SIZE, out _);
+            uint status = NtQuerySystemInformation(SystemSecureBootInformation, output, SYSTEM_SECUREBOOT_INFORMATION_SIZE, out _);
 
             return status == STATUS_SUCCESS && output[0] != 0;
         }

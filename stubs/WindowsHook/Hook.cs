@@ -139,7 +139,7 @@ internal sealed class HookEvents : IKeyboardMouseEvents
 
         var args = new KeyEventArgsExt((Keys) virtualKey | ModifierKeys(), timestamp, isKeyDown, !isKeyDown, isInjected);
         (isKeyDown ? KeyDown : KeyUp)?.Invoke(this, args);
-        return args.Handled || args.SuppressKeyPress ? (IntPtr) 1 : CallNextHookEx(IntPtr.Zero, code, wParam, lParam);
+        return args.Handled || args.SuppressKeyPress ? 1 : CallNextHookEx(IntPtr.Zero, code, wParam, lParam);
     }
 
     private IntPtr MouseHookProc(int code, IntPtr wParam, IntPtr lParam)
@@ -193,7 +193,7 @@ internal sealed class HookEvents : IKeyboardMouseEvents
         var args = new MouseEventExtArgs(button, isDown || isUp ? 1 : 0, point.x, point.y, delta, timestamp, isDown, isUp, isInjected);
         var handler = message == WM_MOUSEWHEEL ? MouseWheelExt : isDown ? MouseDownExt : MouseUpExt;
         handler?.Invoke(this, args);
-        return args.Handled ? (IntPtr) 1 : CallNextHookEx(IntPtr.Zero, code, wParam, lParam);
+        return args.Handled ? 1 : CallNextHookEx(IntPtr.Zero, code, wParam, lParam);
     }
 
     private static Keys ModifierKeys()

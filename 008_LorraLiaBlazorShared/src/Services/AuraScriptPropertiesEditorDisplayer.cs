@@ -35,7 +35,7 @@ public sealed class AuraScriptPropertiesEditorDisplayer : IAuraScriptPropertiesE
             Content = builder =>
             {
                 builder.OpenComponent<AuraScriptPropertiesEditor>(0);
-                builder.AddAttribute(1, nameof(AuraScriptPropertiesEditor.DataContext), (IScriptPropertyEditorViewModel)viewModel);
+                builder.AddAttribute(1, nameof(AuraScriptPropertiesEditor.DataContext), viewModel);
                 builder.CloseComponent();
             },
             Footer = null,

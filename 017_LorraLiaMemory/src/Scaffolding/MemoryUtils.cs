@@ -70,7 +70,7 @@ public static partial class MemoryUtils
     /// </summary>
     public static IReadOnlyDictionary<IBytePattern, int> FindOffsets(IReadOnlyMemory memory, params IBytePattern[] patterns)
     {
-        var bufferSize = (int) memory.MemorySize;
+        var bufferSize = memory.MemorySize;
         memory.Log.Trace(() => $"Trying to find {patterns.Length} patterns inside buffer of size={bufferSize}");
         var memoryPool = memory.Context.MemoryPool;
         var buffer = memoryPool.Rent(bufferSize);
@@ -92,7 +92,7 @@ public static partial class MemoryUtils
     
     public static int FindOffset(IReadOnlyMemory memory, IBytePattern pattern)
     {
-        var bufferSize = (int) memory.MemorySize;
+        var bufferSize = memory.MemorySize;
         memory.Log.Debug(() => $"Trying to read buffer of size {bufferSize}");
         var memoryPool = memory.Context.MemoryPool;
         var buffer = memoryPool.Rent(bufferSize);

@@ -47,7 +47,7 @@ public static class ColorExtensions
     public static Color ToWpfColor<TColor>(this TColor color) where TColor : struct, IColor
     {
         // Goes through Bgra so any colour space yields an alpha channel for the WPF colour.
-        var bgra = (Bgra) color.Convert<Bgra>();
+        var bgra = color.Convert<Bgra>();
         return Color.FromArgb((byte) bgra.Alpha, (byte) bgra.Red, (byte) bgra.Green, (byte) bgra.Blue);
     }
 
@@ -59,7 +59,7 @@ public static class ColorExtensions
     public static global::System.Drawing.Color ToWinColor<TColor>(this TColor color) where TColor : struct, IColor
     {
         // Only RGB is taken, so the result is always fully opaque.
-        var bgr = (Bgr)color.Convert<Bgr>();
+        var bgr = color.Convert<Bgr>();
         return global::System.Drawing.Color.FromArgb((byte)bgr.Red, (byte)bgr.Green, (byte)bgr.Blue);
     }
 
@@ -67,7 +67,7 @@ public static class ColorExtensions
         where TColor : struct, IColor
         where TOtherColor : struct, IColor
     {
-        return (TOtherColor) color.Convert<TOtherColor>();
+        return color.Convert<TOtherColor>();
     }
 
     /// <summary>

@@ -42,7 +42,7 @@ public static class RoslynProjectExtensions
     /// </summary>
     public static TextDocument GetTextDocument(this Solution solution, DocumentId documentId)
     {
-        return solution.GetDocument(documentId) ?? solution.GetAdditionalDocument(documentId) ?? (TextDocument)solution.GetAnalyzerConfigDocument(documentId);
+        return solution.GetDocument(documentId) ?? solution.GetAdditionalDocument(documentId) ?? solution.GetAnalyzerConfigDocument(documentId);
     }
 
     public static ValueTask<TextDocument> GetTextDocumentAsync(this Solution solution, DocumentId documentId)
@@ -80,7 +80,7 @@ public static class RoslynProjectExtensions
 
     public static TextDocument GetTextDocument(this Project project, DocumentId documentId)
     {
-        return project.GetDocument(documentId) ?? project.GetAdditionalDocument(documentId) ?? (TextDocument)project.GetAnalyzerConfigDocument(documentId);
+        return project.GetDocument(documentId) ?? project.GetAdditionalDocument(documentId) ?? project.GetAnalyzerConfigDocument(documentId);
     }
 
     public static Project GetRequiredProject(this Solution solution, ProjectId projectId)

@@ -111,7 +111,7 @@ public static partial class OpenCvExtensions
      {
          unsafe
          {
-             CopyFrom(mat, (nint)dataBox.DataPointer);
+             CopyFrom(mat, dataBox.DataPointer);
          }
      }
      

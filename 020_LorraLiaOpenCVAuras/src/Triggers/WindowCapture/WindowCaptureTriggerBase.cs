@@ -242,7 +242,7 @@ public abstract class WindowCaptureTriggerBase<TProperties, TDetectionResult> : 
     {
         base.VisitSave(target);
         target.WindowMatchParams = TargetWindow;
-        target.TargetWindowRegion = (ComplexPositionProperties)WindowRegion.Properties;
+        target.TargetWindowRegion = WindowRegion.Properties;
         target.EnablePreview = IsPreviewEnabled;
         target.MaxFramesPerSecond = MaxFramesPerSecond;
         target.MinFramesPerSecond = MinFramesPerSecond;

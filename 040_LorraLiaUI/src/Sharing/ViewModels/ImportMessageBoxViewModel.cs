@@ -123,7 +123,7 @@ public sealed class ImportMessageBoxViewModel : DisposableReactiveObject, IImpor
         {
             var shareId = Uri.TryCreate(text, UriKind.Absolute, out var uri) && shareProvider.TryParse(uri, out var parsedId, out var revision)
                 ? (parsedId, revision)
-                : (new AuraShareId(text), (long?) null);
+                : (new AuraShareId(text), null);
             var share = await shareProvider.GetShare(shareId.Item1, shareId.Item2);
             content = share.Content;
             ShareInfo = share;
