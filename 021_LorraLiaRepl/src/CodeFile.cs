@@ -10,7 +10,7 @@ namespace LorraLia.Repl;
 /// </summary>
 public sealed record CodeFile : IHasPath, IHasName
 {
-    private static readonly LazerStringPool<CodeFileType> FileTypePool = new(CodeFileTypeExtensions.GetFileType);
+    private static readonly LazyStringPool<CodeFileType> FileTypePool = new(CodeFileTypeExtensions.GetFileType);
 
     [JsonIgnore]
     public required string FullPath { get; set; }
