@@ -8,11 +8,11 @@ using System.Reactive.Linq;
 
 namespace TordaLor.Services;
 
-internal sealed class RandomValues : DisposableReactiveObjectWithLogger, IAssemblyTracker
+internal sealed class OwnAssemblyTracker : DisposableReactiveObjectWithLogger, IAssemblyTracker
 {
     private readonly ReactiveList<Assembly> assemblies = new();
 
-    public RandomValues()
+    public OwnAssemblyTracker()
     {
         var domain =  AppDomain.CurrentDomain;
         Log.AddSuffix("Domain: " +  domain.FriendlyName);
