@@ -2,7 +2,7 @@ using PInvoke;
 
 namespace TordaLor.Native;
 
-internal sealed class NativeInterop : IWindowHandleProvider
+internal sealed class WrappingWindowHandleProvider : IWindowHandleProvider
 {
 /// <summary>
 /// Each call wraps the handle anew; nothing is cached or validated here.

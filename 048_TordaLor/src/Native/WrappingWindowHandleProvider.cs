@@ -4,7 +4,7 @@ using WindowHandle = TordaLor.Native.WindowHandle;
 
 namespace TordaLor.Native;
 
-internal sealed class NativeInterop : IWindowHandleProvider
+internal sealed class WrappingWindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(nint hwnd)
     {
