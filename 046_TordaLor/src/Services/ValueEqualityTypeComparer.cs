@@ -9,12 +9,12 @@ namespace TordaLor.Services;
 /// Type comparer for the object-diff tool that treats two values of exactly TValue as different
 /// only when the default equality comparer says so.
 /// </summary>
-internal sealed class ComparisonResults<TValue> : BaseTypeComparer
+internal sealed class ValueEqualityTypeComparer<TValue> : BaseTypeComparer
 {
     private static readonly Type Type = typeof(TValue);
     private static readonly IEqualityComparer<TValue> Comparer = EqualityComparer<TValue>.Default;
 
-    public ComparisonResults(RootComparer rootComparer) : base(rootComparer)
+    public ValueEqualityTypeComparer(RootComparer rootComparer) : base(rootComparer)
     {
     }
 
