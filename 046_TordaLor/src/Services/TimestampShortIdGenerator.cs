@@ -3,7 +3,7 @@ using shortid.Configuration;
 
 namespace TordaLor.Services;
 
-internal sealed class UniqueIdGeneratorFactory : IUniqueIdGenerator
+internal sealed class TimestampShortIdGenerator : IUniqueIdGenerator
 {
     private static readonly GenerationOptions GenerationOptions = new()
     {
@@ -14,7 +14,7 @@ internal sealed class UniqueIdGeneratorFactory : IUniqueIdGenerator
 
     private readonly IClock clock;
 
-    public UniqueIdGeneratorFactory(IClock clock)
+    public TimestampShortIdGenerator(IClock clock)
     {
         this.clock = clock;
         // The alphabet is set globally in ShortId, so it applies to every caller in the process.
