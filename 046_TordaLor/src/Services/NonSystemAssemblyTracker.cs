@@ -7,12 +7,12 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Services
 {
-    internal sealed class SwitchKeyProvider : DisposableReactiveObjectWithLogger,
+    internal sealed class NonSystemAssemblyTracker : DisposableReactiveObjectWithLogger,
         IAssemblyTracker
     {
         private readonly ReactiveList<Assembly> assemblies;
 
-        public SwitchKeyProvider()
+        public NonSystemAssemblyTracker()
         {
             assemblies = new ReactiveList<Assembly>();
 
