@@ -94,7 +94,7 @@ namespace TordaLor.Services
             this.fixedSchedule = fixedSchedule;
             // A period of -1 ms makes the native timer one-shot. OnTick re-arms it after each
             // tick, so ticks never overlap and each waits for the previous handlers to finish.
-            timer = new Timer(OnTick, default, initialDueTime, TimeSpan.FromMilliseconds(-1));
+            timer = new Timer(OnTick, default, initialDueTime, Timeout.InfiniteTimeSpan);
             Disposable.Create(
                 () =>
                 {
@@ -127,7 +127,7 @@ namespace TordaLor.Services
                     Log.Debug($"Disabling local timer {this}");
                     // Stops the timer while subscribers run. This is done under the gate so it
                     // cannot race with disposal, which nulls the timer under the same lock.
-                    timer.Change(-1, -1);
+                    timer.Change(Timeout.Infinite, Timeout.Infinite);
                 }
 
                 var delayStart = Stopwatch.GetTimestamp();

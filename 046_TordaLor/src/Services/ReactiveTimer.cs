@@ -52,7 +52,7 @@ internal sealed class ReactiveTimer : DisposableReactiveObject, IObservable<long
         this.compensateDelay = compensateDelay;
         // An infinite period makes the first tick one-shot after startDelay; DoTick sets each
         // following delay.
-        timer = new Timer(DoTick, null, startDelay, TimeSpan.FromMilliseconds(-1));
+        timer = new Timer(DoTick, null, startDelay, Timeout.InfiniteTimeSpan);
         Disposable.Create(() =>
         {
             if (Log.IsDebugEnabled)
