@@ -5,7 +5,7 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript;
 
 internal sealed partial class ExecuteScriptAction
 {
-    public ExecuteScriptAction(IScriptSession scriptExecutor, IAuraListStateEvaluator linkedAuras)
+    public ExecuteScriptAction(ActionScript scriptExecutor, IAuraListStateEvaluator linkedAuras)
     {
         this.scriptExecutor = scriptExecutor.AddTo(Anchors);
         this.linkedAuras = linkedAuras.AddTo(Anchors);

@@ -12,7 +12,7 @@ namespace LorraLia.CsScriptAuras.Actions.ExecuteScript;
 
 internal sealed partial class ExecuteScriptAction : AuraActionBase<ExecuteScriptActionProperties>, IUserScript
 {
-    private readonly IScriptSession scriptExecutor;
+    private readonly ActionScript scriptExecutor;
     private readonly IAuraListStateEvaluator linkedAuras;
     private bool showScriptLog;
     private readonly string actionDescription;

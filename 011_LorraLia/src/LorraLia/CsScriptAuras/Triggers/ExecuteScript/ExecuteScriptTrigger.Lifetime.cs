@@ -7,7 +7,7 @@ namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
 {
     internal sealed partial class ExecuteScriptTrigger
     {
-        public ExecuteScriptTrigger(ConstantProvider scriptHelper, IAuraListStateEvaluator linkedAuras)
+        public ExecuteScriptTrigger(ConditionScript scriptHelper, IAuraListStateEvaluator linkedAuras)
         {
             this.scriptHelper = scriptHelper.AddTo(Anchors);
             this.linkedAuras = linkedAuras.AddTo(Anchors);

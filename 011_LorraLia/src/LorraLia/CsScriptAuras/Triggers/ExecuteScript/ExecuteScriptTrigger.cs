@@ -11,7 +11,7 @@ namespace LorraLia.CsScriptAuras.Triggers.ExecuteScript
 {
     internal sealed partial class ExecuteScriptTrigger : LegacyAuraTriggerBase<ExecuteScriptTriggerProperties>, IUserScript
     {
-        private readonly ConstantProvider scriptHelper;
+        private readonly ConditionScript scriptHelper;
         private readonly IAuraListStateEvaluator linkedAuras;
 
         private bool showScriptLog;

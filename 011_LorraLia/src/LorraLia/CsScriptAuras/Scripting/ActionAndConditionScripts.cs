@@ -10,12 +10,12 @@ namespace LorraLia.CsScriptAuras.Scripting;
 /// <summary>
 /// Compiles the joined sources into an assembly, then builds a script executor from that assembly.
 /// </summary>
-internal sealed class IScriptSession : ScriptViewModel<ScriptRunner>
+internal sealed class ActionScript : ScriptViewModel<ScriptRunner>
 {
     private readonly ScriptSourceProviderBase compilationService;
     private readonly IScriptCompiler scriptStateProvider;
 
-    public IScriptSession(ScriptSourceProviderBase compilationService, IScriptCompiler scriptStateProvider)
+    public ActionScript(ScriptSourceProviderBase compilationService, IScriptCompiler scriptStateProvider)
     {
         this.compilationService = compilationService;
         this.scriptStateProvider = scriptStateProvider;
@@ -36,14 +36,14 @@ internal sealed class IScriptSession : ScriptViewModel<ScriptRunner>
 }
 
 /// <summary>
-/// Uses the same two steps as IScriptSession, but the result is a function returning bool.
+/// Uses the same two steps as ActionScript, but the result is a function returning bool.
 /// </summary>
-internal sealed class ConstantProvider : ScriptViewModel<IScriptFunction<bool>>
+internal sealed class ConditionScript : ScriptViewModel<IScriptFunction<bool>>
 {
     private readonly ScriptSourceProviderBase compilationService;
     private readonly IScriptCompiler scriptStateProvider;
 
-    public ConstantProvider(ScriptSourceProviderBase compilationService, IScriptCompiler scriptStateProvider)
+    public ConditionScript(ScriptSourceProviderBase compilationService, IScriptCompiler scriptStateProvider)
     {
         this.compilationService = compilationService;
         this.scriptStateProvider = scriptStateProvider;
