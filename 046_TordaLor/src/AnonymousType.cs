@@ -43,7 +43,7 @@ internal sealed class AssemblyLocation<TAssembly, TLocation>
     {
         // The cast to object makes this a reference comparison, because no == operator is declared
         // here. It short-cuts when an instance is compared with itself.
-        if (this == (object) obj)
+        if (this == obj)
             return true;
         // The cast gives null for a null argument or any other type, including this class with
         // other type arguments, so those cases return false.
@@ -71,7 +71,7 @@ internal sealed class AssemblyLocation<TAssembly, TLocation>
         // A null provider formats with the current culture, so the text can differ between
         // machines. The looked-up format must use only placeholders 0 and 1. A higher index throws
         // FormatException.
-        return string.Format((IFormatProvider) null, ResourceStrings.GetString(10209 /*0x27F1*/), (object) this.assemblyValue, (object) this.location);
+        return string.Format(null, ResourceStrings.GetString(10209 /*0x27F1*/), this.assemblyValue, this.location);
     }
 }
 
@@ -108,7 +108,7 @@ internal sealed class KeyedItem<TItem, TKey>
     {
         // Reference shortcut. The cast to object keeps this from calling any user-defined
         // operator.
-        if (this == (object) obj)
+        if (this == obj)
             return true;
         var anonymousObject = obj as KeyedItem<TItem, TKey>;
         return anonymousObject != null && EqualityComparer<TItem>.Default.Equals(this.item, anonymousObject.item) && EqualityComparer<TKey>.Default.Equals(this.key, anonymousObject.key);
@@ -129,7 +129,7 @@ internal sealed class KeyedItem<TItem, TKey>
     {
         // The format receives the item as placeholder 0 and the key as 1. A format that references
         // a higher index throws.
-        return string.Format((IFormatProvider) null, ResourceStrings.GetString(10180 /*0x27D4*/), (object) this.item, (object) this.key);
+        return string.Format(null, ResourceStrings.GetString(10180 /*0x27D4*/), this.item, this.key);
     }
 }
 
@@ -163,7 +163,7 @@ internal sealed class ProcessExit<TExitTime, TExitCode>
     [DebuggerHidden]
     public override bool Equals(object obj)
     {
-        if (this == (object) obj)
+        if (this == obj)
             return true;
         var anonymousObject = obj as ProcessExit<TExitTime, TExitCode>;
         return anonymousObject != null && EqualityComparer<TExitTime>.Default.Equals(this.exitTime, anonymousObject.exitTime) && EqualityComparer<TExitCode>.Default.Equals(this.exitCode, anonymousObject.exitCode);
@@ -184,7 +184,7 @@ internal sealed class ProcessExit<TExitTime, TExitCode>
     {
         // Formatted with the current culture because no provider is given, so times in the text
         // follow local settings.
-        return string.Format((IFormatProvider) null, ResourceStrings.GetString(9454 /*0x24EE*/), (object) this.exitTime, (object) this.exitCode);
+        return string.Format(null, ResourceStrings.GetString(9454 /*0x24EE*/), this.exitTime, this.exitCode);
     }
 }
 
@@ -234,7 +234,7 @@ internal sealed class ProcessRun<TExitCode, TExitTime, TRunTime, TStartTime>
     [DebuggerHidden]
     public override bool Equals(object obj)
     {
-        if (this == (object) obj)
+        if (this == obj)
             return true;
         var anonymousObject = obj as ProcessRun<TExitCode, TExitTime, TRunTime, TStartTime>;
         // The && chain stops at the first field that differs. Null fields compare equal only to
@@ -256,7 +256,7 @@ internal sealed class ProcessRun<TExitCode, TExitTime, TRunTime, TStartTime>
     {
         // The format must reference only placeholders 0 to 3, in the order exit code, exit time,
         // run time, start time.
-        return string.Format((IFormatProvider) null, ResourceStrings.GetString(9120 /*0x23A0*/), (object) this.exitCode, (object) this.exitTime, (object) this.runTime, (object) this.startTime);
+        return string.Format(null, ResourceStrings.GetString(9120 /*0x23A0*/), (object) this.exitCode, (object) this.exitTime, (object) this.runTime, (object) this.startTime);
     }
 }
 
@@ -298,7 +298,7 @@ internal sealed class FailureInfo<TReason, TType, TRange>
     [DebuggerHidden]
     public override bool Equals(object obj)
     {
-        if (this == (object) obj)
+        if (this == obj)
             return true;
         var anonymousObject = obj as FailureInfo<TReason, TType, TRange>;
         return anonymousObject != null && EqualityComparer<TReason>.Default.Equals(this.reason, anonymousObject.reason) && EqualityComparer<TType>.Default.Equals(this.type, anonymousObject.type) && EqualityComparer<TRange>.Default.Equals(this.range, anonymousObject.range);
@@ -317,7 +317,7 @@ internal sealed class FailureInfo<TReason, TType, TRange>
     public override string ToString()
     {
         // Placeholders 0 to 2 map to reason, type and range in that order.
-        return string.Format((IFormatProvider) null, ResourceStrings.GetString(9191 /*0x23E7*/), (object) this.reason, (object) this.type, (object) this.range);
+        return string.Format(null, ResourceStrings.GetString(9191 /*0x23E7*/), this.reason, this.type, this.range);
     }
 }
 
@@ -384,7 +384,7 @@ internal sealed class CacheChangeStats<TTotalChanges, TCount, TReplaced, TAdds, 
     [DebuggerHidden]
     public override bool Equals(object obj)
     {
-        if (this == (object) obj)
+        if (this == obj)
             return true;
         var anonymousObject = obj as CacheChangeStats<TTotalChanges, TCount, TReplaced, TAdds, TRefreshes, TRemoves>;
         // All six fields must be equal. Equality is by value, so two separate snapshots with the
@@ -406,7 +406,7 @@ internal sealed class CacheChangeStats<TTotalChanges, TCount, TReplaced, TAdds, 
     {
         // The format must reference only placeholders 0 to 5, in the order total changes, count,
         // replaced, adds, refreshes, removes.
-        return string.Format((IFormatProvider) null, ResourceStrings.GetString(9171 /*0x23D3*/), (object) this.totalChanges, (object) this.count, (object) this.replaced, (object) this.adds, (object) this.refreshes, (object) this.removes);
+        return string.Format(null, ResourceStrings.GetString(9171 /*0x23D3*/), (object) this.totalChanges, (object) this.count, (object) this.replaced, (object) this.adds, (object) this.refreshes, (object) this.removes);
     }
 }
 

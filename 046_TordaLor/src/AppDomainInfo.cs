@@ -25,7 +25,7 @@ internal sealed class AppDomainInfo<TId, TFriendlyName, TBaseDirectory, TDynamic
         AppDomainInfo<TId, TFriendlyName, TBaseDirectory, TDynamicDirectory> other = obj as AppDomainInfo<TId, TFriendlyName, TBaseDirectory, TDynamicDirectory>;
         // The same instance is equal at once. A null argument or an object of another closed
         // generic type fails the cast and yields false.
-        if ((object)this != (object)other)
+        if (this != other)
         {
             if (other != null)
             {
@@ -67,19 +67,19 @@ internal sealed class AppDomainInfo<TId, TFriendlyName, TBaseDirectory, TDynamic
         int num = 0;
         TId id = Id;
         // A null value is passed as null, which string.Format prints as empty.
-        obj2[num] = (((object)id != null) ? id.ToString() : null);
+        obj2[num] = ((id != null) ? id.ToString() : null);
         object[] obj3 = obj;
         int num2 = 1;
         TFriendlyName friendlyName = FriendlyName;
-        obj3[num2] = (((object)friendlyName != null) ? friendlyName.ToString() : null);
+        obj3[num2] = ((friendlyName != null) ? friendlyName.ToString() : null);
         object[] obj4 = obj;
         int num3 = 2;
         TBaseDirectory baseDirectory = BaseDirectory;
-        obj4[num3] = (((object)baseDirectory != null) ? baseDirectory.ToString() : null);
+        obj4[num3] = ((baseDirectory != null) ? baseDirectory.ToString() : null);
         object[] obj5 = obj;
         int num4 = 3;
         TDynamicDirectory dynamicDirectory = DynamicDirectory;
-        obj5[num4] = (((object)dynamicDirectory != null) ? dynamicDirectory.ToString() : null);
+        obj5[num4] = ((dynamicDirectory != null) ? dynamicDirectory.ToString() : null);
         return string.Format(null, format, obj);
     }
 }

@@ -133,6 +133,6 @@ internal sealed class AppDomainInfo2<TId, TFriendlyName, TBaseDirectory, TDynami
         args[3] = dynamicDirectory != null ? dynamicDirectory.ToString() : null;
         // The null provider means the current culture applies to any formatting done by the format
         // string itself.
-        return string.Format((IFormatProvider)null, format, args);
+        return string.Format(null, format, args);
     }
 }

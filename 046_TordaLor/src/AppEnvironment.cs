@@ -204,7 +204,7 @@ internal sealed class AppEnvironment<TAppName, TProfile, TIsAutostart, TAutostar
         AppEnvironment<TAppName, TProfile, TIsAutostart, TAutostartFlag, TAppSupportMail, TAppDomainDirectory, TRoamingAppDataDirectory, TLocalAppDataDirectory, TAppDataDirectory, TTempDirectory, TShowUpdater, TStartupArgs, TIsSafeMode, TIsAdminMode, TApplicationExecutablePath, TApplicationExecutableName> other = obj as AppEnvironment<TAppName, TProfile, TIsAutostart, TAutostartFlag, TAppSupportMail, TAppDomainDirectory, TRoamingAppDataDirectory, TLocalAppDataDirectory, TAppDataDirectory, TTempDirectory, TShowUpdater, TStartupArgs, TIsSafeMode, TIsAdminMode, TApplicationExecutablePath, TApplicationExecutableName>;
         // Reference check first, so comparing an instance with itself returns true without
         // visiting the sixteen fields.
-        if ((object)this == other)
+        if (this == other)
         {
             return true;
         }

@@ -19,7 +19,7 @@ internal sealed class AssemblyLocationPair<TL, TR>
 
     public override bool Equals(object? obj)
     {
-        if ((object)this == obj)
+        if (this == obj)
         {
             return true;
         }
@@ -40,6 +40,6 @@ internal sealed class AssemblyLocationPair<TL, TR>
     {
         // The format string must contain placeholders {0} and {1} only; a higher index throws
         // FormatException.
-        return string.Format((IFormatProvider)null, ResourceStrings.GetString(7835), assembly?.ToString(), Location?.ToString());
+        return string.Format(null, ResourceStrings.GetString(7835), assembly?.ToString(), Location?.ToString());
     }
 }

@@ -112,6 +112,6 @@ internal sealed class CallChainInfo<TEntry, TExecuting, TCalling>
         args[0] = entry != null ? entry.ToString() : null;
         args[1] = executing != null ? executing.ToString() : null;
         args[2] = calling != null ? calling.ToString() : null;
-        return string.Format((IFormatProvider)null, format, args);
+        return string.Format(null, format, args);
     }
 }

@@ -23,7 +23,7 @@ internal sealed class CallSiteInfo<TEntry, TExecuting, TCalling>
         CallSiteInfo<TEntry, TExecuting, TCalling> other = obj as CallSiteInfo<TEntry, TExecuting, TCalling>;
         // Reference equality returns true without comparing fields. Null or a different closed
         // generic type returns false.
-        if ((object)this != (object)other)
+        if (this != other)
         {
             if (other != null)
             {
@@ -58,15 +58,15 @@ internal sealed class CallSiteInfo<TEntry, TExecuting, TCalling>
         int num = 0;
         TEntry entry = Entry;
         // A null frame yields a null argument and prints as an empty string.
-        obj2[num] = (((object)entry != null) ? entry.ToString() : null);
+        obj2[num] = ((entry != null) ? entry.ToString() : null);
         object[] obj3 = obj;
         int num2 = 1;
         TExecuting executing = Executing;
-        obj3[num2] = (((object)executing != null) ? executing.ToString() : null);
+        obj3[num2] = ((executing != null) ? executing.ToString() : null);
         object[] obj4 = obj;
         int num3 = 2;
         TCalling calling = Calling;
-        obj4[num3] = (((object)calling != null) ? calling.ToString() : null);
+        obj4[num3] = ((calling != null) ? calling.ToString() : null);
         return string.Format(null, format, obj);
     }
 }

@@ -23,7 +23,7 @@ internal sealed class ClockProvider<TUtcNow, TNow, TTimeZoneLocal>
         ClockProvider<TUtcNow, TNow, TTimeZoneLocal> other = obj as ClockProvider<TUtcNow, TNow, TTimeZoneLocal>;
         // Reference identity short-circuits to true. Otherwise a null or a different closed
         // generic type fails the 'as' cast and compares unequal.
-        if ((object)this != (object)other)
+        if (this != other)
         {
             if (other != null)
             {
@@ -63,15 +63,15 @@ internal sealed class ClockProvider<TUtcNow, TNow, TTimeZoneLocal>
         TUtcNow utcNow = UtcNow;
         // A null property becomes a null argument, which string.Format renders as an empty string
         // rather than throwing.
-        obj2[num] = (((object)utcNow != null) ? utcNow.ToString() : null);
+        obj2[num] = ((utcNow != null) ? utcNow.ToString() : null);
         object[] obj3 = obj;
         int num2 = 1;
         TNow now = Now;
-        obj3[num2] = (((object)now != null) ? now.ToString() : null);
+        obj3[num2] = ((now != null) ? now.ToString() : null);
         object[] obj4 = obj;
         int num3 = 2;
         TTimeZoneLocal timeZoneLocal = TimeZoneLocal;
-        obj4[num3] = (((object)timeZoneLocal != null) ? timeZoneLocal.ToString() : null);
+        obj4[num3] = ((timeZoneLocal != null) ? timeZoneLocal.ToString() : null);
         return string.Format(null, format, obj);
     }
 }

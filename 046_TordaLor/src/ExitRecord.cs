@@ -19,7 +19,7 @@ internal sealed class ExitRecord<TL, TR>
 
     public override bool Equals(object? obj)
     {
-        if ((object)this == obj)
+        if (this == obj)
         {
             return true;
         }
@@ -38,6 +38,6 @@ internal sealed class ExitRecord<TL, TR>
 
     public override string ToString()
     {
-        return string.Format((IFormatProvider)null, ResourceStrings.GetString(7059), ExitTime?.ToString(), ExitCode?.ToString());
+        return string.Format(null, ResourceStrings.GetString(7059), ExitTime?.ToString(), ExitCode?.ToString());
     }
 }

@@ -79,6 +79,6 @@ internal sealed class FileLockPolicy<TName, TFile, TThreshold, TLockingModel>
             lockingModel?.ToString()
         };
         // A null provider makes string.Format use the current culture.
-        return string.Format((IFormatProvider)null, format, args);
+        return string.Format(null, format, args);
     }
 }

@@ -66,7 +66,7 @@ internal sealed class FileLogOptions<TName, TFile, TThreshold, TLockingModel>
         var other = obj as FileLogOptions<TName, TFile, TThreshold, TLockingModel>;
         // Reference identity short-circuits. After that, each member must match under
         // EqualityComparer<T>.Default, and two null members match.
-        if (!((object)this == (object)other || other != null && global::System.Collections.Generic.EqualityComparer<TName>.Default.Equals(this.___Name, other.___Name)
+        if (!(this == other || other != null && global::System.Collections.Generic.EqualityComparer<TName>.Default.Equals(this.___Name, other.___Name)
                 && global::System.Collections.Generic.EqualityComparer<TFile>.Default.Equals(this.___File, other.___File)
                 && global::System.Collections.Generic.EqualityComparer<TThreshold>.Default.Equals(this.___Threshold, other.___Threshold)
                 && global::System.Collections.Generic.EqualityComparer<TLockingModel>.Default.Equals(this.___LockingModel, other.___LockingModel)))

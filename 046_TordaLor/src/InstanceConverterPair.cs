@@ -19,7 +19,7 @@ internal sealed class InstanceConverterPair<TL, TR>
 
     public override bool Equals(object? obj)
     {
-        if ((object)this == obj)
+        if (this == obj)
         {
             return true;
         }
@@ -48,7 +48,7 @@ internal sealed class InstanceConverterPair<TL, TR>
     {
         // Null components pass as null arguments, which string.Format renders as empty text.
         return string.Format(
-            (IFormatProvider)null,
+            null,
             ResourceStrings.GetString(7502),
             InstanceType?.ToString(),
             this.ConverterType?.ToString());

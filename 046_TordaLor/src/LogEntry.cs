@@ -53,7 +53,7 @@ internal sealed class LogEntry<TLogLevel, TMessage, TException>
     public override bool Equals(object obj)
     {
         LogEntry<TLogLevel, TMessage, TException> other = obj as LogEntry<TLogLevel, TMessage, TException>;
-        if ((object)this == other)
+        if (this == other)
         {
             return true;
         }

@@ -42,7 +42,7 @@ internal sealed class PathStatus<TPath, TExists>
     public override bool Equals(object obj)
     {
         PathStatus<TPath, TExists> other = obj as PathStatus<TPath, TExists>;
-        if ((object)this == other)
+        if (this == other)
         {
             return true;
         }

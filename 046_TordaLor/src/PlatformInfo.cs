@@ -114,6 +114,6 @@ internal sealed class PlatformInfo<TOSVersion, TIs64BitProcess, TIs64BitOperatin
         args[2] = is64BitOperatingSystem != null ? is64BitOperatingSystem.ToString() : null;
         // A null provider lets string.Format use the current culture. The arguments are already
         // strings, so only the format text itself is affected.
-        return string.Format((IFormatProvider)null, format, args);
+        return string.Format(null, format, args);
     }
 }

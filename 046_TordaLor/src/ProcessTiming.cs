@@ -25,7 +25,7 @@ internal sealed class ProcessTiming<TExitCode, TExitTime, TRunTime, TStartTime>
 
     public override bool Equals(object? obj)
     {
-        if ((object)this == obj)
+        if (this == obj)
         {
             return true;
         }
@@ -65,7 +65,7 @@ internal sealed class ProcessTiming<TExitCode, TExitTime, TRunTime, TStartTime>
         // Arguments are passed in field order, so the resource format must reference {0} through
         // {3} with that meaning.
         return string.Format(
-            (IFormatProvider)null,
+            null,
             ResourceStrings.GetString(7102),
             ExitCode?.ToString(),
             ExitTime?.ToString(),

@@ -9,7 +9,7 @@ internal sealed class ReadOnlyArray<T> : System.Collections.IEnumerable, System.
         _items = items;
     }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
-        return ((System.Collections.IEnumerable)_items).GetEnumerator();
+        return _items.GetEnumerator();
     }
     int System.Collections.ICollection.Count {
         get {
@@ -29,7 +29,7 @@ internal sealed class ReadOnlyArray<T> : System.Collections.IEnumerable, System.
         }
     }
     void System.Collections.ICollection.CopyTo(System.Array array, int index) {
-        ((System.Collections.ICollection)_items).CopyTo(array, index);
+        _items.CopyTo(array, index);
     }
     /// <summary>
     /// Reads box value types on the way out. Any write throws, even though a plain array would

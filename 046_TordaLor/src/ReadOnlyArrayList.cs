@@ -36,7 +36,7 @@ internal sealed class ReadOnlyArrayList<T> : IEnumerable, ICollection, IList, IE
 
     void ICollection.CopyTo(Array array, int index)
     {
-        ((ICollection)data).CopyTo(array, index);
+        data.CopyTo(array, index);
     }
 
     /// <summary>

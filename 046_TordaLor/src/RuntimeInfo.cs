@@ -111,6 +111,6 @@ internal sealed class RuntimeInfo<TFrameworkDescription, TOSDescription, TOSVers
         args[0] = frameworkDescription != null ? frameworkDescription.ToString() : null;
         args[1] = osDescription != null ? osDescription.ToString() : null;
         args[2] = osVersion != null ? osVersion.ToString() : null;
-        return string.Format((IFormatProvider)null, format, args);
+        return string.Format(null, format, args);
     }
 }

@@ -54,7 +54,7 @@ internal sealed class TextSearchCriteria<TNeedle, THaystack, TMatchCase>
     public override bool Equals(object obj)
     {
         TextSearchCriteria<TNeedle, THaystack, TMatchCase> other = obj as TextSearchCriteria<TNeedle, THaystack, TMatchCase>;
-        if ((object)this == other)
+        if (this == other)
         {
             return true;
         }

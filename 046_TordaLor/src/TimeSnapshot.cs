@@ -111,6 +111,6 @@ internal sealed class TimeSnapshot<TUtcNow, TNow, TTimeZoneLocal>
         args[0] = utcNow != null ? utcNow.ToString() : null;
         args[1] = now != null ? now.ToString() : null;
         args[2] = timeZoneLocal != null ? timeZoneLocal.ToString() : null;
-        return string.Format((IFormatProvider)null, format, args);
+        return string.Format(null, format, args);
     }
 }

@@ -79,7 +79,7 @@ namespace TordaLor.Services
             
                 subject.OnNext(sequence++);
             
-                elapsed = TimeSpan.FromSeconds((float) (Stopwatch.GetTimestamp() - timestamp) / (float) Stopwatch.Frequency);
+                elapsed = TimeSpan.FromSeconds((float) (Stopwatch.GetTimestamp() - timestamp) / Stopwatch.Frequency);
                 lock (gate)
                 {
                     if (timer == null)

@@ -87,7 +87,7 @@ internal sealed class RepeatingTimerSource : DisposableReactiveObject, IObservab
             long timestamp = Stopwatch.GetTimestamp();
             // tickIndex is touched only here, and ticks never overlap, so it needs no lock.
             subject.OnNext(tickIndex++);
-            timeSpan = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - timestamp) / (float)Stopwatch.Frequency);
+            timeSpan = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - timestamp) / Stopwatch.Frequency);
             lock (gate)
             {
                 if (timer != null)

@@ -164,7 +164,7 @@ internal sealed class SequentialTimer :
             // Converts Stopwatch ticks to seconds. For example, 3,000,000 ticks at a frequency of
             // 10,000,000 gives 0.3 s. The float casts limit precision, which matters little at
             // timer scale.
-            elapsed = TimeSpan.FromSeconds((float) (Stopwatch.GetTimestamp() - timestamp) / (float) Stopwatch.Frequency);
+            elapsed = TimeSpan.FromSeconds((float) (Stopwatch.GetTimestamp() - timestamp) / Stopwatch.Frequency);
             lock (_gate)
             {
                 // Checked again because dispose may have run while observers were executing.

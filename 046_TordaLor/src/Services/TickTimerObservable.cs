@@ -126,7 +126,7 @@ internal sealed class TickTimerObservable : DisposableReactiveObject, IObservabl
                 Log.Debug($"{ResourceStrings.GetString(31447)}{this}{ResourceStrings.GetString(16474)}");
             }
             // Handler time, measured with Stopwatch ticks and turned into seconds.
-            elapsed = TimeSpan.FromSeconds((float) (Stopwatch.GetTimestamp() - startTimestamp) / (float) Stopwatch.Frequency);
+            elapsed = TimeSpan.FromSeconds((float) (Stopwatch.GetTimestamp() - startTimestamp) / Stopwatch.Frequency);
 
             // Checked again because disposal may have happened while subscribers ran.
             lock (gate)

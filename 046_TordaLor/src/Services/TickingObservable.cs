@@ -96,7 +96,7 @@ namespace TordaLor.Services
                 Log.Debug(() => $"[{this}] Tick processing done");
 
                 // Elapsed time of OnNext, used to shorten the next wait.
-                processingDuration = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - timestamp) / (float)Stopwatch.Frequency);
+                processingDuration = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - timestamp) / Stopwatch.Frequency);
                 lock (gate)
                 {
                     if (timer == null)

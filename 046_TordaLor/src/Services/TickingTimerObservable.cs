@@ -111,7 +111,7 @@ internal sealed class TickingTimerObservable : DisposableReactiveObject, IObserv
 
             // Elapsed time of the OnNext call, including all subscriber work, in seconds from
             // Stopwatch ticks.
-            timeSpan = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - timestamp) / (float)Stopwatch.Frequency);
+            timeSpan = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - timestamp) / Stopwatch.Frequency);
             lock (gate)
             {
                 // Disposal may happen while subscribers run; checking again avoids calling Change

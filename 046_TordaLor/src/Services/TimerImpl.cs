@@ -121,7 +121,7 @@ internal sealed class TimerImpl : DisposableReactiveObject, IObservable<long>
                 Log.Debug($"Table timer event {this}, OnNext done, restarting...");
             }
 
-            lastStopwatch = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - stopwatch) / (float)Stopwatch.Frequency);
+            lastStopwatch = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - stopwatch) / Stopwatch.Frequency);
             lock (originalLockObject)
             {
                 // Dispose may have run while OnNext was executing; without this check Change would

@@ -81,7 +81,7 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
             // Subscribers run synchronously here, so t1 measures their total handling time.
             _onTimer.OnNext(eventCycle++);
 
-            t1 = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - t2) / (float)Stopwatch.Frequency);
+            t1 = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - t2) / Stopwatch.Frequency);
             lock (_sync)
             {
                 var timer = Timer;
@@ -109,7 +109,7 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
     public IDisposable Subscribe(IObserver<long> observer)
     {
         // Synchronize on the same lock serializes delivery with disposal and rescheduling.
-        return ((IObservable<long>)_onTimer).Synchronize(_sync).Subscribe(observer);
+        return _onTimer.Synchronize(_sync).Subscribe(observer);
     }
 
     protected override void FormatToString(ToStringBuilder builder)
