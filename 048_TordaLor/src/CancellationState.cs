@@ -39,7 +39,7 @@ internal sealed class CancellationState<TIsCancellationRequested, TCanBeCanceled
         CancellationState<TIsCancellationRequested, TCanBeCanceled>? state = other as CancellationState<TIsCancellationRequested, TCanBeCanceled>;
         // Both members must match under their default comparers, so two separately built states
         // with the same flags are equal.
-        return ((object)this == state) || (state != null && EqualityComparer<TIsCancellationRequested>.Default.Equals(this.isCancellationRequestedValue, state.isCancellationRequestedValue) && EqualityComparer<TCanBeCanceled>.Default.Equals(this.canBeCanceledValue, state.canBeCanceledValue));
+        return (this == state) || (state != null && EqualityComparer<TIsCancellationRequested>.Default.Equals(this.isCancellationRequestedValue, state.isCancellationRequestedValue) && EqualityComparer<TCanBeCanceled>.Default.Equals(this.canBeCanceledValue, state.canBeCanceledValue));
     }
     [DebuggerHidden]
     public override int GetHashCode()

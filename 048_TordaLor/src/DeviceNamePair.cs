@@ -39,7 +39,7 @@ internal sealed class DeviceNamePair<TDevice, TFriendlyName>
         DeviceNamePair<TDevice, TFriendlyName>? pair = other as DeviceNamePair<TDevice, TFriendlyName>;
         // Reference equality short-circuits first; a null or differently typed argument fails the
         // "as" cast and yields false.
-        return ((object)this == pair) || (pair != null && EqualityComparer<TDevice>.Default.Equals(this.deviceValue, pair.deviceValue) && EqualityComparer<TFriendlyName>.Default.Equals(this.friendlyNameValue, pair.friendlyNameValue));
+        return (this == pair) || (pair != null && EqualityComparer<TDevice>.Default.Equals(this.deviceValue, pair.deviceValue) && EqualityComparer<TFriendlyName>.Default.Equals(this.friendlyNameValue, pair.friendlyNameValue));
     }
     [DebuggerHidden]
     public override int GetHashCode()

@@ -38,7 +38,7 @@ internal sealed class DirectoryFiles<TSourceDirectory, TFiles>
         DirectoryFiles<TSourceDirectory, TFiles>? directoryFiles = other as DirectoryFiles<TSourceDirectory, TFiles>;
         // Files compare by their type's default equality; for a typical collection that is
         // reference equality, so equal contents in different instances are not equal.
-        return ((object)this == directoryFiles) || (directoryFiles != null && EqualityComparer<TSourceDirectory>.Default.Equals(this.sourceDirectoryValue, directoryFiles.sourceDirectoryValue) && EqualityComparer<TFiles>.Default.Equals(this.filesValue, directoryFiles.filesValue));
+        return (this == directoryFiles) || (directoryFiles != null && EqualityComparer<TSourceDirectory>.Default.Equals(this.sourceDirectoryValue, directoryFiles.sourceDirectoryValue) && EqualityComparer<TFiles>.Default.Equals(this.filesValue, directoryFiles.filesValue));
     }
     [DebuggerHidden]
     public override int GetHashCode()

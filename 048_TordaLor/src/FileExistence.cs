@@ -38,7 +38,7 @@ internal sealed class FileExistence<TFullName, TExists>
     {
         FileExistence<TFullName, TExists>? existence = other as FileExistence<TFullName, TExists>;
         // Two snapshots of the same path differ if their existence flags differ.
-        return ((object)this == existence) || (existence != null && EqualityComparer<TFullName>.Default.Equals(this.fullNameValue, existence.fullNameValue) && EqualityComparer<TExists>.Default.Equals(this.existsValue, existence.existsValue));
+        return (this == existence) || (existence != null && EqualityComparer<TFullName>.Default.Equals(this.fullNameValue, existence.fullNameValue) && EqualityComparer<TExists>.Default.Equals(this.existsValue, existence.existsValue));
     }
     [DebuggerHidden]
     public override int GetHashCode()

@@ -86,7 +86,7 @@ internal sealed class ForegroundRejection<TReason, TForegroundWindow>
     {
         // Two format slots: the reason first, then the window. A null component is shown as empty
         // text.
-        return string.Format((IFormatProvider)null, StringTable.GetString(4511), new object[]
+        return string.Format(null, StringTable.GetString(4511), new object[]
         {
             (reason == null) ? null : reason.ToString(),
             (foregroundWindow == null) ? null : foregroundWindow.ToString()

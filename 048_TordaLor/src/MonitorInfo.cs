@@ -172,7 +172,7 @@ internal sealed class MonitorInfo<TDeviceName, TPrimary, TPageScale, TSystemBoun
     {
         // Seven format slots in declaration order. Null fields format as empty text, and bounds
         // appear through their own ToString.
-        return string.Format((IFormatProvider)null, StringTable.GetString(4187), new object[]
+        return string.Format(null, StringTable.GetString(4187), new object[]
         {
             (deviceName == null) ? null : deviceName.ToString(),
             (primary == null) ? null : primary.ToString(),

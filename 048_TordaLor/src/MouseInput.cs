@@ -138,7 +138,7 @@ internal sealed class MouseInput<TPositionX, TPositionY, TButton, TClicks, TDelt
     public override string ToString()
     {
         // Five format slots in field order; null components format as empty text.
-        return string.Format((IFormatProvider)null, StringTable.GetString(4955), new object[]
+        return string.Format(null, StringTable.GetString(4955), new object[]
         {
             (positionX == null) ? null : positionX.ToString(),
             (positionY == null) ? null : positionY.ToString(),

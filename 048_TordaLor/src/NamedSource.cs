@@ -38,7 +38,7 @@ internal sealed class NamedSource<TSourceName, TFullName>
         NamedSource<TSourceName, TFullName>? source = other as NamedSource<TSourceName, TFullName>;
         // Equality uses EqualityComparer defaults, so string members compare ordinally and
         // case-sensitively.
-        return ((object)this == source) || (source != null && EqualityComparer<TSourceName>.Default.Equals(this.sourceNameValue, source.sourceNameValue) && EqualityComparer<TFullName>.Default.Equals(this.fullNameValue, source.fullNameValue));
+        return (this == source) || (source != null && EqualityComparer<TSourceName>.Default.Equals(this.sourceNameValue, source.sourceNameValue) && EqualityComparer<TFullName>.Default.Equals(this.fullNameValue, source.fullNameValue));
     }
     [DebuggerHidden]
     public override int GetHashCode()

@@ -58,7 +58,7 @@ internal sealed class ProductIdentity<TName, TProductGuid, TManufacturerGuid, TN
         ProductIdentity<TName, TProductGuid, TManufacturerGuid, TNameGuid>? identity = other as ProductIdentity<TName, TProductGuid, TManufacturerGuid, TNameGuid>;
         // Comparison stops at the first differing member, in declaration order; all four must
         // match.
-        return ((object)this == identity) || (identity != null && EqualityComparer<TName>.Default.Equals(this.nameValue, identity.nameValue) && EqualityComparer<TProductGuid>.Default.Equals(this.productGuidValue, identity.productGuidValue) && EqualityComparer<TManufacturerGuid>.Default.Equals(this.manufacturerGuidValue, identity.manufacturerGuidValue) && EqualityComparer<TNameGuid>.Default.Equals(this.nameGuidValue, identity.nameGuidValue));
+        return (this == identity) || (identity != null && EqualityComparer<TName>.Default.Equals(this.nameValue, identity.nameValue) && EqualityComparer<TProductGuid>.Default.Equals(this.productGuidValue, identity.productGuidValue) && EqualityComparer<TManufacturerGuid>.Default.Equals(this.manufacturerGuidValue, identity.manufacturerGuidValue) && EqualityComparer<TNameGuid>.Default.Equals(this.nameGuidValue, identity.nameGuidValue));
     }
     [DebuggerHidden]
     public override int GetHashCode()

@@ -69,7 +69,7 @@ internal sealed class ProductRegistration<TProductName, TManufacturerGuid, TName
         ProductRegistration<TProductName, TManufacturerGuid, TNameGuid, TProductGuid, TChannels>? registration = other as ProductRegistration<TProductName, TManufacturerGuid, TNameGuid, TProductGuid, TChannels>;
         // Equality requires all five members to match, including channels, whose default equality
         // may be by reference for collection types.
-        return ((object)this == registration) || (registration != null && EqualityComparer<TProductName>.Default.Equals(productNameValue, registration.productNameValue) && EqualityComparer<TManufacturerGuid>.Default.Equals(manufacturerGuidValue, registration.manufacturerGuidValue) && EqualityComparer<TNameGuid>.Default.Equals(nameGuidValue, registration.nameGuidValue) && EqualityComparer<TProductGuid>.Default.Equals(productGuidValue, registration.productGuidValue) && EqualityComparer<TChannels>.Default.Equals(channelsValue, registration.channelsValue));
+        return (this == registration) || (registration != null && EqualityComparer<TProductName>.Default.Equals(productNameValue, registration.productNameValue) && EqualityComparer<TManufacturerGuid>.Default.Equals(manufacturerGuidValue, registration.manufacturerGuidValue) && EqualityComparer<TNameGuid>.Default.Equals(nameGuidValue, registration.nameGuidValue) && EqualityComparer<TProductGuid>.Default.Equals(productGuidValue, registration.productGuidValue) && EqualityComparer<TChannels>.Default.Equals(channelsValue, registration.channelsValue));
     }
     [DebuggerHidden]
     public override int GetHashCode()

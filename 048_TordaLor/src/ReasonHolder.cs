@@ -45,7 +45,7 @@ internal sealed class ReasonHolder<TReason>
     [System.Diagnostics.DebuggerHidden]
     public override string ToString()
     {
-        return string.Format((IFormatProvider)null, StringTable.GetString(5038), new object[]
+        return string.Format(null, StringTable.GetString(5038), new object[]
         {
             (reason == null) ? null : reason.ToString()
         });

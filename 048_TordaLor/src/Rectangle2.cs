@@ -124,7 +124,7 @@ internal sealed class Rectangle2<TOriginX, TOriginY, TWidth, THeight>
         // Null components are passed as null, and string.Format renders them as empty text. The
         // formatted string therefore has four slots in this order: origin X, origin Y, width,
         // height.
-        return string.Format((IFormatProvider)null, StringTable.GetString(4666), new object[]
+        return string.Format(null, StringTable.GetString(4666), new object[]
         {
             (originX == null) ? null : originX.ToString(),
             (originY == null) ? null : originY.ToString(),

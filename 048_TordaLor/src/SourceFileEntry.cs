@@ -35,7 +35,7 @@ internal sealed class SourceFileEntry<TSourceDirectory, TSourceFile>
     {
         SourceFileEntry<TSourceDirectory, TSourceFile>? entry = other as SourceFileEntry<TSourceDirectory, TSourceFile>;
         // Both the directory and the file must match for two entries to be equal.
-        return ((object)this == entry) || (entry != null && EqualityComparer<TSourceDirectory>.Default.Equals(this.sourceDirectoryValue, entry.sourceDirectoryValue) && EqualityComparer<TSourceFile>.Default.Equals(this.sourceFileValue, entry.sourceFileValue));
+        return (this == entry) || (entry != null && EqualityComparer<TSourceDirectory>.Default.Equals(this.sourceDirectoryValue, entry.sourceDirectoryValue) && EqualityComparer<TSourceFile>.Default.Equals(this.sourceFileValue, entry.sourceFileValue));
     }
     [DebuggerHidden]
     public override int GetHashCode()

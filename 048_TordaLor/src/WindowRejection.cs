@@ -85,7 +85,7 @@ internal sealed class WindowRejection<TWindowHandle, TReason>
     public override string ToString()
     {
         // Two format slots, handle first, then reason. Null components format as empty text.
-        return string.Format((IFormatProvider)null, StringTable.GetString(6083), new object[]
+        return string.Format(null, StringTable.GetString(6083), new object[]
         {
             (windowHandle == null) ? null : windowHandle.ToString(),
             (reason == null) ? null : reason.ToString()

@@ -110,7 +110,7 @@ internal sealed class WebHttpClient : IHttpClient
             Log.Debug($"Sending GET request to {url}...");
         }
             
-        var request = (HttpWebRequest) WebRequest.CreateHttp(url);
+        var request = WebRequest.CreateHttp(url);
         request.Method = "GET";
         // A new container is made for each request. Cookies the server sets stay in it and never
         // flow back into Cookies.
@@ -145,7 +145,7 @@ internal sealed class WebHttpClient : IHttpClient
             Log.Debug($@"Request Params: {postData.SplitTrim('&').DumpToString()}");
         }
 
-        var request = (HttpWebRequest) WebRequest.CreateHttp(url);
+        var request = WebRequest.CreateHttp(url);
         request.Method = "POST";
         request.AllowAutoRedirect = true;
         request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;

@@ -55,7 +55,7 @@ namespace TordaLor.Native {
         {
             // Null fields are turned into null arguments, which string.Format shows as empty text.
             // This keeps ToString from throwing on unset values.
-            return string.Format(null, ResourceStrings.GetString(21978), (!((object)isCancellationRequestedValue != null)) ? null : isCancellationRequestedValue.ToString(), (!((object)canBeCanceledValue != null)) ? null : canBeCanceledValue.ToString());
+            return string.Format(null, ResourceStrings.GetString(21978), (!(isCancellationRequestedValue != null)) ? null : isCancellationRequestedValue.ToString(), (!(canBeCanceledValue != null)) ? null : canBeCanceledValue.ToString());
         }
     }
 }

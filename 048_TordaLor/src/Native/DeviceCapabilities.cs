@@ -94,7 +94,7 @@ namespace TordaLor.Native {
             // The five arguments are positional and must stay in this order to match the format
             // string's placeholders. Each null value is shown as empty text, and the current
             // culture is used because the provider is null.
-            return string.Format(null, ResourceStrings.GetString(21647), (!((object)productNameValue != null)) ? null : productNameValue.ToString(), (!((object)manufacturerGuidValue != null)) ? null : manufacturerGuidValue.ToString(), (!((object)nameGuidValue != null)) ? null : nameGuidValue.ToString(), (!((object)productGuidValue != null)) ? null : productGuidValue.ToString(), (!((object)channelsValue != null)) ? null : channelsValue.ToString());
+            return string.Format(null, ResourceStrings.GetString(21647), (!(productNameValue != null)) ? null : productNameValue.ToString(), (!(manufacturerGuidValue != null)) ? null : manufacturerGuidValue.ToString(), (!(nameGuidValue != null)) ? null : nameGuidValue.ToString(), (!(productGuidValue != null)) ? null : productGuidValue.ToString(), (!(channelsValue != null)) ? null : channelsValue.ToString());
         }
     }
 }

@@ -82,7 +82,7 @@ namespace TordaLor.Native {
         {
             // Four arguments are filled positionally, so their order must match the placeholders
             // in the format string. Nulls render as empty text.
-            return string.Format(null, ResourceStrings.GetString(21845), (!((object)nameValue != null)) ? null : nameValue.ToString(), (!((object)productGuidValue != null)) ? null : productGuidValue.ToString(), (!((object)manufacturerGuidValue != null)) ? null : manufacturerGuidValue.ToString(), (!((object)nameGuidValue != null)) ? null : nameGuidValue.ToString());
+            return string.Format(null, ResourceStrings.GetString(21845), (!(nameValue != null)) ? null : nameValue.ToString(), (!(productGuidValue != null)) ? null : productGuidValue.ToString(), (!(manufacturerGuidValue != null)) ? null : manufacturerGuidValue.ToString(), (!(nameGuidValue != null)) ? null : nameGuidValue.ToString());
         }
     }
 }

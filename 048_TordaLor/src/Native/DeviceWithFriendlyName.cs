@@ -54,7 +54,7 @@ namespace TordaLor.Native {
         {
             // A null field is passed as null, and string.Format renders it as empty text instead
             // of throwing. The null provider means the current culture is used.
-            return string.Format(null, ResourceStrings.GetString(21761), (!((object)deviceValue != null)) ? null : deviceValue.ToString(), (!((object)friendlyNameValue != null)) ? null : friendlyNameValue.ToString());
+            return string.Format(null, ResourceStrings.GetString(21761), (!(deviceValue != null)) ? null : deviceValue.ToString(), (!(friendlyNameValue != null)) ? null : friendlyNameValue.ToString());
         }
     }
 }

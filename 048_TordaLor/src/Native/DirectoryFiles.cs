@@ -54,7 +54,7 @@ namespace TordaLor.Native {
         {
             // Null fields format as empty text. The files value is shown through its own ToString,
             // whatever that type produces.
-            return string.Format(null, ResourceStrings.GetString(21601), (!((object)sourceDirectoryValue != null)) ? null : sourceDirectoryValue.ToString(), (!((object)filesValue != null)) ? null : filesValue.ToString());
+            return string.Format(null, ResourceStrings.GetString(21601), (!(sourceDirectoryValue != null)) ? null : sourceDirectoryValue.ToString(), (!(filesValue != null)) ? null : filesValue.ToString());
         }
     }
 }

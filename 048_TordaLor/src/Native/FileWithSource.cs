@@ -54,7 +54,7 @@ namespace TordaLor.Native {
         {
             // Nulls are passed through as null arguments, which string.Format renders as empty.
             // This avoids calling ToString on a missing value.
-            return string.Format(null, ResourceStrings.GetString(21560), (!((object)targetValue != null)) ? null : targetValue.ToString(), (!((object)sourceFileValue != null)) ? null : sourceFileValue.ToString());
+            return string.Format(null, ResourceStrings.GetString(21560), (!(targetValue != null)) ? null : targetValue.ToString(), (!(sourceFileValue != null)) ? null : sourceFileValue.ToString());
         }
     }
 }

@@ -47,12 +47,12 @@ internal sealed class HookEventSources : DisposableReactiveObject, IHookEventSou
         applicationHook = TordaLor.Scaffolding.ObjectExtensions.AddTo<HookEventSources.SharedHookSource, IDisposable>(new HookEventSources.SharedHookSource(() => new HookEventSources.HookEventsInstance(nameof (applicationHook), applicationHookFactory)), this.Anchors);
         // Attaching after both fields are assigned keeps the bindings from seeing a null source;
         // disposing Anchors detaches them.
-        this.Anchors.Add((IDisposable)HookEventSources.Binder.Attach(this));
+        this.Anchors.Add(HookEventSources.Binder.Attach(this));
         // SubscribeOn runs both subscription and its disposal on the scheduler, so hook creation
         // and release happen on the scheduler's thread; Release throws unless both land on the
         // same thread.
-        this.System = (IObservable<IKeyboardMouseEvents>)Observable.SubscribeOn<IKeyboardMouseEvents>(this.systemHook.Source, scheduler);
-        this.Application = (IObservable<IKeyboardMouseEvents>)Observable.SubscribeOn<IKeyboardMouseEvents>(this.applicationHook.Source, scheduler);
+        this.System = Observable.SubscribeOn<IKeyboardMouseEvents>(this.systemHook.Source, scheduler);
+        this.Application = Observable.SubscribeOn<IKeyboardMouseEvents>(this.applicationHook.Source, scheduler);
     }
 
     public IObservable<IKeyboardMouseEvents> System { get; }
@@ -103,12 +103,12 @@ internal sealed class HookEventSources : DisposableReactiveObject, IHookEventSou
         {
             this.gate = new object();
             this.factory = factory;
-            this.source = Observable.Create<IKeyboardMouseEvents>((Func<IObserver<IKeyboardMouseEvents>, IDisposable>) (observer =>
+            this.source = Observable.Create<IKeyboardMouseEvents>(observer =>
             {
                 CompositeDisposable anchors = new CompositeDisposable();
                 // Teardown runs when a subscriber disposes; refCount and instance change only
                 // under gate.
-                Disposable.Create((Action) (() =>
+                Disposable.Create(() =>
                 {
                     lock (this.gate)
                     {
@@ -137,7 +137,7 @@ internal sealed class HookEventSources : DisposableReactiveObject, IHookEventSou
                         this.instance = null;
                         this.IsActive = false;
                     }
-                })).AddTo(anchors);
+                }).AddTo(anchors);
                 lock (this.gate)
                 {
                     HookEventSources.SharedHookSource.Log.Info(
@@ -165,7 +165,7 @@ internal sealed class HookEventSources : DisposableReactiveObject, IHookEventSou
                 }
 
                 return anchors;
-            }));
+            });
         }
 
         public int RefCount => this.refCount;
@@ -248,7 +248,7 @@ internal sealed class HookEventSources : DisposableReactiveObject, IHookEventSou
             if (currentThreadId != this.threadId) 
                 throw new InvalidOperationException(
                     $"Cannot release {this} in different thread, initialized: {this.threadId}, actual:{currentThreadId}");
-            ((IDisposable) this.Source).Dispose();
+            this.Source.Dispose();
             HookEventSources.Log.Info($"[DISPOSING] Disposed hook {this}");
         }
     }

@@ -243,7 +243,7 @@ internal sealed class KeyboardHookManager : DisposableReactiveObject, IHookEvent
                 Log.Warn($"Hook must be disposed on the thread it was created on, expected thread {threadId}, actual {currentThreadId}");
                 throw new InvalidOperationException($"[Hook.Resource {this}] Hook must be disposed on the thread it was created on, expected thread {threadId}, actual {currentThreadId}");
             }
-            ((IDisposable) Source).Dispose();
+            Source.Dispose();
             Log.Info($"[Hook.Resource {this}] Disposed hook");
         }
 

@@ -35,7 +35,7 @@ internal sealed class LocationChangeBoundsTrackerFactory : IWindowBoundsTrackerF
             .WhenWindowEventTriggered
             .Where(x => x.WindowHandle == windowHandle.Handle)
             .StartWithDefault()
-            .Select(x => (Rectangle?)UnsafeNative.RetrieveWindowRectangle(windowHandle.Handle))
+            .Select(x => UnsafeNative.RetrieveWindowRectangle(windowHandle.Handle))
             .DistinctUntilChanged();
     }
 

@@ -24,7 +24,7 @@ internal sealed class NativeWindowBoundsTrackerFactory(IFactory<IWinEventHookWra
             .WhenWindowEventTriggered
             .Where(x => x.WindowHandle == value.Handle)
             .StartWithDefault()
-            .Select(_ => (Rectangle?) UnsafeNative.RetrieveWindowRectangle(value.Handle))
+            .Select(_ => UnsafeNative.RetrieveWindowRectangle(value.Handle))
             .DistinctUntilChanged();
     }
 

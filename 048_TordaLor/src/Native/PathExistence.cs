@@ -54,7 +54,7 @@ namespace TordaLor.Native {
         {
             // Either field may be null, and string.Format prints it as empty text. The current
             // culture applies because no provider is given.
-            return string.Format(null, ResourceStrings.GetString(22482), (!((object)fullNameValue != null)) ? null : fullNameValue.ToString(), (!((object)existsValue != null)) ? null : existsValue.ToString());
+            return string.Format(null, ResourceStrings.GetString(22482), (!(fullNameValue != null)) ? null : fullNameValue.ToString(), (!(existsValue != null)) ? null : existsValue.ToString());
         }
     }
 }

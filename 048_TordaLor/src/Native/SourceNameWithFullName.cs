@@ -54,7 +54,7 @@ namespace TordaLor.Native {
         {
             // Null values become empty text in the formatted output rather than causing a
             // NullReferenceException.
-            return string.Format(null, ResourceStrings.GetString(22405), (!((object)sourceNameValue != null)) ? null : sourceNameValue.ToString(), (!((object)fullNameValue != null)) ? null : fullNameValue.ToString());
+            return string.Format(null, ResourceStrings.GetString(22405), (!(sourceNameValue != null)) ? null : sourceNameValue.ToString(), (!(fullNameValue != null)) ? null : fullNameValue.ToString());
         }
     }
 }

@@ -24,7 +24,7 @@ internal sealed class WindowBoundsTrackerFactory(IFactory<IWinEventHookWrapper, 
             .WhenWindowEventTriggered
             .Where(x => x.WindowHandle == windowHandle.Handle)
             .StartWithDefault()
-            .Select(x => (Rectangle?)UnsafeNative.RetrieveWindowRectangle(windowHandle.Handle))
+            .Select(x => UnsafeNative.RetrieveWindowRectangle(windowHandle.Handle))
             .DistinctUntilChanged();
     }
     

@@ -35,7 +35,7 @@ namespace TordaLor.Native
                 .WhenWindowEventTriggered
                 .Where(x => x.WindowHandle == window.Handle)
                 .StartWithDefault()
-                .Select(x => (Rectangle?)UnsafeNative.RetrieveWindowRectangle(window.Handle))
+                .Select(x => UnsafeNative.RetrieveWindowRectangle(window.Handle))
                 .DistinctUntilChanged();
         }
 
