@@ -22,7 +22,7 @@ internal sealed partial class ListDropHandler : DefaultDropHandler
 
         if ((dropInfo.VisualTargetItem != null
                 ? GongSolutions.Wpf.DragDrop.DragDrop.GetDragSourceIgnore(dropInfo.VisualTargetItem)
-                : (bool?) null) == true)
+                : null) == true)
         {
             return;
         }

@@ -107,7 +107,7 @@ internal sealed class MessageBoxService : DisposableReactiveObject, IMessageBoxS
         // result and ends the wait.
         var dds = new CapturingCloseController<T>();
         var ddds = new ForwardingCloseController<T>(dds, new CloseController<T>(_ => dialog.Close()));
-        ((ICloseable<T>)content).CloseController = ddds;
+        content.CloseController = ddds;
         dialog.Title = title;
         await OpenHost(dialog);
         // If the host is closed without the content closing itself, this returns whatever the

@@ -34,7 +34,7 @@ namespace TordaLor.RegionSelector.Services
             System.Reactive.Concurrency.Scheduler.Schedule(uiScheduler, () =>
             {
                 Log.Debug(static () => "Initialized service");
-                TordaLor.Scaffolding.ObjectExtensions.AddTo<System.IDisposable, System.IDisposable>(overlayWindowController.RegisterChild(selectorViewModel), (System.Collections.Generic.ICollection<System.IDisposable>)Anchors);
+                TordaLor.Scaffolding.ObjectExtensions.AddTo<System.IDisposable, System.IDisposable>(overlayWindowController.RegisterChild(selectorViewModel), Anchors);
             });
         }
 
