@@ -62,24 +62,16 @@ internal sealed class AppDomainInfo<TId, TFriendlyName, TBaseDirectory, TDynamic
         // The format resolved from this id must have placeholders 0 to 3 in property order. A
         // placeholder above 3 makes string.Format throw FormatException.
         string format = ResourceStrings.GetString(24695);
-        object[] obj = new object[4];
-        object[] obj2 = obj;
-        int num = 0;
+        object[] args = new object[4];
         TId id = Id;
         // A null value is passed as null, which string.Format prints as empty.
-        obj2[num] = ((id != null) ? id.ToString() : null);
-        object[] obj3 = obj;
-        int num2 = 1;
+        args[0] = ((id != null) ? id.ToString() : null);
         TFriendlyName friendlyName = FriendlyName;
-        obj3[num2] = ((friendlyName != null) ? friendlyName.ToString() : null);
-        object[] obj4 = obj;
-        int num3 = 2;
+        args[1] = ((friendlyName != null) ? friendlyName.ToString() : null);
         TBaseDirectory baseDirectory = BaseDirectory;
-        obj4[num3] = ((baseDirectory != null) ? baseDirectory.ToString() : null);
-        object[] obj5 = obj;
-        int num4 = 3;
+        args[2] = ((baseDirectory != null) ? baseDirectory.ToString() : null);
         TDynamicDirectory dynamicDirectory = DynamicDirectory;
-        obj5[num4] = ((dynamicDirectory != null) ? dynamicDirectory.ToString() : null);
-        return string.Format(null, format, obj);
+        args[3] = ((dynamicDirectory != null) ? dynamicDirectory.ToString() : null);
+        return string.Format(null, format, args);
     }
 }

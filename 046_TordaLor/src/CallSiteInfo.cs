@@ -53,20 +53,14 @@ internal sealed class CallSiteInfo<TEntry, TExecuting, TCalling>
     {
         // The resolved format supplies placeholders 0 to 2 for entry, executing and calling.
         string format = ResourceStrings.GetString(24743);
-        object[] obj = new object[3];
-        object[] obj2 = obj;
-        int num = 0;
+        object[] args = new object[3];
         TEntry entry = Entry;
         // A null frame yields a null argument and prints as an empty string.
-        obj2[num] = ((entry != null) ? entry.ToString() : null);
-        object[] obj3 = obj;
-        int num2 = 1;
+        args[0] = ((entry != null) ? entry.ToString() : null);
         TExecuting executing = Executing;
-        obj3[num2] = ((executing != null) ? executing.ToString() : null);
-        object[] obj4 = obj;
-        int num3 = 2;
+        args[1] = ((executing != null) ? executing.ToString() : null);
         TCalling calling = Calling;
-        obj4[num3] = ((calling != null) ? calling.ToString() : null);
-        return string.Format(null, format, obj);
+        args[2] = ((calling != null) ? calling.ToString() : null);
+        return string.Format(null, format, args);
     }
 }

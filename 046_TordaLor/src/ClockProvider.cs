@@ -57,21 +57,15 @@ internal sealed class ClockProvider<TUtcNow, TNow, TTimeZoneLocal>
         // The format text is resolved by id at each call, and fills placeholders 0 to 2 in
         // property order.
         string format = ResourceStrings.GetString(25485);
-        object[] obj = new object[3];
-        object[] obj2 = obj;
-        int num = 0;
+        object[] args = new object[3];
         TUtcNow utcNow = UtcNow;
         // A null property becomes a null argument, which string.Format renders as an empty string
         // rather than throwing.
-        obj2[num] = ((utcNow != null) ? utcNow.ToString() : null);
-        object[] obj3 = obj;
-        int num2 = 1;
+        args[0] = ((utcNow != null) ? utcNow.ToString() : null);
         TNow now = Now;
-        obj3[num2] = ((now != null) ? now.ToString() : null);
-        object[] obj4 = obj;
-        int num3 = 2;
+        args[1] = ((now != null) ? now.ToString() : null);
         TTimeZoneLocal timeZoneLocal = TimeZoneLocal;
-        obj4[num3] = ((timeZoneLocal != null) ? timeZoneLocal.ToString() : null);
-        return string.Format(null, format, obj);
+        args[2] = ((timeZoneLocal != null) ? timeZoneLocal.ToString() : null);
+        return string.Format(null, format, args);
     }
 }

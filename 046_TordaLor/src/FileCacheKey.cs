@@ -40,11 +40,11 @@ internal sealed class FileCacheKey<TTarget, TSource, TQuery, TOutput>
     {
         // Seed-and-multiply combining; the arithmetic may wrap on overflow, which only changes the
         // hash value.
-        var num = 904936100;
-        num = num * -1521134295 + EqualityComparer<TTarget>.Default.GetHashCode(Name);
-        num = num * -1521134295 + EqualityComparer<TSource>.Default.GetHashCode(File);
-        num = num * -1521134295 + EqualityComparer<TQuery>.Default.GetHashCode(Threshold);
-        return num * -1521134295 + EqualityComparer<TOutput>.Default.GetHashCode(LockingModel);
+        var hash = 904936100;
+        hash = hash * -1521134295 + EqualityComparer<TTarget>.Default.GetHashCode(Name);
+        hash = hash * -1521134295 + EqualityComparer<TSource>.Default.GetHashCode(File);
+        hash = hash * -1521134295 + EqualityComparer<TQuery>.Default.GetHashCode(Threshold);
+        return hash * -1521134295 + EqualityComparer<TOutput>.Default.GetHashCode(LockingModel);
     }
 
     public override string ToString()

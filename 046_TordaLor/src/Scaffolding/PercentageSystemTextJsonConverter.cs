@@ -19,8 +19,8 @@ internal sealed class PercentageSystemTextJsonConverter : JsonConverter<Percenta
                 return new Percentage(result);
             // This is the fallback when the single read fails. The cast turns a double beyond
             // float range into infinity.
-            if (reader.TryGetDouble(out var result2))
-                return new Percentage((float)result2);
+            if (reader.TryGetDouble(out var doubleResult))
+                return new Percentage((float)doubleResult);
             throw new JsonException(ResourceStrings.GetString(3063));
         }
 
@@ -41,23 +41,23 @@ internal sealed class PercentageSystemTextJsonConverter : JsonConverter<Percenta
                 if (rootElement.ValueKind != JsonValueKind.Object)
                     throw new JsonException(ResourceStrings.GetString(3114));
 
-                if (!TryGetProperty(rootElement, ResourceStrings.GetString(3278), out var value2))
+                if (!TryGetProperty(rootElement, ResourceStrings.GetString(3278), out var valueElement))
                     throw new JsonException(ResourceStrings.GetString(3335));
 
-                var valueKind = value2.ValueKind;
+                var valueKind = valueElement.ValueKind;
                 if (valueKind == JsonValueKind.Number)
                 {
-                    if (value2.TryGetSingle(out var result))
+                    if (valueElement.TryGetSingle(out var result))
                         return new Percentage(result);
-                    if (value2.TryGetDouble(out var result3))
-                        return new Percentage((float)result3);
+                    if (valueElement.TryGetDouble(out var doubleResult))
+                        return new Percentage((float)doubleResult);
                     throw new JsonException(ResourceStrings.GetString(3401));
                 }
 
                 if (valueKind == JsonValueKind.String)
                 {
-                    var value3 = value2.GetString();
-                    return new Percentage(ParsePercentage(value3));
+                    var text = valueElement.GetString();
+                    return new Percentage(ParsePercentage(text));
                 }
 
                 throw new JsonException(ResourceStrings.GetString(3401));

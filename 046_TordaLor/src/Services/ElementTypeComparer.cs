@@ -30,12 +30,12 @@ namespace TordaLor.Services
             if (parms.Object1 == null || parms.Object2 == null)
                 return;
 
-            var value1 = default(T);
-            var value2 = default(T);
+            var left = default(T);
+            var right = default(T);
             if (parms.Object1 is T o1 && parms.Object2 is T o2)
             {
-                value1 = o1;
-                value2 = o2;
+                left = o1;
+                right = o2;
             } else
             {
                 return;
@@ -44,7 +44,7 @@ namespace TordaLor.Services
 
             // Uses T's default equality, so a type that overrides Equals is compared by that
             // override, not field by field.
-            if (targetEqualityComparer.Equals(value1, value2))
+            if (targetEqualityComparer.Equals(left, right))
             {
                 return;
             }

@@ -32,16 +32,16 @@ internal sealed class EqualityComparerComparer<T> : BaseTypeComparer
         T a, b;
 
         {
-            var obj = parms.Object1;
-            if (!(obj is T))
+            var candidate = parms.Object1;
+            if (!(candidate is T))
                 return;
             
-            a = (T) obj;
-            obj = parms.Object2;
-            if (!(obj is T))
+            a = (T) candidate;
+            candidate = parms.Object2;
+            if (!(candidate is T))
                 return;
             
-            b = (T) obj;
+            b = (T) candidate;
         }
 
         // Equal values record nothing; any inequality adds exactly one difference for this pair.

@@ -63,10 +63,10 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
 
     private void ExecuteTimerCallback([CanBeNull] object state)
     {
-        TimeSpan t1 = TimeSpan.Zero;
+        TimeSpan handlingTime = TimeSpan.Zero;
         try
         {
-            long t2;
+            long startTimestamp;
             lock (_sync)
             {
                 var timer = Timer;
@@ -76,12 +76,12 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
                 // concurrent callback.
                 timer.Change(-1, -1);
             }
-            t2 = Stopwatch.GetTimestamp();
+            startTimestamp = Stopwatch.GetTimestamp();
 
-            // Subscribers run synchronously here, so t1 measures their total handling time.
+            // Subscribers run synchronously here, so handlingTime measures how long they all take.
             _onTimer.OnNext(eventCycle++);
 
-            t1 = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - t2) / Stopwatch.Frequency);
+            handlingTime = TimeSpan.FromSeconds((float)(Stopwatch.GetTimestamp() - startTimestamp) / Stopwatch.Frequency);
             lock (_sync)
             {
                 var timer = Timer;
@@ -93,7 +93,7 @@ internal sealed class TimerObservable : DisposableReactiveObject, IObservable<lo
                 // Example: interval 100 ms, callback 30 ms gives a 70 ms wait; a 150 ms callback
                 // clamps to 0.
                 var dueTime = TimeSpan.FromMilliseconds(_keepDuration
-                    ? Math.Max(0.0, _interval.TotalMilliseconds - t1.TotalMilliseconds)
+                    ? Math.Max(0.0, _interval.TotalMilliseconds - handlingTime.TotalMilliseconds)
                     : _interval.TotalMilliseconds);
                 // Zero period keeps it one-shot until the next callback rearms it.
                 timer.Change(dueTime, TimeSpan.Zero);

@@ -31,14 +31,13 @@ namespace TordaLor.Services
         {
             // A null on either side records no difference here.
             if (parms.Object1 is null || parms.Object2 is null) { return;}
-            if (!(parms.Object1 is TValue value)) { return; }
+            if (!(parms.Object1 is TValue left)) { return; }
 
-            if (!(parms.Object2 is TValue variousLeft)) { return; }
-            var value2 = variousLeft;
+            if (!(parms.Object2 is TValue right)) { return; }
             
             // A difference is added only when both values are TValue and the default equality
             // reports them unequal.
-            if (Comparer.Equals(value, value2)) { return; }
+            if (Comparer.Equals(left, right)) { return; }
             AddDifference(parms);
         }
     }

@@ -35,25 +35,25 @@ internal sealed class ValueEqualityTypeComparer<TValue> : BaseTypeComparer
         TValue value1;
         TValue value2;
         {
-            var obj1 = parms.Object1;
+            var object1 = parms.Object1;
 
             // Values that are not TValue are skipped rather than reported.
-            if (!(obj1 is TValue))
+            if (!(object1 is TValue))
             {
                 return;
             }
 
-            value1 = (TValue) obj1;
+            value1 = (TValue) object1;
         }
         {
-            var obj2 = parms.Object2;
+            var object2 = parms.Object2;
 
-            if (!(obj2 is TValue))
+            if (!(object2 is TValue))
             {
                 return;
             }
 
-            value2 = (TValue) obj2;
+            value2 = (TValue) object2;
         }
         if (Comparer.Equals(value1, value2))
         {
