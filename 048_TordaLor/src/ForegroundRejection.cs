@@ -47,9 +47,9 @@ internal sealed class ForegroundRejection<TReason, TForegroundWindow>
         // Reference check first: the same instance is equal without any field comparison.
         if (this != other)
         {
-            bool flag;
-            // A failed cast leaves other null, so the flag and the result are both false.
-            if (flag = (other != null))
+            bool hasOther;
+            // A failed cast leaves other null, so hasOther and the result are both false.
+            if (hasOther = (other != null))
             {
                 // The reason is checked before the window, and the first mismatch ends the
                 // comparison.
@@ -64,7 +64,7 @@ internal sealed class ForegroundRejection<TReason, TForegroundWindow>
                     return result;
                 }
             }
-            result = flag;
+            result = hasOther;
         }
         else
         {

@@ -104,9 +104,9 @@ internal sealed class MonitorInfo<TDeviceName, TPrimary, TPageScale, TSystemBoun
         // The same reference is equal without comparing any fields.
         if (this != other)
         {
-            bool flag;
-            // The flag records non-null. If all seven comparisons pass, it is returned as true.
-            if (flag = (other != null))
+            bool hasOther;
+            // hasOther records non-null. If all seven comparisons pass, it is returned as true.
+            if (hasOther = (other != null))
             {
                 // The device name is compared first and the DPI fields last; the first mismatch
                 // returns false.
@@ -149,7 +149,7 @@ internal sealed class MonitorInfo<TDeviceName, TPrimary, TPageScale, TSystemBoun
                     return result;
                 }
             }
-            result = flag;
+            result = hasOther;
         }
         else
         {

@@ -82,10 +82,10 @@ internal sealed class MouseInput<TPositionX, TPositionY, TButton, TClicks, TDelt
         // Reference identity short-circuits to true.
         if (this != other)
         {
-            bool flag;
-            // The flag is false only for null. After all five checks pass it is true, so it
+            bool hasOther;
+            // hasOther is false only for null. After all five checks pass it is true, so it
             // doubles as the result.
-            if (flag = (other != null))
+            if (hasOther = (other != null))
             {
                 // Checks run in the order X, Y, button, clicks, delta, and stop at the first
                 // difference. Cheap position fields therefore reject most non-matching events
@@ -116,7 +116,7 @@ internal sealed class MouseInput<TPositionX, TPositionY, TButton, TClicks, TDelt
                     return result;
                 }
             }
-            result = flag;
+            result = hasOther;
         }
         else
         {

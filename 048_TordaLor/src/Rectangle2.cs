@@ -72,10 +72,10 @@ internal sealed class Rectangle2<TOriginX, TOriginY, TWidth, THeight>
         // with itself returns true without checking any field.
         if (this != other)
         {
-            bool flag;
+            bool hasOther;
             // Stays false only when other is null; if every field matches, this value becomes the
             // result.
-            if (flag = (other != null))
+            if (hasOther = (other != null))
             {
                 // Fields are compared in declaration order and the first mismatch returns false,
                 // so no later comparer is called.
@@ -100,7 +100,7 @@ internal sealed class Rectangle2<TOriginX, TOriginY, TWidth, THeight>
                     return result;
                 }
             }
-            result = flag;
+            result = hasOther;
         }
         else
         {

@@ -47,9 +47,9 @@ internal sealed class WindowRejection<TWindowHandle, TReason>
         // Identical references return true at once; otherwise the fields decide.
         if (this != other)
         {
-            bool flag;
+            bool hasOther;
             // Only a non-null match of this exact generic type reaches the field checks.
-            if (flag = (other != null))
+            if (hasOther = (other != null))
             {
                 // The handle is compared before the reason; either mismatch returns false
                 // immediately.
@@ -64,7 +64,7 @@ internal sealed class WindowRejection<TWindowHandle, TReason>
                     return result;
                 }
             }
-            result = flag;
+            result = hasOther;
         }
         else
         {

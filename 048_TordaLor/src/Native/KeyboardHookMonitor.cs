@@ -162,8 +162,8 @@ internal sealed class KeyboardHookMonitor : DisposableReactiveObject, IHookEvent
                 Log.Info(string.Format("UNSUBSCRIBE - {0} -> {1}", refCount, refCount - 1));
                 // With two subscribers the count goes 2 -> 1 and the hook is kept. Only the
                 // transition to 0 tears it down.
-                var num = --refCount;
-                if (num > 0)
+                var remaining = --refCount;
+                if (remaining > 0)
                 {
                     Log.Info($"UNSUBSCRIBE - still in use ({refCount}) - {hook}");
                     return;
