@@ -156,19 +156,19 @@ internal sealed class CollectionDropHandler : DefaultDropHandler
             
         foreach (var o in sourceItems)
         {
-            var obj = o;
+            var itemToInsert = o;
             if (shouldCloneData)
             {
                 if (o is ICloneable c)
                 {
                     // Items that are not ICloneable are inserted as the same reference even for a
                     // copy.
-                    obj = c.Clone();
+                    itemToInsert = c.Clone();
                 }
             }
 
-            newItems.Add(obj);
-            realTargetCollection.Insert(insertIndex++, obj);
+            newItems.Add(itemToInsert);
+            realTargetCollection.Insert(insertIndex++, itemToInsert);
         }
         
         var selectDroppedItems = target is TabControl || (target != null && DragDrop.GetSelectDroppedItems(target));
