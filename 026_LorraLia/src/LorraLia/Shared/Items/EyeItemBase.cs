@@ -141,7 +141,7 @@ public abstract class EyeItemBase<TProperties> : AuraObjectBase<TProperties>, IE
             }
 
             var model = EntityFactory.Create<TModel>(null, item);
-            model.Context = this as IEyeContext;
+            model.Context = this;
             models.Add(model);
         }
 

@@ -20,7 +20,7 @@ public static class SharpGeometryExtensions
     
     public static System.Drawing.Rectangle ToWinRectangle(this Rectangle rect)
     {
-        return new System.Drawing.Rectangle((int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height);
+        return new System.Drawing.Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
     }
     
     public static RectangleF ToSharpRectangleF(this System.Drawing.RectangleF rect)

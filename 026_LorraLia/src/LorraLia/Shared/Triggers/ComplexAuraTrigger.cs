@@ -116,8 +116,8 @@ public abstract class ComplexAuraTrigger<T> : LegacyAuraTriggerBase<T>, IComplex
 
     public event System.Collections.Specialized.NotifyCollectionChangedEventHandler CollectionChanged
     {
-        add => ((System.Collections.Specialized.INotifyCollectionChanged)Collection).CollectionChanged += value;
-        remove => ((System.Collections.Specialized.INotifyCollectionChanged)Collection).CollectionChanged -= value;
+        add => Collection.CollectionChanged += value;
+        remove => Collection.CollectionChanged -= value;
     }
 
     public IReadOnlyObservableCollection<IAuraTrigger> Collection => inputTriggers.Collection;
