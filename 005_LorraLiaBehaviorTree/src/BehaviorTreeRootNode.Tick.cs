@@ -64,6 +64,6 @@ public sealed partial class BehaviorTreeRootNode
         base.VisitSave(target);
         target.MainTreeId = MainTreeId;
         target.TickPeriod = TickPeriod.ToProperties();
-        target.EnablingCondition = (LorraLia.Shared.Modularity.AuraEvaluatorProperties) EnablingCondition?.Properties;
+        target.EnablingCondition = EnablingCondition?.Properties;
     }
 }

@@ -41,14 +41,14 @@ public abstract partial class NodeBase<T> : IBTNodeContainer
         ChildrenSource.Connect()
             .OnItemRemoved(x =>
             {
-                if (ReferenceEquals(((IBTNode) x).Parent, this))
+                if (ReferenceEquals(x.Parent, this))
                 {
-                    ((IBTNode) x).Parent = null;
+                    x.Parent = null;
                 }
             })
             .OnItemAdded(x =>
             {
-                ((IBTNode) x).Parent = this;
+                x.Parent = this;
                 x.Context = Context;
                 x.Blackboard = Blackboard;
             })
@@ -219,7 +219,7 @@ public abstract partial class NodeBase<T> : IBTNodeContainer
         IsRemoving = true;
         if (Parent is IBTNodeContainer container)
         {
-            container.ChildrenSource.Remove((INode) this);
+            container.ChildrenSource.Remove(this);
         }
     }
 
