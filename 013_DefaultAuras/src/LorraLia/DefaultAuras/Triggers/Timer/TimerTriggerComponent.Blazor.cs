@@ -21,7 +21,7 @@ public partial class TimerTriggerComponent : BlazorReactiveComponent<TimerTrigge
                            {
                                Minutes = Math.Min(99, totalElapsedSec / 60),
                                Seconds = Math.Min(99, totalElapsedSec % 60),
-                               Milliseconds = (int)Math.Min(999, elapsed.Milliseconds)
+                               Milliseconds = Math.Min(999, elapsed.Milliseconds)
                            };
                 })
             .SubscribeSafe(x => ViewModel.Status = x, ViewModel.ErrorHandler)
