@@ -7,6 +7,6 @@ internal sealed class NativeWindowHandleProvider : IWindowHandleProvider
     public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
     {
         // Each call wraps the handle in a new object; nothing is cached here.
-        return new wkrdvtkvih(windowHandle);
+        return new WindowHandle(windowHandle);
     }
 }

@@ -7,7 +7,7 @@ internal sealed class NativeWindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(IntPtr handle)
     {
-        return new kvillbgogh(handle);
+        return new WindowHandle(handle);
     }
 
     public IMonitorHandle GetByMonitorHandle(IntPtr handle)

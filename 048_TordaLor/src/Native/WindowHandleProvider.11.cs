@@ -9,7 +9,7 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
     {
-        return new urmxiuplig(windowHandle);
+        return new WindowHandle(windowHandle);
     }
     
     public IMonitorHandle GetByMonitorHandle(IntPtr monitorHandle)

@@ -10,7 +10,7 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
     public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
     {
         // Each call wraps the handle in a new object; no instance is shared.
-        return new fpkjrhghaq(windowHandle);
+        return new WindowHandle(windowHandle);
     }
 
     public IMonitorHandle GetByMonitorHandle(IntPtr monitorHandle)

@@ -9,7 +9,7 @@ namespace TordaLor.Native
         public IWindowHandle GetByWindowHandle(IntPtr value)
         {
             // Each call wraps the handle in a new object, and nothing is cached here.
-            return new vxrwqschfj(value);
+            return new WindowHandle(value);
         }
 
         public IMonitorHandle GetByMonitorHandle(IntPtr value)

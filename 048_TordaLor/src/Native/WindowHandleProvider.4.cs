@@ -7,7 +7,7 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(nint windowHandle)
     {
-        return new bwomnxgavy(windowHandle);
+        return new WindowHandle(windowHandle);
     }
 
     public IMonitorHandle GetByMonitorHandle(nint monitorHandle)

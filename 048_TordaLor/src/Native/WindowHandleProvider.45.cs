@@ -5,6 +5,6 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
     public IWindowHandle GetByWindowHandle(nint handle)
     {
         // Each call builds a new wrapper; nothing is cached per handle.
-        return new wjylvcbneq(handle);
+        return new WindowHandle(handle);
     }
 }

@@ -10,7 +10,7 @@ namespace TordaLor.Native
     {
         public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
         {
-            return new yomasucgwy(windowHandle);
+            return new WindowHandle(windowHandle);
         }
     }
 }

@@ -11,6 +11,6 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
     /// </summary>
     public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
     {
-        return new pliegnbdwc(windowHandle);
+        return new WindowHandle(windowHandle);
     }
 }

@@ -4,7 +4,7 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(nint ptr)
     {
-        return new prvmvxjqpl(ptr);
+        return new WindowHandle(ptr);
     }
 
     public IMonitorHandle GetByMonitorHandle(nint ptr)

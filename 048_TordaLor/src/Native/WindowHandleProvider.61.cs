@@ -10,6 +10,6 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
     /// </summary>
     public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
     {
-        return new ngrtrncyuj(windowHandle);
+        return new WindowHandle(windowHandle);
     }
 }

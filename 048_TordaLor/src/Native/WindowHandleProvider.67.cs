@@ -8,6 +8,6 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
     /// </summary>
     public IWindowHandle GetByWindowHandle(IntPtr nativeHandle)
     {
-        return new vnkpkkwohz(nativeHandle);
+        return new WindowHandle(nativeHandle);
     }
 }

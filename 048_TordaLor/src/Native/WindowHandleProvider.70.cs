@@ -11,6 +11,6 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(nint windowHandle)
     {
-        return new mhrgspywly(windowHandle);
+        return new WindowHandle(windowHandle);
     }
 }

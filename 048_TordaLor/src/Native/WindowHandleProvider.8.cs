@@ -6,7 +6,7 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(IntPtr handle)
     {
-        return new qobllpmumd(handle);
+        return new WindowHandle(handle);
     }
 
     public IMonitorHandle GetByMonitorHandle(IntPtr handle)

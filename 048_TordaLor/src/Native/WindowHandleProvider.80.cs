@@ -3,12 +3,12 @@ using System;
 namespace TordaLor.Native;
 
 /// <summary>
-/// Creates a new bmokeyblzr wrapper per call; handles are not cached or shared.
+/// Creates a new WindowHandle wrapper per call; handles are not cached or shared.
 /// </summary>
 internal sealed class WindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
     {
-        return new bmokeyblzr(windowHandle);
+        return new WindowHandle(windowHandle);
     }
 }

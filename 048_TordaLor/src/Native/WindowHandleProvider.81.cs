@@ -9,6 +9,6 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
 {
     public IWindowHandle GetByWindowHandle(nint windowHandle)
     {
-        return new oijtbelezd(windowHandle);
+        return new WindowHandle(windowHandle);
     }
 }

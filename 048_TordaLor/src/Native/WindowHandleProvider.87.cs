@@ -7,7 +7,7 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
     public IWindowHandle GetByWindowHandle(IntPtr handle)
     {
         // A new wrapper is made on each call; nothing is cached per handle.
-        return new ihrxtxsvwk(handle);
+        return new WindowHandle(handle);
     }
 }
 

@@ -7,6 +7,6 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
     public IWindowHandle GetByWindowHandle(nint handle)
     {
         // A new wrapper is built on every call, even for the same handle.
-        return new surhndjplg(handle);
+        return new WindowHandle(handle);
     }
 }
