@@ -17,32 +17,32 @@ internal sealed class ForegroundWindowTracker : DisposableReactiveObjectWithLogg
 
         public static readonly ForegroundSelectors Instance = new ForegroundSelectors();
 
-        internal global::ReasonBox<string> ReasonFromId(long jsuiafruxg)
+        internal global::ReasonBox<string> ReasonFromId(long tick)
         {
             return new global::ReasonBox<string>(global::ResourceLookup.GetResourceString(40813));
         }
 
-        internal global::ReasonBox<string> ReasonFromHookData(WinEventHookData jsuiafruxg)
+        internal global::ReasonBox<string> ReasonFromHookData(WinEventHookData hookData)
         {
             // Each hook reason carries the event id appended to a fixed prefix.
-            return new global::ReasonBox<string>($"{global::ResourceLookup.GetResourceString(40807)}{jsuiafruxg.EventId}");
+            return new global::ReasonBox<string>($"{global::ResourceLookup.GetResourceString(40807)}{hookData.EventId}");
         }
 
-        internal global::ReasonBox<string> Identity(global::ReasonBox<string> jsuiafruxg)
+        internal global::ReasonBox<string> Identity(global::ReasonBox<string> reason)
         {
-            return jsuiafruxg;
+            return reason;
         }
 
-        internal global::ForegroundChange<string, nint> SnapshotFromReason(global::ReasonBox<string> jsuiafruxg)
+        internal global::ForegroundChange<string, nint> SnapshotFromReason(global::ReasonBox<string> reason)
         {
             // The front window is read at selection time, so a reason produced by any source is
             // paired with whatever window is in front when it is handled.
-            return new global::ForegroundChange<string, nint>(jsuiafruxg.Reason, UnsafeNative.GetForegroundWindow());
+            return new global::ForegroundChange<string, nint>(reason.Reason, UnsafeNative.GetForegroundWindow());
         }
 
-        internal nint HandleFromSnapshot(global::ForegroundChange<string, nint> jsuiafruxg)
+        internal nint HandleFromSnapshot(global::ForegroundChange<string, nint> snapshot)
         {
-            return jsuiafruxg.ForegroundWindow;
+            return snapshot.ForegroundWindow;
         }
 
     }
@@ -52,16 +52,16 @@ internal sealed class ForegroundWindowTracker : DisposableReactiveObjectWithLogg
         public IWindowHandleProvider HandleProvider;
         public ForegroundWindowTracker Owner;
 
-        internal global::WindowReason<IWindowHandle, string> CreateChange(global::ForegroundChange<string, nint> jsuiafruxg)
+        internal global::WindowReason<IWindowHandle, string> CreateChange(global::ForegroundChange<string, nint> snapshot)
         {
             // Resolves the raw handle through the provider before storing, so the property holds
             // an IWindowHandle rather than a bare nint.
-            return new global::WindowReason<IWindowHandle, string>(HandleProvider.GetByWindowHandle(jsuiafruxg.ForegroundWindow), jsuiafruxg.Reason);
+            return new global::WindowReason<IWindowHandle, string>(HandleProvider.GetByWindowHandle(snapshot.ForegroundWindow), snapshot.Reason);
         }
 
-        internal void ApplyChange(global::WindowReason<IWindowHandle, string> jsuiafruxg)
+        internal void ApplyChange(global::WindowReason<IWindowHandle, string> change)
         {
-            Owner.ForegroundWindow = jsuiafruxg.WindowHandle;
+            Owner.ForegroundWindow = change.WindowHandle;
         }
     }
 
@@ -69,11 +69,11 @@ internal sealed class ForegroundWindowTracker : DisposableReactiveObjectWithLogg
     {
         public IObservable<global::ReasonBox<string>> SubsequentEvents;
 
-        internal IObservable<global::ReasonBox<string>> PrependValue(global::ReasonBox<string> jsuiafruxg)
+        internal IObservable<global::ReasonBox<string>> PrependValue(global::ReasonBox<string> reason)
         {
             // The given reason is emitted first, then the subsequent events, so subscribers get a
             // value immediately instead of waiting for the first event.
-            return Observable.Concat(Observable.Return(jsuiafruxg), SubsequentEvents);
+            return Observable.Concat(Observable.Return(reason), SubsequentEvents);
         }
     }
 
