@@ -31,7 +31,7 @@ namespace TordaLor.Resources.Notifications
             // Resource names carry the namespace as a dotted prefix. For example,
             // "TordaLor.Resources.Notifications.ping.wav" becomes the source name "ping".
             var sourcePathPrefix = typeof(EmbeddedResourceSoundLibrary).Namespace;
-            var supportedExtensions = fncguqgcnx();
+            var supportedExtensions = GetSupportedExtensions();
             
             var embeddedSoundNames = EmbeddedResourceNames
                 .Select(resourceName => 
@@ -89,7 +89,7 @@ namespace TordaLor.Resources.Notifications
             var sourcePathPrefix = typeof(EmbeddedResourceSoundLibrary).Namespace;
             var assembly = Assembly.GetExecutingAssembly();
             // Each candidate becomes a full resource name by prepending the namespace.
-            var prefixesToSearch = fncguqgcny(sourceName)
+            var prefixesToSearch = GetFileNamesWithExtensions(sourceName)
                 .Select(candidate => sourcePathPrefix + "." + candidate)
                 .ToArray();
             

@@ -29,7 +29,7 @@ internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSo
         }
 
         var rootNamespace = typeof(EmbeddedSoundLibrary).Namespace;
-        var extensions = kgvwofiuqx();
+        var extensions = GetSupportedExtensions();
         // Each resource name has the namespace prefix stripped and its extension dropped, leaving
         // the friendly name callers pass to TryToLoadSourceByName.
         var sourceNames = EmbeddedResourceNames.Select(resourceName => new { InternalResourceName = resourceName, SourceName = Path.GetFileNameWithoutExtension(resourceName.Replace(rootNamespace + StringResources.GetString(16341), string.Empty)) })
@@ -99,9 +99,9 @@ internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSo
     {
         var assembly = Assembly.GetExecutingAssembly();
         var prefix = typeof(EmbeddedSoundLibrary).Namespace;
-        // Each name produced by kgvwofiuqy becomes a full manifest name under this type's
+        // Each name produced by GetFileNamesWithExtensions becomes a full manifest name under this type's
         // namespace.
-        var candidates = kgvwofiuqy(name).Select(candidateName => prefix + StringResources.GetString(16343) + candidateName).ToArray();
+        var candidates = GetFileNamesWithExtensions(name).Select(candidateName => prefix + StringResources.GetString(16343) + candidateName).ToArray();
         if (Log.IsDebugEnabled)
         {
             Log.Debug($"{StringResources.GetString(10555)}{candidates.DumpToString()}{StringResources.GetString(10945)}");

@@ -70,7 +70,7 @@ internal sealed class EmbeddedSoundLibrary :
     {
       Assembly assembly = Assembly.GetExecutingAssembly();
       string? resourceNamespace = typeof (EmbeddedSoundLibrary).Namespace;
-      string[] candidates = dktursnypl(name).Select(candidate => resourceNamespace + global::ResourceLookup.GetResourceString(33581) + candidate).ToArray();
+      string[] candidates = GetFileNamesWithExtensions(name).Select(candidate => resourceNamespace + global::ResourceLookup.GetResourceString(33581) + candidate).ToArray();
       if (Log.IsDebugEnabled) Log.Debug(global::ResourceLookup.GetResourceString(41624) + candidates.DumpToString() + global::ResourceLookup.GetResourceString(41682));
       string? resourceName = default;
       // Manifest names are matched ignoring case, and the actual manifest spelling is kept because
@@ -132,7 +132,7 @@ internal sealed class EmbeddedSoundLibrary :
     {
       if (Log.IsDebugEnabled) Log.Debug(global::ResourceLookup.GetResourceString(33516) + ResourceNames.DumpToString());
       string? resourceNamespace = typeof (EmbeddedSoundLibrary).Namespace;
-      ISet<string> extensions = dktursnypk();
+      ISet<string> extensions = GetSupportedExtensions();
       // Each resource name becomes a friendly name by removing the namespace prefix and the
       // extension. Only resources whose extension is in the allowed set are listed, compared
       // ignoring case.

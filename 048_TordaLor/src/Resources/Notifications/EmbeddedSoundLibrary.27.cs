@@ -28,10 +28,10 @@ internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSo
         }
 
         var resourceNamespace = typeof(EmbeddedSoundLibrary).Namespace;
-        var supportedExtensions = tymdixofes();
+        var supportedExtensions = GetSupportedExtensions();
         // A sound name is the manifest name with the namespace prefix removed, then its extension
         // dropped. For example, "TordaLor.Resources.Notifications.ding.wav" becomes "ding". Only
-        // resources whose extension is in tymdixofes, compared without case, are listed.
+        // resources whose extension is in GetSupportedExtensions, compared without case, are listed.
         var soundNames = ResourceNames.Select(resourceName => new EmbeddedResourceEntry<string, string>(
                     resourceName,
                     Path.GetFileNameWithoutExtension(resourceName.Replace(resourceNamespace + ".", string.Empty))))
@@ -101,9 +101,9 @@ internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSo
     {
         var assembly = Assembly.GetExecutingAssembly();
         var resourceNamespace = typeof(EmbeddedSoundLibrary).Namespace;
-        // Each name from tymdixofet gets the namespace prefix, so candidates have the same form as
+        // Each name from GetFileNamesWithExtensions gets the namespace prefix, so candidates have the same form as
         // the manifest resource names.
-        var candidateNames = tymdixofet(soundName).Select(candidate => resourceNamespace + "." + candidate).ToArray();
+        var candidateNames = GetFileNamesWithExtensions(soundName).Select(candidate => resourceNamespace + "." + candidate).ToArray();
         if (Log.IsDebugEnabled)
         {
             Log.Debug($"Looking up embedded resource using candidates ({candidateNames.DumpToString()})");

@@ -29,7 +29,7 @@ internal sealed partial class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEm
             Log.Debug(ResourceStrings.GetString(19932) + ManifestResourceNames.DumpToString());
         }
         var resourceNamespace = typeof(EmbeddedSoundLibrary).Namespace;
-        var extensions = pidwamaykh();
+        var extensions = GetSupportedExtensions();
         // The short name is the resource name with the namespace prefix removed, minus its
         // extension. Only resources whose extension is in the supported list, compared ignoring
         // case, are offered.
@@ -99,9 +99,9 @@ internal sealed partial class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEm
     {
         var typeScope = typeof(EmbeddedSoundLibrary).Namespace;
 
-        // Each name from pidwamayki becomes a full manifest name under this class's namespace.
+        // Each name from GetFileNamesWithExtensions becomes a full manifest name under this class's namespace.
         // These are tried in the order they come.
-        var parts = pidwamayki(name)
+        var parts = GetFileNamesWithExtensions(name)
             .Select(x => typeScope + ResourceStrings.GetString(19822) + x)
             .ToArray();
 

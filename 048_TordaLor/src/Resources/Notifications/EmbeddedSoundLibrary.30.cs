@@ -34,7 +34,7 @@ internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSo
         }
 
         var resourceNamespace = typeof(EmbeddedSoundLibrary).Namespace;
-        var supportedExtensions = sqjyelmhek();
+        var supportedExtensions = GetSupportedExtensions();
         // A source name is the resource name with the namespace plus ".SoundLibrary." prefix
         // removed and the extension dropped. Only resources whose extension is in the supported
         // list are kept.
@@ -104,7 +104,7 @@ internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSo
 
         // Every candidate is qualified with the same "<namespace>.SoundLibrary." prefix that the
         // manifest resource names carry.
-        var candidateNames = sqjyelmhel(soundName)
+        var candidateNames = GetFileNamesWithExtensions(soundName)
             .Select(x => $"{resourceNamespace}.SoundLibrary.{x}")
             .ToArray();
 

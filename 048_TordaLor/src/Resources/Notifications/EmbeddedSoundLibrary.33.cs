@@ -18,7 +18,7 @@ internal sealed class EmbeddedSoundLibrary : TordaLor.Audio.Services.typeoykivv,
             fluentLog.Debug(ResourceStringLookup.LookupString(10006) + ResourceNames.DumpToString());
         }
         var namespaceName = typeof(EmbeddedSoundLibrary).Namespace;
-        var supportedExtensions = slvrcnqfky();
+        var supportedExtensions = GetSupportedExtensions();
         IEnumerable<global::ResourceNameMapping<string, string>> enumerable = Enumerable.Where(Enumerable.Select(ResourceNames, resourceName => 
         {
             // The shown name is the resource name with the namespace prefix removed and the last
@@ -93,7 +93,7 @@ internal sealed class EmbeddedSoundLibrary : TordaLor.Audio.Services.typeoykivv,
     {
         var currentAssembly = System.Reflection.Assembly.GetExecutingAssembly();
         var namespaceName = typeof(EmbeddedSoundLibrary).Namespace;
-        var available = slvrcnqfkz(name).Select(candidate => namespaceName + ResourceStringLookup.LookupString(10018) + candidate).ToArray();
+        var available = GetFileNamesWithExtensions(name).Select(candidate => namespaceName + ResourceStringLookup.LookupString(10018) + candidate).ToArray();
         if (fluentLog.IsDebugEnabled)
         {
             fluentLog.Debug(ResourceStringLookup.LookupString(8630) + available.DumpToString() + ResourceStringLookup.LookupString(8296));

@@ -33,7 +33,7 @@ internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSo
         if (Log.IsDebugEnabled) Log.Debug($"[Notifications.NotificationSource] Discovered embedded sound sources: {ResourceNames.DumpToString()}");
 
         var resourceNamespace = typeof(EmbeddedSoundLibrary).Namespace;
-        var extensions = jucqefjsrv();
+        var extensions = GetSupportedExtensions();
 
         var availableSounds = ResourceNames
             .Select(resource => new { InternalResourceName = resource, SourceName = Path.GetFileNameWithoutExtension(resource.Replace(resourceNamespace + ".", string.Empty)) })
@@ -83,7 +83,7 @@ internal sealed class EmbeddedSoundLibrary : SoundLibrarySourceBase, IEmbeddedSo
         var assembly = Assembly.GetExecutingAssembly();
 
         var resourceNamespace = typeof(EmbeddedSoundLibrary).Namespace;
-        var candidates = jucqefjsrw(name)
+        var candidates = GetFileNamesWithExtensions(name)
             .Select(candidate => resourceNamespace + "." + candidate)
             .ToArray();
 

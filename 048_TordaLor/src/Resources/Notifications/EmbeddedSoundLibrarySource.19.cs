@@ -37,7 +37,7 @@ namespace TordaLor.Resources.Notifications
                 }
                 var resourceNamespace = this.GetType().Namespace;
                 System.Collections.Generic.ISet<string> supportedExtensions;
-                supportedExtensions = drxahvtdlc();
+                supportedExtensions = GetSupportedExtensions();
                 // Keeps only resources whose extension is in the supported set, checked on the
                 // full resource name. Only the short name without that extension is exposed.
                 var sources = ResourceNames
@@ -121,7 +121,7 @@ namespace TordaLor.Resources.Notifications
             var assembly = System.Reflection.Assembly.GetExecutingAssembly();
             var resourceNamespace = this.GetType().Namespace;
             string[] candidates;
-            candidates = drxahvtdld(name).Select(candidate => resourceNamespace + global::astubioher.ayxsugrwcm(17693) + candidate).ToArray();
+            candidates = GetFileNamesWithExtensions(name).Select(candidate => resourceNamespace + global::astubioher.ayxsugrwcm(17693) + candidate).ToArray();
             if (Log.IsDebugEnabled)
             {
                 Log.Debug(global::astubioher.ayxsugrwcm(24397) + candidates.DumpToString() + global::astubioher.ayxsugrwcm(24219));

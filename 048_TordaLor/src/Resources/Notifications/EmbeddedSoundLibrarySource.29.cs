@@ -36,7 +36,7 @@ namespace TordaLor.Resources.Notifications
 {ResourceNames.DumpToString()}");
             }
             var prefix = typeof(EmbeddedSoundLibrarySource).Namespace;
-            var set = utrkxfxhrc();
+            var set = GetSupportedExtensions();
             var sourceName = ResourceNames
                 .Select(x => new { PluginResourceName = x, AdjustedName = Path.GetFileNameWithoutExtension(x.Replace((prefix + "."), string.Empty)) })
                 .Where(x => set.Any(item => string.Equals(item, Path.GetExtension(x.PluginResourceName), StringComparison.OrdinalIgnoreCase)))
@@ -99,7 +99,7 @@ namespace TordaLor.Resources.Notifications
             var executingAssembly = Assembly.GetExecutingAssembly();
             // Each name variant gets the namespace prefix so it can be matched against full
             // manifest resource names.
-            var aliases = utrkxfxhrd(resourceName).Select(x => $"{prefix}.{x}").ToArray();
+            var aliases = GetFileNamesWithExtensions(resourceName).Select(x => $"{prefix}.{x}").ToArray();
             if (Log.IsDebugEnabled)
             {
                 Log.Debug($"Arguments, aliases: {aliases.DumpToString()}");

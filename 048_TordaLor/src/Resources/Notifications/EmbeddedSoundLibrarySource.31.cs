@@ -36,8 +36,8 @@ namespace TordaLor.Resources.Notifications
             
             var localNamespace = typeof(EmbeddedSoundLibrarySource).Namespace;
 
-            var possibleExtensions = ptdokomytj();
-            // Keeps only resources whose extension equals one from ptdokomytj, ignoring case, and
+            var possibleExtensions = GetSupportedExtensions();
+            // Keeps only resources whose extension equals one from GetSupportedExtensions, ignoring case, and
             // lists them without the namespace prefix and extension. Example:
             // "TordaLor.Resources.Notifications.Audio.alert.wav" becomes "alert".
             var sounds = AllEmbeddedSources.Select(x => new
@@ -110,9 +110,9 @@ namespace TordaLor.Resources.Notifications
         {
             var assembly = Assembly.GetExecutingAssembly();
 
-            // Each candidate from ptdokomytk gets the same namespace and ".Audio." prefix that the
+            // Each candidate from GetFileNamesWithExtensions gets the same namespace and ".Audio." prefix that the
             // constructor strips.
-            var complitePath = ptdokomytk(name).Select(x => $"{typeof(EmbeddedSoundLibrarySource).Namespace}.Audio.{x}").ToArray();
+            var complitePath = GetFileNamesWithExtensions(name).Select(x => $"{typeof(EmbeddedSoundLibrarySource).Namespace}.Audio.{x}").ToArray();
             if (Log.IsDebugEnabled)
             {
                 Log.Debug($"Embedded resources: {complitePath.DumpToString()}");

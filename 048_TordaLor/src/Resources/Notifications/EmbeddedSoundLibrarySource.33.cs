@@ -41,7 +41,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
         // The namespace is the prefix removed from resource names. For example,
         // "TordaLor.Resources.Notifications.ding.wav" becomes the name "ding".
         var assemblyName = typeof(EmbeddedSoundLibrarySource).Namespace;
-        var supportedExtensions = nfmnqndcbb();
+        var supportedExtensions = GetSupportedExtensions();
         // Only resources whose extension matches one of the supported extensions (ignoring case)
         // are offered as names.
         var validResourceNames = EmbeddedResourceNames.Select(
@@ -117,7 +117,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
         var assembly = Assembly.GetExecutingAssembly();
 
         // Each candidate name is prefixed with the namespace plus ".".
-        var possibleEmbeddedResources = nfmnqndcbc(name).Select(x => $"{typeof(EmbeddedSoundLibrarySource).Namespace}.{x}").ToArray();
+        var possibleEmbeddedResources = GetFileNamesWithExtensions(name).Select(x => $"{typeof(EmbeddedSoundLibrarySource).Namespace}.{x}").ToArray();
 
         if (Log.IsDebugEnabled)
         {

@@ -36,7 +36,7 @@ internal sealed partial class EmbeddedSoundLibrarySource : SoundLibrarySourceBas
         var resourceNamespace = GetType().Namespace;
         // Only resources whose extension matches one of these, ignoring case, become listed sound
         // names.
-        var extensions = vpfaludpao();
+        var extensions = GetSupportedExtensions();
         // Each listed name is the resource name with the namespace plus its trailing dot removed and the
         // extension dropped.
         var names = ResourceNames
@@ -105,7 +105,7 @@ internal sealed partial class EmbeddedSoundLibrarySource : SoundLibrarySourceBas
     {
         var resourceNamespace = GetType().Namespace;
         var assembly = Assembly.GetExecutingAssembly();
-        var searchPath = vpfaludpap(sourceName).Select(x => $"{resourceNamespace}.{x}").ToArray();
+        var searchPath = GetFileNamesWithExtensions(sourceName).Select(x => $"{resourceNamespace}.{x}").ToArray();
         if (Log.IsDebugEnabled)
         {
             Log.Debug($"Possible paths: {searchPath.DumpToString()}");

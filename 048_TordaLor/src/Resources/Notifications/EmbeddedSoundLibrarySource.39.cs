@@ -34,7 +34,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
             Log.Debug($@"Embedded resources: {ResourceNames.DumpToString()}");
         }
         var rootNamespace = typeof(EmbeddedSoundLibrarySource).Namespace;
-        var extensionFilters = yndqvuhkmc();
+        var extensionFilters = GetSupportedExtensions();
         // Each manifest name has the "{rootNamespace}." prefix removed before its extension is
         // dropped, so "TordaLor.Resources.Notifications.ping.wav" is offered as "ping". The
         // extension test runs on the full resource name and compares case-insensitively.
@@ -104,7 +104,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
         var assembly = Assembly.GetExecutingAssembly();
         // Every name returned for the requested sound gets the namespace prefix, which rebuilds
         // the full manifest resource names to search for.
-        var candidates = yndqvuhkmd(name).Select(candidate => $@"{rootNamespace}.{candidate}").ToArray();
+        var candidates = GetFileNamesWithExtensions(name).Select(candidate => $@"{rootNamespace}.{candidate}").ToArray();
         if (Log.IsDebugEnabled)
         {
             Log.Debug($@"Resource extensions: {candidates.DumpToString()}");

@@ -24,7 +24,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
     {
         if (Log.IsDebugEnabled) Log.Debug(StringLookup.GetString(28647) + ResourceNames.DumpToString());
         var resourceNamespace = GetType().Namespace;
-        var supportedExtensions = yjhtgougsd();
+        var supportedExtensions = GetSupportedExtensions();
         // Extensions are checked on the full resource name. The offered name drops the prefix and
         // the extension, so a remainder of "ding.wav" is offered as "ding".
         var availableSourceNames = ResourceNames
@@ -79,7 +79,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
         string resolvedName = default;
         var resourcePrefix = GetType().Namespace;
         assembly = Assembly.GetExecutingAssembly();
-        candidateNames = yjhtgougse(name).Select(candidate => resourcePrefix + StringLookup.GetString(28447) + candidate).ToArray();
+        candidateNames = GetFileNamesWithExtensions(name).Select(candidate => resourcePrefix + StringLookup.GetString(28447) + candidate).ToArray();
         if (Log.IsDebugEnabled) Log.Debug(StringLookup.GetString(31762) + candidateNames.DumpToString() + StringLookup.GetString(31784));
         // The break leaves only the inner loop, so when several resources match, the last one in
         // ResourceNames wins.

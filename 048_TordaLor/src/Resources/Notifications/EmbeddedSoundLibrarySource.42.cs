@@ -29,7 +29,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
 {ResourceNames.DumpToString()}");
 
         var resourcesNamesPrefix = typeof(EmbeddedSoundLibrarySource).Namespace;
-        var allowedExtensions = akksolylvz();
+        var allowedExtensions = GetSupportedExtensions();
         // A sound name is the resource name with the namespace prefix and the extension removed,
         // e.g. "<namespace>.ding.wav" lists as "ding".
         var soundNames = ResourceNames
@@ -83,7 +83,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
     {
         var soundNamespacePrefix = typeof(EmbeddedSoundLibrarySource).Namespace;
         var assembly = Assembly.GetExecutingAssembly();
-        var allowedExtensions = akksolylwa(name).Select(x => $@"{soundNamespacePrefix}.{x}").ToArray();
+        var allowedExtensions = GetFileNamesWithExtensions(name).Select(x => $@"{soundNamespacePrefix}.{x}").ToArray();
 
         if (Log.IsDebugEnabled) Log.Debug($@"Searching for sound in {allowedExtensions.DumpToString()}...");
         string resourceName = null;

@@ -34,7 +34,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
         if (Log.IsDebugEnabled) Log.Debug("All embedded types: " + AllResourceNames.DumpToString());
 
         var namespaceName = typeof(EmbeddedSoundLibrarySource).Namespace;
-        var supportedExtensions = wqwgqklssr();
+        var supportedExtensions = GetSupportedExtensions();
 
         // For example, "TordaLor.Resources.Notifications.ping.wav" is listed as "ping". Replace
         // removes every occurrence of the namespace prefix, not only the leading one.
@@ -95,7 +95,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
 
         // Candidate resource names are the namespace prefix joined to each name built from the
         // request.
-        var supportedExtensions = wqwgqklsss(somewhere).Select(x => $"{namespaceName}.{x}").ToArray();
+        var supportedExtensions = GetFileNamesWithExtensions(somewhere).Select(x => $"{namespaceName}.{x}").ToArray();
 
         if (Log.IsDebugEnabled) Log.Debug("Detecting potential resource extensions: " + supportedExtensions.DumpToString() + "...");
 

@@ -28,7 +28,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
     {
         Log.Debug(StringTable.GetString(39173) + ResourceNames.DumpToString());
         var rootNamespace = typeof(EmbeddedSoundLibrarySource).Namespace;
-        var extensions = etqwmmgehd();
+        var extensions = GetSupportedExtensions();
         // Each name is the resource name with the namespace prefix and extension removed; only
         // resources whose extension is in the supported list are kept.
         var names = (from resourceName in ResourceNames
@@ -79,7 +79,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
     private bool TryLoadEmbeddedResource(string sourceName, out byte[] resource)
     {
         var executingAssembly = Assembly.GetExecutingAssembly();
-        var candidates = (from fileName in etqwmmgehe(sourceName)
+        var candidates = (from fileName in GetFileNamesWithExtensions(sourceName)
             select GetType().Namespace + StringTable.GetString(39310) + fileName).ToArray();
         Log.Debug(StringTable.GetString(45190) + candidates.DumpToString() + StringTable.GetString(45259));
         string resourceName = null;

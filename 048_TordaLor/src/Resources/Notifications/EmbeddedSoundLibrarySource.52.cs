@@ -31,7 +31,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
     public EmbeddedSoundLibrarySource()
     {
         var defaultNamespace = typeof(EmbeddedSoundLibrarySource).Namespace;
-        var extensions = fatusaxagb();
+        var extensions = GetSupportedExtensions();
         if (Log.IsDebugEnabled)
         {
             Log.Debug($"Raw manifest of embedded resources: {KnownResourceNames.DumpToString()}");
@@ -106,7 +106,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
         var defaultNamespace = typeof(EmbeddedSoundLibrarySource).Namespace;
         // Each candidate is prefixed with the namespace plus ".", so a candidate "x.wav"
         // becomes "<namespace>.x.wav".
-        var allowedExtensions = fatusaxagc(soundName)
+        var allowedExtensions = GetFileNamesWithExtensions(soundName)
            .Select(x => $"{defaultNamespace}.{x}")
            .ToArray();
 

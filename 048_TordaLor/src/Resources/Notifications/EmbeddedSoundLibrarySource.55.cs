@@ -32,7 +32,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
             Log.Debug($"Embedded resources: {ResourceNames.DumpToString()}");
         }
         var rootNamespace = typeof(EmbeddedSoundLibrarySource).Namespace;
-        var extensions = niwlvkingz();
+        var extensions = GetSupportedExtensions();
         // Strips the namespace prefix and the extension, so a resource named like
         // "<namespace>.ding.wav" is listed as "ding". Names in subfolders keep their dotted folder
         // part.
@@ -98,9 +98,9 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
     private bool TryToLookupAudioResource(string name, out byte[] bytes)
     {
         var assembly = Assembly.GetExecutingAssembly();
-        // Candidate names from niwlvkinha are prefixed with this namespace so they can be compared
+        // Candidate names from GetFileNamesWithExtensions are prefixed with this namespace so they can be compared
         // against full manifest resource names.
-        var candidates = niwlvkinha(name).Select(x=>$"{typeof(EmbeddedSoundLibrarySource).Namespace}.{x}").ToArray();
+        var candidates = GetFileNamesWithExtensions(name).Select(x=>$"{typeof(EmbeddedSoundLibrarySource).Namespace}.{x}").ToArray();
         if (Log.IsDebugEnabled)
         {
             Log.Debug($"Resource names\n {candidates.DumpToString()}");

@@ -33,13 +33,13 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase,
             Log.Debug($"Resources: {ResourceNames.DumpToString()}");
         }
 
-        var extensions = qrdwnurbwj();
+        var extensions = GetSupportedExtensions();
         var namespaceName = typeof(EmbeddedSoundLibrarySource).Namespace;
         var availableNames = ResourceNames
             .Select(name => new ResourceMapping<string, string>(name, Path.GetFileNameWithoutExtension(name.Replace(namespaceName + ".", string.Empty))))
             .Where(mapping =>
             {
-                // Only resources whose extension matches one from qrdwnurbwj, ignoring case, are
+                // Only resources whose extension matches one from GetSupportedExtensions, ignoring case, are
                 // listed.
                 return extensions.Any(extension => string.Equals(extension, Path.GetExtension(mapping.InternalResourceName), StringComparison.OrdinalIgnoreCase));
             })
@@ -105,7 +105,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase,
         var assembly = Assembly.GetExecutingAssembly();
         // Prefixed with the namespace so the variants compare against full manifest resource
         // names.
-        var variants = qrdwnurbwk(name)
+        var variants = GetFileNamesWithExtensions(name)
             .Select(variant => typeof(EmbeddedSoundLibrarySource).Namespace + "." + variant)
             .ToArray();
 
