@@ -10,7 +10,7 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Resources.Notifications
 {
-    internal sealed class EmbeddedResourceSoundLibrary : fpkjrhghag, IEmbeddedSoundLibrarySource
+    internal sealed class EmbeddedResourceSoundLibrary : SoundLibrarySourceBase, IEmbeddedSoundLibrarySource
     {
         private static readonly IFluentLog Log = typeof(EmbeddedResourceSoundLibrary).PrepareLogger();
         /// <summary>

@@ -9,7 +9,7 @@ using TordaLor.Scaffolding;
 
 namespace TordaLor.Resources.Notifications;
 
-internal sealed class EmbeddedSoundLibrary : TordaLor.Audio.Services.typeoykivv, TordaLor.Audio.Services.IEmbeddedSoundLibrarySource, TordaLor.Audio.Services.ISoundLibrarySource
+internal sealed class EmbeddedSoundLibrary : TordaLor.Audio.Services.SoundLibrarySourceBase, TordaLor.Audio.Services.IEmbeddedSoundLibrarySource, TordaLor.Audio.Services.ISoundLibrarySource
 {
     public EmbeddedSoundLibrary()
     {

@@ -15,7 +15,7 @@ namespace TordaLor.Resources.Notifications
     /// Serves sound files embedded in this assembly. Names are matched ignoring case, and loaded
     /// bytes are cached per name.
     /// </summary>
-    internal sealed class EmbeddedSoundLibrarySource : TordaLor.Audio.Services.astubioheb, TordaLor.Audio.Services.IEmbeddedSoundLibrarySource, TordaLor.Audio.Services.ISoundLibrarySource
+    internal sealed class EmbeddedSoundLibrarySource : TordaLor.Audio.Services.SoundLibrarySourceBase, TordaLor.Audio.Services.IEmbeddedSoundLibrarySource, TordaLor.Audio.Services.ISoundLibrarySource
     {
         private static readonly TordaLor.Logging.IFluentLog Log;
         
