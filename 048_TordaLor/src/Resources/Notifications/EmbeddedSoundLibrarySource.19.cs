@@ -41,7 +41,7 @@ namespace TordaLor.Resources.Notifications
                 // Keeps only resources whose extension is in the supported set, checked on the
                 // full resource name. Only the short name without that extension is exposed.
                 var sources = ResourceNames
-                    .Select(resourceName => new global::astubiohdi<string, string>(resourceName, System.IO.Path.GetFileNameWithoutExtension(resourceName.Replace(resourceNamespace + global::astubioher.ayxsugrwcm(17879), string.Empty))))
+                    .Select(resourceName => new global::ResourceNameMapping<string, string>(resourceName, System.IO.Path.GetFileNameWithoutExtension(resourceName.Replace(resourceNamespace + global::astubioher.ayxsugrwcm(17879), string.Empty))))
                     .Where(source => supportedExtensions.Any(extension => string.Equals(extension, System.IO.Path.GetExtension(source.InternalResourceName), System.StringComparison.OrdinalIgnoreCase)))
                     .Select(source => source.SourceName)
                     .ToArray();

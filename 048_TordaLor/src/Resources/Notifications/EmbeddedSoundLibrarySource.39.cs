@@ -39,7 +39,7 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
         // dropped, so "TordaLor.Resources.Notifications.ping.wav" is offered as "ping". The
         // extension test runs on the full resource name and compares case-insensitively.
         var names = ResourceNames
-            .Select(resourceName => new uxwallblpe<string, string>(resourceName, Path.GetFileNameWithoutExtension(resourceName.Replace($@"{rootNamespace}.", string.Empty))))
+            .Select(resourceName => new ResourceNameMapping<string, string>(resourceName, Path.GetFileNameWithoutExtension(resourceName.Replace($@"{rootNamespace}.", string.Empty))))
             .Where(resource => extensionFilters.Any(extension => string.Equals(extension, Path.GetExtension(resource.InternalResourceName), StringComparison.OrdinalIgnoreCase)))
             .Select(resource => resource.SourceName)
             .ToArray();
