@@ -4,7 +4,7 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider {
     
 
     public IWindowHandle GetByWindowHandle(nint handle) {
-        return new astubiohel(handle);
+        return new WindowHandle(handle);
     }
 
     public IMonitorHandle GetByMonitorHandle(nint handle) {

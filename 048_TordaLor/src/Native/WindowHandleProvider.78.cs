@@ -10,7 +10,7 @@ namespace TordaLor.Native
         public IWindowHandle GetByWindowHandle(nint handle)
         {
             IntPtr windowHandle = handle;
-            return new orofepxcly(windowHandle);
+            return new WindowHandle(windowHandle);
         }
     }
 }

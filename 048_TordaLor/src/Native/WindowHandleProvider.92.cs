@@ -7,6 +7,6 @@ internal sealed class WindowHandleProvider : IWindowHandleProvider
     public IWindowHandle GetByWindowHandle(IntPtr windowHandle)
     {
         // Each call builds a new wrapper, even for a handle requested before.
-        return new qcenollsnd(windowHandle);
+        return new WindowHandle(windowHandle);
     }
 }
