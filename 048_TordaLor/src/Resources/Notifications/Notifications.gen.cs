@@ -33,9 +33,9 @@ namespace TordaLor.Resources.Notifications
             }
 
             var resourceNamespace = typeof(EmbeddedSoundLibrary).Namespace;
-            var extensions = vuthoxilex();
+            var extensions = GetSupportedExtensions();
             // Each name has the namespace prefix removed and then its extension; Path.GetExtension
-            // keeps the leading dot, so entries from vuthoxilex must include it to match.
+            // keeps the leading dot, so entries from GetSupportedExtensions must include it to match.
             var names = AvailableResources
                 .Select(x => new ResourceMapping<string, string>(x, Path.GetFileNameWithoutExtension(x.Replace(resourceNamespace + ResourceStrings.Lookup(22356), string.Empty))))
                 .Where(x => extensions.Any(extension => string.Equals(extension, Path.GetExtension(x.InternalResourceName), StringComparison.OrdinalIgnoreCase)))
@@ -99,9 +99,9 @@ namespace TordaLor.Resources.Notifications
         {
             var assembly = Assembly.GetExecutingAssembly();
             var baseNamespace = typeof(EmbeddedSoundLibrary).Namespace;
-            // Every name from vuthoxiley gets the namespace prefix, so the candidates are full
+            // Every name from GetFileNamesWithExtensions gets the namespace prefix, so the candidates are full
             // manifest resource names.
-            var candidates = vuthoxiley(sourceName)
+            var candidates = GetFileNamesWithExtensions(sourceName)
                 .Select(x => baseNamespace + ResourceStrings.Lookup(22358) + x)
                 .ToArray();
 
