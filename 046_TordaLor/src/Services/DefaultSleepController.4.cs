@@ -12,11 +12,11 @@ internal sealed class DefaultSleepController : ISleepController
     private        ISleepProvider                        provider;
 
     /// <summary>
-    /// The provider type iabcxxismm is the starting provider until SetProvider replaces it.
+    /// The provider type DefaultSleepProvider is the starting provider until SetProvider replaces it.
     /// </summary>
     private DefaultSleepController()
     {
-        Provider = new iabcxxismm();
+        Provider = new DefaultSleepProvider();
     }
 
     public static DefaultSleepController Instance => LazyInstance.Value;

@@ -18,7 +18,7 @@ internal sealed class DefaultSleepController : ISleepController
   /// <summary>
   /// Starts with a default provider so Provider is never null.
   /// </summary>
-  private DefaultSleepController() => this.Provider = new qgadjdbaxl();
+  private DefaultSleepController() => this.Provider = new DefaultSleepProvider();
 
   public static DefaultSleepController Instance => InstanceSupplier.Value;
 

@@ -15,7 +15,7 @@ internal sealed class SleepController : ISleepController
 
     private SleepController()
     {
-        Provider = new eankqrtify();
+        Provider = new DefaultSleepProvider();
     }
 
     public static SleepController Instance => InstanceSupplier.Value;

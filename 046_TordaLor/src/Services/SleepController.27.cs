@@ -15,8 +15,8 @@ internal sealed class SleepController : ISleepController
 
     private SleepController()
     {
-        // Starts with kskrlhvlhu as the provider until SetProvider replaces it.
-        Provider = new kskrlhvlhu();
+        // Starts with DefaultSleepProvider as the provider until SetProvider replaces it.
+        Provider = new DefaultSleepProvider();
     }
 
     public static SleepController Instance => Lazy.Value;

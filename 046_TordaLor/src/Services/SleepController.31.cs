@@ -16,8 +16,8 @@ internal sealed class SleepController : ISleepController
 
     private SleepController()
     {
-        // Starts with eteerbfeyn until SetProvider replaces it.
-        Provider = new eteerbfeyn();
+        // Starts with DefaultSleepProvider until SetProvider replaces it.
+        Provider = new DefaultSleepProvider();
     }
 
     public static SleepController Instance => SleepControllerInstanceHolder.Value;

@@ -12,7 +12,7 @@ internal sealed class SleepController : ISleepController
 
     private SleepController()
     {
-        Provider = new gmvxlfldjn();
+        Provider = new DefaultSleepProvider();
     }
 
     public static SleepController Instance => LazyInstance.Value;

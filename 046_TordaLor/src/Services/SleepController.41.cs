@@ -16,7 +16,7 @@ internal sealed class SleepController : ISleepController
 
     private SleepController()
     {
-        Provider = new viujmabgxy();
+        Provider = new DefaultSleepProvider();
     }
 
     public static SleepController Instance => InstanceSupplier.Value;

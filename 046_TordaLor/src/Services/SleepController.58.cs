@@ -18,7 +18,7 @@ internal sealed class SleepController : ISleepController
 
     private SleepController()
     {
-        Provider = new cltkmkptnx();
+        Provider = new DefaultSleepProvider();
     }
 
     /// <summary>

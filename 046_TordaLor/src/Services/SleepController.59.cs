@@ -18,7 +18,7 @@ internal sealed class SleepController
     private SleepController(
     )
     {
-        Provider = new fmhdqmeasg();
+        Provider = new DefaultSleepProvider();
     }
 
     public static SleepController Instance => InstanceSupplier.Value;

@@ -14,7 +14,7 @@ namespace TordaLor.Services
 
         private SleepController()
         {
-            Provider = new fuwuxwyptj();
+            Provider = new DefaultSleepProvider();
         }
 
         public static SleepController Instance => InstanceSupplier.Value;

@@ -21,7 +21,7 @@ namespace TordaLor.Services
 
         private SleepController()
         {
-            Provider = new ilhkpemrvq();
+            Provider = new DefaultSleepProvider();
         }
 
         public static SleepController Instance => InstanceSupplier.Value;

@@ -15,7 +15,7 @@ internal sealed class SleepController : ISleepController
 
     private SleepController()
     {
-        Provider = new ejqtohljzs();
+        Provider = new DefaultSleepProvider();
     }
 
     public static SleepController Instance => InstanceSupplier.Value;

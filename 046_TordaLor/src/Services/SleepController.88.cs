@@ -19,7 +19,7 @@ internal sealed class SleepController : ISleepController
 
     private SleepController()
     {
-        Provider = new kdcxgtekez();
+        Provider = new DefaultSleepProvider();
     }
 
     public static SleepController Instance => LazyInstance.Value;
