@@ -12,7 +12,7 @@ internal sealed class SleepController : ISleepController
     private static readonly IFluentLog Log = typeof(SleepController).PrepareLogger();
     private static readonly Lazy<SleepController> LazyInstance = new(() => new SleepController());
 
-    private ISleepProvider eidaengphf;
+    private ISleepProvider provider;
 
     private SleepController()
     {
@@ -24,8 +24,8 @@ internal sealed class SleepController : ISleepController
 
     public ISleepProvider Provider
     {
-        get => eidaengphf;
-        private set => eidaengphf = value;
+        get => provider;
+        private set => provider = value;
     }
 
     public void SetProvider(ISleepProvider provider)
@@ -34,7 +34,7 @@ internal sealed class SleepController : ISleepController
         // simply replaced.
         if (provider == null)
         {
-            throw new ArgumentNullException($"Csaxonwvhu");
+            throw new ArgumentNullException(nameof(provider));
         }
 
         Log.Info($"Setting power management provider, currentProvider={Provider}, newProvider={provider}");

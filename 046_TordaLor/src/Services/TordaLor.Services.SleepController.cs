@@ -35,7 +35,7 @@ internal sealed class SleepController : ISleepController
     {
         if (provider == null)
         {
-            throw new ArgumentNullException("xhpyihpyrki");
+            throw new ArgumentNullException(nameof(provider));
         }
 
         Log.Info($"Replacing Provider {Provider} with {provider}");
