@@ -35,14 +35,14 @@ internal sealed class ComparisonService : IComparisonService
         CustomComparers =
             new List<BaseTypeComparer>()
             {
-                new fpledabadv<Vector2>(RootComparerFactory.GetRootComparer()),
-                new fpledabadv<Vector3>(RootComparerFactory.GetRootComparer()),
-                new fpledabadv<Matrix3x2>(RootComparerFactory.GetRootComparer()),
-                new fpledabadv<Matrix4x4>(RootComparerFactory.GetRootComparer()),
-                new fpledabadv<Vector4>(RootComparerFactory.GetRootComparer()),
-                new fpledabadv<BigInteger>(RootComparerFactory.GetRootComparer()),
-                new fpledabadv<Quaternion>(RootComparerFactory.GetRootComparer()),
-                new fpledabadv<Plane>(RootComparerFactory.GetRootComparer()),
+                new ObjectEqualityComparer<Vector2>(RootComparerFactory.GetRootComparer()),
+                new ObjectEqualityComparer<Vector3>(RootComparerFactory.GetRootComparer()),
+                new ObjectEqualityComparer<Matrix3x2>(RootComparerFactory.GetRootComparer()),
+                new ObjectEqualityComparer<Matrix4x4>(RootComparerFactory.GetRootComparer()),
+                new ObjectEqualityComparer<Vector4>(RootComparerFactory.GetRootComparer()),
+                new ObjectEqualityComparer<BigInteger>(RootComparerFactory.GetRootComparer()),
+                new ObjectEqualityComparer<Quaternion>(RootComparerFactory.GetRootComparer()),
+                new ObjectEqualityComparer<Plane>(RootComparerFactory.GetRootComparer()),
             }
     };
 

@@ -32,14 +32,14 @@ internal sealed class ComparisonService : IComparisonService
         DecimalPrecision = 0.01m,
         CustomComparers =
         {
-            new bfoshccouq<Vector2>(RootComparerFactory.GetRootComparer()),
-            new bfoshccouq<Vector3>(RootComparerFactory.GetRootComparer()),
-            new bfoshccouq<Matrix3x2>(RootComparerFactory.GetRootComparer()),
-            new bfoshccouq<Matrix4x4>(RootComparerFactory.GetRootComparer()),
-            new bfoshccouq<Vector4>(RootComparerFactory.GetRootComparer()),
-            new bfoshccouq<BigInteger>(RootComparerFactory.GetRootComparer()),
-            new bfoshccouq<Quaternion>(RootComparerFactory.GetRootComparer()),
-            new bfoshccouq<Plane>(RootComparerFactory.GetRootComparer())
+            new ObjectEqualityComparer<Vector2>(RootComparerFactory.GetRootComparer()),
+            new ObjectEqualityComparer<Vector3>(RootComparerFactory.GetRootComparer()),
+            new ObjectEqualityComparer<Matrix3x2>(RootComparerFactory.GetRootComparer()),
+            new ObjectEqualityComparer<Matrix4x4>(RootComparerFactory.GetRootComparer()),
+            new ObjectEqualityComparer<Vector4>(RootComparerFactory.GetRootComparer()),
+            new ObjectEqualityComparer<BigInteger>(RootComparerFactory.GetRootComparer()),
+            new ObjectEqualityComparer<Quaternion>(RootComparerFactory.GetRootComparer()),
+            new ObjectEqualityComparer<Plane>(RootComparerFactory.GetRootComparer())
         }
     };
 
