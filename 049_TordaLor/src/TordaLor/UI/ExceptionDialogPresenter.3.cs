@@ -42,7 +42,7 @@ internal sealed partial class ExceptionDialogPresenter : DisposableReactiveObjec
             Log.Error($"[ExceptionWindow][Queue] Failed to enqueue exception dialog window", ex1);
             try
             {
-                nhbqmvsyod(exceptionDialogConfig);
+                ShowFallbackDialog(exceptionDialogConfig);
             }
             catch (Exception ex2)
             {
