@@ -82,7 +82,7 @@ namespace LorraLia.Loader.Shared.Scaffolding
     public partial class ObservableStream<T> : IObservable<T>
     {
         /// <summary>
-        /// Each subscription opens its own reader through puuixmdj, so two subscribers get two
+        /// Each subscription opens its own reader through OpenReader, so two subscribers get two
         /// independent reads rather than a shared one.
         /// </summary>
         public IDisposable Subscribe(IObserver<T> observer)
@@ -94,7 +94,7 @@ namespace LorraLia.Loader.Shared.Scaffolding
             {
                 try
                 {
-                    var reader = (puuixmdj(observer));
+                    var reader = (OpenReader(observer));
                     
                     // Cancellation is only checked between items; a MoveNext that is already
                     // waiting is not interrupted by it.
@@ -111,7 +111,7 @@ namespace LorraLia.Loader.Shared.Scaffolding
                 }
                 catch (Exception ex)
                 {
-                    // Any failure, including one from puuixmdj itself, ends the sequence with
+                    // Any failure, including one from OpenReader itself, ends the sequence with
                     // OnError instead of escaping the task.
                     observer.OnError(ex);
                 }
