@@ -9,7 +9,7 @@ public class BTReteNode : ReteNode
     /// <summary>
     /// Hides the base Id behind a typed id.
     /// </summary>
-    public new ReteNodeId Id { get; }
+    public new ReteNodeId Id => new(base.Id);
     
     public IJsField<BehaviorTreeNodeId?> BehaviorTreeNodeId { get; }
 }
