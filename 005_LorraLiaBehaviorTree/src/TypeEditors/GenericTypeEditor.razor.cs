@@ -16,5 +16,5 @@ public partial class GenericTypeEditor : BlazorReactiveComponent
     public Type TargetType { get; set; }
     
     [Parameter]
-    public EventCallback<double> ValueChanged { get; set; }
+    public EventCallback<object> ValueChanged { get; set; }
 }

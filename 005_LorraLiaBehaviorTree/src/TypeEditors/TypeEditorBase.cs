@@ -13,12 +13,8 @@ public abstract class TypeEditorBase : BlazorReactiveComponent
     [Parameter]
     public object Value { get; set; }
     
-    /// <summary>
-    /// The callback carries a double even though Value is an object, so non-numeric editors cannot
-    /// report edits through it as typed.
-    /// </summary>
     [Parameter]
-    public EventCallback<double> ValueChanged { get; set; }
+    public EventCallback<object> ValueChanged { get; set; }
 
     protected override void OnInitialized()
     {
