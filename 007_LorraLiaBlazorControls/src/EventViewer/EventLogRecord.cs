@@ -32,5 +32,7 @@ public readonly struct EventLogRecord
         // 1.
         id = Interlocked.Increment(ref GlobalIdx);
         this.source = source;
+        isHtml = source.IsHtml;
+        senderInfo = source.SenderInfo;
     }
 }

@@ -40,10 +40,12 @@ public readonly struct EventLogRecord
     public string SenderInfo => senderInfo;
 
     /// <summary>
-    /// Only the source is set here; the other fields keep their defaults.
+    /// The source, and its html flag and sender, are set here; the other fields keep their defaults.
     /// </summary>
     public EventLogRecord(AuraEvent source)
     {
         this.source = source;
+        isHtml = source.IsHtml;
+        senderInfo = source.SenderInfo;
     }
 }

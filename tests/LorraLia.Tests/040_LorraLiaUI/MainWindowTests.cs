@@ -81,7 +81,8 @@ public class MainWindowTests : IDisposable
         var before = DateTimeOffset.Now;
 
         aura.Model.Triggers.Add(container.Resolve<IAuraObjectFactory>().CreateModel<IAuraTrigger>(new DefaultTriggerProperties { TriggerValue = true }));
-        for (var i = 0; i < 100 && eventLog.Count == 0; i++)
+        container.Resolve<IAuraEventLoggingService>().LogMessage(new AuraEvent { Text = "note", SenderInfo = "Tester" });
+        for (var i = 0; i < 100 && eventLog.Count < 2; i++)
         {
             await Task.Delay(100);
         }
@@ -91,6 +92,7 @@ public class MainWindowTests : IDisposable
         });
 
         Assert.Contains("Aura New Aura is activated", html);
+        Assert.Contains("<td>Tester</td><td>note</td>", html);
         Assert.Contains("Variables", html);
         Assert.InRange(eventLog.Single(x => x.Event.Text == "Aura New Aura is activated").Event.Timestamp, before, DateTimeOffset.Now);
     }
