@@ -199,6 +199,23 @@ public class AuraKindsTests
     }
 
     [Fact]
+    public async Task CancellingTheSequenceEndsTheWaitForAnAura()
+    {
+        using var container = CreateContainer();
+        using var action = Create<IAuraAction>(container, new WaitForAuraActionProperties
+        {
+            EvaluatorProperties = AuraEvaluatorProperties.FromObsoleteAuraIds(new[] { "missing" }, AuraEvaluatorOperationMode.All),
+            Timeout = TimeSpan.FromSeconds(30),
+        });
+        using var cancellation = new CancellationTokenSource(TimeSpan.FromMilliseconds(200));
+
+        var stopwatch = Stopwatch.StartNew();
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => action.ExecuteAsync(cancellation.Token));
+
+        Assert.True(stopwatch.Elapsed < TimeSpan.FromSeconds(10), $"returned after {stopwatch.ElapsedMilliseconds}ms");
+    }
+
+    [Fact]
     public void ADelayActionWithoutADelayReturnsAtOnce()
     {
         using var container = CreateContainer();

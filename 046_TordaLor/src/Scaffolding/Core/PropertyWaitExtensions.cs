@@ -9,9 +9,10 @@ public static class PropertyWaitExtensions
 {
     /// <summary>
     /// Blocks until the property's value meets the condition (checked now and on each change of the property) or the
-    /// timeout runs out; returns whether the condition was met.
+    /// timeout runs out; returns whether the condition was met. A cancelled token ends the wait with an
+    /// OperationCanceledException.
     /// </summary>
-    public static bool TryWaitForValue<TObject, T>(this TObject instance, Expression<Func<TObject, T>> property, Predicate<T> condition, TimeSpan timeout)
+    public static bool TryWaitForValue<TObject, T>(this TObject instance, Expression<Func<TObject, T>> property, Predicate<T> condition, TimeSpan timeout, CancellationToken cancellationToken = default)
         where TObject : INotifyPropertyChanged
     {
         var getter = property.Compile();
@@ -30,7 +31,7 @@ public static class PropertyWaitExtensions
         instance.PropertyChanged += OnPropertyChanged;
         try
         {
-            return condition(getter(instance)) || conditionMet.Wait(timeout);
+            return condition(getter(instance)) || conditionMet.Wait(timeout, cancellationToken);
         }
         finally
         {

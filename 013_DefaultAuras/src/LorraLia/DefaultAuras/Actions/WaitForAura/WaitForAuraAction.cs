@@ -67,8 +67,8 @@ namespace LorraLia.DefaultAuras.Actions.WaitForAura
         {
             Log.Debug($"[WaitForAura] Holding execution until evaluator becomes ready(or about {timeout.TotalMilliseconds:F0}ms):\n {LinkedAuras.Evaluators.DumpToString()}");
             // Returns false only when the timeout runs out before the evaluator reports active;
-            // cancellationToken is not passed in, so cancelling does not shorten the wait.
-            if (LinkedAuras.TryWaitForValue(x => x.IsActive, state => state == true, timeout))
+            // cancelling the token ends the wait with an OperationCanceledException.
+            if (LinkedAuras.TryWaitForValue(x => x.IsActive, state => state == true, timeout, cancellationToken))
             {
                 return Task.CompletedTask;
             }
