@@ -66,8 +66,8 @@ internal sealed class MergeManyOperator
                 .Subscribe()
                 .AddTo(Anchors);
 
-            // Registered after the nested subscription, so on disposal the parent entry is
-            // removed; nested entries already added stay unless their own removal arrived.
+            // Registered after the nested subscription, so on disposal OnItemRemoved first removes
+            // the nested entries still present, then the parent entry is removed.
             Disposable.Create(() =>
             {
                 dstCache.Remove(parent);

@@ -57,7 +57,8 @@ internal sealed class MergeManyOperator
                 })
                 .Subscribe()
                 .AddTo(Anchors);
-            // On disposal only the parent is removed; children its stream added stay in the cache.
+            // On disposal the child subscription ends first, and OnItemRemoved then removes the
+            // children it added; the parent is removed after them.
             Disposable.Create(delegate
             {
                 cache.Remove(model);
