@@ -29,7 +29,6 @@ internal sealed class IntervalTicker : DisposableReactiveObject, IObservable<lon
     public IntervalTicker(string timerName, TimeSpan offsetTimeSpan, TimeSpan workTimeSpan, bool onlyDecreaseWorkTime)
     {
         _timerName = timerName;
-        if (Log.IsDebugEnabled) Log.Debug($"Creating {this}");
 
         // The wait between ticks comes from workTimeSpan; offsetTimeSpan only sets the delay
         // before the first tick.
@@ -61,6 +60,7 @@ internal sealed class IntervalTicker : DisposableReactiveObject, IObservable<lon
                     ? $"{nameStr} with delay {workTimeSpan.TotalMilliseconds}ms"
                     : $"{nameStr} with offset {offsetTimeSpan.TotalMilliseconds}ms, delay {workTimeSpan.TotalMilliseconds}ms";
             });
+        if (Log.IsDebugEnabled) Log.Debug($"Creating {this}");
     }
 
 

@@ -39,11 +39,6 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
         subject = new Subject<long>();
         gate = new object();
 
-        if (Log.IsDebugEnabled)
-        {
-            Log.Debug($"{ResourceStrings.GetString(40550)}{this}{ResourceStrings.GetString(40574)}");
-        }
-
         this.timerName = timerName;
 
         this.period = period;
@@ -60,6 +55,11 @@ internal sealed class PeriodicTimerObservable : DisposableReactiveObject, IObser
                                               ? $"{ResourceStrings.GetString(41912)}{prefix}{ResourceStrings.GetString(41916)}{period.TotalMilliseconds.ToString(ResourceStrings.GetString(42006))}{ResourceStrings.GetString(42089)}"
                                               : $"{ResourceStrings.GetString(41912)}{prefix}{ResourceStrings.GetString(41916)}{dueTime.TotalMilliseconds.ToString(ResourceStrings.GetString(42006))}{ResourceStrings.GetString(41907)}{period.TotalMilliseconds.ToString(ResourceStrings.GetString(42006))}{ResourceStrings.GetString(42089)}";
                                       });
+
+        if (Log.IsDebugEnabled)
+        {
+            Log.Debug($"{ResourceStrings.GetString(40550)}{this}{ResourceStrings.GetString(40574)}");
+        }
         // Disposal nulls the timer under the gate; every tick checks for null under the same gate,
         // so a tick racing with disposal stops instead of rescheduling.
         Disposable.Create(
