@@ -11,7 +11,8 @@ internal sealed class WaitHandleSleepProvider : ISleepProvider
     }
     public void Sleep(double milliseconds, CancellationToken cancellationToken = default(CancellationToken))
     {
-        // The cast drops the fraction, so 2.7 waits 2 ms; a cancelled token returns at once.
-        cancellationToken.WaitHandle.WaitOne((int)milliseconds);
+        // Zero or negative delays do not wait; fractions round up and huge values clamp to
+        // int.MaxValue, e.g. 0.2 waits 1 ms. A cancelled token returns at once.
+        cancellationToken.WaitHandle.WaitOne(milliseconds <= 0 ? 0 : (int)Math.Min(int.MaxValue, Math.Ceiling(milliseconds)));
     }
 }
