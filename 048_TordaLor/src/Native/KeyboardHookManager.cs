@@ -101,9 +101,9 @@ internal sealed class KeyboardHookManager : DisposableReactiveObject, IHookEvent
             source = Observable.Create<IKeyboardMouseEvents>(observer =>
             {
                 var disposable = new CompositeDisposable();
-                // The release is registered before the lock is taken, so a subscription that
-                // throws inside the lock is still counted down when the observable machinery
-                // disposes it.
+                // The release is registered before the lock is taken; the count is raised only
+                // once the instance exists, so a subscription that throws inside the lock leaves it
+                // unchanged.
                 Disposable.Create(Release).AddTo(disposable);
                 lock (gate)
                 {
@@ -113,20 +113,19 @@ internal sealed class KeyboardHookManager : DisposableReactiveObject, IHookEvent
                     {
                         throw new ArgumentOutOfRangeException(nameof(refCount), "Underlying object was already disposed");
                     }
-                    Log.Info($"Incrementing refcount: {refCount} => {refCount + 1}");
-                    refCount += 1;
                     if (instance == null)
                     {
                         Log.Info("Creating new underlying object");
                         instance = this.sessionFactory();
                         Log.Info($"Created new underlying object: {instance}");
                     }
-                    // Guards against a factory that returns null; the refcount has already been
-                    // raised, so the registered release will bring it back down.
+                    // Guards against a factory that returns null, before the refcount is raised.
                     if (instance == null)
                     {
                         throw new InvalidOperationException("Underlying object is null");
                     }
+                    Log.Info($"Incrementing refcount: {refCount} => {refCount + 1}");
+                    refCount += 1;
                     observer.OnNext(instance.Source);
                     // IsActive is set inside the lock, so the change notification fires while
                     // other subscribers and releases are blocked.

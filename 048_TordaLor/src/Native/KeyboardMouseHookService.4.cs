@@ -69,13 +69,11 @@ internal sealed class KeyboardMouseHookService : DisposableReactiveObject, IKeyb
             Source = Observable.Create<IKeyboardMouseEvents>(observer =>
             {
                 var anchors = new CompositeDisposable();
-                // Release is registered before the count is incremented, so if the factory throws,
-                // disposing the subscription still decrements and the count stays balanced.
+                // The count is incremented only once the shared instance exists, so a factory that
+                // throws or returns null leaves it unchanged.
                 Disposable.Create(Release).AddTo(anchors);
                 lock (gate)
                 {
-                    Log.Info($"Increasing subscribers count: {sharedInstanceReferenceCount} -> {sharedInstanceReferenceCount + 1}");
-                    sharedInstanceReferenceCount += 1;
                     if (sharedInstance == null)
                     {
                         Log.Info("Sharedt instance is null, creating new source");
@@ -85,6 +83,9 @@ internal sealed class KeyboardMouseHookService : DisposableReactiveObject, IKeyb
 
                     if (sharedInstance == null)
                         throw new InvalidOperationException("Can't create native hook event source");
+
+                    Log.Info($"Increasing subscribers count: {sharedInstanceReferenceCount} -> {sharedInstanceReferenceCount + 1}");
+                    sharedInstanceReferenceCount += 1;
 
                     observer.OnNext(sharedInstance.Source);
                     IsActive = true;

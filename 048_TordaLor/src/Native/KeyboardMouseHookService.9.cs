@@ -176,13 +176,11 @@ internal sealed class KeyboardMouseHookService : DisposableReactiveObject,
         {
             var anchors = new CompositeDisposable();
             // Registered before the lock so that disposing the returned subscription always runs
-            // ReleaseSubscription. If the factory below throws, the count has already been raised
-            // and nothing is handed back to undo it.
+            // ReleaseSubscription. The count is raised only once the instance exists, so a factory
+            // that throws or returns null leaves it unchanged.
             Disposable.Create(ReleaseSubscription).AddTo(anchors);
             lock (gate)
             {
-                refCount = refCount + 1;
-                KeyboardMouseHookService.RefCountedHookEvents.Log.Info($"[{nameof(KeyboardMouseHookService)}] Subscribe called, refCount {refCount - 1} => {refCount}");
                 // Only the first subscriber creates the hook; later subscribers reuse it. For
                 // example, three subscribers share one instance and refCount goes 0 => 1 => 2 =>
                 // 3.
@@ -196,6 +194,8 @@ internal sealed class KeyboardMouseHookService : DisposableReactiveObject,
                 {
                     throw new InvalidOperationException("NULL instance");
                 }
+                refCount = refCount + 1;
+                KeyboardMouseHookService.RefCountedHookEvents.Log.Info($"[{nameof(KeyboardMouseHookService)}] Subscribe called, refCount {refCount - 1} => {refCount}");
                 // Each observer gets the shared hook as a single value and no completion. The
                 // observer keeps it until it disposes its subscription.
                 observer.OnNext(instance.Source);
