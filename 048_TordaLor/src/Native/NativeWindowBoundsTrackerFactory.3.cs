@@ -17,7 +17,7 @@ internal sealed class NativeWindowBoundsTrackerFactory(IFactory<IWinEventHookWra
         return hookFactory
             .Create(new WinEventHookArguments
             {
-                Flags = User32.WindowsEventHookFlags.None,
+                Flags = User32.WindowsEventHookFlags.WINEVENT_OUTOFCONTEXT,
                 EventMin = User32.WindowsEventHookType.EVENT_OBJECT_LOCATIONCHANGE,
                 EventMax = User32.WindowsEventHookType.EVENT_OBJECT_LOCATIONCHANGE,
             })

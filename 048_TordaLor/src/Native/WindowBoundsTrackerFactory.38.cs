@@ -28,7 +28,7 @@ internal sealed class WindowBoundsTrackerFactory : IWindowBoundsTrackerFactory
         return filterFactory.Create(
                 new WinEventHookArguments
                 {
-                    Flags = 0,
+                    Flags = PInvoke.User32.WindowsEventHookFlags.WINEVENT_OUTOFCONTEXT,
                     EventMin = PInvoke.User32.WindowsEventHookType.EVENT_OBJECT_LOCATIONCHANGE,
                     EventMax = PInvoke.User32.WindowsEventHookType.EVENT_OBJECT_LOCATIONCHANGE
                 }).WhenWindowEventTriggered
