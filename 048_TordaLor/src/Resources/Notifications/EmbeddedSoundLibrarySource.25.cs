@@ -36,12 +36,10 @@ internal sealed class EmbeddedSoundLibrarySource : SoundLibrarySourceBase, IEmbe
         }
         var @namespace = typeof(EmbeddedSoundLibrarySource).Namespace;
         var extensions = GetSupportedExtensions();
-        // Only resources whose name, after stripping the namespace prefix and the final extension,
-        // still ends in a supported extension are listed. For example, "ding.wav.gz" becomes
-        // "ding.wav", which is checked as ".wav".
+        // Only resources whose name ends in a supported extension are listed, e.g. "ding.wav".
         var names = Resources
             .Select(x => new { SourceName = x, InternalResourceName = Path.GetFileNameWithoutExtension(x.Replace(@namespace + ".", string.Empty)) })
-            .Where(x => extensions.Any(ext => string.Equals(ext, Path.GetExtension(x.InternalResourceName), StringComparison.OrdinalIgnoreCase)))
+            .Where(x => extensions.Any(ext => string.Equals(ext, Path.GetExtension(x.SourceName), StringComparison.OrdinalIgnoreCase)))
             .Select(x => x.SourceName)
             .ToArray();
         sourceName = new ReadOnlyObservableCollection<string>(new ObservableCollection<string>(names));
