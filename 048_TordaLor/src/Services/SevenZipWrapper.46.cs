@@ -11,7 +11,7 @@ namespace TordaLor.Services;
 internal sealed class SevenZipWrapper : ISevenZipWrapper
 {
     private static readonly IFluentLog Log = typeof(SevenZipWrapper).PrepareLogger();
-    private static readonly string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Microsoft.NET.Host.Resolver.x64.exe");
+    private static readonly string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"7z.exe");
         
     public SevenZipWrapper()
     {
