@@ -24,11 +24,11 @@ internal sealed class WindowsCredentialAdapter : ICredentialManager
     }
 
     /// <summary>
-    /// Like the overload above, but stores no user name with the secret.
+    /// Like the overload above, but stores no comment with the secret.
     /// </summary>
-    public void WriteCredential(string applicationName, string password, string instance, CredentialPersistence persistence)
+    public void WriteCredential(string applicationName, string userName, string secret, CredentialPersistence persistence)
     {
-        Meziantou.Framework.Win32.CredentialManager.WriteCredential(applicationName, password, instance, persistence);
+        Meziantou.Framework.Win32.CredentialManager.WriteCredential(applicationName, userName, secret, persistence);
     }
 
     public Credential ReadCredential(string applicationName)
