@@ -44,6 +44,15 @@ public class WindowMatcherTests
         Assert.False(matcher.IsMatch(new TestWindowHandle { Title = "Notepad" }));
     }
 
+    [Fact]
+    public void ProcessNameMatcherTestsTheProcessName()
+    {
+        var matcher = new WindowTrackerProcessNameMatcher(new PrefixMatcher("game"));
+
+        Assert.True(matcher.IsMatch(new TestWindowHandle { ProcessName = "game", Title = "Notepad" }));
+        Assert.False(matcher.IsMatch(new TestWindowHandle { ProcessName = "notepad", Title = "game" }));
+    }
+
     private sealed class PrefixMatcher : IStringMatcher
     {
         private readonly string prefix;
