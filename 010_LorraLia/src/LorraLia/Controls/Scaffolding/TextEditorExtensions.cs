@@ -1,3 +1,4 @@
+using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
@@ -20,11 +21,12 @@ public static class TextEditorExtensions
         result = textDocument;
         return lines
             .Select(x => Observable.Using(isTextDocumentUpdating.GetCompletionDisposable, _ => Observable.Return(x)))
-            .Switch()
+            .Switch<IChangeSet<string>>()
             .WithLatestFrom(isTextDocumentUpdating, (x, y) => new {ChangeSet = x, IsUpdating = y})
             .WithLatestFrom(Observable.Using(isTextDocumentUpdating.GetCompletionDisposable, 
                 _ => textDocument.GetTextChanged()
-                    .Where(x => !isTextDocumentUpdating.Value)),
+                    .Where(x => !isTextDocumentUpdating.Value)
+                    .StartWith(default(EventPattern<object>))),
                 (x, y) => new { x.ChangeSet, x.IsUpdating })
             .Do(x =>
             {
@@ -43,19 +45,21 @@ public static class TextEditorExtensions
                         {
                             case ListChangeReason.Refresh:
                             case ListChangeReason.Replace:
-                                // Sets the whole document text to this one item.
-                                textDocument.Text = change.Item.Current;
+                                // Sets the text of this item's line.
+                                textDocument.Replace(textDocument.Lines[change.Item.CurrentIndex].Offset, textDocument.Lines[change.Item.CurrentIndex].Length, change.Item.Current);
                                 break;
                             case ListChangeReason.Remove:
-                                textDocument.Remove(change.Item.CurrentIndex, 1);
+                                // Removes the line with its newline; the last line takes the newline before it.
+                                var lines = textDocument.Lines;
+                                var removed = change.Item.CurrentIndex;
+                                var removedStart = removed == lines.Count - 1 && removed > 0 ? lines[removed - 1].EndOffset : lines[removed].Offset;
+                                textDocument.Remove(removedStart, (removed < lines.Count - 1 ? lines[removed + 1].Offset : lines[removed].EndOffset) - removedStart);
                                 break;
                             case ListChangeReason.RemoveRange:
-                                var index = textDocument.Lines.Count - change.Range.Count;
-                                while (textDocument.Lines.Count > index)
-                                {
-                                    textDocument.Remove(textDocument.Lines[index].Offset, 1);// ensure action is atomic -> isUpdating flag
-                                }
-                                
+                                var rangeLines = textDocument.Lines;
+                                var last = change.Range.Index + change.Range.Count - 1;
+                                var index = last == rangeLines.Count - 1 && change.Range.Index > 0 ? rangeLines[change.Range.Index - 1].EndOffset : rangeLines[change.Range.Index].Offset;
+                                textDocument.Remove(index, (last < rangeLines.Count - 1 ? rangeLines[last + 1].Offset : rangeLines[last].EndOffset) - index);// ensure action is atomic -> isUpdating flag
                                 break;
                             case ListChangeReason.Clear:
                                 textDocument.Text = string.Empty;
@@ -66,17 +70,18 @@ public static class TextEditorExtensions
                             case ListChangeReason.Add:
                             case ListChangeReason.AddRange:
                                 // Example: in an empty document, items "a" and "b" added at index
-                                // 0 put "a" plus a newline at offset 0, then "b" at the start of
-                                // the new second line.
-                                for (var lineNumber = change.Range.Index;
-                                     lineNumber < change.Range.Index + change.Range.Count;
+                                // 0 put "a" at offset 0, then a newline and "b" at the end.
+                                // A single Add carries its item, not a range.
+                                var added = change.Type == ChangeType.Item ? new RangeChange<string>(new[] { change.Item.Current }, change.Item.CurrentIndex) : change.Range;
+                                for (var lineNumber = added.Index;
+                                     lineNumber < added.Index + added.Count;
                                      lineNumber++)
                                 {
-                                    // Lines past the last existing line are appended at the end of
-                                    // the text.
+                                    // An item goes with a newline in front of an existing line, or
+                                    // after a newline at the end of the text.
                                     textDocument.Insert(
-                                        lineNumber >= textDocument.Lines.Count ? textDocument.TextLength : textDocument.Lines[lineNumber].Offset,
-                                        lineNumber < change.Range.Count - 1 ? $"{change.Range.ElementAt(lineNumber - change.Range.Index)}{Environment.NewLine}" : change.Range.ElementAt(lineNumber - change.Range.Index)
+                                        lineNumber < textDocument.Lines.Count && textDocument.TextLength > 0 ? textDocument.Lines[lineNumber].Offset : textDocument.TextLength,
+                                        lineNumber < textDocument.Lines.Count && textDocument.TextLength > 0 ? $"{added.ElementAt(lineNumber - added.Index)}{Environment.NewLine}" : textDocument.TextLength > 0 ? $"{Environment.NewLine}{added.ElementAt(lineNumber - added.Index)}" : added.ElementAt(lineNumber - added.Index)
                                     );// ensure action is atomic -> isUpdating flag
                                 }
                                 break;
