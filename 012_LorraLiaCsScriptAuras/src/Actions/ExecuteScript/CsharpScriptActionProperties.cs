@@ -59,10 +59,9 @@ public sealed record CsharpScriptActionProperties : AuraActionPropertiesBase, IH
         }
         set
         {
-            // Setting writes the same value to both parts, so the getter then returns 398 times
-            // that value, not the value set.
-            ScriptReferences.Version = value;
-            ProjectProperties.Version = value;
+            // Splits the value as the getter mixes it, so reading it back gives the value set.
+            ScriptReferences.Version = value / 397;
+            ProjectProperties.Version = value % 397;
         }
     }
 
