@@ -16,14 +16,14 @@ internal abstract class SoundLibrarySourceBase : DisposableReactiveObject, ISoun
     {
         return new HashSet<string>(new[]
         {
-            "TordaLor.Audio.dll",
-            "TordaLor.Audio.x64.dll"
+            ".wav",
+            ".mp3"
         });
     }
 
     /// <summary>
-    /// Replaces the extension of fileName with each base name, e.g. "a.wav" becomes
-    /// "a.TordaLor.Audio.dll"; the set drops duplicates.
+    /// Replaces the extension of fileName with each base name, e.g. "a.ogg" becomes "a.wav" and
+    /// "a.mp3"; the set drops duplicates.
     /// </summary>
     protected ISet<string> GetNamesWithExtension(string fileName)
     {
