@@ -37,9 +37,8 @@ internal sealed class AtomicKeyboardHook : DisposableReactiveObject, IHookEventS
     {
         // Nothing is created here; the factory runs only on the first subscription.
         systemHook = new RefCountedKeyboardHook(() => new KeyboardHook("GLOBAL", globalHookFactory)).AddTo(Anchors);
-        Binder.Attach(this).AddTo(Anchors);
-
         processHook = new RefCountedKeyboardHook(() => new KeyboardHook("PROCESS", processHookFactory)).AddTo(Anchors);
+        Binder.Attach(this).AddTo(Anchors);
 
         // SubscribeOn decides which thread runs the subscribe and dispose logic, so the hook is
         // created and released on that scheduler's thread, which DeleteHook requires to match.
@@ -169,9 +168,6 @@ internal sealed class AtomicKeyboardHook : DisposableReactiveObject, IHookEventS
                 // subscribers never create two hooks.
                 lock (gate)
                 {
-                    refCount++;
-                    Log.Info($"Acquired hook, refCount in cache {refCount - 1} -> {refCount}");
-
                     if (hook == null)
                     {
                         Log.Info("Creating new hook instance");
@@ -183,6 +179,11 @@ internal sealed class AtomicKeyboardHook : DisposableReactiveObject, IHookEventS
                     {
                         throw new InvalidOperationException("Hook should be set by now");
                     }
+
+                    // The count is raised only once the hook exists, so a factory that throws
+                    // leaves it unchanged.
+                    refCount++;
+                    Log.Info($"Acquired hook, refCount in cache {refCount - 1} -> {refCount}");
 
                     // Each subscriber gets the shared instance exactly once and no completion, so
                     // the subscription stays open and the hook stays alive until the subscriber
