@@ -113,7 +113,6 @@ internal sealed class SevenZipArchiver2 : ISevenZipWrapper
             compressionLevel,
             $"\"{output.FullName}\"",
             $"\"{Path.Combine(sourceDirectory.FullName, "*.*")}\"",
-            "-spf2",
         };
 
         startInfo.Arguments = arguments.JoinStrings(" ");

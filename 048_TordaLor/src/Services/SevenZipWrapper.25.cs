@@ -32,7 +32,6 @@ internal sealed class SevenZipWrapper : ISevenZipWrapper
         var command = new List<string>
         {
             "a",
-            "-spf",
             $@"""{targetArchive.FullName}""",
         };
         zipFilesSet.Select(x => $@"""{x}""").ForEach(command.Add);
