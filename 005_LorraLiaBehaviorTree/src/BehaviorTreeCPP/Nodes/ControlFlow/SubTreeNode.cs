@@ -44,8 +44,8 @@ namespace LorraLia.BehaviorTree.BehaviorTreeCPP.Nodes.ControlFlow
             {
                 return NodeStatus.Success;
             }
-            // Any result other than Success or Failure is reported to the parent as Idle.
-            return NodeStatus.Idle;
+            // Any other result, such as Running, reaches the parent as it is.
+            return result;
         }
 
         protected override void FormatToString(ToStringBuilder builder)
