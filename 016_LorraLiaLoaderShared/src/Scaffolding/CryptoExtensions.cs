@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 using System.Text;
 
 namespace LorraLia.Loader.Shared.Scaffolding
@@ -12,7 +13,7 @@ namespace LorraLia.Loader.Shared.Scaffolding
         
         public static string ComputeStringHash(string str)
         {
-            var data = ASCIIEncoding.ASCII.GetBytes(str);
+            var data = SHA256.HashData(Encoding.UTF8.GetBytes(str));
             return Convert.ToBase64String(data);
         }
     }
