@@ -29,9 +29,9 @@ public static class GrpcExtensions
         return Version.Parse(headers.GetMetadataString());
     }
 
-    public static void SetMetadataString(this Metadata headers, string token)
+    public static void SetMetadataString(this Metadata headers, string value)
     {
-        headers.Add(HeaderCollection.HeaderAuthorization, token);
+        headers.Add(HeaderCollection.HeaderClientVersion, value);
     }
     
     public static void SetMetadataVersion(this Metadata headers, Version version)
