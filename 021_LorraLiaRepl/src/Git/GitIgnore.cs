@@ -98,7 +98,7 @@ public sealed class GitIgnore
 
     public bool IsIgnored(string filePath)
     {
-        return TryGetPattern(filePath, out _);
+        return TryGetPattern(filePath, out var patternMatcher) && !patternMatcher.IsNegated;
     }
 
     public bool IsIgnored(FileSystemInfo file) => IsIgnored(file.FullName);

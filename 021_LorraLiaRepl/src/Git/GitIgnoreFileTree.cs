@@ -69,8 +69,8 @@ public sealed partial class GitIgnoreFileTree
     public bool IsIgnored(string filePath, bool isDirectory)
     {
         // The last match comes from the deepest ignore file, so the closest file decides, in line
-        // with gitignore nesting.
-        return TryGetLastMatch(filePath, isDirectory, out _);
+        // with gitignore nesting; a negated pattern there keeps the path.
+        return TryGetLastMatch(filePath, isDirectory, out var match) && !match.Pattern.IsNegated;
     }
 
     public bool IsIgnored(FileSystemInfo file) => file.Attributes.HasFlag(FileAttributes.Directory) ? IsIgnored(file.FullName, true) : IsIgnored(file.FullName);
